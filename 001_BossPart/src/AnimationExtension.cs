@@ -1,0 +1,63 @@
+using UnityEngine;
+using System.Collections;
+
+public class AnimationExtension {
+	
+	/// <summary>
+	/// Yields until the clip ends, then calls onComplete; a clip with wrap mode loop never ends, so
+	/// the callback never runs.
+	/// </summary>
+	public static IEnumerator PlayWithOptions(Animation animation,
+	                                          System.Action onComplete = null)
+	{
+		animation.Play();
+
+		while (animation.isPlaying)
+		{
+			yield return null;
+		}
+
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	public static IEnumerator PlayWithOptions(Animation animation,
+	                                          string animName,
+	                                          System.Action onComplete = null)
+	{
+		animation.Play(animName);
+		
+		while (animation.isPlaying)
+		{
+			yield return null;
+		}
+		
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+
+	public static IEnumerator PlayWithOptions(Animation animation,
+	                                          string animName,
+	                                          float waitTime,
+	                                          System.Action onComplete = null)
+	{
+		// The wait uses scaled time, so it stretches when Time.timeScale is low and never ends at
+		// 0.
+		yield return new WaitForSeconds(waitTime);
+		animation.Play(animName);
+
+		while (animation.isPlaying)
+		{
+			yield return null;
+		}
+		
+		if (onComplete != null)
+		{
+			onComplete();
+		}
+	}
+}

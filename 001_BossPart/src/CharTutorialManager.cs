@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// キャラ・チュートリアル・マネージャー。
+/// </summary>
+public class CharTutorialManager : MonoBehaviour {
+
+}

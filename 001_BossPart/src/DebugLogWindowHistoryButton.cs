@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// ログ履歴ボタン.
+/// </summary>
+public class DebugLogWindowHistoryButton : MonoBehaviour
+{
+
+}

@@ -1,0 +1,17 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+public class DropButtonSetting : MonoBehaviour
+{
+	public StageDropListViewController.ENUM_DROP_TYPE selectType;
+
+	/// <summary>
+	/// Finds the list by scene object name each click, so that object must exist.
+	/// </summary>
+	public void OnClickDropButton()
+	{
+		SoundManager.PlaySelectSound();
+		StageDropListViewController component = GameObject.Find("Scenes_StageDropList").GetComponent<StageDropListViewController>();
+		component.DisplayDropChange(this.selectType);
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using GvG;
+using SocketIOClient;
+
+public class ItemUseResultEventArgs :EventArgs
+{
+	public GvG.ItemUseResult result;
+
+	/// <summary>
+	/// The first socket argument is read as a dictionary and turned into an item use result.
+	/// </summary>
+	public ItemUseResultEventArgs(MessageEventArgs e)
+	{
+		Dictionary<string, object> dictionary = e.Message.Json.GetFirstArgAsDictionary();
+		result = new GvG.ItemUseResult(dictionary);
+	}
+}
+
+public class SNSUseResultEventArgs : ItemUseResultEventArgs
+{
+	public GvG.SNSUseResult snsResult;
+
+	/// <summary>
+	/// The same first argument is parsed twice: once as the base item result and once as the SNS
+	/// result.
+	/// </summary>
+	public SNSUseResultEventArgs(MessageEventArgs e) : base(e)
+	{
+		Dictionary<string, object> dictionary = e.Message.Json.GetFirstArgAsDictionary();
+		snsResult = new GvG.SNSUseResult(dictionary);
+	}
+}

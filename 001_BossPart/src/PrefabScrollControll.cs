@@ -1,0 +1,123 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Horizontal pager of instantiated buttons, one 640-unit page per button.
+/// </summary>
+public class PrefabScrollControll : MonoBehaviour
+{
+	public string btnName;
+
+	public int listNum = 10;
+
+	public int m_selectTarget;
+
+	public int m_numBtn;
+
+	public bool m_swPaging;
+
+	public PlayMakerFSM m_fsm;
+
+	private GameObject[] m_objPrefab;
+
+	private void Start()
+	{
+	}
+
+	// Update is called once per frame
+	private void Update()
+	{
+	}
+
+	public void objDrop(float x)
+	{
+		Debug.Log("objDrop:" + x);
+		if (this.m_swPaging)
+		{
+			// Drags shorter than 16 units either way leave the page unchanged, but the pager still
+			// snaps back to the current page.
+			if (x > -16f && x < 16f)
+			{
+			}
+			else if (x < 0f)
+			{
+				Debug.Log("inc Target");
+				if (this.m_selectTarget < this.listNum - 1)
+				{
+					Debug.Log("inc Target");
+					this.m_selectTarget++;
+				}
+			}
+			else if (x > 0f)
+			{
+				Debug.Log("dec Target");
+				if (this.m_selectTarget > 0)
+				{
+					this.m_selectTarget--;
+				}
+			}
+			// Target x is -page*640 and the duration is x/3200. Page 3 gives -1920 over -0.6 s,
+			// and page 0 gives a zero duration, so the sign and size of the tween time follow the
+			// page.
+			float num = -this.m_selectTarget * 640f;
+			float num2 = 3200f;
+			LeanTween.moveLocalX(base.gameObject, num, num / num2);
+		}
+	}
+
+	private GameObject CreateButton(GameObject prf, string btnName)
+	{
+		GameObject original = UnityEngine.Object.Instantiate(prf) as GameObject;
+		return original;
+	}
+
+	private void SetPrefabs(int num, string name)
+	{
+		this.listNum = num;
+		this.btnName = name;
+		this.SetPrefabsDirect();
+	}
+
+	public GameObject[] SetPrefabsDirect()
+	{
+		GameObject gameObject = base.gameObject;
+		if (gameObject != null)
+		{
+			// Only the first m_numBtn old buttons are destroyed. m_numBtn must match the old array
+			// length, which is why it is updated after the rebuild.
+			if (this.m_objPrefab != null)
+			{
+				for (int i = 0; i < this.m_numBtn; i++)
+				{
+					NGUITools.Destroy(this.m_objPrefab[i]);
+				}
+			}
+			this.m_objPrefab = new GameObject[this.listNum];
+			Debug.Log("SetPrefabsDirect:" + this.btnName);
+			// btnName is both the bundle path of the prefab and the base of each clone's name.
+			// Each clone gets a two-digit suffix, such as "00".
+			GameObject prefabObject = BundleResource.Load(this.btnName) as GameObject;
+			for (int i = 0; i < this.listNum; i++)
+			{
+				GameObject gameObject2 = CreateButton(prefabObject, this.btnName);
+				gameObject2.name += i.ToString("d2");
+				gameObject2.transform.parent = gameObject.transform;
+				gameObject2.transform.localPosition = Vector3.zero;
+				gameObject2.transform.localScale = Vector3.one;
+				this.m_objPrefab[i] = gameObject2;
+				PrefabScrollTouch component = gameObject2.GetComponent<PrefabScrollTouch>();
+				if (component != null)
+				{
+					// Touch forwarding only works on buttons whose prefab carries
+					// PrefabScrollTouch.
+					component.m_parentObj = base.gameObject;
+					component.m_parentFsm = this.m_fsm;
+				}
+			}
+			this.m_numBtn = this.listNum;
+			// Buttons are created at the origin and laid out by the UIGrid on this object.
+			base.GetComponent<UIGrid>().repositionNow = true;
+		}
+		return this.m_objPrefab;
+	}
+}
