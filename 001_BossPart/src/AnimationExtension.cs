@@ -1,13 +1,13 @@
 using UnityEngine;
 using System.Collections;
 
-public class AnimationExtension {
+public static class AnimationExtension {
 	
 	/// <summary>
 	/// Yields until the clip ends, then calls onComplete; a clip with wrap mode loop never ends, so
 	/// the callback never runs.
 	/// </summary>
-	public static IEnumerator PlayWithOptions(Animation animation,
+	public static IEnumerator PlayWithOptions(this Animation animation,
 	                                          System.Action onComplete = null)
 	{
 		animation.Play();
@@ -23,7 +23,7 @@ public class AnimationExtension {
 		}
 	}
 
-	public static IEnumerator PlayWithOptions(Animation animation,
+	public static IEnumerator PlayWithOptions(this Animation animation,
 	                                          string animName,
 	                                          System.Action onComplete = null)
 	{
@@ -40,7 +40,7 @@ public class AnimationExtension {
 		}
 	}
 
-	public static IEnumerator PlayWithOptions(Animation animation,
+	public static IEnumerator PlayWithOptions(this Animation animation,
 	                                          string animName,
 	                                          float waitTime,
 	                                          System.Action onComplete = null)
@@ -59,5 +59,14 @@ public class AnimationExtension {
 		{
 			onComplete();
 		}
+	}
+
+	/// <summary>
+	/// 最初から再生し直す
+	/// </summary>
+	public static void Restart(this Animation animation, string animName)
+	{
+		animation.Stop(animName);
+		animation.Play(animName);
 	}
 }

@@ -156,7 +156,7 @@ public class ApRecoveryInformation : MonoBehaviour {
 		Debug.Log("■url=" + url );
 
 		MyPageSceneManager.ChangeSceneAsync(
-			SceneManager.SIMPLE_WEBVIEW,
+			TFSceneManager.SIMPLE_WEBVIEW,
 			GameWork.Get().simple_webview_url,
 			string.Empty,
 			null

@@ -18,6 +18,14 @@ public class ApiErrorPopupManager : MonoBehaviour
 
 	public static ApiErrorPopupManager Instance { get { return instance; } }
 
+	/// <summary>
+	/// Error codes of failures found on the client.
+	/// </summary>
+	public static class CommonApiError
+	{
+		public const int Parse = -2;	// 応答を解析できない
+	}
+
 	public static bool CanUsePopupWindow
 	{
 		get

@@ -32,6 +32,14 @@ public class BaseSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	}
 	
 	/// <summary>
+	/// 唯一のインスタンスを取得(Instanceと同じ).
+	/// </summary>
+	public static T Get()
+	{
+		return Instance;
+	}
+	
+	/// <summary>
 	/// 生存開始時.
 	/// </summary>
 	protected virtual void Awake ()

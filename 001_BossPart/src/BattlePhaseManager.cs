@@ -705,7 +705,7 @@ public class BattlePhaseManager : BaseSingleton<BattlePhaseManager>
 	/// </summary>
 	public void CreateAddDropItem()
 	{
-		if(BaseSingleton<GameWork>.Instance.quest_battle_work.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NONE)
+		if(BaseSingleton<GameWork>.Instance.quest_battle_work.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
 		{
 			return;
 		}

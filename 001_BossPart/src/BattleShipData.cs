@@ -68,7 +68,7 @@ public class BattleShipData : MonoBehaviour {
 	/// </summary>
 	public class PartsData {
 		//パーツ位置
-		public BattleShipInfo.PARTS_LOCATION location;
+		public ShipPartsLocation location;
 		//番号
 		public int index;
 		//パーツ名
@@ -85,7 +85,7 @@ public class BattleShipData : MonoBehaviour {
 		/// <param name="location">パーツ位置</param>
 		/// <param name="index">番号</param>
 		/// <param name="parts_name">パーツ名</param>
-		public PartsData(BattleShipInfo.PARTS_LOCATION location, int index, string parts_name) {
+		public PartsData(ShipPartsLocation location, int index, string parts_name) {
 			// The parameterless constructor stays for XmlSerializer, which needs it to build each
 			// element.
 			this.location = location;

@@ -16,7 +16,7 @@ public class BlueBullet : TargetBulletBase
 	//===============================
 	// 初期化処理
 	//   表示順番, 無視するGameObject, 所属者のid, ターゲットカラー, ADO_ID
-	public void Init (int _index, GameObject[] ignore_object, int ship_id, TARGET_COLOR target_color, int ado_id, string effect_id)
+	public void Init (int _index, GameObject[] ignore_object, int ship_id, TARGET_COLOR target_color, int ado_id, string effect_id = null)
 	{
 		// パラメータ初期化
 		this.effect_id = effect_id;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MissionBattle.Boss;
-using MissionBattle.Data;
 
 /// <summary>
 /// One boss alert entry, filled from the server or from fixed test and tutorial values.

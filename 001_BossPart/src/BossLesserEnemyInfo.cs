@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MissionBattle.Data;
 
 /// <summary>
 /// Escort unit settings of a boss phase; unit 2 and unit 3 are optional.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MissionBattle.Data;
 
 /// <summary>
 /// Boss phase parsed from server data: enemies, escorts and drops.

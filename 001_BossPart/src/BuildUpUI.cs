@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using Network;
-using Network.MM;
-using Network.EntityMsgPack;
 using System.Collections.Generic;
 using System.Collections;
 

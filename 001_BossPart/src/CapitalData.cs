@@ -10,15 +10,15 @@ public class CapitalData : BattleShipData {
 	//================================================
 	private readonly static BattleShipData.PartsData[] capital000 = new BattleShipData.PartsData[]{
 		new BattleShipData.PartsData(
-			BattleShipInfo.PARTS_LOCATION.BODY, 0, "capital000"),//本体
+			ShipPartsLocation.BODY, 0, "capital000"),//本体
 		new BattleShipData.PartsData(
-			BattleShipInfo.PARTS_LOCATION.BOT, 0, "capital000_BOTP00"),//下部
+			ShipPartsLocation.BOT, 0, "capital000_BOTP00"),//下部
 		new BattleShipData.PartsData(
-			BattleShipInfo.PARTS_LOCATION.HEAD, 0, "capital000_HEADP00"),//頭部
+			ShipPartsLocation.HEAD, 0, "capital000_HEADP00"),//頭部
 		new BattleShipData.PartsData(
-			BattleShipInfo.PARTS_LOCATION.SIDE_L, 0, "capital000_SIDEP00"),//サイド
+			ShipPartsLocation.SIDE_L, 0, "capital000_SIDEP00"),//サイド
 		new BattleShipData.PartsData(
-			BattleShipInfo.PARTS_LOCATION.TAIL, 0, "capital000_TAILP00"),//尾部
+			ShipPartsLocation.TAIL, 0, "capital000_TAILP00"),//尾部
 	};
 	#endregion
 	

@@ -1,9 +1,6 @@
 using UnityEngine;
 #region 追加ネームスペース
 //UI用
-using Network;
-using Network.MM;
-using Network.EntityMsgPack;
 
 #endregion
 

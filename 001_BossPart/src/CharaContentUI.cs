@@ -1,7 +1,4 @@
 using UnityEngine;
-using Network;
-using Network.MM;
-using Network.EntityMsgPack;
 
 /// <summary>
 ///　**一覧の要素コンテンツ表示部の制御

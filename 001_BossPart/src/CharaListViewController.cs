@@ -1,12 +1,7 @@
-using LookUp.ConditionMaster;
-using Master;
-using Scm.Common.GameParameter;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using CREW;
-using StatusLive;
 using UnityEngine;
 
 /// <summary>

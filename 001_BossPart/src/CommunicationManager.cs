@@ -140,7 +140,7 @@ public class CommunicationManager : MonoBehaviour
             case SCENE_TYPE.GVG_SCENE:
                 // Guild battle tutorials skip the socket connection and load the next scene at
                 // once.
-                if (BaseSingleton<GameWork>.Instance.guild_battle_work.tutorial_type == GuildBattleWork.TYPE_TUTORIAL.NONE)
+                if (BaseSingleton<GameWork>.Instance.guild_battle_work.tutorial_type == GuildBattleWork.TUTORIAL_TYPE.NORMAL)
                 {
                     UpdateGuildBattleCommunication();
                 }
@@ -387,7 +387,7 @@ public class CommunicationManager : MonoBehaviour
                         MissionBattleWork.TUTORIAL_TYPE type = BaseSingleton<MissionBattleWork>.Instance.tutorial_type;
 
                         //チュートリアルならは復号形式がちがう
-                        if (type == MissionBattleWork.TUTORIAL_TYPE.NONE)
+                        if (type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
                         {
                             is_error = true;
                         }
@@ -469,7 +469,7 @@ public class CommunicationManager : MonoBehaviour
                             // scene. A tutorial mission goes straight to the tutorial battle.
                             if (scene_type == SCENE_TYPE.MISSION_SCENE)
                             {
-                                if (type == MissionBattleWork.TUTORIAL_TYPE.NONE)
+                                if (type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
                                 {
                                     step = STEP.START_CONSUME_AP;
                                     
@@ -973,7 +973,7 @@ public class CommunicationManager : MonoBehaviour
             httpClient.Post(EnvironmentConfig.QuestTutorialStartURL, form);
         }
 
-        if (mission_work.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NONE)
+        if (mission_work.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
         {
             httpClient.Post(EnvironmentConfig.MissionStartURL, form);
         }
@@ -1009,7 +1009,7 @@ public class CommunicationManager : MonoBehaviour
 
         GameWork gameWork = BaseSingleton<GameWork>.Instance;
         // Dock tutorials use their own info URL. Both calls are GET requests with no form.
-        if (gameWork.dock_work.tutorial_type == DockWork.TUTORIAL_TYPE.NONE)
+        if (gameWork.dock_work.tutorial_type == DockWork.TUTORIAL_TYPE.NORMAL)
         {
             httpClient.Get(EnvironmentConfig.DockInfoURL);
         }

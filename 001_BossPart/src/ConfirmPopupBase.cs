@@ -43,6 +43,14 @@ public class ConfirmPopupBase : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// ポップアップを開く(コールバックなし).
+	/// </summary>
+	public virtual	void	Open() {
+
+		Open( null, null );
+	}
+
+	/// <summary>
 	/// ポップアップを閉じる.
 	/// </summary>
 	public virtual	void	Close() {

@@ -36,19 +36,19 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 		return null;
 	}
 	
-	// 自作パーツタイプを BattleShipInfo.PARTS_LOCATION に変換する
-	private BattleShipInfo.PARTS_LOCATION ToBattleShipInfoPartsLocation(PartsTypes.PartsType partsType) {
+	// 自作パーツタイプを ShipPartsLocation に変換する
+	private ShipPartsLocation ToBattleShipInfoPartsLocation(PartsTypes.PartsType partsType) {
 		switch (partsType) {
-		case PartsTypes.PartsType.Bot:  return BattleShipInfo.PARTS_LOCATION.BOT;
-		case PartsTypes.PartsType.Head: return BattleShipInfo.PARTS_LOCATION.HEAD;
+		case PartsTypes.PartsType.Bot:  return ShipPartsLocation.BOT;
+		case PartsTypes.PartsType.Head: return ShipPartsLocation.HEAD;
 		// Side maps to the left joint only, so empty-slot checks read only the left side.
-		case PartsTypes.PartsType.Side: return BattleShipInfo.PARTS_LOCATION.SIDE_L;
-		case PartsTypes.PartsType.Tail: return BattleShipInfo.PARTS_LOCATION.TAIL;
-		case PartsTypes.PartsType.Top:  return BattleShipInfo.PARTS_LOCATION.TOP;
+		case PartsTypes.PartsType.Side: return ShipPartsLocation.SIDE_L;
+		case PartsTypes.PartsType.Tail: return ShipPartsLocation.TAIL;
+		case PartsTypes.PartsType.Top:  return ShipPartsLocation.TOP;
 		}
 		// MAX is the fallback for Unknown; used as an index into jnt_parts it would point past the
 		// last real location.
-		return BattleShipInfo.PARTS_LOCATION.MAX;
+		return ShipPartsLocation.MAX;
 	}
 	
 	
@@ -92,7 +92,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			}
 			else
 			{
-				BattleShipInfo.PARTS_LOCATION loc = ToBattleShipInfoPartsLocation(partsType);
+				ShipPartsLocation loc = ToBattleShipInfoPartsLocation(partsType);
 				// Reads the joint array of the BattleShipInfo loaded in
 				// CreateShipDefaultPartsFile, so bsi must be set before this method runs.
 				GameObject[] parts = bsi.jnt_parts[(int)loc];
@@ -150,9 +150,9 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 	// 各艦が最初、それぞれ決めれられたパーツじゃないと、
 	// ハッチ内にある艦にデフォルトパーツを装着した後にハッチにその艦がはいると指定以外のパーツになる(肩パーツなんかが常に変わっちゃう)
 	// のでハッチ内にある艦にデフォルトパーツを装着してメニュー移動した時にメニュー側で艦からデフォルトパーツを探して装着する場合用に作った
-	private List<ShipData> CreateShipDefaultPartsFile()
+	private List<CreateMasterData.ShipData> CreateShipDefaultPartsFile()
 	{
-		List<ShipData> shipDefaultDataList = new List<ShipData>();
+		List<CreateMasterData.ShipData> shipDefaultDataList = new List<CreateMasterData.ShipData>();
 		System.IO.File.Delete(SHIP_DEFAULT_PARTS_FILE);
 		DirectoryInfo ret = new DirectoryInfo(Application.dataPath + "/AssetBundle/Resources/Ships");
 		DirectoryInfo[] shipDirInfo = ret.GetDirectories("ship*");
@@ -169,10 +169,10 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			// bsi only points to the current ship's loaded body.
 			bsi = gameObject.AddComponent<BattleShipInfo>();
 			bsi.ClearPrefabPartsName();
-			bsi.SetPrefabPartsName(BattleShipInfo.PARTS_LOCATION.BODY, 0, shipID);
+			bsi.SetPrefabPartsName(ShipPartsLocation.BODY, 0, shipID);
 			bsi.LoadPrefab(0);
 			
-			ShipData shipData = new ShipData(shipID);
+			CreateMasterData.ShipData shipData = new CreateMasterData.ShipData(shipID);
 			shipData.BotIDs = SearchDefaultPartsIDs(allParts, shipID, PartsTypes.PartsType.Bot);
 			shipData.HeadIDs = SearchDefaultPartsIDs(allParts, shipID, PartsTypes.PartsType.Head);
 			shipData.SideIDs = SearchDefaultPartsIDs(allParts, shipID, PartsTypes.PartsType.Side);
@@ -191,7 +191,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				{
 					// Replace removes every "tex", not just the one at the end.
 					string suffix = texInfo.Name.Replace("tex", string.Empty); // 色の付いたデフォルトパーツ一覧を生成する
-					ShipData shipData_tex = shipData.Clone();
+					CreateMasterData.ShipData shipData_tex = shipData.Clone();
 					shipData_tex.ReplaceColor(suffix);
 					shipData_tex.WriteToFile(SHIP_DEFAULT_PARTS_FILE);
 					shipDefaultDataList.Add(shipData_tex);
@@ -230,7 +230,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				continue;
 
 			// 各パーツ取得
-			ShipData shipData = new ShipData(shipID);
+			CreateMasterData.ShipData shipData = new CreateMasterData.ShipData(shipID);
 			// The body key is a full path, for example ".../Ships/ship000/ship000tex". The same
 			// string must reach AddBody and AddPartsIDs so they match.
 			bodyID = baseDir + "/" + shipID + "/" + shipID + "tex";
@@ -258,7 +258,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 					bodyID = baseDir + "/" + shipID + "/" + texInfo.Name;
 					Debug.Log(bodyID);
 					string suffix = texInfo.Name.Replace("tex", string.Empty); // 色の付いたデフォルトパーツ一覧を生成する
-					ShipData shipData_tex = shipData.Clone();
+					CreateMasterData.ShipData shipData_tex = shipData.Clone();
 					shipData_tex.ReplaceColor(suffix);
 					// Colour variants are named by the suffix, for example "ship000A", while the
 					// base body is named by its shipID.
@@ -277,7 +277,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 	}
 	
 	// DOCK.JSON の文字列をログに出力する
-	private void OutputDockJSON(List<ShipData> shipDataList, PartsData partsData)
+	private void OutputDockJSON(List<CreateMasterData.ShipData> shipDataList, PartsData partsData)
 	{
 		Dictionary<string, object> dockJson = new Dictionary<string, object>();
 		
@@ -349,7 +349,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 		
 		// 艦情報を作る
 		List<object> shipDictArray = new List<object>();
-		foreach (ShipData data in shipDataList)
+		foreach (CreateMasterData.ShipData data in shipDataList)
 		{
 			Dictionary<string, object> shipDict = new Dictionary<string, object>();
 			shipDict.Add("name", partsData.GetBodyName(data.BodyID));
@@ -444,7 +444,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 	
 	void Start () {
 		// Order matters: defaults are built before the parts file, and both feed the JSON.
-		List<ShipData> shipDataList = CreateShipDefaultPartsFile();
+		List<CreateMasterData.ShipData> shipDataList = CreateShipDefaultPartsFile();
 		PartsData allpartsMeta = CreateAllPartsFile();
 		OutputDockJSON(shipDataList, allpartsMeta);
 	}

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// Shows the part in the selected slot: name, rarity stars, skills and skill conditions.

@@ -81,6 +81,20 @@ public class DataSerializer
 
 
 	/// <summary>
+	/// デシリアライズして、keyの値をtypeに変換して返す(無ければtypeの既定値)
+	/// </summary>
+	public static object Deserialize(object data, string key, Type type)
+	{
+		Dictionary<string, object> dic = Deserialize(data);
+		object defaultValue = type.IsValueType ? Activator.CreateInstance(type) : null;
+		if (dic == null || !dic.ContainsKey(key) || dic[key] == null)
+		{
+			return defaultValue;
+		}
+		return Convert.ChangeType(dic[key], type, System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
 	/// デシリアライズ
 	/// string -> TYPE
 	/// </summary>

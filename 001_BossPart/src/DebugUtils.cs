@@ -23,7 +23,7 @@ public class DebugUtils : MonoBehaviour
 	
 	}
 
-	public static void Assert(bool condition)
+	public static void Assert(bool condition, string message = null)
 	{
 		// assertは毎回チェックされるようになったので、不要
 	}

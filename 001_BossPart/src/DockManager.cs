@@ -166,7 +166,7 @@ public class DockManager : MonoBehaviour
 	/// <summary>
 	/// 船パーツデータを変更する
 	/// </summary>
-	public void ChangeShipPartsModel(DockPartsData.PartsLocation location, int index, DockPartsData partsData, bool preview)
+	public void ChangeShipPartsModel(DockPartsData.PartsLocation location, int index, DockPartsData partsData, bool preview = false)
 	{
 		// 位置情報を強制して同期させておく
 		partsData.location = location;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// Dock screen controller. Exactly one of the four panel controllers is kept enabled, and that

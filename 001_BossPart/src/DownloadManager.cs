@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 
-using KCV.View;
-using KCV.Utils;
-using KCV;
 
 public class DownloadManager : MonoBehaviour
 {
@@ -216,7 +213,7 @@ public class DownloadManager : MonoBehaviour
 	private void CallbackLeft()
 	{
 		Debug.Log("====================== CallbackLeft");
-		SceneManager.ChangeScene( "Top", false );
+		TFSceneManager.ChangeScene( "Top", false );
 	}
 	private void CallbackCenter()
 	{
@@ -254,7 +251,7 @@ public class DownloadManager : MonoBehaviour
 		if( error_mes.IndexOf( "503" ) >= 0 ) {
 			GameWork gw = BaseSingleton<GameWork>.Get();
 			gw.simple_webview_url = EnvironmentConfig.MaintePageURL;
-			SceneManager.ChangeScene( SceneManager.SIMPLE_WEBVIEW, false );
+			TFSceneManager.ChangeScene( TFSceneManager.SIMPLE_WEBVIEW, false );
 		}else {
 		MessageWindowYesNo messageWindow = this.gameObject.AddComponent<MessageWindowYesNo>();
 		mw = messageWindow;
@@ -279,7 +276,7 @@ public class DownloadManager : MonoBehaviour
 		if( error_mes.IndexOf( "503" ) >= 0 ) {
 			GameWork gw = BaseSingleton<GameWork>.Get();
 			gw.simple_webview_url = EnvironmentConfig.MaintePageURL;
-			SceneManager.ChangeScene( SceneManager.SIMPLE_WEBVIEW, false );
+			TFSceneManager.ChangeScene( TFSceneManager.SIMPLE_WEBVIEW, false );
 		}else {
 			MessageWindowOk messageWindow = this.gameObject.AddComponent<MessageWindowOk>();
 			mw = messageWindow;
@@ -882,10 +879,10 @@ public class DownloadManager : MonoBehaviour
 		case STEP.TUTORIAL_CHECK:
 			if( PlayerPrefs.GetInt("StartOPMovie", 0) == 1 ) {
 				DebugUtils.Log("DownloadManager To TutorialCheck");
-				SceneManager.ChangeScene( "TutorialCheck", false );
+				TFSceneManager.ChangeScene( "TutorialCheck", false );
 			} else {
 				DebugUtils.Log("DownloadManager To Movie");
-				SceneManager.ChangeScene( "Movie", false );
+				TFSceneManager.ChangeScene( "Movie", false );
 				PlayerPrefs.SetInt("StartOPMovie", 1);
 			}
 			step = STEP.END;
@@ -944,7 +941,7 @@ public class DownloadManager : MonoBehaviour
 				messageWindow.Close();
 				return;
 			}), new MessageWindow.CallbackButton(()=>{
-				SceneManager.ChangeScene( "Top", false );
+				TFSceneManager.ChangeScene( "Top", false );
 				return;
 			}), new MessageWindow.CallbackButton(()=>{
 				this.mw = null;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CountryData;
 
 /// <summary>
 /// Per-ship AI. It keeps one of a small grid of screen slots as its move target, glides there with

@@ -161,7 +161,7 @@ public class EnemyShipControl : ShipControlBase
     /// <summary>
     /// 演出用ダメージスプライトインスタンス.
     /// </summary>
-    public EnemyDamageSprite enemy_damage_sprite { get; private set; }
+    public FollowerDamageSprite enemy_damage_sprite { get; private set; }
 
     /// <summary>
     /// 破壊後の煙演出用のエフェクトタイマー.
@@ -643,7 +643,7 @@ public class EnemyShipControl : ShipControlBase
         // ダメージスプライト表示状態切り替え（0以上のダメージがあった場合）.
         if (damage >= 0 && ado != null)
         {
-            this.enemy_damage_sprite = this.gameObject.AddComponent<EnemyDamageSprite>();
+            this.enemy_damage_sprite = this.gameObject.AddComponent<FollowerDamageSprite>();
 
             // ダメージ表示位置.
             Vector3 screen_pos = this.m_pCameraMng.WorldToScreenPoint(collision.gameObject.transform.position, false);

@@ -1707,7 +1707,7 @@ public class EnemyShipManager : MonoBehaviour
 			}
 			else if (turn_chain_num == 10)
 			{
-				if (m_pBattleWork.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.NONE)
+				if (m_pBattleWork.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.NORMAL)
 				{
 					chain_number_sprite.Drop(chain_num);
 				}

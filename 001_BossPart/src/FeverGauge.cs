@@ -49,6 +49,7 @@ public class FeverGauge : MonoBehaviour {
 	public static FeverGauge Instance {
 		get { return instance; }
 	}
+	public static FeverGauge Get() { return Instance; }
 
 	private BattleStepManager m_pBattleStepManager;
 	private PlayerAttackStepManager m_pPlayerAttackStepManager;

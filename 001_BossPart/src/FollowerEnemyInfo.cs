@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MissionBattle.Data;
 
 /// <summary>
 /// Escort enemy parsed from server data; every key is read as required.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MissionBattle.Follower;
-using MissionBattle.Data;
 
 /// <summary>
 /// Escort phase parsed from server data.

@@ -17,7 +17,7 @@ public class GachaManager : BaseSceneManager
 
     private Dictionary<int, Texture2D> fullSizeCharTextureCache = new Dictionary<int, Texture2D>();
     private Dictionary<string, Texture2D> bannerTextureCache = new Dictionary<string, Texture2D>();
-    private static GachaManager instance;
+    public static GachaManager instance;
     [SerializeField]
     private GameObject pagesParent;
 

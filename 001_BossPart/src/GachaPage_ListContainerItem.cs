@@ -1,5 +1,4 @@
 using UnityEngine;
-using Des;
 
 /// <summary>
 /// One row in the result list: a prize icon and its count, built from a prefab by Create.

@@ -22,7 +22,7 @@ public class GuildBattlePartyAutoPartyConfirmPopup :ConfirmPopupBase {
 	/// 開く.
 	/// </summary>
 	/// <param name="data">Data.</param>
-	public void Open(Dictionary<string, object> data, System.Action onOkButton, System.Action onCancelButton)
+	public void Open(Dictionary<string, object> data, System.Action onOkButton, System.Action onCancelButton = null)
 	{
 		base.Open(onOkButton, onCancelButton);
 

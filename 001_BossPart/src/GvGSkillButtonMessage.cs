@@ -1,4 +1,3 @@
-using AbilityData;
 
 /// <summary>
 /// Carries the skill with the button message.

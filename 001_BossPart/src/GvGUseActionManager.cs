@@ -1,5 +1,4 @@
 using UnityEngine;
-using PlayerParameter;
 
 /// <summary>
 /// Base class for guild-battle actions. It writes server HP values onto ship objects, plays damage

@@ -21,6 +21,7 @@ public class HudManager : UIManager
     /// </summary>
     private static HudManager instance;
     public static HudManager Instance { get { return instance; } }
+    public static HudManager Get() { return Instance; }
 
     public GameObject panel;
     public GameObject debug_panel_window;
@@ -316,7 +317,7 @@ public class HudManager : UIManager
             if (party_member != null)
             {
                 // ボタンイベント
-                UIButtonMessage bm = btn_skill_obj.GetComponent<UIButtonMessage>();
+                bm = btn_skill_obj.GetComponent<UIButtonMessage>();
                 bm.target = this.gameObject;
                 bm.functionName = "OnPressSkill";
             }
@@ -477,7 +478,7 @@ public class HudManager : UIManager
                 bool flag = false;
                 // During the tutorial, effects show only in the touch-start phase. Outside it,
                 // effects show whenever no skill is running.
-                if (m_pBattleWork.tutorial_type == QuestBattleWork.SkillDemoType.TUTORIAL)
+                if (m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
                 {
                     // タッチスタートのフェイズでは、スキル演出フラグをオンにしない
                     if (m_pSkillStepMng.IsTouchStartPhase() && m_pBattleMng.quest_skill_base == null)

@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,5 +21,18 @@ public class ImagesPoolLoader : BaseSingleton<ImagesPoolLoader>
         }
 
         return cacheTexture[file_path];
+    }
+
+    /// <summary>
+    /// Gives onLoad the texture at path, loading it once and then from the cache.
+    /// </summary>
+    public IEnumerator TryToLoadImageFromCache(string path, Action<Texture2D> onLoad)
+    {
+        if(!cacheTexture.ContainsKey(path))
+        {
+            cacheTexture.Add( path, ResourceLoader.Load<Texture2D>(path, true) );
+        }
+        yield return null;
+        onLoad(cacheTexture[path]);
     }
 }

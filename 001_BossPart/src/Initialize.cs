@@ -47,6 +47,7 @@ public class Initialize : MonoBehaviour
 
 	private static Initialize initialize = null;
 	public static Initialize Instance { get { return initialize; } }
+	public static Initialize Get() { return initialize; }
 
     /// <summary>
     /// If Initialize has not run yet, for example after launching straight into another scene, the

@@ -38,6 +38,14 @@ public class LimitMissionListButton : MonoBehaviour
 	/// 総ステージ数
 	/// </summary>
 	public int total_stage_cnt = 0;
+	/// <summary>
+	/// 終了済みか
+	/// </summary>
+	public bool IsEnd = false;
+	/// <summary>
+	/// ボタンのステージ
+	/// </summary>
+	public MQuestStage mQuestStage = null;
 	private MapViewModel.MissionData sendMissionData;
 
 	/// <summary>

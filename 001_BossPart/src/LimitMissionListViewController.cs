@@ -308,7 +308,7 @@ public class LimitMissionListViewController : BaseViewController
     }
 	public void OnStage()
 	{
-        LimitMissonButtonUI tmp = clicked_obj.GetComponent<LimitMissonButtonUI>();
+        LimitMissionListButton tmp = clicked_obj.GetComponent<LimitMissionListButton>();
         // Opens a stage only when it has not ended and can be played.
         if (!tmp.IsEnd && tmp.mQuestStage.IsPlay)
         {

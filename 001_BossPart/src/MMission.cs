@@ -24,6 +24,12 @@ public class MMission : BaseMasterModel
         LIMITED     = 4,        // 期間限定クエスト
         EVENT       = 5         // イベントクエスト
     }
+    // ミッションの種類(報酬の出し方)
+    public enum MissionType : int
+    {
+        MISSION_TYPE_ADVENT     = 6,        // 異形化(達成報酬艦)
+        MISSION_TYPE_BLUEPRINT  = 7         // 建造設計図
+    }
     public enum StageType : int
     {
         STAGE_TYPE_DEBUG = 0,       // デバッグ用

@@ -13,6 +13,23 @@ public class MQuestStageCondition : BaseMasterModel {
 		
 	public static readonly string QUERY = string.Format("SELECT {0} FROM {1}", SELECT_COLUMN, TABLE_NAME);
 	
+	// 条件の種類(10未満は船、10以上はキャラ)
+	public enum TYPE {
+		SHIP = 1,
+		SHIP_RARITY = 2,
+		CHAR = 10,
+		CHAR_RARITY = 11,
+		CHAR_ELEMENT = 12,
+	}
+
+	// 値の比べ方
+	public enum CONDITION {
+		EQUAL = 0,
+		NOT_EQUAL = 1,
+		GEATER = 2,
+		LESS = 3,
+	}
+
 	private int stage_id = default(int);
 	public int StageId { get { return stage_id; } }
 

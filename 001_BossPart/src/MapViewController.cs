@@ -1,5 +1,3 @@
-using Extensions;
-using GameWebAPI;
 using System;
 using System.Collections;
 using System.Collections.Generic;

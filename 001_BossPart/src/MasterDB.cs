@@ -41,7 +41,7 @@ public class MasterDB : MonoBehaviour
     /// <summary>
     /// DBを開く
     /// </summary>
-    public void Open(System.Action<bool, object> callback, object st)
+    public void Open(System.Action<bool, object> callback, object st = null)
     {
 
         DebugUtils.Log("MasterDB:Open");
@@ -85,7 +85,7 @@ public class MasterDB : MonoBehaviour
     /// <summary>
     /// DBを閉じる
     /// </summary>
-    public void Close(System.Action<object> callback, object st)
+    public void Close(System.Action<object> callback = null, object st = null)
     {
         if (!db.IsOpen)
         {

@@ -93,7 +93,7 @@ public class MasterDBManager : BaseSingleton<MasterDBManager>
 	/// <summary>
 	/// マスターデータのアップデートを行います
 	/// </summary>
-	public void UpdateMasterDb(Action onComplete, bool isDispProgress, bool isForceUpdate, SYNC sync)
+	public void UpdateMasterDb(Action onComplete, bool isDispProgress = true, bool isForceUpdate = false, SYNC sync = SYNC.CONDITIONAL)
 	{
 		// Every failure path below retries with a forced download and SYNC.ALWAYS, whatever the
 		// caller asked for, so a retry always both downloads and syncs.

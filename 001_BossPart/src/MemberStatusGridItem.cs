@@ -81,7 +81,7 @@ public class MemberStatusGridItem : MonoBehaviour
 
 	private void SetTP(GvG.GvGFieldStatus.GuildType guildType, long tp, long maxTP)
 	{
-		if (guildType == GvG.GvGFieldStatus.GuildType.Our)
+		if (guildType == GvG.GvGFieldStatus.GuildType.Own)
 		{
 			tpLabel.text = tp + " / " + maxTP;
 			tpSprite.fillAmount = ((maxTP > 0) ? ((float)tp / (float)maxTP) : 0f);

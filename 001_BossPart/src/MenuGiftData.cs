@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using MainMenuModel;
+using static MainMenuModel;
 
 /// <summary>
 /// メニューのウィンドウ、プレゼント情報を表示するスクリプト

@@ -774,7 +774,7 @@ public class MessageWindow : WindowFrame {
 		public void Init(GameObject message_obj, string btn_left_mes, string btn_center_mes, string btn_right_mes, string btn_next_mes,
 					   CallbackButton cb_btn_left, CallbackButton cb_btn_center, CallbackButton cb_btn_right, CallbackButton cb_btn_next,
 					   CallbackButton cb_close,
-					   float window_size_x, float window_size_y, bool isCloseButton = false, CallbackButton cb_btn_close = null)
+					   float window_size_x = WINDOW_DEFAULT_SIZE_X, float window_size_y = WINDOW_DEFAULT_SIZE_Y, bool isCloseButton = false, CallbackButton cb_btn_close = null)
 		{
 			this.message_obj = message_obj;
 			this.btn_left_mes = btn_left_mes;

@@ -18,6 +18,11 @@ public class MissionBattleWork : BaseSingleton<MissionBattleWork>
 	TRIAL   	= 3, // 体験版
 	}
 
+	// battle_end_condition values of a battle phase.
+	public static class MISSION_STAGE_BATTLE_END {
+		public const int DEFEAT_ALL_BOSS = 2; // 完全殲滅
+	}
+
 	protected override void Awake()
     {
 	    base.Awake();

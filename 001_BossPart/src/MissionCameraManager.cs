@@ -120,7 +120,7 @@ public class MissionCameraManager : MonoBehaviour
 		m_pHudMng.SetPauseEnable(true);
 
 		// チュートリアルの場合はポーズ禁止
-		if (m_pBattleWork.tutorial_type != TutorialManager.E_TYPE.NONE)
+		if (m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
 		{
 			m_pHudMng.SetPauseEnable(false);
 		}

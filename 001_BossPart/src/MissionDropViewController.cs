@@ -1,4 +1,3 @@
-using Extensions;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

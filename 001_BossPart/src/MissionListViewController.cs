@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using BridaFen.Webview;
-using Parameters;
 
 //ミッション内ステージ一覧
 public class MissionListViewController : BaseViewController

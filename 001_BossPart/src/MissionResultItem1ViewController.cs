@@ -6,8 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Cyvivio.Utils;
-using GamePanel;
 
 /// <summary>
 /// Drives the result screen for one mission. Clicks in Update advance a state machine that shows

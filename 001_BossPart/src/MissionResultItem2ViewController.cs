@@ -4,8 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Cyvivio.Utils;
-using GamePanel;
 
 /// <summary>
 /// Second result page. It lists additional drops and then returns to the mission list, the map, or

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DalteVex;
 
 /// <summary>
 /// Lists the fleet parties the server offers for one stage, one button per party, and shows an

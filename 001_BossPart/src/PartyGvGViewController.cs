@@ -1,6 +1,4 @@
-using GameEvents;
 using UnityEngine;
-using Party;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -129,7 +129,7 @@ public class PartyQuestViewController : BaseViewController
 				} else {
 					// エラーなら、ポップアップをお出しして戻る
 					mesWindow = this.gameObject.AddComponent<MessageWindowOk>();
-					((MessageWindowOk)mesWindow).Open(SystemStrings.PartySetError, new MessageWindow.CallbackButton(OnDownloadOk), new MessageWindow.CallbackButton(OnDownloadOk), width: 720, height: 300 );
+					((MessageWindowOk)mesWindow).Open(SystemStrings.PartySetError, new MessageWindow.CallbackButton(OnDownloadOk), new MessageWindow.CallbackButton(OnDownloadOk), sizeX: 720, sizeY: 300 );
 				}
 				BaseSingleton<Loading>.Instance.SetActive( false );
 			},
@@ -194,7 +194,7 @@ public class PartyQuestViewController : BaseViewController
 
 					// ここでポップアップだけ閉じる
 					this.main_fsm.SendEvent( "ClosePopup" );
-				}, is_force: true );
+				}, isUpdate: true );
 			},
 			error => {
 				BaseSingleton< Loading >.Instance.SetActive( false );

@@ -99,7 +99,7 @@ public class PlayerDeadStepManager : BaseSingleton<PlayerDeadStepManager>
             body.useGravity = false;
             body.isKinematic = true;
             m_pShipCtrl = battle_ship_info.obj_ship.AddComponent<ShipControl>();
-            m_pShipCtrl.Init(ShipControl.OwnerSide.ALLY, battle_ship_info);
+            m_pShipCtrl.Init(0, battle_ship_info);
             // The ship starts invisible and invincible, and play resumes from the enemy attack
             // step.
             battle_ship_info.SetAlpha(0.0f);

@@ -167,7 +167,7 @@ public class PopupWindow : MonoBehaviour
 	/// <summary>
 	/// Set the captions before calling this, because SetCallback reads them.
 	/// </summary>
-	public void Open(Action OnYesButton,Action OnNoButton)
+	public void Open(Action OnYesButton,Action OnNoButton = null)
 	{
 		SetCallback(OnYesButton,OnNoButton);
 		

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class QuestBattleDamageCalculator
 {
-	public static long CalcDamage( TargetMark.COLOR tmc, int link_num, EnemyShipInfo esi, BattlePartyData bpd, float atk_ratio=1.0f )
+	public static long CalcDamage( TargetMark.COLOR tmc, int link_num, EnemyShipInfo esi, BattlePartyData bpd = null, float atk_ratio=1.0f )
 	{
 		// ダメージの計算式は以下になります。（サーバからダウンロードしたマスタデータ(PlayerShipInfoクラスなど)を参照してください)
 		// ベースダメージはプレイヤーの攻撃力

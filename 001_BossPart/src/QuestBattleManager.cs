@@ -4,6 +4,7 @@ public class QuestBattleManager : MonoBehaviour
 {
 	private static QuestBattleManager instance = null;
 	public static QuestBattleManager Instance { get{ return(instance); }}
+	public static QuestBattleManager Get() { return Instance; }
 	public SkyManager				sky_manager		= null;
 	public AnimationManager			anim_manager		= null;
 	public EnemyShipManager2		enemy_ship_manager	= null;
@@ -231,7 +232,7 @@ public class QuestBattleManager : MonoBehaviour
 		if( d_reduce.turn > 0 )
 		{
 			if( (elem == d_reduce.element) ||
-				(d_reduce.element == Element.ELEMENT.none) ||
+				(d_reduce.element == Element.ELEMENT.NOTHING) ||
 				(d_reduce.element == Element.ELEMENT.ALL ) )
 			{
 				damage	= (long)(damage * d_reduce.damage_rate);
@@ -349,7 +350,7 @@ public class QuestBattleManager : MonoBehaviour
 		}
 
 		// チュートリアル中はスルー
-		if( BaseSingleton<GameWork>.Instance.quest_battle_work.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.FALSE )
+		if( BaseSingleton<GameWork>.Instance.quest_battle_work.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL )
 		{
 			return;
 		}
@@ -488,7 +489,7 @@ public class QuestBattleManager : MonoBehaviour
 		GameWork	work	= BaseSingleton<GameWork>.Instance;
 		// Outside tutorials, the skill step must be in its touch-start phase; tutorials skip that
 		// check.
-		if( work.quest_battle_work.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.FALSE )
+		if( work.quest_battle_work.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.NORMAL )
 		{
 			skill_enable	= BaseSingleton<SkillStepManager>.Instance.IsTouchStartPhase();
 		}

@@ -142,7 +142,7 @@ public class QuestCameraManager : MonoBehaviour
         m_pHudMng.SetPauseEnable(true);   //ポーズボタン復活
         // Tutorials never show the pause button, so the unconditional re-enable above is undone in
         // that case.
-        if( m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NONE )
+        if( m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL )
         {
             m_pHudMng.SetPauseEnable(false);  //チュートリアルだったらポーズボタン無し
         }
@@ -293,7 +293,7 @@ public class QuestCameraManager : MonoBehaviour
     /// The look_at parameter is used only with FIX. Every other preset overwrites it from the
     /// camera position it has just set.
     /// </summary>
-    public void SetLookAt(DIRECTION direction, Vector3 look_at, bool is_smooth)
+    public void SetLookAt(DIRECTION direction, Vector3 look_at, bool is_smooth = false)
     {
         // 存在しない場合は何もしない
         if ((main_camera == null) || (!is_enable_look_at))

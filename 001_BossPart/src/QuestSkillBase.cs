@@ -15,7 +15,7 @@ public class QuestSkillBase : MonoBehaviour
     /// <summary>
     /// カメラ視点固定用
     /// </summary>
-    protected QuestSkillMyShipCamera    awf = null;
+    protected QuestSkillMyShipCamera    my_ship_camera = null;
 
     /// <summary>
     /// スキル終了時にポーズ状態を解除しない

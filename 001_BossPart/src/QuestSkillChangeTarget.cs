@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleData;
 
 /// <summary>
 /// 属性属性変更スキル.

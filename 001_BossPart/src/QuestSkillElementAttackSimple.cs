@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using BattleData;
 
 /// <summary>
 /// 単体属性攻撃.
@@ -165,7 +164,7 @@ public class QuestSkillElementAttackSimple : QuestSkillBase
 					var damage = CalcDamage();
 					esc.ApplyDamage(damage);
 					
-					var edm = this.gameObject.AddComponent<EnemyDamageSprite>();
+					var edm = this.gameObject.AddComponent<FollowerDamageSprite>();
 					var pos2d = QuestCameraManager.Instance.WorldToScreenPoint(esc.GetCollisionCenter());
 					edm.Init(pos2d, damage, 1.25f);
 					

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using BattleData;
 using System;
 
 /// <summary>
@@ -189,7 +188,7 @@ public class QuestSkillElementAttackWhole : QuestSkillBase
 				var damage = CalcDamage(e_ship.ship.GetComponent<EnemyShipControl>());
 				esc.ApplyDamage(damage);
 				
-				var edc = this.gameObject.AddComponent<EnemyDamageSprite>();
+				var edc = this.gameObject.AddComponent<FollowerDamageSprite>();
 				var pos2d = QuestCameraManager.Instance.WorldToScreenPoint(esc.GetCollisionCenter());
 				edc.Init(pos2d, damage, 1.25f);
 			}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleData;
 
 /// <summary>
 /// 敵HP減少.

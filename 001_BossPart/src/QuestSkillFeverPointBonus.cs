@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleData;
 
 /// <summary>
 /// FV獲得ｱｯﾌﾟ.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using MissionBattle;
-using BattlePartyData;
+using static BattlePartyData;
 
 /// <summary>
 /// クエスト用のスキル管理クラス

@@ -17,7 +17,7 @@ public class SceneCallback : MonoBehaviour {
 		waitTime += Time.deltaTime;
 		if (waitTime > 1.0f)
 		{
-			SceneManager.ChangeScene("Communication", false);
+			TFSceneManager.ChangeScene("Communication", false);
 		}
 	}
 }

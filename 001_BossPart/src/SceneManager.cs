@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 
-public class SceneManager
+public class TFSceneManager
 {
 	//前画面の情報
 	static private string prev_scene_name = string.Empty;
@@ -17,6 +17,44 @@ public class SceneManager
 	/// シンプルWebView
 	/// </summary>
 	public static readonly string SIMPLE_WEBVIEW = "SimpleWebView";
+
+	public static readonly string TOP = "Top";
+	public static readonly string MYPAGE = "MyPage";
+	public static readonly string MISSION = "Mission";
+	public static readonly string WORLD = "World";
+	public static readonly string LIMIT_MISSION = "LimitMission";
+	public static readonly string LIMIT_MISSION_LIST = "LimitMissionList";
+	public static readonly string CREW_MANAGEMENT_TOP = "CrewManagementTop";
+	public static readonly string GACHA_TOP = "GachaTop";
+	public static readonly string Story = "Story";
+
+	/// <summary>
+	/// 現在のシーン名
+	/// </summary>
+	public static string loadedLevelName
+	{
+		get { return Application.loadedLevelName; }
+	}
+
+	/// <summary>
+	/// シーン読み込み(Web履歴なし)
+	/// </summary>
+	public static void LoadScene(string name)
+	{
+		prev_scene_name = Application.loadedLevelName;
+		Application.LoadLevel(name);
+	}
+
+	public static AsyncOperation LoadLevelAsync(string name)
+	{
+		prev_scene_name = Application.loadedLevelName;
+		return Application.LoadLevelAsync(name);
+	}
+
+	public static void LoadLevelAdditive(string name)
+	{
+		Application.LoadLevelAdditive(name);
+	}
 	
 	/// <summary>
 	/// シーン遷移
@@ -68,7 +106,7 @@ public class SceneManager
 	/// </summary>
 	public static void BackToWebViewScene()
 	{
-		ResetDataManagement(SceneManager.SIMPLE_WEBVIEW);
+		ResetDataManagement(TFSceneManager.SIMPLE_WEBVIEW);
 		
 		//WebView遷移履歴生成時の設定
 	    string url = WebViewHistory.Instance.Peek();
@@ -76,7 +114,7 @@ public class SceneManager
 		BaseSingleton<GameWork>.Get().simple_webview_url = EnvironmentConfig.BaseURL + url;
 		
 		prev_scene_name = Application.loadedLevelName;
-		Application.LoadLevel(SceneManager.SIMPLE_WEBVIEW);
+		Application.LoadLevel(TFSceneManager.SIMPLE_WEBVIEW);
 		
 		Resources.UnloadUnusedAssets();
 	}
@@ -86,7 +124,7 @@ public class SceneManager
 	/// </summary>
 	public static AsyncOperation BackToWebViewSceneAsync()
 	{
-		ResetDataManagement(SceneManager.SIMPLE_WEBVIEW);
+		ResetDataManagement(TFSceneManager.SIMPLE_WEBVIEW);
 		
 		//WebView遷移履歴生成時の設定
 	    string url = WebViewHistory.Instance.Peek();
@@ -95,7 +133,7 @@ public class SceneManager
 		DebugUtils.Log("back url : " + url);
 		
 		prev_scene_name = Application.loadedLevelName;
-		AsyncOperation loading = Application.LoadLevelAsync(SceneManager.SIMPLE_WEBVIEW);
+		AsyncOperation loading = Application.LoadLevelAsync(TFSceneManager.SIMPLE_WEBVIEW);
 		loading.priority = 0;
 		loading.allowSceneActivation = true;
 		
@@ -122,7 +160,7 @@ public class SceneManager
 		}
 
 		//シンプルWebViewシーンに戻る場合はまだ前データが必要なのでスルー
-		if( name.Equals(SceneManager.SIMPLE_WEBVIEW) == true ){
+		if( name.Equals(TFSceneManager.SIMPLE_WEBVIEW) == true ){
 			string url = BaseSingleton<GameWork>.Get().simple_webview_url;
 			DebugUtils.Log("ResetDataManagement : prev url : " + url);
 		}
@@ -136,7 +174,7 @@ public class SceneManager
 		DebugUtils.Log("■CheckWebviewScene name=" + name);
 
 		//シンプルWebView遷移への場合
-		if( name.Equals(SceneManager.SIMPLE_WEBVIEW) == true ){
+		if( name.Equals(TFSceneManager.SIMPLE_WEBVIEW) == true ){
 			
 			//namePrevSceneからマイページ系遷移かどうかのチェック
 			MyPageSceneManager.Scene scene = MyPageSceneManager.GetPrevScene();

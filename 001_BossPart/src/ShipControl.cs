@@ -467,10 +467,10 @@ public class ShipControl : ShipControlBase
         // Category102(), which overwrites the restored prev_hp. In a tutorial, HP is set to 1.
         if (NowHP <= 0)
         {
-            if (gw.quest_battle_work.tutorial_type == TutorialManager.TYPE.NONE)
+            if (gw.quest_battle_work.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.NORMAL)
             {
                 NowHP = prev_hp;
-                NowHP = PartsSkillManager.Instance.Category102();  
+                NowHP = (long)PartsSkillManager.Instance.Category102();  
             }
             else
             {

@@ -113,7 +113,7 @@ public class ShipControlBase : MonoBehaviour {
         angle = Random.Range(0.0f, 180.0f);
     }
 
-	public void Init( int index, BattleShipInfo bsi, float vector ){
+	public void Init( int index, BattleShipInfo bsi, float vector = 0f ){
 		this.index = index;
         this.vector = vector;
 

@@ -355,7 +355,7 @@ public class SimpleWebView : MonoBehaviour
                         {
                             BoardType type = BoardType.GUILD_BOARD;
                             int userId = 0;
-                            if (jsonObj.ContainsKey("board_type")) { type = DictionaryExtension.GetObject<int>(jsonObj, "board_type") == 0 ? BoardType.GUILD_BOARD : BoardType.MY_BOARD; }
+                            if (jsonObj.ContainsKey("board_type")) { type = DictionaryExtension.GetObject<int>(jsonObj, "board_type") == 0 ? BoardType.GUILD_BOARD : BoardType.PROFILE_BOARD; }
                             if (jsonObj.ContainsKey("user_id")) { userId = DictionaryExtension.GetObject<int>(jsonObj, "user_id"); }
                             else { userId = BaseSingleton<UserDataManager>.Instance.User.UserId; }
                             MyPageSceneManager.ChangeSceneAsync(rel.SceneName, rel.PageName, new List<System.Object> { type, userId });
@@ -489,7 +489,7 @@ public class SimpleWebView : MonoBehaviour
             DebugUtils.Log("json.ContainsKey:setVolumeBGM");
             float vol = DictionaryExtension.GetObject<float>(json, "setVolumeBGM");
             SoundSetting.Instance.Bgm = vol;
-            SoundManager.ChangeBgmVolume(vol);
+            SoundManager.SetBgmVolume(vol);
         }
         if (json.ContainsKey("getVolumeSE"))
         {

@@ -68,7 +68,7 @@ public class SkillConfirmWindow : MessageWindow
 	{
 		HudManager.Instance.SetPauseEnable(true);
 		var gameWorks = BaseSingleton<GameWork>.Instance;
-		if(gameWorks.quest_battle_work.tutorial_type != GameWork.TUTORIAL_TYPE.NONE)
+		if(gameWorks.quest_battle_work.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
 		{
 			HudManager.Instance.SetPauseEnable(false);
 		}

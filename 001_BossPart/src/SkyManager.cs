@@ -183,7 +183,7 @@ public class SkyManager : MonoBehaviour
 		else
 		{
 			// GVG時
-			if (BaseSingleton<GameWork>.Instance.guild_battle_work.tutorial_type == GuildBattleWork.TUTORIAL_TYPE.NONE)
+			if (BaseSingleton<GameWork>.Instance.guild_battle_work.tutorial_type == GuildBattleWork.TUTORIAL_TYPE.NORMAL)
 			{
 				int cTime = GvGManager.instance.accessTime.Hour;
 				// Hour (0-23) times Day (1-31) mod 31 gives 0..30. Example: day 10, hour 14 gives

@@ -8,7 +8,8 @@ using System.IO;
 /// </summary>
 public class SoundManager : MonoBehaviour
 {
-	static private SoundManager instance;
+	static private SoundManager _instance;
+	static public SoundManager instance { get { return Instance; } }
 
 	#region ゲームオブジェクト
 
@@ -18,21 +19,21 @@ public class SoundManager : MonoBehaviour
 
 	static public SoundManager Instance {
 		get {
-			if (instance == null) {
-				instance = FindObjectOfType <SoundManager>();
+			if (_instance == null) {
+				_instance = FindObjectOfType <SoundManager>();
 
-				if (instance == null) {
+				if (_instance == null) {
 					
 					SoundManager[] objs = Resources.FindObjectsOfTypeAll <SoundManager>();
 					if (objs.Length > 0) {
-						instance = Resources.FindObjectsOfTypeAll<SoundManager>()[0];
+						_instance = Resources.FindObjectsOfTypeAll<SoundManager>()[0];
 					} else {
-						instance = new GameObject("SoundManager").AddComponent <SoundManager>();
+						_instance = new GameObject("SoundManager").AddComponent <SoundManager>();
 					}
 				}
 			}
 
-			return instance;
+			return _instance;
 		}
 	}
 	
@@ -775,7 +776,7 @@ public class SoundManager : MonoBehaviour
 			GameObject.Destroy(gameObject);
 			return;
 		}
-		instance = this;
+		_instance = this;
 	}
 
 	void LateUpdate()
@@ -807,6 +808,51 @@ public class SoundManager : MonoBehaviour
 	/// ボイスの種類
 	/// これの追加したら、SystemData にどんなボイスがあるか追加した方がいいと思う・・・。
 	/// </summary>
+	// 効果音・BGMの名前
+	public static readonly string SE_SELECT = "se_0001";
+	public static readonly string SE_CANCEL = "se_0003";
+	public static readonly string SE_DECIDE = "se_0004";
+
+	public static class SELabel
+	{
+		public const string SE_0007 = "se_0007";
+		public const string SE_0008 = "se_0008";
+		public const string SE_0016 = "se_0016";
+		public const string SE_0017 = "se_0017";
+		public const string SE_0018 = "se_0018";
+		public const string SE_GACHA_APPEARANCE = "se_gacha_appearance";
+	}
+
+	public static class BGMLabel
+	{
+		public const string BGM_1005 = "bgm_1005";
+	}
+
+	/// <summary>
+	/// 効果音をdelay秒後に鳴らす
+	/// </summary>
+	public void PlaySE(string path, float delay = 0f)
+	{
+		StartCoroutine(PlayDelayed(delay, () => PlaySound(path, true)));
+	}
+
+	/// <summary>
+	/// ボイスをdelay秒後に鳴らす
+	/// </summary>
+	public void PlayVoice(string path, float delay = 0f)
+	{
+		StartCoroutine(PlayDelayed(delay, () => PlayVoice(path, true, false)));
+	}
+
+	IEnumerator PlayDelayed(float delay, System.Action play)
+	{
+		if (delay > 0f)
+		{
+			yield return new WaitForSeconds(delay);
+		}
+		play();
+	}
+
 	public enum VoiceType
 	{
 		MissionStart,		// 出撃時

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DalteVex;
 
 /// <summary>
 /// Shows a stage's unlock conditions and possible drops as two switchable lists, starting on the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalteVex;
 
 /// <summary>
 /// Popup with stage details and a button to open the weekly ranking in a web view.

@@ -120,6 +120,18 @@ public class StageListModel
 		GUILD_KING,
 		GUILD_TITLE,
 		GUILD_POINT		= 111,
+		SUPPLY			= 31,	// 燃料
+		AMMO,					// 弾
+		STEEL,					// 鋼材
+		BAUXITE,				// ボーキ
+		REPAIR_KIT,				// リペアキット
+		CRYPT,
+		FURNITURE1,
+		FURNITURE2,
+		FURNITURE3,
+		FURNITURE4,
+		EXTENSION_SHIP_DOCK,
+		KAITAISHO,
 	}
 	
 	public class UserInfoData

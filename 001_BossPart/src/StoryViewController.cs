@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
-using CalneTix;
 /**
  * ストーリー画面のコントロールクラス
  **/

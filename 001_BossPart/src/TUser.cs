@@ -37,6 +37,15 @@ public class TUser : BaseModel
 	static readonly string KEY_IS_ADULT = "is_adult";
 
 	public int UserId { get { return GetInt( KEY_USER_ID ); } }
+	// 選択中のギルド戦部隊(1から)
+	public int SelectedGvGPartyId { get; set; } = 1;
+	public TUserPartyGvgInfo CurrentSelectedParty {
+		get {
+			TUserPartyGvgInfo info;
+			BaseSingleton<UserDataManager>.Instance.UserGvgPartyInfos.TryGetValue( SelectedGvGPartyId, out info );
+			return info;
+		}
+	}
 	public int Lv { get { return GetInt( KEY_LV ); } }
 	public int Exp { get { return GetInt( KEY_EXP ); } }
 	public int CP { get { return GetInt( KEY_CP ); } set { data[KEY_CP] = value; } }

@@ -184,6 +184,12 @@ public class TUserChar : BaseModel
 	public string Name { get { return MChar.Name; } }
 	public string Description { get { return MChar.Description; } }
 	public int Element { get { return MChar.Element; } }
+	//属性の値
+	public static class Elements {
+		public const int Red = 1;
+		public const int Green = 2;
+		public const int Blue = 3;
+	}
 	//属性
 	public string ElementInitial {
 		get {

@@ -162,7 +162,7 @@ public abstract class TargetBulletBase : AttackObject {
 			DestroyBullet();
 		}
 
-		if (type == TYPE.BULLET)
+		if (type == TYPE.BULLET_NORMAL)
 		{
 			if (is_mark_on == false)
 			{

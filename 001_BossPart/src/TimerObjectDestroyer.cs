@@ -37,7 +37,7 @@ public class TimerObjectDestroyer : MonoBehaviour {
 	/// <summary>
 	/// Does not set flag, so only the coroutine acts and the object is not destroyed.
 	/// </summary>
-	public void SetActivate(float time,bool value){
+	public void SetActivate(float time,bool value = false){
 		StartCoroutine(SetActiveAfterWaitForSeconds(time,value));
 	}
 	

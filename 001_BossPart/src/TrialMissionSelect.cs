@@ -1,5 +1,4 @@
 using UnityEngine;
-using DalteVex;
 
 /// <summary>
 /// チュートリアルミッションセレクトシーン作成クラス

@@ -172,10 +172,10 @@ public class TruceTimeController : MonoBehaviour
 		be = this.gameObject.AddComponent<BeltEffect>();
 		BeltEffect.TYPE type;
 		if( ownCapitalHP <= 0 ){
-			type = BeltEffect.TYPE.TRUCE_LOSE;
+			type = BeltEffect.TYPE.MY_CAPITAL_CRUSH;
 		}
 		else{
-			type = BeltEffect.TYPE.TRUCE_WIN;
+			type = BeltEffect.TYPE.RIVAL_CAPITAL_CRUSH;
 		}
 		be.Init( type, rootPanelObject );
 	}

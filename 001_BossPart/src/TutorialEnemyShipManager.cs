@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SkillParam;
 
 public class TutorialEnemyShipManager : EnemyShipManager {
 

@@ -159,7 +159,7 @@ public class TutorialGachaTopManager : BaseFSMEvents
 
 		// ブレイブ(チュートリアル用のクエスト)
 		BaseSingleton<GameWork>.Get().simple_webview_url = EnvironmentConfig.BaseURL + "/quest/connect?stage_id=1001&area_id=10012&party_id=1001&tutorial_type=2";
-		SceneManager.ChangeScene(SceneManager.SIMPLE_WEBVIEW, false);
+		TFSceneManager.ChangeScene(TFSceneManager.SIMPLE_WEBVIEW, false);
 	}
 
 	//それぞれのシーンを切り替える

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using RUINS_WWW;
 using System;
 
 public class TutorialGachaTopManager2 : BaseSceneManager
@@ -67,7 +66,7 @@ public class TutorialGachaTopManager2 : BaseSceneManager
 	public override void Start () {
 		base.Start();
 
-        SoundManager.instance.PlayBgm( SoundManager.BGMLabel.BGM_1005 );
+        SoundManager.PlayBgm( SoundManager.BGMLabel.BGM_1005 );
 
         BaseSingleton<Loading>.Instance.SetActive( true );
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Element;
-using CustomGestureRecognizer;
 using MissionBattle;
 using BossPart;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BossPart;
-using PlaymakerEvent;
 
 /// <summary>
 /// First tutorial battle: a link-tracing gesture, the attack timer, the HP gauge, then the last

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using BossPart;
-using PlaymakerEvent;
 
 /// <summary>
 /// Second tutorial battle: the finish skill, then the fever gauge.

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using UnityEngine;
-using PlayerClientCommon;
 
 public class UserDataManager : BaseSingleton<UserDataManager>
 {
@@ -71,6 +70,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
 	/// ユーザーパーティ情報
 	/// </summary>
 	public Dictionary<int, TUserPartyInfo> UserPartyInfos { get; private set; }
+	public List<TUserPartyGvg> UserGvgParties { get; private set; }
+	public Dictionary<int, TUserPartyGvgInfo> UserGvgPartyInfos { get; private set; }
 
     /// <summary>
     /// ユーザー任務別情報
@@ -301,6 +302,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
         this.UserShipPlans = new List<TUserShipPlan>();
         this.UserItems = new Dictionary<int, TUserItem>();
         this.UserPartyInfos = new Dictionary<int, TUserPartyInfo>();
+        this.UserGvgParties = new List<TUserPartyGvg>();
+        this.UserGvgPartyInfos = new Dictionary<int, TUserPartyGvgInfo>();
         this.QuestAreaDatas = new Dictionary<int, AreaDataModel>();
         this.UserGvgSupportRequest = new TUserGvgSupportRequest ();
 
@@ -334,6 +337,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
         this.UserShipPlans.Clear();
         this.UserItems.Clear();
         this.UserPartyInfos.Clear();
+        this.UserGvgParties.Clear();
+        this.UserGvgPartyInfos.Clear();
 
         // 取得テーブルリストを日付のみ初期化
         this.initDateTable();
@@ -1106,6 +1111,25 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             {
                 TUserPartyInfo up = new TUserPartyInfo((Dictionary<string, object>)item);
                 this.UserPartyInfos[up.ShipId] = up;
+            }
+        }
+
+        // TUserPartyGvg / TUserPartyGvgInfo
+        if (this.data.ContainsKey(KEY_T_USER_PARTY_GVG))
+        {
+            this.UserGvgParties.Clear();
+            foreach (object item in this.data.GetObject<List<object>>(KEY_T_USER_PARTY_GVG, false))
+            {
+                this.UserGvgParties.Add(new TUserPartyGvg((Dictionary<string, object>)item));
+            }
+        }
+        if (this.data.ContainsKey(KEY_T_USER_PARTY_GVG_INFO))
+        {
+            this.UserGvgPartyInfos.Clear();
+            foreach (object item in this.data.GetObject<List<object>>(KEY_T_USER_PARTY_GVG_INFO, false))
+            {
+                TUserPartyGvgInfo info = new TUserPartyGvgInfo((Dictionary<string, object>)item);
+                this.UserGvgPartyInfos[info.PartyId] = info;
             }
         }
 

@@ -658,7 +658,7 @@ namespace BossPart
         {
             // Outside tutorials, this waits until the item-get effect reference is gone and no
             // enemy ships remain. In any tutorial it proceeds on the first frame.
-            if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.OFF)
+            if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
             {
                 if (null != this.itemGetEffect || this.m_pEnemyShipMng2.EnemyShipList.Count > 0)
                 {

@@ -8,6 +8,11 @@ namespace BossPart
 	public class BossBattleShipInfo : MissionBattle.BaseBattleShipInfo
 	{
 		/// <summary>
+		/// ShotPoint rows by the side fired at (ENEMY when CheckSide is positive).
+		/// </summary>
+		public enum POINT_TYPE { ALLY = (int)ShipShotPoint.ShotPointL, ENEMY = (int)ShipShotPoint.ShotPointR }
+
+		/// <summary>
 		/// 現在自機のマテリアルを被弾用に切り替えている対象の”メッシュレンダラー” 
 		/// Start()でロードして保持しているデータです.
 		/// </summary>

@@ -14,7 +14,7 @@ namespace BossPart {
 		/// effect_id selects the looping effect, and unknown ids fall back to the default ice
 		/// prefab. The same id selects the matching hit effect in PlayImpactEffect.
 		/// </summary>
-		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id){
+		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id = null){
 			this.effect_id = effect_id;
 
 			m_EffectMng = BossEffectManager.Instance;
@@ -106,7 +106,7 @@ namespace BossPart {
 		/// <summary>
 		/// effect_id is ignored here. The green loop effect is always used.
 		/// </summary>
-		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id){
+		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id = null){
 			m_EffectMng = BossEffectManager.Instance;
 
 			GameObject eff_object = null;
@@ -169,7 +169,7 @@ namespace BossPart {
 		/// <summary>
 		/// effect_id is ignored here. The red loop and hit effects are always used.
 		/// </summary>
-		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id){
+		public void Init( int _index, GameObject[] ignore_object, int ship_id, Element.ELEMENT target_color, int ado_id ,string effect_id = null){
 			m_EffectMng = BossEffectManager.Instance;
 
 			GameObject eff_object = null;

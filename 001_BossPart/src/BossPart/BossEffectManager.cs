@@ -24,6 +24,7 @@ namespace BossPart {
                 return effect_mangager;
             }
         }
+        public static BossEffectManager Get() { return Instance; }
         public GameObject effect_object;
 
         public GameObject prefab_explosion;

@@ -192,7 +192,7 @@ namespace BossPart
                 ap = CalcMoveTargetPosition();
                 Move(ap,false);
 				//移動終わってる
-				if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type != BaseQuest.Tutorial_Type.e_TUTORIAL_NONE )
+				if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL )
 				{
 					if (BaseSingleton<TutorialManager>.Instance.isEnemyMoveWait == false )
 					{
@@ -270,7 +270,7 @@ namespace BossPart
                         //ターゲット出現処理
                         if ( ship_marker == null)
                         {
-							if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type != BaseQuest.Tutorial_Type.e_TUTORIAL_NONE)
+							if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL)
 							{
 								if( BaseSingleton<TutorialManager>.Instance != null )
 								{

@@ -222,7 +222,7 @@ namespace BossPart
                 ap = CalcMoveTargetPosition();
                 Move(ap,false);
 				//移動終わってる
-				if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type != BaseQuest.Tutorial_Type.e_TUTORIAL_NONE)
+				if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL)
 				{
 					if (BaseSingleton<TutorialManager>.Instance.isEnemyMoveWait == false )
 					{

@@ -36,7 +36,7 @@ namespace BossPart
 			float area_z = 0.0f;
 			// The base Z is always computed for the LEFT direction, and only area_z is used; it
 			// becomes the sideways offset for either side.
-			this.CalcBossBaseZ (BossQuestCameraManager.DIRECTION.LEFT, out def_z, out area_z);
+			this.CalcBossBaseZ (BossQuestCameraManager.DIRECTION.LEFT, ref def_z, ref area_z);
 
 			// Only RIGHT and LEFT are handled; any other appear direction leaves ap at the origin
 			// before the up-down offset is added.
@@ -77,7 +77,7 @@ namespace BossPart
 			
 			float def_z = 0.0f;
 			float area_z = 0.0f;
-			this.CalcBossBaseZ (BossQuestCameraManager.DIRECTION.LEFT, out def_z, out area_z);
+			this.CalcBossBaseZ (BossQuestCameraManager.DIRECTION.LEFT, ref def_z, ref area_z);
 			
 			switch (BaseSingleton<BossCameraWorkManager>.Instance.AppearDirection)
 			{

@@ -76,7 +76,7 @@ namespace BossPart
 
 					float def_z = 0.0f;
 					float area_z = 0.0f;
-					this.CalcBaseZ (out def_z, out area_z);
+					this.CalcBaseZ (ref def_z, ref area_z);
 
 					dummy = Vector3.Cross (player.transform.forward, pMainCamera.transform.forward);
 					if (dummy.y >= 0.0f)
@@ -116,7 +116,7 @@ namespace BossPart
 					{
 						float def_z = 0.0f;
 						float area_z = 0.0f;
-						this.CalcBaseZ (out def_z, out area_z);
+						this.CalcBaseZ (ref def_z, ref area_z);
 
 						dummy = Vector3.Cross (player.transform.forward, pMainCamera.transform.forward);
 						if (dummy.y >= 0.0f)

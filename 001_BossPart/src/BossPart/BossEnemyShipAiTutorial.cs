@@ -86,7 +86,7 @@ namespace BossPart
 					// FIRST tutorial the markers appear here, before the ship has fully arrived.
 					if ((ap - m_pEnemyShipCtrl.GetCollisionCenter()).magnitude < GAUGE_ENABLE_MAG) {
 						is_coming_in = false;
-						if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.BossTutorialType.FIRST) {
+						if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.SCENE_1) {
 							AppearTarget();
 						}
 						m_pEnemyShipCtrl.SetBossCommingIn();
@@ -100,7 +100,7 @@ namespace BossPart
 					shot_cnt = 0;
 					wait_appear = 10f;
 					target_appear_time = TARGET_APPEAR_NORMAL_TIME;
-					if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.BossTutorialType.FIRST) {
+					if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.SCENE_1) {
 						step = STEP.DEFENSE_PHASE;
 					}
 					else if (!BaseSingleton<TutorialManager>.Instance.isEnemyMoveWait) {

@@ -141,7 +141,7 @@ namespace BossPart
 
         public GameObject hp_gauge_obj { get; private set; }  // HPゲージOBJ
 
-        public EnemyDamageSprite enemy_damage_sprite{ get; private set; }
+        public FollowerDamageSprite enemy_damage_sprite{ get; private set; }
 
         public float defeat_smoke_loop_effect_timer{ get; set; }
         public float defeat_explosive_smoke_lost_effect_timer{ get; set; }
@@ -274,7 +274,7 @@ namespace BossPart
         }
 
         // ターゲットバレット発射
-        public BossShotTargetBullet ShotTargetBullet( int index, GameObject target, AttackObject.TYPE bullet_type, Element.ELEMENT target_color, int bullet_num, int ado_id, string effect_id, float attack_speed = 1.0f)
+        public BossShotTargetBullet ShotTargetBullet( int index, GameObject target, AttackObject.TYPE bullet_type, Element.ELEMENT target_color, int bullet_num, int ado_id = 0, string effect_id = null, float attack_speed = 1.0f)
         {
             BossShotTargetBullet bullet = this.gameObject.AddComponent<BossShotTargetBullet>();
             bullet.Init( index, target, bullet_type,this.ship_id, target_color, bullet_num, ado_id, effect_id, attack_speed);
@@ -669,9 +669,9 @@ namespace BossPart
                 if( attack_dmg_obj != null)
                 {
                     // 表示個数制限
-                    if( this.gameObject.GetComponents<EnemyDamageSprite>().Length < 10)
+                    if( this.gameObject.GetComponents<FollowerDamageSprite>().Length < 10)
                     {
-                        this.enemy_damage_sprite = this.gameObject.AddComponent<EnemyDamageSprite>();
+                        this.enemy_damage_sprite = this.gameObject.AddComponent<FollowerDamageSprite>();
                         Vector3 vec = this.m_pCameraMng.WorldToScreenPoint( collision.gameObject.transform.position, false);
                         vec.x += -20 * cnt;
                         vec.y +=  30 * cnt;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MissionBattle;
-using ModuleEffectSprite;
 
 namespace BossPart
 {
@@ -75,6 +74,7 @@ namespace BossPart
 				return instance;
 			}
 		}
+		public static BossFeverGauge Get() { return Instance; }
 
 		//----------------------------------------------------------------------
 

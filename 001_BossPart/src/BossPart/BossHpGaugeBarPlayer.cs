@@ -1,6 +1,5 @@
 using UnityEngine;
 using MissionBattle.UI;
-using Message;
 
 namespace BossPart{
 	/// <summary>

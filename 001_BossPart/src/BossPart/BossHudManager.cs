@@ -22,6 +22,7 @@ namespace BossPart
 				return instance;
 			}
 		}
+		public static BossHudManager Get() { return Instance; }
 
 		// 排他ゲージ触ったかどうか
 		public enum EXCLUSIVE_TYPE
@@ -228,11 +229,11 @@ namespace BossPart
 		// スキル発動許可
 		public bool IsWaitStep()
 		{
-			if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == TutorialType.MAX)
+			if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
 			{
 				if (BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.PLAYER_DEAD ||
 					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.INIT ||
-					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.NONE ||
+					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.WAIT ||
 					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.WAIT_CONTINUE)
 				{
 					return true;
@@ -271,11 +272,11 @@ namespace BossPart
 		public void OnPressSkill(BattlePartyData bpd)
 		{
 			// Repeats the IsWaitStep check inline.
-			if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == TutorialType.MAX)
+			if (BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL)
 			{
 				if (BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.PLAYER_DEAD ||
 					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.INIT ||
-					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.NONE ||
+					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.WAIT ||
 					BaseSingleton<BossBattleStepManager>.Instance.step == BossBattleStepManager.STEP.WAIT_CONTINUE)
 				{
 					return;

@@ -115,7 +115,7 @@ namespace BossPart
                     Element.ELEMENT elem = Element.GetElement( skill.skill_rate_3 );
 
                     // ALLまたはプレイヤーの属性と一致する場合
-                    if( elem == Element.ELEMENT.NONE ||
+                    if( elem == Element.ELEMENT.NOTHING ||
                         elem == Element.ELEMENT.ALL ||
                         elem == player_elem
                         )

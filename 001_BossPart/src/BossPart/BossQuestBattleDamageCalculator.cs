@@ -44,7 +44,7 @@ namespace BossPart
         {
             int defense = 0;
 
-            if( esi.defense_type == EnemyShipInfo.DEFENSE_TYPE.NONE )
+            if( esi.defense_type == EnemyShipInfo.DEFENSE_TYPE.ALL )
             {
                 defense = esi.defense;
             }

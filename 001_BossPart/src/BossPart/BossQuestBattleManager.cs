@@ -41,6 +41,7 @@ namespace BossPart
 				return instance;
 			}
 		}
+		public static BossQuestBattleManager Get() { return Instance; }
 		
 		/// <summary>
 		/// 戦闘に出ている自機のインスタンスを取得

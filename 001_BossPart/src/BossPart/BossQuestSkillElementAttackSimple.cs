@@ -95,7 +95,7 @@ namespace BossPart
 							// In a tutorial with more than two ships, the boss's marker ring is
 							// removed so the boss cannot be tapped; its ship stays in
 							// target_ship_list, keeping both lists aligned.
-							if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.Tutorial.GameType.NONE &&	esc.IsBoss && BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count > 2 )
+							if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL &&	esc.IsBoss && BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count > 2 )
 							{
 								Object.Destroy( target_obj_list[target_obj_list.Count-1].transform.parent.gameObject );
 							}
@@ -151,7 +151,7 @@ namespace BossPart
 					Element.ELEMENT elem = Element.GetElement( battle_party_data.quest_skill_data.element );
 					int damage_id = AttackDamageManager.Instance.AddAttackDamageObject( new AttackDamageObject( damage , this.gameObject , target_ship ) );
 
-					if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.Tutorial.GameType.NONE )
+					if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL )
 					{
 						BossEnemyShipControl es = target_ship.GetComponent< BossEnemyShipControl >();
 						BossQuestBattleManager.Instance.player_ship.GetComponent< BossShipControl >().SetInvincible( damage , es );
@@ -279,7 +279,7 @@ namespace BossPart
 						int	apply_damage = CalcDamage();
 						esc.ApplyDamage( apply_damage );
 
-						EnemyDamageSprite	damage_sp = gameObject.AddComponent< EnemyDamageSprite >();
+						FollowerDamageSprite	damage_sp = gameObject.AddComponent< FollowerDamageSprite >();
 						Vector3				damage_pos = BossQuestCameraManager.Instance.WorldToScreenPoint( esc.GetCollisionCenter() );
 						damage_sp.Init( damage_pos , apply_damage , 1.25f );
 
@@ -325,7 +325,7 @@ namespace BossPart
 			int damage = CalcDamage();
 			int damage_id = AttackDamageManager.Instance.AddAttackDamageObject( new AttackDamageObject( damage , this.gameObject , target_ship ) );
 
-			if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.Tutorial.GameType.NONE )
+			if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL )
 			{
 				BossEnemyShipControl es = target_ship.GetComponent< BossEnemyShipControl >();
 				BossQuestBattleManager.Instance.player_ship.GetComponent< BossShipControl >().SetInvincible( damage , es );

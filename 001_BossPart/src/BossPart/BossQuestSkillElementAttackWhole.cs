@@ -274,7 +274,7 @@ namespace BossPart
 					int			apply_damage = CalcDamage( esc2 );
 					esc2.ApplyDamage( apply_damage );
 
-					EnemyDamageSprite	damage_sp = gameObject.AddComponent< EnemyDamageSprite >();
+					FollowerDamageSprite	damage_sp = gameObject.AddComponent< FollowerDamageSprite >();
 					Vector3				damage_pos = BossQuestCameraManager.Instance.WorldToScreenPoint( esc2.GetCollisionCenter() );
 					damage_sp.Init( damage_pos , apply_damage , 1.25f );
 				}

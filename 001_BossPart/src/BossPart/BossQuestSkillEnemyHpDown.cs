@@ -64,7 +64,7 @@ namespace BossPart
 							value	= (int)BossQuestBattleDamageCalculator.CalcReducedDamage( esc.enemy_ship_info, EnemyShipInfo.DEFENSE_TYPE.SKILL , value );
 							esc.ApplyDamage( value );
 
-							EnemyDamageSprite	damage_sp = gameObject.AddComponent< EnemyDamageSprite >();
+							FollowerDamageSprite	damage_sp = gameObject.AddComponent< FollowerDamageSprite >();
 							Vector3				damage_pos = BossQuestCameraManager.Instance.WorldToScreenPoint( esc.GetCollisionCenter() );
 							damage_sp.Init( damage_pos , value , 1.25f );
 						}

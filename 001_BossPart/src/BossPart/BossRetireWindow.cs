@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq.Expressions;
 using System;
-using Message;
 
 namespace BossPart{
 /// <summary>

@@ -505,7 +505,7 @@ namespace BossPart
 			BossEnemyShipControl esc = target.GetComponent<BossEnemyShipControl>();
 			// Outside tutorials the annihilate and invincible state is judged before the shot
 			// lands, using the damage about to be dealt.
-			if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == TutorialType.NONE )
+			if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL )
 			{
 				this.SetInvincible( damage, esc );
 			}
@@ -543,7 +543,7 @@ namespace BossPart
 			
 			if( NowHP <= 0 )
 			{
-				if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == TutorialType.NONE )
+				if( BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.NORMAL )
 				{
 					// Restoring preHp first lets Category102 work from the HP before the lethal
 					// hit; its result becomes the new HP and the NowHP setter clamps it to

@@ -82,15 +82,15 @@ namespace BossPart{
 
 			if(side > 0){//こちらの味方の船に撃つとき
 				if(shotShip != null){
-					shotPoint = shotShip.battle_ship_info.ShotPoint[(int)BossShipInfo.POINT_TYPE.ENEMY];
+					shotPoint = shotShip.battle_ship_info.ShotPoint[(int)BossBattleShipInfo.POINT_TYPE.ENEMY];
 				}else{
-                    shotPoint = ShotEnemyShip.battle_ship_info.ShotPoint[(int)BossShipInfo.POINT_TYPE.ENEMY];
+                    shotPoint = ShotEnemyShip.battle_ship_info.ShotPoint[(int)BossBattleShipInfo.POINT_TYPE.ENEMY];
 				}
 			}else{//こちらが敵船に撃つ時
 				if(shotShip != null){
-					shotPoint = shotShip.battle_ship_info.ShotPoint[(int)BossShipInfo.POINT_TYPE.ALLY];
+					shotPoint = shotShip.battle_ship_info.ShotPoint[(int)BossBattleShipInfo.POINT_TYPE.ALLY];
 				}else{
-					shotPoint = ShotEnemyShip.battle_ship_info.ShotPoint[(int)BossShipInfo.POINT_TYPE.ALLY];
+					shotPoint = ShotEnemyShip.battle_ship_info.ShotPoint[(int)BossBattleShipInfo.POINT_TYPE.ALLY];
 				}
 			}
 			

@@ -68,8 +68,8 @@ namespace BossPart{
 			BossShipControlBase target_ctrl = target.GetComponent<BossShipControlBase>();
 			Vector3 target_pos = target_ctrl.GetCollisionCenter();
 
-			int friend_index = (int)BossShipInfo.POINT_TYPE.ENEMY;//こちらの味方
-			int enemy_index = (int)BossShipInfo.POINT_TYPE.ALLY;//相手（敵）
+			int friend_index = (int)BossBattleShipInfo.POINT_TYPE.ENEMY;//こちらの味方
+			int enemy_index = (int)BossBattleShipInfo.POINT_TYPE.ALLY;//相手（敵）
 
 			if(side > 0){//こちらの味方の船に撃つとき
 				shotPoint = targetinfo.ShotPoint[friend_index];//味方のショットポイントを代入する

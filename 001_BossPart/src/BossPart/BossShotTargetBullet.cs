@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using shipData;
-using KyoukaiDefine;
 
 namespace BossPart
 {

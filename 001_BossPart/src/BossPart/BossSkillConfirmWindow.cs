@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Linq.Expressions;
-using Message;
-using Core.UI;
 
 namespace BossPart{
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataTable;
 using UnityEngine;
 
 namespace BossPart
@@ -128,7 +127,7 @@ namespace BossPart
                 DestroyBullet ();
             }
 
-            if (this.type == TYPE.BULLET) {
+            if (this.type == TYPE.BULLET_NORMAL) {
                 if (!is_mark_on) {
                     // Unmarked bullets travel at four times their launch speed; once marked they
                     // return to launch speed.

@@ -668,7 +668,7 @@ namespace BossPart
         //--------------------------------------------------//
         //　リンクボムリリース
         //--------------------------------------------------//
-        public void Unlink(GameObject go)
+        public void Unlink(GameObject go = null)
         {
             int count = obj_list.Count;
 

@@ -9,6 +9,15 @@ namespace Challenge{
 	public class ChallengeManager : BaseSceneManager
 	{
 		/// <summary>
+		/// 画面(scenes_obj_listの並び)
+		/// </summary>
+		public enum ScenesIndex
+		{
+			Top,
+			Challenge,
+		}
+
+		/// <summary>
 		/// 遷移先のシーン
 		/// </summary>
 		public enum SceneName
@@ -76,8 +85,8 @@ namespace Challenge{
 
 
 			messageInfoUI.setInfoParam("0");
-			scenes_obj_list[(int)Scenes.Top].GetComponent<ChallengeTopController>().CreateInstances();
-			scenes_obj_list[(int)Scenes.Challenge].GetComponent<ChallengeUpdateController>().CreateInstances();
+			scenes_obj_list[(int)ScenesIndex.Top].GetComponent<ChallengeTopController>().CreateInstances();
+			scenes_obj_list[(int)ScenesIndex.Challenge].GetComponent<ChallengeUpdateController>().CreateInstances();
 
 			StartCoroutine (loadChallengeData ());
 
@@ -113,8 +122,8 @@ namespace Challenge{
 			int clearCount = 5;
 			sheet_label.text = "シートNo" + sheetNo + " " + clearCount + "/9";
 
-			scenes_obj_list[(int)Scenes.Top].GetComponent<ChallengeTopController>().UpdateViews(2);
-			scenes_obj_list[(int)Scenes.Challenge].GetComponent<ChallengeUpdateController>().UpdateViews(2);
+			scenes_obj_list[(int)ScenesIndex.Top].GetComponent<ChallengeTopController>().UpdateViews(2);
+			scenes_obj_list[(int)ScenesIndex.Challenge].GetComponent<ChallengeUpdateController>().UpdateViews(2);
 
 			ChangeScenes("Top");
 			BaseSingleton<Loading>.Get().SetActive(false);
@@ -156,7 +165,7 @@ namespace Challenge{
 				//図鑑
 				case 6:
 					// For web view targets the page name is a URL, not a page id.
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.KantaisenPageURL;
 					break;
 				//編成
@@ -175,7 +184,7 @@ namespace Challenge{
 					break;
 				//出撃パーセント
 				case 11:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.SendanPageURL;
 					break;
 				//敵艦撃破数
@@ -188,7 +197,7 @@ namespace Challenge{
 					break;
 				//プロフィール
 				case 14:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.ProfilePageURL;
 					break;
 				//戦闘ランク
@@ -205,22 +214,22 @@ namespace Challenge{
 					break;
 				//メンバー検索
 				case 17:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.SendanPageURL + "/searchMember";
 					break;
 				//ドックリスト直リンク
 				case 18:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
                     pageName = EnvironmentConfig.DockPageURL + "makeList";
 					break;
 				//艦船交換
 				case 19:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.KoukanPageURL;
 					break;
 				//通信
 				case 20:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.SendanPageURL + "/board";
 					break;
 				//あ号
@@ -238,7 +247,7 @@ namespace Challenge{
 					break;
 				//艦船系の調査
 				case 24:
-					sceneName = SceneManager.SIMPLE_WEBVIEW;
+					sceneName = TFSceneManager.SIMPLE_WEBVIEW;
 					pageName = EnvironmentConfig.KantaisenPageURL;
 					break;
 			}
@@ -262,7 +271,7 @@ namespace Challenge{
 		private void ChangeNextScene(string sceneName , string pageName){
 			// The web view scene takes its URL from GameWork, so it must be set before the scene
 			// change starts.
-			if (sceneName.Equals (SceneManager.SIMPLE_WEBVIEW)) {
+			if (sceneName.Equals (TFSceneManager.SIMPLE_WEBVIEW)) {
 				BaseSingleton<GameWork>.Get().simple_webview_url = pageName;
 			}
 			MyPageSceneManager.ChangeSceneAsync (sceneName, pageName, "", null);

@@ -150,7 +150,7 @@ namespace MissionBattle {
 			yield return StartCoroutine(InitPartyData());
 			// The follower phase runs first when the mission has one, and always for a tutorial;
 			// otherwise the battle opens straight into the boss phase.
-			if (mbw.Model.ExistFollowerPart || mbw.tutorial_type != TutorialType.None) {
+			if (mbw.Model.ExistFollowerPart || mbw.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL) {
 				part_changer.ChangeFollower();
 			}
 			else {

@@ -1,4 +1,3 @@
-using VELDAZA;
 using MissionBattle.Follower.Battle;
 using System.Collections;
 using System.Collections.Generic;

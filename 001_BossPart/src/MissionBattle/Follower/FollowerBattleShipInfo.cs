@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleParameter.ShipParameter;
 using MissionBattle.Follower;
 
 /// <summary>

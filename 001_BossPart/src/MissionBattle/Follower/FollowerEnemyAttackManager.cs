@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MissionBattle.UI;
-using MissionBattle.Follower.Enemy;
-using Master;
 using MissionBattle.Follower.Player;
 using System.Collections;
 using System;
 using System.Linq;
-using MissionBattle.TouchInput;
 using AssemblyCSharp;
 
 namespace MissionBattle.Follower
@@ -255,7 +252,7 @@ namespace MissionBattle.Follower
         /// </summary>
         /// <param name="enemyObj">弾を発射する基準の敵オブジェクト</param>
         /// <returns>攻撃オブジェクト</returns>
-        public FollowerAttackObj InitRedBullet(GameObject enemyObj , BattlePartyData partyData = null)
+        public FollowerPlayerAttackObj InitRedBullet(GameObject enemyObj , BattlePartyData partyData = null)
         {
             GameObject redBulletObj = attackObjPoolManager.RedBulletDequeue();
             FollowerRedBullet createRedBullet = null;
@@ -283,7 +280,7 @@ namespace MissionBattle.Follower
         /// </summary>
         /// <param name="enemyObj">弾を発射する基準の敵オブジェクト</param>
         /// <returns>攻撃オブジェクト</returns>
-        public FollowerAttackObj InitBlueBullet(GameObject enemyObj , BattlePartyData partyData = null)
+        public FollowerPlayerAttackObj InitBlueBullet(GameObject enemyObj , BattlePartyData partyData = null)
         {
             GameObject blueBulletObj = attackObjPoolManager.BlueBulletDequeue();
             FollowerBlueBullet createBlueBullet = null;
@@ -311,7 +308,7 @@ namespace MissionBattle.Follower
         /// </summary>
         /// <param name="enemyObj">弾を発射する基準の敵オブジェクト</param>
         /// <returns>攻撃オブジェクト</returns>
-        public FollowerAttackObj InitGreenBullet(GameObject enemyObj , BattlePartyData partyData = null)
+        public FollowerPlayerAttackObj InitGreenBullet(GameObject enemyObj , BattlePartyData partyData = null)
         {
             GameObject greenBulletObj = attackObjPoolManager.GreenBulletDequeue();
             FollowerGreenBullet createGreenBullet = null;

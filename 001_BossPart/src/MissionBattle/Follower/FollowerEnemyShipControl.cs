@@ -40,7 +40,7 @@ namespace MissionBattle.Follower
         public float minusForMinPer = 0.1f;
 
         public bool IsShoted { get; private set; }
-		public EnemyDamageSprite enemyDamageSprite { get; private set; }
+		public FollowerDamageSprite enemyDamageSprite { get; private set; }
 		public bool IsExplosion { get; set; }
 		public bool IsEscape { get; set; }
 		public float defeatSmokeLoopEffectTimer { get; set; }

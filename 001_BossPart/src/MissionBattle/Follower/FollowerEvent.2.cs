@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AssemblyCSharp.TutorialMainScene;
 
 namespace MissionBattle.Follower
 {

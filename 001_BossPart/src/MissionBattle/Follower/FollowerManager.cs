@@ -301,7 +301,7 @@ namespace MissionBattle.Follower
 			OnCreateWarning();
 			
 			// チュートリアルならここでバナーは消す
-			if((MissionBattleWork.TUTORIAL_TYPE)BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.TUTORIAL_GUIDE){
+			if((MissionBattleWork.TUTORIAL_TYPE)BaseSingleton<MissionBattleWork>.Instance.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.SCENE_1){
 				// A count of 0 is sent to clear the banner during the tutorial guide.
 				EnemyCountHandler ach = new EnemyCountHandler(0);
 				ach.SendEvent();

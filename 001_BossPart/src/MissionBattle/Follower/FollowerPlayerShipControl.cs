@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using MissionGame.UI;
-using MissionGame;
 using MissionBattle.Follower.Battle;
 using MissionBattle.Follower.Shot;
 
@@ -422,7 +420,7 @@ namespace MissionBattle.Follower {
 			// else it is held at 1.
 			if(this.NowHP <= 0){
 			
-				if((MissionBattleWork.TUTORIAL_TYPE)gw.quest_battle_work.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.TUTORIAL_GUIDE){
+				if((MissionBattleWork.TUTORIAL_TYPE)gw.quest_battle_work.tutorial_type == MissionBattleWork.TUTORIAL_TYPE.SCENE_1){
 				
 					// This value is overwritten on the very next line.
 					this.NowHP = oldHP;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CameraControlUtil;
-using CameraControlUtil.Follower;
 
 namespace MissionBattle.Follower
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using Follower;
 
 namespace MissionBattle.Follower
 {

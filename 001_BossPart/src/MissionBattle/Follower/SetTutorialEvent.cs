@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using MissionBattle.Follower;
-using TutorialFlow;
 using MissionBattle.UI;
 
 namespace MissionBattle.Follower

@@ -1,7 +1,6 @@
 namespace MissionBattle.UI {
     using Follower;
     using System.Collections.Generic;
-    using HudDefine;
     using UnityEngine;
 
     /// <summary>

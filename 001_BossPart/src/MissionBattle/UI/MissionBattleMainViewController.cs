@@ -85,7 +85,7 @@ namespace MissionBattle.UI
 		public void SetBtnPauseEnable(bool flg){
 			
 			// In any tutorial the button stays locked, whatever the caller passes.
-			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != ConstCumulation.TUTORIAL_TYPE.NO_TUTORIAL) {
+			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL) {
 				flg = false;
 			}
 			
@@ -126,7 +126,7 @@ namespace MissionBattle.UI
 			animFollwerUI.Play("ChangePart_EnemyInfo_In");
 			
 			// The tutorial re-lock after a part switch is a no-op outside tutorials.
-			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != ConstCumulation.TUTORIAL_TYPE.NO_TUTORIAL) {
+			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL) {
 				SetBtnPauseEnable(false);
 			}
 		 }
@@ -135,7 +135,7 @@ namespace MissionBattle.UI
 			animBossUI_TimerGauge.gameObject.SetActive(true);
 			animFollwerUI.Play("ChangePart_EnemyInfo_Out");
 			animBossUI_TimerGauge.Play("ChangePart_TimerGauge_In");
-			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != ConstCumulation.TUTORIAL_TYPE.NO_TUTORIAL) {
+			if(BaseSingleton<MissionBattleWork>.Instance.tutorial_type != MissionBattleWork.TUTORIAL_TYPE.NORMAL) {
 				SetBtnPauseEnable(false);
 			}
 		 }

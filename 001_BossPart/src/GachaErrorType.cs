@@ -1,0 +1,8 @@
+/// <summary>
+/// How a gacha request failed.
+/// </summary>
+public enum GachaErrorType
+{
+	Error,
+	Exception
+}

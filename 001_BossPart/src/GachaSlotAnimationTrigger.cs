@@ -1,0 +1,8 @@
+/// <summary>
+/// What starts a slot light animation.
+/// </summary>
+public enum GachaSlotAnimationTrigger
+{
+	Time,
+	ReelStop
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// How the slot lights play.
+/// </summary>
+public enum GachaSlotLightType
+{
+	Flash,
+	Move
+}

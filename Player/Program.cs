@@ -1,0 +1,179 @@
+// The start: does the engine's part for the game's code. It registers the scene table, loads the
+// first scene (or --scene), runs frames paced to the wall clock and reads typed commands:
+//   frames N | tap PATH | type PATH TEXT | touch PATH | dump [PATH] | scene | quit
+// With no input it runs frames until the scene stops changing.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+    // Frames that the loaded scene must stay the same, with no load pending, before a run with no
+    // more input ends (10 s at the engine's 30 frames a second).
+    const int SettleFrames = 300;
+
+    public static int Main(string[] args)
+    {
+        var options = Options.Parse(args);
+        if (options == null)
+        {
+            Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--host NAME=URL]... [--pref KEY[:int|:float]=VALUE]...");
+            return 2;
+        }
+        Start(options);
+        var lines = new BlockingCollection<string>();
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true };
+        reader.Start();
+        int stable = 0;
+        string last = Engine.LoadedScene;
+        while (!Engine.QuitRequested)
+        {
+            if (lines.TryTake(out string command))
+            {
+                if (!Run(command, Console.Out)) break;
+                continue;
+            }
+            if (lines.IsCompleted && stable >= SettleFrames) break;
+            Engine.Frame();
+            Engine.Pace();
+            stable = Engine.LoadedScene == last && !Engine.LoadPending ? stable + 1 : 0;
+            last = Engine.LoadedScene;
+        }
+        Console.Out.Flush();
+        return 0;
+    }
+
+    public static void Start(Options options)
+    {
+        Engine.Reset();
+        Engine.SetPaths(Path.GetFullPath(options.DataDir));
+        HostRedirect.Clear();
+        foreach (var h in options.Hosts) HostRedirect.Add(h.Key, h.Value);
+        foreach (var p in options.Prefs) SeedPref(p.Key, p.Value);
+        SceneTable.Register();
+        Engine.LoadFirstScene(options.Scene ?? SceneTable.FirstScene);
+    }
+
+    static void SeedPref(string key, string value)
+    {
+        if (key.EndsWith(":int")) PlayerPrefs.SetInt(key.Substring(0, key.Length - 4), int.Parse(value));
+        else if (key.EndsWith(":float")) PlayerPrefs.SetFloat(key.Substring(0, key.Length - 6), float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
+        else PlayerPrefs.SetString(key, value);
+    }
+
+    /// Runs one typed command; false for quit.
+    public static bool Run(string line, TextWriter output)
+    {
+        string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        string arg = words.Length > 1 ? line.Trim().Substring(words[0].Length).Trim() : null;
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "frames":
+                int n;
+                if (!int.TryParse(arg, out n)) { output.WriteLine("frames needs a number"); break; }
+                Engine.RunFrames(n, true);
+                break;
+            case "scene":
+                output.WriteLine(Engine.LoadedScene);
+                break;
+            case "tap":
+                {
+                    GameObject go = Find(arg, output);
+                    if (go != null && !UICamera.Click(go)) output.WriteLine("not clickable: " + arg);
+                    Engine.Frame();
+                    break;
+                }
+            case "type":
+                {
+                    if (words.Length < 3) { output.WriteLine("type needs a path and a text"); break; }
+                    GameObject go = Find(words[1], output);
+                    UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+                    if (go != null && input == null) output.WriteLine("no UIInput at " + words[1]);
+                    if (input != null) { input.value = words[2]; input.Submit(); }
+                    Engine.Frame();
+                    break;
+                }
+            case "touch":
+                {
+                    GameObject go = Find(arg, output);
+                    if (go == null) break;
+                    Camera cam = Camera.main;
+                    if (cam == null) { output.WriteLine("no main camera"); break; }
+                    Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+                    Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Began);
+                    Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Ended);
+                    Engine.RunFrames(2, true);
+                    break;
+                }
+            case "dump":
+                if (arg == null) foreach (GameObject root in Engine.Roots()) Dump(root, 0, output);
+                else { GameObject go = Find(arg, output); if (go != null) Dump(go, 0, output); }
+                break;
+            default:
+                output.WriteLine("unknown command: " + words[0]);
+                break;
+        }
+        output.Flush();
+        return true;
+    }
+
+    static GameObject Find(string path, TextWriter output)
+    {
+        GameObject go = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
+        if (go == null) output.WriteLine("no active object at " + path);
+        return go;
+    }
+
+    static void Dump(GameObject go, int depth, TextWriter output)
+    {
+        if (!go.activeInHierarchy) return;
+        var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+        UILabel label = go.GetComponent<UILabel>();
+        if (label != null && !string.IsNullOrEmpty(label.text)) line.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+        output.WriteLine(line);
+        foreach (Transform child in go.transform) Dump(child.gameObject, depth + 1, output);
+    }
+}
+
+public class Options
+{
+    public string Scene;
+    public string DataDir = "player-data";
+    public readonly List<KeyValuePair<string, string>> Hosts = new List<KeyValuePair<string, string>>();
+    public readonly List<KeyValuePair<string, string>> Prefs = new List<KeyValuePair<string, string>>();
+
+    public static Options Parse(string[] args)
+    {
+        var o = new Options();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (i + 1 >= args.Length) return null;
+            string value = args[++i];
+            switch (args[i - 1])
+            {
+                case "--scene": o.Scene = value; break;
+                case "--data": o.DataDir = value; break;
+                case "--host":
+                case "--pref":
+                    int eq = value.IndexOf('=');
+                    if (eq <= 0) return null;
+                    (args[i - 1] == "--host" ? o.Hosts : o.Prefs).Add(new KeyValuePair<string, string>(value.Substring(0, eq), value.Substring(eq + 1)));
+                    break;
+                default: return null;
+            }
+        }
+        return o;
+    }
+}

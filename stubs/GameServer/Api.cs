@@ -1,0 +1,891 @@
+// Stand-in for the game's servers: the API routes, answered from the player's state in the shape the client parses.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+
+namespace GameServerStandIn;
+
+public partial class GameServer
+{
+	private static readonly string[] UserTables =
+	{
+		"t_user", "t_user_char", "t_user_select", "t_user_ship", "t_user_parts_set", "t_user_party", "t_user_party_gvg_info",
+		"t_user_party_gvg", "t_user_quest_stage", "t_user_quest_area", "t_user_ship_plan", "t_user_item", "t_user_visited",
+		"t_user_party_info", "t_guild_match_battle_entry", "t_guild_support_request",
+	};
+
+	private void MapApi()
+	{
+		// start-up
+		routes["/initializeCheck"] = InitializeCheck;
+		routes["/initializeCheck/confirmTerms"] = r =>
+		{
+			if (r.S("terms_version") != st.TermsVersion) { return Fail(101, "The terms have changed."); }
+			st.TermsAgreed = true;
+			return Ok();
+		};
+		routes["/nativeApi/getNativeDataVersion"] = r => Ok(new Dictionary<string, object> { ["data_version"] = master.DataVersion });
+		routes["/nativeApi/updateMasterData"] = UpdateMasterData;
+		routes["/nativeApi/getMasterData"] = MasterTables;
+		routes["/char/getMasterUpdateList"] = MasterUpdateList;
+		routes["/nativeApi/getUserData"] = GetUserData;
+		routes["/nativeApi/getServerTime"] = r => Ok(new Dictionary<string, object>
+		{
+			["date"] = PlayerState.Fmt(DateTime.Now), ["rate"] = 1, ["ap"] = st.CurrentAp(), ["bp"] = 3, ["event_point"] = 0,
+		});
+		// The seeded player is past the tutorial, so its save point is My Page.
+		routes["/tutorial/tutorial_start"] = r => Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage" });
+
+		// my page
+		routes["/mypage/getBadgeCount"] = r => Ok(Badges());
+		routes["/mypage/getMypageInfo"] = MyPage;
+		routes["/mypage/loginBonus"] = LoginBonus;
+		routes["/mypage/getRedirectUrl"] = r => Ok();
+		routes["/mypage/set_visited"] = r =>
+		{
+			st.Visited[r.S("col")] = 1;
+			st.Touch("t_user_visited");
+			return Ok();
+		};
+
+		// characters, parties, ships
+		routes["/char/getUserCharList"] = r => Ok(new Dictionary<string, object> { ["t_user_char"] = st.Chars });
+		routes["/char/partyGvgCharaList"] = r => Ok(new Dictionary<string, object> { ["t_user_char"] = st.Chars, ["t_user_party_gvg"] = st.GvgParties });
+		routes["/char/partyDoChange"] = r => SetMember(st.Parties, r.I("party_id"), r.I("char_id"), r.I("section_id", 1), r.I("position_id"), "t_user_party");
+		routes["/char/partyDoReject"] = r => SetMember(st.Parties, r.I("party_id"), 0, 1, r.I("position_id"), "t_user_party");
+		routes["/char/replaceParty"] = ReplaceParty;
+		routes["/char/getAutoFormationParty"] = r => Ok(new Dictionary<string, object> { ["party"] = AutoFormation(r.I("party_id"), r.I("party_type", 1) == 2 ? st.GvgParties : st.Parties) });
+		routes["/char/doPartyAutoFormation"] = r => ApplyAutoFormation(r.I("party_id"), st.Parties, "t_user_party");
+		routes["/char/doPartyGvgAutoFormation"] = r => ApplyAutoFormation(r.I("party_id"), st.GvgParties, "t_user_party_gvg");
+		routes["/char/changePartyGvg"] = r => Select(2, r.I("party_id"));
+		routes["/char/changeShipGvg"] = r => Select(2, r.I("ship_id"));
+		routes["/char/doSell"] = Sell;
+		routes["/char/favoriteOn"] = r => Favorite(r, 1);
+		routes["/char/favoriteOff"] = r => Favorite(r, 0);
+		routes["/charGvg/getPartyGvgInfo"] = r => Ok(new Dictionary<string, object> { ["party_gvg_info"] = GvgPartyUserInfo(r.I("party_id", -1)) });
+		routes["/charGvg/partyGvgDoChange"] = GvgSetParty;
+		routes["/charGvg/partyGvgNameDoChange"] = r =>
+		{
+			string name = r.S("name").Trim();
+			if (name.Length == 0 || name.Length > 12) { return Fail(201, "The party name must be 1 to 12 characters."); }
+			PartyNames[r.I("party_id")] = name;
+			st.Touch("t_user_party_gvg_info");
+			return Ok(new Dictionary<string, object> { ["name"] = name });
+		};
+		routes["/charGvg/partyGvgShipDoChange"] = r => Select(2, r.I("ship_id"));
+		routes["/charGvg/partyGvgAwakeingDoChange"] = r =>
+		{
+			AwakeMembers[r.I("party_id")] = r.S("awake_char_ids");
+			st.Touch("t_user_party_gvg_info");
+			return Ok();
+		};
+		routes["/buildup/doCharBuildup"] = BuildUp;
+		routes["/buildup/doCharCompose"] = Compose;
+		routes["/charPotential/activatePotential"] = ActivatePotential;
+		routes["/dock/getDockInfo"] = r =>
+		{
+			var d = DockInfo(st.UserId);
+			if (r.S("tutorial_type").Length > 0) { d["tutorial_type"] = r.S("tutorial_type"); }
+			return Ok(d);
+		};
+		routes["/dock/showShipDockInfo"] = r => Ok(DockInfo(r.I("user_id", st.UserId)));
+		routes["/dock/settingDo"] = DockSetting;
+
+		// guild, profile, boards
+		routes["/guild/getGuildData"] = GuildData;
+		routes["/guild/getBoard"] = r => Ok(Board(st.GuildBoard));
+		routes["/guild/addBoardComment"] = r => AddPost(st.GuildBoard, r);
+		routes["/guild/delBoardComment"] = r => DelPost(st.GuildBoard, r.I("id"));
+		routes["/profile/getProfileData"] = Profile;
+		routes["/profile/getBoard"] = r => Ok(Board(st.ProfileBoard));
+		routes["/profile/addBoardComment"] = r => AddPost(st.ProfileBoard, r);
+		routes["/profile/delBoardComment"] = r => DelPost(st.ProfileBoard, r.I("id"));
+		routes["/profile/doName"] = r => SetProfileText("name", r.S("name"), 12);
+		routes["/profile/doWord"] = r => SetProfileText("comment", r.S("comment"), 60);
+
+		// gacha
+		routes["/gacha/getGachaData"] = GachaData;
+		routes["/gacha/getToken"] = r =>
+		{
+			string token = Guid.NewGuid().ToString("N");
+			st.GachaTokens.Add(token);
+			return Ok(new Dictionary<string, object> { ["token"] = token });
+		};
+		routes["/gacha/executeCrystalGacha"] = r => Draw(r, "crystal");
+		routes["/gacha/executePointGacha"] = r => Draw(r, "gacha_p");
+		routes["/gacha/executeTicketGacha"] = r => Draw(r, "ticket");
+		routes["/gacha/getBonusSheet"] = BonusSheet;
+		routes["/gacha/canTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["can_treasure_route"] = false });
+		routes["/gacha/getTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["data"] = new Dictionary<string, object>() });
+		routes["/gacha/executeTreasureRoute"] = r => Fail(301, "The treasure route is not open.");
+
+		MapMissions();
+	}
+
+	private readonly Dictionary<int, string> PartyNames = new Dictionary<int, string>();
+	private readonly Dictionary<int, string> AwakeMembers = new Dictionary<int, string>();
+	private int DrawCount;
+
+	// ---- start-up ----
+
+	private object InitializeCheck(Req r)
+	{
+		var d = new Dictionary<string, object> { ["user_id"] = st.UserId, ["terms_version"] = st.TermsVersion };
+		if (!st.TermsAgreed)
+		{
+			d["terms"] = new Dictionary<string, object>
+			{
+				["use_policy"] = "Terms of use, version " + st.TermsVersion + ".",
+				["privacy_policy"] = "Privacy policy: the player's data stays on this server.",
+				["payment_law"] = "No payments are taken.",
+				["transaction_law"] = "No goods are sold.",
+			};
+		}
+		return Ok(d);
+	}
+
+	private object UpdateMasterData(Req r)
+	{
+		bool updated = r.S("update_at") != master.UpdatedAt;
+		var d = new Dictionary<string, object> { ["updated_at"] = master.UpdatedAt, ["execute_flg"] = updated, ["updated_flg"] = updated };
+		if (updated) { d["url"] = domain + "/master/master.db"; }
+		return Ok(d);
+	}
+
+	/// <summary>"table" is a JSON list of table names or an object keyed by table name; each asked table comes back with its rows.</summary>
+	private object MasterTables(Req r)
+	{
+		var d = new Dictionary<string, object>();
+		foreach (string t in TableNames(r.S("table")))
+		{
+			if (t.StartsWith("m_")) { d[t] = master.Rows(t); }
+		}
+		d["size"] = Serialize(d).Length;
+		return Ok(d);
+	}
+
+	/// <summary>"table" lists the client's local tables; the server's tables it lacks are the ones to fetch.</summary>
+	private object MasterUpdateList(Req r)
+	{
+		var local = TableNames(r.S("table")).ToHashSet();
+		var missing = master.Tables().Where(n => !local.Contains(n)).ToList();
+		long size = missing.Sum(t => (long)Serialize(master.Rows(t)).Length);
+		return Ok(new Dictionary<string, object> { ["update_list"] = missing, ["size"] = size });
+	}
+
+	private static List<string> TableNames(string tableJson)
+	{
+		var names = new List<string>();
+		if (string.IsNullOrWhiteSpace(tableJson)) { return names; }
+		try
+		{
+			using var doc = JsonDocument.Parse(tableJson);
+			if (doc.RootElement.ValueKind == JsonValueKind.Array) { names.AddRange(doc.RootElement.EnumerateArray().Select(e => e.ToString())); }
+			else if (doc.RootElement.ValueKind == JsonValueKind.Object) { names.AddRange(doc.RootElement.EnumerateObject().Select(p => p.Name)); }
+		}
+		catch (JsonException)
+		{
+			names.AddRange(tableJson.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+		}
+		return names;
+	}
+
+	/// <summary>The user tables asked for (each with the date the client last saw), the ones changed since then, plus badges and GvG times.</summary>
+	private object GetUserData(Req r)
+	{
+		var asked = new Dictionary<string, DateTime>();
+		try
+		{
+			using var doc = JsonDocument.Parse(r.S("table", "{}"));
+			if (doc.RootElement.ValueKind == JsonValueKind.Object)
+			{
+				foreach (var p in doc.RootElement.EnumerateObject())
+				{
+					DateTime.TryParse(p.Value.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime since);
+					asked[p.Name] = since;
+				}
+			}
+		}
+		catch (JsonException) { }
+		if (asked.Count == 0) { foreach (string t in UserTables) { asked[t] = DateTime.MinValue; } }
+		var data = new Dictionary<string, object>();
+		var stamps = new Dictionary<string, object>();
+		foreach (var (table, since) in asked)
+		{
+			object rows = UserTable(table);
+			if (rows == null) { continue; }
+			DateTime changed = st.TableUpdated.TryGetValue(table, out DateTime c) ? c : DateTime.MinValue;
+			if (since == DateTime.MinValue || changed > since) { data[table] = rows; }
+			stamps[table] = PlayerState.Fmt(changed > DateTime.MinValue ? changed : DateTime.Now);
+		}
+		return Ok(new Dictionary<string, object>
+		{
+			["getData"] = data.Count > 0 ? data : new List<object>(),
+			["updatead"] = stamps,
+			["badgeCount"] = Badges(),
+			["event"] = new Dictionary<string, object> { ["isTotalWar"] = 0 },
+			["gvgInfo"] = GvgTimes(),
+		});
+	}
+
+	private object UserTable(string table)
+	{
+		switch (table)
+		{
+			case "t_user":
+				var u = new Dictionary<string, object>(st.User) { ["ap"] = st.CurrentAp() };
+				return u;
+			case "t_user_char": return st.Chars;
+			case "t_user_select": return st.Selects;
+			case "t_user_ship": return st.Ships;
+			case "t_user_parts_set": return st.PartsSets;
+			case "t_user_party": return st.Parties;
+			case "t_user_party_gvg": return st.GvgParties;
+			case "t_user_party_gvg_info": return GvgPartyInfos(-1);
+			case "t_user_party_info": return st.Ships.Select(s => PartyInfo((int)s["ship_id"])).ToList();
+			case "t_user_quest_stage": return st.QuestStages;
+			case "t_user_quest_area": return st.QuestAreas;
+			case "t_user_ship_plan": return st.ShipPlans;
+			case "t_user_item": return st.Items;
+			case "t_user_visited": return st.Visited;
+			case "t_guild_match_battle_entry": return new List<object>();
+			case "t_guild_support_request": return new List<object>();
+		}
+		return null;
+	}
+
+	private List<object> GvgTimes()
+	{
+		var list = new List<object>();
+		DateTime day = DateTime.Today;
+		foreach (int hour in new[] { 12, 19, 22 })
+		{
+			list.Add(new Dictionary<string, object> { ["from_time"] = PlayerState.Fmt(day.AddHours(hour)), ["to_time"] = PlayerState.Fmt(day.AddHours(hour + 1)) });
+		}
+		return list;
+	}
+
+	private Dictionary<string, object> Badges()
+	{
+		return new Dictionary<string, object> { ["giftCount"] = st.Gifts.Count, ["infoCount"] = 2, ["unReadCount"] = st.GuildBoard.Count.ToString() };
+	}
+
+	private Dictionary<string, object> PartyInfo(int shipId)
+	{
+		var (hp, atk) = st.PartyTotals(shipId, st.Parties);
+		var info = new Dictionary<string, object> { ["party_id"] = shipId, ["ship_id"] = shipId, ["total_hp"] = hp, ["total_attack"] = atk };
+		int[] byElement = new int[4];
+		foreach (var p in st.Parties.Where(p => (int)p["party_id"] == shipId))
+		{
+			var c = st.FindChar((int)p["char_id"]);
+			if (c == null) { continue; }
+			int el = Convert.ToInt32(master.Row("m_char", "id", (int)c["char_id"])["element"]);
+			if (el >= 1 && el <= 3) { byElement[el] += (int)c["attack"]; }
+		}
+		info["attack_flame"] = byElement[1];
+		info["attack_wind"] = byElement[2];
+		info["attack_aqua"] = byElement[3];
+		return info;
+	}
+
+	private List<object> GvgPartyInfos(int partyId)
+	{
+		var list = new List<object>();
+		int selected = (int)st.Selects.First(s => (int)s["type"] == 2)["select_id"];
+		foreach (var ship in st.Ships)
+		{
+			int id = (int)ship["ship_id"];
+			if (partyId >= 0 && id != partyId) { continue; }
+			var (hp, atk) = st.PartyTotals(id, st.GvgParties);
+			var members = new Dictionary<string, object>();
+			foreach (var p in st.GvgParties.Where(p => (int)p["party_id"] == id)) { members[p["position_id"].ToString()] = p["char_id"]; }
+			list.Add(new Dictionary<string, object>
+			{
+				["party_id"] = id, ["ship_id"] = id, ["name"] = PartyNames.TryGetValue(id, out string n) ? n : "Party " + id,
+				["t_user_party_gvg"] = members, ["total_hp"] = hp, ["total_attack"] = atk, ["is_select"] = id == selected ? 1 : 0,
+				["awake_char_ids"] = AwakeMembers.TryGetValue(id, out string a) ? a : "",
+			});
+		}
+		return list;
+	}
+
+	/// <summary>The GvG parties as the party screen reads them: members and awakening members by position, ship and totals.</summary>
+	private Dictionary<string, object> GvgPartyUserInfo(int partyId)
+	{
+		var parties = new List<object>();
+		foreach (Dictionary<string, object> info in GvgPartyInfos(partyId))
+		{
+			int id = (int)info["party_id"];
+			var members = st.GvgParties.Where(p => (int)p["party_id"] == id).OrderBy(p => (int)p["position_id"])
+				.Select(p => (object)new Dictionary<string, object> { ["position_id"] = p["position_id"], ["char_id"] = p["char_id"] }).ToList();
+			var awake = ((string)info["awake_char_ids"]).Split(',').Select((c, i) => (c, i)).Where(x => int.TryParse(x.c, out _))
+				.Select(x => (object)new Dictionary<string, object> { ["position_id"] = x.i + 1, ["char_id"] = int.Parse(x.c) }).ToList();
+			int cost = st.GvgParties.Where(p => (int)p["party_id"] == id).Sum(p => Convert.ToInt32(master.Row("m_char", "id", (int)p["char_id"])["cost"]));
+			parties.Add(new Dictionary<string, object>
+			{
+				["party_name"] = info["name"], ["party_id"] = id, ["total_hp"] = info["total_hp"], ["total_attack"] = info["total_attack"], ["total_cost"] = cost,
+				["ship_info"] = new Dictionary<string, object> { ["ship_id"] = id, ["passive_skill"] = new List<object>() },
+				["potential_info"] = new List<object>(), ["char_info"] = members, ["awakening_char_info"] = awake,
+			});
+		}
+		return new Dictionary<string, object>
+		{
+			["selected_party_id"] = st.Selects.First(s => (int)s["type"] == 2)["select_id"], ["party_info"] = parties,
+			["guild_battle_entry_time"] = GvgTimes(),
+		};
+	}
+
+	// ---- my page ----
+
+	private object MyPage(Req r)
+	{
+		var u = st.User;
+		int lv = (int)u["lv"];
+		var cur = master.Row("m_user_lv", "lv", lv);
+		var next = master.Row("m_user_lv", "lv", lv + 1);
+		int curExp = Convert.ToInt32(cur["total_exp"]);
+		int selected = (int)st.Selects.First(s => (int)s["type"] == 2)["select_id"];
+		var (hp, atk) = st.PartyTotals(selected, st.GvgParties);
+		var ship = st.Ships.First(s => (int)s["ship_id"] == selected);
+		var user = new Dictionary<string, object>(u) { ["ap"] = st.CurrentAp(), ["rare_emblem"] = 0, ["is_max_lv"] = next == null ? 1 : 0 };
+		return Ok(new Dictionary<string, object>
+		{
+			["leader"] = u["leader_char_id"], ["now"] = PlayerState.Fmt(DateTime.Now), ["t_user"] = user,
+			["nowExp"] = (int)u["exp"] - curExp, ["nextExp"] = next == null ? 0 : Convert.ToInt32(next["total_exp"]) - curExp,
+			["canGachaCount"] = ((long)u["crystal"] / 50 + (int)u["gacha_p"] / 200).ToString(),
+			["isVisit"] = 1, ["is_gvgready"] = st.Visited["is_gvgready"], ["user_ship_id"] = selected, ["shipsCount"] = st.Ships.Count,
+			["achieve"] = 1, ["unReadCount"] = st.GuildBoard.Count.ToString(), ["infoCount"] = "2",
+			["guild"] = new Dictionary<string, object> { ["name"] = st.Guild["name"] },
+			["party"] = new Dictionary<string, object> { ["total_hp"] = hp, ["total_attack"] = atk, ["rank_hp"] = RankOf(hp), ["rank_attack"] = RankOf(atk) },
+			["ship"] = new Dictionary<string, object> { ["id"] = selected, ["lv"] = ship["lv"] },
+			["banner"] = master.Rows("m_gacha").Select(g => (object)new Dictionary<string, object> { ["url"] = "/gacha", ["image_path"] = "banner/gacha_" + g["gacha_id"] + ".png" }).ToList(),
+			["newUserLoginInfo"] = new Dictionary<string, object> { ["login_days"] = st.LoginDays, ["first_flag"] = 0 },
+		});
+	}
+
+	private static int RankOf(int value) { return Math.Clamp(value / 2000 + 1, 1, 10); }
+
+	/// <summary>One bonus per day: the day's item goes to the gift box and the login count grows.</summary>
+	private object LoginBonus(Req r)
+	{
+		if (st.LastLoginBonus.Date != DateTime.Today)
+		{
+			st.LastLoginBonus = DateTime.Now;
+			st.LoginDays++;
+			st.Gifts.Add(st.Gift(1 + (st.LoginDays - 1) % 3, 1 + st.LoginDays % 3, "Login bonus day " + st.LoginDays));
+		}
+		var view = new List<object>();
+		for (int day = 1; day <= 7; day++)
+		{
+			var item = master.Row("m_item", "id", 1 + (day - 1) % 3);
+			view.Add(Card(item, 1 + day % 3, day));
+		}
+		var total = Card(master.Row("m_item", "id", 4), 1, st.LoginDays);
+		total["word"] = new Dictionary<string, object> { ["word"] = "Welcome back, " + st.User["name"] + "!", ["name"] = "Operator" };
+		return Ok(new Dictionary<string, object>
+		{
+			["bonus"] = new Dictionary<string, object> { ["days"] = new Dictionary<string, object> { ["total"] = st.LoginDays }, ["total"] = total, ["view"] = view },
+			["is_beginner_sp"] = 0,
+		});
+	}
+
+	private static Dictionary<string, object> Card(Dictionary<string, object> item, int num, int rank)
+	{
+		return new Dictionary<string, object>
+		{
+			["item_category"] = 1, ["item_id"] = item["id"], ["item_num"] = num, ["rank"] = rank,
+			["detail"] = new Dictionary<string, object> { ["name"] = item["name"], ["value"] = item["value"], ["img_path"] = "item/" + item["id"] + ".png", ["description"] = item["description"] },
+		};
+	}
+
+	// ---- parties and characters ----
+
+	private object SetMember(List<Dictionary<string, object>> parties, int partyId, int charId, int section, int position, string table)
+	{
+		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
+		if (charId != 0 && st.FindChar(charId) == null) { return Fail(402, "No such character."); }
+		parties.RemoveAll(p => (int)p["party_id"] == partyId && (int)p["position_id"] == position);
+		if (charId != 0)
+		{
+			// A character sits in one place only: moving it empties its old seat.
+			parties.RemoveAll(p => (int)p["char_id"] == charId);
+			parties.Add(PlayerState.Party(partyId, charId, section, position));
+		}
+		st.Touch(table, "t_user_party_info", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { [table] = parties });
+	}
+
+	private object ReplaceParty(Req r)
+	{
+		var ids = r.S("party_id").Split(',').Select(s => int.TryParse(s, out int v) ? v : 0).ToArray();
+		if (ids.Length != 2) { return Fail(403, "Two parties are needed."); }
+		foreach (var p in st.Parties)
+		{
+			int id = (int)p["party_id"];
+			if (id == ids[0]) { p["party_id"] = ids[1]; }
+			else if (id == ids[1]) { p["party_id"] = ids[0]; }
+		}
+		st.Touch("t_user_party", "t_user_party_info");
+		return Ok(new Dictionary<string, object> { ["t_user_party"] = st.Parties });
+	}
+
+	/// <summary>The strongest free characters (by attack plus HP) for the party's seats.</summary>
+	private List<object> AutoFormation(int partyId, List<Dictionary<string, object>> parties)
+	{
+		var others = parties.Where(p => (int)p["party_id"] != partyId).Select(p => (int)p["char_id"]).ToHashSet();
+		return st.Chars.Where(c => !others.Contains((int)c["char_id"]))
+			.OrderByDescending(c => (int)c["attack"] + (int)c["hp"]).Take(2)
+			.Select((c, i) => (object)PlayerState.Party(partyId, (int)c["char_id"], 1, i + 1)).ToList();
+	}
+
+	private object ApplyAutoFormation(int partyId, List<Dictionary<string, object>> parties, string table)
+	{
+		var formation = AutoFormation(partyId, parties).Cast<Dictionary<string, object>>().ToList();
+		parties.RemoveAll(p => (int)p["party_id"] == partyId);
+		parties.AddRange(formation);
+		st.Touch(table, "t_user_party_info", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { [table] = parties });
+	}
+
+	private object Select(int type, int id)
+	{
+		if (!st.Ships.Any(s => (int)s["ship_id"] == id)) { return Fail(404, "No such ship."); }
+		st.Selects.First(s => (int)s["type"] == type)["select_id"] = id;
+		st.Touch("t_user_select", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { ["t_user_select"] = st.Selects });
+	}
+
+	private object GvgSetParty(Req r)
+	{
+		int partyId = r.I("party_id");
+		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
+		var ids = r.S("char_ids").Split(',').Select(s => int.TryParse(s, out int v) ? v : 0).ToList();
+		st.GvgParties.RemoveAll(p => (int)p["party_id"] == partyId);
+		for (int i = 0; i < ids.Count; i++)
+		{
+			if (ids[i] == 0 || st.FindChar(ids[i]) == null) { continue; }
+			st.GvgParties.RemoveAll(p => (int)p["char_id"] == ids[i]);
+			st.GvgParties.Add(PlayerState.Party(partyId, ids[i], 1, i + 1));
+		}
+		if (r.S("name").Length > 0) { PartyNames[partyId] = r.S("name"); }
+		AwakeMembers[partyId] = r.S("awake_char_ids");
+		st.Touch("t_user_party_gvg", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { ["party_gvg_info"] = GvgPartyUserInfo(partyId) });
+	}
+
+	private object Sell(Req r)
+	{
+		var c = st.FindChar(r.I("char_id"));
+		if (c == null) { return Fail(402, "No such character."); }
+		if (st.Parties.Any(p => (int)p["char_id"] == (int)c["char_id"])) { return Fail(405, "A character in a party cannot be sold."); }
+		int gold = 100 * (int)c["lv"];
+		st.Chars.Remove(c);
+		st.GvgParties.RemoveAll(p => (int)p["char_id"] == (int)c["char_id"]);
+		st.User["gold"] = (long)st.User["gold"] + gold;
+		st.Touch("t_user", "t_user_char", "t_user_party_gvg");
+		return Ok(new Dictionary<string, object> { ["gold"] = gold });
+	}
+
+	private object Favorite(Req r, int on)
+	{
+		var c = st.FindChar(r.I("char_id"));
+		if (c == null) { return Fail(402, "No such character."); }
+		c["favorite"] = on;
+		st.Touch("t_user_char");
+		return Ok();
+	}
+
+	/// <summary>Raises level and skill levels; costs 100 gold per level raised.</summary>
+	private object BuildUp(Req r)
+	{
+		var c = st.FindChar(r.I("char_id"));
+		if (c == null) { return Fail(402, "No such character."); }
+		int up = Math.Max(0, r.I("char_up_lv")), q = Math.Max(0, r.I("quest_skill_up_lv")), g1 = Math.Max(0, r.I("regular_skill_up_lv")), g2 = Math.Max(0, r.I("support_skill_up_lv"));
+		long cost = 100L * (up + q + g1 + g2);
+		if ((long)st.User["gold"] < cost) { return Fail(501, "Not enough gold."); }
+		st.User["gold"] = (long)st.User["gold"] - cost;
+		c["lv"] = Math.Min(60 + 5 * Math.Min(4, (int)c["rank"]), (int)c["lv"] + up);
+		c["quest_skill_lv"] = Math.Min(10, (int)c["quest_skill_lv"] + q);
+		c["gvg_regular_skill_lv"] = Math.Min(5, (int)c["gvg_regular_skill_lv"] + g1);
+		c["gvg_support_skill_lv"] = Math.Min(5, (int)c["gvg_support_skill_lv"] + g2);
+		st.SetStats(c);
+		st.Touch("t_user", "t_user_char", "t_user_party_info", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { ["t_user_char"] = c, ["gold"] = st.User["gold"] });
+	}
+
+	/// <summary>Materials are used up; each gives its level in levels to the base (a copy of the same character raises its rank).</summary>
+	private object Compose(Req r)
+	{
+		var baseChar = st.FindChar(r.I("base_char_id"));
+		if (baseChar == null) { return Fail(402, "No such character."); }
+		var ids = r.Multi("material_char_ids[]").Select(s => int.TryParse(s, out int v) ? v : 0).ToList();
+		if (ids.Count == 0) { return Fail(502, "No materials."); }
+		var before = new Dictionary<string, object>(baseChar);
+		foreach (int id in ids)
+		{
+			var m = st.FindChar(id);
+			if (m == null || m == baseChar) { return Fail(402, "No such character."); }
+			if (st.Parties.Any(p => (int)p["char_id"] == id)) { return Fail(405, "A character in a party cannot be used."); }
+		}
+		foreach (int id in ids)
+		{
+			var m = st.FindChar(id);
+			baseChar["lv"] = Math.Min(60, (int)baseChar["lv"] + Math.Max(1, (int)m["lv"] / 2));
+			st.Chars.Remove(m);
+			st.GvgParties.RemoveAll(p => (int)p["char_id"] == id);
+		}
+		st.SetStats(baseChar);
+		st.Touch("t_user_char", "t_user_party_info", "t_user_party_gvg", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { ["before"] = before, ["after"] = baseChar });
+	}
+
+	private object ActivatePotential(Req r)
+	{
+		var c = st.FindChar(r.I("char_id"));
+		if (c == null) { return Fail(402, "No such character."); }
+		int gained = 0;
+		for (int i = 0; r.P.ContainsKey("use_items[" + i + "][item_id]"); i++)
+		{
+			int itemId = r.I("use_items[" + i + "][item_id]"), amount = r.I("use_items[" + i + "][amount]");
+			if (amount <= 0 || st.ItemCount(itemId) < amount) { return Fail(503, "Not enough items."); }
+			st.AddItem(itemId, -amount);
+			gained += amount * Convert.ToInt32(master.Row("m_item", "id", itemId)["value"]);
+		}
+		int rarity = Convert.ToInt32(master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
+		int exp = (int)c["potential_exp"] + gained, lv = 0;
+		foreach (var row in master.Rows("m_potential_exp", "char_rarity = $r AND exp <= $e", ("$r", (long)rarity), ("$e", (long)exp)))
+		{
+			lv = Math.Max(lv, Convert.ToInt32(row["potential_lv"]));
+		}
+		c["potential_exp"] = exp;
+		c["potential_lv"] = lv;
+		c["potential_rate_atk"] = lv * 2;
+		c["potential_rate_hp"] = lv * 2;
+		st.Touch("t_user_char", "t_user_item");
+		return Ok(new Dictionary<string, object> { ["potential_lv"] = lv, ["potential_exp"] = exp });
+	}
+
+	private static readonly string[] Places = { "", "head", "top", "side", "bot", "tail" };
+
+	/// <summary>The dock: every part with how many are free, the parts owned by place, and each ship with its fitted parts.</summary>
+	private Dictionary<string, object> DockInfo(int userId)
+	{
+		var partsInfo = new Dictionary<string, object>();
+		var owned = new Dictionary<string, object>();
+		foreach (var p in master.Rows("m_parts"))
+		{
+			int id = Convert.ToInt32(p["id"]), place = Convert.ToInt32(p["place"]);
+			int used = st.PartsSets.Count(x => (int)x["m_parts_id"] == id);
+			partsInfo[(string)p["code"]] = new Dictionary<string, object>
+			{
+				["rest"] = Math.Max(0, 1 - used), ["count"] = 1, ["m_parts_id"] = id.ToString(), ["code"] = p["code"], ["name"] = p["name"],
+				["private_ship_id"] = p["private_ship_id"].ToString(), ["rarity"] = p["rarity"], ["place"] = place, ["place_sub"] = 1,
+				["quest_skill"] = NameDescription("m_passive_skill_quest", p["quest_skill_id"]), ["gvg_skill"] = NameDescription("m_passive_skill_guild", p["gvg_skill_id"]),
+				["condition"] = master.Rows("m_parts_skill_condition", "parts_id = $p", ("$p", (long)id)).Select(c => (object)c["description"]).ToList(),
+			};
+			string key = Places[Math.Clamp(place, 1, 5)];
+			if (!owned.ContainsKey(key)) { owned[key] = new List<object>(); }
+			((List<object>)owned[key]).Add(p["code"]);
+		}
+		var ships = new Dictionary<string, object>();
+		foreach (var s in st.Ships)
+		{
+			int id = (int)s["ship_id"], lv = (int)s["lv"];
+			var m = master.Row("m_ship", "id", id);
+			var ship = new Dictionary<string, object>
+			{
+				["id"] = id.ToString(), ["name"] = m["name"], ["description"] = m["description"], ["code"] = m["code"], ["body"] = m["code"] + "_body",
+				["lv"] = lv.ToString(), ["max_lv"] = m["max_lv"].ToString(), ["rarity"] = m["rarity"].ToString(), ["grow_type"] = m["grow_type"].ToString(),
+				["exp"] = (lv * 100).ToString(), ["prev_exp"] = ((lv - 1) * 100).ToString(), ["next_exp"] = "100", ["next_total_exp"] = ((lv + 1) * 100).ToString(),
+				["bonus_hp_correction"] = m["bonus_hp_correction"], ["bonus_attack_correction"] = m["bonus_attack_correction"],
+				["hp_correction"] = s["hp_correction"], ["attack_correction"] = s["attack_correction"], ["is_get"] = true, ["message"] = "", ["private_only_flag"] = 0,
+				["quest_skill"] = NameDescription("m_passive_skill_quest", m["quest_skill_id"]), ["gvg_skill"] = NameDescription("m_passive_skill_guild", m["gvg_skill_id"]),
+				["ship_plan"] = st.ShipPlans.Select(sp => (object)new Dictionary<string, object> { ["id"] = sp["piece_no"], ["plan_id"] = sp["plan_id"], ["piece_no"] = sp["piece_no"], ["count"] = sp["count"], ["name"] = "Plan piece " + sp["piece_no"] }).ToList(),
+			};
+			foreach (var set in st.PartsSets.Where(x => (int)x["ship_id"] == id))
+			{
+				var part = master.Row("m_parts", "id", (int)set["m_parts_id"]);
+				string key = Places[Math.Clamp(Convert.ToInt32(part["place"]), 1, 5)];
+				if (!ship.ContainsKey(key)) { ship[key] = new List<object>(); }
+				((List<object>)ship[key]).Add(part["code"]);
+			}
+			ships[id.ToString()] = ship;
+		}
+		return new Dictionary<string, object>
+		{
+			["user_id"] = userId, ["parts_info"] = partsInfo, ["parts"] = owned, ["my_ship"] = ships,
+			["set_ship"] = st.Selects.First(x => (int)x["type"] == 2)["select_id"].ToString(),
+		};
+	}
+
+	private Dictionary<string, object> NameDescription(string table, object id)
+	{
+		var row = master.Row(table, "skill_id", Convert.ToInt64(id));
+		return row == null ? null : new Dictionary<string, object> { ["name"] = row["name"], ["description"] = row["description"] };
+	}
+
+	/// <summary>Fits the parts named by code (a JSON object of place to code lists) to the ship; an empty body means done.</summary>
+	private object DockSetting(Req r)
+	{
+		int shipId = r.I("ship_id");
+		if (!st.Ships.Any(s => (int)s["ship_id"] == shipId)) { return Fail(404, "No such ship."); }
+		var codes = new List<string>();
+		try
+		{
+			using var doc = JsonDocument.Parse(r.S("parts", "{}"));
+			foreach (var place in doc.RootElement.EnumerateObject())
+			{
+				if (place.Value.ValueKind == JsonValueKind.Array) { codes.AddRange(place.Value.EnumerateArray().Select(e => e.ToString())); }
+			}
+		}
+		catch (JsonException) { return Fail(407, "The parts are not readable."); }
+		var parts = codes.Select(c => master.Rows("m_parts", "code = $c", ("$c", c)).FirstOrDefault()).ToList();
+		if (parts.Any(p => p == null)) { return Fail(406, "No such part."); }
+		st.PartsSets.RemoveAll(p => (int)p["ship_id"] == shipId);
+		foreach (var p in parts)
+		{
+			int id = Convert.ToInt32(p["id"]);
+			st.PartsSets.RemoveAll(x => (int)x["m_parts_id"] == id);
+			st.PartsSets.Add(new Dictionary<string, object> { ["ship_id"] = shipId, ["m_parts_id"] = id, ["place"] = Convert.ToInt32(p["place"]), ["position"] = 1 });
+		}
+		st.Touch("t_user_parts_set", "t_user_ship");
+		return "";
+	}
+
+	// ---- guild, profile, boards ----
+
+	private object GuildData(Req r)
+	{
+		var members = st.GuildMembers.Select(m =>
+		{
+			bool me = (int)m["user_id"] == st.UserId;
+			var (hp, atk) = me ? st.PartyTotals((int)st.Selects.First(s => (int)s["type"] == 2)["select_id"], st.GvgParties) : (8000 + (int)m["user_id"] % 7 * 500, 4000 + (int)m["user_id"] % 5 * 300);
+			return (object)new Dictionary<string, object>(m)
+			{
+				["name"] = me ? st.User["name"] : m["name"], ["total_hp"] = hp, ["rank_hp"] = RankOf(hp), ["total_attack"] = atk, ["rank_attack"] = RankOf(atk),
+				["my_user"] = me ? 1 : 0, ["is_first_support"] = 0, ["is_second_support"] = 0,
+			};
+		}).ToList();
+		var guild = new Dictionary<string, object>(st.Guild)
+		{
+			["member"] = st.GuildMembers.Count, ["entry"] = new List<object>(), ["leader_char_id"] = st.User["leader_char_id"], ["leader_char_potential_lv"] = 0,
+			["title"] = new Dictionary<string, object> { ["id"] = 1, ["name"] = "Vanguard", ["description"] = "First to the skies.", ["rank"] = 1 },
+			["rank_point"] = new Dictionary<string, object> { ["rank_point"] = 300, ["next_rank_point"] = 500, ["next_rank"] = "B", ["prev_rank"] = "D", ["note"] = "" },
+			["restExp"] = 800, ["title_count"] = 1, ["role_count"] = 2, ["guild_start_date"] = PlayerState.Fmt(DateTime.Today.AddDays(-30)), ["rate_rank"] = "C",
+		};
+		return Ok(new Dictionary<string, object>
+		{
+			["is_disp_rank"] = 1, ["isMaster"] = 1, ["isSubMaster"] = 0, ["isMove"] = 0, ["isMyGuild"] = r.I("guild_id", 501) == 501 ? 1 : 0,
+			["guildMaster"] = new Dictionary<string, object> { ["user_id"] = st.UserId, ["name"] = st.User["name"] },
+			["guild"] = guild, ["members"] = members, ["unReadCount"] = st.GuildBoard.Count.ToString(),
+		});
+	}
+
+	private Dictionary<string, object> Board(List<Dictionary<string, object>> board)
+	{
+		var posts = board.OrderByDescending(p => (string)((Dictionary<string, object>)p["board"])["created_at"]).Cast<object>().ToList();
+		var stamps = Enumerable.Range(1, 8).Select(i => (object)new Dictionary<string, object> { ["id"] = i }).ToList();
+		return new Dictionary<string, object> { ["board"] = posts, ["stamp"] = stamps, ["stampSummary"] = stamps.Take(4).ToList(), ["userId"] = st.UserId };
+	}
+
+	private object AddPost(List<Dictionary<string, object>> board, Req r)
+	{
+		int type = r.I("type", 1);
+		string text = type == 2 ? "stamp:" + r.I("stamp_id") : r.S("comment").Trim();
+		if (text.Length == 0) { return Fail(601, "The comment is empty."); }
+		if (text.Length > 140) { return Fail(602, "The comment is too long."); }
+		board.Add(st.Post(st.UserId, (string)st.User["name"], (int)st.User["leader_char_id"], text, DateTime.Now, type));
+		return Ok(Board(board));
+	}
+
+	private object DelPost(List<Dictionary<string, object>> board, int id)
+	{
+		int removed = board.RemoveAll(p => (int)((Dictionary<string, object>)p["board"])["id"] == id && (bool)p["is_delete"]);
+		return removed == 0 ? Fail(603, "No such comment.") : Ok(Board(board));
+	}
+
+	private object Profile(Req r)
+	{
+		int userId = r.I("user_id", st.UserId);
+		var member = st.GuildMembers.FirstOrDefault(m => (int)m["user_id"] == userId);
+		if (member == null) { return Fail(701, "No such user."); }
+		bool me = userId == st.UserId;
+		var (hp, atk) = st.PartyTotals((int)st.Selects.First(s => (int)s["type"] == 2)["select_id"], st.GvgParties);
+		return Ok(new Dictionary<string, object>
+		{
+			["guildId"] = st.Guild["id"], ["userTitleId"] = 1, ["userTitleName"] = "Rookie Ace", ["userName"] = me ? st.User["name"] : member["name"],
+			["leaderCharId"] = me ? st.User["leader_char_id"] : member["leader_char_id"], ["leaderCharPotentialLv"] = 0, ["guildName"] = st.Guild["name"],
+			["userLv"] = me ? st.User["lv"] : 10, ["hp"] = hp, ["atk"] = atk, ["shipNum"] = st.Ships.Count,
+			["lvMaxShipNum"] = st.Ships.Count(s => (int)s["lv"] >= 50), ["charNum"] = st.Chars.Count, ["titleNum"] = 1, ["gvgWinNum"] = st.Guild["win_count"],
+			["comment"] = me ? st.User["comment"] : "Hello!",
+		});
+	}
+
+	private object SetProfileText(string key, string value, int max)
+	{
+		value = (value ?? "").Trim();
+		if (key == "name" && value.Length == 0) { return Fail(801, "The name is empty."); }
+		if (value.Length > max) { return Fail(802, "The text is too long."); }
+		st.User[key] = value;
+		st.Touch("t_user");
+		return Ok(new Dictionary<string, object> { [key] = value });
+	}
+
+	// ---- gacha ----
+
+	private object GachaData(Req r)
+	{
+		var tabs = new List<object>();
+		foreach (var g in master.Rows("m_gacha"))
+		{
+			int id = Convert.ToInt32(g["gacha_id"]), type = Convert.ToInt32(g["gacha_type"]), price = Convert.ToInt32(g["price"]);
+			string label = type == 1 ? "Crystal" : type == 2 ? "Point" : "Ticket";
+			var info = new List<object>
+			{
+				Banner(id, type, 1, price, label),
+				Banner(id, type, 10, price * 10, label),
+			};
+			tabs.Add(new Dictionary<string, object>
+			{
+				["id"] = id, ["tab_name"] = label + " Gacha", ["banner_name"] = "GachaPage_TopBanner", ["banner_image_path"] = "banner/gacha_" + id + ".png",
+				["gacha_info"] = info, ["char_info"] = master.Rows("m_gacha_draw_table").Take(3).Select(d => (object)new Dictionary<string, object> { ["char_id"] = d["object_id"] }).ToList(),
+			});
+		}
+		var items = new Dictionary<string, object>
+		{
+			["item_list"] = st.Items.Select(i => (object)new Dictionary<string, object> { ["item_id"] = i["item_id"], ["count"] = i["count"] }).ToList(),
+			["crystal_count"] = st.User["crystal"], ["gacha_point"] = st.User["gacha_p"],
+		};
+		return Ok(new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["Gacha"] = new Dictionary<string, object> { ["Tab"] = tabs }, ["Items"] = items } });
+	}
+
+	/// <summary>The bonus sheet: one cell per draw, ten cells a sheet, each cell an item from the master table.</summary>
+	private object BonusSheet(Req r)
+	{
+		var items = master.Rows("m_item");
+		var cells = new List<object>();
+		var masterCells = new List<object>();
+		for (int i = 0; i < 10; i++)
+		{
+			var item = items[i % items.Count];
+			cells.Add(new Dictionary<string, object> { ["object_category"] = 2, ["object_id"] = item["id"], ["get_flag"] = i < DrawCount % 10 ? 1 : 0, ["is_already"] = i < DrawCount % 10 ? 1 : 0, ["amount"] = 1 + i % 3 });
+			masterCells.Add(new Dictionary<string, object> { ["nameNum"] = item["name"] + " x" + (1 + i % 3), ["description"] = item["description"], ["object_category"] = 2, ["object_id"] = item["id"] });
+		}
+		return Ok(new Dictionary<string, object>
+		{
+			["sheet_name"] = "Bonus Sheet", ["sheet_no"] = DrawCount / 10 + 1, ["max_sheet_count"] = 10, ["start_at"] = PlayerState.Fmt(DateTime.Today.AddDays(-7)),
+			["end_at"] = PlayerState.Fmt(DateTime.Today.AddDays(23)), ["adspace_image_path"] = "banner/gacha/sheet.png", ["sheet_info"] = cells,
+			["master"] = new Dictionary<string, object> { ["1"] = masterCells },
+		});
+	}
+
+	private Dictionary<string, object> Banner(int id, int type, int count, int price, string label)
+	{
+		int have = type == 1 ? (int)(long)st.User["crystal"] : type == 2 ? (int)st.User["gacha_p"] : st.ItemCount(4);
+		return new Dictionary<string, object>
+		{
+			["gacha_id"] = id, ["object_category"] = 1, ["item_id"] = type == 3 ? 4 : 0, ["api_type"] = type, ["gacha_max_count"] = count, ["item_have_count"] = have,
+			["price"] = price, ["item_use_label"] = label + " x" + price, ["button_label"] = count + " draw" + (count > 1 ? "s" : ""),
+			["confirm_message"] = "Use " + price + " " + label + "?", ["rest_days"] = 30, ["is_play"] = have < price,
+		};
+	}
+
+	/// <summary>Draws by the master rank rates and draw table; the price comes out of crystals, gacha points or tickets.</summary>
+	private object Draw(Req r, string currency)
+	{
+		if (!st.GachaTokens.Remove(r.S("token"))) { return Fail(901, "The draw token is not valid."); }
+		int gachaId = r.I("gachaId", 3), count = Math.Clamp(r.I("gachaCount", 1), 1, 10);
+		var gacha = master.Row("m_gacha", "gacha_id", gachaId);
+		if (gacha == null) { return Fail(902, "No such gacha."); }
+		int price = Convert.ToInt32(gacha["price"]) * count;
+		switch (currency)
+		{
+			case "crystal":
+				if ((long)st.User["crystal"] < price) { return Fail(903, "Not enough crystals."); }
+				st.User["crystal"] = (long)st.User["crystal"] - price;
+				st.User["crystal_free"] = (int)Math.Min((long)st.User["crystal"], (int)st.User["crystal_free"]);
+				break;
+			case "gacha_p":
+				if ((int)st.User["gacha_p"] < price) { return Fail(903, "Not enough points."); }
+				st.User["gacha_p"] = (int)st.User["gacha_p"] - price;
+				break;
+			default:
+				int ticket = r.I("ticketId", 4);
+				if (st.ItemCount(ticket) < count) { return Fail(903, "Not enough tickets."); }
+				st.AddItem(ticket, -count);
+				break;
+		}
+		var detail = master.Row("m_gacha_detail", "gacha_id", gachaId);
+		var ranks = master.Rows("m_gacha_draw_rank", "draw_rank_id = $d", ("$d", (long)detail["draw_rank_id"]));
+		var table = master.Rows("m_gacha_draw_table", "draw_table_id = $d", ("$d", (long)detail["draw_table_id"]));
+		var results = new List<object>();
+		for (int n = 0; n < count; n++)
+		{
+			int roll = st.Rng.Next(ranks.Sum(x => Convert.ToInt32(x["rate"]))), rank = 1;
+			foreach (var x in ranks) { roll -= Convert.ToInt32(x["rate"]); if (roll < 0) { rank = Convert.ToInt32(x["rank"]); break; } }
+			var pool = table.Where(t => Convert.ToInt32(t["rank"]) == rank).ToList();
+			if (pool.Count == 0) { pool = table; }
+			int charId = Convert.ToInt32(pool[st.Rng.Next(pool.Count)]["object_id"]);
+			results.Add(DrawResult(charId));
+		}
+		DrawCount += count;
+		st.Touch("t_user", "t_user_char", "t_user_item");
+		return Ok(new Dictionary<string, object>
+		{
+			["gachaThema"] = 1, ["gachaId"] = gachaId, ["token"] = "", ["slotType"] = 1, ["gachaResultDetail"] = results, ["gachaBonus"] = new List<object>(),
+			["crystalNum"] = st.User["crystal"],
+		});
+	}
+
+	/// <summary>A new character joins at level 1; a character already owned breaks its limit (rank +1) instead.</summary>
+	private Dictionary<string, object> DrawResult(int charId)
+	{
+		var m = master.Row("m_char", "id", charId);
+		var owned = st.FindChar(charId);
+		bool isNew = owned == null;
+		var d = new Dictionary<string, object>
+		{
+			["id"] = charId, ["name"] = m["name"], ["description"] = m["description"], ["element"] = m["element"], ["rarity"] = m["rarity"], ["cost"] = m["cost"],
+			["emblem"] = 0, ["is_new"] = isNew,
+		};
+		if (isNew)
+		{
+			owned = st.NewChar(charId, 1);
+			st.Chars.Add(owned);
+		}
+		else
+		{
+			var before = new Dictionary<string, object> { ["before_plus"] = owned["plus"], ["before_max_lv"] = 60 + 5 * Math.Min(4, (int)owned["rank"]), ["before_hp"] = owned["hp"], ["before_attack"] = owned["attack"] };
+			if ((int)owned["rank"] < Convert.ToInt32(m["limit_break_count"])) { owned["rank"] = (int)owned["rank"] + 1; }
+			else { st.User["emblem"] = (int)st.User["emblem"] + 1; d["emblem"] = 1; }
+			d["isBreak"] = true;
+			d["after_limit_break"] = before;
+		}
+		d["rank"] = owned["rank"];
+		d["lv"] = owned["lv"];
+		d["max_lv"] = 60 + 5 * Math.Min(4, (int)owned["rank"]);
+		d["plus"] = owned["plus"];
+		d["hp"] = owned["hp"];
+		d["attack"] = owned["attack"];
+		d["is_max"] = (int)owned["rank"] >= Convert.ToInt32(m["limit_break_count"]);
+		foreach (string k in new[] { "potential_lv", "quest_skill_lv", "gvg_regular_skill_lv", "gvg_support_skill_lv", "gvg_awakeing_skill_lv" }) { d[k] = owned[k]; }
+		d["quest_skill"] = Skill("m_active_skill_quest", m["quest_skill_id"]);
+		d["gvg_regular_skill"] = Skill("m_active_skill_guild", m["gvg_regular_skill_id"]);
+		d["gvg_support_skill"] = Skill("m_passive_skill_guild", m["gvg_support_skill_id"]);
+		var lvRow = master.Rows("m_active_skill_guild_level", "skill_id = $s AND level = $l", ("$s", m["gvg_regular_skill_id"]), ("$l", (long)(int)owned["gvg_regular_skill_lv"])).FirstOrDefault();
+		d["gvg_regular_skill_tp"] = lvRow?["tp"] ?? 0;
+		d["gvg_regular_skill_max_use_num"] = lvRow?["max_use_num"] ?? 0;
+		d["gvg_support_skill_tp"] = 0;
+		d["gvg_support_skill_max_use_num"] = 0;
+		return d;
+	}
+
+	private Dictionary<string, object> Skill(string table, object id)
+	{
+		var row = master.Row(table, "skill_id", Convert.ToInt64(id));
+		if (row == null) { return null; }
+		return new Dictionary<string, object> { ["id"] = row["skill_id"], ["name"] = row["name"], ["description"] = row["description"], ["max_lv"] = row.TryGetValue("max_lv", out object mx) ? mx : 1 };
+	}
+}

@@ -1,0 +1,109 @@
+// Stand-in for the Unity engine: Resources (text assets from the Resources folder; blank placeholders for missing art).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public class ResourceRequest : AsyncOperation
+    {
+        internal Object loaded;
+        public Object asset => loaded;
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
+        static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        static Resources() => Engine.OnReset += cache.Clear;
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            Type type = systemTypeInstance ?? typeof(Object);
+            var key = (path.ToLowerInvariant(), type);
+            if (cache.TryGetValue(key, out var hit) && hit) return hit;
+            Object r = null;
+            string file = FindFile(path);
+            if (file != null && type.IsAssignableFrom(typeof(TextAsset))) r = TextFrom(file);
+            else if (type == typeof(TextAsset)) Debug.LogWarning("Resources.Load: no text asset at Resources/" + path);
+            else r = Placeholder(Path.GetFileName(path), type);
+            if (r) cache[key] = r;
+            return r;
+        }
+
+        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+        public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var r = new List<Object>();
+            string dir = Path.Combine(Root, path);
+            if (Directory.Exists(dir) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+                foreach (var f in Directory.GetFiles(dir)) if (!f.EndsWith(".meta")) r.Add(TextFrom(f));
+            return r.ToArray();
+        }
+
+        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
+        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
+        public static ResourceRequest LoadAsync(string path, Type type)
+        {
+            var req = new ResourceRequest { loaded = Load(path, type) };
+            req.Finish();
+            return req;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Finish();
+            return op;
+        }
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindObjects(type, true).ToArray();
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindObjects(typeof(T), true).ConvertAll(o => (T)o).ToArray();
+
+        static string FindFile(string path)
+        {
+            string dir = Path.GetDirectoryName(Path.Combine(Root, path));
+            string stem = Path.GetFileName(path);
+            if (!Directory.Exists(dir)) return null;
+            foreach (var f in Directory.GetFiles(dir))
+                if (string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta")) return f;
+            return null;
+        }
+
+        static TextAsset TextFrom(string file)
+        {
+            var t = new TextAsset(File.ReadAllText(file));
+            t.name = Path.GetFileNameWithoutExtension(file);
+            return t;
+        }
+
+        internal static Object Placeholder(string name, Type type)
+        {
+            if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                bool was = Engine.creatingAsset;
+                Engine.creatingAsset = true;
+                try
+                {
+                    var g = new GameObject(name) { isPlaceholder = true };
+                    if (type == typeof(Object) || type == typeof(GameObject)) return g;
+                    return g.GetComponent(type);
+                }
+                finally { Engine.creatingAsset = was; }
+            }
+            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+            Object o;
+            try { o = (Object)Activator.CreateInstance(type, true); }
+            catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(type); }
+            o.name = name;
+            return o;
+        }
+    }
+}

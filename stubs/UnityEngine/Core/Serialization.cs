@@ -1,0 +1,176 @@
+// Stand-in for the Unity engine: serialized-field rules (filling missing references; copying on Instantiate).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    internal static class Serializer
+    {
+        const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
+        static readonly Dictionary<Type, FieldInfo[]> all = new Dictionary<Type, FieldInfo[]>();
+        internal const int MaxDepth = 3;
+
+        internal static FieldInfo[] SerializedFields(Type type)
+        {
+            lock (serialized)
+            {
+                if (serialized.TryGetValue(type, out var r)) return r;
+                var list = new List<FieldInfo>();
+                for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+                    foreach (var f in t.GetFields(Flags))
+                        if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField)))
+                            && !f.IsDefined(typeof(CompilerGeneratedAttribute)) && Serializable(f.FieldType)) list.Add(f);
+                return serialized[type] = list.ToArray();
+            }
+        }
+
+        internal static FieldInfo[] AllFields(Type type)
+        {
+            lock (all)
+            {
+                if (all.TryGetValue(type, out var r)) return r;
+                var list = new List<FieldInfo>();
+                for (Type t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                    foreach (var f in t.GetFields(Flags)) if (!f.IsInitOnly && !f.IsLiteral) list.Add(f);
+                return all[type] = list.ToArray();
+            }
+        }
+
+        static bool Serializable(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer || t.IsGenericType) return false;
+            return t.IsValueType || t.IsSerializable;
+        }
+
+        static bool IsReference(Type t) => t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
+            && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour));
+
+        internal static void Fill(Component c, int depth)
+        {
+            if (!(c is MonoBehaviour) || depth >= MaxDepth) return;
+            foreach (var f in SerializedFields(c.GetType()))
+            {
+                Type t = f.FieldType;
+                object v = f.GetValue(c);
+                if (v != null) continue;
+                if (IsReference(t))
+                {
+                    var child = Engine.NewChild(c.transform, f.Name, true);
+                    f.SetValue(c, t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : Engine.AddComponent(child, t, depth + 1));
+                }
+                else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+            }
+        }
+
+        internal static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+        {
+            switch (v)
+            {
+                case null: return null;
+                case Object o: return map.TryGetValue(o, out var m) ? m : o;
+                case string _: return v;
+                case Array a:
+                    {
+                        var r = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                        for (int i = 0; i < a.Length; i++) r.SetValue(CopyValue(a.GetValue(i), map, depth), i);
+                        return r;
+                    }
+                case IList l when v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    {
+                        var r = (IList)Activator.CreateInstance(v.GetType());
+                        foreach (var e in l) r.Add(CopyValue(e, map, depth));
+                        return r;
+                    }
+            }
+            Type t = v.GetType();
+            if (t.IsValueType || !t.IsSerializable || t.IsGenericType || t.Assembly == typeof(object).Assembly || depth > 8 || v is Delegate) return v;
+            object copy = RuntimeHelpers.GetUninitializedObject(t);
+            for (Type k = t; k != null && k != typeof(object); k = k.BaseType)
+                foreach (var f in k.GetFields(Flags)) f.SetValue(copy, f.IsNotSerialized ? f.GetValue(v) : CopyValue(f.GetValue(v), map, depth + 1));
+            return copy;
+        }
+    }
+
+    internal static class Cloner
+    {
+        internal static Object Clone(Object original, Transform parent, bool worldStays, (Vector3 pos, Quaternion rot)? at)
+        {
+            if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original is Component oc) return Find(CloneGameObject(oc.gameObject, parent, worldStays, at), oc);
+            if (original is GameObject og) return CloneGameObject(og, parent, worldStays, at)[og];
+            var copy = original.Copy();
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+
+        static Object Find(Dictionary<Object, Object> map, Object o) => map.TryGetValue(o, out var r) ? r : null;
+
+        static Dictionary<Object, Object> CloneGameObject(GameObject src, Transform parent, bool worldStays, (Vector3 pos, Quaternion rot)? at)
+        {
+            var map = new Dictionary<Object, Object>();
+            var pairs = new List<(Component from, Component to)>();
+            bool was = Engine.creatingAsset;
+            Engine.creatingAsset = false;
+            GameObject root;
+            try { root = Build(src, null, map, pairs); }
+            finally { Engine.creatingAsset = was; }
+            root.name = src.name + "(Clone)";
+            foreach (var (from, to) in pairs)
+            {
+                var fields = from is MonoBehaviour ? Serializer.SerializedFields(from.GetType()) : Serializer.AllFields(from.GetType());
+                foreach (var f in fields) f.SetValue(to, Serializer.CopyValue(f.GetValue(from), map, 0));
+                if (from is Behaviour b) ((Behaviour)to).enabledFlag = b.enabledFlag;
+            }
+            var rt = root.transform;
+            if (parent != null)
+            {
+                rt.parentT = parent;
+                parent.children.Add(rt);
+                if (worldStays)
+                {
+                    var st = src.transform;
+                    rt.position = st.position; rt.rotation = st.rotation;
+                    rt.localScale = Transform.Div(st.lossyScale, parent.lossyScale);
+                }
+            }
+            if (at.HasValue) { rt.position = at.Value.pos; rt.rotation = at.Value.rot; }
+            foreach (var (_, to) in pairs) Serializer.Fill(to, 0);
+            foreach (var (_, to) in pairs) if (to is MonoBehaviour mb) Engine.behaviours.Add(mb);
+            if (root.Live) Engine.HierarchyActiveChanged(root, true);
+            return map;
+        }
+
+        static GameObject Build(GameObject src, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
+        {
+            var g = new GameObject(src.name)
+            {
+                activeSelfFlag = src.activeSelfFlag, tag = src.tag, layer = src.layer, isPlaceholder = src.isPlaceholder
+            };
+            map[src] = g;
+            var st = src.transform; var gt = g.transform;
+            map[st] = gt;
+            gt.localPosition = st.localPosition; gt.localRotation = st.localRotation; gt.localScale = st.localScale;
+            if (parent != null) { gt.parentT = parent; parent.children.Add(gt); }
+            foreach (var c in src.components)
+            {
+                if (c is Transform || c.destroyed) continue;
+                Component n;
+                try { n = (Component)Activator.CreateInstance(c.GetType(), true); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); continue; }
+                g.Attach(n);
+                map[c] = n;
+                pairs.Add((c, n));
+            }
+            foreach (var ch in st.children) if (!ch.destroyed) Build(ch.go, gt, map, pairs);
+            return g;
+        }
+    }
+}

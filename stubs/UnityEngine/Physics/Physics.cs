@@ -1,0 +1,161 @@
+// Stand-in for the Unity engine: Physics (queries, ignore rules and the fixed-step simulation).
+using System;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public static class Physics
+    {
+        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        static readonly uint[] layerIgnore = new uint[32];
+        static readonly HashSet<(int, int)> pairIgnore = new HashSet<(int, int)>();
+        static Dictionary<(int, int), Contact> contacts = new Dictionary<(int, int), Contact>();
+
+        [ModuleInitializer]
+        internal static void Hook()
+        {
+            Engine.FixedStep += () => Step(Time.fixedDeltaTime);
+            Engine.OnReset += () =>
+            {
+                Array.Clear(layerIgnore); pairIgnore.Clear(); contacts.Clear();
+                Collider.all.Clear(); Rigidbody.all.Clear();
+                gravity = new Vector3(0f, -9.81f, 0f);
+                Input.ClearTouches();
+            };
+        }
+
+        class Contact { public Collider a, b; public Vector3 point, normal; public float separation; }
+
+        static (int, int) Key(Collider a, Collider b)
+        {
+            int x = a.GetInstanceID(), y = b.GetInstanceID();
+            return x < y ? (x, y) : (y, x);
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            if ((uint)layer1 >= 32 || (uint)layer2 >= 32) throw new ArgumentException("layer numbers must be between 0 and 31");
+            if (ignore) { layerIgnore[layer1] |= 1u << layer2; layerIgnore[layer2] |= 1u << layer1; }
+            else { layerIgnore[layer1] &= ~(1u << layer2); layerIgnore[layer2] &= ~(1u << layer1); }
+        }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1 & 31] & (1u << (layer2 & 31))) != 0;
+
+        public static void IgnoreCollision(Collider collider1, Collider collider2) => IgnoreCollision(collider1, collider2, true);
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+        {
+            if (collider1 == null || collider2 == null) throw new NullReferenceException("IgnoreCollision needs two colliders");
+            if (ignore) pairIgnore.Add(Key(collider1, collider2)); else pairIgnore.Remove(Key(collider1, collider2));
+        }
+
+        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction qt, bool all)
+        {
+            var hits = new List<RaycastHit>();
+            direction = direction.normalized;
+            bool triggers = qt == QueryTriggerInteraction.Collide || (qt == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            foreach (Collider c in Collider.all.ToArray())
+            {
+                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+                if (!Geo.Ray(c.WorldShape(), origin, direction, out float t, out Vector3 n) || t > maxDistance) continue;
+                var h = new RaycastHit { point = origin + direction * t, normal = n, distance = t, collider = c };
+                if (all || hits.Count == 0) hits.Add(h);
+                else if (t < hits[0].distance) hits[0] = h;
+            }
+            return hits;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, false).Count > 0;
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var h = Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, false);
+            hitInfo = h.Count > 0 ? h[0] : default;
+            return h.Count > 0;
+        }
+        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+
+        // One fixed step: move the rigidbodies, then find the overlapping pairs and raise the callbacks.
+        public static void Step(float dt)
+        {
+            Rigidbody.all.RemoveAll(r => !Object.Alive(r));
+            Collider.all.RemoveAll(c => !Object.Alive(c));
+            foreach (Rigidbody rb in Rigidbody.all.ToArray())
+                if (rb.Live && !rb.isKinematic) rb.Step(dt);
+
+            var live = new List<(Collider c, Rigidbody rb, Shape s, Bounds b)>();
+            foreach (Collider c in Collider.all)
+            {
+                if (!c.Live) continue;
+                Rigidbody rb = c.attachedRigidbody;
+                if (rb != null && !rb.detectCollisions) continue;
+                Shape s = c.WorldShape();
+                live.Add((c, rb, s, s.WorldBounds()));
+            }
+
+            var now = new Dictionary<(int, int), Contact>();
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    var x = live[i]; var y = live[j];
+                    if (x.rb == null && y.rb == null || x.rb != null && x.rb == y.rb) continue;
+                    bool trigger = x.c.isTrigger || y.c.isTrigger;
+                    if (!trigger && (x.rb == null || x.rb.isKinematic) && (y.rb == null || y.rb.isKinematic)) continue;
+                    if (GetIgnoreLayerCollision(x.c.gameObject.layer, y.c.gameObject.layer)) continue;
+                    var key = Key(x.c, y.c);
+                    if (pairIgnore.Contains(key) || !x.b.Intersects(y.b)) continue;
+                    if (!Geo.Overlap(x.s, y.s, out Vector3 p, out Vector3 n, out float sep)) continue;
+                    now[key] = new Contact { a = x.c, b = y.c, point = p, normal = n, separation = sep };
+                }
+
+            var prev = contacts;
+            contacts = now;
+            foreach (var kv in now)
+                Raise(kv.Value, prev.ContainsKey(kv.Key) ? "Stay" : "Enter");
+            foreach (var kv in prev)
+                if (!now.ContainsKey(kv.Key) && kv.Value.a.Live && kv.Value.b.Live) Raise(kv.Value, "Exit");
+        }
+
+        static void Raise(Contact k, string phase)
+        {
+            if (k.a.isTrigger || k.b.isTrigger)
+            {
+                Send(k.a, "OnTrigger" + phase, k.b);
+                Send(k.b, "OnTrigger" + phase, k.a);
+                return;
+            }
+            Send(k.a, "OnCollision" + phase, MakeCollision(k.a, k.b, k, k.normal));
+            Send(k.b, "OnCollision" + phase, MakeCollision(k.b, k.a, k, -k.normal));
+        }
+
+        static Collision MakeCollision(Collider self, Collider other, Contact k, Vector3 normal)
+        {
+            Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
+            Vector3 vs = rs != null ? rs.velocity : Vector3.zero, vo = ro != null ? ro.velocity : Vector3.zero;
+            return new Collision
+            {
+                collider = other, rigidbody = ro, relativeVelocity = vo - vs,
+                contacts = new[] { new ContactPoint { point = k.point, normal = normal, separation = k.separation, thisCollider = self, otherCollider = other } }
+            };
+        }
+
+        static void Send(Collider target, string message, object arg)
+        {
+            if (!Object.Alive(target) || target.gameObject == null) return;
+            GameObject g = target.gameObject;
+            g.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            Rigidbody rb = target.attachedRigidbody;
+            if (rb != null && rb.gameObject != g && Object.Alive(rb)) rb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

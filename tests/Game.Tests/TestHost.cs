@@ -1,0 +1,63 @@
+// Shared set-up: the server stand-in in-process on a free loopback port, and the program started
+// through the Player (scene table, engine reset, the code's host pointed at that server).
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.DependencyInjection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class TestHost : IDisposable
+{
+    public readonly string ServerUrl;
+    public readonly string DataDir;
+    readonly WebApplication server;
+
+    public TestHost(bool withServer = true)
+    {
+        DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataDir);
+        if (!withServer) return;
+        server = GameServerHost.Start("http://127.0.0.1:0");
+        ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+    }
+
+    /// Starts the program at the first scene (or the given one), as the Player does.
+    public void Start(string scene = null, params string[] prefs)
+    {
+        var options = new Options { Scene = scene, DataDir = DataDir };
+        if (ServerUrl != null) options.Hosts.Add(new("app.example", ServerUrl));
+        foreach (string p in prefs)
+        {
+            int eq = p.IndexOf('=');
+            options.Prefs.Add(new(p.Substring(0, eq), p.Substring(eq + 1)));
+        }
+        Program.Start(options);
+    }
+
+    /// Runs frames (paced to the wall clock, as the Player does) until the condition holds; false
+    /// when it still doesn't after maxFrames.
+    public static bool RunUntil(Func<bool> condition, int maxFrames = 900)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (condition()) return true;
+            Engine.Frame();
+            Engine.Pace();
+        }
+        return condition();
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        HostRedirect.Clear();
+        server?.StopAsync().GetAwaiter().GetResult();
+        try { Directory.Delete(DataDir, true); } catch (IOException) { }
+    }
+}
