@@ -56,6 +56,25 @@ public static class EnumerableExtensions
 		return list;
 	}
 
+	/// <summary>
+	/// Sorts the list in place by the keys in turn (equal ones keep their order).
+	/// </summary>
+	public static void Sort<T>(this List<T> list, params Func<T, IComparable>[] keys)
+	{
+		if (keys.Length == 0)
+		{
+			return;
+		}
+		IOrderedEnumerable<T> sorted = list.OrderBy(keys[0]);
+		for (int i = 1; i < keys.Length; i++)
+		{
+			sorted = sorted.ThenBy(keys[i]);
+		}
+		List<T> result = sorted.ToList();
+		list.Clear();
+		list.AddRange(result);
+	}
+
 	public static IEnumerable<T> OrderByNumDescending<T, TKey>(this IEnumerable<T> source, Func<T, TKey> key)
 	{
 		return source.OrderByDescending(key);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Thin wrappers so callers can build NGUI event lists from a callback or from a method name.
 /// </summary>
-public class EventDelegateExtension
+public static class EventDelegateExtension
 {
 		public static void AddEvent(List<EventDelegate> ed, EventDelegate.Callback callback)
 		{
@@ -17,7 +17,7 @@ public class EventDelegateExtension
 			EventDelegate.Set(ed, callback);
 		}
 
-		public static List<EventDelegate> CreateEvent(EventDelegate.Callback callback)
+		public static List<EventDelegate> CreateEvent(this EventDelegate.Callback callback)
 	{
 		List<EventDelegate> ret = new List<EventDelegate>();
 		EventDelegate ev = new EventDelegate(callback);

@@ -14,7 +14,7 @@ public class GachaBonusSheet : MonoBehaviour {
     /// Throws ArgumentException when no prefab exists for the slot count, so each supported count
     /// needs its own "ItemSheetN" prefab.
     /// </summary>
-    public static GachaBonusSheet CreateItemSheet(GameObject parent, GachaOmakeSheetModel sheetInfo, bool getStampAnimation)
+    public static GachaBonusSheet CreateItemSheet(GameObject parent, GachaOmakeSheetModel sheetInfo, bool getStampAnimation = false)
     {
         var sheetPrefab = ResourceLoader.Load<GameObject>("Prefabs/Gacha/ItemSheet" + sheetInfo.itemSheetList.Count, true, false);
         if(sheetPrefab == null) { throw new System.ArgumentException("[ff3333]おまけシート数が不正です = " + sheetInfo.itemSheetList.Count + "[-]"); }

@@ -378,4 +378,128 @@ public class GachaManager : BaseSceneManager
         }
     } 
     #endregion
+
+
+    #region 一覧型ガチャ画面
+    public static readonly string PREPARE_PATH = "Prefabs/Gacha/Prepare";
+    public static readonly string SCENES_PATH = "Prefabs/Gacha/Scenes/";
+    public static readonly string PREFAB_SCENES_GACHA = "Scenes_Gacha";
+    public static readonly string BANNER_PATH = "Prefabs/Gacha/Banner/";
+    public static readonly string GACHA_WINDOW_OPEN = "gacha_window_open";
+    public static readonly string GACHA_WINDOW_CLOSE = "gacha_window_close";
+
+    public enum GachaType
+    {
+        Normal,
+        Begginer,
+        Crystal1,
+        Crystal10,
+        Star3,
+        Star4,
+        Star5,
+    }
+
+    /// <summary>
+    /// 引いたガチャ(もう一回引く時に使う)
+    /// </summary>
+    public class GachaOneMoreArgs
+    {
+        public int gachaId;
+        public int price;
+        public GachaType type;
+        public int ticketId;
+        public int rarity;
+
+        public GachaOneMoreArgs(int gachaId, int price, GachaType type, int ticketId, int rarity)
+        {
+            this.gachaId = gachaId;
+            this.price = price;
+            this.type = type;
+            this.ticketId = ticketId;
+            this.rarity = rarity;
+        }
+    }
+
+    public bool isResultListLoaded = false;
+    public GachaType selectGachaType = GachaType.Normal;
+    private GachaOneMoreArgs oneMoreArgs;
+    private int oneMoreApiType;
+
+    /// <summary>
+    /// 所持アイテム数
+    /// </summary>
+    public int GetItem(int itemId)
+    {
+        TUserItem item;
+        return BaseSingleton<UserDataManager>.Instance.UserItems.TryGetValue(itemId, out item) ? item.Count : 0;
+    }
+
+    public void ShowPopUpCrystal(GachaOneMoreArgs args) { ShowPopUp(args, 1); }
+    public void ShowPopUpGachaPoint(GachaOneMoreArgs args) { ShowPopUp(args, 2); }
+    public void ShowPopUpTicket(GachaOneMoreArgs args) { ShowPopUp(args, 3); }
+
+    public void ShowWebView(string url)
+    {
+        MoveWebviewPage(url);
+    }
+
+    public bool CheckOneMoreGacha()
+    {
+        return oneMoreArgs != null;
+    }
+
+    public void ShowOneMoreGacha()
+    {
+        if (oneMoreArgs != null)
+        {
+            ShowPopUp(oneMoreArgs, oneMoreApiType);
+        }
+    }
+
+    public void ResetOneMoreGacha()
+    {
+        oneMoreArgs = null;
+    }
+
+    /// <summary>
+    /// 1でガチャ一覧の見出し、0で結果の見出し
+    /// </summary>
+    public void SetDispGachaWindow(int disp)
+    {
+        ChangeTitle(disp != 0 ? GachaPageType.Top : GachaPageType.Result);
+    }
+
+    /// <summary>
+    /// 戻って来た時に開くタブを覚える
+    /// </summary>
+    public void SetGachaTabIndexAndArgs(int index)
+    {
+        MyPageSceneManager.Scene scene = MyPageSceneManager.GetCurrentScene();
+        if (scene != null)
+        {
+            scene.pageArgs = new List<object> { index };
+        }
+    }
+
+    /// <summary>
+    /// 確認して引く(apiType 1:クリスタル 2:ポイント 3:チケット)
+    /// </summary>
+    private void ShowPopUp(GachaOneMoreArgs args, int apiType)
+    {
+        selectGachaType = args.type;
+        oneMoreArgs = args;
+        oneMoreApiType = apiType;
+        int count = args.type == GachaType.Crystal10 ? 10 : 1;
+        System.Action execute = () => OnExecuteGacha(apiType, args.gachaId, args.ticketId, count);
+        GachaPopUpBase popUp = GachaPopUpManager.Instance != null ? GachaPopUpManager.Instance.CreateNormalPopUp(transform) : null;
+        if (popUp == null)
+        {
+            execute();
+            return;
+        }
+        popUp.label_message.text = (apiType == 3 ? "チケット" : apiType == 2 ? "ガチャポイント" : "クリスタル") + args.price + "を使ってガチャを引きますか？";
+        popUp.action_ok = execute;
+        popUp.FixDoubleButton();
+    }
+    #endregion
 }

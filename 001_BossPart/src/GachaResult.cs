@@ -21,6 +21,54 @@ public class GachaResult : MonoBehaviour
     #endregion
 
     #region Field(Property)
+    private static GachaResult instance;
+
+    /// <summary>
+    /// The gacha result of the scene (made when the scene has none, for the screens that only
+    /// keep the result).
+    /// </summary>
+    public static GachaResult Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = FindObjectOfType<GachaResult>();
+            }
+            if (instance == null)
+            {
+                instance = new GameObject("GachaResult").AddComponent<GachaResult>();
+            }
+            return instance;
+        }
+    }
+
+    /// <summary>
+    /// The last draw's result and its characters, one by one.
+    /// </summary>
+    public GachaResultModel Data { get; private set; }
+    public GachaCharaUtil.Iterator<int, GachaResultModel.GachaResultDetail> CharaIter { get; private set; }
+
+    public GachaResult Set(Dictionary<string, object> data)
+    {
+        Data = new GachaResultModel(data);
+        ResetCharaIter();
+        return this;
+    }
+
+    public void ResetCharaIter()
+    {
+        CharaIter = new GachaCharaUtil.Iterator<int, GachaResultModel.GachaResultDetail>();
+        if (Data == null || Data.gachaResultDetail == null)
+        {
+            return;
+        }
+        foreach (GachaResultModel.GachaResultDetail detail in Data.gachaResultDetail)
+        {
+            CharaIter.Add(new GachaCharaUtil.Pair<int, GachaResultModel.GachaResultDetail>(detail.id, detail));
+        }
+    }
+
     public GachaPage_ResultModel GachaResultModel
     {
         get { return gachaResultModel; }

@@ -29,6 +29,9 @@ public class MasterDataManager : MonoBehaviour
 	private BaseMasterModelList<MActiveSkillQuest> mActiveSkillQuestList = new BaseMasterModelList<MActiveSkillQuest>();
 	private BaseMasterModelList<MPassiveSkillQuest> mPassiveSkillQuestList = new BaseMasterModelList<MPassiveSkillQuest>();
 	private BaseMasterModelList<MItem> mItemList = new BaseMasterModelList<MItem>();
+	private BaseMasterModelList<MGachaDetail> mGachaDetailList = new BaseMasterModelList<MGachaDetail>();
+	private BaseMasterModelList<MGachaDrawRank> mGachaDrawRankList = new BaseMasterModelList<MGachaDrawRank>();
+	private BaseMasterModelList<MGachaDrawTable> mGachaDrawTableList = new BaseMasterModelList<MGachaDrawTable>();
 	private BaseMasterModelList<MQuestStage> mQuestStageList = new BaseMasterModelList<MQuestStage>();
 	private BaseMasterModelList<MQuestStageCondition> mQuestStageConditionList = new BaseMasterModelList<MQuestStageCondition>();
 	private BaseMasterModelList<MQuestDrop> mQuestDropList = new BaseMasterModelList<MQuestDrop>();
@@ -934,6 +937,9 @@ public class MasterDataManager : MonoBehaviour
 		get { return mPassiveSkillQuestList; }
 	}
 
+	public BaseMasterModelList<MGachaDetail> MGachaDetailList { get { return mGachaDetailList; } }
+	public BaseMasterModelList<MGachaDrawRank> MGachaDrawRankList { get { return mGachaDrawRankList; } }
+	public BaseMasterModelList<MGachaDrawTable> MGachaDrawTableList { get { return mGachaDrawTableList; } }
 	public BaseMasterModelList<MItem> MItemList
 	{
 		get { return mItemList; }

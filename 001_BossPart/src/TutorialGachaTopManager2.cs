@@ -246,7 +246,7 @@ public class TutorialGachaTopManager2 : BaseSceneManager
             var body = ((JsonWrapper)response).Dic;
             string token = body.GetObject<string> ( "token", false );
                                               
-            BaseSingleton<GameApiManager>.Instance.ExecuteCrystalGacha( 2, token,( text ) => {
+            BaseSingleton<GameApiManager>.Instance.ExecuteCrystalGacha( 2, token, 1, ( text ) => {
 
                 GachaResultModel model =  GachaResult.Instance.Set(((JsonWrapper)text).Dic).Data;
                 

@@ -538,7 +538,7 @@ public partial class GameServer
 		}
 		st.SetStats(baseChar);
 		st.Touch("t_user_char", "t_user_party_info", "t_user_party_gvg", "t_user_party_gvg_info");
-		return Ok(new Dictionary<string, object> { ["before"] = before, ["after"] = baseChar });
+		return Ok(new Dictionary<string, object> { ["isSuccess"] = true, ["before"] = before, ["after"] = baseChar });
 	}
 
 	private object ActivatePotential(Req r)

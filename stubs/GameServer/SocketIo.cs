@@ -35,6 +35,7 @@ public partial class GameServer
 			using var ws = await ctx.WebSockets.AcceptWebSocketAsync();
 			sockets[sid] = ws;
 			try { await Serve(sid, ws); }
+			catch (WebSocketException) { }
 			finally { sockets.TryRemove(sid, out _); sessions.TryRemove(sid, out _); }
 			return;
 		}
@@ -110,7 +111,8 @@ public partial class GameServer
 		cts.Cancel();
 		if (ws.State == WebSocketState.Open || ws.State == WebSocketState.CloseReceived)
 		{
-			await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+			try { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); }
+			catch (WebSocketException) { }
 		}
 	}
 
@@ -121,6 +123,7 @@ public partial class GameServer
 		await sendLock.WaitAsync();
 		try { await ws.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, CancellationToken.None); }
 		catch (WebSocketException) { }
+		catch (ObjectDisposedException) { }
 		finally { sendLock.Release(); }
 	}
 

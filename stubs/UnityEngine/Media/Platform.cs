@@ -27,7 +27,7 @@ namespace UnityEngine
         public static ILocalUser localUser { get; } = new LocalUser();
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         readonly string className;
 
@@ -45,7 +45,6 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) => Logged("static call", methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) { Logged("static call", methodName, args); return default; }
         public T GetStatic<T>(string fieldName) { Logged("static get", fieldName, null); return default; }
-        public void Dispose() { }
         public override string ToString() => "AndroidJavaObject " + className;
     }
 

@@ -91,6 +91,7 @@ namespace MissionBattle.Follower
 				return instance;
 			}
 		}
+		public static new FollowerTutorialScene1 Get() { return instance; }
 
 		protected override void Awake()
 		{
