@@ -28,7 +28,7 @@ public static class AtlasUtil
 
 	public static void CheckAndSetAllMaterialTexture()
 	{
-		SetSprites((UISprite[])Object.FindObjectsOfType(typeof(UISprite)));
+		SetSprites(Object.FindObjectsOfType<UISprite>());
 	}
 
 	private static void SetSprites(UISprite[] sprites)

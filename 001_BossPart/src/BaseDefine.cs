@@ -4,5 +4,5 @@
 public static class BaseDefine
 {
 	// The highest potential level of a character (a potential row exists for each level).
-	public const int MAX_POTENTIAL_LV = 10;
+	public const int MAX_POTENTIAL_LV = 4;
 }

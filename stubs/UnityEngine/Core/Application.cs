@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         static LogCallback registered;
-        public static event LogCallback logMessageReceived;
         static string dataDir;
 
         public static string persistentDataPath { get; private set; }
@@ -18,12 +17,9 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string loadedLevelName => Engine.LoadedScene;
-        public static int loadedLevel => Engine.LoadedSceneIndex;
 
         static Application() => SetPaths(Path.Combine(Path.GetTempPath(), "unity-standin"));
 
@@ -37,11 +33,8 @@ namespace UnityEngine
         }
 
         public static void LoadLevel(string name) => Engine.RequestLoad(name, false);
-        public static void LoadLevel(int index) => Engine.RequestLoad(Engine.SceneName(index), false);
         public static AsyncOperation LoadLevelAsync(string name) => Engine.RequestLoad(name, false);
-        public static AsyncOperation LoadLevelAsync(int index) => Engine.RequestLoad(Engine.SceneName(index), false);
         public static void LoadLevelAdditive(string name) => Engine.RequestLoad(name, true);
-        public static AsyncOperation LoadLevelAdditiveAsync(string name) => Engine.RequestLoad(name, true);
 
         public static void Quit()
         {
@@ -51,17 +44,15 @@ namespace UnityEngine
         }
         public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
         public static void CaptureScreenshot(string filename) { }
-        public static void CaptureScreenshot(string filename, int superSize) { }
         internal static void ResetState() { registered = null; targetFrameRate = -1; }
         public static void RegisterLogCallback(LogCallback handler) => registered = handler;
-        public static void RegisterLogCallbackThreaded(LogCallback handler) => registered = handler;
 
         [ThreadStatic] static bool inCallback;
         internal static void RaiseLog(string message, string stack, LogType type)
         {
             if (inCallback) return;
             inCallback = true;
-            try { registered?.Invoke(message, stack, type); logMessageReceived?.Invoke(message, stack, type); }
+            try { registered?.Invoke(message, stack, type); }
             catch (Exception e) { Console.Error.WriteLine(e); }
             finally { inCallback = false; }
         }
@@ -70,25 +61,14 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         internal string sceneName;
-        internal int index;
         public string name => sceneName;
-        public int buildIndex => index;
-        public bool isLoaded => sceneName != null && sceneName == Engine.LoadedScene;
-        public bool IsValid() => sceneName != null;
     }
 
     public static class SceneManager
     {
-        public static Scene GetActiveScene() => new Scene { sceneName = Engine.LoadedScene, index = Engine.LoadedSceneIndex };
-        public static void LoadScene(string sceneName) => Engine.RequestLoad(sceneName, false);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestLoad(sceneName, mode == LoadSceneMode.Additive);
-        public static void LoadScene(int index) => Engine.RequestLoad(Engine.SceneName(index), false);
-        public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.RequestLoad(sceneName, false);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Engine.RequestLoad(sceneName, mode == LoadSceneMode.Additive);
+        public static Scene GetActiveScene() => new Scene { sceneName = Engine.LoadedScene };
     }
 }

@@ -68,7 +68,6 @@ namespace UnityEngine
             scenes[name] = build;
         }
         public static bool HasScene(string name) => name != null && scenes.ContainsKey(name);
-        internal static string SceneName(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
 
         public static void LoadFirstScene(string name) => DoLoad(name, false, true);
 
@@ -198,8 +197,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && !t.IsAbstract && go.ComponentsOf(t).Count == 0) AddComponent(go, t, depth);
+                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.ComponentsOf(rc.m_Type0).Count == 0) AddComponent(go, rc.m_Type0, depth);
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
@@ -347,8 +345,6 @@ namespace UnityEngine
             foreach (var i in invokes) if ((object)i.owner == mb && (method == null || i.method == method)) i.cancelled = true;
             invokes.RemoveAll(i => i.cancelled);
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) =>
-            invokes.Exists(i => !i.cancelled && (object)i.owner == mb && (method == null || i.method == method));
 
         static void RunInvokes()
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public bool activeSelf => activeSelfFlag;
         public bool active { get => activeInHierarchy; set => SetActive(value); }
         public bool activeInHierarchy
@@ -57,12 +56,6 @@ namespace UnityEngine
             bool now = Live;
             if (was != now) Engine.HierarchyActiveChanged(this, now);
         }
-        public void SetActiveRecursively(bool state)
-        {
-            foreach (Transform c in tr) c.gameObject.SetActiveRecursively(state);
-            SetActive(state);
-        }
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.AddComponent(this, type, 0);
@@ -156,14 +149,6 @@ namespace UnityEngine
                 foreach (var c in t.go.components) if (!c.destroyed && type.IsInstanceOfType(c) && t.go.activeInHierarchy) return c;
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var r = new List<T>();
-            for (Transform t = tr; t != null; t = t.parentT)
-                if (includeInactive || t.go.activeInHierarchy)
-                    foreach (var c in t.go.components) if (!c.destroyed && c is T x) r.Add(x);
-            return r.ToArray();
-        }
 
         public void SendMessage(string methodName) => Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => Messages.Send(this, methodName, value, true, SendMessageOptions.RequireReceiver);
@@ -173,22 +158,9 @@ namespace UnityEngine
         public void BroadcastMessage(string methodName, object value) => Messages.Broadcast(this, methodName, value, true, SendMessageOptions.RequireReceiver);
         public void BroadcastMessage(string methodName, SendMessageOptions options) => Messages.Broadcast(this, methodName, null, false, options);
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options) => Messages.Broadcast(this, methodName, value, true, options);
-        public void SendMessageUpwards(string methodName) => Messages.Upwards(this, methodName, null, false, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, object value) => Messages.Upwards(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) => Messages.Upwards(this, methodName, null, false, options);
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => Messages.Upwards(this, methodName, value, true, options);
 
         public static GameObject Find(string name) => Engine.FindGameObject(name);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var g in Engine.LiveGameObjects()) if (g.tag == tag) return g;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveGameObjects().FindAll(g => g.tag == tag).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

@@ -93,16 +93,5 @@ namespace UnityEngine
             foreach (var t in go.transform.children.ToArray()) found |= BroadcastTree(t.go, name, value, hasValue);
             return found;
         }
-
-        internal static void Upwards(GameObject go, string name, object value, bool hasValue, SendMessageOptions options)
-        {
-            bool found = false;
-            for (Transform t = go ? go.transform : null; t != null; t = t.parentT)
-                if (t.go.activeInHierarchy)
-                    foreach (var c in t.go.components.ToArray())
-                        if (c is MonoBehaviour mb && !mb.destroyed) found |= Message(mb, name, value, hasValue);
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + name + " has no receiver!");
-        }
     }
 }

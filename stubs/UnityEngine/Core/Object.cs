@@ -25,7 +25,6 @@ namespace UnityEngine
             get => this is Component c && c.go != null ? c.go.name : objName;
             set { if (this is Component c && c.go != null) c.go.name = value; else objName = value ?? ""; }
         }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => instanceId;
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? ReferenceEquals(this, o) : other == null && !Alive(this);
@@ -78,13 +77,8 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).ConvertAll(o => (T)o).ToArray();
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
     }
 
     public class UnityException : Exception

@@ -6,12 +6,6 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public class ResourceRequest : AsyncOperation
-    {
-        internal Object loaded;
-        public Object asset => loaded;
-    }
-
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
@@ -36,7 +30,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
@@ -45,15 +38,6 @@ namespace UnityEngine
             if (Directory.Exists(dir) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
                 foreach (var f in Directory.GetFiles(dir)) if (!f.EndsWith(".meta")) r.Add(TextFrom(f));
             return r.ToArray();
-        }
-
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type)
-        {
-            var req = new ResourceRequest { loaded = Load(path, type) };
-            req.Finish();
-            return req;
         }
 
         public static AsyncOperation UnloadUnusedAssets()

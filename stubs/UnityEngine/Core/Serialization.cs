@@ -54,19 +54,30 @@ namespace UnityEngine
 
         internal static void Fill(Component c, int depth)
         {
-            if (!(c is MonoBehaviour) || depth >= MaxDepth) return;
-            foreach (var f in SerializedFields(c.GetType()))
+            if (c is MonoBehaviour && depth < MaxDepth) FillFields(c, c, depth, 0);
+        }
+
+        static void FillFields(object target, Component owner, int depth, int nest)
+        {
+            foreach (var f in SerializedFields(target.GetType()))
             {
                 Type t = f.FieldType;
-                object v = f.GetValue(c);
-                if (v != null) continue;
+                if (f.GetValue(target) != null) continue;
                 if (IsReference(t))
                 {
-                    var child = Engine.NewChild(c.transform, f.Name, true);
-                    f.SetValue(c, t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : Engine.AddComponent(child, t, depth + 1));
+                    var child = Engine.NewChild(owner.transform, f.Name, true);
+                    f.SetValue(target, t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : Engine.AddComponent(child, t, depth + 1));
                 }
-                else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+                else if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && nest < 4)
+                {
+                    object v;
+                    try { v = Activator.CreateInstance(t, true); } catch (Exception) { continue; }
+                    FillFields(v, owner, depth, nest + 1);
+                    f.SetValue(target, v);
+                }
             }
         }
 

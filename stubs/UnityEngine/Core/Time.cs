@@ -15,16 +15,13 @@ namespace UnityEngine
         static float scale = 1f;
 
         public static float deltaTime => inFixed ? fixedDeltaTime : scaledDelta;
-        public static float smoothDeltaTime => scaledDelta;
         public static float unscaledDeltaTime => FrameStep;
         public static float time => inFixed ? (float)fixedTime0 : curTime;
         public static float unscaledTime => (float)unscaledD;
-        public static float fixedTime => (float)fixedTime0;
         public static float timeSinceLevelLoad => curTime - levelLoadTime;
         public static float realtimeSinceStartup => (float)(unscaledD + sinceFrameStart.Elapsed.TotalSeconds);
         public static int frameCount => frames;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
         public static float timeScale
         {
             get => scale;

@@ -14,10 +14,9 @@ namespace UnityEngine
         Vector3 lp = Vector3.zero, ls = Vector3.one;
         Quaternion lr = Quaternion.identity;
 
-        public bool hasChanged { get; set; }
-        public Vector3 localPosition { get => lp; set { lp = value; hasChanged = true; } }
-        public Quaternion localRotation { get => lr; set { lr = value; hasChanged = true; } }
-        public Vector3 localScale { get => ls; set { ls = value; hasChanged = true; } }
+        public Vector3 localPosition { get => lp; set => lp = value; }
+        public Quaternion localRotation { get => lr; set => lr = value; }
+        public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 position
         {
@@ -50,9 +49,6 @@ namespace UnityEngine
         }
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
         internal static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? 0 : a.x / s.x, s.y == 0 ? 0 : a.y / s.y, s.z == 0 ? 0 : a.z / s.z);
 
         public void LookAt(Transform target) { if (target) LookAt(target.position, Vector3.up); }
@@ -126,14 +122,6 @@ namespace UnityEngine
             return false;
         }
         public int GetSiblingIndex() => parentT == null ? Engine.RootIndex(this) : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 
         public Transform Find(string path)

@@ -5,8 +5,7 @@ namespace UnityEngine
 {
     public static class Random
     {
-        [Serializable]
-        public struct State { internal uint s0, s1, s2, s3; }
+        internal struct State { internal uint s0, s1, s2, s3; }
 
         static State st = Seeded(Environment.TickCount);
 
@@ -21,8 +20,6 @@ namespace UnityEngine
         }
 
         public static void InitState(int seed) { st = Seeded(seed); }
-        public static int seed { set => InitState(value); }
-        public static State state { get => st; set => st = value; }
 
         static uint Next()
         {
@@ -39,33 +36,6 @@ namespace UnityEngine
             if (min == max) return min;
             if (max < min) return min - (int)(Next() % (uint)(min - max));
             return min + (int)(Next() % (uint)(max - min));
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f), a = Range(0f, 2f * Mathf.PI), r = (float)Math.Sqrt(1f - z * z);
-                return new Vector3(r * (float)Math.Cos(a), r * (float)Math.Sin(a), z);
-            }
-        }
-        public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float a = Range(0f, 2f * Mathf.PI), r = (float)Math.Sqrt(value);
-                return new Vector2(r * (float)Math.Cos(a), r * (float)Math.Sin(a));
-            }
-        }
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u = value, v = Range(0f, 2f * Mathf.PI), w = Range(0f, 2f * Mathf.PI);
-                float a = (float)Math.Sqrt(1f - u), b = (float)Math.Sqrt(u);
-                return new Quaternion(a * (float)Math.Sin(v), a * (float)Math.Cos(v), b * (float)Math.Sin(w), b * (float)Math.Cos(w));
-            }
         }
     }
 }

@@ -22,41 +22,27 @@ namespace UnityEngine
                 return live.Find(c => c.go.tag == "MainCamera") ?? (live.Count > 0 ? live[0] : null);
             }
         }
-        public static Camera[] allCameras => Live().ToArray();
-        public static int allCamerasCount => Live().Count;
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
-        float? customAspect;
-        Matrix4x4? customProjection;
-        public float aspect { get => customAspect ?? (pixelHeight > 0f ? pixelWidth / pixelHeight : 1f); set => customAspect = value; }
-        public void ResetAspect() => customAspect = null;
+        public float aspect => (float)Screen.width * rect.width / (Screen.height * rect.height);
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public float pixelWidth => pixelRect.width;
-        public float pixelHeight => pixelRect.height;
         public Matrix4x4 projectionMatrix
         {
             get
             {
-                if (customProjection.HasValue) return customProjection.Value;
                 if (!orthographic) return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
                 float h = orthographicSize, w = h * aspect;
                 return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
             }
-            set => customProjection = value;
         }
-        public void ResetProjectionMatrix() => customProjection = null;
 
-        // Half the view's height and width at distance 1 (perspective) or in world units (orthographic).
+        // Half the view height at distance 1 (perspective) or in world units (orthographic).
         float HalfH => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f);
 
         public Vector3 WorldToViewportPoint(Vector3 p)
@@ -73,12 +59,12 @@ namespace UnityEngine
             Vector3 l = new Vector3((2f * v.x - 1f) * h * aspect * d, (2f * v.y - 1f) * h * d, v.z);
             return t.position + t.rotation * l;
         }
-        public Vector3 ScreenToViewportPoint(Vector3 s)
+        Vector3 ScreenToViewportPoint(Vector3 s)
         {
             Rect r = pixelRect;
             return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z);
         }
-        public Vector3 ViewportToScreenPoint(Vector3 v)
+        Vector3 ViewportToScreenPoint(Vector3 v)
         {
             Rect r = pixelRect;
             return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
@@ -86,13 +72,10 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
         public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
 
-        public Ray ViewportPointToRay(Vector3 v)
+        public Ray ScreenPointToRay(Vector3 s)
         {
-            Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
+            Vector3 v = ScreenToViewportPoint(s), o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
             return new Ray(o, orthographic ? transform.forward : o - transform.position);
         }
-        public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
     }
-
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 }

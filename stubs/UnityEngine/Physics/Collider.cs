@@ -12,21 +12,19 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get => material; set => material = value; }
         public Rigidbody attachedRigidbody => go == null ? null : GetComponentInParent<Rigidbody>();
         public Bounds bounds => go == null ? new Bounds() : WorldShape().WorldBounds();
 
         internal bool Live => enabled && Alive(this) && go != null && go.Live;
         internal virtual Shape WorldShape() => new Shape { kind = Shape.Point, a = transform.position };
 
-        public bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
-            hit = default;
+            hitInfo = default;
             if (!Live || !Geo.Ray(WorldShape(), ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) return false;
-            hit = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
+            hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
             return true;
         }
-        public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
 
         internal static float MaxAbs(Vector3 v) => Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
         internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
@@ -74,27 +72,19 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
-        public float bounciness { get; set; }
     }
 
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float separation { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
         public Rigidbody rigidbody { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => rigidbody != null ? rigidbody.transform : collider?.transform;
@@ -109,6 +99,4 @@ namespace UnityEngine
         public Rigidbody rigidbody => collider?.attachedRigidbody;
         public Transform transform => collider == null ? null : rigidbody != null ? rigidbody.transform : collider.transform;
     }
-
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 }

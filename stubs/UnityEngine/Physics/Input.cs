@@ -25,7 +25,7 @@ namespace UnityEngine
                 bool began = phase == TouchPhase.Began || !down;
                 cur = new Touch
                 {
-                    fingerId = 0, position = pos, phase = began ? TouchPhase.Began : phase, tapCount = 1,
+                    position = pos, phase = began ? TouchPhase.Began : phase,
                     deltaPosition = began ? Vector2.zero : pos - cur.position, deltaTime = began ? 0f : Time.deltaTime
                 };
                 down = true;
@@ -69,11 +69,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -81,10 +79,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        RightShift = 303, LeftShift = 304, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        None = 0, Escape = 27, C = 99, G = 103, R = 114, S = 115,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, LeftShift = 304
     }
 
     public class TouchScreenKeyboard
@@ -92,7 +88,6 @@ namespace UnityEngine
         public TouchScreenKeyboard(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
         {
             this.text = text ?? "";
-            type = keyboardType;
             active = true;
         }
 
@@ -100,11 +95,8 @@ namespace UnityEngine
             new TouchScreenKeyboard(text, keyboardType, autocorrection, multiline, secure, alert, textPlaceholder);
 
         public string text { get; set; }
-        public TouchScreenKeyboardType type { get; }
         public bool active { get; set; }
         public bool done { get; internal set; }
-        public bool wasCanceled { get; internal set; }
-        public static bool isSupported => true;
     }
 
     public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }

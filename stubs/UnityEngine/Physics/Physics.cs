@@ -7,9 +7,8 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+        public const int DefaultRaycastLayers = -5;
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static bool queriesHitTriggers { get; set; } = true;
 
         static readonly uint[] layerIgnore = new uint[32];
         static readonly HashSet<(int, int)> pairIgnore = new HashSet<(int, int)>();
@@ -28,7 +27,7 @@ namespace UnityEngine
             };
         }
 
-        class Contact { public Collider a, b; public Vector3 point, normal; public float separation; }
+        class Contact { public Collider a, b; public Vector3 point, normal; }
 
         static (int, int) Key(Collider a, Collider b)
         {
@@ -52,38 +51,28 @@ namespace UnityEngine
             if (ignore) pairIgnore.Add(Key(collider1, collider2)); else pairIgnore.Remove(Key(collider1, collider2));
         }
 
-        static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction qt, bool all)
+        static List<RaycastHit> Cast(Ray ray, float maxDistance, int layerMask, bool all)
         {
             var hits = new List<RaycastHit>();
-            direction = direction.normalized;
-            bool triggers = qt == QueryTriggerInteraction.Collide || (qt == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
             foreach (Collider c in Collider.all.ToArray())
             {
-                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0 || (c.isTrigger && !triggers)) continue;
-                if (!Geo.Ray(c.WorldShape(), origin, direction, out float t, out Vector3 n) || t > maxDistance) continue;
-                var h = new RaycastHit { point = origin + direction * t, normal = n, distance = t, collider = c };
+                if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!Geo.Ray(c.WorldShape(), ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) continue;
+                var h = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = c };
                 if (all || hits.Count == 0) hits.Add(h);
                 else if (t < hits[0].distance) hits[0] = h;
             }
             return hits;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, false).Count > 0;
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            var h = Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, false);
+            var h = Cast(ray, maxDistance, layerMask, false);
             hitInfo = h.Count > 0 ? h[0] : default;
             return h.Count > 0;
         }
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            Cast(origin, direction, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
+            Cast(ray, maxDistance, layerMask, true).ToArray();
 
         // One fixed step: move the rigidbodies, then find the overlapping pairs and raise the callbacks.
         public static void Step(float dt)
@@ -97,10 +86,8 @@ namespace UnityEngine
             foreach (Collider c in Collider.all)
             {
                 if (!c.Live) continue;
-                Rigidbody rb = c.attachedRigidbody;
-                if (rb != null && !rb.detectCollisions) continue;
                 Shape s = c.WorldShape();
-                live.Add((c, rb, s, s.WorldBounds()));
+                live.Add((c, c.attachedRigidbody, s, s.WorldBounds()));
             }
 
             var now = new Dictionary<(int, int), Contact>();
@@ -114,8 +101,8 @@ namespace UnityEngine
                     if (GetIgnoreLayerCollision(x.c.gameObject.layer, y.c.gameObject.layer)) continue;
                     var key = Key(x.c, y.c);
                     if (pairIgnore.Contains(key) || !x.b.Intersects(y.b)) continue;
-                    if (!Geo.Overlap(x.s, y.s, out Vector3 p, out Vector3 n, out float sep)) continue;
-                    now[key] = new Contact { a = x.c, b = y.c, point = p, normal = n, separation = sep };
+                    if (!Geo.Overlap(x.s, y.s, out Vector3 p, out Vector3 n)) continue;
+                    now[key] = new Contact { a = x.c, b = y.c, point = p, normal = n };
                 }
 
             var prev = contacts;
@@ -134,20 +121,15 @@ namespace UnityEngine
                 Send(k.b, "OnTrigger" + phase, k.a);
                 return;
             }
-            Send(k.a, "OnCollision" + phase, MakeCollision(k.a, k.b, k, k.normal));
-            Send(k.b, "OnCollision" + phase, MakeCollision(k.b, k.a, k, -k.normal));
+            Send(k.a, "OnCollision" + phase, MakeCollision(k.b, k, k.normal));
+            Send(k.b, "OnCollision" + phase, MakeCollision(k.a, k, -k.normal));
         }
 
-        static Collision MakeCollision(Collider self, Collider other, Contact k, Vector3 normal)
+        static Collision MakeCollision(Collider other, Contact k, Vector3 normal) => new Collision
         {
-            Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-            Vector3 vs = rs != null ? rs.velocity : Vector3.zero, vo = ro != null ? ro.velocity : Vector3.zero;
-            return new Collision
-            {
-                collider = other, rigidbody = ro, relativeVelocity = vo - vs,
-                contacts = new[] { new ContactPoint { point = k.point, normal = normal, separation = k.separation, thisCollider = self, otherCollider = other } }
-            };
-        }
+            collider = other, rigidbody = other.attachedRigidbody,
+            contacts = new[] { new ContactPoint { point = k.point, normal = normal } }
+        };
 
         static void Send(Collider target, string message, object arg)
         {

@@ -9,8 +9,7 @@ namespace UnityEngine
         static bool Landscape => orientation == ScreenOrientation.LandscapeLeft || orientation == ScreenOrientation.LandscapeRight;
         public static int width => Landscape ? Long : Short;
         public static int height => Landscape ? Short : Long;
-        public static float dpi => 326f;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Resolution currentResolution => new Resolution { width = width, height = height, };
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
@@ -19,8 +18,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }

@@ -89,12 +89,12 @@ namespace UnityEngine
             }
         }
 
-        public static bool Overlap(in Shape x, in Shape y, out Vector3 point, out Vector3 normal, out float separation)
+        public static bool Overlap(in Shape x, in Shape y, out Vector3 point, out Vector3 normal)
         {
             Closest(x, y, out Vector3 px, out Vector3 py);
             Vector3 d = px - py;
             float dist = d.magnitude;
-            separation = dist - x.r - y.r;
+            float separation = dist - x.r - y.r;
             normal = dist > 1e-5f ? d / dist : (x.Center - y.Center).normalized;
             if (normal.sqrMagnitude < 0.5f) normal = Vector3.up;
             point = ((px - normal * x.r) + (py + normal * y.r)) * 0.5f;
