@@ -101,7 +101,7 @@ public static class Program
                     GameObject go = Find(words[1], output);
                     UIInput input = go != null ? go.GetComponent<UIInput>() : null;
                     if (go != null && input == null) output.WriteLine("no UIInput at " + words[1]);
-                    if (input != null) { input.value = words[2]; input.Submit(); }
+                    if (input != null) { input.isSelected = true; input.value = words[2]; input.Submit(); }
                     Engine.Frame();
                     break;
                 }
@@ -140,7 +140,8 @@ public static class Program
     {
         if (!go.activeInHierarchy) return;
         var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
-        UILabel label = go.GetComponent<UILabel>();
+        UILabel[] labels = go.GetComponents<UILabel>();
+        UILabel label = labels.Length > 0 ? labels[0] : null;
         if (label != null && !string.IsNullOrEmpty(label.text)) line.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
         output.WriteLine(line);
         foreach (Transform child in go.transform) Dump(child.gameObject, depth + 1, output);

@@ -37,11 +37,11 @@ public class TFSceneManager
 	}
 
 	/// <summary>
-	/// シーン読み込み(Web履歴なし)
+	/// シーン読み込み(Web履歴なし). The previous scene is left as it is: CheckServer loads Initialize
+	/// with it, and Initialize reads an empty previous scene as the cold start.
 	/// </summary>
 	public static void LoadScene(string name)
 	{
-		prev_scene_name = Application.loadedLevelName;
 		Application.LoadLevel(name);
 	}
 

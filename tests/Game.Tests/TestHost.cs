@@ -40,6 +40,17 @@ public sealed class TestHost : IDisposable
         Program.Start(options);
     }
 
+    /// Prepares the engine as Start does (paths, host, scene table) but loads no scene: for tests
+    /// that create the code's own components themselves.
+    public void Bare()
+    {
+        Engine.Reset();
+        Engine.SetPaths(DataDir);
+        HostRedirect.Clear();
+        if (ServerUrl != null) HostRedirect.Add("app.example", ServerUrl);
+        SceneTable.Register();
+    }
+
     /// Runs frames (paced to the wall clock, as the Player does) until the condition holds; false
     /// when it still doesn't after maxFrames.
     public static bool RunUntil(Func<bool> condition, int maxFrames = 900)
@@ -55,6 +66,9 @@ public sealed class TestHost : IDisposable
 
     public void Dispose()
     {
+        // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
+        // database files the code opened are closed before the server stops.
+        foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
         Engine.Reset();
         HostRedirect.Clear();
         server?.StopAsync().GetAwaiter().GetResult();

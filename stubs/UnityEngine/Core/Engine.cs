@@ -35,6 +35,7 @@ namespace UnityEngine
         static string pendingScene;
         static bool pendingAdditive;
         static AsyncOperation pendingOp;
+        static readonly List<AsyncOperation> loadOps = new List<AsyncOperation>();
         static readonly Stopwatch wall = Stopwatch.StartNew();
         static double nextFrameDue;
         internal static bool creatingAsset;
@@ -52,7 +53,7 @@ namespace UnityEngine
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); pendingStart.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
-            invokes.Clear(); scenes.Clear(); sceneOrder.Clear(); Coroutines.running.Clear();
+            invokes.Clear(); loadOps.Clear(); scenes.Clear(); sceneOrder.Clear(); Coroutines.running.Clear();
             pendingScene = null; pendingOp = null; LoadedScene = ""; LoadedSceneIndex = 0; QuitRequested = false;
             Time.Reset();
             Application.ResetState();
@@ -80,6 +81,7 @@ namespace UnityEngine
             }
             pendingScene = name; pendingAdditive = additive;
             pendingOp = new AsyncOperation { progressValue = 0.9f };
+            loadOps.Add(pendingOp);
             return pendingOp;
         }
 
@@ -105,32 +107,33 @@ namespace UnityEngine
             Time.Advance();
             if (pendingScene != null && (pendingOp == null || pendingOp.allowSceneActivation))
             {
-                string n = pendingScene; var op = pendingOp;
+                string n = pendingScene;
                 pendingScene = null; pendingOp = null;
-                DoLoad(n, pendingAdditive);
-                op?.Finish();
+                Guard(() => DoLoad(n, pendingAdditive));
+                foreach (var op in loadOps) op.Finish();
+                loadOps.Clear();
             }
             Guard(BeforeFrame);
-            RunPendingStarts();
+            Guard(RunPendingStarts);
             float fixedStep = Time.fixedDeltaTime;
             while (fixedStep > 0f && Time.fixedTime0 + fixedStep <= Time.timeD + 1e-7)
             {
                 Time.fixedTime0 += fixedStep;
                 Time.inFixed = true;
-                RunPendingStarts();
-                CallAll("FixedUpdate");
+                Guard(RunPendingStarts);
+                Guard(() => CallAll("FixedUpdate"));
                 Guard(FixedStep);
-                Coroutines.RunFixed();
+                Guard(Coroutines.RunFixed);
                 Time.inFixed = false;
             }
-            RunPendingStarts();
-            CallAll("Update");
-            RunInvokes();
-            Coroutines.RunUpdate();
-            CallAll("LateUpdate");
-            Coroutines.RunEndOfFrame();
+            Guard(RunPendingStarts);
+            Guard(() => CallAll("Update"));
+            Guard(RunInvokes);
+            Guard(Coroutines.RunUpdate);
+            Guard(() => CallAll("LateUpdate"));
+            Guard(Coroutines.RunEndOfFrame);
             Guard(AfterFrame);
-            FlushDestroyQueue();
+            Guard(FlushDestroyQueue);
         }
 
         public static void RunFrames(int n, bool paceToWallClock)

@@ -118,6 +118,9 @@ namespace UnityEngine
             if (original is Component oc) return Find(CloneGameObject(oc.gameObject, parent, worldStays, at), oc);
             if (original is GameObject og) return CloneGameObject(og, parent, worldStays, at)[og];
             var copy = original.Copy();
+            for (Type t = copy.GetType(); t != typeof(Object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.GetValue(copy) is Array a) f.SetValue(copy, a.Clone());
             copy.name = original.name + "(Clone)";
             return copy;
         }

@@ -12,7 +12,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
-        public Rigidbody attachedRigidbody => go == null ? null : GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => go == null ? null : GetComponentInParent<Rigidbody>();
         public Bounds bounds => go == null ? new Bounds() : WorldShape().WorldBounds();
 
         internal bool Live => enabled && Alive(this) && go != null && go.Live;
@@ -21,8 +21,8 @@ namespace UnityEngine
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
-            if (!Live || !Geo.Ray(WorldShape(), ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
+            if (!Live || !Geo.Ray(WorldShape(), ray.origin, ray.direction, out float t) || t > maxDistance) return false;
+            hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = this };
             return true;
         }
 
@@ -84,19 +84,15 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => rigidbody != null ? rigidbody.transform : collider?.transform;
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
-        public Transform transform => collider == null ? null : rigidbody != null ? rigidbody.transform : collider.transform;
+        public Transform transform => collider == null ? null : (collider.attachedRigidbody ?? (Component)collider).transform;
     }
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
                 cur = new Touch
                 {
                     position = pos, phase = began ? TouchPhase.Began : phase,
-                    deltaPosition = began ? Vector2.zero : pos - cur.position, deltaTime = began ? 0f : Time.deltaTime
+                    deltaPosition = began ? Vector2.zero : pos - cur.position
                 };
                 down = true;
                 lastPos = pos;
@@ -52,7 +52,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { Refresh(); return lastPos; } }
         public static bool GetMouseButton(int button) { Refresh(); return button == 0 && down && cur.phase != TouchPhase.Ended && cur.phase != TouchPhase.Canceled; }
         public static bool GetMouseButtonDown(int button) { Refresh(); return button == 0 && down && cur.phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { Refresh(); return button == 0 && down && (cur.phase == TouchPhase.Ended || cur.phase == TouchPhase.Canceled); }
         public static float GetAxis(string axisName)
         {
             Refresh();
@@ -71,7 +70,6 @@ namespace UnityEngine
     {
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
     }
 

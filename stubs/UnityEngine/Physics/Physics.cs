@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        internal static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         static readonly uint[] layerIgnore = new uint[32];
         static readonly HashSet<(int, int)> pairIgnore = new HashSet<(int, int)>();
@@ -22,7 +22,6 @@ namespace UnityEngine
             {
                 Array.Clear(layerIgnore); pairIgnore.Clear(); contacts.Clear();
                 Collider.all.Clear(); Rigidbody.all.Clear();
-                gravity = new Vector3(0f, -9.81f, 0f);
                 Input.ClearTouches();
             };
         }
@@ -35,17 +34,15 @@ namespace UnityEngine
             return x < y ? (x, y) : (y, x);
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2) => IgnoreLayerCollision(layer1, layer2, true);
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if ((uint)layer1 >= 32 || (uint)layer2 >= 32) throw new ArgumentException("layer numbers must be between 0 and 31");
             if (ignore) { layerIgnore[layer1] |= 1u << layer2; layerIgnore[layer2] |= 1u << layer1; }
             else { layerIgnore[layer1] &= ~(1u << layer2); layerIgnore[layer2] &= ~(1u << layer1); }
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1 & 31] & (1u << (layer2 & 31))) != 0;
+        static bool GetIgnoreLayerCollision(int layer1, int layer2) => (layerIgnore[layer1 & 31] & (1u << (layer2 & 31))) != 0;
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2) => IgnoreCollision(collider1, collider2, true);
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
         {
             if (collider1 == null || collider2 == null) throw new NullReferenceException("IgnoreCollision needs two colliders");
             if (ignore) pairIgnore.Add(Key(collider1, collider2)); else pairIgnore.Remove(Key(collider1, collider2));
@@ -57,25 +54,19 @@ namespace UnityEngine
             foreach (Collider c in Collider.all.ToArray())
             {
                 if (!c.Live || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (!Geo.Ray(c.WorldShape(), ray.origin, ray.direction, out float t, out Vector3 n) || t > maxDistance) continue;
-                var h = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = c };
+                if (!Geo.Ray(c.WorldShape(), ray.origin, ray.direction, out float t) || t > maxDistance) continue;
+                var h = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = c };
                 if (all || hits.Count == 0) hits.Add(h);
                 else if (t < hits[0].distance) hits[0] = h;
             }
             return hits;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            var h = Cast(ray, maxDistance, layerMask, false);
-            hitInfo = h.Count > 0 ? h[0] : default;
-            return h.Count > 0;
-        }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
             Cast(ray, maxDistance, layerMask, true).ToArray();
 
         // One fixed step: move the rigidbodies, then find the overlapping pairs and raise the callbacks.
-        public static void Step(float dt)
+        internal static void Step(float dt)
         {
             Rigidbody.all.RemoveAll(r => !Object.Alive(r));
             Collider.all.RemoveAll(c => !Object.Alive(c));
@@ -127,7 +118,7 @@ namespace UnityEngine
 
         static Collision MakeCollision(Collider other, Contact k, Vector3 normal) => new Collision
         {
-            collider = other, rigidbody = other.attachedRigidbody,
+            collider = other,
             contacts = new[] { new ContactPoint { point = k.point, normal = normal } }
         };
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector3 angularVelocity { get => angVel; set { angVel = value; sleeping = false; } }
         public void Sleep() { vel = angVel = Vector3.zero; sleeping = true; }
         public void WakeUp() => sleeping = false;
-        public bool IsSleeping() => sleeping;
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;

@@ -9,7 +9,7 @@ namespace UnityEngine
         static bool Landscape => orientation == ScreenOrientation.LandscapeLeft || orientation == ScreenOrientation.LandscapeRight;
         public static int width => Landscape ? Long : Short;
         public static int height => Landscape ? Short : Long;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, };
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static bool fullScreen { get; set; } = true;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }

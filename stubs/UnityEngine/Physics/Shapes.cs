@@ -102,60 +102,55 @@ namespace UnityEngine
         }
 
         // First hit of a ray (unit direction) on the shape; a ray starting inside hits nothing.
-        public static bool Ray(in Shape s, Vector3 o, Vector3 d, out float t, out Vector3 n)
+        public static bool Ray(in Shape s, Vector3 o, Vector3 d, out float t)
         {
-            t = 0f; n = Vector3.zero;
+            t = float.PositiveInfinity;
             if (s.kind == Shape.Box)
             {
                 Quaternion inv = Quaternion.Inverse(s.q);
                 Vector3 lo = inv * (o - s.a), ld = inv * d;
                 float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-                int axis = -1; float sign = 0f;
                 for (int i = 0; i < 3; i++)
                 {
                     if (Math.Abs(ld[i]) < 1e-12f) { if (Math.Abs(lo[i]) > s.e[i]) return false; continue; }
-                    float t1 = (-s.e[i] - lo[i]) / ld[i], t2 = (s.e[i] - lo[i]) / ld[i], sg = -1f;
-                    if (t1 > t2) { float tt = t1; t1 = t2; t2 = tt; sg = 1f; }
-                    if (t1 > tmin) { tmin = t1; axis = i; sign = sg; }
-                    tmax = Math.Min(tmax, t2);
+                    float t1 = (-s.e[i] - lo[i]) / ld[i], t2 = (s.e[i] - lo[i]) / ld[i];
+                    tmin = Math.Max(tmin, Math.Min(t1, t2));
+                    tmax = Math.Min(tmax, Math.Max(t1, t2));
                     if (tmin > tmax) return false;
                 }
-                if (axis < 0 || tmin < 0f) return false;
-                Vector3 ln = Vector3.zero; ln[axis] = sign;
-                t = tmin; n = s.q * ln;
-                return true;
+                t = tmin;
+                return tmin >= 0f;
             }
             if ((s.ClosestCore(o) - o).sqrMagnitude <= s.r * s.r) return false;
-            bool hit = Sphere(s.a, s.r, o, d, ref t, ref n);
+            Sphere(s.a, s.r, o, d, ref t);
             if (s.kind == Shape.Segment)
             {
-                hit |= Sphere(s.b, s.r, o, d, ref t, ref n);
-                Vector3 axisV = s.b - s.a;
-                float len = axisV.magnitude;
+                Sphere(s.b, s.r, o, d, ref t);
+                Vector3 axis = s.b - s.a;
+                float len = axis.magnitude;
                 if (len > 1e-6f)
                 {
-                    Vector3 u = axisV / len, m = o - s.a;
+                    // The side of the cylinder between the two end spheres.
+                    Vector3 u = axis / len, m = o - s.a;
                     Vector3 mp = m - Vector3.Dot(m, u) * u, dp = d - Vector3.Dot(d, u) * u;
                     float A = dp.sqrMagnitude, B = 2f * Vector3.Dot(mp, dp), C = mp.sqrMagnitude - s.r * s.r, disc = B * B - 4f * A * C;
                     if (A > 1e-12f && disc >= 0f)
                     {
                         float tc = (-B - (float)Math.Sqrt(disc)) / (2f * A), h = Vector3.Dot(m + d * tc, u);
-                        if (tc >= 0f && h >= 0f && h <= len && (!hit || tc < t)) { t = tc; n = (mp + dp * tc) / s.r; hit = true; }
+                        if (tc >= 0f && h >= 0f && h <= len && tc < t) t = tc;
                     }
                 }
             }
-            return hit;
+            return t < float.PositiveInfinity;
         }
 
-        static bool Sphere(Vector3 c, float r, Vector3 o, Vector3 d, ref float t, ref Vector3 n)
+        static void Sphere(Vector3 c, float r, Vector3 o, Vector3 d, ref float t)
         {
             Vector3 m = o - c;
-            float b = Vector3.Dot(m, d), cc = m.sqrMagnitude - r * r, disc = b * b - cc;
-            if (disc < 0f) return false;
+            float b = Vector3.Dot(m, d), disc = b * b - (m.sqrMagnitude - r * r);
+            if (disc < 0f) return;
             float ts = -b - (float)Math.Sqrt(disc);
-            if (ts < 0f || (n != Vector3.zero && ts >= t)) return false;
-            t = ts; n = (o + d * ts - c).normalized;
-            return true;
+            if (ts >= 0f && ts < t) t = ts;
         }
     }
 }

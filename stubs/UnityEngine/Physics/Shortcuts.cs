@@ -4,15 +4,6 @@ namespace UnityEngine
     public partial class Component
     {
         public Rigidbody rigidbody => GetComponent<Rigidbody>();
-        public Collider collider => GetComponent<Collider>();
-        public Camera camera => GetComponent<Camera>();
-        public ConstantForce constantForce => GetComponent<ConstantForce>();
-    }
-
-    public sealed partial class GameObject
-    {
-        public Rigidbody rigidbody => GetComponent<Rigidbody>();
-        public Collider collider => GetComponent<Collider>();
         public Camera camera => GetComponent<Camera>();
         public ConstantForce constantForce => GetComponent<ConstantForce>();
     }

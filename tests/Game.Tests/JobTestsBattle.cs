@@ -1,0 +1,103 @@
+// The program's jobs that leave My Page through the web view's pages and the Communication scene:
+// missions and battles, guild battle, dock, tutorials, and the debug tools.
+using UnityEngine;
+using Xunit;
+
+public class JobTestsBattle
+{
+    // What the server's /mission/connect page passes to the app when the sortie is confirmed.
+    const string MissionConnect = "{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\",\"space_id\":\"1\",\"mission_id\":\"1\","
+        + "\"stage_id\":\"10011\",\"party_id\":\"{0}\",\"tutorial_type\":{1}}";
+
+    [Fact]
+    public void Missions_ListThenSortieStartsTheBattleAndSpendsAp()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        JobSteps.MyPageButton("Button_Mission");
+        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
+        // The airspaces of the server's master data are listed.
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Airspace 1"), 600), Jobs.Dump());
+        string apBefore = Ap(host);
+        // The sortie confirm opens the connect page, which sends the app to the battle.
+        BaseSingleton<GameWork>.Instance.simple_webview_url = EnvironmentConfig.BaseURL + "/mission/connect";
+        TFSceneManager.ChangeScene(TFSceneManager.SIMPLE_WEBVIEW, false);
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        JobSteps.WebMessage(MissionConnect.Replace("{0}", FirstShip()).Replace("{1}", "0"));
+        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
+        Assert.NotEqual(apBefore, Ap(host));
+        Assert.NotNull(Object.FindObjectOfType<MissionBattle.MissionBattleManager>());
+    }
+
+    [Fact]
+    public void GuildBattle_JoinsOverSocketIo()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // The fleet-battle button opens the guild battle page, which sends the app to the battle.
+        JobSteps.MyPageButton("Button_FleetBattle");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"GuildBattle\",\"tutorial_type\":\"0\"}");
+        Assert.True(JobSteps.Scene("GuildBattle", 1800), "scene: " + Engine.LoadedScene);
+        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<GvGManager>() != null, 300));
+        // The balancer's address took the socket.io client to the server stand-in's GvG endpoint.
+        Assert.True(TestHost.RunUntil(() => GvGNetworkManager.instance != null && GvGNetworkManager.instance.IsConnectedToSocketIO, 900));
+        // The join answer from the socket.io server gives the player's own status in the battle.
+        Assert.True(TestHost.RunUntil(() => GvGManager.instance.ownStatus != null, 900), Jobs.Dump());
+    }
+
+    [Fact]
+    public void Dock_ShowsTheSelectedShip()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        BaseSingleton<GameWork>.Instance.simple_webview_url = EnvironmentConfig.BaseURL + "/dock";
+        TFSceneManager.ChangeScene(TFSceneManager.SIMPLE_WEBVIEW, false);
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"DockScene\",\"tutorial_type\":\"0\"}");
+        Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
+        // The dock data came from the server: the ship in the dock is the player's selected ship.
+        Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
+        Assert.Equal(FirstShip(), GameWork.Instance.dock_work.dockJson.setShipID);
+    }
+
+    [Fact]
+    public void Tutorials_TrialMissionGoesToTheTutorialBattle()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        TFSceneManager.ChangeScene("TrialMissionSelect", false);
+        Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
+        var select = Object.FindObjectOfType<TutorialMissionSelectManager>();
+        // The guide's last step opens the trial mission's connect page.
+        select.SendMessage("GotoMission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("tutorial_type=3", BaseSingleton<GameWork>.Instance.simple_webview_url);
+        JobSteps.WebMessage(MissionConnect.Replace("{0}", "1001").Replace("{1}", "3"));
+        Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
+    }
+
+    [Fact]
+    public void DebugTools_AreNotOfferedInTheReleaseBuild()
+    {
+        using var host = new TestHost();
+        host.Start("Top");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Top" && Initialize.Instance != null && Initialize.Instance.IsFinish(), 300));
+        Engine.RunFrames(5, true);
+        // Not a debug build: the title hides its debug button, and the config button opens the
+        // Android menu instead of the environment switch.
+        Assert.Null(GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_TopLeft/Button_Debug"));
+        var config = GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_BottomRight/Button_Config");
+        Assert.Equal("OpenAndroidMenu", config.GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues[0]);
+    }
+
+    static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
+        ? System.Linq.Enumerable.First(keys).ToString() : "1";
+
+    static string Ap(TestHost host)
+    {
+        string time = host.Get("/nativeApi/getServerTime");
+        int i = time.IndexOf("\"ap\":");
+        return time.Substring(i, time.IndexOf(',', i) - i);
+    }
+}
