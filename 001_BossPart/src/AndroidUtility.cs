@@ -11,19 +11,17 @@ public static class AndroidUtility
 	public static bool IsInstallApplication(string packageName)
 	{
 		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+		if (activity == null)
 		{
-			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-			if (activity == null)
-			{
-				return false;
-			}
-			AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
-			if (packageManager == null)
-			{
-				return false;
-			}
-			AndroidJavaObject intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", packageName);
-			return intent != null;
+			return false;
 		}
+		AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
+		if (packageManager == null)
+		{
+			return false;
+		}
+		AndroidJavaObject intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", packageName);
+		return intent != null;
 	}
 }

@@ -9,7 +9,7 @@ public class BezierSpline : MonoBehaviour
 	public Vector3[] points;
 	public bool Loop;
 
-	public int CurveCount
+	private int CurveCount
 	{
 		get { return (points.Length - 1) / 3; }
 	}
@@ -65,7 +65,7 @@ public class BezierSpline : MonoBehaviour
 		return transform.TransformPoint(Bezier.GetPoint(points[i], points[i + 1], points[i + 2], points[i + 3], t));
 	}
 
-	public Vector3 GetVelocity(float t)
+	private Vector3 GetVelocity(float t)
 	{
 		int i = CurveIndex(ref t);
 		return transform.TransformPoint(Bezier.GetFirstDerivative(points[i], points[i + 1], points[i + 2], points[i + 3], t)) - transform.position;

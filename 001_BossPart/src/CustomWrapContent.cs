@@ -11,8 +11,6 @@ public class CustomWrapContent : MonoBehaviour
 	private bool horizontal;
 	private UIWidget bounds;
 
-	public int PageNum { get; private set; }
-
 	public void Init(int itemSize, int pageNum, bool horizontal)
 	{
 		this.itemSize = itemSize;
@@ -28,14 +26,14 @@ public class CustomWrapContent : MonoBehaviour
 
 	public void SetCharaListWidth(int pageNum)
 	{
-		PageNum = Mathf.Max(pageNum, 1);
+		pageNum = Mathf.Max(pageNum, 1);
 		if (horizontal)
 		{
-			bounds.width = itemSize * PageNum;
+			bounds.width = itemSize * pageNum;
 		}
 		else
 		{
-			bounds.height = itemSize * PageNum;
+			bounds.height = itemSize * pageNum;
 		}
 	}
 }

@@ -491,12 +491,7 @@ public class GachaManager : BaseSceneManager
         oneMoreApiType = apiType;
         int count = args.type == GachaType.Crystal10 ? 10 : 1;
         System.Action execute = () => OnExecuteGacha(apiType, args.gachaId, args.ticketId, count);
-        GachaPopUpBase popUp = GachaPopUpManager.Instance != null ? GachaPopUpManager.Instance.CreateNormalPopUp(transform) : null;
-        if (popUp == null)
-        {
-            execute();
-            return;
-        }
+        GachaPopUpBase popUp = GachaPopUpManager.Instance.CreateNormalPopUp(transform);
         popUp.label_message.text = (apiType == 3 ? "チケット" : apiType == 2 ? "ガチャポイント" : "クリスタル") + args.price + "を使ってガチャを引きますか？";
         popUp.action_ok = execute;
         popUp.FixDoubleButton();

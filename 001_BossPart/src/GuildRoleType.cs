@@ -3,7 +3,5 @@
 /// </summary>
 public enum GuildRoleType
 {
-	MEMBER = 0,
-	MASTER = 1,
 	SUB_MASTER = 2
 }

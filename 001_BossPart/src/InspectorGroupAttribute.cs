@@ -11,10 +11,7 @@ public class InspectorGroupAttribute : Attribute
 		Alphabet
 	}
 
-	public GroupingType Grouping { get; private set; }
-
 	public InspectorGroupAttribute(GroupingType grouping)
 	{
-		Grouping = grouping;
 	}
 }

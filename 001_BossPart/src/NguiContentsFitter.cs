@@ -1,16 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Sizes a widget (a background, say) to hold the active widgets under a contents object, plus a
-/// padding on each side.
+/// Sizes the height of a widget (a background, say) to hold the active widgets under a contents
+/// object.
 /// </summary>
 public class NguiContentsFitter : MonoBehaviour
 {
 	public UIWidget widget;
 	public Transform contents;
-	public int padding = 0;
-	public bool fitWidth = false;
-	public bool fitHeight = true;
 
 	public void UpdateWidget()
 	{
@@ -35,13 +32,6 @@ public class NguiContentsFitter : MonoBehaviour
 		{
 			return;
 		}
-		if (fitWidth)
-		{
-			widget.width = Mathf.CeilToInt(max.x - min.x) + padding * 2;
-		}
-		if (fitHeight)
-		{
-			widget.height = Mathf.CeilToInt(max.y - min.y) + padding * 2;
-		}
+		widget.height = Mathf.CeilToInt(max.y - min.y);
 	}
 }

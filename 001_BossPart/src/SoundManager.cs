@@ -804,10 +804,6 @@ public class SoundManager : MonoBehaviour
 	/// </summary>
 	private Dictionary<string, AudioSource> voiceList = new Dictionary<string, AudioSource>();
 
-	/// <summary>
-	/// ボイスの種類
-	/// これの追加したら、SystemData にどんなボイスがあるか追加した方がいいと思う・・・。
-	/// </summary>
 	// 効果音・BGMの名前
 	public static readonly string SE_SELECT = "se_0001";
 	public static readonly string SE_CANCEL = "se_0003";
@@ -853,6 +849,10 @@ public class SoundManager : MonoBehaviour
 		play();
 	}
 
+	/// <summary>
+	/// ボイスの種類
+	/// これの追加したら、SystemData にどんなボイスがあるか追加した方がいいと思う・・・。
+	/// </summary>
 	public enum VoiceType
 	{
 		MissionStart,		// 出撃時

@@ -209,13 +209,13 @@ public partial class GameServer
 			var skill = master.Row("m_active_skill_quest", "skill_id", Convert.ToInt64(m["quest_skill_id"]));
 			party[p["position_id"].ToString()] = new Dictionary<string, object>
 			{
-				["char_id"] = c["char_id"], ["total_attack"] = c["attack"], ["total_hp"] = c["hp"], ["element"] = m["element"], ["skill_point"] = 30,
-				["is_char_lv_max"] = (int)c["lv"] >= 60 ? 1 : 0, ["interval_time"] = m["interval_time"], ["rarity"] = m["rarity"],
+				["char_id"] = c["char_id"].ToString(), ["total_attack"] = c["attack"].ToString(), ["total_hp"] = c["hp"].ToString(), ["element"] = m["element"].ToString(), ["skill_point"] = "30",
+				["is_char_lv_max"] = (int)c["lv"] >= 60 ? "1" : "0", ["interval_time"] = m["interval_time"], ["rarity"] = m["rarity"],
 				["quest_skill"] = new Dictionary<string, object>
 				{
-					["skill_id"] = skill["skill_id"], ["name"] = skill["name"], ["battle_description"] = skill["description"], ["skill_category_id"] = 1,
-					["value_1"] = 100 + 10 * (int)c["quest_skill_lv"], ["value_2"] = 0, ["value_3"] = 0, ["value_4"] = 0, ["element"] = m["element"],
-					["target_type"] = 1, ["target_num"] = 1, ["target_type_2"] = 0, ["target_num_2"] = 0, ["condition_id"] = 0, ["condition_value"] = 0,
+					["skill_id"] = skill["skill_id"].ToString(), ["name"] = skill["name"], ["battle_description"] = skill["description"], ["skill_category_id"] = "1",
+					["value_1"] = (100 + 10 * (int)c["quest_skill_lv"]).ToString(), ["value_2"] = "0", ["value_3"] = "0", ["value_4"] = "0", ["element"] = m["element"].ToString(),
+					["target_type"] = "1", ["target_num"] = "1", ["target_type_2"] = "0", ["target_num_2"] = "0", ["condition_id"] = "0", ["condition_value"] = "0",
 					["effect_id"] = "effect_" + skill["skill_id"], ["skill_icon"] = "skill_" + skill["skill_id"],
 				},
 			};
@@ -297,8 +297,8 @@ public partial class GameServer
 	{
 		return new Dictionary<string, object>
 		{
-			["name"] = code, ["body"] = code + "_body", ["bot"] = code + "_bot", ["head"] = code + "_head", ["side"] = code + "_side", ["tail"] = code + "_tail",
-			["top"] = code + "_top", ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
+			["name"] = code, ["body"] = code + "_body", ["bot"] = new List<object> { code + "_bot" }, ["head"] = new List<object> { code + "_head" }, ["side"] = new List<object> { code + "_side" }, ["tail"] = new List<object> { code + "_tail" },
+			["top"] = new List<object> { code + "_top" }, ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
 		};
 	}
 

@@ -159,7 +159,8 @@ public partial class GameServer
 				me["is_online"] = 1;
 				Log(st.User["name"] + " joined the battle.");
 				replies.Add((sid, "battle_join_result", FieldStatus()));
-				replies.Add((null, "battle_feed", new Dictionary<string, object> { ["user_id"] = st.UserId, ["user_status"] = UserStatus(me) }));
+				// The feed is a list of JSON texts, one per player, each parsed on its own.
+				replies.Add((null, "battle_feed", new List<object> { Serialize(new Dictionary<string, object> { ["user_id"] = st.UserId, ["user_status"] = UserStatus(me) }) }));
 				break;
 			case "battle_field_status_get":
 				replies.Add((sid, "battle_field_status_get_result", FieldStatus()));
@@ -292,7 +293,7 @@ public partial class GameServer
 				["user_id"] = m["user_id"], ["user_name"] = m["user_name"], ["user_status"] = UserStatus(m), ["ship"] = Ship("ship_001", 10, (int)m["max_hp"], (int)m["attack"]),
 			}).ToList(),
 			["attack_combo"] = new Dictionary<string, object> { ["comboCount"] = 0 }, ["support_combo"] = new Dictionary<string, object> { ["comboCount"] = 0 },
-			["awakeingSkillReady"] = 0, ["awakeingSkillEffected"] = 0, ["stack_wall"] = 0, ["auto_wall"] = 0, ["auto_again"] = 0,
+			["awakeingSkillReady"] = null, ["awakeingSkillEffected"] = null, ["stack_wall"] = 0, ["auto_wall"] = 0, ["auto_again"] = 0,
 		};
 	}
 
@@ -316,7 +317,7 @@ public partial class GameServer
 					["character_id"] = c["char_id"], ["skill_id"] = skillId, ["name"] = skill["name"], ["description"] = skill["description"],
 					["use_num"] = uses.GetValueOrDefault((int)c["char_id"]), ["max_use_num"] = lv["max_use_num"], ["element"] = mc["element"], ["target_type"] = 1,
 					["target_num"] = 1, ["tp"] = lv["tp"], ["skill_lv"] = c["gvg_regular_skill_lv"], ["list_category"] = 1, ["effect_id"] = "gvg_" + skillId,
-					["icon_id"] = skillId, ["char_usage_num"] = uses.GetValueOrDefault((int)c["char_id"]),
+					["icon_id"] = skillId,
 				});
 			}
 		}

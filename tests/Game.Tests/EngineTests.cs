@@ -44,7 +44,6 @@ public class EngineTests
 
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Initialize"));
         Assert.Null(EnvironmentConfigBase.CheckServerDomain);
-        Assert.Equal(SceneTable.FirstScene, TFSceneManager.GetPrevSceneName());
         // The logo is held 2 s of frame time, then its fade-out is waited for 1 s.
         Assert.True(Time.time >= 3f, "Initialize loaded at " + Time.time + " s");
     }

@@ -59,6 +59,16 @@ public class JobTests
     }
 }
 
+/// Gaps that stop a job before its end (the report names them with their places).
+public static class Gaps
+{
+    public const string ApiFsm = "GameApiManager sends no request: its request cycle is a PlayMaker state machine (fsm: Ready, GO_NEXT -> SendRequest, "
+        + "POSITIVE -> Success, NEGATIVE -> Error, TimeOut) kept in a scene file; the PlayMaker stand-in only records SendEvent, so WaitReady "
+        + "(GameApiManager.cs:1194) waits for state Ready forever";
+    public const string MyPage = ApiFsm + "; then My Page: MenuSceneViewController.cs:123 (menuUserStatus, an auto-filled child of Scenes_MyPage, "
+        + "has no UIPanel two levels up, on Frame/BodyCamera), so the page never shows its data";
+}
+
 /// Steps the job tests share: the user's presses and the sign-in through the download scene.
 public static class Jobs
 {

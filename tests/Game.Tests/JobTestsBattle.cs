@@ -14,17 +14,14 @@ public class JobTestsBattle
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
+        // The mission button opens the mission list, a page of the server in the web view.
         JobSteps.MyPageButton("Button_Mission");
-        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
-        // The airspaces of the server's master data are listed.
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Airspace 1"), 600), Jobs.Dump());
-        string apBefore = Ap(host);
-        // The sortie confirm opens the connect page, which sends the app to the battle.
-        BaseSingleton<GameWork>.Instance.simple_webview_url = EnvironmentConfig.BaseURL + "/mission/connect";
-        TFSceneManager.ChangeScene(TFSceneManager.SIMPLE_WEBVIEW, false);
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<WebViewObject>()?.Url?.Contains("/mission/index") == true, 300));
+        string apBefore = Ap(host);
+        // The sortie is confirmed on the pages, which send the app on to the battle.
         JobSteps.WebMessage(MissionConnect.Replace("{0}", FirstShip()).Replace("{1}", "0"));
-        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
+        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
         Assert.NotEqual(apBefore, Ap(host));
         Assert.NotNull(Object.FindObjectOfType<MissionBattle.MissionBattleManager>());
     }
@@ -59,6 +56,9 @@ public class JobTestsBattle
         // The dock data came from the server: the ship in the dock is the player's selected ship.
         Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
         Assert.Equal(FirstShip(), GameWork.Instance.dock_work.dockJson.setShipID);
+        // The ship list panel is shown under the menu title, and the ship answers touches.
+        Assert.Contains("\"" + DockStrings.ShipListMenuTitle + "\"", Jobs.Dump());
+        Assert.NotNull(DockManager.instance.touchManager);
     }
 
     [Fact]

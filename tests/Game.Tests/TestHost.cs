@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -37,6 +38,7 @@ public sealed class TestHost : IDisposable
             int eq = p.IndexOf('=');
             options.Prefs.Add(new(p.Substring(0, eq), p.Substring(eq + 1)));
         }
+        ApiStateMachine.Attach();
         Program.Start(options);
     }
 
@@ -49,6 +51,7 @@ public sealed class TestHost : IDisposable
         HostRedirect.Clear();
         if (ServerUrl != null) HostRedirect.Add("app.example", ServerUrl);
         SceneTable.Register();
+        ApiStateMachine.Attach();
     }
 
     /// Runs frames (paced to the wall clock, as the Player does) until the condition holds; false
@@ -69,8 +72,12 @@ public sealed class TestHost : IDisposable
         // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
         // database files the code opened are closed before the server stops.
         foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
+        ApiStateMachine.Detach();
         Engine.Reset();
         HostRedirect.Clear();
+        // As in a new process: the code's previous scene is static, and Initialize reads an empty one
+        // as a cold start.
+        typeof(TFSceneManager).GetField("prev_scene_name", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
         server?.StopAsync().GetAwaiter().GetResult();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }

@@ -17,7 +17,10 @@ public class PlayMakerFSM : MonoBehaviour
 	public List<string> SentEvents { get; } = new List<string>();
 	public string LastEvent => SentEvents.Count > 0 ? SentEvents[SentEvents.Count - 1] : null;
 
-	public void SendEvent(string eventName) { SentEvents.Add(eventName); }
+	/// <summary>Raised for each event sent, for whoever stands in for the scene's state machine.</summary>
+	public static event System.Action<PlayMakerFSM, string> EventSent;
+
+	public void SendEvent(string eventName) { SentEvents.Add(eventName); EventSent?.Invoke(this, eventName); }
 }
 
 namespace HutongGames.PlayMaker

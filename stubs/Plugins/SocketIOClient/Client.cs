@@ -67,14 +67,14 @@ namespace SocketIOClient
 					s.Opened += (o, e) =>
 					{
 						if (closing) s.Close();
-						else Opened?.Invoke(this, EventArgs.Empty);
+						else Guard(() => Opened?.Invoke(this, EventArgs.Empty));
 					};
-					s.MessageReceived += (o, e) => OnFrame(e.Message);
-					s.Error += (o, e) => Error?.Invoke(this, new ErrorEventArgs(e.Exception?.Message ?? "socket error", e.Exception));
+					s.MessageReceived += (o, e) => Guard(() => OnFrame(e.Message));
+					s.Error += (o, e) => RaiseError(new ErrorEventArgs(e.Exception?.Message ?? "socket error", e.Exception));
 					s.Closed += (o, e) =>
 					{
 						connected = false;
-						SocketConnectionClosed?.Invoke(this, EventArgs.Empty);
+						Guard(() => SocketConnectionClosed?.Invoke(this, EventArgs.Empty));
 					};
 					socket = s;
 					s.Open();
@@ -83,7 +83,7 @@ namespace SocketIOClient
 				{
 					HandShake.HadError = true;
 					HandShake.ErrorMessage = e.Message;
-					Error?.Invoke(this, new ErrorEventArgs("Error getting handshake: " + e.Message, e));
+					RaiseError(new ErrorEventArgs("Error getting handshake: " + e.Message, e));
 				}
 			});
 		}
@@ -122,21 +122,30 @@ namespace SocketIOClient
 					string name = body != null && body.TryGetValue("name", out object n) ? n as string : null;
 					if (name == null)
 					{
-						Error?.Invoke(this, new ErrorEventArgs("bad event frame: " + frame));
+						RaiseError(new ErrorEventArgs("bad event frame: " + frame));
 						break;
 					}
 					body.TryGetValue("args", out object args);
 					Raise(name, data, new JsonEncodedEventMessage(name, args as List<object>));
 					break;
 				case "7":
-					Error?.Invoke(this, new ErrorEventArgs(data));
+					RaiseError(new ErrorEventArgs(data));
 					break;
 			}
 		}
 
 		void Raise(string name, string text, JsonEncodedEventMessage json)
 		{
-			Message?.Invoke(this, new MessageEventArgs(new SocketMessage { Event = name, MessageText = text, Json = json }));
+			Guard(() => Message?.Invoke(this, new MessageEventArgs(new SocketMessage { Event = name, MessageText = text, Json = json })));
+		}
+
+		void RaiseError(ErrorEventArgs e) => Guard(() => Error?.Invoke(this, e));
+
+		/// <summary>An exception from a handler is logged and stays off the socket's thread, as the engine does for callbacks.</summary>
+		static void Guard(Action raise)
+		{
+			try { raise(); }
+			catch (Exception e) { UnityEngine.Debug.LogException(e); }
 		}
 
 		/// <summary>Sends event eventName with payload as its one argument (a string goes as a JSON string).
@@ -155,7 +164,7 @@ namespace SocketIOClient
 				if (!connected) { pending.Add(frame); return; }
 			}
 			try { socket.Send(frame); }
-			catch (Exception e) { Error?.Invoke(this, new ErrorEventArgs(e.Message, e)); }
+			catch (Exception e) { RaiseError(new ErrorEventArgs(e.Message, e)); }
 		}
 
 		public void Close()
