@@ -55,6 +55,8 @@ public class JobTests
         Assert.NotEmpty(MasterDataManager.Instance.MCharList.Data);
         string version = File.ReadAllText(Path.Combine(AssetBundleSetting.AssetBundleDirectory, AssetBundleSetting.BUILD_VERSION_FILE_NAME));
         Assert.Equal(host.Get("/update/BundlePackage/Android/BuildVersion.txt"), version);
+        int bundles = host.Get("/update/BundlePackage/Android/BuildGroupInfo.txt").Split(':').Length;
+        Assert.Equal(bundles, Directory.GetFiles(Path.Combine(Application.persistentDataPath, AssetBundleSetting.EXPORT_PATH), "*.ab", SearchOption.AllDirectories).Length);
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Movie" || Engine.LoadedScene == "TutorialCheck", 300), "scene: " + Engine.LoadedScene);
     }
 }
@@ -62,11 +64,9 @@ public class JobTests
 /// Gaps that stop a job before its end (the report names them with their places).
 public static class Gaps
 {
-    public const string ApiFsm = "GameApiManager sends no request: its request cycle is a PlayMaker state machine (fsm: Ready, GO_NEXT -> SendRequest, "
-        + "POSITIVE -> Success, NEGATIVE -> Error, TimeOut) kept in a scene file; the PlayMaker stand-in only records SendEvent, so WaitReady "
-        + "(GameApiManager.cs:1194) waits for state Ready forever";
-    public const string MyPage = ApiFsm + "; then My Page: MenuSceneViewController.cs:123 (menuUserStatus, an auto-filled child of Scenes_MyPage, "
-        + "has no UIPanel two levels up, on Frame/BodyCamera), so the page never shows its data";
+    public const string MyPage = "My Page: the scene's Frame/BodyCamera has no UIPanel, the grandparent the code expects above menuUserStatus "
+        + "(MenuSceneViewController.cs:123, 201-204); the exception in the My Page data callback leaves GameApiManager's state machine in Success "
+        + "(GameApiManager.Success() never sends GO_NEXT), so no later API request of the run is sent";
 }
 
 /// Steps the job tests share: the user's presses and the sign-in through the download scene.

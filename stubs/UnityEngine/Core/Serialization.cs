@@ -62,7 +62,9 @@ namespace UnityEngine
             foreach (var f in SerializedFields(target.GetType()))
             {
                 Type t = f.FieldType;
-                if (f.GetValue(target) != null) continue;
+                object current = f.GetValue(target);
+                if (current is Array array) FillElements(array, owner, depth, nest);
+                if (current != null) continue;
                 if (IsReference(t))
                 {
                     var child = Engine.NewChild(owner.transform, f.Name, true);
@@ -78,6 +80,21 @@ namespace UnityEngine
                     FillFields(v, owner, depth, nest + 1);
                     f.SetValue(target, v);
                 }
+            }
+        }
+
+        // A scene holds an instance for each element of an array of a serializable class.
+        static void FillElements(Array array, Component owner, int depth, int nest)
+        {
+            Type e = array.GetType().GetElementType();
+            if (!e.IsClass || e == typeof(string) || typeof(Object).IsAssignableFrom(e) || !Serializable(e) || nest >= 4) return;
+            for (int i = 0; i < array.Length; i++)
+            {
+                if (array.GetValue(i) != null) continue;
+                object v;
+                try { v = Activator.CreateInstance(e, true); } catch (Exception) { return; }
+                FillFields(v, owner, depth, nest + 1);
+                array.SetValue(v, i);
             }
         }
 
