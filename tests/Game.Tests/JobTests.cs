@@ -64,9 +64,7 @@ public class JobTests
 /// Gaps that stop a job before its end (the report names them with their places).
 public static class Gaps
 {
-    public const string MyPage = "My Page: the scene's Frame/BodyCamera has no UIPanel, the grandparent the code expects above menuUserStatus "
-        + "(MenuSceneViewController.cs:123, 201-204); the exception in the My Page data callback leaves GameApiManager's state machine in Success "
-        + "(GameApiManager.Success() never sends GO_NEXT), so no later API request of the run is sent";
+    public const string CrewFsm = "Crew screens: CharManager.cs:298 waits for its PlayMaker state machine (a scene-file graph) to be in \"Idle\", so no page is shown";
 }
 
 /// Steps the job tests share: the user's presses and the sign-in through the download scene.

@@ -26,8 +26,7 @@ public class JobTestsBattle
         Assert.NotNull(Object.FindObjectOfType<MissionBattle.MissionBattleManager>());
     }
 
-    [Fact(Skip = "GuildBattle: GvGStatusIconManager is in no scene of the table; the join result handler throws at CapitalGaugeManager.cs:198 "
-        + "(GvGManager.cs:284), before ownStatus is set")]
+    [Fact]
     public void GuildBattle_JoinsOverSocketIo()
     {
         using var host = new TestHost();
@@ -44,8 +43,7 @@ public class JobTestsBattle
         Assert.True(TestHost.RunUntil(() => GvGManager.instance.ownStatus != null, 900), Jobs.Dump());
     }
 
-    [Fact(Skip = "DockScene: the table lacks \"Frame/Panel/Anchor Top Left/MenuTitleLabel\" (DockUIManager.cs:40) and \"Frame/PartsSelectPanel\" "
-        + "with its anchors (PartsSelectPanelController.cs:47), so DockManager.Start stops at DockManager.cs:88 before the ship list and touch manager")]
+    [Fact]
     public void Dock_ShowsTheSelectedShip()
     {
         using var host = new TestHost();

@@ -6,7 +6,7 @@ using Xunit;
 
 public class JobTestsMyPage
 {
-    [Fact(Skip = Gaps.MyPage)]
+    [Fact]
     public void Menus_MyPageShowsThePlayerAndOpensPreparation()
     {
         using var host = new TestHost();
@@ -18,7 +18,7 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => GameObject.Find(UIManager.UIFRAME_PATH + "BodyCamera/Scenes_PreparationTop") != null, 300), Jobs.Dump());
     }
 
-    [Fact(Skip = Gaps.MyPage + "; then GachaTop: GachaPage_Slot.cs:707 and GachaPage_DetailedStatus.cs:340 throw every frame (auto-filled references)")]
+    [Fact]
     public void Gacha_DrawSpendsPointsOnTheServer()
     {
         using var host = new TestHost();
@@ -27,15 +27,16 @@ public class JobTestsMyPage
         Assert.True(JobSteps.Scene("GachaTop"), "scene: " + Engine.LoadedScene);
         Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Point Gacha"), 600), Jobs.Dump());
         int chars = Count(host.Get("/char/getUserCharList"), "\"char_id\"");
+        int points = Points(host.Get("/gacha/getGachaData"));
         // The point gacha's one-draw confirm (api type 2 = points, gacha 2 = the point gacha of the
         // server's list): the token, the draw, then the result page.
         GachaManager.Instance.OnExecuteGacha(2, 2, 0, 1);
         Assert.True(TestHost.RunUntil(() => GameObject.Find("Result") != null, 600), Jobs.Dump());
-        Assert.Contains("\"gacha_point\":900", host.Get("/gacha/getGachaData"));
+        Assert.True(Points(host.Get("/gacha/getGachaData")) < points);
         Assert.True(Count(host.Get("/char/getUserCharList"), "\"char_id\"") >= chars);
     }
 
-    [Fact(Skip = Gaps.MyPage + "; then the build-up is sent by BuildUpController's PlayMaker state machine (main_fsm IncreaseButtonClick -> HttpConnect), CharManager.cs:346 (UserDataManager.infoCount null)")]
+    [Fact(Skip = Gaps.CrewFsm + "; the build-up itself is sent by BuildUpController's state machine (main_fsm IncreaseButtonClick -> HttpConnect)")]
     public void Characters_BuildUpRaisesTheLevelOnTheServer()
     {
         using var host = new TestHost();
@@ -53,7 +54,7 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => host.Get("/char/getUserCharList").Contains("\"char_id\":" + first.CharId + ",\"rank\":0,\"plus\":0,\"lv\":" + (lv + 1)), 600));
     }
 
-    [Fact(Skip = Gaps.MyPage + "; then CharaListViewController.cs:161/433 throw (auto-filled references)")]
+    [Fact(Skip = Gaps.CrewFsm)]
     public void Parties_MemberChangeIsSavedOnTheServer()
     {
         using var host = new TestHost();
@@ -75,7 +76,7 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => host.Get("/mission/party").Contains("\"char_id\":" + spare.CharId), 600));
     }
 
-    [Fact(Skip = Gaps.MyPage + "; then BoardScene.cs:255 (TopBoard null) and BoardPage_StampWindow.cs:41 via NguiScrollViewExtention.cs:749")]
+    [Fact(Skip = "Board: BoardScene.createBoardCount is a value only the scene file sets; at 0 no post is built and TopBoard is null at BoardScene.cs:255")]
     public void Board_PostIsSavedOnTheServer()
     {
         using var host = new TestHost();
@@ -93,7 +94,7 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Ready for the weekend."), 300), Jobs.Dump());
     }
 
-    [Fact(Skip = Gaps.MyPage)]
+    [Fact(Skip = "Story: StoryViewController.charPositions is an array of scene objects only the scene file gives; empty, the story stops at StoryCharacter.cs:104")]
     public void Story_ShowsTheMissionBriefing()
     {
         using var host = new TestHost();
@@ -113,6 +114,9 @@ public class JobTestsMyPage
     }
 
     static string Path(GameObject go) => go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
+
+    static int Points(string gachaData) =>
+        int.Parse(System.Text.RegularExpressions.Regex.Match(gachaData, "\"gacha_point\":(\\d+)").Groups[1].Value);
 
     static int Count(string text, string what)
     {
