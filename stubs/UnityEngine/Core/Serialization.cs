@@ -75,10 +75,8 @@ namespace UnityEngine
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
                 else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && nest < 4)
                 {
-                    object v;
-                    try { v = Activator.CreateInstance(t, true); } catch (Exception) { continue; }
-                    FillFields(v, owner, depth, nest + 1);
-                    f.SetValue(target, v);
+                    object v = NewFilled(t, owner, depth, nest);
+                    if (v != null) f.SetValue(target, v);
                 }
             }
         }
@@ -91,11 +89,19 @@ namespace UnityEngine
             for (int i = 0; i < array.Length; i++)
             {
                 if (array.GetValue(i) != null) continue;
-                object v;
-                try { v = Activator.CreateInstance(e, true); } catch (Exception) { return; }
-                FillFields(v, owner, depth, nest + 1);
+                object v = NewFilled(e, owner, depth, nest);
+                if (v == null) return;
                 array.SetValue(v, i);
             }
+        }
+
+        // A new instance of a serializable class with its own fields filled; null when it can't be made.
+        static object NewFilled(Type t, Component owner, int depth, int nest)
+        {
+            object v;
+            try { v = Activator.CreateInstance(t, true); } catch (Exception) { return null; }
+            FillFields(v, owner, depth, nest + 1);
+            return v;
         }
 
         internal static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
