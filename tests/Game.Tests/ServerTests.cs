@@ -8,13 +8,13 @@ using Xunit;
 
 public class ServerTests
 {
+    /// The program's global objects (GameApiManager with its state machine among them), once its
+    /// start-up has run.
     static GameObject Common(TestHost host)
     {
-        host.Bare();
-        var common = new GameObject("common");
-        common.AddComponent<GameWork>();
-        common.AddComponent<GameApiManager>();
-        return common;
+        host.Start();
+        Assert.True(TestHost.RunUntil(() => Initialize.Instance != null && Initialize.Instance.IsFinish(), 600));
+        return GameObject.Find("Initialize/common");
     }
 
     static Dictionary<string, object> Call(Action<Action<object>, Action<string>> request)

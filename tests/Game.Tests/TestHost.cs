@@ -38,7 +38,6 @@ public sealed class TestHost : IDisposable
             int eq = p.IndexOf('=');
             options.Prefs.Add(new(p.Substring(0, eq), p.Substring(eq + 1)));
         }
-        ApiStateMachine.Attach();
         Program.Start(options);
     }
 
@@ -51,7 +50,6 @@ public sealed class TestHost : IDisposable
         HostRedirect.Clear();
         if (ServerUrl != null) HostRedirect.Add("app.example", ServerUrl);
         SceneTable.Register();
-        ApiStateMachine.Attach();
     }
 
     /// Runs frames (paced to the wall clock, as the Player does) until the condition holds; false
@@ -72,7 +70,6 @@ public sealed class TestHost : IDisposable
         // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
         // database files the code opened are closed before the server stops.
         foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
-        ApiStateMachine.Detach();
         Engine.Reset();
         HostRedirect.Clear();
         // As in a new process: the code's previous scene is static, and Initialize reads an empty one

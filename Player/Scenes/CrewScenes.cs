@@ -1,0 +1,28 @@
+// The scene table: the scenes of the crew and parties.
+using System;
+using System.Collections.Generic;
+using BossPart;
+using MissionBattle;
+using UnityEngine;
+
+public static partial class SceneTable
+{
+    static void CrewScenes()
+    {
+        Scene("CrewManagementTop", Obj("SceneObj", typeof(CharManager)), UiRoot(), Pages(CrewPages()));
+        // The crew tutorial drives CharManager's pages (Formation, PartyQuest).
+        Scene("TutorialCrewManagement", Obj("SceneObj", typeof(CharManager), typeof(CrewTutorialController)), UiRoot(),
+            Pages(CrewPages()));
+    }
+
+    static (string, Type)[] CrewPages() => new (string, Type)[]
+    {
+        ("CrewManagementTop", typeof(CrewManagementTopViewController)), ("CharaList", typeof(CharaListViewController)),
+        ("CharaView", typeof(CharaViewViewController)), ("Compose", typeof(ComposeViewController)),
+        ("BuildUp", typeof(BuildUpController)),
+        ("Potential", typeof(PotentialController)), ("AwakeningSkillSelect", typeof(AwakeningSkillSelectController)),
+        ("SkillList", typeof(SkillListController)), ("PartyQuest", typeof(PartyQuestViewController)),
+        ("Formation", typeof(FormationViewController)), ("PartyGvG", typeof(PartyGvGViewController)),
+        ("ShipListGvG", typeof(ShipListGvGViewController)),
+    };
+}

@@ -1,0 +1,72 @@
+// The scene table: the scenes of the guild battle.
+using System;
+using System.Collections.Generic;
+using BossPart;
+using MissionBattle;
+using UnityEngine;
+
+public static partial class SceneTable
+{
+    static void GuildBattleScenes()
+    {
+        // GvGSceneHandler adds GvGManager (or the tutorial) itself; they and their HUD parts find
+        // the panels below by path.
+        Scene("GuildBattle", Obj("SceneObj", typeof(GvGSceneHandler)), UiRoot(), GvgHud(),
+            Obj(UIManager.UICAMERA_PATH, typeof(Camera), typeof(UICamera)), Obj(UIManager.UICAMERA_PATH + "Frame"),
+            MainCamera("Main Camera"), Obj("GvGStatusIconManager", typeof(GvGStatusIconManager)),
+            // GvGStatusIconDetail copies its first icon and reads each copy's "Count" label.
+            Obj("GvGStatusIconManager/ownIconDetail/icon0/Count", typeof(UILabel)),
+            Obj("GvGStatusIconManager/rivalIconDetail/icon0/Count", typeof(UILabel)));
+    }
+
+    static Action GvgHud()
+    {
+        string main = Frame + "MainPanel/", top = main + "Anchor Top/", buttons = main + "Anchor Bottom Left/Buttons/";
+        string own = main + "Anchor Bottom/OwnStatus/", logs = Frame + "LogsPanel/Anchor Bottom Right/Logs";
+        return Group(Obj(Frame + "FrontPanel/Anchor Left"), Obj(Frame + "BackPanel"), Obj(Frame + "TargetMarkPanel"),
+            Obj(Frame + "PanelCutin/Anchor Bottom Left"),
+            Obj(Frame + "LogsPanel", typeof(GuildBattleChatWindow), typeof(UIPanel)),
+            Obj(logs, typeof(UIWidget)), Obj(logs + "/LogsView/WindowFrame"), Obj(logs + "/Buttons/CommentInputButton"),
+            Obj(logs + "/LogsView/ScrollPanel", typeof(UIPanel), typeof(UIScrollView)),
+            Obj(logs + "/LogsView/ScrollPanel/Grid", typeof(UITable)),
+            Obj(top + "TimeLabel", typeof(UILabel)), Obj(top + "BarObjectSprite"),
+            GuildStatus(top + "OwnGuildStatus/", "Own"), GuildStatus(top + "RivalGuildStatus/", "Rival"),
+            Obj(main + "Anchor Top Left"), Obj(main + "BGTexture"), Obj(main + "Cutin"),
+            Obj(buttons + "AttackSkillButton", typeof(UIButton)), Obj(buttons + "SupportSkillButton", typeof(UIButton)),
+            Obj(buttons + "AwakeSkillButton", typeof(UIButton), typeof(BoxCollider)), Obj(buttons + "AwakeSkillButton/Background", typeof(UISprite)),
+            Obj(buttons + "ItemButton", typeof(UIButton)), Obj(buttons + "ItemButton_Count", typeof(GvgItemUI), typeof(UIButton)),
+            Obj(buttons + "RevivalButton"),
+            Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", typeof(UIButton)),
+            Obj(own + "HP/HPLabel", typeof(UILabel)), Obj(own + "HP/HPGauge", typeof(UISprite)),
+            Obj(own + "TP/TPLabel", typeof(UILabel)), Obj(own + "TP/TPGauge", typeof(UISprite)),
+            Obj(own + "AssistIcon_Player", typeof(UIGrid)), Icons(own + "AssistIcon_Player/Icon", 3, false));
+    }
+
+    /// A guild's status block at the top of the guild battle's main panel ("Own" or "Rival").
+    static Action GuildStatus(string path, string side)
+    {
+        string capital = path + "Capital " + side, countdown = path + "AwakeningSkill_Countdown";
+        return Group(Obj(path + "GuildName", typeof(UILabel)), Obj(path + "AssistIcon_All", typeof(UIGrid)),
+            Icons(path + "AssistIcon_All/Icon", 4, true), Obj(capital, typeof(Animation)),
+            Obj(capital + "/Capital Sprite " + side, typeof(UISprite)),
+            Obj(path + "GP/GPLabel", typeof(UILabel)), Obj(path + "GP/GPGauge", typeof(UISlider), typeof(UISprite)),
+            Obj(path + "AwakeningSkill_Time/Gauge_RestTime", typeof(UISprite)),
+            Obj(path + "AwakeningSkill_Time/Label_Caption", typeof(UILabel)), Obj(countdown, typeof(Animator)),
+            Obj(countdown + "/Animation/Label_SkillName", typeof(UILabel)),
+            Obj(countdown + "/Animation/Label_RestTIme", typeof(UILabel)),
+            Obj(countdown + "/Animation/Label_Status", typeof(UILabel)),
+            Obj(countdown + "/Animation/Label_Status/Background", typeof(UISprite)),
+            Obj(countdown + "/Animation/Sound/SE_FadeIn", typeof(AudioSource)),
+            Obj(countdown + "/Animation/Sound/SE_CountDown", typeof(AudioSource)));
+    }
+
+    /// The status icons "Icon0".."Icon<n-1>" that GvGStatusIcon finds by number (a guild's with a count label).
+    static Action Icons(string path, int n, bool counted) => () =>
+    {
+        for (int i = 0; i < n; i++)
+        {
+            Make(path + i, typeof(UISprite));
+            if (counted) Make(path + i + "/Count", typeof(UILabel));
+        }
+    };
+}
