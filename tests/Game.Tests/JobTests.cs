@@ -59,6 +59,32 @@ public class JobTests
         Assert.Equal(bundles, Directory.GetFiles(Path.Combine(Application.persistentDataPath, AssetBundleSetting.EXPORT_PATH), "*.ab", SearchOption.AllDirectories).Length);
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Movie" || Engine.LoadedScene == "TutorialCheck", 300), "scene: " + Engine.LoadedScene);
     }
+
+        [Fact]
+    public void Menus_MyPageShowsThePlayerAndOpensPreparation()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // The status bar shows the server's player; the armory button opens the preparation page.
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("\"Captain\""), 600), Jobs.Dump());
+        Assert.Contains("label_playerLv \"12\"", Jobs.Dump());
+        JobSteps.MyPageButton("Button_Armory");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(UIManager.UIFRAME_PATH + "BodyCamera/Scenes_PreparationTop") != null, 300), Jobs.Dump());
+    }
+
+        [Fact]
+    public void DebugTools_AreNotOfferedInTheReleaseBuild()
+    {
+        using var host = new TestHost();
+        host.Start("Top");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Top" && Initialize.Instance != null && Initialize.Instance.IsFinish(), 300));
+        Engine.RunFrames(5, true);
+        // Not a debug build: the title hides its debug button, and the config button opens the
+        // Android menu instead of the environment switch.
+        Assert.Null(GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_TopLeft/Button_Debug"));
+        var config = GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_BottomRight/Button_Config");
+        Assert.Equal("OpenAndroidMenu", config.GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues[0]);
+    }
 }
 
 /// Gaps that stop a job before its end (the report names them with their places).
