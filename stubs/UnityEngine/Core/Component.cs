@@ -7,6 +7,7 @@ namespace UnityEngine
     public partial class Component : Object
     {
         internal GameObject go;
+        internal bool filled;
 
         public GameObject gameObject => go;
         public Transform transform => go?.transform;

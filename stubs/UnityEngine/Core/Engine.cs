@@ -2,7 +2,9 @@
 // Hosting API (for the Player and tests):
 //   Engine.Reset()                                   clear all objects, coroutines, invokes, time and the scene table
 //   Engine.SetPaths(string dataDir)                  persistentDataPath = dataDir/persistent, temporaryCachePath = dataDir/cache
-//   Engine.RegisterScene(string name, Action build)  build creates the scene's objects (new GameObject, AddComponent)
+//   Engine.RegisterScene(string name, Action build)  build creates the scene's objects (new GameObject, AddComponent);
+//                                                    the references of the components it added are filled after it
+//   Engine.SceneValue(Object o, FieldInfo f, value)  a value the scene file gives a field (null too): the filling keeps it
 //   Engine.LoadFirstScene(string name)               load a scene now (Awake/OnEnable run; Start runs in the first frame)
 //   Engine.Frame()                                   run one frame; Engine.RunFrames(int n, bool paceToWallClock)
 //   Engine.Pace()                                    sleep until the next frame is due on the wall clock
@@ -40,6 +42,8 @@ namespace UnityEngine
         static double nextFrameDue;
         internal static bool creatingAsset;
         static bool deferActivation;
+        static List<Component> sceneComponents;
+        static readonly HashSet<(Object, FieldInfo)> sceneValues = new HashSet<(Object, FieldInfo)>();
 
         public static event Action BeforeFrame, FixedStep, AfterFrame, OnReset;
         public static bool QuitRequested { get; internal set; }
@@ -70,6 +74,13 @@ namespace UnityEngine
         }
         public static bool HasScene(string name) => name != null && scenes.ContainsKey(name);
 
+        public static void SceneValue(Object target, FieldInfo field, object value)
+        {
+            field.SetValue(target, value);
+            sceneValues.Add((target, field));
+        }
+        internal static bool IsSceneValue(object target, FieldInfo field) => target is Object o && sceneValues.Contains((o, field));
+
         public static void LoadFirstScene(string name) => DoLoad(name, false, true);
 
         internal static AsyncOperation RequestLoad(string name, bool additive)
@@ -96,8 +107,14 @@ namespace UnityEngine
                 Time.levelLoadTime = Time.curTime;
             }
             deferActivation = true;
-            try { scenes[name](); } catch (Exception e) { Debug.LogException(e); }
-            finally { deferActivation = false; }
+            var added = sceneComponents = new List<Component>();
+            try
+            {
+                try { scenes[name](); } catch (Exception e) { Debug.LogException(e); }
+                sceneComponents = null;
+                foreach (var c in added) if (!c.destroyed) Serializer.Fill(c, new List<Type>());
+            }
+            finally { deferActivation = false; sceneComponents = null; sceneValues.Clear(); }
             foreach (var g in Roots()) if (g.Live) HierarchyActiveChanged(g, true);
             if (!additive && !first) SendToAll("OnLevelWasLoaded", LoadedSceneIndex);
         }
@@ -190,7 +207,8 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) => objects.Add(g);
 
-        internal static Component AddComponent(GameObject go, Type type, int depth)
+        // chain: null for AddComponent from code; else the types filled above (see Serializer.Fill).
+        internal static Component AddComponent(GameObject go, Type type, List<Type> chain)
         {
             if (!go) return null;
             if (type == typeof(Transform)) return go.transform;
@@ -200,12 +218,13 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.ComponentsOf(rc.m_Type0).Count == 0) AddComponent(go, rc.m_Type0, depth);
+                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.ComponentsOf(rc.m_Type0).Count == 0) AddComponent(go, rc.m_Type0, chain);
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             go.Attach(c);
-            Serializer.Fill(c, depth);
+            Serializer.Fill(c, chain);
+            if (chain == null) sceneComponents?.Add(c);
             if (c is MonoBehaviour mb)
             {
                 behaviours.Add(mb);

@@ -58,7 +58,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type) => Engine.AddComponent(this, type, 0);
+        public Component AddComponent(Type type) => Engine.AddComponent(this, type, null);
         public Component AddComponent(string className)
         {
             Type t = Engine.FindType(className);
@@ -70,7 +70,7 @@ namespace UnityEngine
         {
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component))
-                return Engine.AddComponent(this, type, 0);
+                return Engine.AddComponent(this, type, new List<Type>());
             return null;
         }
         public Component GetComponent(string type)

@@ -12,7 +12,6 @@ namespace UnityEngine
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
         static readonly Dictionary<Type, FieldInfo[]> all = new Dictionary<Type, FieldInfo[]>();
-        internal const int MaxDepth = 3;
 
         internal static FieldInfo[] SerializedFields(Type type)
         {
@@ -52,55 +51,93 @@ namespace UnityEngine
         static bool IsReference(Type t) => t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
             && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour));
 
-        internal static void Fill(Component c, int depth)
+        // Every new MonoBehaviour gets its values (strings, arrays, lists, serializable class instances).
+        // With a chain (the component types filled above it), as a scene file or a prefab holds them, each
+        // reference still null gets a new child carrying its type, filled in turn; a type already on the
+        // chain (a cycle) stays null. Without one (AddComponent from code) references stay null.
+        internal static void Fill(Component c, List<Type> chain)
         {
-            if (c is MonoBehaviour && depth < MaxDepth) FillFields(c, c, depth, 0);
+            if (!(c is MonoBehaviour)) return;
+            if (chain == null) { FillFields(c, c, null, 0); return; }
+            c.filled = true;
+            chain.Add(c.GetType());
+            try { FillFields(c, c, chain, 0); }
+            finally { chain.RemoveAt(chain.Count - 1); }
         }
 
-        static void FillFields(object target, Component owner, int depth, int nest)
+        static void FillFields(object target, Component owner, List<Type> chain, int nest)
         {
             foreach (var f in SerializedFields(target.GetType()))
             {
                 Type t = f.FieldType;
                 object current = f.GetValue(target);
-                if (current is Array array) FillElements(array, owner, depth, nest);
-                if (current != null) continue;
+                if (current is Array array) FillElements(array, f.Name, owner, chain, nest);
+                else if (chain != null && current != null && IsClass(t) && nest < 4) FillFields(current, owner, chain, nest + 1);
+                if (current != null || Engine.IsSceneValue(target, f)) continue;
                 if (IsReference(t))
                 {
-                    var child = Engine.NewChild(owner.transform, f.Name, true);
-                    f.SetValue(target, t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : Engine.AddComponent(child, t, depth + 1));
+                    if (!InCycle(t, chain)) f.SetValue(target, NewReference(SceneChild(owner.transform, f.Name), owner, f.Name, t, chain));
                 }
                 else if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
-                else if (t.IsClass && !typeof(Object).IsAssignableFrom(t) && nest < 4)
+                else if (IsClass(t) && nest < 4)
                 {
-                    object v = NewFilled(t, owner, depth, nest);
+                    object v = NewFilled(t, owner, chain, nest);
                     if (v != null) f.SetValue(target, v);
                 }
             }
         }
 
-        // A scene holds an instance for each element of an array of a serializable class.
-        static void FillElements(Array array, Component owner, int depth, int nest)
+        static bool InCycle(Type t, List<Type> chain) => chain == null || chain.Exists(k => t.IsAssignableFrom(k));
+
+        // The reference a scene holds: the child given (one the scene made), else a new one named after the field.
+        static object NewReference(GameObject child, Component owner, string name, Type t, List<Type> chain)
+        {
+            child ??= Engine.NewChild(owner.transform, name, true);
+            if (t == typeof(GameObject)) return child;
+            if (t == typeof(Transform)) return child.transform;
+            return child.ComponentsOf(t).Find(k => true) ?? Engine.AddComponent(child, t, chain);
+        }
+
+        // A child of that name that the scene made (not a filled one) is the one the field names.
+        static GameObject SceneChild(Transform parent, string name)
+        {
+            foreach (var ch in parent.children) if (!ch.destroyed && !ch.go.isPlaceholder && ch.go.name == name) return ch.go;
+            return null;
+        }
+
+        static bool IsClass(Type t) => t.IsClass && t != typeof(string) && !t.IsArray && !t.IsGenericType && !typeof(Object).IsAssignableFrom(t);
+
+        // A scene holds an instance for each element of an array of a serializable class, and a reference
+        // for each of an array of references.
+        static void FillElements(Array array, string name, Component owner, List<Type> chain, int nest)
         {
             Type e = array.GetType().GetElementType();
-            if (!e.IsClass || e == typeof(string) || typeof(Object).IsAssignableFrom(e) || !Serializable(e) || nest >= 4) return;
+            if (IsReference(e))
+            {
+                if (InCycle(e, chain)) return;
+                for (int i = 0; i < array.Length; i++)
+                    if (array.GetValue(i) == null) array.SetValue(NewReference(null, owner, name, e, chain), i);
+                return;
+            }
+            if (!IsClass(e) || !Serializable(e) || nest >= 4) return;
             for (int i = 0; i < array.Length; i++)
             {
-                if (array.GetValue(i) != null) continue;
-                object v = NewFilled(e, owner, depth, nest);
+                object v = array.GetValue(i);
+                if (v != null) { if (chain != null) FillFields(v, owner, chain, nest + 1); continue; }
+                v = NewFilled(e, owner, chain, nest);
                 if (v == null) return;
                 array.SetValue(v, i);
             }
         }
 
         // A new instance of a serializable class with its own fields filled; null when it can't be made.
-        static object NewFilled(Type t, Component owner, int depth, int nest)
+        static object NewFilled(Type t, Component owner, List<Type> chain, int nest)
         {
             object v;
             try { v = Activator.CreateInstance(t, true); } catch (Exception) { return null; }
-            FillFields(v, owner, depth, nest + 1);
+            FillFields(v, owner, chain, nest + 1);
             return v;
         }
 
@@ -165,6 +202,7 @@ namespace UnityEngine
                 var fields = from is MonoBehaviour ? Serializer.SerializedFields(from.GetType()) : Serializer.AllFields(from.GetType());
                 foreach (var f in fields) f.SetValue(to, Serializer.CopyValue(f.GetValue(from), map, 0));
                 if (from is Behaviour b) ((Behaviour)to).enabledFlag = b.enabledFlag;
+                to.filled = from.filled;
             }
             var rt = root.transform;
             if (parent != null)
@@ -179,7 +217,7 @@ namespace UnityEngine
                 }
             }
             if (at.HasValue) { rt.position = at.Value.pos; rt.rotation = at.Value.rot; }
-            foreach (var (_, to) in pairs) Serializer.Fill(to, 0);
+            foreach (var (_, to) in pairs) if (to.go.isPlaceholder && !to.filled) Serializer.Fill(to, new List<Type>());
             foreach (var (_, to) in pairs) if (to is MonoBehaviour mb) Engine.behaviours.Add(mb);
             if (root.Live) Engine.HierarchyActiveChanged(root, true);
             return map;
