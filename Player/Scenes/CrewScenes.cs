@@ -9,11 +9,17 @@ public static partial class SceneTable
 {
     static void CrewScenes()
     {
-        Scene("CrewManagementTop", Obj("SceneObj", typeof(CharManager)), UiRoot(), Pages(CrewPages()));
+        Scene("CrewManagementTop", Obj("SceneObj", typeof(CharManager)), UiRoot(), Pages(CrewPages()), CrewPageFields());
         // The crew tutorial drives CharManager's pages (Formation, PartyQuest).
         Scene("TutorialCrewManagement", Obj("SceneObj", typeof(CharManager), typeof(CrewTutorialController)), UiRoot(),
-            Pages(CrewPages()));
+            Pages(CrewPages()), CrewPageFields());
     }
+
+    // CharManager's references to its pages.
+    static Action CrewPageFields() => Group(
+        Value("SceneObj", typeof(CharManager), "charaListViewController", Body + "/Scenes_CharaList"),
+        Value("SceneObj", typeof(CharManager), "charaViewViewController", Body + "/Scenes_CharaView"),
+        Value("SceneObj", typeof(CharManager), "potentialController", Body + "/Scenes_Potential"));
 
     static (string, Type)[] CrewPages() => new (string, Type)[]
     {

@@ -11,15 +11,18 @@ public static partial class SceneTable
     {
         Scene("Mission", Obj("SceneObj", typeof(MissionManager)), UiRoot(), Obj(Frame + "TopCamera/Top"),
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
-                ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))));
+                ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
+            Value("SceneObj", typeof(MissionManager), "mapViewController", Body + "/Scenes_Map"));
         Scene("LimitMission", Obj("SceneObj", typeof(LimitMissionManager)), UiRoot(), Obj(Frame + "TopCamera/Top"),
             Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))));
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect. TutorialGachaTopManager (despite its name) leads the
         // map and mission-list tutorial and runs Initialize.Check as a scene controller.
         Scene("TutorialMissionSelect", Obj("SceneObj", typeof(TutorialGachaTopManager)), UiRoot(), Obj(Body));
-        // DockManager adds its parts, UI and touch managers itself.
+        // DockManager adds its parts, UI, touch and tutorial managers itself: the scene leaves them empty.
         Scene("DockScene", Obj("SceneObj", typeof(DockManager)), UiRoot(),
+            Value("SceneObj", typeof(DockManager), "partsManager", null), Value("SceneObj", typeof(DockManager), "uiManager", null),
+            Value("SceneObj", typeof(DockManager), "touchManager", null), Value("SceneObj", typeof(DockManager), "tutorialManager", null),
             Obj(Frame + "Panel/Anchor Top Left/MenuTitleLabel", typeof(UILabel)),
             Obj(Frame + "Panel/Anchor Top Left/Sprite (tips_bar)"), Obj(Frame + "Panel/Anchor Top Left/TipsLabel"),
             DockPanel("PartsSelectPanel", "Anchor Bottom Right"), DockPanel("ShipSelectPanel", "Anchor Bottom Right"),
