@@ -616,7 +616,7 @@ public partial class GameServer
 		return new Dictionary<string, object>
 		{
 			["user_id"] = userId, ["parts_info"] = partsInfo, ["parts"] = owned, ["my_ship"] = ships,
-			["set_ship"] = st.Selects.First(x => (int)x["type"] == 2)["select_id"].ToString(),
+			["set_ship"] = master.Row("m_ship", "id", (int)st.Selects.First(x => (int)x["type"] == 2)["select_id"])["code"],
 		};
 	}
 

@@ -38,7 +38,7 @@ public class JobTestsMission
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
         // The dock data came from the server: the ship in the dock is the player's selected ship.
         Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
-        Assert.Equal(FirstShip(), GameWork.Instance.dock_work.dockJson.setShipID);
+        Assert.Equal(FirstShip(), DockShipPartsManager.instance.currentShipData?.dbCode);
         // The ship list panel is shown under the menu title, and the ship answers touches.
         Assert.Contains("\"" + DockStrings.ShipListMenuTitle + "\"", Jobs.Dump());
         Assert.NotNull(DockManager.instance.touchManager);
