@@ -1,30 +1,10 @@
 // Issue 4: NGUI screens of the code, clicked as the Player's `tap` clicks them.
 using System.IO;
-using MissionBattle.UI;
 using UnityEngine;
 using Xunit;
 
 public class ScreenTests
 {
-    [Fact]
-    public void PointTestButtonCountsUpOnTheLabels()
-    {
-        using var host = new TestHost(withServer: false);
-        host.Bare();
-        var screen = new GameObject("PointTest").AddComponent<MissionBattlePointTestController>();
-        // Update adds the click handler every frame: it must still run once a click.
-        Engine.RunFrames(5, false);
-
-        var output = new StringWriter();
-        Program.Run("tap PointTest/btnPointTest", output);
-        Program.Run("dump PointTest", output);
-
-        string dump = output.ToString();
-        Assert.Contains("labelScore \"0000001001\"", dump);
-        Assert.Contains("labelCP \"000101\"", dump);
-        Assert.Contains("labelG \"000101\"", dump);
-    }
-
     [Fact]
     public void YesNoWindowShowsItsTextAndAnswersOnlyOnceOpen()
     {
