@@ -1,6 +1,6 @@
 // The start: does the engine's part for the game's code. It registers the scene table, loads the
 // first scene (or --scene), runs frames paced to the wall clock and reads typed commands:
-//   frames N | tap PATH | type PATH TEXT | touch PATH | dump [PATH] | scene | quit
+//   frames N | tap PATH | type PATH TEXT | touch PATH | link TEXT | menu NAME | page | dump [PATH] | scene | quit
 // With no input it runs frames until the scene stops changing.
 using System;
 using System.Collections.Concurrent;
@@ -117,6 +117,36 @@ public static class Program
                     Engine.RunFrames(2, true);
                     break;
                 }
+            case "link":
+                {
+                    WebViewObject view = WebView(output);
+                    if (view == null) break;
+                    if (string.IsNullOrEmpty(arg)) { output.WriteLine("link needs a text"); break; }
+                    if (view.FollowLink(arg) == null) output.WriteLine("no link \"" + arg + "\" on " + view.Url);
+                    Engine.Frame();
+                    break;
+                }
+            case "menu":
+                {
+                    if (string.IsNullOrEmpty(arg)) { output.WriteLine("menu needs a button name"); break; }
+                    WebViewObject view = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+                    GlobalMenuViewObject menu = view == null ? UnityEngine.Object.FindObjectOfType<GlobalMenuViewObject>() : null;
+                    if (view != null) view.PressMenuButton(arg);
+                    else if (menu != null) menu.OnButtonPressed(arg);
+                    else output.WriteLine("no native menu");
+                    Engine.Frame();
+                    break;
+                }
+            case "page":
+                {
+                    WebViewObject view = WebView(output);
+                    if (view == null) break;
+                    WebBrowser page = view.Browser;
+                    output.WriteLine(page.Url + (page.Error != null ? " (" + page.Error + ")" : ""));
+                    output.WriteLine(page.PageText());
+                    foreach (var link in page.Links) output.WriteLine("  [" + link.Key + "] " + LinkTarget(link.Value));
+                    break;
+                }
             case "dump":
                 if (arg == null) foreach (GameObject root in Engine.Roots()) Dump(root, 0, output);
                 else { GameObject go = Find(arg, output); if (go != null) Dump(go, 0, output); }
@@ -127,6 +157,27 @@ public static class Program
         }
         output.Flush();
         return true;
+    }
+
+    // Frames a page may take to load before `link` and `page` give up waiting (10 s).
+    const int PageFrames = 300;
+
+    /// The web view shown, once its page has loaded.
+    static WebViewObject WebView(TextWriter output)
+    {
+        WebViewObject view = UnityEngine.Object.FindObjectOfType<WebViewObject>();
+        if (view == null) { output.WriteLine("no web view"); return null; }
+        for (int i = 0; i < PageFrames && view != null && view.Browser.IsLoading; i++) { Engine.Frame(); Engine.Pace(); }
+        if (view == null) output.WriteLine("no web view");
+        return view;
+    }
+
+    /// A link's address; a `unity:` link's message is shown decoded as well.
+    static string LinkTarget(string href)
+    {
+        if (!href.StartsWith("unity:")) return href;
+        try { return href + " " + Encoding.UTF8.GetString(Convert.FromBase64String(href.Substring(6))); }
+        catch (FormatException) { return href; }
     }
 
     static GameObject Find(string path, TextWriter output)

@@ -1,15 +1,11 @@
-// Stand-in for the Awesomium web texture: a component whose web view loads nothing.
+// Stand-in for the Awesomium web texture: a component whose web view is a plain browser (WebBrowser).
 using UnityEngine;
 
 public class AwesomiumUnityWebTexture : MonoBehaviour
 {
-	public class View
-	{
-		public int BackCount { get; private set; }
-		public int ReloadCount { get; private set; }
-		public void GoBack() => BackCount++;
-		public void Reload() => ReloadCount++;
-	}
+	public class View : WebBrowser { }
 
 	public View WebView { get; } = new View();
+
+	void Update() => WebView.Poll();
 }

@@ -1,4 +1,4 @@
-// Stand-in for the web view plug-in: WebViewObject loads nothing; it keeps the URL, history, visibility, margins and settings, and calls its callbacks.
+// Stand-in for the web view plug-in: a plain browser (WebBrowser) with the plug-in's visibility, margins, settings, native menu and callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,8 +33,10 @@ public class WebViewObject : MonoBehaviour
 	Action<string> onMessage, onMenuButton;
 	readonly List<Action> pending = new List<Action>();
 
-	public string Url { get; private set; }
-	public List<string> History { get; } = new List<string>();
+	/// <summary>The page shown: its URL, text, links and history.</summary>
+	public WebBrowser Browser { get; } = new WebBrowser();
+	public string Url => Browser.Url;
+	public List<string> History => Browser.History;
 	public bool Visible { get; private set; }
 	public int[] Margins { get; } = new int[4];
 	public bool IsProduction { get; private set; }
@@ -49,6 +51,7 @@ public class WebViewObject : MonoBehaviour
 	{
 		onMessage = message;
 		onMenuButton = menuButton;
+		Browser.Loaded = loaded;
 		IsProduction = isProduction;
 		pending.Add(() => { uuid?.Invoke(DeviceUUID); userAgent?.Invoke(UserAgent); });
 	}
@@ -65,28 +68,33 @@ public class WebViewObject : MonoBehaviour
 	/// <summary>A tap on the plug-in's native menu button with this name.</summary>
 	public void PressMenuButton(string buttonName) => onMenuButton?.Invoke(buttonName);
 
+	/// <summary>
+	/// A tap on the shown page's link whose text is (or contains) TEXT: a `unity:MESSAGE` link hands MESSAGE to
+	/// the app as the page's window.Unity.call does, any other loads that page. Returns the link's address, or
+	/// null when the page has no such link.
+	/// </summary>
+	public string FollowLink(string text)
+	{
+		var link = Browser.FindLink(text);
+		if (link == null) return null;
+		string href = link.Value.Value;
+		if (href.StartsWith("unity:", StringComparison.OrdinalIgnoreCase)) CallFromJS(href.Substring(6));
+		else LoadURL(href);
+		return href;
+	}
+
 	void Update()
 	{
+		Browser.Poll();
 		if (pending.Count == 0) return;
 		var run = pending.ToArray();
 		pending.Clear();
 		foreach (var a in run) a();
 	}
 
-	public void LoadURL(string url)
-	{
-		if (Url != null) History.Add(Url);
-		Url = url;
-	}
-
-	public void GoBack()
-	{
-		if (History.Count == 0) return;
-		Url = History[History.Count - 1];
-		History.RemoveAt(History.Count - 1);
-	}
-
-	public void Reload() { }
+	public void LoadURL(string url) => Browser.LoadURL(url);
+	public void GoBack() => Browser.GoBack();
+	public void Reload() => Browser.Reload();
 	public void EvaluateJS(string js) => EvaluatedScripts.Add(js);
 	public void SetVisibility(bool visible) => Visible = visible;
 	public void SetMargins(int left, int top, int right, int bottom)
