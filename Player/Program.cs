@@ -21,7 +21,7 @@ public static class Program
         var options = Options.Parse(args);
         if (options == null)
         {
-            Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--host NAME=URL]... [--pref KEY[:int|:float]=VALUE]...");
+            Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--app-version V] [--host NAME=URL]... [--pref KEY[:int|:float]=VALUE]...");
             return 2;
         }
         Start(options);
@@ -59,6 +59,7 @@ public static class Program
         HostRedirect.Clear();
         foreach (var h in options.Hosts) HostRedirect.Add(h.Key, h.Value);
         foreach (var p in options.Prefs) SeedPref(p.Key, p.Value);
+        WebViewObject.AppVersion = options.AppVersion;
         SceneTable.Register();
         Engine.LoadFirstScene(options.Scene ?? SceneTable.FirstScene);
     }
@@ -152,6 +153,8 @@ public class Options
 {
     public string Scene;
     public string DataDir = "player-data";
+    /// The installed app's version, as the device reports it (the web view's GetUUID).
+    public string AppVersion = CurrentBundleVersion.version;
     public readonly List<KeyValuePair<string, string>> Hosts = new List<KeyValuePair<string, string>>();
     public readonly List<KeyValuePair<string, string>> Prefs = new List<KeyValuePair<string, string>>();
 
@@ -166,6 +169,7 @@ public class Options
             {
                 case "--scene": o.Scene = value; break;
                 case "--data": o.DataDir = value; break;
+                case "--app-version": o.AppVersion = value; break;
                 case "--host":
                 case "--pref":
                     int eq = value.IndexOf('=');

@@ -16,7 +16,7 @@ public static partial class SceneTable
         // GvG connection that Communication opens and GuildBattle uses) or by name ("SoundManager",
         // whose AudioListener the battle scenes switch).
         Scene("Initialize", Obj("Initialize", typeof(Initialize)),
-            Obj("Initialize/common", typeof(GameWork), typeof(UserDataManager), typeof(GameApiManager),
+            Obj("Initialize/common", typeof(GameWork), typeof(UserDataManager),
                 typeof(MasterDBManager), typeof(MasterDataManager), typeof(MasterDB),
                 typeof(MissionWork), typeof(MissionBattleWork), typeof(CheckUpdateBundle),
                 typeof(ImagesPoolLoader), typeof(FullSizeImagePoolLoader), typeof(GvGNetworkManager)),
@@ -28,23 +28,45 @@ public static partial class SceneTable
             Obj("Initialize/common/TFIAPManager", typeof(TFIAPManager)),
             Obj("Initialize/common/ApiErrorPopupManager", typeof(ApiErrorPopupManager)),
             Obj("Initialize/TutorialStepManager", typeof(TutorialStepManager)),
-            Graph("Initialize/common/fsm", ApiGraph("Initialize/common")));
-        // Fox: no class of the code belongs to it (its move on to MultiplatformManage is not in the code).
-        Scene("Fox");
+            // GameApiManager and its state machine have an object of their own: the machine's messages
+            // (Success, Error, ...) are for GameApiManager alone.
+            Obj(Api, typeof(GameApiManager)), Graph(Api, ApiGraph(Api)), Value(Api, typeof(GameApiManager), "fsm", Api));
+        // Fox: no class of the code belongs to it; its state machine moves on to MultiplatformManage.
+        Scene("Fox", Graph("Fox", new FsmGraph("Start").State("Start", FsmAction.LoadScene("MultiplatformManage"))));
         Scene("MultiplatformManage", Obj("SceneObj", typeof(MultiplatformManage)), UiRoot(),
             Obj(UIManager.UICAMERA_PATH + "Anchor/Panel"));
         Scene("Movie", Obj("SceneObj", typeof(MovieManager)));
+        // Top: the start button (TopManager.OnStartClick: the user's terms, then the terms window, then
+        // the download); the terms window (shown by TopTermsManager.OpenWindow) and its agree button.
+        string terms = Frame + "Panel_Terms";
         Scene("Top", Obj("SceneObj", typeof(TopManager), typeof(TopTermsManager)), UiRoot(),
             Obj(Frame + "Panel_Title/Anchor_TopLeft/Button_Debug"),
-            Obj(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", typeof(NGuiEventsToPlaymakerFsmEvents)));
-        // TutorialCheck: SceneCallback (placed by no code) moves on to Communication.
-        Scene("TutorialCheck", Obj("SceneObj", typeof(SceneCallback)), UiRoot(), Obj(Frame + "TopCamera"));
+            Obj(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", typeof(NGuiEventsToPlaymakerFsmEvents)),
+            Button(Frame + "Panel_Title/Button_Start", "SceneObj", typeof(TopManager), "OnStartClick"),
+            Obj(terms, typeof(UIPanel)), Value("SceneObj", typeof(TopTermsManager), "termsPanel", terms),
+            Value("SceneObj", typeof(TopTermsManager), "termsWindow", terms + "/TermsWindow"),
+            Button(terms + "/TermsWindow/Button_Agree", "SceneObj", typeof(TopTermsManager), "OnAgreeYesButton"));
+        // TutorialCheck: its state machine asks for the tutorial's save point (TutorialStepManager.Check),
+        // whose answer names the next scene.
+        Scene("TutorialCheck", UiRoot(), Obj(Frame + "TopCamera"),
+            Graph("TutorialCheck", new FsmGraph("Start").State("Start", FsmAction.SendMessage("Check", "TutorialStepManager"))));
         // Download: MasterDataManager finds AssetBundleLoadScene on "SceneObj" here (DownloadManager's
-        // own download step is empty, it is not this scene's).
-        Scene("Download", Obj("SceneObj", typeof(AssetBundleLoadScene)), UiRoot(), Obj(Frame));
+        // own download step is empty, it is not this scene's). The download button stands in the
+        // recommendation window that CheckVersion shows.
+        Scene("Download", Obj("SceneObj", typeof(AssetBundleLoadScene)), UiRoot(), Obj(Frame),
+            Value("SceneObj", typeof(AssetBundleLoadScene), "recommendWindow", Frame + "RecommendWindow"), Hidden(Frame + "RecommendWindow"),
+            Button(Frame + "RecommendWindow/Button_Download", "SceneObj", typeof(AssetBundleLoadScene), "OnRecommendButton"));
         Scene("Load", Obj("SceneObj", typeof(LoadManager)), UiRoot(), Obj(Frame + "TopCamera"));
         Scene("Communication", Obj("SceneObj", typeof(CommunicationManager)), UiRoot(), Obj(Frame + "WindowPanel"));
-        Scene("LogInBonus", Obj("SceneObj", typeof(LoginSceneViewController)), UiRoot(), Obj(Frame + "LogInCamera"));
+        // LogInBonus: LoginSceneViewController reads its cards and islands from LogInCamera's page.
+        // A tapped card is turned (OnClick) and opened by LogInCamera's state machine, which then waits
+        // in "touchIdle" for a touch of the screen, on which the code moves on to My Page.
+        string login = Frame + "LogInCamera", page = login + "/Panel/page";
+        Scene("LogInBonus", Obj("SceneObj", typeof(LoginSceneViewController)), UiRoot(), MainCamera("Main Camera"),
+            Obj(login), Value("SceneObj", typeof(LoginSceneViewController), "loginCamera", login),
+            Value("SceneObj", typeof(LoginSceneViewController), "loginPage", page), Hidden(page), LoginCards(page),
+            Graph(login, new FsmGraph("Start").State("Start").On("OpenCard", "OpenCard")
+                .State("OpenCard", FsmAction.Wait(1f)).On("FINISHED", "touchIdle").State("touchIdle").On("GO_NEXT", "End").State("End")));
         Scene("MyPage", Obj("SceneObj", typeof(MenuSceneManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuSceneViewController)), ("PreparationTop", typeof(MenuPreparationTopViewController)),
                 ("DockTop", typeof(MenuDockTopViewController)), ("Fleet", typeof(MenuFleetViewController)),
@@ -52,10 +74,121 @@ public static partial class SceneTable
             // My Page's view hides its own panel and the one two levels above its status bar (its
             // serialized menuUserStatus, a child of the page) until its data is in.
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
-            Obj(Body + "/Scenes_MyPage/MenuManager"));
+            Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
+            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), Obj(Body),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/Title"),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/PlayerStatus"));
+    }
+
+    /// An object the scene holds inactive until the code shows it.
+    static Action Hidden(string path) => () =>
+    {
+        Make(path);
+        settings.Add(() => Make(path).SetActive(false));
+    };
+
+    const string Api = "Initialize/common/GameApiManager";
+
+    /// A button whose UIButtonMessage sends the method, with the button as its argument, to the object at target.
+    static Action MessageButton(string path, string target, string method) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            GameObject go = Make(path);
+            UIButtonMessage m = go.GetComponent<UIButtonMessage>() ?? go.AddComponent<UIButtonMessage>();
+            m.target = Make(target);
+            m.functionName = method;
+        });
+    };
+
+    /// The login bonus page's four cards (each turned by OnClick and opened by LogInCamera's machine)
+    /// and its seven islands.
+    static Action LoginCards(string page) => () =>
+    {
+        for (int i = 1; i <= 4; i++)
+        {
+            string card = page + "/Cards/Card0" + i;
+            Make(card + "/CardFace", typeof(UISprite));
+            Make(card + "/CardFace/Icon_Item", typeof(UITexture));
+            Make(card + "/CardFace/Label_GET", typeof(UILabel));
+            Make(card + "/CardFace/Icon_Fortune", typeof(UISprite));
+            MessageButton(card, "SceneObj", "OnClick")();
+            FsmButton(card, Frame + "LogInCamera", "OpenCard")();
+        }
+        for (int i = 1; i <= 7; i++) Make(page + "/LogIn_Island/Island_" + i, typeof(UISprite));
+    };
+
+    /// My Page's menu buttons: each sends MenuSceneViewController.OnClick, which reads the button's
+    /// name; the view's fields are these buttons (the battle buttons with the parts it reads).
+    static Action MyPageButtons()
+    {
+        string view = Body + "/Scenes_MyPage", bottom = view + "/Anchor Bottom/";
+        var parts = new List<Action> { Value(view, typeof(MenuSceneViewController), "baseSceneManager", "SceneObj"),
+            Obj(bottom + "Button_Mission/Button_Eff"), MessageButton(Frame + "TopCamera/Top/MainPanel/Button_Alert", view, "OnClickCaution") };
+        foreach (var (name, field) in new[] { ("Agency", "button_agency"), ("Armory", "button_Armory"), ("FleetBattle", "button_FleetBattle"),
+            ("MugenBattle", "button_MugenBattle"), ("Guild", "button_Guild"), ("Mission", "button_Mission"), ("FlashBack", "button_FlashBack") })
+        {
+            string path = bottom + "Button_" + name;
+            parts.Add(Obj(path, typeof(UIButton)));
+            parts.Add(Value(view, typeof(MenuSceneViewController), field, path));
+            parts.Add(MessageButton(path, view, "OnClick"));
+            if (name.EndsWith("Battle"))
+                parts.Add(Group(Obj(path + "/Effect"), Obj(path + "/Button_Cover", typeof(UISprite)), Obj(path + "/Base", typeof(UISprite)),
+                    Obj(path + "/Label_Time", typeof(UILabel))));
+        }
+        return Group(parts.ToArray());
+    }
+
+    /// The menu panel (PanelMenuController on "Panel_Menu", found by MenuSceneManager): the header's
+    /// menu button opens its window; each "Button_<key>" of the window's Black_base sends TouchIcon,
+    /// on which the machine calls OnTouchIcon (the key is the touched button's name); the close button
+    /// closes it.
+    static Action PanelMenu()
+    {
+        string menu = Frame + "TopCamera/Top/Panel_Menu", window = menu + "/Window", keys = window + "/Black_base/Button_";
+        var parts = new List<Action>
+        {
+            Obj(menu, typeof(PanelMenuController)),
+            Graph(menu, new FsmGraph("Idle").State("Idle").On("OpenMenu", "Open")
+                .State("Open", FsmAction.SendMessage("PlaySelect", menu), FsmAction.SendMessage("DisableBack", menu), FsmAction.Activate(window, true))
+                    .On("TouchIcon", "Touch").On("CloseMenu", "Close")
+                .State("Touch", FsmAction.SendMessage("PlaySelect", menu), FsmAction.SendMessage("OnTouchIcon", menu)).On("FINISHED", "Close")
+                .State("Close", FsmAction.Activate(window, false), FsmAction.SendMessage("EnableBack", menu)).On("FINISHED", "Idle")),
+            Value(menu, typeof(PanelMenuController), "main_fsm", menu), Value(menu, typeof(PanelMenuController), "window_obj", window),
+            Value(menu, typeof(PanelMenuController), "baseSceneManager", "SceneObj"), Value("SceneObj", typeof(MenuSceneManager), "panel_menuFSM", menu),
+            FsmButton(Frame + "TopCamera/Top/MainPanel/Anchor_TopRight/Menu_Button/Button_Menu", menu, "OpenMenu"),
+            FsmButton(window + "/Button_Close", menu, "CloseMenu"),
+        };
+        foreach (string key in new[] { "Kantaisen", "Mugen", "Mission", "Senin", "Dock", "Syoukai", "Jisseki", "Sendan", "Bosyuu", "Profile",
+            "Sns", "Item", "Shop", "Crystal", "Koukan", "Present", "Help", "Settei", "Tassei", "Code", "Kisyuhen", "Tanmatsu" })
+            parts.Add(FsmButton(keys + key, menu, "TouchIcon"));
+        return Group(parts.ToArray());
+    }
+
+    /// The armory page: its buttons send OnClick to the page's machine, which shows the loading
+    /// indicator (LoadingOn) and calls the view's OnClick (both read the touched button's name).
+    static Action PreparationTop()
+    {
+        string view = Body + "/Scenes_PreparationTop";
+        return Group(Value(view, typeof(MenuPreparationTopViewController), "baseSceneManager", "SceneObj"),
+            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click")
+                .State("Click", FsmAction.SendMessage("LoadingOn"), FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")),
+            FsmButton(view + "/Button_CrewManagementTop", view, "OnClick"), FsmButton(view + "/Button_DockTop", view, "OnClick"));
+    }
+
+    /// The dock page: its buttons send MenuDockTopViewController.OnClick, which opens the dock's web pages.
+    static Action DockTop()
+    {
+        string view = Body + "/Scenes_DockTop", main = view + "/MainPanel", production = main + "/Anchor_Center/Button_Production";
+        return Group(Obj(production, typeof(BoxCollider)), Obj(production + "/Impossible"),
+            Value(view, typeof(MenuDockTopViewController), "dockPageTop", main),
+            Value(view, typeof(MenuDockTopViewController), "button_Production", production),
+            Value(view, typeof(MenuDockTopViewController), "impossible", production + "/Impossible"),
+            Value(view, typeof(MenuDockTopViewController), "basescenemanager", "SceneObj"),
+            MessageButton(production, view, "OnClick"), MessageButton(main + "/Anchor_Center/Button_ShipList", view, "OnClick"),
+            MessageButton(main + "/Anchor_Center/Button_PartList", view, "OnClick"));
     }
 
     static Action MyPageTop()

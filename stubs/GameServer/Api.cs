@@ -35,14 +35,15 @@ public partial class GameServer
 		{
 			["date"] = PlayerState.Fmt(DateTime.Now), ["rate"] = 1, ["ap"] = st.CurrentAp(), ["bp"] = 3, ["event_point"] = 0,
 		});
-		// The seeded player is past the tutorial, so its save point is My Page.
-		routes["/tutorial/tutorial_start"] = r => Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage" });
+		// The tutorial's save point: My Page once the tutorial is done, else the tutorial's My Page.
+		routes["/tutorial/tutorial_start"] = r => Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = st.TutorialDone ? "MyPage" : "TutorialMyPage" });
 
 		// my page
 		routes["/mypage/getBadgeCount"] = r => Ok(Badges());
 		routes["/mypage/getMypageInfo"] = MyPage;
 		routes["/mypage/loginBonus"] = LoginBonus;
-		routes["/mypage/getRedirectUrl"] = r => Ok();
+		// The day's first visit to My Page goes to the login bonus first.
+		routes["/mypage/getRedirectUrl"] = r => Ok(st.LastLoginBonus.Date == DateTime.Today ? null : new Dictionary<string, object> { ["redirect_url"] = "/mypage/loginBonus" });
 		routes["/mypage/set_visited"] = r =>
 		{
 			st.Visited[r.S("col")] = 1;
@@ -367,23 +368,25 @@ public partial class GameServer
 
 	private static int RankOf(int value) { return Math.Clamp(value / 2000 + 1, 1, 10); }
 
-	/// <summary>One bonus per day: the day's item goes to the gift box and the login count grows.</summary>
+	/// <summary>
+	/// One bonus per day: the day's item goes to the gift box and the login count grows. The answer is
+	/// four cards: "total", the day's item with its fortune rank (1 best .. 4), and in "view" the three
+	/// cards not drawn, with the other ranks.
+	/// </summary>
 	private object LoginBonus(Req r)
 	{
 		if (st.LastLoginBonus.Date != DateTime.Today)
 		{
 			st.LastLoginBonus = DateTime.Now;
 			st.LoginDays++;
-			st.Gifts.Add(st.Gift(1 + (st.LoginDays - 1) % 3, 1 + st.LoginDays % 3, "Login bonus day " + st.LoginDays));
+			st.Gifts.Add(st.Gift(BonusItem(0), 1 + st.LoginDays % 3, "Login bonus day " + st.LoginDays));
 		}
+		int rank = 1 + (st.LoginDays - 1) % 4;
 		var view = new List<object>();
-		for (int day = 1; day <= 7; day++)
-		{
-			var item = master.Row("m_item", "id", 1 + (day - 1) % 3);
-			view.Add(Card(item, 1 + day % 3, day));
-		}
-		var total = Card(master.Row("m_item", "id", 4), 1, st.LoginDays);
-		total["word"] = new Dictionary<string, object> { ["word"] = "Welcome back, " + st.User["name"] + "!", ["name"] = "Operator" };
+		for (int k = 1; k <= 3; k++) { view.Add(Card(master.Row("m_item", "id", BonusItem(k)), 1 + (st.LoginDays + k) % 3, 1 + (rank - 1 + k) % 4)); }
+		var total = Card(master.Row("m_item", "id", BonusItem(0)), 1 + st.LoginDays % 3, rank);
+		((Dictionary<string, object>)total["word"])["word"] = "Welcome back, " + st.User["name"] + "!";
+		((Dictionary<string, object>)total["word"])["name"] = "Operator";
 		return Ok(new Dictionary<string, object>
 		{
 			["bonus"] = new Dictionary<string, object> { ["days"] = new Dictionary<string, object> { ["total"] = st.LoginDays }, ["total"] = total, ["view"] = view },
@@ -391,12 +394,16 @@ public partial class GameServer
 		});
 	}
 
-	private static Dictionary<string, object> Card(Dictionary<string, object> item, int num, int rank)
+	/// <summary>The day's bonus item (k = 0) and the three after it, among the first items of the master.</summary>
+	private int BonusItem(int k) { return 1 + (st.LoginDays - 1 + k) % 4; }
+
+	private Dictionary<string, object> Card(Dictionary<string, object> item, int num, int rank)
 	{
 		return new Dictionary<string, object>
 		{
-			["item_category"] = 1, ["item_id"] = item["id"], ["item_num"] = num, ["rank"] = rank,
-			["detail"] = new Dictionary<string, object> { ["name"] = item["name"], ["value"] = item["value"], ["img_path"] = "item/" + item["id"] + ".png", ["description"] = item["description"] },
+			["item_category"] = 1, ["item_id"] = item["id"], ["item_num"] = num, ["word"] = new Dictionary<string, object> { ["rank"] = rank },
+			["detail"] = new Dictionary<string, object> { ["name"] = item["name"], ["value"] = item["value"], ["description"] = item["description"] },
+			["img_path"] = "https://" + domain + "/item/" + item["id"] + ".png",
 		};
 	}
 

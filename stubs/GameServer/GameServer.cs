@@ -37,12 +37,12 @@ public partial class GameServer
 	private readonly Dictionary<string, Func<Req, object>> routes = new Dictionary<string, Func<Req, object>>(StringComparer.OrdinalIgnoreCase);
 	private static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-	public GameServer(string domain, string gvgPort)
+	public GameServer(string domain, string gvgPort, bool newPlayer = false)
 	{
 		this.domain = domain;
 		this.gvgPort = gvgPort;
 		master = new MasterDb();
-		st = new PlayerState(master);
+		st = new PlayerState(master, newPlayer);
 		MapApi();
 		routes["/checkServer"] = r => domain;
 		routes["/gvg/balancer"] = r => new Dictionary<string, object> { ["GLOBAL_IP"] = "gvg." + domain, ["GLOBAL_PORT"] = gvgPort };
@@ -63,6 +63,7 @@ public partial class GameServer
 	private async Task Dispatch(HttpContext ctx)
 	{
 		var req = new Req { Ctx = ctx, Path = ctx.Request.Path.Value ?? "/" };
+		Console.WriteLine(ctx.Request.Method + " " + req.Path);
 		foreach (var q in ctx.Request.Query) { req.P[q.Key] = q.Value.ToString(); }
 		await ReadBody(ctx, req.P);
 		string path = req.Path.TrimEnd('/');
@@ -139,7 +140,6 @@ public partial class GameServer
 
 	private string Page(string path, Req r)
 	{
-		Console.WriteLine("page " + path);
 		var sb = new StringBuilder();
 		string title = path.Trim('/').Replace('/', ' ');
 		sb.Append("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>").Append(WebUtility(title)).Append("</title></head><body>");

@@ -22,13 +22,14 @@ namespace GameServerStandIn
 /// <summary>
 /// Builds and starts the server. Options: --urls (loopback address), --domain (the host name the
 /// server check answers, under which the client reaches every server; default app.example),
-/// --gvg-port (the port the balancer hands out; default 18080).
+/// --gvg-port (the port the balancer hands out; default 18080), --player (seed: the seeded player,
+/// past the tutorial, the default; new: a new player who has not done the tutorial).
 /// </summary>
 public static class GameServerHost
 {
-	public static WebApplication Start(string url)
+	public static WebApplication Start(string url, string player = "seed")
 	{
-		return Start(new[] { "--urls", url });
+		return Start(new[] { "--urls", url, "--player", player });
 	}
 
 	public static WebApplication Start(string[] args)
@@ -42,7 +43,8 @@ public static class GameServerHost
 		var app = builder.Build();
 		var server = new GameServer(
 			builder.Configuration["domain"] ?? "app.example",
-			builder.Configuration["gvg-port"] ?? "18080");
+			builder.Configuration["gvg-port"] ?? "18080",
+			builder.Configuration["player"] == "new");
 		app.UseWebSockets();
 		server.Map(app);
 		app.Lifetime.ApplicationStopped.Register(server.Stop);

@@ -13,6 +13,8 @@ public class PlayerState
 
 	public int UserId = 1001;
 	public bool TermsAgreed;
+	/// <summary>The seeded player is past the tutorial; a new player has not started it.</summary>
+	public bool TutorialDone;
 	public string TermsVersion = "3";
 	public Dictionary<string, object> User;
 	public List<Dictionary<string, object>> Chars = new List<Dictionary<string, object>>();
@@ -42,18 +44,20 @@ public class PlayerState
 
 	public int NextId() { return nextId++; }
 
-	public PlayerState(MasterDb master)
+	public PlayerState(MasterDb master, bool newPlayer = false)
 	{
 		Master = master;
+		TutorialDone = !newPlayer;
+		int startLv = newPlayer ? 1 : 12;
 		DateTime now = DateTime.Now;
 		User = new Dictionary<string, object>
 		{
-			["user_id"] = UserId, ["name"] = "Captain", ["lv"] = 12, ["exp"] = 0, ["cp"] = 5000L, ["gold"] = 30000L,
+			["user_id"] = UserId, ["name"] = "Captain", ["lv"] = startLv, ["exp"] = 0, ["cp"] = 5000L, ["gold"] = 30000L,
 			["gacha_p"] = 1000, ["emblem"] = 5, ["crystal"] = 300L, ["crystal_charge"] = 0, ["crystal_free"] = 300,
 			["max_ap"] = 0, ["max_friend"] = 30, ["cost"] = 0, ["max_parts_count"] = 50, ["same_parts_make_count"] = 3,
 			["leader_char_id"] = 101, ["last_login"] = Fmt(now), ["comment"] = "Glad to fly with you.", ["trophy_id"] = 1, ["is_adult"] = 1,
 		};
-		var lvRow = master.Row("m_user_lv", "lv", 12);
+		var lvRow = master.Row("m_user_lv", "lv", startLv);
 		User["exp"] = Convert.ToInt32(lvRow["total_exp"]);
 		User["max_ap"] = Convert.ToInt32(lvRow["max_ap"]);
 		User["cost"] = Convert.ToInt32(lvRow["max_cost"]);

@@ -34,7 +34,7 @@ public class ServerTests
     public void PartyChangeIsSavedAndOnlyChangedTablesComeBackOnTheNextRead()
     {
         using var host = new TestHost();
-        GameApiManager api = Common(host).GetComponent<GameApiManager>();
+        GameApiManager api = Common(host).GetComponentInChildren<GameApiManager>();
 
         var first = Call((ok, ng) => api.GetTransactionDataApi("{\"t_user_char\":\"\",\"t_user_party\":\"\"}", ok, ng, false));
         var party = Rows(first, "t_user_party");
