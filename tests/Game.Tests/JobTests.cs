@@ -1,5 +1,5 @@
 // The program's jobs from its start, through the Player, against the server stand-in: start-up,
-// title, download. Shared steps for the other job tests are at the bottom.
+// title, download, My Page, the tutorial's start. Shared steps for the other job tests are at the bottom.
 using System;
 using System.IO;
 using UnityEngine;
@@ -8,82 +8,79 @@ using Xunit;
 public class JobTests
 {
     [Fact]
-    public void StartUp_ChecksServerAndRunsInitialize()
+    public void StartUp_GoesFromTheFirstSceneToTheTitle()
     {
-        using var host = new TestHost();
-        host.Start();
-        // CheckServer asks the server for the domain, then Initialize runs its steps and moves on to
-        // the first scene of the code ("Fox"; nothing in the code leaves it: see the report).
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Fox", 600), "scene: " + Engine.LoadedScene);
+        using var host = new TestHost { AppVersion = "3.2.5" };
+        Jobs.ToTitle(host);
+        // CheckServer asked the server for the domain, Initialize ran, Fox moved on, and
+        // MultiplatformManage got its push registration and the installed app's version.
         Assert.Equal("app.example", EnvironmentConfigBase.CheckServerDomain);
         Assert.True(Initialize.Instance.IsFinish());
-        Assert.True(GameObject.Find("Initialize/common").activeSelf);
+        Assert.Equal("3.2.5", CurrentBundleVersion.appVersion);
+        Assert.Contains("\"APP VERSION: 3.2.2\"", Jobs.Dump("SceneObj"));
+        // Not a debug build: the title hides its debug button, and the config button opens the
+        // Android menu instead of the environment switch.
+        Assert.Null(GameObject.Find(Jobs.Title + "Anchor_TopLeft/Button_Debug"));
+        Assert.Equal("OpenAndroidMenu", GameObject.Find(Jobs.Title + "Anchor_BottomRight/Button_Config").GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues[0]);
     }
 
     [Fact]
     public void Title_StartAgreesToTermsAndGoesToDownload()
     {
         using var host = new TestHost();
-        host.Start("Top");
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Top" && Initialize.Instance != null && Initialize.Instance.IsFinish(), 300));
-        var top = UnityEngine.Object.FindObjectOfType<TopManager>();
-        Assert.Contains("APP VERSION: ", Jobs.Dump("SceneObj"));
-
-        // First press: the terms are fetched and the user id shown.
-        Jobs.Press("Button_Start", top, "OnStartClick");
-        Assert.True(TestHost.RunUntil(() => !TopTermsManager.IsLoading, 300));
+        Jobs.ToTitle(host);
+        // The user id is shown; the first press opens the terms (not yet agreed on the server).
         Assert.Contains("\"USER ID: 1001\"", Jobs.Dump());
-        // Second press: the terms window (not yet agreed on the server); agreeing is saved there.
-        Jobs.Press("Button_Start", top, "OnStartClick");
-        Jobs.Press("Button_Agree", TopTermsManager.Instance, "OnAgreeYesButton");
+        Jobs.Tap(Jobs.Title + "Button_Start");
+        Jobs.Tap(Jobs.Agree);
         Assert.True(TestHost.RunUntil(() => !TopTermsManager.IsNeedTermsWindow(), 300));
         Assert.DoesNotContain("\"terms\"", host.Get("/initializeCheck"));
-        // Third press: on to the download scene.
-        Jobs.Press("Button_Start", top, "OnStartClick");
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Download", 300), "scene: " + Engine.LoadedScene);
+        // The next press goes on to the download scene.
+        Jobs.Tap(Jobs.Title + "Button_Start");
+        Assert.True(JobSteps.Scene("Download", 300), "scene: " + Engine.LoadedScene);
     }
 
     [Fact]
-    public void Download_FetchesBundlesAndMasterDb()
+    public void Download_FetchesBundlesAndMasterDbThenPlaysTheMovie()
     {
         using var host = new TestHost();
         Jobs.Download(host);
         // The bundles of the server's list are saved, the version is written, the master database
-        // is loaded, and the opening movie is next (first launch).
-        Assert.Equal("1", PlayerPrefs.GetInt("StartOPMovie").ToString());
+        // is loaded, and the opening movie (first launch) leads to the tutorial check.
+        Assert.Equal(1, PlayerPrefs.GetInt("StartOPMovie"));
         Assert.True(MasterDataManager.Instance.LoadComplete);
         Assert.NotEmpty(MasterDataManager.Instance.MCharList.Data);
         string version = File.ReadAllText(Path.Combine(AssetBundleSetting.AssetBundleDirectory, AssetBundleSetting.BUILD_VERSION_FILE_NAME));
         Assert.Equal(host.Get("/update/BundlePackage/Android/BuildVersion.txt"), version);
         int bundles = host.Get("/update/BundlePackage/Android/BuildGroupInfo.txt").Split(':').Length;
         Assert.Equal(bundles, Directory.GetFiles(Path.Combine(Application.persistentDataPath, AssetBundleSetting.EXPORT_PATH), "*.ab", SearchOption.AllDirectories).Length);
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Movie" || Engine.LoadedScene == "TutorialCheck", 300), "scene: " + Engine.LoadedScene);
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "TutorialCheck" || Engine.LoadedScene == "MyPage", 300), "scene: " + Engine.LoadedScene);
     }
 
-        [Fact]
-    public void Menus_MyPageShowsThePlayerAndOpensPreparation()
+    [Fact]
+    public void Menus_MyPageShowsThePlayerAndOpensItsScreens()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        // The status bar shows the server's player; the armory button opens the preparation page.
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("\"Captain\""), 600), Jobs.Dump());
+        // The day's login bonus went to the gift box; the status bar shows the server's player.
+        Assert.Contains("Login bonus day 1", host.Get("/present"));
         Assert.Contains("label_playerLv \"12\"", Jobs.Dump());
-        JobSteps.MyPageButton("Button_Armory");
-        Assert.True(TestHost.RunUntil(() => GameObject.Find(UIManager.UIFRAME_PATH + "BodyCamera/Scenes_PreparationTop") != null, 300), Jobs.Dump());
+        // The armory button opens the preparation page; the menu panel's present button leaves My
+        // Page for the present page in the web view.
+        Jobs.Tap(Jobs.MyPageMenu + "Button_Armory");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Jobs.Body + "Scenes_PreparationTop/Button_CrewManagementTop") != null, 300), Jobs.Dump());
+        Jobs.Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Jobs.Tap(Jobs.MenuPanel + "Button_Present");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal(EnvironmentConfig.PresentPageURL, BaseSingleton<GameWork>.Instance.simple_webview_url);
     }
 
-        [Fact]
-    public void DebugTools_AreNotOfferedInTheReleaseBuild()
+    [Fact]
+    public void Tutorial_ANewPlayerGoesFromTheTutorialCheckIntoTheTutorial()
     {
-        using var host = new TestHost();
-        host.Start("Top");
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Top" && Initialize.Instance != null && Initialize.Instance.IsFinish(), 300));
-        Engine.RunFrames(5, true);
-        // Not a debug build: the title hides its debug button, and the config button opens the
-        // Android menu instead of the environment switch.
-        Assert.Null(GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_TopLeft/Button_Debug"));
-        var config = GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Title/Anchor_BottomRight/Button_Config");
-        Assert.Equal("OpenAndroidMenu", config.GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues[0]);
+        using var host = new TestHost(newPlayer: true);
+        Jobs.StartTutorial(host);
+        Assert.True(JobSteps.Scene("TutorialMyPage", 300), "scene: " + Engine.LoadedScene);
     }
 }
 
@@ -93,9 +90,19 @@ public static class Gaps
     public const string CrewFsm = "Crew screens: CharManager.cs:298 waits for its PlayMaker state machine (a scene-file graph) to be in \"Idle\", so no page is shown";
 }
 
-/// Steps the job tests share: the user's presses and the sign-in through the download scene.
+/// Steps the job tests share: the user's input, and the way from the first scene to My Page.
 public static class Jobs
 {
+    public static readonly string Title = UIManager.UIFRAME_PATH + "Panel_Title/";
+    public static readonly string Agree = UIManager.UIFRAME_PATH + "Panel_Terms/TermsWindow/Button_Agree";
+    public static readonly string Body = UIManager.UIFRAME_PATH + "BodyCamera/";
+    public static readonly string Header = UIManager.UIFRAME_PATH + "TopCamera/Top/MainPanel/";
+    /// My Page's menu buttons (Button_Mission, Button_Agency, Button_Armory, Button_Guild, ...).
+    public static readonly string MyPageMenu = Body + "Scenes_MyPage/Anchor Bottom/";
+    /// The menu panel's buttons (Button_Senin, Button_Dock, Button_Present, ...), once its window is open.
+    public static readonly string MenuPanel = UIManager.UIFRAME_PATH + "TopCamera/Top/Panel_Menu/Window/Black_base/";
+    static readonly string LoginPage = UIManager.UIFRAME_PATH + "LogInCamera/Panel/page";
+
     /// The output of a Player command.
     public static string Run(string command)
     {
@@ -106,8 +113,17 @@ public static class Jobs
 
     public static string Dump(string path = null) => Run(path == null ? "dump" : "dump " + path);
 
-    /// A press of the scene's button that sends `function` to the target (the button itself is
-    /// scene content, not here: it is wired as the scene file wires it, by a UIButtonMessage).
+    /// A tap that must find its object and be taken.
+    public static void Tap(string path)
+    {
+        string output = Run("tap " + path);
+        Assert.True(output == "", output + "in " + Engine.LoadedScene + ":\n" + Dump());
+    }
+
+    static bool Shown(string path) => GameObject.Find(path) != null;
+
+    /// A press of the scene's button that sends `function` to the target, by a UIButtonMessage the
+    /// test adds (a shortcut of the last round, left for the tests that still use it).
     public static void Press(string button, Component target, string function)
     {
         Assert.True(target != null, "no target for " + button + " in " + Engine.LoadedScene);
@@ -123,27 +139,65 @@ public static class Jobs
         Engine.Frame();
     }
 
-    /// The download scene from its start up to the master data loaded (the user's "download" press
-    /// included when the server has new bundles).
-    public static void Download(TestHost host, params string[] prefs)
+    /// From the first scene to the title, its user's terms fetched.
+    public static void ToTitle(TestHost host)
     {
-        host.Start("Download", prefs);
-        // The size to download is shown once the server's bundle list is read.
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Download" && Dump("SceneObj/fileSizeLabel").Contains("MB\""), 600),
+        host.Start();
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Top" && Shown(Title + "Button_Start") && !TopTermsManager.IsLoading, 900),
             "scene: " + Engine.LoadedScene + "\n" + Dump());
-        Press("Button_Download", UnityEngine.Object.FindObjectOfType<AssetBundleLoadScene>(), "OnRecommendButton");
+    }
+
+    /// From the first scene through the title (agreeing to the terms when they are shown) to the
+    /// download scene's offer to download.
+    public static void ToDownload(TestHost host)
+    {
+        ToTitle(host);
+        Tap(Title + "Button_Start");
+        if (Shown(Agree))
+        {
+            Tap(Agree);
+            Assert.True(TestHost.RunUntil(() => !TopTermsManager.IsNeedTermsWindow(), 300), "terms not agreed");
+            Tap(Title + "Button_Start");
+        }
+        string button = UIManager.UIFRAME_PATH + "RecommendWindow/Button_Download";
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Download" && Shown(button), 600), "scene: " + Engine.LoadedScene + "\n" + Dump());
+        Tap(button);
+    }
+
+    /// From the first scene through the download (bundles and master data) until the scene after it.
+    public static void Download(TestHost host)
+    {
+        ToDownload(host);
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene != "Download", 1800), "stuck in Download\n" + Dump());
     }
 
-    /// Sign-in: the download scene (the opening movie already seen), then the tutorial check asks
-    /// the server for the save point, which is My Page for the seeded player.
+    /// Sign-in: from the first scene through the title, the download, the movie and the tutorial
+    /// check to My Page (the day's login bonus on the way: a card, then a touch of the screen),
+    /// showing the player.
     public static void SignIn(TestHost host)
     {
-        Download(host, "StartOPMovie:int=1");
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "TutorialCheck", 300), "scene: " + Engine.LoadedScene);
-        BaseSingleton<TutorialStepManager>.Instance.Check();
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && MenuSceneManager.instance != null, 600), "scene: " + Engine.LoadedScene);
-        Engine.RunFrames(30, true);
+        Download(host);
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "LogInBonus" && Shown(LoginPage + "/Cards/Card01")
+            || Engine.LoadedScene == "MyPage" && Shown(MyPageMenu + "Button_Mission"), 900), "scene: " + Engine.LoadedScene + "\n" + Dump());
+        if (Engine.LoadedScene == "LogInBonus")
+        {
+            Tap(LoginPage + "/Cards/Card01");
+            for (int i = 0; i < 20 && Engine.LoadedScene == "LogInBonus"; i++)
+            {
+                Run("frames 15");
+                if (Engine.LoadedScene == "LogInBonus") Run("touch " + LoginPage);
+            }
+        }
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && Shown(MyPageMenu + "Button_Mission") && Dump().Contains("\"Captain\""), 900),
+            "scene: " + Engine.LoadedScene + "\n" + Dump());
+    }
+
+    /// A new player's start: from the first scene through the title and the download to the
+    /// tutorial's first scene, which the tutorial check opens.
+    public static void StartTutorial(TestHost host)
+    {
+        Download(host);
+        Assert.True(JobSteps.Scene("TutorialMyPage", 900), "scene: " + Engine.LoadedScene + "\n" + Dump());
     }
 }
 
@@ -159,11 +213,8 @@ public static class JobSteps
         Engine.Frame();
     }
 
-    /// From My Page, a menu button of its view (wired by the scene to MenuSceneViewController.OnClick).
-    public static void MyPageButton(string name)
-    {
-        Jobs.Press(name, UnityEngine.Object.FindObjectOfType<MenuSceneViewController>(), "OnClick");
-    }
+    /// From My Page, a tap on a menu button of its view.
+    public static void MyPageButton(string name) => Jobs.Tap(Jobs.MyPageMenu + name);
 
     public static bool Scene(string name, int frames = 900) => TestHost.RunUntil(() => Engine.LoadedScene == name && !Engine.LoadPending, frames);
 }

@@ -18,20 +18,24 @@ public sealed class TestHost : IDisposable
     public readonly string ServerUrl;
     public readonly string DataDir;
     readonly WebApplication server;
+    /// The installed app's version the Player reports (its --app-version).
+    public string AppVersion = CurrentBundleVersion.version;
 
-    public TestHost(bool withServer = true)
+    /// The server stand-in (unless withServer is false) with its seeded player, who is past the
+    /// tutorial, or a new player who has not done it.
+    public TestHost(bool withServer = true, bool newPlayer = false)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         if (!withServer) return;
-        server = GameServerHost.Start("http://127.0.0.1:0");
+        server = GameServerHost.Start("http://127.0.0.1:0", newPlayer ? "new" : "seed");
         ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
     }
 
     /// Starts the program at the first scene (or the given one), as the Player does.
     public void Start(string scene = null, params string[] prefs)
     {
-        var options = new Options { Scene = scene, DataDir = DataDir };
+        var options = new Options { Scene = scene, DataDir = DataDir, AppVersion = AppVersion };
         if (ServerUrl != null) options.Hosts.Add(new("app.example", ServerUrl));
         foreach (string p in prefs)
         {

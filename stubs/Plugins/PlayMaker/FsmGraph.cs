@@ -66,11 +66,15 @@ namespace HutongGames.PlayMaker
 		/// <summary>Runs the action on entry; a Running when it has not finished yet.</summary>
 		public abstract Running Run(PlayMakerFSM fsm);
 
-		/// <summary>An object named by path, or the FSM's own with no path.</summary>
+		/// <summary>An object named by path (active or not, as the scene's reference to it), or the FSM's own with no path.</summary>
 		protected static GameObject Target(PlayMakerFSM fsm, string path)
 		{
 			if (string.IsNullOrEmpty(path)) return fsm.gameObject;
 			GameObject go = GameObject.Find(path);
+			int slash = path.IndexOf('/');
+			if (go == null && slash > 0)
+				foreach (GameObject root in Engine.Roots())
+					if (root.name == path.Substring(0, slash) && (go = root.transform.Find(path.Substring(slash + 1))?.gameObject) != null) break;
 			if (go == null) Debug.LogError("PlayMaker " + fsm.FsmName + "/" + fsm.ActiveStateName + ": no object " + path);
 			return go;
 		}
