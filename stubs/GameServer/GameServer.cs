@@ -70,7 +70,9 @@ public partial class GameServer
 		object result;
 		lock (st.Lock)
 		{
-			if (routes.TryGetValue(path, out var handler)) { result = handler(req); }
+			// The web view asks for a page (a browser's Accept); a path can be a page and an API route both.
+			if (ctx.Request.Headers.Accept.ToString().Contains("text/html")) { result = Page(path, req); }
+			else if (routes.TryGetValue(path, out var handler)) { result = handler(req); }
 			else if (path.Contains("/update/BundlePackage/", StringComparison.OrdinalIgnoreCase)) { result = BundleFile(path); }
 			else if (path.EndsWith(".png", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase)) { result = Png(path); }
 			else { result = Page(path, req); }
@@ -124,7 +126,7 @@ public partial class GameServer
 		return new Dictionary<string, object> { ["status"] = 1, ["error"] = code, ["error_message"] = message };
 	}
 
-	// ---- tips, web pages, images, asset bundle files ----
+	// ---- tips, images, asset bundle files (the web pages are in Pages.cs) ----
 
 	private object Tips(Req r)
 	{
@@ -137,53 +139,6 @@ public partial class GameServer
 		return tips;
 	}
 
-	private string Page(string path, Req r)
-	{
-		Console.WriteLine("page " + path);
-		var sb = new StringBuilder();
-		string title = path.Trim('/').Replace('/', ' ');
-		sb.Append("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>").Append(WebUtility(title)).Append("</title></head><body>");
-		sb.Append("<h1>").Append(WebUtility(title.Length == 0 ? "top" : title)).Append("</h1>");
-		if (path.StartsWith("/present"))
-		{
-			// /present/receive?id=N moves that gift into the items.
-			var gift = path == "/present/receive" ? st.Gifts.FirstOrDefault(g => (int)g["id"] == r.I("id")) : null;
-			if (gift != null)
-			{
-				st.Gifts.Remove(gift);
-				st.AddItem((int)gift["item_id"], (int)gift["count"]);
-				sb.Append("<p>Received ").Append(WebUtility(gift["name"] + " x" + gift["count"])).Append(".</p>");
-			}
-			sb.Append("<ul>");
-			foreach (var g in st.Gifts)
-			{
-				sb.Append("<li><a href=\"/present/receive?id=").Append(g["id"]).Append("\">").Append(WebUtility(g["name"] + " x" + g["count"] + " (" + g["description"] + ")")).Append("</a></li>");
-			}
-			sb.Append("</ul>");
-		}
-		else if (path.StartsWith("/item"))
-		{
-			sb.Append("<ul>");
-			foreach (var i in st.Items) { sb.Append("<li>").Append(WebUtility(master.Row("m_item", "id", (int)i["item_id"])?["name"] + " x" + i["count"])).Append("</li>"); }
-			sb.Append("</ul>");
-		}
-		else if (path.StartsWith("/shop"))
-		{
-			sb.Append("<p>Crystals: ").Append(st.User["crystal"]).Append("</p><p>Purchases are not available.</p>");
-		}
-		else if (path.StartsWith("/maintenance"))
-		{
-			sb.Append("<p>The servers are under maintenance.</p>");
-		}
-		else
-		{
-			sb.Append("<p>").Append(WebUtility((string)st.User["name"])).Append(" Lv ").Append(st.User["lv"]).Append("</p>");
-		}
-		sb.Append("</body></html>");
-		return sb.ToString();
-	}
-
-	private static string WebUtility(string s) { return System.Net.WebUtility.HtmlEncode(s ?? ""); }
 
 	private static readonly string[] Bundles = { "common_ui", "character_icon", "ship_model", "sound_bgm" };
 
