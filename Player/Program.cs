@@ -130,10 +130,8 @@ public static class Program
                 {
                     if (string.IsNullOrEmpty(arg)) { output.WriteLine("menu needs a button name"); break; }
                     WebViewObject view = UnityEngine.Object.FindObjectOfType<WebViewObject>();
-                    GlobalMenuViewObject menu = view == null ? UnityEngine.Object.FindObjectOfType<GlobalMenuViewObject>() : null;
-                    if (view != null) view.PressMenuButton(arg);
-                    else if (menu != null) menu.OnButtonPressed(arg);
-                    else output.WriteLine("no native menu");
+                    if (view == null) { output.WriteLine("no web view"); break; }
+                    view.PressMenuButton(arg);
                     Engine.Frame();
                     break;
                 }
