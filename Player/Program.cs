@@ -1,6 +1,6 @@
 // The start: does the engine's part for the game's code. It registers the scene table, loads the
 // first scene (or --scene), runs frames paced to the wall clock and reads typed commands:
-//   frames N | tap PATH | type PATH TEXT | touch PATH | dump [PATH] | scene | quit
+//   frames N | tap PATH | hold PATH N | type PATH TEXT | touch PATH | dump [PATH] | scene | quit
 // With no input it runs frames until the scene stops changing.
 using System;
 using System.Collections.Concurrent;
@@ -95,13 +95,31 @@ public static class Program
                     Engine.Frame();
                     break;
                 }
+            case "hold":
+                {
+                    // A long press: the object at PATH is pressed for N frames, then released.
+                    int space = arg == null ? -1 : arg.LastIndexOf(' ');
+                    int frames = 0;
+                    if (space < 0 || !int.TryParse(arg.Substring(space + 1), out frames)) { output.WriteLine("hold needs a path and a number of frames"); break; }
+                    GameObject go = Find(arg.Substring(0, space), output);
+                    if (go == null) break;
+                    if (!UICamera.Press(go, true)) { output.WriteLine("not pressable: " + arg.Substring(0, space)); break; }
+                    Engine.RunFrames(frames, true);
+                    if (go) UICamera.Press(go, false);
+                    Engine.Frame();
+                    break;
+                }
             case "type":
                 {
                     if (words.Length < 3) { output.WriteLine("type needs a path and a text"); break; }
-                    GameObject go = Find(words[1], output);
+                    // A path may hold spaces ("UI Root (2D)/..."): the path is the longest leading part that names an object.
+                    string path = words[1], text = words[2];
+                    for (int space = arg.LastIndexOf(' '); space > 0; space = arg.LastIndexOf(' ', space - 1))
+                        if (GameObject.Find(arg.Substring(0, space)) != null) { path = arg.Substring(0, space); text = arg.Substring(space + 1); break; }
+                    GameObject go = Find(path, output);
                     UIInput input = go != null ? go.GetComponent<UIInput>() : null;
-                    if (go != null && input == null) output.WriteLine("no UIInput at " + words[1]);
-                    if (input != null) { input.isSelected = true; input.value = words[2]; input.Submit(); }
+                    if (go != null && input == null) output.WriteLine("no UIInput at " + path);
+                    if (input != null) { input.isSelected = true; input.value = text; input.Submit(); }
                     Engine.Frame();
                     break;
                 }

@@ -366,17 +366,17 @@ public class GuildShipManager : MonoBehaviour {
 	}
 	/// <summary>
 	/// Guild index 0 is own and 1 is rival. The per-side index follows the order of the loaded
-	/// object lists.
+	/// object lists. ReloadShipObject puts each new object into its list, so the loops walk copies.
 	/// </summary>
 	private void	objResetStart(){
 		int		index;
 		index = 0;
-		foreach( GameObject go in my_guild_ship ){
+		foreach( GameObject go in my_guild_ship.ToArray() ){
 			PerformanceBase.ReloadShipObject( 0, index, go, true );
 			index++;
 		}
 		index = 0;
-		foreach( GameObject go in rival_guild_ship ){
+		foreach( GameObject go in rival_guild_ship.ToArray() ){
 			PerformanceBase.ReloadShipObject( 1, index, go, true );
 			index++;
 		}

@@ -26,21 +26,53 @@ public static partial class SceneTable
         return Group(Obj(Frame + "FrontPanel/Anchor Left"), Obj(Frame + "BackPanel"), Obj(Frame + "TargetMarkPanel"),
             Obj(Frame + "PanelCutin/Anchor Bottom Left"),
             Obj(Frame + "LogsPanel", typeof(GuildBattleChatWindow), typeof(UIPanel)),
-            Obj(logs, typeof(UIWidget)), Obj(logs + "/LogsView/WindowFrame"), Obj(logs + "/Buttons/CommentInputButton"),
+            Obj(logs, typeof(UIWidget)), Obj(logs + "/LogsView/WindowFrame"),
             Obj(logs + "/LogsView/ScrollPanel", typeof(UIPanel), typeof(UIScrollView)),
             Obj(logs + "/LogsView/ScrollPanel/Grid", typeof(UITable)),
             Obj(top + "TimeLabel", typeof(UILabel)), Obj(top + "BarObjectSprite"),
             GuildStatus(top + "OwnGuildStatus/", "Own"), GuildStatus(top + "RivalGuildStatus/", "Rival"),
-            Obj(main + "Anchor Top Left"), Obj(main + "BGTexture"), Obj(main + "Cutin"),
+            Obj(main + "Anchor Top Left"), Obj(main + "BGTexture", typeof(UITexture)), Obj(main + "Cutin"),
             Obj(buttons + "AttackSkillButton", typeof(UIButton)), Obj(buttons + "SupportSkillButton", typeof(UIButton)),
             Obj(buttons + "AwakeSkillButton", typeof(UIButton), typeof(BoxCollider)), Obj(buttons + "AwakeSkillButton/Background", typeof(UISprite)),
             Obj(buttons + "ItemButton", typeof(UIButton)), Obj(buttons + "ItemButton_Count", typeof(GvgItemUI), typeof(UIButton)),
-            Obj(buttons + "RevivalButton"),
+            // RestTimeController gives the revival button its handlers when the ship can be revived;
+            // it fades the button's sprite in with that sprite's TweenColor.
+            Obj(buttons + "RevivalButton/Background", typeof(UISprite), typeof(TweenColor)),
             Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", typeof(UIButton)),
+            // The HUD's buttons send GvGUIManager's handlers (added to SceneObj with GvGManager) the
+            // pressed button, as UIButtonMessage does.
+            Message(buttons + "AttackSkillButton", "OnClickShowAttackSkillButton"),
+            Message(buttons + "SupportSkillButton", "OnClickShowSupportSkillButton"),
+            Message(buttons + "AwakeSkillButton", "OnClickShowAwakeSkillButton"),
+            Message(buttons + "ItemButton", "OnClickShowItemButton"),
+            Message(buttons + "ItemButton_Count", "OnClickDirectUseItem"),
+            Message(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", "OnChangeCamera"),
+            // The chat's input posts what is typed (GvGChatInputReceiver.OnSubmit reads UIInput.current).
+            Obj(logs + "/Buttons/CommentInputButton", typeof(UIInput), typeof(GvGChatInputReceiver)),
+            Submit(logs + "/Buttons/CommentInputButton", typeof(GvGChatInputReceiver), "OnSubmit"),
             Obj(own + "HP/HPLabel", typeof(UILabel)), Obj(own + "HP/HPGauge", typeof(UISprite)),
             Obj(own + "TP/TPLabel", typeof(UILabel)), Obj(own + "TP/TPGauge", typeof(UISprite)),
             Obj(own + "AssistIcon_Player", typeof(UIGrid)), Icons(own + "AssistIcon_Player/Icon", 3, false));
     }
+
+    /// A UIButtonMessage on the button at path: a click sends method, with the button, to SceneObj.
+    static Action Message(string path, string method) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            var message = Make(path).AddComponent<UIButtonMessage>();
+            message.target = Make("SceneObj");
+            message.functionName = method;
+        });
+    };
+
+    /// The UIInput at path, its onSubmit calling the method of its component of the given type.
+    static Action Submit(string path, Type type, string method) => () =>
+    {
+        Make(path);
+        settings.Add(() => ((UIInput)At(path, typeof(UIInput))).onSubmit.Add(new EventDelegate((MonoBehaviour)At(path, type), method)));
+    };
 
     /// A guild's status block at the top of the guild battle's main panel ("Own" or "Rival").
     static Action GuildStatus(string path, string side)

@@ -171,6 +171,10 @@ public partial class GameServer
 		{
 			sb.Append("<p>Crystals: ").Append(st.User["crystal"]).Append("</p><p>Purchases are not available.</p>");
 		}
+		else if (path.StartsWith("/gvgready"))
+		{
+			foreach (string line in GvgStanding()) { sb.Append("<p>").Append(WebUtility(line)).Append("</p>"); }
+		}
 		else if (path.StartsWith("/maintenance"))
 		{
 			sb.Append("<p>The servers are under maintenance.</p>");

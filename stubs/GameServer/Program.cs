@@ -22,7 +22,8 @@ namespace GameServerStandIn
 /// <summary>
 /// Builds and starts the server. Options: --urls (loopback address), --domain (the host name the
 /// server check answers, under which the client reaches every server; default app.example),
-/// --gvg-port (the port the balancer hands out; default 18080).
+/// --gvg-port (the port the balancer hands out; default 18080), --gvg-round-seconds (how long each of the guild battle's
+/// three rounds is fought; default 300).
 /// </summary>
 public static class GameServerHost
 {
@@ -43,6 +44,7 @@ public static class GameServerHost
 		var server = new GameServer(
 			builder.Configuration["domain"] ?? "app.example",
 			builder.Configuration["gvg-port"] ?? "18080");
+		if (int.TryParse(builder.Configuration["gvg-round-seconds"], out int roundSeconds) && roundSeconds > 0) { server.GvgRoundSeconds = roundSeconds; }
 		app.UseWebSockets();
 		server.Map(app);
 		app.Lifetime.ApplicationStopped.Register(server.Stop);

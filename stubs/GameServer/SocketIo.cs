@@ -17,7 +17,6 @@ public partial class GameServer
 	private const int RivalGuildId = 900;
 	private readonly ConcurrentDictionary<string, WebSocket> sockets = new ConcurrentDictionary<string, WebSocket>();
 	private readonly ConcurrentDictionary<string, byte> sessions = new ConcurrentDictionary<string, byte>();
-	private Dictionary<string, object> battle;
 	private readonly List<Dictionary<string, object>> chat = new List<Dictionary<string, object>>();
 	private readonly List<Dictionary<string, object>> actionLog = new List<Dictionary<string, object>>();
 
@@ -34,6 +33,7 @@ public partial class GameServer
 			if (!ctx.WebSockets.IsWebSocketRequest || !sessions.ContainsKey(sid)) { ctx.Response.StatusCode = 400; return; }
 			using var ws = await ctx.WebSockets.AcceptWebSocketAsync();
 			sockets[sid] = ws;
+			lock (st.Lock) { battleTimer ??= new Timer(_ => Tick(), null, 200, 200); }
 			try { await Serve(sid, ws); }
 			catch (WebSocketException) { }
 			finally { sockets.TryRemove(sid, out _); sessions.TryRemove(sid, out _); }
@@ -98,14 +98,7 @@ public partial class GameServer
 						replies = new List<(string, string, object)> { (sid, name + "_result", new Dictionary<string, object> { ["result"] = 1, ["code"] = 500, ["type"] = 0, ["message"] = e.Message }) };
 					}
 				}
-				foreach (var (to, name, data) in replies)
-				{
-					string msg = "5:::" + Serialize(new Dictionary<string, object> { ["name"] = name, ["args"] = new List<object> { data } });
-					foreach (var target in to == null ? sockets.ToArray() : sockets.Where(s => s.Key == to).ToArray())
-					{
-						if (target.Value.State == WebSocketState.Open) { await Send(target.Value, msg); }
-					}
-				}
+				await Deliver(replies);
 			}
 		}
 		cts.Cancel();
@@ -114,6 +107,48 @@ public partial class GameServer
 			try { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); }
 			catch (WebSocketException) { }
 		}
+	}
+
+	/// <summary>Sends each event to its socket, or to every socket when it names none.</summary>
+	private async Task Deliver(List<(string to, string name, object data)> events)
+	{
+		foreach (var (to, name, data) in events)
+		{
+			string msg = "5:::" + Serialize(new Dictionary<string, object> { ["name"] = name, ["args"] = new List<object> { data } });
+			foreach (var target in to == null ? sockets.ToArray() : sockets.Where(s => s.Key == to).ToArray())
+			{
+				if (target.Value.State == WebSocketState.Open) { await Send(target.Value, msg); }
+			}
+		}
+	}
+
+	/// <summary>While sockets are open, the battle runs on by itself: a tick every 200 ms sends what fell due.</summary>
+	private void Tick()
+	{
+		if (Interlocked.Exchange(ref ticking, 1) == 1) { return; }
+		try { SendDue(); }
+		finally { ticking = 0; }
+	}
+
+	private int ticking;
+
+	private void SendDue()
+	{
+		List<(string, string, object)> due;
+		lock (st.Lock)
+		{
+			if (sockets.IsEmpty)
+			{
+				battleTimer?.Dispose();
+				battleTimer = null;
+				return;
+			}
+			if (battle == null) { return; }
+			Advance(DateTime.Now);
+			due = new List<(string, string, object)>(pending);
+			pending.Clear();
+		}
+		if (due.Count > 0) { Deliver(due).Wait(); }
 	}
 
 	private static readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
@@ -146,24 +181,59 @@ public partial class GameServer
 
 	// ---- the battle ----
 
+	/// <summary>Seconds each of the battle's rounds is fought (--gvg-round-seconds); the truce between two rounds is a quarter of it.</summary>
+	public int GvgRoundSeconds = 300;
+	private const int Rounds = 3, RaidsPerRound = 5;
+	private static readonly string[] ElementLetters = { "n", "r", "g", "b" };
+	private Timer battleTimer;
+
+	/// <summary>
+	/// One battle: the player's guild against three raiders, in Rounds rounds on a fixed schedule from the first event.
+	/// A round ends when a flagship (king) sinks or when its time is up, then the flagship with the smaller share of its
+	/// hit points left sinks; the truce that follows lasts until the next round, which starts with both flagships and
+	/// every ship repaired. The raiders strike the player's flagship RaidsPerRound times a round.
+	/// </summary>
+	private sealed class Battle
+	{
+		public DateTime Begin, End;
+		public int Round, Raids;
+		public bool RoundOver;
+		public Dictionary<string, object> Own, Rival;
+		public readonly List<string> Winners = new List<string>();
+	}
+
+	private Battle battle;
+
+	/// <summary>What the battle sent out by itself (raids, truces) and no socket has had yet.</summary>
+	private readonly List<(string, string, object)> pending = new List<(string, string, object)>();
+
+	private TimeSpan RoundLength => TimeSpan.FromSeconds(GvgRoundSeconds);
+	private TimeSpan TruceLength => TimeSpan.FromSeconds(GvgRoundSeconds / 4.0);
+	private DateTime RoundStart(int i) => battle.Begin + i * (RoundLength + TruceLength);
+
 	/// <summary>The replies to one event: (socket id or null for everyone, event name, payload).</summary>
 	private List<(string, string, object)> OnEvent(string sid, string name, Dictionary<string, object> args)
 	{
 		var replies = new List<(string, string, object)>();
-		if (battle == null) { StartBattle(); }
+		DateTime now = DateTime.Now;
+		// A join after the end of a battle starts the next one.
+		if (battle == null || (name == "battle_join" && now >= battle.End)) { StartBattle(now); }
+		Advance(now);
+		replies.AddRange(pending);
+		pending.Clear();
 		var me = Member(st.UserId);
 		switch (name)
 		{
 			case "battle_join":
 				me["is_entry"] = 1;
 				me["is_online"] = 1;
-				Log(st.User["name"] + " joined the battle.");
-				replies.Add((sid, "battle_join_result", FieldStatus()));
+				Log(me, st.User["name"] + " joined the battle.");
+				replies.Add((sid, "battle_join_result", FieldStatus(me)));
 				// The feed is a list of JSON texts, one per player, each parsed on its own.
 				replies.Add((null, "battle_feed", new List<object> { Serialize(new Dictionary<string, object> { ["user_id"] = st.UserId, ["user_status"] = UserStatus(me) }) }));
 				break;
 			case "battle_field_status_get":
-				replies.Add((sid, "battle_field_status_get_result", FieldStatus()));
+				replies.Add((sid, "battle_field_status_get_result", FieldStatus(me)));
 				break;
 			case "skill_exe":
 				replies.Add((null, "skill_exe_result", SkillExe(me, Convert.ToInt32(args.GetValueOrDefault("character_id") ?? 0L), Convert.ToInt32(args.GetValueOrDefault("skill_id") ?? 0L))));
@@ -172,9 +242,9 @@ public partial class GameServer
 				replies.Add((null, "awakeing_skill_exe_result", Result(new Dictionary<string, object>
 				{
 					["user_id"] = st.UserId, ["skill_id"] = args.GetValueOrDefault("skill_id"), ["skill_lv"] = args.GetValueOrDefault("skill_level"),
-					["character_id"] = args.GetValueOrDefault("character_id"), ["guild_id"] = st.Guild["id"], ["executeDate"] = PlayerState.Fmt(DateTime.Now),
+					["character_id"] = args.GetValueOrDefault("character_id"), ["guild_id"] = st.Guild["id"], ["executeDate"] = PlayerState.Fmt(now),
 				})));
-				Log(st.User["name"] + " used an awakening skill.");
+				Log(me, st.User["name"] + " used an awakening skill.");
 				break;
 			case "item_use":
 				replies.Add((sid, "item_use_result", ItemUse(me, Convert.ToInt32(args.GetValueOrDefault("item_id") ?? 0L))));
@@ -186,7 +256,7 @@ public partial class GameServer
 			case "log_get":
 				replies.Add((sid, "log_get_result", Result(new Dictionary<string, object>
 				{
-					["id"] = actionLog.Count, ["user_id"] = st.UserId, ["access_time"] = PlayerState.Fmt(DateTime.Now),
+					["id"] = actionLog.Count, ["user_id"] = st.UserId, ["access_time"] = PlayerState.Fmt(now),
 					["log_list"] = Slice(actionLog, args),
 				})));
 				break;
@@ -197,10 +267,10 @@ public partial class GameServer
 				string text = ((args.GetValueOrDefault("message") as string) ?? "").Trim();
 				if (text.Length == 0 || text.Length > 100)
 				{
-					replies.Add((sid, "bbs_post_result", new Dictionary<string, object> { ["result"] = 1, ["code"] = 1, ["type"] = 0, ["message"] = "The message must be 1 to 100 characters." }));
+					replies.Add((sid, "bbs_post_result", Failure(1, "The message must be 1 to 100 characters.")));
 					break;
 				}
-				var post = new Dictionary<string, object> { ["id"] = chat.Count + 1, ["user_id"] = st.UserId, ["name"] = st.User["name"], ["posted_at"] = PlayerState.Fmt(DateTime.Now), ["message"] = text };
+				var post = new Dictionary<string, object> { ["id"] = chat.Count + 1, ["user_id"] = st.UserId, ["name"] = st.User["name"], ["posted_at"] = PlayerState.Fmt(now), ["message"] = text };
 				chat.Insert(0, post);
 				replies.Add((null, "bbs_post_result", Result(new Dictionary<string, object>(post))));
 				break;
@@ -221,65 +291,182 @@ public partial class GameServer
 		return d;
 	}
 
+	private static Dictionary<string, object> Failure(int code, string message)
+	{
+		return new Dictionary<string, object> { ["result"] = 1, ["code"] = code, ["type"] = 0, ["message"] = message };
+	}
+
 	private static List<object> Slice(List<Dictionary<string, object>> list, Dictionary<string, object> args)
 	{
 		int from = Convert.ToInt32(args.GetValueOrDefault("from") ?? 0L), to = Convert.ToInt32(args.GetValueOrDefault("to") ?? 20L);
-		return list.Skip(Math.Max(0, from)).Take(Math.Max(0, to - from)).Cast<object>().ToList();
+		// The client asks for 0..0 when it wants the latest page.
+		if (to <= from) { to = from + 20; }
+		return list.Skip(Math.Max(0, from)).Take(to - from).Cast<object>().ToList();
 	}
 
-	private void Log(string message)
+	private void Log(Dictionary<string, object> who, string message)
 	{
 		actionLog.Insert(0, new Dictionary<string, object>
 		{
-			["id"] = actionLog.Count + 1, ["user_id"] = st.UserId, ["guildId"] = st.Guild["id"], ["name"] = st.User["name"],
+			["id"] = actionLog.Count + 1, ["user_id"] = who["user_id"], ["guildId"] = who["guild_id"], ["name"] = who["user_name"],
 			["timestamp"] = PlayerState.Fmt(DateTime.Now), ["messages"] = message, ["telop_message"] = message,
 		});
 	}
 
 	/// <summary>The player's guild (from the state, with the GvG party's totals) against a rival guild of three.</summary>
-	private void StartBattle()
+	private void StartBattle(DateTime now)
 	{
-		DateTime now = DateTime.Now;
 		var own = new List<Dictionary<string, object>>();
+		int guildId = (int)st.Guild["id"];
 		foreach (var m in st.GuildMembers)
 		{
 			int userId = (int)m["user_id"];
-			var (hp, atk) = userId == st.UserId ? st.PartyTotals((int)st.Selects.First(s => (int)s["type"] == 2)["select_id"], st.GvgParties) : (6000 + userId % 7 * 400, 3000 + userId % 5 * 200);
-			own.Add(BattleMember(userId, userId == st.UserId ? (string)st.User["name"] : (string)m["name"], (int)m["leader_char_id"], hp, atk, userId == st.UserId ? 0 : 1));
+			var (hp, atk) = userId == st.UserId ? st.PartyTotals(SelectedGvgShip(), st.GvgParties) : (6000 + userId % 7 * 400, 3000 + userId % 5 * 200);
+			own.Add(BattleMember(userId, guildId, (string)m["name"], (int)m["leader_char_id"], hp, atk, userId == st.UserId ? 0 : 1));
 		}
 		var rival = new List<Dictionary<string, object>>();
-		for (int i = 1; i <= 3; i++) { rival.Add(BattleMember(9000 + i, "Raider " + i, 100 + i * 2, 7000, 2500, 1)); }
-		int ownHp = own.Sum(m => (int)m["max_hp"]), rivalHp = rival.Sum(m => (int)m["max_hp"]);
-		battle = new Dictionary<string, object>
+		for (int i = 1; i <= 3; i++) { rival.Add(BattleMember(9000 + i, RivalGuildId, "Raider " + i, 100 + i * 2, 2000, 200 + 100 * i, 1)); }
+		battle = new Battle
 		{
-			["begin"] = now, ["end"] = now.AddHours(1),
-			["own"] = Guild((int)st.Guild["id"], (string)st.Guild["name"], ownHp, own),
-			["rival"] = Guild(RivalGuildId, "Storm Raiders", rivalHp, rival),
+			Begin = now,
+			Own = Guild(guildId, (string)st.Guild["name"], own),
+			Rival = Guild(RivalGuildId, "Storm Raiders", rival),
 		};
+		battle.End = RoundStart(Rounds - 1) + RoundLength;
+		actionLog.Clear();
+		chat.Clear();
 	}
 
-	private static Dictionary<string, object> BattleMember(int userId, string name, int leader, int hp, int atk, int online)
+	private static Dictionary<string, object> BattleMember(int userId, int guildId, string name, int leader, int hp, int atk, int online)
 	{
 		return new Dictionary<string, object>
 		{
-			["user_id"] = userId, ["user_name"] = name, ["leader_id"] = leader, ["hp"] = hp, ["max_hp"] = hp, ["attack"] = atk, ["tp"] = 50, ["max_tp"] = 100,
-			["role"] = 1, ["is_entry"] = online, ["is_online"] = online, ["gp"] = 0, ["offense"] = 0, ["kill_num"] = 0, ["uses"] = new Dictionary<int, int>(),
+			["user_id"] = userId, ["guild_id"] = guildId, ["user_name"] = name, ["leader_id"] = leader, ["hp"] = hp, ["max_hp"] = hp, ["attack"] = atk, ["tp"] = 50,
+			["max_tp"] = 100, ["role"] = 1, ["is_entry"] = online, ["is_online"] = online, ["gp"] = 0, ["offense"] = 0, ["kill_num"] = 0, ["uses"] = new Dictionary<int, int>(),
 		};
 	}
 
-	private static Dictionary<string, object> Guild(int id, string name, int kingHp, List<Dictionary<string, object>> members)
+	/// <summary>A guild in the battle; its flagship has the hit points of all its ships together.</summary>
+	private static Dictionary<string, object> Guild(int id, string name, List<Dictionary<string, object>> members)
 	{
+		int kingHp = members.Sum(m => (int)m["max_hp"]);
 		return new Dictionary<string, object> { ["guild_id"] = id, ["guild_name"] = name, ["gp"] = 0, ["king_hp"] = kingHp, ["king_max_hp"] = kingHp, ["members"] = members };
 	}
 
+	private int SelectedGvgShip() => (int)st.Selects.First(s => (int)s["type"] == 2)["select_id"];
+
 	private Dictionary<string, object> Member(int userId)
 	{
-		foreach (string side in new[] { "own", "rival" })
+		return new[] { battle.Own, battle.Rival }.SelectMany(g => (List<Dictionary<string, object>>)g["members"]).FirstOrDefault(m => (int)m["user_id"] == userId);
+	}
+
+	private bool Fighting(DateTime now) => !battle.RoundOver && now < battle.End;
+
+	/// <summary>Runs the battle up to now: the raids that fell due, the end of a round, the repairs of the next one.</summary>
+	private void Advance(DateTime now)
+	{
+		var pushes = pending;
+		while (true)
 		{
-			var m = ((List<Dictionary<string, object>>)((Dictionary<string, object>)battle[side])["members"]).FirstOrDefault(x => (int)x["user_id"] == userId);
-			if (m != null) { return m; }
+			DateTime start = RoundStart(battle.Round);
+			DateTime raid = start + (battle.Raids + 1) * RoundLength / (RaidsPerRound + 1);
+			if (!battle.RoundOver && battle.Raids < RaidsPerRound && raid <= now && raid < start + RoundLength)
+			{
+				battle.Raids++;
+				pushes.Add((null, "skill_exe_result", Raid()));
+			}
+			else if (!battle.RoundOver && now >= start + RoundLength)
+			{
+				// Time is up: the flagship with the smaller share of its hit points left sinks.
+				double own = Share(battle.Own), rival = Share(battle.Rival);
+				if (own != rival) { (own < rival ? battle.Own : battle.Rival)["king_hp"] = 0; }
+				EndRound();
+				// Everyone in the battle hears of the truce with the field as it stands.
+				if (battle.Round < Rounds - 1) { pushes.Add((null, "battle_field_status_get_result", FieldStatus(Member(st.UserId)))); }
+			}
+			else if (battle.RoundOver && battle.Round < Rounds - 1 && now >= RoundStart(battle.Round + 1))
+			{
+				battle.Round++;
+				battle.Raids = 0;
+				battle.RoundOver = false;
+				foreach (var g in new[] { battle.Own, battle.Rival })
+				{
+					g["king_hp"] = g["king_max_hp"];
+					foreach (var m in (List<Dictionary<string, object>>)g["members"])
+					{
+						m["hp"] = m["max_hp"];
+						m["tp"] = Math.Min((int)m["max_tp"], (int)m["tp"] + 50);
+						((Dictionary<int, int>)m["uses"]).Clear();
+					}
+				}
+			}
+			else { return; }
 		}
-		return null;
+	}
+
+	private static double Share(Dictionary<string, object> g) => (int)g["king_hp"] / (double)(int)g["king_max_hp"];
+
+	/// <summary>The round is decided: the guild whose flagship still floats wins it (both afloat: a draw); after the last one the guild records the battle.</summary>
+	private void EndRound()
+	{
+		battle.RoundOver = true;
+		bool ownSunk = (int)battle.Own["king_hp"] <= 0, rivalSunk = (int)battle.Rival["king_hp"] <= 0;
+		string winner = ownSunk == rivalSunk ? "draw" : ownSunk ? (string)battle.Rival["guild_name"] : (string)battle.Own["guild_name"];
+		battle.Winners.Add(winner);
+		if (battle.Round == Rounds - 1)
+		{
+			string result = BattleResult();
+			st.Guild[result == "won" ? "win_count" : "lose_count"] = (int)st.Guild[result == "won" ? "win_count" : "lose_count"] + (result == "drawn" ? 0 : 1);
+		}
+	}
+
+	/// <summary>"won", "lost" or "drawn" for the player's guild: more rounds won, then more GP.</summary>
+	private string BattleResult()
+	{
+		int own = battle.Winners.Count(w => w == (string)battle.Own["guild_name"]), rival = battle.Winners.Count(w => w == (string)battle.Rival["guild_name"]);
+		int by = own != rival ? own - rival : (int)battle.Own["gp"] - (int)battle.Rival["gp"];
+		return by > 0 ? "won" : by < 0 ? "lost" : "drawn";
+	}
+
+	/// <summary>The next raider strikes the player's flagship with its attack.</summary>
+	private Dictionary<string, object> Raid()
+	{
+		var raiders = (List<Dictionary<string, object>>)battle.Rival["members"];
+		var raider = raiders[(battle.Round * RaidsPerRound + battle.Raids - 1) % raiders.Count];
+		return Strike(raider, battle.Rival, battle.Own, (int)raider["attack"], (int)raider["leader_id"], 1000, "a broadside");
+	}
+
+	/// <summary>
+	/// The attacker's guild (from) strikes the other's flagship (to) for damage: its GP and the attacker's offense grow by it,
+	/// and the flagship that sinks ends the round. The answer is the field as the attacker's side sees it, with the strike.
+	/// </summary>
+	private Dictionary<string, object> Strike(Dictionary<string, object> attacker, Dictionary<string, object> from, Dictionary<string, object> to, int damage, int charId, int skillId, string skillName, int element = 0)
+	{
+		to["king_hp"] = Math.Max(0, (int)to["king_hp"] - damage);
+		attacker["offense"] = (int)attacker["offense"] + damage;
+		attacker["gp"] = (int)attacker["gp"] + damage / 10;
+		from["gp"] = (int)from["gp"] + damage / 10;
+		Log(attacker, attacker["user_name"] + " hit the " + to["guild_name"] + " flagship for " + damage + " with " + skillName + ".");
+		if ((int)to["king_hp"] == 0) { EndRound(); }
+		var field = FieldStatus(attacker);
+		field["cutInFlag"] = 0;
+		field["action_log"] = actionLog[0];
+		// The effect names the attack's element and that it hits one target ("r1002": a single fire attack); the cut-in
+		// flags (one base-3 digit a side, plus one) are 1: no cut-in.
+		string effect = ElementLetters[element] + "1" + (skillId % 1000).ToString("D3");
+		field["skill_exe_result"] = new Dictionary<string, object>
+		{
+			["character_id"] = charId, ["skill_id"] = skillId, ["name"] = skillName, ["effect_id"] = effect, ["cutin_type"] = 1, ["is_awakeing_skill"] = 0,
+			["result"] = new List<object>
+			{
+				new Dictionary<string, object>
+				{
+					["user_id"] = to["guild_id"], ["hp"] = to["king_hp"], ["role"] = 99, ["cutin_type"] = 1, ["stunned_this_time"] = false,
+					["effects"] = new List<object> { new Dictionary<string, object> { ["effect_id"] = 1, ["effect_value"] = -damage } },
+				},
+			},
+		};
+		return field;
 	}
 
 	private Dictionary<string, object> GuildJson(Dictionary<string, object> g)
@@ -303,9 +490,8 @@ public partial class GameServer
 		var skills = new List<object>();
 		if ((int)m["user_id"] == st.UserId)
 		{
-			int partyId = (int)st.Selects.First(s => (int)s["type"] == 2)["select_id"];
 			var uses = (Dictionary<int, int>)m["uses"];
-			foreach (var p in st.GvgParties.Where(p => (int)p["party_id"] == partyId))
+			foreach (var p in st.GvgParties.Where(p => (int)p["party_id"] == SelectedGvgShip()))
 			{
 				var c = st.FindChar((int)p["char_id"]);
 				var mc = master.Row("m_char", "id", (int)c["char_id"]);
@@ -316,8 +502,8 @@ public partial class GameServer
 				{
 					["character_id"] = c["char_id"], ["skill_id"] = skillId, ["name"] = skill["name"], ["description"] = skill["description"],
 					["use_num"] = uses.GetValueOrDefault((int)c["char_id"]), ["max_use_num"] = lv["max_use_num"], ["element"] = mc["element"], ["target_type"] = 1,
-					["target_num"] = 1, ["tp"] = lv["tp"], ["skill_lv"] = c["gvg_regular_skill_lv"], ["list_category"] = 1, ["effect_id"] = "gvg_" + skillId,
-					["icon_id"] = skillId,
+					["target_num"] = 1, ["tp"] = lv["tp"], ["skill_lv"] = c["gvg_regular_skill_lv"], ["list_category"] = 1,
+					["effect_id"] = ElementLetters[Convert.ToInt32(mc["element"]) & 3] + "1" + (skillId % 1000).ToString("D3"), ["icon_id"] = skillId,
 				});
 			}
 		}
@@ -331,25 +517,28 @@ public partial class GameServer
 		};
 	}
 
-	private Dictionary<string, object> FieldStatus()
+	/// <summary>The field as member m's guild sees it: both guilds, the schedule, the truce until the next round, m's status, ship and items.</summary>
+	private Dictionary<string, object> FieldStatus(Dictionary<string, object> m)
 	{
-		var me = Member(st.UserId);
-		int selected = (int)st.Selects.First(s => (int)s["type"] == 2)["select_id"];
-		var ship = st.Ships.First(s => (int)s["ship_id"] == selected);
+		DateTime now = DateTime.Now;
+		bool player = (int)m["user_id"] == st.UserId;
+		bool truce = battle.RoundOver && battle.Round < Rounds - 1 && now < battle.End;
+		double rest = truce ? Math.Max(0, (RoundStart(battle.Round + 1) - now).TotalSeconds) : 0;
 		return Result(new Dictionary<string, object>
 		{
-			["user_id"] = st.UserId, ["user_name"] = st.User["name"], ["leader_id"] = st.User["leader_char_id"], ["own_guild_id"] = st.Guild["id"],
-			["server_time"] = PlayerState.Fmt(DateTime.Now), ["access_time"] = PlayerState.Fmt(DateTime.Now), ["skyID"] = 1, ["skyAnimType"] = 0, ["isTotalWar"] = 0,
+			["user_id"] = m["user_id"], ["user_name"] = m["user_name"], ["leader_id"] = m["leader_id"], ["own_guild_id"] = m["guild_id"],
+			["server_time"] = PlayerState.Fmt(now), ["access_time"] = PlayerState.Fmt(now), ["skyID"] = 1, ["skyAnimType"] = 0, ["isTotalWar"] = 0,
 			["comboBonus"] = 1.0,
 			["battle_field"] = new Dictionary<string, object>
 			{
-				["match_begin_time"] = PlayerState.Fmt((DateTime)battle["begin"]), ["match_end_time"] = PlayerState.Fmt((DateTime)battle["end"]), ["bgm"] = "bgm_4000",
-				["guild"] = new List<object> { GuildJson((Dictionary<string, object>)battle["own"]), GuildJson((Dictionary<string, object>)battle["rival"]) },
-				["truce_info"] = new Dictionary<string, object> { ["rest_truce_time"] = 0, ["is_truce"] = 0 },
+				["match_begin_time"] = PlayerState.Fmt(battle.Begin), ["match_end_time"] = PlayerState.Fmt(battle.End), ["bgm"] = "bgm_4000",
+				["guild"] = new List<object> { GuildJson(battle.Own), GuildJson(battle.Rival) },
+				["truce_info"] = new Dictionary<string, object> { ["rest_truce_time"] = Math.Round(rest, 1), ["is_truce"] = truce ? 1 : 0 },
 			},
-			["user_status"] = UserStatus(me),
-			["ship"] = Ship((string)master.Row("m_ship", "id", selected)["code"], (int)ship["lv"], (int)me["max_hp"], (int)me["attack"]),
-			["user_item"] = st.Items.Where(i => (int)i["count"] > 0).Select(i =>
+			["user_status"] = UserStatus(m),
+			["ship"] = player ? Ship((string)master.Row("m_ship", "id", SelectedGvgShip())["code"], (int)st.Ships.First(s => (int)s["ship_id"] == SelectedGvgShip())["lv"], (int)m["max_hp"], (int)m["attack"])
+				: Ship("ship_001", 10, (int)m["max_hp"], (int)m["attack"]),
+			["user_item"] = !player ? new List<object>() : st.Items.Where(i => (int)i["count"] > 0).Select(i =>
 			{
 				var mi = master.Row("m_item", "id", (int)i["item_id"]);
 				return (object)new Dictionary<string, object> { ["item_id"] = i["item_id"], ["name"] = mi["name"], ["description"] = mi["description"], ["num"] = i["count"], ["rest"] = i["count"], ["icon_id"] = i["item_id"] };
@@ -357,53 +546,57 @@ public partial class GameServer
 		});
 	}
 
-	/// <summary>The crew member's guild skill hits the rival guild's king: attack times (1 + level/10), paid in TP and limited in uses.</summary>
+	/// <summary>A crew member's guild skill hits the rival flagship: attack times (1 + level/10), paid in TP and limited in uses.</summary>
 	private Dictionary<string, object> SkillExe(Dictionary<string, object> me, int charId, int skillId)
 	{
-		var status = UserStatus(me);
-		var skill = ((List<object>)((Dictionary<string, object>)status["skill"])["char"]).Cast<Dictionary<string, object>>()
+		if (!Fighting(DateTime.Now)) { return Failure(4, DateTime.Now >= battle.End ? "The battle is over." : "The fleets are in truce."); }
+		var skill = ((List<object>)((Dictionary<string, object>)UserStatus(me)["skill"])["char"]).Cast<Dictionary<string, object>>()
 			.FirstOrDefault(s => Convert.ToInt32(s["character_id"]) == charId && Convert.ToInt64(s["skill_id"]) == skillId);
-		if (skill == null) { return new Dictionary<string, object> { ["result"] = 1, ["code"] = 1, ["type"] = 0, ["message"] = "That skill is not in the party." }; }
-		if ((int)me["tp"] < Convert.ToInt32(skill["tp"])) { return new Dictionary<string, object> { ["result"] = 1, ["code"] = 2, ["type"] = 0, ["message"] = "Not enough TP." }; }
-		if (Convert.ToInt32(skill["use_num"]) >= Convert.ToInt32(skill["max_use_num"])) { return new Dictionary<string, object> { ["result"] = 1, ["code"] = 3, ["type"] = 0, ["message"] = "No uses left." }; }
+		if (skill == null) { return Failure(1, "That skill is not in the party."); }
+		if ((int)me["tp"] < Convert.ToInt32(skill["tp"])) { return Failure(2, "Not enough TP."); }
+		if (Convert.ToInt32(skill["use_num"]) >= Convert.ToInt32(skill["max_use_num"])) { return Failure(3, "No uses left."); }
 		var c = st.FindChar(charId);
-		int damage = (int)((int)c["attack"] * (1 + (int)c["gvg_regular_skill_lv"] / 10.0));
-		var rival = (Dictionary<string, object>)battle["rival"];
-		rival["king_hp"] = Math.Max(0, (int)rival["king_hp"] - damage);
 		me["tp"] = (int)me["tp"] - Convert.ToInt32(skill["tp"]);
-		me["offense"] = (int)me["offense"] + damage;
-		me["gp"] = (int)me["gp"] + damage / 100;
-		var own = (Dictionary<string, object>)battle["own"];
-		own["gp"] = (int)own["gp"] + damage / 100;
 		var uses = (Dictionary<int, int>)me["uses"];
 		uses[charId] = uses.GetValueOrDefault(charId) + 1;
-		string msg = st.User["name"] + " dealt " + damage + " damage with " + skill["name"] + ".";
-		Log(msg);
-		var field = FieldStatus();
-		field["cutInFlag"] = 0;
-		field["action_log"] = actionLog[0];
-		field["skill_exe_result"] = new Dictionary<string, object>
-		{
-			["character_id"] = charId, ["skill_id"] = skillId, ["name"] = skill["name"], ["effect_id"] = skill["effect_id"], ["cutin_type"] = 0, ["is_awakeing_skill"] = 0,
-			["result"] = new List<object>
-			{
-				new Dictionary<string, object> { ["user_id"] = RivalGuildId, ["hp"] = rival["king_hp"], ["role"] = 0, ["cutin_type"] = 0, ["effects"] = new List<object>(), ["stunned_this_time"] = false },
-			},
-		};
-		return field;
+		int damage = (int)((int)c["attack"] * (1 + (int)c["gvg_regular_skill_lv"] / 10.0));
+		return Strike(me, battle.Own, battle.Rival, damage, charId, skillId, (string)skill["name"], Convert.ToInt32(skill["element"]) & 3);
 	}
 
 	private Dictionary<string, object> ItemUse(Dictionary<string, object> me, int itemId)
 	{
-		if (st.ItemCount(itemId) <= 0) { return new Dictionary<string, object> { ["result"] = 1, ["code"] = 1, ["type"] = 0, ["message"] = "You have none of that item." }; }
+		if (st.ItemCount(itemId) <= 0) { return Failure(1, "You have none of that item."); }
 		st.AddItem(itemId, -1);
 		int value = Convert.ToInt32(master.Row("m_item", "id", itemId)["value"]);
 		me["tp"] = Math.Min((int)me["max_tp"], (int)me["tp"] + value);
-		Log(st.User["name"] + " used " + master.Row("m_item", "id", itemId)["name"] + ".");
+		Log(me, st.User["name"] + " used " + master.Row("m_item", "id", itemId)["name"] + ".");
 		return Result(new Dictionary<string, object>
 		{
 			["user_id"] = st.UserId, ["cutin_type"] = 0, ["user_status"] = UserStatus(me), ["tp"] = me["tp"], ["item_id"] = itemId,
-			["user_item"] = FieldStatus()["user_item"], ["num"] = st.ItemCount(itemId), ["rest"] = st.ItemCount(itemId),
+			["user_item"] = FieldStatus(me)["user_item"], ["num"] = st.ItemCount(itemId), ["rest"] = st.ItemCount(itemId),
 		});
+	}
+
+	/// <summary>The guild battle as the guild battle page tells it: the guilds, the round or the result, flagships, GP and rounds won.</summary>
+	public List<string> GvgStanding()
+	{
+		var lines = new List<string>();
+		if (battle == null) { return lines; }
+		DateTime now = DateTime.Now;
+		Advance(now);
+		var own = battle.Own;
+		var rival = battle.Rival;
+		lines.Add(own["guild_name"] + " vs " + rival["guild_name"]);
+		if (now >= battle.End) { lines.Add("Battle over: " + own["guild_name"] + " " + BattleResult() + "."); }
+		else if (battle.RoundOver) { lines.Add("Truce after round " + (battle.Round + 1) + " of " + Rounds + "."); }
+		else { lines.Add("Round " + (battle.Round + 1) + " of " + Rounds + "."); }
+		for (int i = 0; i < battle.Winners.Count; i++) { lines.Add("Round " + (i + 1) + ": " + (battle.Winners[i] == "draw" ? "drawn" : battle.Winners[i] + " won") + "."); }
+		foreach (var g in new[] { own, rival })
+		{
+			lines.Add(g["guild_name"] + ": flagship " + g["king_hp"] + " / " + g["king_max_hp"] + ", GP " + g["gp"] + ".");
+		}
+		var me = Member(st.UserId);
+		lines.Add(me["user_name"] + ": offense " + me["offense"] + ", GP " + me["gp"] + ".");
+		return lines;
 	}
 }

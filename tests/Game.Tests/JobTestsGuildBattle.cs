@@ -1,23 +1,57 @@
-// The guild battle: from My Page through its page to the battle over socket.io.
+// The guild battle: from My Page through its page to the battle over socket.io, its rounds and its end.
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class JobTestsGuildBattle
 {
-        [Fact]
-    public void GuildBattle_JoinsOverSocketIo()
+    const string Hud = "UI Root (2D)/Frame/";
+    const string Attack = Hud + "MainPanel/Anchor Bottom Left/Buttons/AttackSkillButton";
+    const string Use = Hud + "SkillWindowPanel(Clone)/status/Button_Use/ButtonLeft";
+
+    [Fact]
+    public void GuildBattle_PlaysItsRoundsToTheEnd()
     {
-        using var host = new TestHost();
+        // Rounds of 12 s (truces of 3 s): the whole battle takes 42 s.
+        using var host = new TestHost(serverOptions: new[] { "--gvg-round-seconds", "12" });
         Jobs.SignIn(host);
         // The fleet-battle button opens the guild battle page, which sends the app to the battle.
         JobSteps.MyPageButton("Button_FleetBattle");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"GuildBattle\",\"tutorial_type\":\"0\"}");
         Assert.True(JobSteps.Scene("GuildBattle", 1800), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<GvGManager>() != null, 300));
-        // The balancer's address took the socket.io client to the server stand-in's GvG endpoint.
-        Assert.True(TestHost.RunUntil(() => GvGNetworkManager.instance != null && GvGNetworkManager.instance.IsConnectedToSocketIO, 900));
-        // The join answer from the socket.io server gives the player's own status in the battle.
-        Assert.True(TestHost.RunUntil(() => GvGManager.instance.ownStatus != null, 900), Jobs.Dump());
+        // The join answer fills the HUD: both guilds and the player's TP.
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "MainPanel").Contains("TPLabel \"50 / 100\""), 900), Jobs.Dump());
+        Assert.Contains("GuildName \"Storm Raiders\"", Jobs.Dump(Hud + "MainPanel"));
+
+        // Round 1: the attack button opens the skill window once the fleets are shown; a long press
+        // on "use" fires the first skill at the rival flagship, which loses hit points on the server.
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.True(TestHost.RunUntil(() => Jobs.Run("tap " + Attack) == "" && GameObject.Find(Use) != null, 300), Jobs.Dump());
+            Jobs.Run("hold " + Use + " 18");
+            Assert.True(TestHost.RunUntil(() => Standing(host).Contains("Captain: offense " + 432 * (i + 1)), 150), Standing(host));
+        }
+        Assert.Contains("Storm Raiders: flagship 5136 / 6000", Standing(host));
+        Assert.Contains("Captain hit the Storm Raiders flagship for 432", Jobs.Dump(Hud + "LogsPanel"));
+        // The chat posts what is typed.
+        Jobs.Run("type " + Hud + "LogsPanel/Anchor Bottom Right/Logs/Buttons/CommentInputButton Hold the line");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "LogsPanel").Contains("MessageLabel \"Hold the line\""), 150), Jobs.Dump(Hud + "LogsPanel"));
+
+        // The round ends in a truce, shown with its countdown, and the next round repairs both flagships.
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "BackPanel").Contains("TruceTimeWindow"), 600), Standing(host));
+        Assert.Contains("Round 1: Iron Lancers won.", Standing(host));
+        Assert.True(TestHost.RunUntil(() => Standing(host).Contains("Round 2 of 3."), 300), Standing(host));
+        Assert.Contains("Storm Raiders: flagship 6000 / 6000", Standing(host));
+
+        // Time up: the battle's end is shown, and a touch leads back to the guild battle page with the result.
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Hud + "FrontPanel/touch_next(Clone)/Button_next") != null, 1500), Standing(host));
+        Assert.Equal("00:00", Regex.Match(Jobs.Dump(Hud + "MainPanel/Anchor Top/TimeLabel"), "\"(.*)\"").Groups[1].Value);
+        Jobs.Run("tap " + Hud + "FrontPanel/touch_next(Clone)/Button_next");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Matches("Battle over: Iron Lancers (won|lost|drawn)", Standing(host));
     }
+
+    /// The guild battle page's account of the battle.
+    static string Standing(TestHost host) => host.Get("/gvgready");
 }

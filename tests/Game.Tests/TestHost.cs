@@ -19,12 +19,13 @@ public sealed class TestHost : IDisposable
     public readonly string DataDir;
     readonly WebApplication server;
 
-    public TestHost(bool withServer = true)
+    /// serverOptions: the server stand-in's options (such as --gvg-round-seconds), as its command line takes them.
+    public TestHost(bool withServer = true, string[] serverOptions = null)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         if (!withServer) return;
-        server = GameServerHost.Start("http://127.0.0.1:0");
+        server = GameServerHost.Start(new[] { "--urls", "http://127.0.0.1:0" }.Concat(serverOptions ?? new string[0]).ToArray());
         ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
     }
 
