@@ -218,6 +218,7 @@ public partial class GameServer
 		var page = Html.Titled(path == "/totalWar" ? "Total war" : "Guild battle")
 			.P(st.Guild["name"] + ": " + st.Guild["win_count"] + " wins, " + st.Guild["lose_count"] + " losses");
 		foreach (var s in st.Ships) { page.P(PartyLine(s)); }
+		foreach (string line in GvgStanding()) { page.P(line); }
 		return page.Unity("Join the battle", new() { ["next_scene"] = "Communication", ["next_next_scene"] = "GuildBattle", ["tutorial_type"] = path == "/tutorial/gvg" ? "1" : "0" })
 			.Unity("GvG party", new() { ["next_scene"] = "char/partyGvg" });
 	}
