@@ -23,12 +23,13 @@ public sealed class TestHost : IDisposable
 
     /// The server stand-in (unless withServer is false) with its seeded player, who is past the
     /// tutorial, or a new player who has not done it.
-    public TestHost(bool withServer = true, bool newPlayer = false)
+    /// serverOptions: more of the server stand-in's options (such as --gvg-round-seconds), as its command line takes them.
+    public TestHost(bool withServer = true, bool newPlayer = false, string[] serverOptions = null)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         if (!withServer) return;
-        server = GameServerHost.Start("http://127.0.0.1:0", newPlayer ? "new" : "seed");
+        server = GameServerHost.Start(new[] { "--urls", "http://127.0.0.1:0", "--player", newPlayer ? "new" : "seed" }.Concat(serverOptions ?? new string[0]).ToArray());
         ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
     }
 
