@@ -1,19 +1,30 @@
 // The scene table: the scenes of the missions, limit missions, trial missions and dock.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BossPart;
 using MissionBattle;
+using HutongGames.PlayMaker;
 using UnityEngine;
 
 public static partial class SceneTable
 {
+    // The mission flags and the lines between them that the map page holds.
+    const int MapFlags = 10;
+
     static void MissionScenes()
     {
         Scene("Mission", Obj("SceneObj", typeof(MissionManager)), UiRoot(), Obj(Frame + "TopCamera/Top"),
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
-                ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))));
-        Scene("LimitMission", Obj("SceneObj", typeof(LimitMissionManager)), UiRoot(), Obj(Frame + "TopCamera/Top"),
-            Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))));
+                ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
+            Value("SceneObj", typeof(MissionManager), "mapViewController", MissionPage("Map")),
+            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage());
+        // The limit missions' pages run on MissionManager (its instance), as the Mission scene's do;
+        // LimitMissionManager shows the list first.
+        Scene("LimitMission", Obj("SceneObj", typeof(MissionManager), typeof(LimitMissionManager)), UiRoot(),
+            Obj(Frame + "TopCamera/Top"), Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))),
+            Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
+            LimitMissionListPage(), MissionListPage(), SallySelectPage());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect. TutorialGachaTopManager (despite its name) leads the
         // map and mission-list tutorial and runs Initialize.Check as a scene controller.
@@ -25,6 +36,106 @@ public static partial class SceneTable
             DockPanel("PartsSelectPanel", "Anchor Bottom Right"), DockPanel("ShipSelectPanel", "Anchor Bottom Right"),
             DockPanel("ShipDetailPanel", "Anchor Top Right"), DockPanel("PartsTypeSelectPanel", "Anchor Bottom Right"),
             Obj("View Mode Button"), Obj("dummy000"), MainCamera("Main Camera"));
+    }
+
+    static string MissionPage(string page) => Body + "/Scenes_" + page;
+
+    /// The airspaces: a button each (Button_World prefab), and the limit missions' button.
+    static Action WorldPage()
+    {
+        string w = MissionPage("World");
+        return Group(Obj(w, typeof(WorldListBaseUI)), Value(w, typeof(WorldViewController), "sceneManager", "SceneObj"),
+            Button(w + "/Button_LimitedMission", w, typeof(WorldViewController), "OnClickLimitedMissionButton"),
+            Prefab("Prefabs/Mission/Prepare/Button_World", p => OnClick(p, Part<AirForceButton>(p), "OnClickButton", p)));
+    }
+
+    /// The map: its flags (a tap sends TouchFlag to the page's state machine, whose one state has the
+    /// page handle the touched flag) and the lines between them; the mission name plate opens the
+    /// selected flag's mission as its second tap does.
+    static Action MapPage()
+    {
+        string m = MissionPage("Map"), plate = m + "/MissionNamePlate";
+        Type view = typeof(MapViewController);
+        var flags = new string[MapFlags];
+        var lines = new string[MapFlags - 1];
+        var parts = new List<Action>
+        {
+            Graph(m, new FsmGraph("Idle").Global("TouchFlag", "Flag").State("Idle").State("Flag", FsmAction.SendMessage("OnFlag"))),
+            Value(m, view, "fsm", m), Value(m, view, "sceneManager", "SceneObj"),
+            Value(m, view, "flag_view_obj", m + "/Flags"), Value(m, view, "line_view_obj", m + "/Lines"),
+            Obj(plate, typeof(Animation)), Value(m, view, "mission_name_map_plate_obj", plate), FsmButton(plate, m, "TouchFlag"),
+        };
+        for (int i = 0; i < MapFlags; i++)
+        {
+            string flag = flags[i] = m + "/Flags/Flag" + (i + 1);
+            parts.Add(Group(Obj(flag, typeof(MapFlagUI)), Obj(flag + "/FlagSprite", typeof(UISprite)),
+                Obj(flag + "/ClearSprite", typeof(UISprite)), Obj(flag + "/NumberLabel", typeof(UILabel)), FsmButton(flag, m, "TouchFlag")));
+            if (i < lines.Length) parts.Add(Obj(lines[i] = m + "/Lines/Line" + (i + 1), typeof(UISprite)));
+        }
+        parts.Add(Objects(m, view, "flag_objs", flags));
+        parts.Add(Objects(m, view, "stage_line_objs", lines));
+        return Group(parts.ToArray());
+    }
+
+    /// A limit mission's banner (Button_LimitMission prefab) opens its mission's stages.
+    static Action LimitMissionListPage() => Group(
+        Value(MissionPage("LimitMissionList"), typeof(LimitMissionListViewController), "LimitMissionBaseSceneManager", "SceneObj"),
+        Prefab("Prefabs/Mission/Prepare/Button_LimitMission", p => OnClick(p, Part<LimitMissionListButton>(p), "OnClickBannerButton")));
+
+    /// A mission's stages, in a scroll view: each stage's button (Button_StageList prefab) has a sortie
+    /// button.
+    static Action MissionListPage()
+    {
+        string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid";
+        Type view = typeof(MissionListViewController);
+        return Group(Value(l, view, "basescenemanager", "SceneObj"), Value(l, view, "MissionManager", "SceneObj"),
+            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid),
+            Prefab("Prefabs/Mission/Prepare/Button_StageList", p =>
+            {
+                StageListButton stage = Part<StageListButton>(p);
+                stage.missionBtnGO = p.transform.Find("missionBtnGO").gameObject;
+                OnClick(stage.missionBtnGO, stage, "OnClickStartButton", p);
+            }));
+    }
+
+    /// The parties for a stage (Button_PartyFormation prefab, five crew slots each); a party opens the
+    /// sortie window, whose OK button starts the sortie.
+    static Action SallySelectPage()
+    {
+        string s = MissionPage("SallySelect"), popup = s + "/PopupObject", window = popup + "/Window";
+        Type view = typeof(MissionSallySelectViewController), info = typeof(SallyInformation);
+        var images = new string[5];
+        var backs = new string[5];
+        var levels = new string[5];
+        var parts = new List<Action>
+        {
+            Value(s, view, "basescenemanager", "SceneObj"), Obj(popup, info), Obj(window, typeof(Animation)),
+            Value(s, view, "PopupObject", popup), Value(s, view, "PopupWindowObject", window),
+            Value(popup, info, "basesceneManager", "SceneObj"), Value(popup, info, "AnimationObj", window),
+            Value(popup, info, "OKButton", window + "/OKButton"), Button(window + "/OKButton", popup, info, "OnClickOK"),
+        };
+        for (int i = 0; i < 5; i++)
+        {
+            string chara = window + "/Chara" + i;
+            parts.Add(Group(Obj(images[i] = chara + "/Image", typeof(UITexture)), Obj(backs[i] = chara + "/Back", typeof(UISprite)),
+                Obj(levels[i] = chara + "/Lv", typeof(UILabel))));
+        }
+        parts.Add(Objects(popup, info, "chara_Image", images));
+        parts.Add(Objects(popup, info, "chara_Bg_Sprite", backs));
+        parts.Add(Objects(popup, info, "chara_Lv_Label", levels));
+        parts.Add(Hidden(popup));
+        parts.Add(Hidden(window));
+        parts.Add(Prefab("Prefabs/Mission/Prepare/Button_PartyFormation", p =>
+        {
+            PartyFormationButton party = Part<PartyFormationButton>(p);
+            for (int i = 0; i < 5; i++)
+            {
+                party.chara_Image[i] = Part<UITexture>(p, "Chara" + i + "/Image");
+                party.chara_Bg_Sprite[i] = Part<UISprite>(p, "Chara" + i + "/Back");
+            }
+            OnClick(p, party, "OnClickPartyButton", p);
+        }));
+        return Group(parts.ToArray());
     }
 
     /// A dock panel under the UI frame with the two anchors its controller fills.
@@ -47,5 +158,53 @@ public static partial class SceneTable
             ("RetryCheck", typeof(MissionResultRetryCheck)),
         };
         return pages.ToArray();
+    }
+
+    /// An object that the scene file holds hidden.
+    static Action Hidden(string path) => () =>
+    {
+        Make(path);
+        settings.Add(() => Make(path).SetActive(false));
+    };
+
+    /// A serialized array or list of objects (or of their components of the element type) that the
+    /// scene file sets on a field of the component at path.
+    static Action Objects(string path, Type type, string field, params string[] paths) => () =>
+    {
+        foreach (string p in paths) Make(p);
+        settings.Add(() =>
+        {
+            FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
+            Array items = Array.CreateInstance(element, paths.Length);
+            for (int i = 0; i < paths.Length; i++) items.SetValue(element == typeof(GameObject) ? Make(paths[i]) : At(paths[i], element), i);
+            f.SetValue(At(path, type), f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items));
+        });
+    };
+
+    // The prefab assets that were given their content, by path.
+    static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+    /// What a prefab file holds that a job needs (the prefab is not here: the code gets a placeholder
+    /// for it): given once to the asset that Resources answers for its path, before the scene that
+    /// copies it, so each copy has it.
+    static Action Prefab(string path, Action<GameObject> content) => () =>
+    {
+        GameObject asset = Resources.Load<GameObject>(path);
+        if (prefabs.TryGetValue(path, out GameObject given) && given == asset) return;
+        prefabs[path] = asset;
+        content(asset);
+    };
+
+    /// The component of a prefab's object (its child at path when given).
+    static T Part<T>(GameObject prefab, string path = null) where T : Component =>
+        (path == null ? prefab.transform : prefab.transform.Find(path)).gameObject.GetComponent<T>();
+
+    /// A prefab's button: its UIButton's onClick calls the method with the given objects as arguments.
+    static void OnClick(GameObject button, MonoBehaviour target, string method, params UnityEngine.Object[] args)
+    {
+        var call = new EventDelegate(target, method);
+        for (int i = 0; i < args.Length; i++) call.parameters[i].obj = args[i];
+        Part<UIButton>(button).onClick.Add(call);
     }
 }

@@ -56,6 +56,9 @@ public partial class GameServer
 		routes["/mission/get_sp_mission_data"] = r => Ok(new Dictionary<string, object> { ["missionList"] = new List<object>() });
 	}
 
+	// A stage's entry condition as the client reads "none".
+	private const string NoCondition = "なし";
+
 	private bool StageCleared(int stageId) { return stageClears.TryGetValue(stageId, out int n) && n > 0; }
 
 	private object AirSpaces(Req r)
@@ -99,6 +102,7 @@ public partial class GameServer
 		int spaceId = r.I("space_id", 1), missionId = r.I("mission_id", 1001);
 		var mission = master.Row("m_mission", "id", missionId);
 		if (mission == null) { return Fail(1101, "No such mission."); }
+		var drink = master.Row("m_item", "id", 1);
 		var pieces = new Dictionary<string, object>();
 		foreach (var p in master.Rows("m_ship_plan_piece", "plan_id = $p", ("$p", mission["ship_plan_id"])))
 		{
@@ -113,13 +117,18 @@ public partial class GameServer
 			{
 				["id"] = id, ["use_ap"] = s["use_ap"], ["story_id"] = "", ["cleared_count"] = stageClears.TryGetValue(id, out int n) ? n : 0,
 				["clear_flag"] = StageCleared(id) ? 1 : 0, ["auto_flg"] = StageCleared(id) ? 1 : 0, ["campaign_name"] = "", ["is_daily_unplayable"] = 0,
-				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0,
+				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0, ["condition"] = NoCondition, ["check_condition"] = 1,
+				["requirement_drop"] = new List<object>(),
 				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"] }).ToList(),
 			};
 		}).ToList();
 		return Ok(new Dictionary<string, object>
 		{
-			["space_id"] = spaceId, ["mission_id"] = missionId, ["stage"] = stages,
+			["space_id"] = spaceId, ["mission_id"] = missionId, ["stage"] = stages, ["ap"] = st.CurrentAp(), ["max_ap"] = st.User["max_ap"],
+			["crystal"] = st.User["crystal"], ["item"] = new Dictionary<string, object>
+			{
+				["name"] = drink["name"], ["description"] = drink["description"], ["user_id"] = st.UserId, ["item_id"] = drink["id"], ["count"] = st.ItemCount(1),
+			},
 			["mission"] = new Dictionary<string, object>
 			{
 				["ship_plan_id"] = mission["ship_plan_id"], ["tap_url"] = "/mission/stage?space_id=" + spaceId + "&mission_id=" + missionId,
