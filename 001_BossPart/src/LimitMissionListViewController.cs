@@ -137,6 +137,7 @@ public class LimitMissionListViewController : BaseViewController
             createButton.transform.localScale = new Vector3(1, 1, 1);
             LimitMissionListButton tmp = createButton.GetComponent<LimitMissionListButton>();
             tmp.MissionID = MissionData.Id.ToString();//Id
+            tmp.mQuestStage = MasterDataManager.Instance.MQuestStageList.Get(MissionData.Id);
             tmp.Label_LimitTime.text = "終了まで" + displayLimitMissionListData.LimitMissionDataList[i].Interval;
             tmp.story_id = displayLimitMissionListData.LimitMissionDataList[i].StoryID;
             tmp.total_stage_cnt = displayLimitMissionListData.LimitMissionDataList[i].Total_Stage_Count;

@@ -53,7 +53,7 @@ public partial class GameServer
 		routes["/quest/getStoryData"] = StoryTransition;
 		routes["/mission/story"] = r => Ok(new Dictionary<string, object> { ["story"] = master.Rows("m_mission_story").Cast<object>().ToList() });
 		routes["/mission/sp_mission"] = r => Ok(new Dictionary<string, object> { ["list"] = new List<object>() });
-		routes["/mission/get_sp_mission_data"] = r => Ok(new Dictionary<string, object> { ["missionList"] = new List<object>() });
+		routes["/mission/get_sp_mission_data"] = LimitMissions;
 	}
 
 	// A stage's entry condition as the client reads "none".
@@ -74,6 +74,25 @@ public partial class GameServer
 			["ap"] = st.CurrentAp(), ["list"] = list, ["isVisit"] = 1, ["isDailyQuest"] = 0, ["isSpecialQuest"] = 0, ["isFirstView"] = 0,
 			["isEventQuest"] = 0, ["isCollaboQuest"] = 0, ["icon_img"] = "mission/airspace.png",
 		});
+	}
+
+	/// <summary>The limit missions (missions of a limit type, on no airspace's map) with their clears and the time left.</summary>
+	private object LimitMissions(Req r)
+	{
+		var list = master.Rows("m_mission", "type > $t", ("$t", 2L)).Select(m =>
+		{
+			var stages = master.Rows("m_mission_stage", "mission_id = $m", ("$m", m["id"]));
+			int cleared = stages.Count(s => StageCleared(Convert.ToInt32(s["id"])));
+			var period = master.Row("m_quest_stage", "id", Convert.ToInt32(m["id"]));
+			var left = period == null ? (TimeSpan?)null : DateTime.Parse((string)period["end_at"]) - DateTime.Now;
+			return (object)new Dictionary<string, object>
+			{
+				["id"] = m["id"], ["is_cleared"] = cleared == stages.Count ? 1 : 0, ["total_stage_count"] = stages.Count, ["cleared_count"] = cleared,
+				["campaign_name"] = 0, ["condition"] = NoCondition, ["check_condition"] = 1, ["can_play"] = 1, ["campaignAp"] = 0, ["eventMission"] = 0,
+				["interval"] = left == null ? "" : left.Value.Days + " days", ["story_id"] = "", ["banner_image"] = m["banner_image"], ["campaignMission"] = new List<object>(),
+			};
+		}).ToList();
+		return Ok(new Dictionary<string, object> { ["ap"] = st.CurrentAp(), ["missionList"] = list });
 	}
 
 	private object MissionMap(Req r)
