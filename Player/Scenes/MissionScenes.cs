@@ -26,9 +26,8 @@ public static partial class SceneTable
             Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
             LimitMissionListPage(), MissionListPage(), SallySelectPage());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
-        // Loaded additively by TrialMissionSelect. TutorialGachaTopManager (despite its name) leads the
-        // map and mission-list tutorial and runs Initialize.Check as a scene controller.
-        Scene("TutorialMissionSelect", Obj("SceneObj", typeof(TutorialGachaTopManager)), UiRoot(), Obj(Body));
+        // Loaded additively by TrialMissionSelect, under a root of its own.
+        Scene("TutorialMissionSelect", TutorialMissionSelect());
         // DockManager adds its parts, UI and touch managers itself.
         Scene("DockScene", Obj("SceneObj", typeof(DockManager)), UiRoot(),
             Obj(Frame + "Panel/Anchor Top Left/MenuTitleLabel", typeof(UILabel)),
@@ -136,6 +135,51 @@ public static partial class SceneTable
             OnClick(p, party, "OnClickPartyButton", p);
         }));
         return Group(parts.ToArray());
+    }
+
+    /// The mission tutorial (TutorialMissionSelectManager): its screens (guide, training list, party,
+    /// map) and the buttons that move its state machine on (TouchNext), and that machine as the code's
+    /// steps define it: each step's methods, then a touch (GO_NEXT from TouchNext) or the step's own
+    /// GO_NEXT, GO_SKIP, GO_LOOP or GO_CLOSE. The trial skips the map's hint, and after the sortie
+    /// button its guide talks (one touch a line) before it opens the mission's connect page.
+    static Action[] TutorialMissionSelect()
+    {
+        const string root = "TutorialMissionSelect", ui = root + "/UI/";
+        Type manager = typeof(TutorialMissionSelectManager);
+        FsmAction Do(string method) => FsmAction.SendMessage(method);
+        FsmAction Touch(bool on) => FsmAction.SendMessage("TouchEnable", null, on);
+        var graph = new FsmGraph("Ready")
+            .State("Ready").On("GO_NEXT", "MapOpen")
+            .State("MapOpen", Do("MapOpenMessageWindow"), Touch(true)).On("GO_SKIP", "MapWait").On("GO_NEXT", "MapTouch")
+            .State("MapWait", Touch(true)).On("GO_NEXT", "MapTouch")
+            .State("MapTouch", Touch(false), Do("MapCloseMessageWindow"), Do("MapTouchFlag")).On("GO_NEXT", "ListFinger")
+            .State("ListFinger", Do("ListShowFinger"), Touch(true)).On("GO_NEXT", "ListTouch")
+            .State("ListTouch", Touch(false), Do("ListTouchButton")).On("GO_NEXT", "SelectFinger")
+            .State("SelectFinger", Do("SelectShowFinger01"), Touch(true)).On("GO_NEXT", "SelectTroop")
+            .State("SelectTroop", Do("SelectTouchTroop"), Do("SelectShowFinger02")).On("GO_NEXT", "SelectMission")
+            .State("SelectMission", Touch(false), Do("SelectTouchMissionButton")).On("GO_NEXT", "GuideOpen")
+            .State("GuideOpen", Do("GuideOpenMessageWindow")).On("FINISHED", "GuideSet")
+            .State("GuideSet", Do("GuideSetMessage"), Touch(true)).On("GO_NEXT", "GuideCount")
+            .State("GuideCount", Touch(false), Do("GuideCountMessage")).On("GO_LOOP", "GuideSet").On("GO_CLOSE", "GuideClose")
+            .State("GuideClose", Do("GuideCloseMessageWindow"));
+        string map = ui + "Map", list = ui + "List", party = ui + "Party", touch = ui + "BackgroundTouch";
+        string[] buttons = { list + "/Button_Training", party + "/Button_Troop", party + "/Button_Sortie" };
+        var parts = new List<Action>
+        {
+            Obj(root, manager), Graph(root, graph), Value(root, manager, "fsm", root),
+            Objects(root, manager, "scene", ui + "Guide", list, party, map), Objects(root, manager, "btns", buttons),
+            Objects(root, manager, "listBtns", buttons[0]), Objects(root, manager, "fingers", ui + "Finger0", ui + "Finger1", ui + "Finger2"),
+            Objects(root, manager, "selectPanel", list + "/Panel0", list + "/Panel1", list + "/Panel2"),
+            Obj(ui + "MessageWindow", typeof(UISprite)), Obj(ui + "MessageWindow/Label", typeof(UILabel)),
+            Value(root, manager, "messageWindow", ui + "MessageWindow"), Value(root, manager, "messageWindowLabel", ui + "MessageWindow/Label"),
+            Value(root, manager, "backgroundTouch", touch), Value(root, manager, "backgroundBlack", ui + "BackgroundBlack"),
+            Value(root, manager, "naviChara", ui + "NaviChara"), Button(map + "/Flag", root, manager, "TouchNext"),
+            Button(touch, root, manager, "TouchNext"),
+        };
+        foreach (string b in buttons) parts.Add(Button(b, root, manager, "TouchNext"));
+        foreach (string h in new[] { ui + "Finger0", ui + "Finger1", ui + "Finger2", touch, ui + "BackgroundBlack", ui + "NaviChara" })
+            parts.Add(Hidden(h));
+        return parts.ToArray();
     }
 
     /// A dock panel under the UI frame with the two anchors its controller fills.
