@@ -192,8 +192,6 @@ public partial class GameServer
 		int stageId = r.I("stage_id"), partyId = r.I("party_id", (int)st.Ships[0]["ship_id"]), tutorial = r.I("tutorial_type");
 		var stage = master.Row("m_mission_stage", "id", stageId);
 		if (stage == null) { return Fail(1102, "No such stage."); }
-		// A tutorial's party is lent (its id is none of the player's): the player's first ship and crew fly it here.
-		if (tutorial != 0 && !st.Ships.Any(s => (int)s["ship_id"] == partyId)) { partyId = (int)st.Ships[0]["ship_id"]; }
 		int playId = nextPlayId++;
 		var enemies = new Dictionary<string, object>();
 		var followers = new List<object>();

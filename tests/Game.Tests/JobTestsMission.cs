@@ -1,32 +1,43 @@
-// The program's jobs that leave My Page for the missions: the mission pages, the sortie into a
-// battle, the limit missions, the trial mission and the dock.
+// The program's jobs that leave My Page for the missions: the world, map, stages and parties of the
+// Mission scene and the sortie into a battle, the limit missions, the trial mission and the dock.
 using UnityEngine;
 using Xunit;
 
 public class JobTestsMission
 {
-    // What the server's /mission/connect page passes to the app when the sortie is confirmed.
-    const string MissionConnect = "{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\",\"space_id\":\"1\",\"mission_id\":\"1\","
-        + "\"stage_id\":\"10011\",\"party_id\":\"{0}\",\"tutorial_type\":{1}}";
+    const string Body = "UI Root (2D)/Frame/BodyCamera/";
 
     [Fact]
     public void Missions_ListThenSortieStartsTheBattleAndSpendsAp()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        // The mission button opens the mission list, a page of the server in the web view.
-        JobSteps.MyPageButton("Button_Mission");
-        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<WebViewObject>()?.Url?.Contains("/mission/index") == true, 300));
-        string apBefore = Ap(host);
-        // The sortie is confirmed on the pages, which send the app on to the battle.
-        JobSteps.WebMessage(MissionConnect.Replace("{0}", FirstShip()).Replace("{1}", "0"));
-        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
-        Assert.NotEqual(apBefore, Ap(host));
-        Assert.NotNull(Object.FindObjectOfType<MissionBattle.MissionBattleManager>());
+        OpenWorld();
+        Tap(Body + "Scenes_World/grid/Button_World1");
+        // The map opens the newest mission's name plate; a flag's first tap opens its own, the second
+        // its stages.
+        Tap(Body + "Scenes_Map/Flags/Flag1");
+        Tap(Body + "Scenes_Map/Flags/Flag1");
+        int ap = Ap(host);
+        Sortie("10011");
+        Assert.Equal(ap - 6, Ap(host));
     }
 
-        [Fact]
+    [Fact]
+    public void LimitMissions_FromTheWorldToAStageSortie()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        OpenWorld();
+        Tap(Body + "Scenes_World/Button_LimitedMission");
+        Assert.True(JobSteps.Scene("LimitMission", 600), "scene: " + Engine.LoadedScene);
+        Tap(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
+        int ap = Ap(host);
+        Sortie("20011");
+        Assert.Equal(ap - 10, Ap(host));
+    }
+
+    [Fact]
     public void Dock_ShowsTheSelectedShip()
     {
         using var host = new TestHost();
@@ -44,31 +55,81 @@ public class JobTestsMission
         Assert.NotNull(DockManager.instance.touchManager);
     }
 
-        [Fact]
+    [Fact]
     public void Tutorials_TrialMissionGoesToTheTutorialBattle()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        TFSceneManager.ChangeScene("TrialMissionSelect", false);
+        OpenMissions();
+        JobSteps.WebMessage("{\"next_scene\":\"mission/trial\"}");
         Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
-        // The tutorial's guide (its steps are run by the scene's state machine) ends by opening the
-        // tutorial mission's connect page; the page sends the app to the tutorial battle.
-        TutorialGachaTopManager guide = null;
-        Assert.True(TestHost.RunUntil(() => (guide = Object.FindObjectOfType<TutorialGachaTopManager>()) != null, 300), Jobs.Dump());
-        guide.SendMessage("SelectTouchMissionButon");
-        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        Assert.Contains("tutorial_type=2", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        JobSteps.WebMessage(MissionConnect.Replace("{0}", FirstShip()).Replace("{1}", "2"));
+        // The trial's guide: the map's flag, then the training, the troop and the sortie button as its
+        // finger points at each, then one touch for each of its lines, after which it opens the trial's
+        // connect page.
+        const string ui = "TutorialMissionSelect/UI/";
+        Tap(ui + "Map/Flag");
+        string[] buttons = { "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" };
+        for (int i = 0; i < buttons.Length; i++) Tap(ui + buttons[i], ui + "Finger" + i);
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (GameObject.Find(ui + "BackgroundTouch") != null) Jobs.Run("tap " + ui + "BackgroundTouch");
+            return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
+        }, 900), "scene: " + Engine.LoadedScene);
+        Assert.Contains("tutorial_type=3", BaseSingleton<GameWork>.Instance.simple_webview_url);
+        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\",\"space_id\":\"100\",\"mission_id\":\"1001\","
+            + "\"stage_id\":\"10012\",\"party_id\":\"" + FirstShip() + "\",\"tutorial_type\":3}");
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
+    }
+
+    /// From My Page, the mission button opens the missions' page in the web view.
+    static void OpenMissions()
+    {
+        JobSteps.MyPageButton("Button_Mission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+    }
+
+    /// From My Page, the missions' page leads to the Mission scene's world.
+    static void OpenWorld()
+    {
+        OpenMissions();
+        JobSteps.WebMessage("{\"next_scene\":\"mission/airspace\"}");
+        Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
+    }
+
+    /// A stage's sortie button, the first party and its OK open the stage's connect page, whose sortie
+    /// goes through Communication into the battle.
+    static void Sortie(string stage)
+    {
+        Tap(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
+        Tap(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
+        Tap(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("/mission/connect?", BaseSingleton<GameWork>.Instance.simple_webview_url);
+        string url = BaseSingleton<GameWork>.Instance.simple_webview_url;
+        string ids = url.Substring(url.IndexOf('?') + 1);
+        var json = new System.Text.StringBuilder("{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\"");
+        foreach (string pair in ids.Split('&')) json.Append(",\"").Append(pair.Replace("=", "\":\"")).Append('"');
+        JobSteps.WebMessage(json.Append('}').ToString());
+        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
+    }
+
+    /// A tap on the object at path once it is shown (and the object at cue, when given).
+    static void Tap(string path, string cue = null)
+    {
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(path) != null && (cue == null || GameObject.Find(cue) != null), 600),
+            "no " + path + " in " + Engine.LoadedScene + "\n" + Jobs.Dump());
+        Assert.Equal("", Jobs.Run("tap " + path));
+        Engine.RunFrames(5, true);
     }
 
     static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
         ? System.Linq.Enumerable.First(keys).ToString() : "1";
 
-    static string Ap(TestHost host)
+    /// The player's AP on the server.
+    static int Ap(TestHost host)
     {
         string time = host.Get("/nativeApi/getServerTime");
-        int i = time.IndexOf("\"ap\":");
-        return time.Substring(i, time.IndexOf(',', i) - i);
+        int i = time.IndexOf("\"ap\":") + 5;
+        return int.Parse(time.Substring(i, time.IndexOf(',', i) - i));
     }
 }
