@@ -204,13 +204,6 @@ public static partial class SceneTable
         return pages.ToArray();
     }
 
-    /// An object that the scene file holds hidden.
-    static Action Hidden(string path) => () =>
-    {
-        Make(path);
-        settings.Add(() => Make(path).SetActive(false));
-    };
-
     /// A serialized array or list of objects (or of their components of the element type) that the
     /// scene file sets on a field of the component at path.
     static Action Objects(string path, Type type, string field, params string[] paths) => () =>

@@ -5,7 +5,7 @@ using Xunit;
 
 public class JobTestsMission
 {
-    const string Body = "UI Root (2D)/Frame/BodyCamera/";
+    static readonly string Body = Jobs.Body;
 
     [Fact]
     public void Missions_ListThenSortieStartsTheBattleAndSpendsAp()
@@ -42,8 +42,10 @@ public class JobTestsMission
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        BaseSingleton<GameWork>.Instance.simple_webview_url = EnvironmentConfig.BaseURL + "/dock";
-        TFSceneManager.ChangeScene(TFSceneManager.SIMPLE_WEBVIEW, false);
+        // The menu's dock opens My Page's dock page, whose ship list is the dock's page in the web view.
+        Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Tap(Jobs.MenuPanel + "Button_Dock");
+        Tap(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"DockScene\",\"tutorial_type\":\"0\"}");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
@@ -84,7 +86,7 @@ public class JobTestsMission
     /// From My Page, the mission button opens the missions' page in the web view.
     static void OpenMissions()
     {
-        JobSteps.MyPageButton("Button_Mission");
+        Tap(Jobs.MyPageMenu + "Button_Mission");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
     }
 
