@@ -53,7 +53,7 @@ public partial class GameServer
 		routes["/quest/getStoryData"] = StoryTransition;
 		routes["/mission/story"] = r => Ok(new Dictionary<string, object> { ["story"] = master.Rows("m_mission_story").Cast<object>().ToList() });
 		routes["/mission/sp_mission"] = r => Ok(new Dictionary<string, object> { ["list"] = new List<object>() });
-		routes["/mission/get_sp_mission_data"] = LimitMissions;
+		routes["/mission/get_sp_mission_data"] = SpMissionData;
 	}
 
 	// A stage's entry condition as the client reads "none".
@@ -77,7 +77,7 @@ public partial class GameServer
 	}
 
 	/// <summary>The limit missions (missions of a limit type, on no airspace's map) with their clears and the time left.</summary>
-	private object LimitMissions(Req r)
+	private object SpMissionData(Req r)
 	{
 		var list = master.Rows("m_mission", "type > $t", ("$t", 2L)).Select(m =>
 		{

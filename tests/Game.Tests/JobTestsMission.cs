@@ -46,8 +46,7 @@ public class JobTestsMission
         Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
         Tap(Jobs.MenuPanel + "Button_Dock");
         Tap(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
-        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"DockScene\",\"tutorial_type\":\"0\"}");
+        Link("Dock");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
         // The dock data came from the server: the ship in the dock is the player's selected ship.
         Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
@@ -63,7 +62,7 @@ public class JobTestsMission
         using var host = new TestHost();
         Jobs.SignIn(host);
         OpenMissions();
-        JobSteps.WebMessage("{\"next_scene\":\"mission/trial\"}");
+        Link("Special lesson");
         Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
         // The trial's guide: the map's flag, then the training, the troop and the sortie button as its
         // finger points at each, then one touch for each of its lines, after which it opens the trial's
@@ -78,23 +77,20 @@ public class JobTestsMission
             return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
         }, 900), "scene: " + Engine.LoadedScene);
         Assert.Contains("tutorial_type=3", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\",\"space_id\":\"100\",\"mission_id\":\"1001\","
-            + "\"stage_id\":\"10012\",\"party_id\":\"" + FirstShip() + "\",\"tutorial_type\":3}");
+        // The trial's party is none of the player's: the page has one of the player's chosen.
+        Link("Choose");
+        Link("Sortie");
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
     }
 
     /// From My Page, the mission button opens the missions' page in the web view.
-    static void OpenMissions()
-    {
-        Tap(Jobs.MyPageMenu + "Button_Mission");
-        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-    }
+    static void OpenMissions() => Tap(Jobs.MyPageMenu + "Button_Mission");
 
     /// From My Page, the missions' page leads to the Mission scene's world.
     static void OpenWorld()
     {
         OpenMissions();
-        JobSteps.WebMessage("{\"next_scene\":\"mission/airspace\"}");
+        Link("World map");
         Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
     }
 
@@ -105,13 +101,7 @@ public class JobTestsMission
         Tap(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
         Tap(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
         Tap(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
-        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        Assert.Contains("/mission/connect?", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        string url = BaseSingleton<GameWork>.Instance.simple_webview_url;
-        string ids = url.Substring(url.IndexOf('?') + 1);
-        var json = new System.Text.StringBuilder("{\"next_scene\":\"Communication\",\"next_next_scene\":\"MissionBattle\"");
-        foreach (string pair in ids.Split('&')) json.Append(",\"").Append(pair.Replace("=", "\":\"")).Append('"');
-        JobSteps.WebMessage(json.Append('}').ToString());
+        Link("Sortie");
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
     }
 
@@ -122,6 +112,14 @@ public class JobTestsMission
             "no " + path + " in " + Engine.LoadedScene + "\n" + Jobs.Dump());
         Assert.Equal("", Jobs.Run("tap " + path));
         Engine.RunFrames(5, true);
+    }
+
+    /// The link of the web view's page that holds the text, followed once the page shows it.
+    static void Link(string text)
+    {
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 600),
+            "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
+        Assert.Equal("", Jobs.Run("link " + text));
     }
 
     static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
