@@ -497,25 +497,46 @@ public partial class GameServer
 		return Ok();
 	}
 
-	/// <summary>Raises level and skill levels; costs 100 gold per level raised.</summary>
+	/// <summary>Raises level and skill levels up to their caps; costs the CP of the master growth curves, as the client shows it.</summary>
 	private object BuildUp(Req r)
 	{
 		var c = st.FindChar(r.I("char_id"));
 		if (c == null) { return Fail(402, "No such character."); }
-		int up = Math.Max(0, r.I("char_up_lv")), q = Math.Max(0, r.I("quest_skill_up_lv")), g1 = Math.Max(0, r.I("regular_skill_up_lv")), g2 = Math.Max(0, r.I("support_skill_up_lv"));
-		long cost = 100L * (up + q + g1 + g2);
-		if ((long)st.User["gold"] < cost) { return Fail(501, "Not enough gold."); }
-		st.User["gold"] = (long)st.User["gold"] - cost;
-		c["lv"] = Math.Min(60 + 5 * Math.Min(4, (int)c["rank"]), (int)c["lv"] + up);
-		c["quest_skill_lv"] = Math.Min(10, (int)c["quest_skill_lv"] + q);
-		c["gvg_regular_skill_lv"] = Math.Min(5, (int)c["gvg_regular_skill_lv"] + g1);
-		c["gvg_support_skill_lv"] = Math.Min(5, (int)c["gvg_support_skill_lv"] + g2);
+		var m = master.Row("m_char", "id", (int)c["char_id"]);
+		var quest = master.Row("m_active_skill_quest", "skill_id", Convert.ToInt64(m["quest_skill_id"]));
+		var regular = master.Row("m_active_skill_guild", "skill_id", Convert.ToInt64(m["gvg_regular_skill_id"]));
+		var support = master.Row("m_active_skill_guild", "skill_id", Convert.ToInt64(m["gvg_support_skill_id"]));
+		int maxLv = Math.Max(Convert.ToInt32(m["rarity"]) * 10, 20) + 5 * Math.Min(4, (int)c["rank"]);
+		long cost = 0;
+		var levels = new Dictionary<string, int>();
+		foreach (var (key, row, up, cap) in new[]
+		{
+			("lv", m, r.I("char_up_lv"), maxLv), ("quest_skill_lv", quest, r.I("quest_skill_up_lv"), 0),
+			("gvg_regular_skill_lv", regular, r.I("regular_skill_up_lv"), 0), ("gvg_support_skill_lv", support, r.I("support_skill_up_lv"), 0),
+		})
+		{
+			if (up == 0) { continue; }
+			int now = (int)c[key], to = now + up;
+			if (row == null || up < 0 || to > (cap > 0 ? cap : Convert.ToInt32(row["max_lv"]))) { return Fail(503, "The level cannot be raised that far."); }
+			cost += TotalExp(row, to) - TotalExp(row, now);
+			levels[key] = to;
+		}
+		if ((long)st.User["cp"] < cost) { return Fail(501, "Not enough CP."); }
+		foreach (var (key, lv) in levels) { c[key] = lv; }
+		st.User["cp"] = (long)st.User["cp"] - cost;
 		st.SetStats(c);
 		st.Touch("t_user", "t_user_char", "t_user_party_info", "t_user_party_gvg_info");
-		return Ok(new Dictionary<string, object> { ["t_user_char"] = c, ["gold"] = st.User["gold"] });
+		return Ok(new Dictionary<string, object> { ["t_user_char"] = c, ["cp"] = st.User["cp"] });
 	}
 
-	/// <summary>Materials are used up; each gives its level in levels to the base (a copy of the same character raises its rank).</summary>
+	/// <summary>The total experience of a level on the growth curve that a master row names (m_grow).</summary>
+	private long TotalExp(Dictionary<string, object> row, int lv)
+	{
+		var g = master.Row("m_grow", "id", Convert.ToInt64(row["grow_type"]));
+		return (long)(Convert.ToInt32(g["base"]) * (lv - 1) + (int)Math.Pow(lv - 1, Convert.ToDouble(g["coefficient1"])) * Convert.ToSingle(g["coefficient2"]));
+	}
+
+	/// <summary>Materials are used up; the chance is their compose values against the base's, and success raises the base's plus by one.</summary>
 	private object Compose(Req r)
 	{
 		var baseChar = st.FindChar(r.I("base_char_id"));
@@ -523,22 +544,31 @@ public partial class GameServer
 		var ids = r.Multi("material_char_ids[]").Select(s => int.TryParse(s, out int v) ? v : 0).ToList();
 		if (ids.Count == 0) { return Fail(502, "No materials."); }
 		var before = new Dictionary<string, object>(baseChar);
+		double value = 0;
 		foreach (int id in ids)
 		{
 			var m = st.FindChar(id);
 			if (m == null || m == baseChar) { return Fail(402, "No such character."); }
 			if (st.Parties.Any(p => (int)p["char_id"] == id)) { return Fail(405, "A character in a party cannot be used."); }
+			int v = ComposeValue(id);
+			value += v + v * (int)m["rank"] + v * (int)m["plus"] / 4.0;
 		}
 		foreach (int id in ids)
 		{
-			var m = st.FindChar(id);
-			baseChar["lv"] = Math.Min(60, (int)baseChar["lv"] + Math.Max(1, (int)m["lv"] / 2));
-			st.Chars.Remove(m);
+			st.Chars.Remove(st.FindChar(id));
 			st.GvgParties.RemoveAll(p => (int)p["char_id"] == id);
 		}
-		st.SetStats(baseChar);
+		bool success = st.Rng.NextDouble() * 100 < value * 100 / ComposeValue((int)baseChar["char_id"]);
+		if (success) { baseChar["plus"] = Math.Min(99, (int)baseChar["plus"] + 1); }
 		st.Touch("t_user_char", "t_user_party_info", "t_user_party_gvg", "t_user_party_gvg_info");
-		return Ok(new Dictionary<string, object> { ["isSuccess"] = true, ["before"] = before, ["after"] = baseChar });
+		return Ok(new Dictionary<string, object> { ["isSuccess"] = success, ["before"] = before, ["after"] = baseChar });
+	}
+
+	/// <summary>A character's base compose value by rarity, as the client's MChar.BaseComposeValue gives it.</summary>
+	private int ComposeValue(int charId)
+	{
+		int[] values = { 0, 2, 3, 20, 100, 200, 400, 800 };
+		return values[Math.Clamp(Convert.ToInt32(master.Row("m_char", "id", charId)["rarity"]), 0, 7)];
 	}
 
 	private object ActivatePotential(Req r)
