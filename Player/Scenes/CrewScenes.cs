@@ -54,7 +54,7 @@ public static partial class SceneTable
         Value(Crew, typeof(CharManager), "charaViewViewController", CrewPage("CharaView")),
         Value(Crew, typeof(CharManager), "potentialController", CrewPage("Potential")));
 
-    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage());
+    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage());
 
     /// The management menu: each "Button_<page>" sends itself to CrewManagementTopViewController.OnClick.
     static Action CrewTopPage()
@@ -76,18 +76,32 @@ public static partial class SceneTable
     static Action CharaListPage()
     {
         string page = CrewPage("CharaList"), main = page + "/MainPanel/", scroll = main + "Anchor_Center/ScrollPanel";
+        string popup = main + "Popup_MemberChange", gvgPopup = main + "Popup_MemberChangeGvG";
         return Group(Obj(scroll, typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid)), Obj(scroll + "/WrapContent", typeof(UIWidget)),
             PrefabEvent("Prefabs/Crew/Prepare/Button_CharaList00", "TapChara"),
             Value(page, typeof(CharaListViewController), "scroll_panel_obj", scroll),
             Value(page, typeof(CharaListViewController), "scroll_panel_uipanel", scroll),
             Value(page, typeof(CharaListViewController), "scroll_panel_uiscrollview", scroll),
             Value(page, typeof(CharaListViewController), "wrap_content", scroll + "/WrapContent"),
+            Obj(popup, typeof(CharaSwitchingUI)), Obj(gvgPopup, typeof(CharaSwitchingGvGUI)), Hidden(popup), Hidden(gvgPopup),
+            Value(page, typeof(CharaListViewController), "chara_switching_ui_obj", popup),
+            Value(page, typeof(CharaListViewController), "chara_switching_ui", popup),
+            Value(page, typeof(CharaListViewController), "chara_switching_gvg_ui_obj", gvgPopup),
+            Value(page, typeof(CharaListViewController), "chara_switching_gvg_ui", gvgPopup),
+            Value(popup, typeof(CharaSwitchingUI), "view_con", page), Value(gvgPopup, typeof(CharaSwitchingGvGUI), "view_con", page),
+            // The member change popup (a party's list): its OK sends the change, its cancel closes it.
             Graph(page, new FsmGraph("Idle")
                 .State("Idle").On("TapChara", "Select")
                 .State("Select", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page),
                     FsmAction.SendMessage("OnCharaContent", page))
-                    .On("FINISHED", "Idle").On("SelectedChara", "Idle")),
-            Value(page, typeof(CharaListViewController), "fsm", page));
+                    .On("FINISHED", "Idle").On("SelectedChara", "Idle").On("ShowMemberChangePopup", "Popup")
+                .State("Popup").On("MemberChange", "MemberChange").On("ClosePopup", "ClosePopup")
+                .State("MemberChange", FsmAction.SendMessage("MemberChange", page)).On("TransitionClose", "Idle")
+                .State("ClosePopup", FsmAction.Activate(popup, false), FsmAction.Activate(gvgPopup, false),
+                    FsmAction.SendMessage("SetBackButton", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(CharaListViewController), "fsm", page),
+            FsmButton(popup + "/Button_OK", page, "MemberChange"), FsmButton(popup + "/Button_Cancel", page, "ClosePopup"),
+            FsmButton(gvgPopup + "/Button_OK", page, "MemberChange"), FsmButton(gvgPopup + "/Button_Cancel", page, "ClosePopup"));
     }
 
     /// A character's details; its build-up button leads to the build-up page.
@@ -130,6 +144,47 @@ public static partial class SceneTable
             FsmButton(window + "/Button_BuildUp", page, "BuildUp"));
     }
 
+    /// The mission parties, one a ship (items copied from the scroll list's prefab); a tap on one
+    /// opens its party, or, when the party page asked for a swap, swaps the two ships' crews.
+    static Action FormationPage()
+    {
+        string page = CrewPage("Formation"), list = page + "/MainPanel/Anchor_Center/Scroll_FormationList", item = "Prefabs/Crew/Prepare/Button_Formation00";
+        return Group(Obj(list, typeof(NguiScrollViewExtention), typeof(UIPanel)), Obj(list + "/Items", typeof(UIWidget), typeof(BoxCollider)),
+            PrefabEvent(item, "SelectFormation"), Prefab(item, typeof(BoxCollider), typeof(PartyFormationView)),
+            PrefabValues(item, typeof(PartyFormationView), "chara_image", 5, i => "Chara0" + i),
+            PrefabValues(item, typeof(PartyFormationView), "chara_bg_sp", 5, i => "Chara0" + i + "/Back"),
+            Value(list, typeof(NguiScrollViewExtention), "itemRoot", list + "/Items"),
+            PrefabValue(list, typeof(NguiScrollViewExtention), "itemPrefab", item),
+            Value(list, typeof(NguiScrollViewExtention), "scrollDirection", NguiScrollViewExtention.ScrollDirectionType.Vertical),
+            Value(list, typeof(NguiScrollViewExtention), "itemCountVertical", 3),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("SelectFormation", "Select")
+                .State("Select", FsmAction.SendMessage("SelectFormation", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(FormationViewController), "fsm", page));
+    }
+
+    /// One ship's party: a tap on a seat ("Button_Crew00".."04", the seat taken from the name) opens
+    /// the crew list for it; "Button_Formation" swaps this party with another ship's.
+    static Action PartyQuestPage()
+    {
+        string page = CrewPage("PartyQuest"), main = page + "/MainPanel/", seats = main + "Anchor_Center/PartyChara/";
+        var parts = new List<Action>
+        {
+            Obj(seats + "Chara_base"), Obj(main + "Anchor_Bottom/PartyShipWindow/Button"),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("TapCrew", "TapCrew").On("Formation", "Formation")
+                .State("TapCrew", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
+                    .On("FINISHED", "Idle").On("TransitionClose", "Idle")
+                .State("Formation", FsmAction.SendMessage("GoFormation", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(PartyQuestViewController), "main_fsm", page),
+            Values(page, typeof(PartyQuestViewController), "m_winCrewMember", 5, i => seats + "Button_Crew0" + i),
+            FsmButton(main + "Anchor_Bottom/Button_Formation", page, "Formation"),
+        };
+        for (int i = 0; i < 5; i++)
+            parts.Add(Group(Obj(seats + "Button_Crew0" + i, typeof(ButtonCrewView)), FsmButton(seats + "Button_Crew0" + i, page, "TapCrew")));
+        return Group(parts.ToArray());
+    }
+
     /// A button that sends itself to the method of the target (a UIButtonMessage, as NGUI scenes wire
     /// handlers that take the pressed object).
     static Action MessageButton(string path, string target, string method) => () =>
@@ -147,4 +202,66 @@ public static partial class SceneTable
     /// FSM on each copy).
     static Action PrefabEvent(string prefab, string eventName) => () =>
         Resources.Load<GameObject>(prefab).GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues = new[] { eventName };
+
+    /// A prefab as the code loads it (Resources), holding the given components.
+    static Action Prefab(string prefab, params Type[] components) => () =>
+    {
+        GameObject p = Resources.Load<GameObject>(prefab);
+        foreach (Type type in components)
+            if (p.GetComponent(type) == null) p.AddComponent(type);
+    };
+
+    /// A serialized reference to a prefab (as the code loads it) on a field of the component at path.
+    static Action PrefabValue(string path, Type type, string field, string prefab) => () =>
+    {
+        Make(path);
+        settings.Add(() => Field(type, field).SetValue(At(path, type), Resources.Load<GameObject>(prefab)));
+    };
+
+    /// A serialized array of n objects (the component of the array's element type at each path).
+    static Action Values(string path, Type type, string field, int n, Func<int, string> paths) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            System.Reflection.FieldInfo f = Field(type, field);
+            Type element = f.FieldType.GetElementType();
+            Array array = Array.CreateInstance(element, n);
+            for (int i = 0; i < n; i++) array.SetValue(element == typeof(GameObject) ? Make(paths(i)) : (object)At(paths(i), element), i);
+            f.SetValue(At(path, type), array);
+        });
+    };
+
+    static System.Reflection.FieldInfo Field(Type type, string field)
+    {
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            System.Reflection.FieldInfo f = t.GetField(field, flags | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) return f;
+        }
+        throw new InvalidOperationException("scene table: no field " + type.Name + "." + field);
+    }
+
+    /// A serialized array of n components (of the array's element type) on children of a prefab.
+    static Action PrefabValues(string prefab, Type type, string field, int n, Func<int, string> children) => () =>
+    {
+        GameObject p = Resources.Load<GameObject>(prefab);
+        System.Reflection.FieldInfo f = Field(type, field);
+        Type element = f.FieldType.GetElementType();
+        Array array = Array.CreateInstance(element, n);
+        for (int i = 0; i < n; i++)
+        {
+            Transform child = p.transform.Find(children(i));
+            array.SetValue(child.GetComponent(element) ?? child.gameObject.AddComponent(element), i);
+        }
+        f.SetValue(p.GetComponent(type), array);
+    };
+
+    /// An object the scene holds inactive.
+    static Action Hidden(string path) => () =>
+    {
+        Make(path);
+        settings.Add(() => Make(path).SetActive(false));
+    };
 }
