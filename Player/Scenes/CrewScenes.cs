@@ -26,7 +26,7 @@ public static partial class SceneTable
         ("BuildUp", typeof(BuildUpController)),
         ("Potential", typeof(PotentialController)), ("AwakeningSkillSelect", typeof(AwakeningSkillSelectController)),
         ("SkillList", typeof(SkillListController)), ("PartyQuest", typeof(PartyQuestViewController)),
-        ("Formation", typeof(FormationViewController)), ("PartyGvG", typeof(PartyGvGViewController)),
+        ("Formation", typeof(FormationViewController)), ("PartyGvG", typeof(GuildBattlePartyUI)),
         ("ShipListGvG", typeof(ShipListGvGViewController)),
     };
 
@@ -54,7 +54,7 @@ public static partial class SceneTable
         Value(Crew, typeof(CharManager), "charaViewViewController", CrewPage("CharaView")),
         Value(Crew, typeof(CharManager), "potentialController", CrewPage("Potential")));
 
-    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage());
+    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage());
 
     /// The management menu: each "Button_<page>" sends itself to CrewManagementTopViewController.OnClick.
     static Action CrewTopPage()
@@ -185,6 +185,45 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
+    /// The guild battle parties (GuildBattlePartyUI: the crew list's GvG mode and the awakening
+    /// select read it): the member page ("SelectMember") shows the chosen party's seats, copies of
+    /// its seat prefab whose button picks a member in the crew list; "Button_PartyList" opens the
+    /// party page ("SelectParty"), where a tap on a party (copies of its prefab) chooses it and a
+    /// second tap opens its members. The title bar's GvG back button goes back a page.
+    static Action PartyGvgPage()
+    {
+        string page = CrewPage("PartyGvG"), pages = page + "/MainPanel/Pages/", member = pages + "SelectMember", party = pages + "SelectParty";
+        string seat = member + "/Seat", partyItem = party + "/PartyItem";
+        return Group(Obj(page + "/MainPanel/Footer_base"),
+            Obj(member, typeof(GuildBattlePartySelectMemberUI)), Obj(party, typeof(GuildBattlePartySelectPartyUI)),
+            Value(page, typeof(GuildBattlePartyUI), "pageParent", page + "/MainPanel/Pages"),
+            Value(page, typeof(GuildBattlePartyUI), "selectMemberUI", member),
+            Value(page, typeof(GuildBattlePartyUI), "selectPartyUI", party),
+            Obj(CrewTop + "Anchor_TopLeft/Button_Back", typeof(UIWidget)),
+            Value(page, typeof(GuildBattlePartyUI), "backButtonWidget", CrewTop + "Anchor_TopLeft/Button_Back"),
+            Hidden(CrewTop + "Anchor_TopLeft/Button_BackGvG"),
+            Value(page, typeof(GuildBattlePartyUI), "partyGvgBackButton", CrewTop + "Anchor_TopLeft/Button_BackGvG"),
+            Button(CrewTop + "Anchor_TopLeft/Button_BackGvG", page, typeof(GuildBattlePartyUI), "OnBackButton"),
+            // The member page and its seat prefab.
+            Obj(member + "/Scroll", typeof(UIScrollView), typeof(UIPanel)), Obj(member + "/Scroll/Table", typeof(UITable)),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "scrollView", member + "/Scroll"),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "charListTable", member + "/Scroll/Table"),
+            Obj(seat, typeof(GuildBattlePartySelectMemberChar), typeof(BoxCollider)), Obj(seat + "/Status"),
+            Obj(seat + "/Button", typeof(BoxCollider)),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "charPrefab", seat),
+            Value(seat, typeof(GuildBattlePartySelectMemberChar), "charButtonCollider", seat + "/Button"),
+            Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 1, i => seat + "/Status"),
+            Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"),
+            Button(member + "/Button_PartyList", member, typeof(GuildBattlePartySelectMemberUI), "OnPartyListButton"),
+            // The party page and its party prefab.
+            Obj(party + "/Scroll", typeof(UIScrollView), typeof(UIPanel)), Obj(party + "/Scroll/Table", typeof(UITable)),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "scrollView", party + "/Scroll"),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "listTable", party + "/Scroll/Table"),
+            Obj(partyItem, typeof(GuildBattlePartySelectPartyObject)),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "partyObjectPrefab", partyItem),
+            Button(partyItem, partyItem, typeof(GuildBattlePartySelectPartyObject), "OnSelectedParty"));
+    }
+
     /// A button that sends itself to the method of the target (a UIButtonMessage, as NGUI scenes wire
     /// handlers that take the pressed object).
     static Action MessageButton(string path, string target, string method) => () =>
@@ -218,17 +257,18 @@ public static partial class SceneTable
         settings.Add(() => Field(type, field).SetValue(At(path, type), Resources.Load<GameObject>(prefab)));
     };
 
-    /// A serialized array of n objects (the component of the array's element type at each path).
+    /// A serialized array or list of n objects (the component of the element type at each path).
     static Action Values(string path, Type type, string field, int n, Func<int, string> paths) => () =>
     {
         Make(path);
         settings.Add(() =>
         {
             System.Reflection.FieldInfo f = Field(type, field);
-            Type element = f.FieldType.GetElementType();
+            bool list = f.FieldType.IsGenericType;
+            Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
             Array array = Array.CreateInstance(element, n);
             for (int i = 0; i < n; i++) array.SetValue(element == typeof(GameObject) ? Make(paths(i)) : (object)At(paths(i), element), i);
-            f.SetValue(At(path, type), array);
+            f.SetValue(At(path, type), list ? Activator.CreateInstance(f.FieldType, array) : array);
         });
     };
 

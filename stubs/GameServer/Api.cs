@@ -125,6 +125,8 @@ public partial class GameServer
 	}
 
 	private readonly Dictionary<int, string> PartyNames = new Dictionary<int, string>();
+	/// <summary>The seats of a guild battle party (the client's MAX_GVG_CREW).</summary>
+	private const int GvgSeats = 20;
 	private readonly Dictionary<int, string> AwakeMembers = new Dictionary<int, string>();
 	private int DrawCount;
 
@@ -318,8 +320,14 @@ public partial class GameServer
 		foreach (Dictionary<string, object> info in GvgPartyInfos(partyId))
 		{
 			int id = (int)info["party_id"];
-			var members = st.GvgParties.Where(p => (int)p["party_id"] == id).OrderBy(p => (int)p["position_id"])
-				.Select(p => (object)new Dictionary<string, object> { ["position_id"] = p["position_id"], ["char_id"] = p["char_id"] }).ToList();
+			// Every seat is listed; an empty one has no char_id.
+			var members = Enumerable.Range(1, GvgSeats).Select(pos =>
+			{
+				var seat = new Dictionary<string, object> { ["position_id"] = pos };
+				var p = st.GvgParties.FirstOrDefault(p => (int)p["party_id"] == id && (int)p["position_id"] == pos);
+				if (p != null) { seat["char_id"] = p["char_id"]; }
+				return (object)seat;
+			}).ToList();
 			var awake = ((string)info["awake_char_ids"]).Split(',').Select((c, i) => (c, i)).Where(x => int.TryParse(x.c, out _))
 				.Select(x => (object)new Dictionary<string, object> { ["position_id"] = x.i + 1, ["char_id"] = int.Parse(x.c) }).ToList();
 			int cost = st.GvgParties.Where(p => (int)p["party_id"] == id).Sum(p => Convert.ToInt32(master.Row("m_char", "id", (int)p["char_id"])["cost"]));
