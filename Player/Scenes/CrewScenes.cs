@@ -54,7 +54,7 @@ public static partial class SceneTable
         Value(Crew, typeof(CharManager), "charaViewViewController", CrewPage("CharaView")),
         Value(Crew, typeof(CharManager), "potentialController", CrewPage("Potential")));
 
-    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage());
+    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage(), ComposePage());
 
     /// The management menu: each "Button_<page>" sends itself to CrewManagementTopViewController.OnClick.
     static Action CrewTopPage()
@@ -91,7 +91,8 @@ public static partial class SceneTable
             Value(popup, typeof(CharaSwitchingUI), "view_con", page), Value(gvgPopup, typeof(CharaSwitchingGvGUI), "view_con", page),
             // The member change popup (a party's list): its OK sends the change, its cancel closes it.
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("TapChara", "Select")
+                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok")
+                .State("Ok", FsmAction.SendMessage("OnOkButton", page)).On("FINISHED", "Idle")
                 .State("Select", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page),
                     FsmAction.SendMessage("OnCharaContent", page))
                     .On("FINISHED", "Idle").On("SelectedChara", "Idle").On("ShowMemberChangePopup", "Popup")
@@ -101,20 +102,24 @@ public static partial class SceneTable
                     FsmAction.SendMessage("SetBackButton", page)).On("FINISHED", "Idle")),
             Value(page, typeof(CharaListViewController), "fsm", page),
             FsmButton(popup + "/Button_OK", page, "MemberChange"), FsmButton(popup + "/Button_Cancel", page, "ClosePopup"),
+            // The list's OK (shown when materials are picked for a compose) returns the choice.
+            Value(page, typeof(CharaListViewController), "list_ok_btn_obj", main + "Button_OK"), FsmButton(main + "Button_OK", page, "OkButton"),
             FsmButton(gvgPopup + "/Button_OK", page, "MemberChange"), FsmButton(gvgPopup + "/Button_Cancel", page, "ClosePopup"));
     }
 
-    /// A character's details; its build-up button leads to the build-up page.
+    /// A character's details; its build-up and compose buttons lead to those pages with the character.
     static Action CharaViewPage()
     {
         string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons";
         return Group(Obj(buttons + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
+            Value(page + "/chara_view_ui", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
             Value(page, typeof(CharaViewViewController), "m_objButton", buttons),
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("BuildUp", "BuildUp")
-                .State("BuildUp", FsmAction.SendMessage("OnBuildUp", page)).On("FINISHED", "Idle")),
+                .State("Idle").On("BuildUp", "BuildUp").On("Compose", "Compose")
+                .State("BuildUp", FsmAction.SendMessage("OnBuildUp", page)).On("FINISHED", "Idle")
+                .State("Compose", FsmAction.SendMessage("OnCompose", page)).On("FINISHED", "Idle")),
             Value(page, typeof(CharaViewViewController), "fsm", page),
-            FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"));
+            FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"), FsmButton(buttons + "/Button_Compose", page, "Compose"));
     }
 
     /// The build-up page: "+"/"-" buttons queue levels (the code wires them to OnClickIncreaseButton,
@@ -222,6 +227,49 @@ public static partial class SceneTable
             Obj(partyItem, typeof(GuildBattlePartySelectPartyObject)),
             Value(party, typeof(GuildBattlePartySelectPartyUI), "partyObjectPrefab", partyItem),
             Button(partyItem, partyItem, typeof(GuildBattlePartySelectPartyObject), "OnSelectedParty"));
+    }
+
+    /// The compose page: the base, five material slots (a tap opens the crew list to pick
+    /// materials), the compose button with its confirmation, and the result popups.
+    static Action ComposePage()
+    {
+        string page = CrewPage("Compose"), main = page + "/MainPanel/", ready = main + "Popup_ComposeReady";
+        string success = main + "Popup_Success", miss = main + "Popup_Miss";
+        var parts = new List<Action>
+        {
+            Obj(Crew + "/FeatherCamera", typeof(FeatherUI)), Value(Crew, typeof(CharManager), "feather_camera_obj", Crew + "/FeatherCamera"),
+            Group(Obj(Crew + "/FeatherCamera/Feather00", typeof(UISprite)), Obj(Crew + "/FeatherCamera/Feather01", typeof(UISprite)),
+                Obj(Crew + "/FeatherCamera/Feather02", typeof(UISprite)), Obj(Crew + "/FeatherCamera/Feather03", typeof(UISprite)),
+                Obj(Crew + "/FeatherCamera/Feather04", typeof(UISprite))),
+            Values(Crew + "/FeatherCamera", typeof(FeatherUI), "m_sprMaterialFeather", 5, i => Crew + "/FeatherCamera/Feather0" + i),
+            // The page finds the feather camera's FeatherUI itself (its own field is hidden in the inspector).
+            Value(page, typeof(ComposeViewController), "m_clsFeatherUI", null),
+            Obj(main + "Base", typeof(ComposeBaseCharaUI)), Value(page, typeof(ComposeViewController), "base_chara_ui", main + "Base"),
+            Values(page, typeof(ComposeViewController), "material_chara_uis", 5, i => main + "Materials/Material0" + i),
+            Obj(main + "Button_Compose", typeof(UIButton), typeof(BoxCollider)),
+            Value(page, typeof(ComposeViewController), "compose_run_uibtn", main + "Button_Compose"),
+            Obj(ready, typeof(ComposeReadyUI)), Hidden(ready), Value(page, typeof(ComposeViewController), "m_uiComposeReady", ready),
+            Obj(success, typeof(Animation)), Hidden(success), Value(page, typeof(ComposeViewController), "m_objComposeAlert", success),
+            Obj(miss, typeof(Animation)), Hidden(miss), Value(page, typeof(ComposeViewController), "m_objComposeMiss", miss),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("TapChara", "TapChara").On("Compose", "Confirm")
+                .State("TapChara", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
+                    .On("FINISHED", "Idle").On("TransitionClose", "Idle")
+                .State("Confirm", FsmAction.SendMessage("OnComposeAlartPopup", page), FsmAction.Activate(ready, true))
+                    .On("ComposeOK", "Compose").On("ClosePopup", "CloseConfirm")
+                .State("CloseConfirm", FsmAction.Activate(ready, false)).On("FINISHED", "Idle")
+                .State("Compose", FsmAction.Activate(ready, false), FsmAction.SendMessage("OnComposeCrew", page))
+                    .On("ClosePopup", "Result").On("ErrorReturn", "Idle")
+                .State("Result", FsmAction.SendMessage("ShowComposeResult", page)).On("CloseResult", "CloseResult")
+                .State("CloseResult", FsmAction.SendMessage("CloseComposeResult", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(ComposeViewController), "main_fsm", page),
+            FsmButton(main + "Button_Compose", page, "Compose"),
+            FsmButton(ready + "/Button_OK", page, "ComposeOK"), FsmButton(ready + "/Button_Cancel", page, "ClosePopup"),
+            FsmButton(success + "/Button_Close", page, "CloseResult"), FsmButton(miss + "/Button_Close", page, "CloseResult"),
+        };
+        for (int i = 0; i < 5; i++)
+            parts.Add(Group(Obj(main + "Materials/Material0" + i, typeof(ComposeMaterialCharaUI)), FsmButton(main + "Materials/Material0" + i, page, "TapChara")));
+        return Group(parts.ToArray());
     }
 
     /// A button that sends itself to the method of the target (a UIButtonMessage, as NGUI scenes wire

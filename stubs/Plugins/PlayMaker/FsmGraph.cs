@@ -99,9 +99,17 @@ namespace HutongGames.PlayMaker
 		public static FsmAction SetBool(string variable, bool value) =>
 			new Do((fsm, self) => fsm.FsmVariables.GetFsmBool(variable).Value = value);
 
-		/// <summary>Activate Game Object: sets the object at path active or not.</summary>
+		/// <summary>Activate Game Object: sets the object at path active or not (the action holds the object
+		/// itself, so an inactive one is found too).</summary>
 		public static FsmAction Activate(string path, bool active) =>
-			new Do((fsm, self) => { GameObject go = Target(fsm, path); if (go != null) go.SetActive(active); });
+			new Do((fsm, self) =>
+			{
+				int slash = path == null ? -1 : path.IndexOf('/');
+				GameObject root = slash < 0 ? null : GameObject.Find(path.Substring(0, slash));
+				Transform t = root != null ? root.transform.Find(path.Substring(slash + 1)) : null;
+				GameObject go = t != null ? t.gameObject : Target(fsm, path);
+				if (go != null) go.SetActive(active);
+			});
 
 		sealed class Do : FsmAction
 		{
