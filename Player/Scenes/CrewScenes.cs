@@ -272,6 +272,36 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
+    /// My Page's crew and fleet panels: the view's armory and fleet buttons (sent to
+    /// MenuSceneViewController.OnClick, which switches on their names, with the scene's manager as the
+    /// view's), the preparation page (its buttons send "Select" to its graph: the loading overlay, then
+    /// OnClick with the touched button), the dock page's buttons (OnClick with the button) and the
+    /// fleet page's state machine, whose variables the page sets once the guild is in.
+    static Action MyPagePanels()
+    {
+        string view = Body + "/Scenes_MyPage", prep = Body + "/Scenes_PreparationTop", dock = Body + "/Scenes_DockTop";
+        string fleet = Body + "/Scenes_Fleet";
+        string production = dock + "/MainPanel/Anchor_Center/Button_Production";
+        return Group(
+            Value(view, typeof(MenuSceneViewController), "baseSceneManager", "SceneObj"),
+            Obj(view + "/Button_Armory", typeof(UIButton)), Obj(view + "/Button_Guild", typeof(UIButton)),
+            Value(view, typeof(MenuSceneViewController), "button_Armory", view + "/Button_Armory"),
+            MessageButton(view + "/Button_Armory", view, "OnClick"), MessageButton(view + "/Button_Guild", view, "OnClick"),
+            Value(prep, typeof(MenuPreparationTopViewController), "baseSceneManager", "SceneObj"),
+            Graph(prep, new FsmGraph("Idle")
+                .State("Idle").On("Select", "Select")
+                .State("Select", FsmAction.SendMessage("LoadingOn", prep), FsmAction.SendMessage("OnClick", prep)).On("FINISHED", "Idle")),
+            FsmButton(prep + "/MainPanel/Button_CrewManagementTop", prep, "Select"), FsmButton(prep + "/MainPanel/Button_DockTop", prep, "Select"),
+            Value(dock, typeof(MenuDockTopViewController), "basescenemanager", "SceneObj"),
+            Obj(production, typeof(BoxCollider)), Obj(production + "/Impossible"),
+            Value(dock, typeof(MenuDockTopViewController), "dockPageTop", dock + "/MainPanel"),
+            Value(dock, typeof(MenuDockTopViewController), "button_Production", production),
+            Value(dock, typeof(MenuDockTopViewController), "impossible", production + "/Impossible"),
+            MessageButton(dock + "/MainPanel/Anchor_Center/Button_ShipList", dock, "OnClick"),
+            MessageButton(dock + "/MainPanel/Anchor_Center/Button_PartList", dock, "OnClick"), MessageButton(production, dock, "OnClick"),
+            Value(fleet, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"), Obj(fleet, typeof(PlayMakerFSM)));
+    }
+
     /// A button that sends itself to the method of the target (a UIButtonMessage, as NGUI scenes wire
     /// handlers that take the pressed object).
     static Action MessageButton(string path, string target, string method) => () =>
