@@ -1,56 +1,185 @@
-// The crew and preparation jobs from My Page: characters, parties, build-up, compose, formation.
-using UnityEngine;
+// The crew and preparation jobs from My Page: characters, parties, build-up, compose, formation, the
+// guild battle party and the fleet page, driven only by the Player's tap, frames and dump.
+using System;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class JobTestsCrew
 {
-        [Fact(Skip = Gaps.CrewFsm + "; the build-up itself is sent by BuildUpController's state machine (main_fsm IncreaseButtonClick -> HttpConnect)")]
+    const string Body = "UI Root (2D)/Frame/BodyCamera/";
+    const string Back = "UI Root (2D)/Frame/TopCamera/Top/MainPanel/Anchor_TopLeft/Button_Back";
+    const string Crew = Body + "Scenes_CrewManagementTop/MainPanel/Anchor_Center/";
+    const string List = Body + "Scenes_CharaList/MainPanel/";
+    const string Party = Body + "Scenes_PartyQuest/MainPanel/";
+    const string Formation = Body + "Scenes_Formation/MainPanel/Anchor_Center/Scroll_FormationList/Items/";
+    const string Compose = Body + "Scenes_Compose/MainPanel/";
+    const string Gvg = Body + "Scenes_PartyGvG/MainPanel/Pages/";
+
+    [Fact]
     public void Characters_BuildUpRaisesTheLevelOnTheServer()
     {
         using var host = new TestHost();
-        Jobs.SignIn(host);
-        MyPageSceneManager.ChangeSceneToCrewTop();
-        Assert.True(JobSteps.Scene("CrewManagementTop"), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => CharManager.instance != null && CharManager.instance.currentScenes != null, 600), Jobs.Dump());
-        // The crew list shows the server's characters; the build-up page of the first sends one level up.
-        var first = System.Linq.Enumerable.First(BaseSingleton<UserDataManager>.Instance.UserChars.Values);
-        int lv = first.Lv;
-        CharManager.instance.ChangeScenes("BuildUp", first.CharId);
-        var buildUp = Object.FindObjectOfType<BuildUpController>();
-        Jobs.Press("LvUp", buildUp, "OnClickIncreaseButton");
-        buildUp.SendMessage("HttpConnect");
-        Assert.True(TestHost.RunUntil(() => host.Get("/char/getUserCharList").Contains("\"char_id\":" + first.CharId + ",\"rank\":0,\"plus\":0,\"lv\":" + (lv + 1)), 600));
+        OpenCrew(host);
+        // The crew list; the character's view; its build-up page: one level up, then build up.
+        Tap(Crew + "Button_CharaList");
+        Tap(Icon("Pilot 5"));
+        Until(() => Jobs.Dump(Body + "Scenes_CharaView/chara_view_ui").Contains("\"17/50(+0)\""));
+        Tap(Body + "Scenes_CharaView/MainPanel/Anchor_BottomRight/Buttons/Button_BuildUp");
+        string window = Body + "Scenes_BuildUp/MainPanel/Anchor_BottomRight/BuildUp_BRight_Window/";
+        Tap(window + "Lv/Button_Up");
+        Assert.Contains("toLv \"18[FFFFFF](+1)[-]\"", Jobs.Dump(window));
+        Tap(window + "Button_BuildUp");
+        Until(() => Jobs.Dump(window).Contains("fromLv \"18\""));
+        Assert.Matches("\"char_id\":105,[^}]*\"lv\":18,", host.Get("/char/getUserCharList"));
+        Assert.Contains("\"cp\":4699", host.Get("/nativeApi/getUserData?table={\"t_user\":\"\"}"));
+        // Back on the character's view, the new level shows.
+        Tap(Back);
+        Until(() => Jobs.Dump(Body + "Scenes_CharaView/chara_view_ui").Contains("lv_succession_num_lbl \"18/50(+0)\""));
     }
 
-        [Fact(Skip = Gaps.CrewFsm)]
+    [Fact]
     public void Parties_MemberChangeIsSavedOnTheServer()
     {
         using var host = new TestHost();
-        Jobs.SignIn(host);
-        MyPageSceneManager.ChangeSceneToPartyMake();
-        Assert.True(JobSteps.Scene("CrewManagementTop"), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<FormationViewController>() != null, 600), Jobs.Dump());
-        // The party screen's first seat of ship 1 opens the crew list; choosing a crew member not
-        // in any party and confirming puts it there.
-        var user = BaseSingleton<UserDataManager>.Instance;
-        TUserChar spare = null;
-        foreach (var c in user.UserChars.Values) if (c.shipId == 0) spare = c;
-        int ship = System.Linq.Enumerable.First(user.UserShips.Keys);
-        CharManager.instance.ChangeScenes("CharaList", new object[] { null, ship, 1, 1 });
-        var list = Object.FindObjectOfType<CharaListViewController>();
-        Assert.True(TestHost.RunUntil(() => FindIcon(spare) != null, 300), Jobs.Dump());
-        Jobs.Run("tap " + Path(FindIcon(spare)));
-        list.SendMessage("MemberChange");
-        Assert.True(TestHost.RunUntil(() => host.Get("/mission/party").Contains("\"char_id\":" + spare.CharId), 600));
+        OpenCrew(host);
+        // Ship 1's party: its third seat is empty; the crew list offers a free character for it.
+        Tap(Crew + "Button_Formation");
+        Tap(Formation + "item_0_0");
+        Tap(Party + "Anchor_Center/PartyChara/Button_Crew02");
+        Tap(Icon("Pilot 8"));
+        Assert.Contains("chara_name_lbl \"Pilot 8\"", Jobs.Dump(List + "Popup_MemberChange"));
+        Tap(List + "Popup_MemberChange/Button_OK");
+        Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew02").Contains("\"Pilot 8\""));
+        Assert.Contains("{\"party_id\":1,\"char_id\":108,\"section_id\":2,\"position_id\":3}", host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}"));
+        // Back to the menu and into the party again: the seat holds the new member.
+        Tap(Back);
+        Tap(Back);
+        Tap(Crew + "Button_Formation");
+        Tap(Formation + "item_0_0");
+        Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew02").Contains("\"Pilot 8\""));
     }
 
-    static GameObject FindIcon(TUserChar chara)
+    [Fact]
+    public void Formation_SwapIsSavedOnTheServer()
     {
-        foreach (var icon in Object.FindObjectsOfType<CharaContentUI>())
-            if (icon.CharaInfo != null && icon.CharaInfo.CharId == chara.CharId) return icon.gameObject;
+        using var host = new TestHost();
+        OpenCrew(host);
+        // From ship 1's party, the formation page swaps its crew with ship 2's.
+        Tap(Crew + "Button_Formation");
+        Tap(Formation + "item_0_0");
+        Assert.Contains("\"Pilot 1\"", Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew00"));
+        Tap(Party + "Anchor_Bottom/Button_Formation");
+        Tap(Formation + "item_0_1");
+        Until(() => host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}").Contains("{\"party_id\":2,\"char_id\":101,"));
+        Assert.Contains("{\"party_id\":1,\"char_id\":103,", host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}"));
+        // Opened again, ship 1's party holds ship 2's former crew.
+        Tap(Back);
+        Tap(Back);
+        Tap(Crew + "Button_Formation");
+        Tap(Formation + "item_0_0");
+        Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew00").Contains("\"Pilot 3\""));
+    }
+
+    [Fact]
+    public void Compose_UsesUpTheMaterialAndRaisesTheBase()
+    {
+        using var host = new TestHost();
+        OpenCrew(host);
+        // Pilot 7 is the base (from its view); Pilot 8, picked in the list, the material.
+        Tap(Crew + "Button_CharaList");
+        Tap(Icon("Pilot 7"));
+        Tap(Body + "Scenes_CharaView/MainPanel/Anchor_BottomRight/Buttons/Button_Compose");
+        Assert.Contains("chara_name_lbl \"Pilot 7\"", Jobs.Dump(Compose + "Base"));
+        Tap(Compose + "Materials/Material00");
+        Tap(Icon("Pilot 8"));
+        Tap(List + "Button_OK");
+        Until(() => Jobs.Dump(Compose + "Materials/Material00").Contains("lv_succession_num_lbl \"26(+0)\""));
+        Tap(Compose + "Button_Compose");
+        Tap(Compose + "Popup_ComposeReady/Button_OK");
+        Until(() => Jobs.Dump(Compose + "Popup_Success") != "no active object at " + Compose + "Popup_Success" + Environment.NewLine);
+        string chars = host.Get("/char/getUserCharList");
+        Assert.DoesNotContain("\"char_id\":108,", chars);
+        Assert.Matches("\"char_id\":107,\"rank\":0,\"plus\":1,", chars);
+        Assert.Contains("lv_succession_num_lbl \"23/20 (+1)\"", Jobs.Dump(Compose + "Base"));
+        Tap(Compose + "Popup_Success/Button_Close");
+    }
+
+    [Fact]
+    public void GvgParty_MemberChangeIsSavedOnTheServer()
+    {
+        using var host = new TestHost();
+        OpenCrew(host);
+        // The guild battle parties: party 1 is the recommended one, so party 2 is chosen in the
+        // party list (a tap selects it, a second opens its members) and its third seat filled.
+        Tap(Crew + "Button_PartyGvG");
+        Tap(Gvg + "SelectMember/Button_PartyList");
+        Tap(Gvg + "SelectParty/Scroll/Table/_02");
+        Tap(Gvg + "SelectParty/Scroll/Table/_02");
+        Assert.Contains("charNameLabel \"Pilot 4\"", Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position001"));
+        Tap(Gvg + "SelectMember/Scroll/Table/_position002/Button");
+        Tap(Icon("Pilot 8"));
+        Tap(List + "Popup_MemberChangeGvG/Button_OK");
+        Until(() => Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position002").Contains("charNameLabel \"Pilot 8\""));
+        Assert.Contains("{\"position_id\":3,\"char_id\":108}", host.Get("/charGvg/getPartyGvgInfo?party_id=2"));
+        // Back to the menu and into the GvG party again: the seat holds the new member.
+        Tap(Back);
+        Tap(Crew + "Button_PartyGvG");
+        Until(() => Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position002").Contains("charNameLabel \"Pilot 8\""));
+    }
+
+    [Fact]
+    public void Fleet_ShowsThePlayersGuild()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        Tap(Body + "Scenes_MyPage/Button_Guild");
+        Assert.Contains("\"name\":\"Iron Lancers\"", host.Get("/guild/getGuildData"));
+        Until(() => Jobs.Dump(Body + "Scenes_Fleet").Contains("labelTitle \"Iron Lancers\""));
+        Assert.Contains("guildMasterName \"[8ff3ff]船団長 [-]Captain\"", Jobs.Dump(Body + "Scenes_Fleet"));
+    }
+
+    /// From My Page: the armory button, then the preparation page's crew management button.
+    static void OpenCrew(TestHost host)
+    {
+        Jobs.SignIn(host);
+        Tap(Body + "Scenes_MyPage/Button_Armory");
+        Tap(Body + "Scenes_PreparationTop/MainPanel/Button_CrewManagementTop");
+        Until(() => Jobs.Run("scene") == "CrewManagementTop" + Environment.NewLine && Jobs.Dump(Crew) != "no active object at " + Crew + Environment.NewLine);
+    }
+
+    /// A tap on the object at path, once it is there; the program has a few frames to answer.
+    static void Tap(string path)
+    {
+        Until(() => !Jobs.Dump(path).StartsWith("no active object"));
+        Assert.Equal("", Jobs.Run("tap " + path));
+        Jobs.Run("frames 40");
+    }
+
+    static void Until(Func<bool> condition, int frames = 600)
+    {
+        for (int i = 0; i < frames && !condition(); i++) Jobs.Run("frames 1");
+        Assert.True(condition(), Jobs.Dump());
+    }
+
+    /// The crew list's icon that shows the named character (read from the list's labels).
+    static string Icon(string name)
+    {
+        string found = null;
+        Until(() => (found = FindIcon(name)) != null);
+        return found;
+    }
+
+    static string FindIcon(string name)
+    {
+        string page = null, icon = null;
+        foreach (string line in Jobs.Dump(List + "Anchor_Center/ScrollPanel/WrapContent").Split('\n'))
+        {
+            Match m = Regex.Match(line, @"^\s*(Chara_page00\(Clone\)\d+|Button_CharaList00\(Clone\)\d+)\s*$");
+            if (m.Success && m.Groups[1].Value.StartsWith("Chara_page")) page = m.Groups[1].Value;
+            else if (m.Success) icon = m.Groups[1].Value;
+            else if (line.Trim() == "chara_name_lbl \"" + name + "\"" && line.StartsWith(new string(' ', 8)) && !line.StartsWith(new string(' ', 9)))
+                return List + "Anchor_Center/ScrollPanel/WrapContent/" + page + "/Grid/" + icon;
+        }
         return null;
     }
-
-    static string Path(GameObject go) => go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
-
 }
