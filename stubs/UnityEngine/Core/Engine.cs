@@ -3,8 +3,8 @@
 //   Engine.Reset()                                   clear all objects, coroutines, invokes, time and the scene table
 //   Engine.SetPaths(string dataDir)                  persistentDataPath = dataDir/persistent, temporaryCachePath = dataDir/cache
 //   Engine.RegisterScene(string name, Action build)  build creates the scene's objects (new GameObject, AddComponent);
-//                                                    the references of the components it added are filled after it
-//   Engine.SceneValue(Object o, FieldInfo f, value)  a value the scene file gives a field (null too): the filling keeps it
+//                                                    the components it adds get their references filled
+//   Engine.SceneValue(Object o, FieldInfo f, value)  a value the scene file gives a field (null too), in place of the filled one
 //   Engine.LoadFirstScene(string name)               load a scene now (Awake/OnEnable run; Start runs in the first frame)
 //   Engine.Frame()                                   run one frame; Engine.RunFrames(int n, bool paceToWallClock)
 //   Engine.Pace()                                    sleep until the next frame is due on the wall clock
@@ -41,9 +41,7 @@ namespace UnityEngine
         static readonly Stopwatch wall = Stopwatch.StartNew();
         static double nextFrameDue;
         internal static bool creatingAsset;
-        static bool deferActivation;
-        static List<Component> sceneComponents;
-        static readonly HashSet<(Object, FieldInfo)> sceneValues = new HashSet<(Object, FieldInfo)>();
+        static bool deferActivation;   // a scene's build is running
 
         public static event Action BeforeFrame, FixedStep, AfterFrame, OnReset;
         public static bool QuitRequested { get; internal set; }
@@ -76,10 +74,10 @@ namespace UnityEngine
 
         public static void SceneValue(Object target, FieldInfo field, object value)
         {
+            object old = field.GetValue(target);
             field.SetValue(target, value);
-            sceneValues.Add((target, field));
+            if (target is Component c) Serializer.DropFilled(c, field.Name, old, value);
         }
-        internal static bool IsSceneValue(object target, FieldInfo field) => target is Object o && sceneValues.Contains((o, field));
 
         public static void LoadFirstScene(string name) => DoLoad(name, false, true);
 
@@ -107,14 +105,8 @@ namespace UnityEngine
                 Time.levelLoadTime = Time.curTime;
             }
             deferActivation = true;
-            var added = sceneComponents = new List<Component>();
-            try
-            {
-                try { scenes[name](); } catch (Exception e) { Debug.LogException(e); }
-                sceneComponents = null;
-                foreach (var c in added) if (!c.destroyed) Serializer.Fill(c, new List<Type>());
-            }
-            finally { deferActivation = false; sceneComponents = null; sceneValues.Clear(); }
+            try { scenes[name](); } catch (Exception e) { Debug.LogException(e); }
+            finally { deferActivation = false; }
             foreach (var g in Roots()) if (g.Live) HierarchyActiveChanged(g, true);
             if (!additive && !first) SendToAll("OnLevelWasLoaded", LoadedSceneIndex);
         }
@@ -207,7 +199,8 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) => objects.Add(g);
 
-        // chain: null for AddComponent from code; else the types filled above (see Serializer.Fill).
+        // chain: null for AddComponent from code (a scene's build fills its components); else the types
+        // filled above (see Serializer.Fill).
         internal static Component AddComponent(GameObject go, Type type, List<Type> chain)
         {
             if (!go) return null;
@@ -223,8 +216,7 @@ namespace UnityEngine
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             go.Attach(c);
-            Serializer.Fill(c, chain);
-            if (chain == null) sceneComponents?.Add(c);
+            Serializer.Fill(c, chain ?? (deferActivation ? new List<Type>() : null));
             if (c is MonoBehaviour mb)
             {
                 behaviours.Add(mb);

@@ -73,7 +73,7 @@ namespace UnityEngine
                 object current = f.GetValue(target);
                 if (current is Array array) FillElements(array, f.Name, owner, chain, nest);
                 else if (chain != null && current != null && IsClass(t) && nest < 4) FillFields(current, owner, chain, nest + 1);
-                if (current != null || Engine.IsSceneValue(target, f)) continue;
+                if (current != null) continue;
                 if (IsReference(t))
                 {
                     if (!InCycle(t, chain)) f.SetValue(target, NewReference(SceneChild(owner.transform, f.Name), owner, f.Name, t, chain));
@@ -98,6 +98,22 @@ namespace UnityEngine
             if (t == typeof(GameObject)) return child;
             if (t == typeof(Transform)) return child.transform;
             return child.ComponentsOf(t).Find(k => true) ?? Engine.AddComponent(child, t, chain);
+        }
+
+        // A scene value in place of a filled reference: the child filled for it goes, unless the scene
+        // built on it.
+        internal static void DropFilled(Component owner, string name, object old, object now)
+        {
+            var g = (old as Component)?.gameObject ?? old as GameObject;
+            if (g == null || !g.isPlaceholder || g.name != name || g.transform.parentT != owner.transform) return;
+            if ((object)((now as Component)?.gameObject ?? now as GameObject) == g || Built(g.transform)) return;
+            Engine.DestroyNow(g);
+        }
+
+        static bool Built(Transform t)
+        {
+            foreach (var ch in t.children) if (!ch.go.isPlaceholder || Built(ch)) return true;
+            return false;
         }
 
         // A child of that name that the scene made (not a filled one) is the one the field names.
