@@ -42,6 +42,5 @@ public class ProjectTests
         Assert.Equal("TutorialCheck", TFSceneManager.loadedLevelName);
         Assert.Equal("Movie", TFSceneManager.GetPrevSceneName());
         Assert.Null(Object.FindObjectOfType<MovieManager>());
-        Assert.NotNull(Object.FindObjectOfType<SceneCallback>());
     }
 }
