@@ -22,8 +22,9 @@ namespace GameServerStandIn
 /// <summary>
 /// Builds and starts the server. Options: --urls (loopback address), --domain (the host name the
 /// server check answers, under which the client reaches every server; default app.example),
-/// --gvg-port (the port the balancer hands out; default 18080), --player (seed: the seeded player,
-/// past the tutorial, the default; new: a new player who has not done the tutorial).
+/// --gvg-port (the port the balancer hands out; default 18080), --gvg-round-seconds (how long each of the
+/// guild battle's three rounds is fought; default 300), --player (seed: the seeded player, past the
+/// tutorial, the default; new: a new player who has not done the tutorial).
 /// </summary>
 public static class GameServerHost
 {
@@ -45,6 +46,7 @@ public static class GameServerHost
 			builder.Configuration["domain"] ?? "app.example",
 			builder.Configuration["gvg-port"] ?? "18080",
 			builder.Configuration["player"] == "new");
+		if (int.TryParse(builder.Configuration["gvg-round-seconds"], out int roundSeconds) && roundSeconds > 0) { server.GvgRoundSeconds = roundSeconds; }
 		app.UseWebSockets();
 		server.Map(app);
 		app.Lifetime.ApplicationStopped.Register(server.Stop);
