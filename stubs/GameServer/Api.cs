@@ -394,8 +394,8 @@ public partial class GameServer
 		});
 	}
 
-	/// <summary>The day's bonus item (k = 0) and the three after it, among the first items of the master.</summary>
-	private int BonusItem(int k) { return 1 + (st.LoginDays - 1 + k) % 4; }
+	/// <summary>The day's bonus item (k = 0) and the three after it, among the master's items 5 to 8.</summary>
+	private int BonusItem(int k) { return 5 + (st.LoginDays - 1 + k) % 4; }
 
 	private Dictionary<string, object> Card(Dictionary<string, object> item, int num, int rank)
 	{
