@@ -75,7 +75,7 @@ public static partial class SceneTable
             // serialized menuUserStatus, a child of the page) until its data is in.
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
-            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop());
+            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), Obj(Body),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/Title"),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/PlayerStatus"));
@@ -189,6 +189,29 @@ public static partial class SceneTable
             Value(view, typeof(MenuDockTopViewController), "basescenemanager", "SceneObj"),
             MessageButton(production, view, "OnClick"), MessageButton(main + "/Anchor_Center/Button_ShipList", view, "OnClick"),
             MessageButton(main + "/Anchor_Center/Button_PartList", view, "OnClick"));
+    }
+
+    /// The fleet (guild) page: its page and bottom buttons as the view reads them; each button sends
+    /// OnClick to the page's machine, which calls the view's OnClick (it reads the touched button's
+    /// name: the notice board opens the Board scene, the others the guild's web pages).
+    static Action FleetPage()
+    {
+        string view = Body + "/Scenes_Fleet", page = view + "/page", bottom = page + "/Anchor Bottom/Positioner/", mine = bottom + "NormalButton";
+        var parts = new List<Action>
+        {
+            Obj(page + "/Anchor Top Left/MemberList/Label_MemberNum", typeof(UILabel)), Obj(bottom + "DetailButton"), Obj(bottom + "OtherDetailButton"),
+            Obj(bottom + "OtherButton/Button_Move/Label", typeof(UILabel)), Obj(mine + "/requestInfo"), Obj(mine + "/Button_NoticeBoard/info"),
+            Obj(Frame + "TopCamera/Top/MainPanel/NotMoveWindow/Label_Message", typeof(UILabel)),
+            Value(view, typeof(MenuFleetViewController), "page", page), Value(view, typeof(MenuFleetViewController), "button_myGuild", mine),
+            Value(view, typeof(MenuFleetViewController), "button_otherGuild", bottom + "OtherButton"),
+            Value(view, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"),
+            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click").State("Click", FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")),
+        };
+        foreach (string name in new[] { "Master", "SubMaster", "Secession" })
+            parts.Add(Value(view, typeof(MenuFleetViewController), "button_" + char.ToLower(name[0]) + name.Substring(1), mine + "/Button_" + name));
+        foreach (string name in new[] { "NoticeBoard", "Member", "Role", "Title", "gvgRecord", "Secession" })
+            parts.Add(FsmButton(mine + "/Button_" + name, view, "OnClick"));
+        return Group(parts.ToArray());
     }
 
     static Action MyPageTop()
