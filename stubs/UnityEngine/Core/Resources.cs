@@ -11,7 +11,12 @@ namespace UnityEngine
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        static Resources() => Engine.OnReset += cache.Clear;
+        static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
+        static Resources() => Engine.OnReset += () => { cache.Clear(); prefabs.Clear(); };
+
+        /// <summary>Hosting API: what the prefab of that file name holds beyond a blank placeholder
+        /// (components, children, serialized values), as the Player's table gives it; kept until Engine.Reset.</summary>
+        public static void RegisterPrefab(string name, Action<GameObject> build) => prefabs[name] = build;
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
@@ -77,6 +82,7 @@ namespace UnityEngine
                 try
                 {
                     var g = new GameObject(name) { isPlaceholder = true };
+                    if (prefabs.TryGetValue(name, out var build)) build(g);
                     if (type == typeof(Object) || type == typeof(GameObject)) return g;
                     return g.GetComponent(type);
                 }
