@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -21,9 +22,18 @@ public class MasterDataPopUpHandler : MonoBehaviour
 		IsOpen = true;
 	}
 
+	// The window's close animation; the caller hears of the close after it.
+	private const float CLOSE_TIME = 0.2f;
+
 	public void Close(Action onClosed)
 	{
 		IsOpen = false;
+		StartCoroutine(Closing(onClosed));
+	}
+
+	private IEnumerator Closing(Action onClosed)
+	{
+		yield return new WaitForSeconds(CLOSE_TIME);
 		gameObject.SetActive(false);
 		if (onClosed != null)
 		{

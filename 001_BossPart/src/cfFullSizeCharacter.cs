@@ -15,34 +15,33 @@ public class cfFullSizeCharacter : MonoBehaviour
 
 	/// <summary>
 	/// Starts loading the character's picture; IsLoadComplete or IsLoadError tells when it is done.
+	/// Callers load while the picture is still hidden, so the image pool loader does the loading.
 	/// The potential level's effect has no picture of its own.
 	/// </summary>
 	public void LoadTexture(int charId, int potentialLv = 0)
 	{
 		IsLoadComplete = false;
 		IsLoadError = false;
+		FullSizeImagePoolLoader loader = BaseSingleton<FullSizeImagePoolLoader>.Instance;
 		if (loading != null)
 		{
-			StopCoroutine(loading);
+			loader.StopCoroutine(loading);
 		}
-		loading = StartCoroutine(Load(AssetBundlePath.GetCharacterTexturePath(AssetBundlePath.CharacterTextureType.FullSize, charId)));
+		loading = loader.StartCoroutine(Load(loader, charId));
 	}
 
-	private IEnumerator Load(string url)
+	private IEnumerator Load(FullSizeImagePoolLoader loader, int charId)
 	{
-		using (WWW www = new WWW(url))
+		Texture2D texture = null;
+		yield return loader.LoadImageFromCache(charId, result => texture = result);
+		if (texture != null)
 		{
-			yield return www;
-			if (string.IsNullOrEmpty(www.error))
-			{
-				CharTexture.mainTexture = www.texture;
-				IsLoadComplete = true;
-			}
-			else
-			{
-				DebugUtils.LogWarning("cfFullSizeCharacter: " + www.error + " " + url);
-				IsLoadError = true;
-			}
+			CharTexture.mainTexture = texture;
+			IsLoadComplete = true;
+		}
+		else
+		{
+			IsLoadError = true;
 		}
 		loading = null;
 	}

@@ -118,7 +118,7 @@ public partial class GameServer
 		routes["/gacha/executeTicketGacha"] = r => Draw(r, "ticket");
 		routes["/gacha/getBonusSheet"] = BonusSheet;
 		routes["/gacha/canTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["can_treasure_route"] = false });
-		routes["/gacha/getTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["data"] = new Dictionary<string, object>() });
+		routes["/gacha/getTreasureRoute"] = TreasureRoute;
 		routes["/gacha/executeTreasureRoute"] = r => Fail(301, "The treasure route is not open.");
 
 		MapMissions();
@@ -779,6 +779,16 @@ public partial class GameServer
 			["end_at"] = PlayerState.Fmt(DateTime.Today.AddDays(23)), ["adspace_image_path"] = "banner/gacha/sheet.png", ["sheet_info"] = cells,
 			["master"] = new Dictionary<string, object> { ["1"] = masterCells },
 		});
+	}
+
+	/// <summary>The treasure route: four islands of master items, the gauge moved ten a draw.</summary>
+	private object TreasureRoute(Req r)
+	{
+		var islands = master.Rows("m_item").Take(4).Select((item, i) => (object)new Dictionary<string, object>
+		{
+			["object_category"] = 2, ["object_id"] = item["id"], ["amount"] = 1, ["island_type"] = i % 3 + 1, ["name"] = item["name"], ["nameNum"] = item["name"] + " x1",
+		}).ToList();
+		return Ok(new Dictionary<string, object> { ["item_list"] = islands, ["gauge_value_position"] = DrawCount * 10, ["gauge_value_progress"] = 0, ["webview_url"] = "gacha/treasure" });
 	}
 
 	private Dictionary<string, object> Banner(int id, int type, int count, int price, string label)
