@@ -6,8 +6,8 @@ public class FlashBackButton : MonoBehaviour
 	public UILabel buttonLabel;
 
 	/// <summary>
-	/// The pressed button's name is the story id, passed on first, then the scene and page to go
-	/// back to.
+	/// The pressed button's name is the story id, then the scene and page to go back to, at the
+	/// places the story page reads them (5, 10 and 11).
 	/// </summary>
 	public void OnPressButton(GameObject targer)
 	{
@@ -16,7 +16,7 @@ public class FlashBackButton : MonoBehaviour
 		MyPageSceneManager.ChangeSceneAsync(
 			MyPageSceneManager.SCENE_NAMES.Story.ToString(),
 			MyPageSceneManager.PAGE_NAMES.Story.ToString(),
-			new List<object>(){targer.name,
+			new List<object>(){null, null, null, null, null, targer.name, null, null, null, null,
 				MyPageSceneManager.SCENE_NAMES.FlashBackStory.ToString(),
 				MyPageSceneManager.PAGE_NAMES.FlashBackStory.ToString()}
 			);

@@ -52,7 +52,7 @@ public static partial class SceneTable
             // My Page's view hides its own panel and the one two levels above its status bar (its
             // serialized menuUserStatus, a child of the page) until its data is in.
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
-            Obj(Body + "/Scenes_MyPage/MenuManager"));
+            Obj(Body + "/Scenes_MyPage/MenuManager"), MyPageMisc());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), Obj(Body),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/Title"),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/PlayerStatus"));

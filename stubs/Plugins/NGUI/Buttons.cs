@@ -176,8 +176,9 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A click on go, as a touch would give: its UIButtons' onClick (unless disabled), its
-	/// UIEventTriggers' onClick, its UIButtonMessages (OnClick trigger), then the "OnClick" message.
+	/// A click on go, as a touch would give: a press and a release (Press), then its UIButtons'
+	/// onClick (unless disabled), its UIEventTriggers' onClick, its UIButtonMessages (OnClick
+	/// trigger), then the "OnClick" message.
 	/// False when the object cannot be clicked (missing, inactive, collider off, button disabled).
 	/// </summary>
 	public static bool Click(GameObject go)
@@ -185,6 +186,9 @@ public class UICamera : MonoBehaviour
 		if (!Hittable(go)) return false;
 		UIButton[] buttons = go.GetComponents<UIButton>();
 		foreach (UIButton b in buttons) if (!b.isEnabled) return false;
+		Press(go, true);
+		if (go) Press(go, false);
+		if (!go) return true;
 		hoveredObject = go;
 		foreach (UIButton b in buttons) if (b) b.Click();
 		foreach (UIEventTrigger t in go.GetComponents<UIEventTrigger>()) if (t) EventDelegate.Execute(t.onClick);

@@ -101,7 +101,20 @@ namespace HutongGames.PlayMaker
 
 		/// <summary>Activate Game Object: sets the object at path active or not.</summary>
 		public static FsmAction Activate(string path, bool active) =>
-			new Do((fsm, self) => { GameObject go = Target(fsm, path); if (go != null) go.SetActive(active); });
+			new Do((fsm, self) => { GameObject go = Any(fsm, path); if (go != null) go.SetActive(active); });
+
+		/// <summary>The object at path active or not (the action holds its object, whatever its state).</summary>
+		static GameObject Any(PlayMakerFSM fsm, string path)
+		{
+			GameObject go = string.IsNullOrEmpty(path) ? fsm.gameObject : GameObject.Find(path);
+			for (int cut = path == null ? -1 : path.LastIndexOf('/'); go == null && cut > 0; cut = path.LastIndexOf('/', cut - 1))
+			{
+				GameObject parent = GameObject.Find(path.Substring(0, cut));
+				if (parent != null) go = parent.transform.Find(path.Substring(cut + 1))?.gameObject;
+			}
+			if (go == null) Debug.LogError("PlayMaker " + fsm.FsmName + "/" + fsm.ActiveStateName + ": no object " + path);
+			return go;
+		}
 
 		sealed class Do : FsmAction
 		{
