@@ -692,7 +692,8 @@ public partial class GameServer
 
 	private object AddPost(List<Dictionary<string, object>> board, Req r)
 	{
-		int type = r.I("type", 1);
+		// The client sends its BoardCommentType (0 text, 1 stamp); a post's type reads 1 text, 2 stamp.
+		int type = r.I("type", 0) + 1;
 		string text = type == 2 ? "stamp:" + r.I("stamp_id") : r.S("comment").Trim();
 		if (text.Length == 0) { return Fail(601, "The comment is empty."); }
 		if (text.Length > 140) { return Fail(602, "The comment is too long."); }
