@@ -1,65 +1,124 @@
-// The program's jobs reached from My Page after sign-in: gacha, board, story.
-using System.Collections.Generic;
+// The program's jobs reached from My Page after sign-in: gacha, story, profile, board.
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class JobTestsMyPage
 {
+    const string Page = "UI Root (2D)/Frame/BodyCamera/";
+    const string Menu = "UI Root (2D)/Frame/TopCamera/Top/MainPanel/";
+    const string Back = Menu + "Anchor_TopLeft/Title/Title_base/Button_back";
+
     [Fact]
-    public void Gacha_DrawSpendsPointsOnTheServer()
+    public void Gacha_DrawSpendsPointsAndShowsTheDrawnCharacter()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        JobSteps.MyPageButton("Button_Agency");
+        int points = Number(host.Get("/gacha/getGachaData"), "gacha_point");
+        Tap(Page + "Scenes_MyPage/Button_Agency");
         Assert.True(JobSteps.Scene("GachaTop"), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Point Gacha"), 600), Jobs.Dump());
-        int chars = Count(host.Get("/char/getUserCharList"), "\"char_id\"");
-        int points = Points(host.Get("/gacha/getGachaData"));
-        // The point gacha's one-draw confirm (api type 2 = points, gacha 2 = the point gacha of the
-        // server's list): the token, the draw, then the result page.
-        GachaManager.Instance.OnExecuteGacha(2, 2, 0, 1);
-        Assert.True(TestHost.RunUntil(() => GameObject.Find("Result") != null, 600), Jobs.Dump());
-        Assert.True(Points(host.Get("/gacha/getGachaData")) < points);
-        Assert.True(Count(host.Get("/char/getUserCharList"), "\"char_id\"") >= chars);
+        Assert.True(Until("\"Point Gacha\""), Jobs.Dump());
+        // The point gacha's tab, its one-draw button, the confirm window's OK.
+        const string top = "SceneObj/pagesParent/Top/";
+        Tap(top + "gachaTabParentTable/Tab1");
+        Tap(top + "gachaBannerParent/GachaPage_TopBanner(Clone)/Button1");
+        Assert.Contains("Use 200 Point?", Jobs.Dump("SceneObj/ConfirmPopup"));
+        Tap("SceneObj/ConfirmPopup/Once/positiveButton");
+        // The slot spins, then the drawn character's page shows the character the server added.
+        const string detailed = "SceneObj/pagesParent/Result/Detailed/";
+        Assert.True(Until("Label \"O K\"", 900), Jobs.Dump("SceneObj/pagesParent"));
+        Assert.Equal(points - 200, Number(host.Get("/gacha/getGachaData"), "gacha_point"));
+        string name = Regex.Match(Jobs.Dump(detailed + "charStatus"), "lblCharName \"([^\"]+)\"").Groups[1].Value;
+        var drawn = MasterDataManager.Instance.MCharList.Data.Find(c => c.Name == name);
+        Assert.True(drawn != null, "no character named " + name);
+        Assert.Contains("\"char_id\":" + drawn.Id + ",", host.Get("/char/getUserCharList"));
+        // OK: the list of the draw, then its OK back to the gacha top with the points left.
+        Tap(detailed + "Button/Button_Next");
+        Assert.True(Until("GachaResultListCharacter"), Jobs.Dump("SceneObj/pagesParent"));
+        Tap("SceneObj/pagesParent/Result/List/btnRight");
+        Assert.True(Until("countLabel \"" + (points - 200) + "\""), Jobs.Dump("SceneObj/pagesParent"));
+        Tap(Back);
+        Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
     }
 
-    [Fact(Skip = "Board: BoardScene.createBoardCount is a value only the scene file sets; at 0 no post is built and TopBoard is null at BoardScene.cs:255")]
-    public void Board_PostIsSavedOnTheServer()
+    [Fact]
+    public void Story_FlashbackChapterPlaysToItsEndAndReturns()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        // The fleet page's notice-board button.
-        MyPageSceneManager.ChangeScene("Board", "Board", new List<object> { BoardType.GUILD_BOARD });
-        Assert.True(JobSteps.Scene("Board"), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Battle tonight, be ready."), 600), Jobs.Dump());
-        var board = BoardManager.Instance.BoardScene;
-        Jobs.Press("Button_Comment", board, "OnBoardCommentButton");
-        var popup = Object.FindObjectOfType<BoardPage_InputPopup>();
-        popup.InputLabel.text = "Ready for the weekend.";
-        Jobs.Press("Button_OK", popup, "OnChangeButton");
-        Assert.True(TestHost.RunUntil(() => host.Get("/guild/getBoard").Contains("Ready for the weekend."), 600));
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Ready for the weekend."), 300), Jobs.Dump());
-    }
-
-    [Fact(Skip = "Story: StoryViewController.charPositions is an array of scene objects only the scene file gives; empty, the story stops at StoryCharacter.cs:104")]
-    public void Story_ShowsTheMissionBriefing()
-    {
-        using var host = new TestHost();
-        Jobs.SignIn(host);
-        // A mission's story page (story 1001, then back to My Page), as the mission list opens it.
-        var args = new List<object> { "", "", "10011", "1", "1", "1001", "", "", "", "", "MyPage", "MyPage" };
-        MyPageSceneManager.ChangeSceneAsync("Story", "Story", args);
+        Tap(Page + "Scenes_MyPage/Button_FlashBack");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Page + "Chapters/1001");
         Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => Jobs.Dump().Contains("Briefing for mission 1-1."), 900), Jobs.Dump());
+        // The story's only line, spoken by the character at the first position.
+        Assert.True(Until("StoryText \"Briefing for mission 1-1.\"", 900), Jobs.Dump());
+        Assert.Contains("CharNameText \"Pilot 1\"", Jobs.Dump());
+        Assert.Contains("Character101", Jobs.Dump(Page + "Scenes_Story/CharPositions/Left0"));
+        // A tap on the story after its last line goes back to the chapters (a new entry of the
+        // scene history: back goes through the chapters opened before), then back to My Page.
+        Tap(Page + "Scenes_Story");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Back);
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Back);
+        Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
     }
 
-    static int Points(string gachaData) =>
-        int.Parse(System.Text.RegularExpressions.Regex.Match(gachaData, "\"gacha_point\":(\\d+)").Groups[1].Value);
-
-    static int Count(string text, string what)
+    [Fact]
+    public void Profile_ShowsTheServersPlayerAndSavesTheComment()
     {
-        int n = 0;
-        for (int i = text.IndexOf(what); i >= 0; i = text.IndexOf(what, i + 1)) n++;
-        return n;
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        OpenProfile();
+        string profile = host.Get("/profile/getProfileData");
+        Assert.Contains("userNameLabel \"" + Text(profile, "userName") + "\"", Jobs.Dump());
+        Assert.Contains("guildNameLabel \"" + Text(profile, "guildName") + "\"", Jobs.Dump());
+        Assert.Contains("userLvLabel \"" + Number(profile, "userLv") + "\"", Jobs.Dump());
+        // The comment, edited in its popup, is saved on the server and shown.
+        Tap(Page + "Scenes_Profile/Button_Comment");
+        Assert.Equal("", Jobs.Run("type Frame/BodyCamera/Scenes_Profile/Popup/Input Ready for the weekend."));
+        Tap(Page + "Scenes_Profile/Popup/Button_OK");
+        Assert.True(Until("commentLabel \"Ready for the weekend.\""), Jobs.Dump());
+        Assert.Equal("Ready for the weekend.", Text(host.Get("/profile/getProfileData"), "comment"));
     }
+
+    [Fact]
+    public void Board_PostIsSavedAndListed()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        OpenProfile();
+        // The profile's greeting board: its posts, then a new one typed in the comment popup.
+        Tap(Page + "Scenes_Profile/Button_Greeting");
+        Assert.True(JobSteps.Scene("Board"), "scene: " + Engine.LoadedScene);
+        Assert.True(Until("lblComment \"Nice airship.\""), Jobs.Dump());
+        Tap(Page + "Board/Button_Comment");
+        Assert.Equal("", Jobs.Run("type Frame/BodyCamera/Board/CommentPopup/Input Good luck out there."));
+        Tap(Page + "Board/CommentPopup/Button_OK");
+        Assert.True(Until("lblComment \"Good luck out there.\""), Jobs.Dump());
+        Assert.Contains("Good luck out there.", host.Get("/profile/getBoard"));
+        // The newest post is listed first, as the player's own.
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(Page + "Board/ScrollView/Board_0").Contains("myBoard"), 300), Jobs.Dump());
+    }
+
+    /// From My Page, the panel menu's profile entry.
+    static void OpenProfile()
+    {
+        Tap(Menu + "Anchor_TopRight/Menu_Button/Button_menu");
+        Tap(Menu + "Panel_Menu/Window/Black_base/Button_Profile");
+        Assert.True(Until("userIdLabel \"1001\"", 900), Jobs.Dump());
+    }
+
+    /// A tap on the object at path once it shows.
+    static void Tap(string path)
+    {
+        TestHost.RunUntil(() => GameObject.Find(path) != null, 300);
+        Assert.Equal("", Jobs.Run("tap " + path));
+    }
+
+    static bool Until(string text, int frames = 600) => TestHost.RunUntil(() => Jobs.Dump().Contains(text), frames);
+
+    static int Number(string json, string key) => int.Parse(Regex.Match(json, "\"" + key + "\":(\\d+)").Groups[1].Value);
+
+    static string Text(string json, string key) => Regex.Match(json, "\"" + key + "\":\"([^\"]*)\"").Groups[1].Value;
 }

@@ -75,6 +75,9 @@ public sealed class TestHost : IDisposable
         // As in a new process: the code's previous scene is static, and Initialize reads an empty one
         // as a cold start.
         typeof(TFSceneManager).GetField("prev_scene_name", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+        // Likewise the scene history My Page keeps (a new process starts with none).
+        MyPageSceneManager.sceneStack.Clear();
+        MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
         server?.StopAsync().GetAwaiter().GetResult();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
