@@ -314,17 +314,6 @@ public static partial class SceneTable
         });
     };
 
-    static System.Reflection.FieldInfo Field(Type type, string field)
-    {
-        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            System.Reflection.FieldInfo f = t.GetField(field, flags | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new InvalidOperationException("scene table: no field " + type.Name + "." + field);
-    }
-
     /// A serialized array of n components (of the array's element type) on children of a prefab.
     static Action PrefabValues(string prefab, Type type, string field, int n, Func<int, string> children) => () =>
     {

@@ -204,21 +204,6 @@ public static partial class SceneTable
         return pages.ToArray();
     }
 
-    /// A serialized array or list of objects (or of their components of the element type) that the
-    /// scene file sets on a field of the component at path.
-    static Action Objects(string path, Type type, string field, params string[] paths) => () =>
-    {
-        foreach (string p in paths) Make(p);
-        settings.Add(() =>
-        {
-            FieldInfo f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Type element = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.GetGenericArguments()[0];
-            Array items = Array.CreateInstance(element, paths.Length);
-            for (int i = 0; i < paths.Length; i++) items.SetValue(element == typeof(GameObject) ? Make(paths[i]) : At(paths[i], element), i);
-            f.SetValue(At(path, type), f.FieldType.IsArray ? items : Activator.CreateInstance(f.FieldType, items));
-        });
-    };
-
     // The prefab assets that were given their content, by path.
     static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
