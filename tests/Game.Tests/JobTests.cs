@@ -84,12 +84,6 @@ public class JobTests
     }
 }
 
-/// Gaps that stop a job before its end (the report names them with their places).
-public static class Gaps
-{
-    public const string CrewFsm = "Crew screens: CharManager.cs:298 waits for its PlayMaker state machine (a scene-file graph) to be in \"Idle\", so no page is shown";
-}
-
 /// Steps the job tests share: the user's input, and the way from the first scene to My Page.
 public static class Jobs
 {
