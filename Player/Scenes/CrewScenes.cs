@@ -272,13 +272,6 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
-    /// The fleet page of My Page (its controller reads the scene manager and owns a state machine).
-    static Action FleetPage()
-    {
-        string fleet = Body + "/Scenes_Fleet";
-        return Group(Value(fleet, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"), Obj(fleet, typeof(PlayMakerFSM)));
-    }
-
     /// The event that a prefab's NGuiEventsToPlaymakerFsmEvents sends on a click (the code sets its
     /// FSM on each copy).
     static Action PrefabEvent(string prefab, string eventName) => () =>
@@ -313,17 +306,6 @@ public static partial class SceneTable
             f.SetValue(At(path, type), list ? Activator.CreateInstance(f.FieldType, array) : array);
         });
     };
-
-    static System.Reflection.FieldInfo Field(Type type, string field)
-    {
-        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            System.Reflection.FieldInfo f = t.GetField(field, flags | System.Reflection.BindingFlags.DeclaredOnly);
-            if (f != null) return f;
-        }
-        throw new InvalidOperationException("scene table: no field " + type.Name + "." + field);
-    }
 
     /// A serialized array of n components (of the array's element type) on children of a prefab.
     static Action PrefabValues(string prefab, Type type, string field, int n, Func<int, string> children) => () =>

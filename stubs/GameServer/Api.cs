@@ -119,7 +119,7 @@ public partial class GameServer
 		routes["/gacha/executeTicketGacha"] = r => Draw(r, "ticket");
 		routes["/gacha/getBonusSheet"] = BonusSheet;
 		routes["/gacha/canTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["can_treasure_route"] = false });
-		routes["/gacha/getTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["data"] = new Dictionary<string, object>() });
+		routes["/gacha/getTreasureRoute"] = TreasureRoute;
 		routes["/gacha/executeTreasureRoute"] = r => Fail(301, "The treasure route is not open.");
 
 		MapMissions();
@@ -402,8 +402,8 @@ public partial class GameServer
 		});
 	}
 
-	/// <summary>The day's bonus item (k = 0) and the three after it, among the first items of the master.</summary>
-	private int BonusItem(int k) { return 1 + (st.LoginDays - 1 + k) % 4; }
+	/// <summary>The day's bonus item (k = 0) and the three after it, among the master's items 5 to 8.</summary>
+	private int BonusItem(int k) { return 5 + (st.LoginDays - 1 + k) % 4; }
 
 	private Dictionary<string, object> Card(Dictionary<string, object> item, int num, int rank)
 	{
@@ -737,7 +737,8 @@ public partial class GameServer
 
 	private object AddPost(List<Dictionary<string, object>> board, Req r)
 	{
-		int type = r.I("type", 1);
+		// The client sends its BoardCommentType (0 text, 1 stamp); a post's type reads 1 text, 2 stamp.
+		int type = r.I("type", 0) + 1;
 		string text = type == 2 ? "stamp:" + r.I("stamp_id") : r.S("comment").Trim();
 		if (text.Length == 0) { return Fail(601, "The comment is empty."); }
 		if (text.Length > 140) { return Fail(602, "The comment is too long."); }
@@ -824,6 +825,16 @@ public partial class GameServer
 			["end_at"] = PlayerState.Fmt(DateTime.Today.AddDays(23)), ["adspace_image_path"] = "banner/gacha/sheet.png", ["sheet_info"] = cells,
 			["master"] = new Dictionary<string, object> { ["1"] = masterCells },
 		});
+	}
+
+	/// <summary>The treasure route: four islands of master items, the gauge moved ten a draw.</summary>
+	private object TreasureRoute(Req r)
+	{
+		var islands = master.Rows("m_item").Take(4).Select((item, i) => (object)new Dictionary<string, object>
+		{
+			["object_category"] = 2, ["object_id"] = item["id"], ["amount"] = 1, ["island_type"] = i % 3 + 1, ["name"] = item["name"], ["nameNum"] = item["name"] + " x1",
+		}).ToList();
+		return Ok(new Dictionary<string, object> { ["item_list"] = islands, ["gauge_value_position"] = DrawCount * 10, ["gauge_value_progress"] = 0, ["webview_url"] = "gacha/treasure" });
 	}
 
 	private Dictionary<string, object> Banner(int id, int type, int count, int price, string label)
