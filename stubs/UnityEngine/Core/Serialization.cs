@@ -72,7 +72,6 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 object current = f.GetValue(target);
                 if (current is Array array) FillElements(array, f.Name, owner, chain, nest);
-                else if (chain != null && current != null && IsClass(t) && nest < 4) FillFields(current, owner, chain, nest + 1);
                 if (current != null) continue;
                 if (IsReference(t))
                 {
@@ -140,9 +139,8 @@ namespace UnityEngine
             if (!IsClass(e) || !Serializable(e) || nest >= 4) return;
             for (int i = 0; i < array.Length; i++)
             {
-                object v = array.GetValue(i);
-                if (v != null) { if (chain != null) FillFields(v, owner, chain, nest + 1); continue; }
-                v = NewFilled(e, owner, chain, nest);
+                if (array.GetValue(i) != null) continue;
+                object v = NewFilled(e, owner, chain, nest);
                 if (v == null) return;
                 array.SetValue(v, i);
             }
