@@ -10,15 +10,15 @@ public class JobTestsWeb
     {
         using var host = new TestHost();
         OpenWebView(host);
-        Jobs.Run("menu GlobalMenuPresentButton");
-        Assert.Contains("[Receive Energy Drink x3 (Login reward)]", Jobs.Run("page"));
-        Assert.Contains("Energy Drink x5", Page("menu SubMenuItemButton"));
-        Jobs.Run("menu GlobalMenuPresentButton");
-        Jobs.Run("link Receive Energy Drink");
-        string presents = Jobs.Run("page");
-        Assert.Contains("Received Energy Drink x3.", presents);
-        Assert.DoesNotContain("[Receive Energy Drink", presents);
-        Assert.Contains("Energy Drink x8", Page("link Items"));
+        string before = Page("menu SubMenuItemButton");
+        Assert.Contains("[Receive Gold Bar x2 (Maintenance apology)]", Page("menu GlobalMenuPresentButton"));
+        string presents = Page("link Receive Gold Bar x2");
+        Assert.Contains("Received Gold Bar x2.", presents);
+        Assert.DoesNotContain("[Receive Gold Bar", presents);
+        // The gift is now among the items, and only it.
+        string items = Page("link Items");
+        Assert.Equal(Count(before, "Gold Bar") + 2, Count(items, "Gold Bar"));
+        Assert.Equal(Count(before, "Energy Drink"), Count(items, "Energy Drink"));
     }
 
     [Fact]
@@ -43,6 +43,10 @@ public class JobTestsWeb
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         Assert.Contains("[Airspace 1]", Jobs.Run("page"));
     }
+
+    /// The count of an item on the item page ("NAME xN").
+    static int Count(string items, string name) =>
+        int.Parse(System.Text.RegularExpressions.Regex.Match(items, "^" + name + " x(\\d+)$", System.Text.RegularExpressions.RegexOptions.Multiline).Groups[1].Value);
 
     /// The page shown after a command.
     static string Page(string command)
