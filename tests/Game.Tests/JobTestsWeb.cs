@@ -1,5 +1,6 @@
 // The program's jobs on the server's web pages, shown in the web view: presents, items, the shop and
-// the way back to My Page, followed with the Player's `menu`, `link` and `page`.
+// the way back to My Page, opened from My Page's menu panel and followed with the Player's `menu`,
+// `link` and `page`.
 using UnityEngine;
 using Xunit;
 
@@ -9,8 +10,8 @@ public class JobTestsWeb
     public void Presents_ReceivedGiftIsOnTheItemPage()
     {
         using var host = new TestHost();
-        OpenWebView(host);
-        string before = Page("menu SubMenuItemButton");
+        OpenPage(host, "Button_Item");
+        string before = Jobs.Run("page");
         Assert.Contains("[Receive Gold Bar x2 (Maintenance apology)]", Page("menu GlobalMenuPresentButton"));
         string presents = Page("link Receive Gold Bar x2");
         Assert.Contains("Received Gold Bar x2.", presents);
@@ -25,8 +26,8 @@ public class JobTestsWeb
     public void Shop_NothingCanBeBoughtAndMyPageIsALinkAway()
     {
         using var host = new TestHost();
-        OpenWebView(host);
-        Assert.Contains("Crystals: 300", Page("menu SubMenuShopButton"));
+        OpenPage(host, "Button_Shop");
+        Assert.Contains("Crystals: 300", Jobs.Run("page"));
         string shop = Page("link Buy 60 crystals");
         Assert.Contains("nothing was bought", shop);
         Assert.Contains("Crystals: 300", shop);
@@ -35,13 +36,13 @@ public class JobTestsWeb
         Assert.True(TestHost.RunUntil(() => MenuSceneManager.instance != null, 300));
     }
 
-    /// From My Page, its mission button opens the missions page in the web view.
-    static void OpenWebView(TestHost host)
+    /// From My Page, a button of its menu panel opens its page in the web view.
+    static void OpenPage(TestHost host, string button)
     {
         Jobs.SignIn(host);
-        JobSteps.MyPageButton("Button_Mission");
+        Jobs.Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Jobs.Tap(Jobs.MenuPanel + button);
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        Assert.Contains("[Airspace 1]", Jobs.Run("page"));
     }
 
     /// The count of an item on the item page ("NAME xN").
