@@ -28,8 +28,10 @@ public static partial class SceneTable
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect, under a root of its own.
         Scene("TutorialMissionSelect", TutorialMissionSelect());
-        // DockManager adds its parts, UI and touch managers itself.
+        // DockManager adds its parts, UI, touch and tutorial managers itself: the scene leaves them empty.
         Scene("DockScene", Obj("SceneObj", typeof(DockManager)), UiRoot(),
+            Value("SceneObj", typeof(DockManager), "partsManager", null), Value("SceneObj", typeof(DockManager), "uiManager", null),
+            Value("SceneObj", typeof(DockManager), "touchManager", null), Value("SceneObj", typeof(DockManager), "tutorialManager", null),
             Obj(Frame + "Panel/Anchor Top Left/MenuTitleLabel", typeof(UILabel)),
             Obj(Frame + "Panel/Anchor Top Left/Sprite (tips_bar)"), Obj(Frame + "Panel/Anchor Top Left/TipsLabel"),
             DockPanel("PartsSelectPanel", "Anchor Bottom Right"), DockPanel("ShipSelectPanel", "Anchor Bottom Right"),
