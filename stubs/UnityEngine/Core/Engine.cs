@@ -4,6 +4,7 @@
 //   Engine.SetPaths(string dataDir)                  persistentDataPath = dataDir/persistent, temporaryCachePath = dataDir/cache
 //   Engine.RegisterScene(string name, Action build)  build creates the scene's objects (new GameObject, AddComponent)
 //   Engine.LoadFirstScene(string name)               load a scene now (Awake/OnEnable run; Start runs in the first frame)
+//   Engine.RegisterPrefab(string name, Action<GameObject> build)  what a missing prefab of that name holds (build adds it)
 //   Engine.Frame()                                   run one frame; Engine.RunFrames(int n, bool paceToWallClock)
 //   Engine.Pace()                                    sleep until the next frame is due on the wall clock
 //   Engine.AllObjects / Engine.Roots()               the scene's GameObjects (active or not; no assets) / its roots
@@ -32,6 +33,7 @@ namespace UnityEngine
         static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<string> sceneOrder = new List<string>();
+        static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         static string pendingScene;
         static bool pendingAdditive;
         static AsyncOperation pendingOp;
@@ -53,7 +55,7 @@ namespace UnityEngine
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); pendingStart.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
-            invokes.Clear(); loadOps.Clear(); scenes.Clear(); sceneOrder.Clear(); Coroutines.running.Clear();
+            invokes.Clear(); loadOps.Clear(); scenes.Clear(); sceneOrder.Clear(); prefabs.Clear(); Coroutines.running.Clear();
             pendingScene = null; pendingOp = null; LoadedScene = ""; LoadedSceneIndex = 0; QuitRequested = false;
             Time.Reset();
             Application.ResetState();
@@ -69,6 +71,9 @@ namespace UnityEngine
             scenes[name] = build;
         }
         public static bool HasScene(string name) => name != null && scenes.ContainsKey(name);
+
+        public static void RegisterPrefab(string name, Action<GameObject> build) => prefabs[name] = build;
+        internal static void BuildPrefab(GameObject g) { if (prefabs.TryGetValue(g.name, out var build)) build(g); }
 
         public static void LoadFirstScene(string name) => DoLoad(name, false, true);
 
@@ -172,11 +177,14 @@ namespace UnityEngine
                     Messages.Message(mb, message, null, false);
         }
 
+        static long awakeCount;
+
         static void RunPendingStarts()
         {
             while (pendingStart.Count > 0)
             {
-                var list = pendingStart.ToArray();
+                // As the engine does, a behaviour starts before those its Awake added.
+                var list = pendingStart.OrderBy(m => m.awakeOrder).ToArray();
                 pendingStart.Clear();
                 foreach (var mb in list)
                 {
@@ -190,7 +198,7 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) => objects.Add(g);
 
-        internal static Component AddComponent(GameObject go, Type type, int depth)
+        internal static Component AddComponent(GameObject go, Type type, int depth, bool fill = true)
         {
             if (!go) return null;
             if (type == typeof(Transform)) return go.transform;
@@ -205,7 +213,7 @@ namespace UnityEngine
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             go.Attach(c);
-            Serializer.Fill(c, depth);
+            if (fill || deferActivation) Serializer.Fill(c, depth);
             if (c is MonoBehaviour mb)
             {
                 behaviours.Add(mb);
@@ -220,6 +228,7 @@ namespace UnityEngine
             if (!mb.awoken)
             {
                 mb.awoken = true;
+                mb.awakeOrder = ++awakeCount;
                 Messages.Message(mb, "Awake", null, false);
                 if (mb.destroyed || !mb.go.Live) return;
             }

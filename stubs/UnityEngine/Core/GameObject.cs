@@ -58,7 +58,7 @@ namespace UnityEngine
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-        public Component AddComponent(Type type) => Engine.AddComponent(this, type, 0);
+        public Component AddComponent(Type type) => Engine.AddComponent(this, type, 0, false);
         public Component AddComponent(string className)
         {
             Type t = Engine.FindType(className);

@@ -7,6 +7,7 @@ namespace UnityEngine
     public partial class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, enableCalled, startQueued;
+        internal long awakeOrder;
 
         public static void print(object message) => Debug.Log(message);
 

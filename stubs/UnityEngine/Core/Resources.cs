@@ -77,6 +77,7 @@ namespace UnityEngine
                 try
                 {
                     var g = new GameObject(name) { isPlaceholder = true };
+                    Engine.BuildPrefab(g);
                     if (type == typeof(Object) || type == typeof(GameObject)) return g;
                     return g.GetComponent(type);
                 }
