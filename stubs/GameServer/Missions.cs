@@ -171,33 +171,35 @@ public partial class GameServer
 		for (int phase = 0; phase < 2; phase++)
 		{
 			var g = groups[(stageId + phase) % groups.Count];
-			var p = new Dictionary<string, object> { ["ship_num"] = 2, ["appear_type"] = 1, ["sally_interval"] = 2.0, ["grouping_interval"] = 1.0 };
+			// Intervals and times in hundredths of a second.
+			var p = new Dictionary<string, object> { ["ship_num"] = 2, ["appear_type"] = 1, ["sally_interval"] = 200, ["grouping_interval"] = 400 };
 			for (int i = 0; i < 2; i++)
 			{
 				int lv = Convert.ToInt32(g["lv_" + (i + 1)]) + Convert.ToInt32(stage["stage_no"]);
-				string code = "enemy_" + Convert.ToInt32(g["enemy_id_" + (i + 1)]).ToString("000");
+				string code = "ship5" + Convert.ToInt32(g["enemy_id_" + (i + 1)]).ToString("000");
 				p[i.ToString()] = new Dictionary<string, object>
 				{
-					["model_code"] = code, ["element"] = 1 + (i + phase) % 3, ["hp"] = 400 * lv, ["attack"] = 60 * lv, ["defense"] = 10 * lv, ["defense_type"] = 1,
-					["target_disp_time"] = 1.5, ["attack_time"] = 3.0, ["score"] = 100 * lv, ["skill_point"] = 5, ["get_gold"] = 20 * lv, ["get_cp"] = 2 * lv,
-					["comp_timing_per"] = 50, ["minus_for_min_per"] = 10, ["limit_per"] = 30, ["current_hp"] = 400 * lv,
+					["model_code"] = code, ["element"] = 1 + (i + phase) % 3, ["hp"] = 100 * lv, ["attack"] = 60 * lv, ["defense"] = 10 * lv, ["defense_type"] = 1,
+					["target_disp_time"] = 100, ["attack_time"] = 600, ["score"] = 100 * lv, ["skill_point"] = 5, ["get_gold"] = 20 * lv, ["get_cp"] = 2 * lv,
+					["comp_timing_per"] = 50, ["minus_for_min_per"] = 10, ["limit_per"] = 30, ["current_hp"] = 100 * lv,
 				};
-				enemies[code] = Ship(code, lv, 400 * lv, 60 * lv);
+				enemies[code] = Ship(code, lv, 100 * lv, 60 * lv);
 			}
 			followers.Add(p);
 		}
 		int bossLv = 5 * Convert.ToInt32(stage["stage_no"]);
 		string bossCode = "boss_" + stageId;
-		enemies[bossCode] = Ship(bossCode, bossLv, 3000 * bossLv, 120 * bossLv);
+		string bossModel = "ship" + (1 + stageId % 4).ToString("000");
+		enemies[bossCode] = Ship(bossModel, bossLv, 600 * bossLv, 40 * bossLv);
 		var boss = new Dictionary<string, object>
 		{
 			["is_boss"] = 1, ["ship_num"] = 1, ["lesserEnemy"] = new List<object>(),
 			["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["rate"] = d["rate"] }).ToList(),
 			["0"] = new Dictionary<string, object>
 			{
-				["id"] = bossCode, ["model_code"] = bossCode, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 3000 * bossLv, ["attack"] = 120 * bossLv,
-				["defense"] = 20 * bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 3000 * bossLv,
-				["lv_timing"] = 1, ["attack_time"] = 4.0, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
+				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 600 * bossLv, ["attack"] = 40 * bossLv,
+				["defense"] = 20 * bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 600 * bossLv,
+				["lv_timing"] = 1, ["attack_time"] = 4.0, ["z_away"] = 3000, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
 				["enemy_enter_condition"] = 0, ["enemy_revive_condition"] = 0, ["main_gun_revive_count"] = 0, ["battle_end_condition"] = 0, ["rank"] = 1, ["alert"] = new List<object>(),
 			},
 		};
@@ -221,9 +223,8 @@ public partial class GameServer
 			};
 		}
 		var ship = st.Ships.First(s => (int)s["ship_id"] == partyId);
-		var mship = master.Row("m_ship", "id", partyId);
 		var (hp, atk) = st.PartyTotals(partyId, st.Parties);
-		var myShip = Ship((string)mship["code"], (int)ship["lv"], hp, atk);
+		var myShip = Ship("ship" + partyId.ToString("000"), (int)ship["lv"], hp, atk);
 		myShip["skill"] = new List<object>();
 		var mission = master.Row("m_mission", "id", Convert.ToInt32(stage["mission_id"]));
 		var data = new Dictionary<string, object>
@@ -241,7 +242,7 @@ public partial class GameServer
 			{
 				["id"] = mission["id"], ["space_id"] = mission["space_id"], ["type"] = mission["type"], ["name"] = mission["name"], ["description"] = mission["description"],
 				["story_view_flag"] = mission["story_view_flag"], ["sequence"] = mission["sequence"], ["banner_image"] = mission["banner_image"],
-				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 3000 * bossLv, ["add_damage"] = 0,
+				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 600 * bossLv, ["add_damage"] = 0,
 			},
 		};
 		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false };
@@ -293,12 +294,13 @@ public partial class GameServer
 		});
 	}
 
-	private static Dictionary<string, object> Ship(string code, int lv, int hp, int attack)
+	/// <summary>A ship by its model ("shipNNN", the client's name for the hull of ship NNN): the hull alone, as the parts' joints are the model's.</summary>
+	private static Dictionary<string, object> Ship(string model, int lv, int hp, int attack)
 	{
 		return new Dictionary<string, object>
 		{
-			["name"] = code, ["body"] = code + "_body", ["bot"] = new List<object> { code + "_bot" }, ["head"] = new List<object> { code + "_head" }, ["side"] = new List<object> { code + "_side" }, ["tail"] = new List<object> { code + "_tail" },
-			["top"] = new List<object> { code + "_top" }, ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
+			["name"] = model, ["body"] = model, ["bot"] = new List<object>(), ["head"] = new List<object>(), ["side"] = new List<object>(), ["tail"] = new List<object>(),
+			["top"] = new List<object>(), ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
 		};
 	}
 
