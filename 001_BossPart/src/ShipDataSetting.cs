@@ -94,6 +94,7 @@ public class ShipDataSetting : MonoBehaviour
 		return names;
 	}
 
+	/// <summary>The points listed for the location; a hull that lists none shoots from its child named after it.</summary>
 	public GameObject[] GetShotPoints(ShipShotPoint location)
 	{
 		List<GameObject> list = new List<GameObject>();
@@ -103,6 +104,11 @@ public class ShipDataSetting : MonoBehaviour
 			{
 				list.Add(s.ShotPointObject);
 			}
+		}
+		Transform named = list.Count == 0 && ShotPoint.Count == 0 ? transform.Find(location.ToString()) : null;
+		if (named != null)
+		{
+			list.Add(named.gameObject);
 		}
 		return list.ToArray();
 	}
