@@ -4,7 +4,6 @@
 //   Engine.SetPaths(string dataDir)                  persistentDataPath = dataDir/persistent, temporaryCachePath = dataDir/cache
 //   Engine.RegisterScene(string name, Action build)  build creates the scene's objects (new GameObject, AddComponent)
 //   Engine.LoadFirstScene(string name)               load a scene now (Awake/OnEnable run; Start runs in the first frame)
-//   Engine.RegisterPrefab(string name, Action<GameObject> build)  what a missing prefab of that name holds (build adds it)
 //   Engine.Frame()                                   run one frame; Engine.RunFrames(int n, bool paceToWallClock)
 //   Engine.Pace()                                    sleep until the next frame is due on the wall clock
 //   Engine.AllObjects / Engine.Roots()               the scene's GameObjects (active or not; no assets) / its roots
@@ -33,7 +32,6 @@ namespace UnityEngine
         static readonly List<Invocation> invokes = new List<Invocation>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<string> sceneOrder = new List<string>();
-        static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
         static string pendingScene;
         static bool pendingAdditive;
         static AsyncOperation pendingOp;
@@ -55,7 +53,7 @@ namespace UnityEngine
         {
             foreach (var g in objects) { g.destroyed = true; foreach (var c in g.components) c.destroyed = true; }
             objects.Clear(); behaviours.Clear(); pendingStart.Clear(); destroyQueue.Clear(); delayedDestroy.Clear();
-            invokes.Clear(); loadOps.Clear(); scenes.Clear(); sceneOrder.Clear(); prefabs.Clear(); Coroutines.running.Clear();
+            invokes.Clear(); loadOps.Clear(); scenes.Clear(); sceneOrder.Clear(); Coroutines.running.Clear();
             pendingScene = null; pendingOp = null; LoadedScene = ""; LoadedSceneIndex = 0; QuitRequested = false;
             Time.Reset();
             Application.ResetState();
@@ -71,9 +69,6 @@ namespace UnityEngine
             scenes[name] = build;
         }
         public static bool HasScene(string name) => name != null && scenes.ContainsKey(name);
-
-        public static void RegisterPrefab(string name, Action<GameObject> build) => prefabs[name] = build;
-        internal static void BuildPrefab(GameObject g) { if (prefabs.TryGetValue(g.name, out var build)) build(g); }
 
         public static void LoadFirstScene(string name) => DoLoad(name, false, true);
 
