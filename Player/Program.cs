@@ -128,9 +128,10 @@ public static class Program
                 {
                     GameObject go = Find(arg, output);
                     if (go == null) break;
+                    UIRoot root = go.GetComponentInParent<UIRoot>();
                     Camera cam = Camera.main;
-                    if (cam == null) { output.WriteLine("no main camera"); break; }
-                    Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+                    if (root == null && cam == null) { output.WriteLine("no main camera"); break; }
+                    Vector3 p = root != null ? UiScreenPoint(root, go.transform.position) : cam.WorldToScreenPoint(go.transform.position);
                     Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Began);
                     Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Ended);
                     Engine.RunFrames(2, true);
@@ -195,6 +196,14 @@ public static class Program
         if (!href.StartsWith("unity:")) return href;
         try { return href + " " + Encoding.UTF8.GetString(Convert.FromBase64String(href.Substring(6))); }
         catch (FormatException) { return href; }
+    }
+
+    /// Where an NGUI object appears: its place under the UI root, the root's height filling the screen's.
+    static Vector3 UiScreenPoint(UIRoot root, Vector3 position)
+    {
+        Vector3 p = root.transform.InverseTransformPoint(position);
+        float pixels = (float)Screen.height / root.activeHeight;
+        return new Vector3(Screen.width * 0.5f + p.x * pixels, Screen.height * 0.5f + p.y * pixels, 0f);
     }
 
     static GameObject Find(string path, TextWriter output)

@@ -218,15 +218,15 @@ public partial class GameServer
 		int bossLv = 5 * Convert.ToInt32(stage["stage_no"]);
 		string bossCode = "boss_" + stageId;
 		string bossModel = "ship" + (1 + stageId % 4).ToString("000");
-		enemies[bossCode] = Ship(bossModel, bossLv, 600 * bossLv, 40 * bossLv);
+		enemies[bossCode] = Ship(bossModel, bossLv, 40 * bossLv, 40 * bossLv);
 		var boss = new Dictionary<string, object>
 		{
 			["is_boss"] = 1, ["ship_num"] = 1, ["lesserEnemy"] = new List<object>(),
 			["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["rate"] = d["rate"] }).ToList(),
 			["0"] = new Dictionary<string, object>
 			{
-				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 600 * bossLv, ["attack"] = 40 * bossLv,
-				["defense"] = 20 * bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 600 * bossLv,
+				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 40 * bossLv, ["attack"] = 40 * bossLv,
+				["defense"] = bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 40 * bossLv,
 				["lv_timing"] = 1, ["attack_time"] = 4.0, ["z_away"] = 3000, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
 				["enemy_enter_condition"] = 0, ["enemy_revive_condition"] = 0, ["main_gun_revive_count"] = 0, ["battle_end_condition"] = 0, ["rank"] = 1, ["alert"] = new List<object>(),
 			},
@@ -270,7 +270,7 @@ public partial class GameServer
 			{
 				["id"] = mission["id"], ["space_id"] = mission["space_id"], ["type"] = mission["type"], ["name"] = mission["name"], ["description"] = mission["description"],
 				["story_view_flag"] = mission["story_view_flag"], ["sequence"] = mission["sequence"], ["banner_image"] = mission["banner_image"],
-				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 600 * bossLv, ["add_damage"] = 0,
+				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 40 * bossLv, ["add_damage"] = 0,
 			},
 		};
 		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false };
