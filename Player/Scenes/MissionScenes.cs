@@ -18,13 +18,13 @@ public static partial class SceneTable
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
                 ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(MissionManager), "mapViewController", MissionPage("Map")),
-            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage());
+            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages());
         // The limit missions' pages run on MissionManager (its instance), as the Mission scene's do;
         // LimitMissionManager shows the list first.
         Scene("LimitMission", Obj("SceneObj", typeof(MissionManager), typeof(LimitMissionManager)), UiRoot(),
             Obj(Frame + "TopCamera/Top"), Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
-            LimitMissionListPage(), MissionListPage(), SallySelectPage());
+            LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect, under a root of its own.
         Scene("TutorialMissionSelect", TutorialMissionSelect());

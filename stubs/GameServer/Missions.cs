@@ -410,13 +410,20 @@ public partial class GameServer
 			}
 			st.Touch("t_user", "t_user_char", "t_user_ship_plan", "t_user_quest_stage", "t_user_party_info");
 			var mission = master.Row("m_mission", "id", Convert.ToInt32(stage["mission_id"]));
+			int playId = (int)st.CurrentMission["play_id"];
+			var drops = StageDrops(playId);
+			var ship = st.Ships.First(s => (int)s["ship_id"] == (int)st.CurrentMission["party_id"]);
+			var shipBefore = ShipResult(ship);
+			AddShipExp(ship, Convert.ToInt32(stage["ship_exp"]));
+			st.Touch("t_user_item", "t_user_ship");
 			lastResult = new Dictionary<string, object>
 			{
 				["now_ap"] = st.CurrentAp(), ["is_mission_limit"] = 0, ["is_ltv_level_up"] = lvUp > 0 ? 1 : 0, ["next_url"] = "/mission/stage?space_id=" + stage["space_id"] + "&mission_id=" + stage["mission_id"],
 				["story_id"] = "", ["requirement_drop"] = new List<object>(),
+				["shipResult"] = new Dictionary<string, object> { ["beforeShip"] = shipBefore, ["afterShip"] = ShipResult(ship) },
 				["result"] = new Dictionary<string, object>
 				{
-					["afterUser"] = new Dictionary<string, object>(st.User) { ["id"] = st.UserId }, ["beforeUser"] = new Dictionary<string, object>(before) { ["id"] = st.UserId },
+					["afterUser"] = UserResult(st.User), ["beforeUser"] = UserResult(before),
 					["baseCp"] = cp, ["baseGold"] = gold, ["dropCp"] = 0, ["dropGold"] = 0, ["cpRate"] = 1.0, ["expRate"] = 1.0, ["enemyCp"] = cp, ["enemyGold"] = values.GetValueOrDefault("get_gold"),
 					["isBonusTime"] = 0, ["shipPlanComplete"] = false, ["first_reward"] = new List<object>(), ["giftPartsList"] = new List<object>(),
 					["isNextNormalStage"] = master.Row("m_mission_stage", "id", stageId + 1) != null, ["is_open_raid"] = 0,
@@ -424,13 +431,87 @@ public partial class GameServer
 					["lvUpResult"] = new Dictionary<string, object> { ["isLevelUp"] = lvUp > 0, ["status"] = new Dictionary<string, object> { ["max_ap"] = st.User["max_ap"], ["now_ap"] = st.CurrentAp() } },
 					["missionClear"] = master.Rows("m_mission_stage", "mission_id = $m", ("$m", mission["id"])).All(s => StageCleared(Convert.ToInt32(s["id"]))),
 					["missionInfo"] = new Dictionary<string, object>(mission) { ["banner_image"] = 0, ["explanation_image"] = 0 },
-					["score"] = score, ["high_score"] = stageHighScores[stageId], ["play_id"] = st.CurrentMission["play_id"],
+					["spaceClear"] = master.Rows("m_mission_stage", "space_id = $s", ("$s", stage["space_id"])).All(s => StageCleared(Convert.ToInt32(s["id"]))),
+					["spaceInfo"] = master.Row("m_mission_airspace", "id", Convert.ToInt32(stage["space_id"])),
+					["stageInfo"] = new Dictionary<string, object>(stage) { ["sky_path"] = "sky_" + stage["background"], ["cloud_path"] = "cloud_" + stage["background"] },
+					["stageClear"] = new Dictionary<string, object>
+					{
+						["stage_id"] = stageId, ["clear_flag"] = 1, ["cleared_count"] = stageClears[stageId], ["score"] = score, ["high_score"] = stageHighScores[stageId],
+						["is_highscore"] = score >= stageHighScores[stageId], ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+					},
+					["regularDropList"] = drops, ["requirementDropList"] = new List<object>(),
+					["score"] = score, ["high_score"] = stageHighScores[stageId], ["play_id"] = playId,
 				},
 			};
 			st.CurrentMission = null;
 			return Ok(new Dictionary<string, object> { ["url"] = "/mission/result?data1=" + ((Dictionary<string, object>)lastResult["result"])["play_id"] });
 		}
 		return lastResult == null ? Fail(1203, "No result yet.") : Ok(new Dictionary<string, object>(lastResult));
+	}
+	/// <summary>The stage's drops for this play: each row of the drop table comes with its rate (a roll seeded by the play); they go to the items.</summary>
+	private List<object> StageDrops(int playId)
+	{
+		var roll = new Random(playId);
+		var drops = new List<object>();
+		foreach (var d in master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)))
+		{
+			if (roll.Next(100) >= Convert.ToInt32(d["rate"])) { continue; }
+			int itemId = Convert.ToInt32(d["item_id"]);
+			var item = master.Row("m_item", "id", itemId);
+			st.AddItem(itemId, 1);
+			drops.Add(new Dictionary<string, object>
+			{
+				["drop_id"] = d["drop_id"], ["drop_no"] = d["drop_no"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["item_id"] = itemId, ["rate"] = d["rate"],
+				["drop_cnt"] = 1, ["group_id"] = 1, ["is_regular"] = 1, ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+				["info"] = new Dictionary<string, object>
+				{
+					["id"] = itemId, ["name"] = item["name"], ["description"] = item["description"], ["type"] = item["type"], ["value"] = item["value"],
+					["count"] = st.ItemCount(itemId), ["gold"] = 0, ["cp"] = 0, ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+				},
+			});
+		}
+		return drops;
+	}
+
+	/// <summary>A user's result: the user with the experience of its level and of the next one.</summary>
+	private Dictionary<string, object> UserResult(Dictionary<string, object> user)
+	{
+		int lv = (int)user["lv"], exp = (int)user["exp"];
+		int now = Convert.ToInt32(master.Row("m_user_lv", "lv", lv)["total_exp"]);
+		int next = Convert.ToInt32(master.Row("m_user_lv", "lv", lv + 1)?["total_exp"] ?? now);
+		return new Dictionary<string, object>(user)
+		{
+			["id"] = st.UserId, ["currentTotalExp"] = exp, ["nextTotalExp"] = next, ["nextRestExp"] = Math.Max(0, next - exp),
+			["gaugeExp"] = next > now ? 100 * (exp - now) / (next - now) : 100,
+		};
+	}
+
+	/// <summary>A ship's total experience at a level, by its growth (the m_grow curve).</summary>
+	private int ShipLvExp(Dictionary<string, object> mship, int lv)
+	{
+		var g = master.Row("m_grow", "id", Convert.ToInt32(mship["grow_type"]));
+		return (int)(Convert.ToInt32(g["base"]) * (lv - 1) + (int)Math.Pow(lv - 1, Convert.ToDouble(g["coefficient1"])) * Convert.ToDouble(g["coefficient2"]));
+	}
+
+	private void AddShipExp(Dictionary<string, object> ship, int exp)
+	{
+		var mship = master.Row("m_ship", "id", (int)ship["ship_id"]);
+		int total = (ship.TryGetValue("exp", out var e) ? (int)e : ShipLvExp(mship, (int)ship["lv"])) + exp;
+		ship["exp"] = total;
+		while ((int)ship["lv"] < Convert.ToInt32(mship["max_lv"]) && ShipLvExp(mship, (int)ship["lv"] + 1) <= total) { ship["lv"] = (int)ship["lv"] + 1; }
+	}
+
+	/// <summary>A ship's result: the master's ship with its level and experience.</summary>
+	private Dictionary<string, object> ShipResult(Dictionary<string, object> ship)
+	{
+		var mship = master.Row("m_ship", "id", (int)ship["ship_id"]);
+		int lv = (int)ship["lv"], now = ShipLvExp(mship, lv), next = ShipLvExp(mship, lv + 1);
+		int exp = ship.TryGetValue("exp", out var e) ? (int)e : now;
+		return new Dictionary<string, object>(mship)
+		{
+			["ship_id"] = ship["ship_id"], ["user_id"] = st.UserId, ["lv"] = lv, ["exp"] = exp, ["hp_correction"] = ship["hp_correction"], ["attack_correction"] = ship["attack_correction"],
+			["currentTotalExp"] = exp, ["nextTotalExp"] = next, ["nextRestExp"] = Math.Max(0, next - exp), ["gaugeExp"] = next > now ? 100 * (exp - now) / (next - now) : 100,
+		};
 	}
 }
 
