@@ -22,7 +22,8 @@ public partial class GameServer
 		routes["/mission/get_normal_mission_data"] = MissionMap;
 		routes["/mission/stage"] = StageList;
 		routes["/mission/party"] = MissionParties;
-		routes["/mission/start"] = MissionStart;
+		// The client reads every answer of the battle's start through its decryption, failures too.
+		routes["/mission/start"] = r => Crypto.Encrypt(Crypto.Key2, Crypto.Iv2, Serialize(MissionStart(r)));
 		routes["/quest/tutorialStart"] = MissionStart;
 		routes["/mission/consumeAp"] = ConsumeAp;
 		routes["/mission/result"] = MissionResult;
@@ -185,10 +186,9 @@ public partial class GameServer
 		});
 	}
 
-	/// <summary>The battle data for one stage: the party's ships and crews, enemies from the stage's phases; encrypted with key2/iv2 unless a tutorial.</summary>
-	private object MissionStart(Req r)
+	/// <summary>The battle data for one stage: the party's ships and crews, enemies from the stage's phases (/mission/start encrypts it with key2/iv2).</summary>
+	private Dictionary<string, object> MissionStart(Req r)
 	{
-		if (!r.P.ContainsKey("stage_id")) { return Ok(new Dictionary<string, object> { ["play_id"] = st.CurrentMission?["play_id"] ?? 0 }); }
 		int stageId = r.I("stage_id"), partyId = r.I("party_id", (int)st.Ships[0]["ship_id"]), tutorial = r.I("tutorial_type");
 		var stage = master.Row("m_mission_stage", "id", stageId);
 		if (stage == null) { return Fail(1102, "No such stage."); }
@@ -274,8 +274,7 @@ public partial class GameServer
 			},
 		};
 		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false };
-		string text = Serialize(data);
-		return tutorial == 0 ? Crypto.Encrypt(Crypto.Key2, Crypto.Iv2, text) : data;
+		return data;
 	}
 
 	private Dictionary<string, object> QuestTables(int stageId)

@@ -56,6 +56,23 @@ public class JobTestsBattle
         Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
     }
 
+    [Fact]
+    public void BattleStart_AFailureComesInTheEncryptionTheClientReads()
+    {
+        using var host = new TestHost();
+        // A battle's start with no ids, as the client posts it when the page gave none: the client
+        // decrypts the answer before it reads its status, so the failure is encrypted too.
+        var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["space_id"] = "", ["mission_id"] = "", ["stage_id"] = "", ["party_id"] = "", ["tutorial_type"] = "0",
+        });
+        using var http = new System.Net.Http.HttpClient();
+        string text = http.PostAsync(host.ServerUrl.TrimEnd('/') + "/mission/start", form)
+            .Result.Content.ReadAsStringAsync().Result;
+        var answer = DataSerializer.Deserialize(Encryptor.Decrypt(Encryptor.key2, Encryptor.iv2, text));
+        Assert.NotEqual(0, System.Convert.ToInt32(answer["status"]));
+    }
+
     /// The user in the battle: taps the party's icons while the escorts come in range, touches the
     /// boss part's target marks as they show, and skips its closing scenes with a tap on the screen.
     static void Play(int frames)
