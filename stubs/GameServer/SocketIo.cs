@@ -538,7 +538,7 @@ public partial class GameServer
 			["user_status"] = UserStatus(m),
 			["ship"] = player ? Ship((string)master.Row("m_ship", "id", SelectedGvgShip())["code"], (int)st.Ships.First(s => (int)s["ship_id"] == SelectedGvgShip())["lv"], (int)m["max_hp"], (int)m["attack"])
 				: Ship("ship_001", 10, (int)m["max_hp"], (int)m["attack"]),
-			["user_item"] = !player ? new List<object>() : st.Items.Where(i => (int)i["count"] > 0).Select(i =>
+			["user_item"] = !player ? new List<object>() : st.Items.Where(i => (int)i["count"] > 0 && BattleItem((int)i["item_id"])).Select(i =>
 			{
 				var mi = master.Row("m_item", "id", (int)i["item_id"]);
 				return (object)new Dictionary<string, object> { ["item_id"] = i["item_id"], ["name"] = mi["name"], ["description"] = mi["description"], ["num"] = i["count"], ["rest"] = i["count"], ["icon_id"] = i["item_id"] };
@@ -563,8 +563,12 @@ public partial class GameServer
 		return Strike(me, battle.Own, battle.Rival, damage, charId, skillId, (string)skill["name"], Convert.ToInt32(skill["element"]) & 3);
 	}
 
+	/// <summary>The items of type 1 (drinks) restore their value in TP in battle.</summary>
+	private bool BattleItem(int itemId) => Convert.ToInt32(master.Row("m_item", "id", itemId)?["type"] ?? 0L) == 1;
+
 	private Dictionary<string, object> ItemUse(Dictionary<string, object> me, int itemId)
 	{
+		if (!BattleItem(itemId)) { return Failure(2, "That item cannot be used in battle."); }
 		if (st.ItemCount(itemId) <= 0) { return Failure(1, "You have none of that item."); }
 		st.AddItem(itemId, -1);
 		int value = Convert.ToInt32(master.Row("m_item", "id", itemId)["value"]);

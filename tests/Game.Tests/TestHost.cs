@@ -18,21 +18,25 @@ public sealed class TestHost : IDisposable
     public readonly string ServerUrl;
     public readonly string DataDir;
     readonly WebApplication server;
+    /// The installed app's version the Player reports (its --app-version).
+    public string AppVersion = CurrentBundleVersion.version;
 
-    /// serverOptions: the server stand-in's options (such as --gvg-round-seconds), as its command line takes them.
-    public TestHost(bool withServer = true, string[] serverOptions = null)
+    /// The server stand-in (unless withServer is false) with its seeded player, who is past the
+    /// tutorial, or a new player who has not done it; serverOptions: more of its options (such as
+    /// --gvg-round-seconds), as its command line takes them.
+    public TestHost(bool withServer = true, bool newPlayer = false, string[] serverOptions = null)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         if (!withServer) return;
-        server = GameServerHost.Start(new[] { "--urls", "http://127.0.0.1:0" }.Concat(serverOptions ?? new string[0]).ToArray());
+        server = GameServerHost.Start(new[] { "--urls", "http://127.0.0.1:0", "--player", newPlayer ? "new" : "seed" }.Concat(serverOptions ?? new string[0]).ToArray());
         ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
     }
 
     /// Starts the program at the first scene (or the given one), as the Player does.
     public void Start(string scene = null, params string[] prefs)
     {
-        var options = new Options { Scene = scene, DataDir = DataDir };
+        var options = new Options { Scene = scene, DataDir = DataDir, AppVersion = AppVersion };
         if (ServerUrl != null) options.Hosts.Add(new("app.example", ServerUrl));
         foreach (string p in prefs)
         {
