@@ -2,17 +2,21 @@
 using System;
 using System.Collections.Generic;
 using BossPart;
+using HutongGames.PlayMaker;
 using MissionBattle;
 using UnityEngine;
 
 public static partial class SceneTable
 {
+    const string Crew = "SceneObj";
+    static string CrewTop => Frame + "TopCamera/Top/MainPanel/";
+
     static void CrewScenes()
     {
-        Scene("CrewManagementTop", Obj("SceneObj", typeof(CharManager)), UiRoot(), Pages(CrewPages()));
+        Scene("CrewManagementTop", CrewManager(), Pages(CrewPages()), CrewPageParts());
         // The crew tutorial drives CharManager's pages (Formation, PartyQuest).
-        Scene("TutorialCrewManagement", Obj("SceneObj", typeof(CharManager), typeof(CrewTutorialController)), UiRoot(),
-            Pages(CrewPages()));
+        Scene("TutorialCrewManagement", Obj(Crew, typeof(CharManager), typeof(CrewTutorialController)), CrewManager(),
+            Pages(CrewPages()), CrewPageParts());
     }
 
     static (string, Type)[] CrewPages() => new (string, Type)[]
@@ -22,7 +26,306 @@ public static partial class SceneTable
         ("BuildUp", typeof(BuildUpController)),
         ("Potential", typeof(PotentialController)), ("AwakeningSkillSelect", typeof(AwakeningSkillSelectController)),
         ("SkillList", typeof(SkillListController)), ("PartyQuest", typeof(PartyQuestViewController)),
-        ("Formation", typeof(FormationViewController)), ("PartyGvG", typeof(PartyGvGViewController)),
+        ("Formation", typeof(FormationViewController)), ("PartyGvG", typeof(GuildBattlePartyUI)),
         ("ShipListGvG", typeof(ShipListGvGViewController)),
+    };
+
+    static string CrewPage(string page) => Body + "/Scenes_" + page;
+
+    /// CharManager, its header (the title bar the pages' titles and animations use) and its state
+    /// machine: the scene waits for the crew list's parts ("DisableTouch" until "Activate"), is then
+    /// "Idle" (CharManager.cs waits for that state before it shows the first page), and "GoBack" (the
+    /// back key, or the title bar's back button) goes back one page.
+    static Action CrewManager() => Group(Obj(Crew, typeof(CharManager)), UiRoot(),
+        Obj(CrewTop + "Anchor_TopLeft/Title", typeof(Animation)),
+        Obj(CrewTop + "Anchor_TopLeft/Title/Label_Title", typeof(UILabel)),
+        Obj(CrewTop + "Anchor_TopLeft/Title/Label_Message", typeof(UILabel)),
+        Graph(Crew, new FsmGraph("Loading")
+            .State("Loading").On("DisableTouch", "Loading").On("Activate", "Idle")
+            .State("Idle").On("GoBack", "Back").On("DisableTouch", "Loading")
+            .State("Back", FsmAction.SendMessage("OnBack", Crew)).On("FINISHED", "Idle")),
+        Value(Crew, typeof(CharManager), "fsm", Crew),
+        Value(Crew, typeof(BaseSceneManager), "header", Frame + "TopCamera"),
+        Value(Crew, typeof(BaseSceneManager), "body", Body),
+        Value(Crew, typeof(BaseSceneManager), "titleLabel", CrewTop + "Anchor_TopLeft/Title/Label_Title"),
+        Value(Crew, typeof(BaseSceneManager), "messageLabel", CrewTop + "Anchor_TopLeft/Title/Label_Message"),
+        FsmButton(CrewTop + "Anchor_TopLeft/Button_Back", Crew, "GoBack"),
+        Value(Crew, typeof(CharManager), "charaListViewController", CrewPage("CharaList")),
+        Value(Crew, typeof(CharManager), "charaViewViewController", CrewPage("CharaView")),
+        Value(Crew, typeof(CharManager), "potentialController", CrewPage("Potential")));
+
+    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage(), ComposePage());
+
+    /// The management menu: each "Button_<page>" sends itself to CrewManagementTopViewController.OnClick.
+    static Action CrewTopPage()
+    {
+        string page = CrewPage("CrewManagementTop"), menu = page + "/MainPanel/Anchor_Center/";
+        var parts = new List<Action>
+        {
+            Obj(menu + "Button_Compose", typeof(BoxCollider)), Obj(menu + "Button_Compose/Impossible"),
+            Value(page, typeof(CrewManagementTopViewController), "composeGO", menu + "Button_Compose"),
+            Value(page, typeof(CrewManagementTopViewController), "composeImpossible", menu + "Button_Compose/Impossible"),
+        };
+        foreach (string b in new[] { "CharaList", "BuildUp", "Compose", "Formation", "PartyGvG", "Potential" })
+            parts.Add(MessageButton(menu + "Button_" + b, page, "OnClick"));
+        return Group(parts.ToArray());
+    }
+
+    /// The crew list: nine icons a page on three page objects copied from prefabs; a tap on an icon
+    /// (the icon prefab's event "TapChara") selects it, and what follows depends on the list's use.
+    static Action CharaListPage()
+    {
+        string page = CrewPage("CharaList"), main = page + "/MainPanel/", scroll = main + "Anchor_Center/ScrollPanel";
+        string popup = main + "Popup_MemberChange", gvgPopup = main + "Popup_MemberChangeGvG";
+        return Group(Obj(scroll, typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid)), Obj(scroll + "/WrapContent", typeof(UIWidget)),
+            PrefabEvent("Prefabs/Crew/Prepare/Button_CharaList00", "TapChara"),
+            Value(page, typeof(CharaListViewController), "scroll_panel_obj", scroll),
+            Value(page, typeof(CharaListViewController), "scroll_panel_uipanel", scroll),
+            Value(page, typeof(CharaListViewController), "scroll_panel_uiscrollview", scroll),
+            Value(page, typeof(CharaListViewController), "wrap_content", scroll + "/WrapContent"),
+            Obj(popup, typeof(CharaSwitchingUI)), Obj(gvgPopup, typeof(CharaSwitchingGvGUI)), Hidden(popup), Hidden(gvgPopup),
+            Value(page, typeof(CharaListViewController), "chara_switching_ui_obj", popup),
+            Value(page, typeof(CharaListViewController), "chara_switching_ui", popup),
+            Value(page, typeof(CharaListViewController), "chara_switching_gvg_ui_obj", gvgPopup),
+            Value(page, typeof(CharaListViewController), "chara_switching_gvg_ui", gvgPopup),
+            Value(popup, typeof(CharaSwitchingUI), "view_con", page), Value(gvgPopup, typeof(CharaSwitchingGvGUI), "view_con", page),
+            // The member change popup (a party's list): its OK sends the change, its cancel closes it.
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok")
+                .State("Ok", FsmAction.SendMessage("OnOkButton", page)).On("FINISHED", "Idle")
+                .State("Select", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page),
+                    FsmAction.SendMessage("OnCharaContent", page))
+                    .On("FINISHED", "Idle").On("SelectedChara", "Idle").On("ShowMemberChangePopup", "Popup")
+                .State("Popup").On("MemberChange", "MemberChange").On("ClosePopup", "ClosePopup")
+                .State("MemberChange", FsmAction.SendMessage("MemberChange", page)).On("TransitionClose", "Idle")
+                .State("ClosePopup", FsmAction.Activate(popup, false), FsmAction.Activate(gvgPopup, false),
+                    FsmAction.SendMessage("SetBackButton", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(CharaListViewController), "fsm", page),
+            FsmButton(popup + "/Button_OK", page, "MemberChange"), FsmButton(popup + "/Button_Cancel", page, "ClosePopup"),
+            // The list's OK (shown when materials are picked for a compose) returns the choice.
+            Value(page, typeof(CharaListViewController), "list_ok_btn_obj", main + "Button_OK"), FsmButton(main + "Button_OK", page, "OkButton"),
+            FsmButton(gvgPopup + "/Button_OK", page, "MemberChange"), FsmButton(gvgPopup + "/Button_Cancel", page, "ClosePopup"));
+    }
+
+    /// A character's details; its build-up and compose buttons lead to those pages with the character.
+    static Action CharaViewPage()
+    {
+        string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons";
+        return Group(Obj(buttons + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
+            Value(page + "/chara_view_ui", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
+            Value(page, typeof(CharaViewViewController), "m_objButton", buttons),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("BuildUp", "BuildUp").On("Compose", "Compose")
+                .State("BuildUp", FsmAction.SendMessage("OnBuildUp", page)).On("FINISHED", "Idle")
+                .State("Compose", FsmAction.SendMessage("OnCompose", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(CharaViewViewController), "fsm", page),
+            FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"), FsmButton(buttons + "/Button_Compose", page, "Compose"));
+    }
+
+    /// The build-up page: "+"/"-" buttons queue levels (the code wires them to OnClickIncreaseButton,
+    /// which sends "IncreaseButtonClick" from "Idle"; the total is then worked out again); the build-up
+    /// button sends them (HttpConnect), "POSITIVE" plays the level-up effect until a touch or its end,
+    /// then the panel shows the new values.
+    static Action BuildUpPage()
+    {
+        string page = CrewPage("BuildUp"), main = page + "/MainPanel/", window = main + "Anchor_BottomRight/BuildUp_BRight_Window";
+        return Group(Obj(main + "Anchor_BottomLeft/BrildUp_Detailed01"), Obj(main + "LvUP_Effect"),
+            Obj(window, typeof(BuildUpUI)), Obj(window + "/Lv/Button_Up", typeof(UIButton), typeof(BoxCollider)),
+            Obj(window + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
+            Value(window, typeof(BuildUpUI), "upLvBtn", window + "/Lv/Button_Up"),
+            Value(window, typeof(BuildUpUI), "execBtn", window + "/Button_BuildUp"),
+            Value(page, typeof(BuildUpController), "build_up_ui", window),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("IncreaseButtonClick", "Increase").On("BuildUp", "Connect")
+                .State("Increase", FsmAction.SendMessage("UpdateTotalCP", window)).On("FINISHED", "Idle")
+                .State("Connect", FsmAction.SendMessage("PlayDecide", page), FsmAction.SendMessage("HttpConnect", page))
+                    .On("POSITIVE", "Effect").On("NEGATIVE", "Idle")
+                .State("Effect", FsmAction.SendMessage("TitleClose", page), FsmAction.SendMessage("SetBuildUpAnimation", page, true),
+                    FsmAction.SendMessage("PlayVoice", page), FsmAction.Wait(2f))
+                    .On("TouchScreen", "EffectEnd").On("FINISHED", "EffectEnd")
+                .State("EffectEnd", FsmAction.SendMessage("SetBuildUpAnimation", page, false)).On("EndAnimation", "Result")
+                .State("Result", FsmAction.SendMessage("BuildUp", window), FsmAction.SendMessage("TitleOpen", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(BuildUpController), "main_fsm", page),
+            FsmButton(window + "/Button_BuildUp", page, "BuildUp"));
+    }
+
+    /// The mission parties, one a ship (items copied from the scroll list's prefab); a tap on one
+    /// opens its party, or, when the party page asked for a swap, swaps the two ships' crews.
+    static Action FormationPage()
+    {
+        string page = CrewPage("Formation"), list = page + "/MainPanel/Anchor_Center/Scroll_FormationList", item = "Prefabs/Crew/Prepare/Button_Formation00";
+        return Group(Obj(list, typeof(NguiScrollViewExtention), typeof(UIPanel)), Obj(list + "/Items", typeof(UIWidget), typeof(BoxCollider)),
+            PrefabEvent(item, "SelectFormation"), Prefab(item, typeof(BoxCollider), typeof(PartyFormationView)),
+            PrefabValues(item, typeof(PartyFormationView), "chara_image", 5, i => "Chara0" + i),
+            PrefabValues(item, typeof(PartyFormationView), "chara_bg_sp", 5, i => "Chara0" + i + "/Back"),
+            Value(list, typeof(NguiScrollViewExtention), "itemRoot", list + "/Items"),
+            PrefabValue(list, typeof(NguiScrollViewExtention), "itemPrefab", item),
+            Value(list, typeof(NguiScrollViewExtention), "scrollDirection", NguiScrollViewExtention.ScrollDirectionType.Vertical),
+            Value(list, typeof(NguiScrollViewExtention), "itemCountVertical", 3),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("SelectFormation", "Select")
+                .State("Select", FsmAction.SendMessage("SelectFormation", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(FormationViewController), "fsm", page));
+    }
+
+    /// One ship's party: a tap on a seat ("Button_Crew00".."04", the seat taken from the name) opens
+    /// the crew list for it; "Button_Formation" swaps this party with another ship's.
+    static Action PartyQuestPage()
+    {
+        string page = CrewPage("PartyQuest"), main = page + "/MainPanel/", seats = main + "Anchor_Center/PartyChara/";
+        var parts = new List<Action>
+        {
+            Obj(seats + "Chara_base"), Obj(main + "Anchor_Bottom/PartyShipWindow/Button"),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("TapCrew", "TapCrew").On("Formation", "Formation")
+                .State("TapCrew", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
+                    .On("FINISHED", "Idle").On("TransitionClose", "Idle")
+                .State("Formation", FsmAction.SendMessage("GoFormation", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(PartyQuestViewController), "main_fsm", page),
+            Values(page, typeof(PartyQuestViewController), "m_winCrewMember", 5, i => seats + "Button_Crew0" + i),
+            FsmButton(main + "Anchor_Bottom/Button_Formation", page, "Formation"),
+        };
+        for (int i = 0; i < 5; i++)
+            parts.Add(Group(Obj(seats + "Button_Crew0" + i, typeof(ButtonCrewView)), FsmButton(seats + "Button_Crew0" + i, page, "TapCrew")));
+        return Group(parts.ToArray());
+    }
+
+    /// The guild battle parties (GuildBattlePartyUI: the crew list's GvG mode and the awakening
+    /// select read it): the member page ("SelectMember") shows the chosen party's seats, copies of
+    /// its seat prefab whose button picks a member in the crew list; "Button_PartyList" opens the
+    /// party page ("SelectParty"), where a tap on a party (copies of its prefab) chooses it and a
+    /// second tap opens its members. The title bar's GvG back button goes back a page.
+    static Action PartyGvgPage()
+    {
+        string page = CrewPage("PartyGvG"), pages = page + "/MainPanel/Pages/", member = pages + "SelectMember", party = pages + "SelectParty";
+        string seat = member + "/Seat", partyItem = party + "/PartyItem";
+        return Group(Obj(page + "/MainPanel/Footer_base"),
+            Obj(member, typeof(GuildBattlePartySelectMemberUI)), Obj(party, typeof(GuildBattlePartySelectPartyUI)),
+            Value(page, typeof(GuildBattlePartyUI), "pageParent", page + "/MainPanel/Pages"),
+            Value(page, typeof(GuildBattlePartyUI), "selectMemberUI", member),
+            Value(page, typeof(GuildBattlePartyUI), "selectPartyUI", party),
+            Obj(CrewTop + "Anchor_TopLeft/Button_Back", typeof(UIWidget)),
+            Value(page, typeof(GuildBattlePartyUI), "backButtonWidget", CrewTop + "Anchor_TopLeft/Button_Back"),
+            Hidden(CrewTop + "Anchor_TopLeft/Button_BackGvG"),
+            Value(page, typeof(GuildBattlePartyUI), "partyGvgBackButton", CrewTop + "Anchor_TopLeft/Button_BackGvG"),
+            Button(CrewTop + "Anchor_TopLeft/Button_BackGvG", page, typeof(GuildBattlePartyUI), "OnBackButton"),
+            // The member page and its seat prefab.
+            Obj(member + "/Scroll", typeof(UIScrollView), typeof(UIPanel)), Obj(member + "/Scroll/Table", typeof(UITable)),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "scrollView", member + "/Scroll"),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "charListTable", member + "/Scroll/Table"),
+            Obj(seat, typeof(GuildBattlePartySelectMemberChar), typeof(BoxCollider)), Obj(seat + "/Status"),
+            Obj(seat + "/Button", typeof(BoxCollider)),
+            Value(member, typeof(GuildBattlePartySelectMemberUI), "charPrefab", seat),
+            Value(seat, typeof(GuildBattlePartySelectMemberChar), "charButtonCollider", seat + "/Button"),
+            Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 1, i => seat + "/Status"),
+            Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"),
+            Button(member + "/Button_PartyList", member, typeof(GuildBattlePartySelectMemberUI), "OnPartyListButton"),
+            // The party page and its party prefab.
+            Obj(party + "/Scroll", typeof(UIScrollView), typeof(UIPanel)), Obj(party + "/Scroll/Table", typeof(UITable)),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "scrollView", party + "/Scroll"),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "listTable", party + "/Scroll/Table"),
+            Obj(partyItem, typeof(GuildBattlePartySelectPartyObject)),
+            Value(party, typeof(GuildBattlePartySelectPartyUI), "partyObjectPrefab", partyItem),
+            Button(partyItem, partyItem, typeof(GuildBattlePartySelectPartyObject), "OnSelectedParty"));
+    }
+
+    /// The compose page: the base, five material slots (a tap opens the crew list to pick
+    /// materials), the compose button with its confirmation, and the result popups.
+    static Action ComposePage()
+    {
+        string page = CrewPage("Compose"), main = page + "/MainPanel/", ready = main + "Popup_ComposeReady";
+        string success = main + "Popup_Success", miss = main + "Popup_Miss";
+        var parts = new List<Action>
+        {
+            Obj(Crew + "/FeatherCamera", typeof(FeatherUI)), Value(Crew, typeof(CharManager), "feather_camera_obj", Crew + "/FeatherCamera"),
+            Group(Obj(Crew + "/FeatherCamera/Feather00", typeof(UISprite)), Obj(Crew + "/FeatherCamera/Feather01", typeof(UISprite)),
+                Obj(Crew + "/FeatherCamera/Feather02", typeof(UISprite)), Obj(Crew + "/FeatherCamera/Feather03", typeof(UISprite)),
+                Obj(Crew + "/FeatherCamera/Feather04", typeof(UISprite))),
+            Values(Crew + "/FeatherCamera", typeof(FeatherUI), "m_sprMaterialFeather", 5, i => Crew + "/FeatherCamera/Feather0" + i),
+            // The page finds the feather camera's FeatherUI itself (its own field is hidden in the inspector).
+            Value(page, typeof(ComposeViewController), "m_clsFeatherUI", null),
+            Obj(main + "Base", typeof(ComposeBaseCharaUI)), Value(page, typeof(ComposeViewController), "base_chara_ui", main + "Base"),
+            Values(page, typeof(ComposeViewController), "material_chara_uis", 5, i => main + "Materials/Material0" + i),
+            Obj(main + "Button_Compose", typeof(UIButton), typeof(BoxCollider)),
+            Value(page, typeof(ComposeViewController), "compose_run_uibtn", main + "Button_Compose"),
+            Obj(ready, typeof(ComposeReadyUI)), Hidden(ready), Value(page, typeof(ComposeViewController), "m_uiComposeReady", ready),
+            Obj(success, typeof(Animation)), Hidden(success), Value(page, typeof(ComposeViewController), "m_objComposeAlert", success),
+            Obj(miss, typeof(Animation)), Hidden(miss), Value(page, typeof(ComposeViewController), "m_objComposeMiss", miss),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("TapChara", "TapChara").On("Compose", "Confirm")
+                .State("TapChara", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
+                    .On("FINISHED", "Idle").On("TransitionClose", "Idle")
+                .State("Confirm", FsmAction.SendMessage("OnComposeAlartPopup", page), FsmAction.Activate(ready, true))
+                    .On("ComposeOK", "Compose").On("ClosePopup", "CloseConfirm")
+                .State("CloseConfirm", FsmAction.Activate(ready, false)).On("FINISHED", "Idle")
+                .State("Compose", FsmAction.Activate(ready, false), FsmAction.SendMessage("OnComposeCrew", page))
+                    .On("ClosePopup", "Result").On("ErrorReturn", "Idle")
+                .State("Result", FsmAction.SendMessage("ShowComposeResult", page)).On("CloseResult", "CloseResult")
+                .State("CloseResult", FsmAction.SendMessage("CloseComposeResult", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(ComposeViewController), "main_fsm", page),
+            FsmButton(main + "Button_Compose", page, "Compose"),
+            FsmButton(ready + "/Button_OK", page, "ComposeOK"), FsmButton(ready + "/Button_Cancel", page, "ClosePopup"),
+            FsmButton(success + "/Button_Close", page, "CloseResult"), FsmButton(miss + "/Button_Close", page, "CloseResult"),
+        };
+        for (int i = 0; i < 5; i++)
+            parts.Add(Group(Obj(main + "Materials/Material0" + i, typeof(ComposeMaterialCharaUI)), FsmButton(main + "Materials/Material0" + i, page, "TapChara")));
+        return Group(parts.ToArray());
+    }
+
+    /// The fleet page of My Page (its controller reads the scene manager and owns a state machine).
+    static Action FleetPage()
+    {
+        string fleet = Body + "/Scenes_Fleet";
+        return Group(Value(fleet, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"), Obj(fleet, typeof(PlayMakerFSM)));
+    }
+
+    /// The event that a prefab's NGuiEventsToPlaymakerFsmEvents sends on a click (the code sets its
+    /// FSM on each copy).
+    static Action PrefabEvent(string prefab, string eventName) => () =>
+        Resources.Load<GameObject>(prefab).GetComponent<NGuiEventsToPlaymakerFsmEvents>().customEventsValues = new[] { eventName };
+
+    /// A prefab as the code loads it (Resources), holding the given components.
+    static Action Prefab(string prefab, params Type[] components) => () =>
+    {
+        GameObject p = Resources.Load<GameObject>(prefab);
+        foreach (Type type in components)
+            if (p.GetComponent(type) == null) p.AddComponent(type);
+    };
+
+    /// A serialized reference to a prefab (as the code loads it) on a field of the component at path.
+    static Action PrefabValue(string path, Type type, string field, string prefab) => () =>
+    {
+        Make(path);
+        settings.Add(() => Field(type, field).SetValue(At(path, type), Resources.Load<GameObject>(prefab)));
+    };
+
+    /// A serialized array or list of n objects (the component of the element type at each path).
+    static Action Values(string path, Type type, string field, int n, Func<int, string> paths) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            System.Reflection.FieldInfo f = Field(type, field);
+            bool list = f.FieldType.IsGenericType;
+            Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
+            Array array = Array.CreateInstance(element, n);
+            for (int i = 0; i < n; i++) array.SetValue(element == typeof(GameObject) ? Make(paths(i)) : (object)At(paths(i), element), i);
+            f.SetValue(At(path, type), list ? Activator.CreateInstance(f.FieldType, array) : array);
+        });
+    };
+
+    /// A serialized array of n components (of the array's element type) on children of a prefab.
+    static Action PrefabValues(string prefab, Type type, string field, int n, Func<int, string> children) => () =>
+    {
+        GameObject p = Resources.Load<GameObject>(prefab);
+        System.Reflection.FieldInfo f = Field(type, field);
+        Type element = f.FieldType.GetElementType();
+        Array array = Array.CreateInstance(element, n);
+        for (int i = 0; i < n; i++)
+        {
+            Transform child = p.transform.Find(children(i));
+            array.SetValue(child.GetComponent(element) ?? child.gameObject.AddComponent(element), i);
+        }
+        f.SetValue(p.GetComponent(type), array);
     };
 }

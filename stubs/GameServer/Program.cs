@@ -22,9 +22,9 @@ namespace GameServerStandIn
 /// <summary>
 /// Builds and starts the server. Options: --urls (loopback address), --domain (the host name the
 /// server check answers, under which the client reaches every server; default app.example),
-/// --gvg-port (the port the balancer hands out; default 18080), --player (seed: the seeded player,
-/// past the tutorial, the default; new: a new player who has not done the tutorial), --gvg-round-seconds
-/// (how long each of the guild battle's three rounds is fought; default 300).
+/// --gvg-port (the port the balancer hands out; default 18080), --gvg-round-seconds (how long each of the
+/// guild battle's three rounds is fought; default 300), --player (seed: the seeded player, past the
+/// tutorial, the default; new: a new player who has not done the tutorial).
 /// </summary>
 public static class GameServerHost
 {

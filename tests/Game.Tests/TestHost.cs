@@ -22,8 +22,8 @@ public sealed class TestHost : IDisposable
     public string AppVersion = CurrentBundleVersion.version;
 
     /// The server stand-in (unless withServer is false) with its seeded player, who is past the
-    /// tutorial, or a new player who has not done it; serverOptions: more of its options (such as
-    /// --gvg-round-seconds), as its command line takes them.
+    /// tutorial, or a new player who has not done it.
+    /// serverOptions: more of the server stand-in's options (such as --gvg-round-seconds), as its command line takes them.
     public TestHost(bool withServer = true, bool newPlayer = false, string[] serverOptions = null)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -80,6 +80,9 @@ public sealed class TestHost : IDisposable
         // As in a new process: the code's previous scene is static, and Initialize reads an empty one
         // as a cold start.
         typeof(TFSceneManager).GetField("prev_scene_name", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+        // Likewise the scene history My Page keeps (a new process starts with none).
+        MyPageSceneManager.sceneStack.Clear();
+        MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
         server?.StopAsync().GetAwaiter().GetResult();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
