@@ -236,7 +236,9 @@ public partial class GameServer
 				replies.Add((sid, "battle_field_status_get_result", FieldStatus(me)));
 				break;
 			case "skill_exe":
-				replies.Add((null, "skill_exe_result", SkillExe(me, Convert.ToInt32(args.GetValueOrDefault("character_id") ?? 0L), Convert.ToInt32(args.GetValueOrDefault("skill_id") ?? 0L))));
+				// A strike is heard by everyone in the battle, a refusal by the one who asked.
+				var strike = SkillExe(me, Convert.ToInt32(args.GetValueOrDefault("character_id") ?? 0L), Convert.ToInt32(args.GetValueOrDefault("skill_id") ?? 0L));
+				replies.Add(((int)strike["result"] == 0 ? null : sid, "skill_exe_result", strike));
 				break;
 			case "awakeing_skill_exe":
 				replies.Add((null, "awakeing_skill_exe_result", Result(new Dictionary<string, object>

@@ -200,13 +200,15 @@ public class UICamera : MonoBehaviour
 	/// <summary>
 	/// A press (isPressed true) or release on go: button state, UIEventTrigger onPress/onRelease,
 	/// UIButtonMessages with the OnPress/OnRelease trigger, then the "OnPress" message with isPressed.
+	/// False, as for a click, when the object cannot be pressed (a disabled button among them).
 	/// </summary>
 	public static bool Press(GameObject go, bool isPressed)
 	{
 		if (!Hittable(go)) return false;
+		UIButton[] buttons = go.GetComponents<UIButton>();
+		if (isPressed) foreach (UIButton b in buttons) if (!b.isEnabled) return false;
 		hoveredObject = go;
-		foreach (UIButton b in go.GetComponents<UIButton>())
-			if (b.isEnabled) b.SetState(isPressed ? UIButtonColor.State.Pressed : UIButtonColor.State.Normal, false);
+		foreach (UIButton b in buttons) if (b.isEnabled) b.SetState(isPressed ? UIButtonColor.State.Pressed : UIButtonColor.State.Normal, false);
 		foreach (UIEventTrigger t in go.GetComponents<UIEventTrigger>()) if (t) EventDelegate.Execute(isPressed ? t.onPress : t.onRelease);
 		UIButtonMessage.Trigger want = isPressed ? UIButtonMessage.Trigger.OnPress : UIButtonMessage.Trigger.OnRelease;
 		foreach (UIButtonMessage m in go.GetComponents<UIButtonMessage>()) if (m && m.trigger == want) m.Send();
