@@ -45,9 +45,10 @@ public static partial class SceneTable
             Hidden(main + "Anchor Bottom/GvGMenuButton"), Obj(main + "Anchor Bottom Right/MenuButton", typeof(UIButton)),
             MessageButton(main + "Anchor Bottom Right/MenuButton", "SceneObj", "OnClickMenuWindowOpen"),
             MessageButton(main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", "SceneObj", "OnClickHomeButton"),
+            // The tutorial's pointing finger.
             Obj(Frame + "FingerPanel"),
-            // The HUD's buttons send GvGUIManager's handlers (added to SceneObj with GvGManager) the
-            // pressed button, as UIButtonMessage does.
+            // The HUD's buttons send the pressed button to the handlers of GvGUIManager (added to SceneObj
+            // with GvGManager) or, in the tutorial, of GvGTutorialManager, as UIButtonMessage does.
             MessageButton(buttons + "AttackSkillButton", "SceneObj", "OnClickShowAttackSkillButton"),
             MessageButton(buttons + "SupportSkillButton", "SceneObj", "OnClickShowSupportSkillButton"),
             MessageButton(buttons + "AwakeSkillButton", "SceneObj", "OnClickShowAwakeSkillButton"),
