@@ -38,34 +38,33 @@ public static partial class SceneTable
             // RestTimeController gives the revival button its handlers when the ship can be revived;
             // it fades the button's sprite in with that sprite's TweenColor.
             Obj(buttons + "RevivalButton/Background", typeof(UISprite), typeof(TweenColor)),
+            // The menu (GvGUIManager's GvgMenuButtonWindow, closed at first) holds the camera change and
+            // home buttons; the menu button opens it.
             Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", typeof(UIButton)),
-            // The HUD's buttons send GvGUIManager's handlers (added to SceneObj with GvGManager) the
-            // pressed button, as UIButtonMessage does.
-            Message(buttons + "AttackSkillButton", "OnClickShowAttackSkillButton"),
-            Message(buttons + "SupportSkillButton", "OnClickShowSupportSkillButton"),
-            Message(buttons + "AwakeSkillButton", "OnClickShowAwakeSkillButton"),
-            Message(buttons + "ItemButton", "OnClickShowItemButton"),
-            Message(buttons + "ItemButton_Count", "OnClickDirectUseItem"),
-            Message(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", "OnChangeCamera"),
+            Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", typeof(UIButton)),
+            Hidden(main + "Anchor Bottom/GvGMenuButton"), Obj(main + "Anchor Bottom Right/MenuButton", typeof(UIButton)),
+            MessageButton(main + "Anchor Bottom Right/MenuButton", "SceneObj", "OnClickMenuWindowOpen"),
+            MessageButton(main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", "SceneObj", "OnClickHomeButton"),
+            // The tutorial's pointing finger.
+            Obj(Frame + "FingerPanel"),
+            // The HUD's buttons send the pressed button to the handlers of GvGUIManager (added to SceneObj
+            // with GvGManager) or, in the tutorial, of GvGTutorialManager, as UIButtonMessage does.
+            MessageButton(buttons + "AttackSkillButton", "SceneObj", "OnClickShowAttackSkillButton"),
+            MessageButton(buttons + "SupportSkillButton", "SceneObj", "OnClickShowSupportSkillButton"),
+            MessageButton(buttons + "AwakeSkillButton", "SceneObj", "OnClickShowAwakeSkillButton"),
+            MessageButton(buttons + "ItemButton", "SceneObj", "OnClickShowItemButton"),
+            MessageButton(buttons + "ItemButton_Count", "SceneObj", "OnClickDirectUseItem"),
+            MessageButton(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", "SceneObj", "OnChangeCamera"),
             // The chat's input posts what is typed (GvGChatInputReceiver.OnSubmit reads UIInput.current).
             Obj(logs + "/Buttons/CommentInputButton", typeof(UIInput), typeof(GvGChatInputReceiver)),
+            Obj(logs + "/Buttons/CommentInputButton/Background", typeof(UISprite)),
             Submit(logs + "/Buttons/CommentInputButton", typeof(GvGChatInputReceiver), "OnSubmit"),
+            // The log button switches the log between chat, actions and both (ChatAndActionLogController).
+            Obj(logs + "/Buttons/ChangeLogButton", typeof(UIButton)), MessageButton(logs + "/Buttons/ChangeLogButton", "SceneObj", "OnClickChangeLogButton"),
             Obj(own + "HP/HPLabel", typeof(UILabel)), Obj(own + "HP/HPGauge", typeof(UISprite)),
             Obj(own + "TP/TPLabel", typeof(UILabel)), Obj(own + "TP/TPGauge", typeof(UISprite)),
             Obj(own + "AssistIcon_Player", typeof(UIGrid)), Icons(own + "AssistIcon_Player/Icon", 3, false));
     }
-
-    /// A UIButtonMessage on the button at path: a click sends method, with the button, to SceneObj.
-    static Action Message(string path, string method) => () =>
-    {
-        Make(path);
-        settings.Add(() =>
-        {
-            var message = Make(path).AddComponent<UIButtonMessage>();
-            message.target = Make("SceneObj");
-            message.functionName = method;
-        });
-    };
 
     /// The UIInput at path, its onSubmit calling the method of its component of the given type.
     static Action Submit(string path, Type type, string method) => () =>
@@ -78,7 +77,9 @@ public static partial class SceneTable
     static Action GuildStatus(string path, string side)
     {
         string capital = path + "Capital " + side, countdown = path + "AwakeningSkill_Countdown";
-        return Group(Obj(path + "GuildName", typeof(UILabel)), Obj(path + "AssistIcon_All", typeof(UIGrid)),
+        // Its status button opens the field status window with the guild's members and ships.
+        return Group(Obj(path + "GuildName", typeof(UILabel)), Obj(path + "StatusButton", typeof(UIButton)),
+            MessageButton(path + "StatusButton", "SceneObj", "OnClick" + side + "StatusButton"), Obj(path + "AssistIcon_All", typeof(UIGrid)),
             Icons(path + "AssistIcon_All/Icon", 4, true), Obj(capital, typeof(Animation)),
             Obj(capital + "/Capital Sprite " + side, typeof(UISprite)),
             Obj(path + "GP/GPLabel", typeof(UILabel)), Obj(path + "GP/GPGauge", typeof(UISlider), typeof(UISprite)),

@@ -215,10 +215,12 @@ public partial class GameServer
 	/// <summary>The guild battle (also the total war and the tutorial's): joining sends the app to GuildBattle.</summary>
 	private Html GuildBattle(string path)
 	{
+		// The standing first: a battle that ended since the last look is recorded in the guild's counts.
+		var standing = GvgStanding();
 		var page = Html.Titled(path == "/totalWar" ? "Total war" : "Guild battle")
 			.P(st.Guild["name"] + ": " + st.Guild["win_count"] + " wins, " + st.Guild["lose_count"] + " losses");
 		foreach (var s in st.Ships) { page.P(PartyLine(s)); }
-		foreach (string line in GvgStanding()) { page.P(line); }
+		foreach (string line in standing) { page.P(line); }
 		return page.Unity("Join the battle", new() { ["next_scene"] = "Communication", ["next_next_scene"] = "GuildBattle", ["tutorial_type"] = path == "/tutorial/gvg" ? "1" : "0" })
 			.Unity("GvG party", new() { ["next_scene"] = "char/partyGvg" });
 	}
