@@ -1,6 +1,6 @@
 // The start: does the engine's part for the game's code. It registers the scene table, loads the
 // first scene (or --scene), runs frames paced to the wall clock and reads typed commands:
-//   frames N | tap PATH | type PATH TEXT | touch PATH | link TEXT | menu NAME | page | dump [PATH] | scene | quit
+//   frames N | tap PATH | hold PATH N | type PATH TEXT | touch PATH | link TEXT | menu NAME | page | dump [PATH] | scene | quit
 // With no input it runs frames until the scene stops changing.
 using System;
 using System.Collections.Concurrent;
@@ -21,7 +21,7 @@ public static class Program
         var options = Options.Parse(args);
         if (options == null)
         {
-            Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--host NAME=URL]... [--pref KEY[:int|:float]=VALUE]...");
+            Console.Error.WriteLine("usage: Player [--scene NAME] [--data DIR] [--app-version V] [--host NAME=URL]... [--pref KEY[:int|:float]=VALUE]...");
             return 2;
         }
         Start(options);
@@ -59,6 +59,7 @@ public static class Program
         HostRedirect.Clear();
         foreach (var h in options.Hosts) HostRedirect.Add(h.Key, h.Value);
         foreach (var p in options.Prefs) SeedPref(p.Key, p.Value);
+        WebViewObject.AppVersion = options.AppVersion;
         SceneTable.Register();
         Engine.LoadFirstScene(options.Scene ?? SceneTable.FirstScene);
     }
@@ -95,13 +96,31 @@ public static class Program
                     Engine.Frame();
                     break;
                 }
+            case "hold":
+                {
+                    // A long press: the object at PATH is pressed for N frames, then released.
+                    int space = arg == null ? -1 : arg.LastIndexOf(' ');
+                    int frames = 0;
+                    if (space < 0 || !int.TryParse(arg.Substring(space + 1), out frames)) { output.WriteLine("hold needs a path and a number of frames"); break; }
+                    GameObject go = Find(arg.Substring(0, space), output);
+                    if (go == null) break;
+                    if (!UICamera.Press(go, true)) { output.WriteLine("not pressable: " + arg.Substring(0, space)); break; }
+                    Engine.RunFrames(frames, true);
+                    if (go) UICamera.Press(go, false);
+                    Engine.Frame();
+                    break;
+                }
             case "type":
                 {
                     if (words.Length < 3) { output.WriteLine("type needs a path and a text"); break; }
-                    GameObject go = Find(words[1], output);
+                    // A path may hold spaces ("UI Root (2D)/..."): the path is the longest leading part that names an object.
+                    string path = words[1], text = words[2];
+                    for (int space = arg.LastIndexOf(' '); space > 0; space = arg.LastIndexOf(' ', space - 1))
+                        if (GameObject.Find(arg.Substring(0, space)) != null) { path = arg.Substring(0, space); text = arg.Substring(space + 1); break; }
+                    GameObject go = Find(path, output);
                     UIInput input = go != null ? go.GetComponent<UIInput>() : null;
-                    if (go != null && input == null) output.WriteLine("no UIInput at " + words[1]);
-                    if (input != null) { input.isSelected = true; input.value = words[2]; input.Submit(); }
+                    if (go != null && input == null) output.WriteLine("no UIInput at " + path);
+                    if (input != null) { input.isSelected = true; input.value = text; input.Submit(); }
                     Engine.Frame();
                     break;
                 }
@@ -130,10 +149,8 @@ public static class Program
                 {
                     if (string.IsNullOrEmpty(arg)) { output.WriteLine("menu needs a button name"); break; }
                     WebViewObject view = UnityEngine.Object.FindObjectOfType<WebViewObject>();
-                    GlobalMenuViewObject menu = view == null ? UnityEngine.Object.FindObjectOfType<GlobalMenuViewObject>() : null;
-                    if (view != null) view.PressMenuButton(arg);
-                    else if (menu != null) menu.OnButtonPressed(arg);
-                    else output.WriteLine("no native menu");
+                    if (view == null) { output.WriteLine("no web view"); break; }
+                    view.PressMenuButton(arg);
                     Engine.Frame();
                     break;
                 }
@@ -203,6 +220,8 @@ public class Options
 {
     public string Scene;
     public string DataDir = "player-data";
+    /// The installed app's version, as the device reports it (the web view's GetUUID).
+    public string AppVersion = CurrentBundleVersion.version;
     public readonly List<KeyValuePair<string, string>> Hosts = new List<KeyValuePair<string, string>>();
     public readonly List<KeyValuePair<string, string>> Prefs = new List<KeyValuePair<string, string>>();
 
@@ -217,6 +236,7 @@ public class Options
             {
                 case "--scene": o.Scene = value; break;
                 case "--data": o.DataDir = value; break;
+                case "--app-version": o.AppVersion = value; break;
                 case "--host":
                 case "--pref":
                     int eq = value.IndexOf('=');

@@ -132,7 +132,7 @@ public class JobTestsCrew
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        Tap(Body + "Scenes_MyPage/Button_Guild");
+        Tap(Jobs.MyPageMenu + "Button_Guild");
         Assert.Contains("\"name\":\"Iron Lancers\"", host.Get("/guild/getGuildData"));
         Until(() => Jobs.Dump(Body + "Scenes_Fleet").Contains("labelTitle \"Iron Lancers\""));
         Assert.Contains("guildMasterName \"[8ff3ff]船団長 [-]Captain\"", Jobs.Dump(Body + "Scenes_Fleet"));
@@ -142,8 +142,8 @@ public class JobTestsCrew
     static void OpenCrew(TestHost host)
     {
         Jobs.SignIn(host);
-        Tap(Body + "Scenes_MyPage/Button_Armory");
-        Tap(Body + "Scenes_PreparationTop/MainPanel/Button_CrewManagementTop");
+        Tap(Jobs.MyPageMenu + "Button_Armory");
+        Tap(Body + "Scenes_PreparationTop/Button_CrewManagementTop");
         Until(() => Jobs.Run("scene") == "CrewManagementTop" + Environment.NewLine && Jobs.Dump(Crew) != "no active object at " + Crew + Environment.NewLine);
     }
 
