@@ -73,10 +73,11 @@ public static partial class SceneTable
 
     /// The crew list: nine icons a page on three page objects copied from prefabs; a tap on an icon
     /// (the icon prefab's event "TapChara") selects it, and what follows depends on the list's use.
+    /// "Button_Sort" opens the sort popup, whose "Sort_<category>_<order>" buttons sort the list.
     static Action CharaListPage()
     {
         string page = CrewPage("CharaList"), main = page + "/MainPanel/", scroll = main + "Anchor_Center/ScrollPanel";
-        string popup = main + "Popup_MemberChange", gvgPopup = main + "Popup_MemberChangeGvG";
+        string popup = main + "Popup_MemberChange", gvgPopup = main + "Popup_MemberChangeGvG", sort = main + "Popup_Sort";
         return Group(Obj(scroll, typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid)), Obj(scroll + "/WrapContent", typeof(UIWidget)),
             PrefabEvent("Prefabs/Crew/Prepare/Button_CharaList00", "TapChara"),
             Value(page, typeof(CharaListViewController), "scroll_panel_obj", scroll),
@@ -84,6 +85,7 @@ public static partial class SceneTable
             Value(page, typeof(CharaListViewController), "scroll_panel_uiscrollview", scroll),
             Value(page, typeof(CharaListViewController), "wrap_content", scroll + "/WrapContent"),
             Obj(popup, typeof(CharaSwitchingUI)), Obj(gvgPopup, typeof(CharaSwitchingGvGUI)), Hidden(popup), Hidden(gvgPopup),
+            Obj(sort, typeof(StatusSortPopupUI)), Hidden(sort), Value(page, typeof(CharaListViewController), "status_sort_popup_ui", sort),
             Value(page, typeof(CharaListViewController), "chara_switching_ui_obj", popup),
             Value(page, typeof(CharaListViewController), "chara_switching_ui", popup),
             Value(page, typeof(CharaListViewController), "chara_switching_gvg_ui_obj", gvgPopup),
@@ -91,17 +93,20 @@ public static partial class SceneTable
             Value(popup, typeof(CharaSwitchingUI), "view_con", page), Value(gvgPopup, typeof(CharaSwitchingGvGUI), "view_con", page),
             // The member change popup (a party's list): its OK sends the change, its cancel closes it.
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok")
+                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok").On("OpenSort", "SortPopup")
+                .State("SortPopup", FsmAction.Activate(sort, true)).On("Sort", "Sort").On("ClosePopup", "ClosePopup")
+                .State("Sort", FsmAction.SendMessage("SortContents", page), FsmAction.Activate(sort, false)).On("FINISHED", "Idle")
                 .State("Ok", FsmAction.SendMessage("OnOkButton", page)).On("FINISHED", "Idle")
                 .State("Select", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page),
                     FsmAction.SendMessage("OnCharaContent", page))
                     .On("FINISHED", "Idle").On("SelectedChara", "Idle").On("ShowMemberChangePopup", "Popup")
                 .State("Popup").On("MemberChange", "MemberChange").On("ClosePopup", "ClosePopup")
                 .State("MemberChange", FsmAction.SendMessage("MemberChange", page)).On("TransitionClose", "Idle")
-                .State("ClosePopup", FsmAction.Activate(popup, false), FsmAction.Activate(gvgPopup, false),
+                .State("ClosePopup", FsmAction.Activate(popup, false), FsmAction.Activate(gvgPopup, false), FsmAction.Activate(sort, false),
                     FsmAction.SendMessage("SetBackButton", page)).On("FINISHED", "Idle")),
             Value(page, typeof(CharaListViewController), "fsm", page),
             FsmButton(popup + "/Button_OK", page, "MemberChange"), FsmButton(popup + "/Button_Cancel", page, "ClosePopup"),
+            SortButtons(page, sort), FsmButton(main + "Button_Sort", page, "OpenSort"), FsmButton(sort + "/Button_Close", page, "ClosePopup"),
             // The list's OK (shown when materials are picked for a compose) returns the choice.
             Value(page, typeof(CharaListViewController), "list_ok_btn_obj", main + "Button_OK"), FsmButton(main + "Button_OK", page, "OkButton"),
             FsmButton(gvgPopup + "/Button_OK", page, "MemberChange"), FsmButton(gvgPopup + "/Button_Cancel", page, "ClosePopup"));
@@ -147,6 +152,21 @@ public static partial class SceneTable
                 .State("Result", FsmAction.SendMessage("BuildUp", window), FsmAction.SendMessage("TitleOpen", page)).On("FINISHED", "Idle")),
             Value(page, typeof(BuildUpController), "main_fsm", page),
             FsmButton(window + "/Button_BuildUp", page, "BuildUp"));
+    }
+
+    /// The sort popup's buttons: each keeps itself as the clicked object and sends "Sort" (SortContents
+    /// reads the category and order from the button's name).
+    static Action SortButtons(string page, string sort)
+    {
+        var parts = new List<Action>();
+        foreach (string category in new[] { "ATK", "COST", "HP", "Lv", "Rank", "Plus", "LimitBreak", "Potential" })
+            foreach (string order in new[] { "high", "low" })
+            {
+                string button = sort + "/Sort_" + category + "_" + order;
+                parts.Add(Button(button, page, typeof(CharaListViewController), "StoreClickedObject"));
+                parts.Add(FsmButton(button, page, "Sort"));
+            }
+        return Group(parts.ToArray());
     }
 
     /// The mission parties, one a ship (items copied from the scroll list's prefab); a tap on one
