@@ -117,7 +117,10 @@ public static partial class SceneTable
     {
         string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons";
         return Group(Obj(buttons + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
-            Value(page + "/chara_view_ui", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
+            Obj(buttons + "/Button_Favorite/Icon", typeof(UISprite)), Obj(buttons + "/Button_Retire", typeof(BoxCollider)),
+            Obj(page + "/MainPanel/CharaStatus", typeof(CharaViewUI)),
+            Value(page, typeof(CharaViewViewController), "chara_view_ui", page + "/MainPanel/CharaStatus"),
+            Value(page + "/MainPanel/CharaStatus", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
             Value(page, typeof(CharaViewViewController), "m_objButton", buttons),
             Graph(page, new FsmGraph("Idle")
                 .State("Idle").On("BuildUp", "BuildUp").On("Compose", "Compose")

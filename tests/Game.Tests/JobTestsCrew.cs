@@ -23,7 +23,7 @@ public class JobTestsCrew
         // The crew list; the character's view; its build-up page: one level up, then build up.
         Tap(Crew + "Button_CharaList");
         Tap(Icon("Pilot 5"));
-        Until(() => Jobs.Dump(Body + "Scenes_CharaView/chara_view_ui").Contains("\"17/50(+0)\""));
+        Until(() => Jobs.Dump(Body + "Scenes_CharaView/MainPanel/CharaStatus").Contains("\"17/50(+0)\""));
         Tap(Body + "Scenes_CharaView/MainPanel/Anchor_BottomRight/Buttons/Button_BuildUp");
         string window = Body + "Scenes_BuildUp/MainPanel/Anchor_BottomRight/BuildUp_BRight_Window/";
         Tap(window + "Lv/Button_Up");
@@ -34,7 +34,7 @@ public class JobTestsCrew
         Assert.Contains("\"cp\":4699", host.Get("/nativeApi/getUserData?table={\"t_user\":\"\"}"));
         // Back on the character's view, the new level shows.
         Tap(Back);
-        Until(() => Jobs.Dump(Body + "Scenes_CharaView/chara_view_ui").Contains("lv_succession_num_lbl \"18/50(+0)\""));
+        Until(() => Jobs.Dump(Body + "Scenes_CharaView/MainPanel/CharaStatus").Contains("lv_succession_num_lbl \"18/50(+0)\""));
     }
 
     [Fact]
