@@ -54,7 +54,7 @@ namespace UnityEngine
         // Every new MonoBehaviour gets its values (strings, arrays, lists, serializable class instances).
         // With a chain (the component types filled above it), as a scene file or a prefab holds them, each
         // reference still null gets a new child carrying its type, filled in turn; a type already on the
-        // chain (a cycle) stays null. Without one (AddComponent from code) references stay null.
+        // chain (a cycle), or one hidden from the inspector, stays null. Without one (AddComponent from code) references stay null.
         internal static void Fill(Component c, List<Type> chain)
         {
             if (!(c is MonoBehaviour)) return;
@@ -75,7 +75,8 @@ namespace UnityEngine
                 if (current != null) continue;
                 if (IsReference(t))
                 {
-                    if (!InCycle(t, chain)) f.SetValue(target, NewReference(SceneChild(owner.transform, f.Name), owner, f.Name, t, chain));
+                    // A field hidden from the inspector is one the scene's author could not set.
+                    if (!InCycle(t, chain) && !f.IsDefined(typeof(HideInInspector))) f.SetValue(target, NewReference(SceneChild(owner.transform, f.Name), owner, f.Name, t, chain));
                 }
                 else if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
