@@ -285,7 +285,8 @@ public partial class GameServer
 		int stageId = path == "/quest/connect" ? r.I("area_id") : r.I("stage_id");
 		var stage = master.Row("m_mission_stage", "id", stageId);
 		if (stage == null) { return Html.Titled("Sortie").P("No such stage."); }
-		string boss = r.S("user_boss_id", "-1"), tutorial = r.S("tutorial_type", "0");
+		// The app's sortie sends an empty user_boss_id for a stage with no raid boss.
+		string boss = r.S("user_boss_id") is { Length: > 0 } b ? b : "-1", tutorial = r.S("tutorial_type", "0");
 		string ids = "space_id=" + stage["space_id"] + "&mission_id=" + stage["mission_id"] + "&stage_id=" + stageId;
 		int useAp = Convert.ToInt32(stage["use_ap"]);
 		var page = Html.Titled(stage["name"] + (boss != "-1" ? ": raid boss" : "")).P("AP " + st.CurrentAp() + "/" + st.User["max_ap"] + ", this stage takes " + useAp);
