@@ -23,12 +23,13 @@ public sealed class TestHost : IDisposable
 
     /// The server stand-in (unless withServer is false) with its seeded player, who is past the
     /// tutorial, or a new player who has not done it.
-    public TestHost(bool withServer = true, bool newPlayer = false)
+    /// serverOptions: more of the server stand-in's options (such as --gvg-round-seconds), as its command line takes them.
+    public TestHost(bool withServer = true, bool newPlayer = false, string[] serverOptions = null)
     {
         DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataDir);
         if (!withServer) return;
-        server = GameServerHost.Start("http://127.0.0.1:0", newPlayer ? "new" : "seed");
+        server = GameServerHost.Start(new[] { "--urls", "http://127.0.0.1:0", "--player", newPlayer ? "new" : "seed" }.Concat(serverOptions ?? new string[0]).ToArray());
         ServerUrl = server.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
     }
 
@@ -79,6 +80,9 @@ public sealed class TestHost : IDisposable
         // As in a new process: the code's previous scene is static, and Initialize reads an empty one
         // as a cold start.
         typeof(TFSceneManager).GetField("prev_scene_name", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+        // Likewise the scene history My Page keeps (a new process starts with none).
+        MyPageSceneManager.sceneStack.Clear();
+        MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
         server?.StopAsync().GetAwaiter().GetResult();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
