@@ -1,7 +1,6 @@
 // The scene table: the scenes of the missions, limit missions, trial missions and dock.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using BossPart;
 using MissionBattle;
 using HutongGames.PlayMaker;
@@ -14,6 +13,7 @@ public static partial class SceneTable
 
     static void MissionScenes()
     {
+        MissionPrefabs();
         Scene("Mission", Obj("SceneObj", typeof(MissionManager)), UiRoot(), Obj(Frame + "TopCamera/Top"),
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
                 ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
@@ -39,13 +39,12 @@ public static partial class SceneTable
 
     static string MissionPage(string page) => Body + "/Scenes_" + page;
 
-    /// The airspaces: a button each (Button_World prefab), and the limit missions' button.
+    /// The airspaces (a Button_World each) and the limit missions' button.
     static Action WorldPage()
     {
         string w = MissionPage("World");
         return Group(Obj(w, typeof(WorldListBaseUI)), Value(w, typeof(WorldViewController), "sceneManager", "SceneObj"),
-            Button(w + "/Button_LimitedMission", w, typeof(WorldViewController), "OnClickLimitedMissionButton"),
-            Prefab("Prefabs/Mission/Prepare/Button_World", p => OnClick(p, Part<AirForceButton>(p), "OnClickButton", p)));
+            Button(w + "/Button_LimitedMission", w, typeof(WorldViewController), "OnClickLimitedMissionButton"));
     }
 
     /// The map: its flags (a tap sends TouchFlag to the page's state machine, whose one state has the
@@ -76,29 +75,21 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
-    /// A limit mission's banner (Button_LimitMission prefab) opens its mission's stages.
-    static Action LimitMissionListPage() => Group(
-        Value(MissionPage("LimitMissionList"), typeof(LimitMissionListViewController), "LimitMissionBaseSceneManager", "SceneObj"),
-        Prefab("Prefabs/Mission/Prepare/Button_LimitMission", p => OnClick(p, Part<LimitMissionListButton>(p), "OnClickBannerButton")));
+    /// The limit missions' banners (a Button_LimitMission each).
+    static Action LimitMissionListPage() =>
+        Value(MissionPage("LimitMissionList"), typeof(LimitMissionListViewController), "LimitMissionBaseSceneManager", "SceneObj");
 
-    /// A mission's stages, in a scroll view: each stage's button (Button_StageList prefab) has a sortie
-    /// button.
+    /// A mission's stages (a Button_StageList each), in a scroll view.
     static Action MissionListPage()
     {
         string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid";
         Type view = typeof(MissionListViewController);
         return Group(Value(l, view, "basescenemanager", "SceneObj"), Value(l, view, "MissionManager", "SceneObj"),
-            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid),
-            Prefab("Prefabs/Mission/Prepare/Button_StageList", p =>
-            {
-                StageListButton stage = Part<StageListButton>(p);
-                stage.missionBtnGO = p.transform.Find("missionBtnGO").gameObject;
-                OnClick(stage.missionBtnGO, stage, "OnClickStartButton", p);
-            }));
+            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid));
     }
 
-    /// The parties for a stage (Button_PartyFormation prefab, five crew slots each); a party opens the
-    /// sortie window, whose OK button starts the sortie.
+    /// The parties for a stage (a Button_PartyFormation each): a party opens the sortie window, whose OK
+    /// button starts the sortie.
     static Action SallySelectPage()
     {
         string s = MissionPage("SallySelect"), popup = s + "/PopupObject", window = popup + "/Window";
@@ -124,16 +115,6 @@ public static partial class SceneTable
         parts.Add(Objects(popup, info, "chara_Lv_Label", levels));
         parts.Add(Hidden(popup));
         parts.Add(Hidden(window));
-        parts.Add(Prefab("Prefabs/Mission/Prepare/Button_PartyFormation", p =>
-        {
-            PartyFormationButton party = Part<PartyFormationButton>(p);
-            for (int i = 0; i < 5; i++)
-            {
-                party.chara_Image[i] = Part<UITexture>(p, "Chara" + i + "/Image");
-                party.chara_Bg_Sprite[i] = Part<UISprite>(p, "Chara" + i + "/Back");
-            }
-            OnClick(p, party, "OnClickPartyButton", p);
-        }));
         return Group(parts.ToArray());
     }
 
@@ -204,19 +185,30 @@ public static partial class SceneTable
         return pages.ToArray();
     }
 
-    // The prefab assets that were given their content, by path.
-    static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-
-    /// What a prefab file holds that a job needs (the prefab is not here: the code gets a placeholder
-    /// for it): given once to the asset that Resources answers for its path, before the scene that
-    /// copies it, so each copy has it.
-    static Action Prefab(string path, Action<GameObject> content) => () =>
+    /// The buttons the mission pages copy, as their prefab files wire them (each click calls the
+    /// handler of the button's own component): an airspace, a limit mission's banner, a stage's sortie
+    /// button (its missionBtnGO) and a party, with its five crew slots.
+    static void MissionPrefabs()
     {
-        GameObject asset = Resources.Load<GameObject>(path);
-        if (prefabs.TryGetValue(path, out GameObject given) && given == asset) return;
-        prefabs[path] = asset;
-        content(asset);
-    };
+        PrefabContent("Button_World", p => OnClick(p, Part<AirForceButton>(p), "OnClickButton", p));
+        PrefabContent("Button_LimitMission", p => OnClick(p, Part<LimitMissionListButton>(p), "OnClickBannerButton"));
+        PrefabContent("Button_StageList", p =>
+        {
+            StageListButton stage = Part<StageListButton>(p);
+            stage.missionBtnGO = p.transform.Find("missionBtnGO").gameObject;
+            OnClick(stage.missionBtnGO, stage, "OnClickStartButton", p);
+        });
+        PrefabContent("Button_PartyFormation", p =>
+        {
+            PartyFormationButton party = Part<PartyFormationButton>(p);
+            for (int i = 0; i < 5; i++)
+            {
+                party.chara_Image[i] = Part<UITexture>(p, "Chara" + i + "/Image");
+                party.chara_Bg_Sprite[i] = Part<UISprite>(p, "Chara" + i + "/Back");
+            }
+            OnClick(p, party, "OnClickPartyButton", p);
+        });
+    }
 
     /// The component of a prefab's object (its child at path when given).
     static T Part<T>(GameObject prefab, string path = null) where T : Component =>
