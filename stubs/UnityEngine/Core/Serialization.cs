@@ -72,8 +72,7 @@ namespace UnityEngine
                 Type t = f.FieldType;
                 object current = f.GetValue(target);
                 if (current is Array array) FillElements(array, f.Name, owner, chain, nest);
-                else if (chain != null && current != null && IsClass(t) && nest < 4) FillFields(current, owner, chain, nest + 1);
-                if (current != null || Engine.IsSceneValue(target, f)) continue;
+                if (current != null) continue;
                 if (IsReference(t))
                 {
                     if (!InCycle(t, chain)) f.SetValue(target, NewReference(SceneChild(owner.transform, f.Name), owner, f.Name, t, chain));
@@ -100,6 +99,22 @@ namespace UnityEngine
             return child.ComponentsOf(t).Find(k => true) ?? Engine.AddComponent(child, t, chain);
         }
 
+        // A scene value in place of a filled reference: the child filled for it goes, unless the scene
+        // built on it.
+        internal static void DropFilled(Component owner, string name, object old, object now)
+        {
+            var g = (old as Component)?.gameObject ?? old as GameObject;
+            if (g == null || !g.isPlaceholder || g.name != name || g.transform.parentT != owner.transform) return;
+            if ((object)((now as Component)?.gameObject ?? now as GameObject) == g || Built(g.transform)) return;
+            Engine.DestroyNow(g);
+        }
+
+        static bool Built(Transform t)
+        {
+            foreach (var ch in t.children) if (!ch.go.isPlaceholder || Built(ch)) return true;
+            return false;
+        }
+
         // A child of that name that the scene made (not a filled one) is the one the field names.
         static GameObject SceneChild(Transform parent, string name)
         {
@@ -124,9 +139,8 @@ namespace UnityEngine
             if (!IsClass(e) || !Serializable(e) || nest >= 4) return;
             for (int i = 0; i < array.Length; i++)
             {
-                object v = array.GetValue(i);
-                if (v != null) { if (chain != null) FillFields(v, owner, chain, nest + 1); continue; }
-                v = NewFilled(e, owner, chain, nest);
+                if (array.GetValue(i) != null) continue;
+                object v = NewFilled(e, owner, chain, nest);
                 if (v == null) return;
                 array.SetValue(v, i);
             }
