@@ -20,10 +20,11 @@ public static partial class SceneTable
             Value("SceneObj", typeof(MissionManager), "mapViewController", MissionPage("Map")),
             WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage());
         // The limit missions' pages run on MissionManager (its instance), as the Mission scene's do;
-        // LimitMissionManager shows the list first.
+        // LimitMissionManager shows the list first. The scene has no map.
         Scene("LimitMission", Obj("SceneObj", typeof(MissionManager), typeof(LimitMissionManager)), UiRoot(),
             Obj(Frame + "TopCamera/Top"), Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
+            Value("SceneObj", typeof(MissionManager), "mapViewController", null),
             LimitMissionListPage(), MissionListPage(), SallySelectPage());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect, under a root of its own.
