@@ -1,6 +1,7 @@
 // The scene table: the scenes of the crew and parties.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BossPart;
 using HutongGames.PlayMaker;
 using MissionBattle;
@@ -54,7 +55,8 @@ public static partial class SceneTable
         Value(Crew, typeof(CharManager), "charaViewViewController", CrewPage("CharaView")),
         Value(Crew, typeof(CharManager), "potentialController", CrewPage("Potential")));
 
-    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage(), ComposePage());
+    static Action CrewPageParts() => Group(CrewTopPage(), CharaListPage(), CharaViewPage(), BuildUpPage(), FormationPage(), PartyQuestPage(), PartyGvgPage(), ComposePage(),
+        PotentialPage(), AwakeningSkillSelectPage(), ShipListGvgPage(), SkillListPage());
 
     /// The management menu: each "Button_<page>" sends itself to CrewManagementTopViewController.OnClick.
     static Action CrewTopPage()
@@ -200,11 +202,13 @@ public static partial class SceneTable
         {
             Obj(seats + "Chara_base"), Obj(main + "Anchor_Bottom/PartyShipWindow/Button"),
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("TapCrew", "TapCrew").On("Formation", "Formation")
+                .State("Idle").On("TapCrew", "TapCrew").On("Formation", "Formation").On("SkillList", "SkillList")
                 .State("TapCrew", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
                     .On("FINISHED", "Idle").On("TransitionClose", "Idle")
-                .State("Formation", FsmAction.SendMessage("GoFormation", page)).On("FINISHED", "Idle")),
+                .State("Formation", FsmAction.SendMessage("GoFormation", page)).On("FINISHED", "Idle")
+                .State("SkillList", FsmAction.SendMessage("GoSkillList", page)).On("FINISHED", "Idle")),
             Value(page, typeof(PartyQuestViewController), "main_fsm", page),
+            FsmButton(main + "Anchor_Bottom/PartyShipWindow/Button_SkillList", page, "SkillList"),
             Values(page, typeof(PartyQuestViewController), "m_winCrewMember", 5, i => seats + "Button_Crew0" + i),
             FsmButton(main + "Anchor_Bottom/Button_Formation", page, "Formation"),
         };
@@ -223,6 +227,7 @@ public static partial class SceneTable
         string page = CrewPage("PartyGvG"), pages = page + "/MainPanel/Pages/", member = pages + "SelectMember", party = pages + "SelectParty";
         string seat = member + "/Seat", partyItem = party + "/PartyItem";
         return Group(Obj(page + "/MainPanel/Footer_base"),
+            Group(Enumerable.Range(1, AwakeningSeats).Select(i => Obj(member + "/Awakening/Awakening0" + i, typeof(GuildBattlePartySelectMemberAwakeningChar))).ToArray()),
             Obj(member, typeof(GuildBattlePartySelectMemberUI)), Obj(party, typeof(GuildBattlePartySelectPartyUI)),
             Value(page, typeof(GuildBattlePartyUI), "pageParent", page + "/MainPanel/Pages"),
             Value(page, typeof(GuildBattlePartyUI), "selectMemberUI", member),
@@ -243,6 +248,12 @@ public static partial class SceneTable
             Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 1, i => seat + "/Status"),
             Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"),
             Button(member + "/Button_PartyList", member, typeof(GuildBattlePartySelectMemberUI), "OnPartyListButton"),
+            // The party's ship (a tap opens the ship list) and its awakening seats (the edit button
+            // opens the awakening skill select).
+            Obj(member + "/Ship", typeof(GuildBattlePartySelectMemberShip)), Value(member, typeof(GuildBattlePartySelectMemberUI), "ship", member + "/Ship"),
+            Button(member + "/Ship", member, typeof(GuildBattlePartySelectMemberUI), "OnSelectedShip"),
+            Values(member, typeof(GuildBattlePartySelectMemberUI), "awakeningCharList", AwakeningSeats, i => member + "/Awakening/Awakening0" + (i + 1)),
+            Button(member + "/Awakening/Button_Edit", member, typeof(GuildBattlePartySelectMemberUI), "OnAwakeningEditButton"),
             // The party page and its party prefab.
             Obj(party + "/Scroll", typeof(UIScrollView), typeof(UIPanel)), Obj(party + "/Scroll/Table", typeof(UITable)),
             Value(party, typeof(GuildBattlePartySelectPartyUI), "scrollView", party + "/Scroll"),
@@ -295,6 +306,134 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
+    /// The potential page (reached from the crew list in its "Potential" use): the main panel with
+    /// its four ability rows and the button that opens the item popup; the popup's item slots
+    /// ("Item_0N", one a potential-up item of the master data; the code wires their "+"/"-"), its use
+    /// button to the confirmation, whose OK sends the items; the level-up effect (a tap skips it)
+    /// and the result, whose close goes back to the main panel.
+    static Action PotentialPage()
+    {
+        string page = CrewPage("Potential"), main = page + "/MainPanel", popups = page + "/PopUpPanel/";
+        string up = popups + "Popup_PotentialUp", confirm = popups + "Popup_Confirm", result = popups + "Popup_Result", effect = page + "/LvUP_Effect";
+        var parts = new List<Action>
+        {
+            Obj(main, typeof(Animation), typeof(PotentialUI), typeof(PotentialMain)), Clips(main, 0.3f, "Myself_FadeOut"),
+            Value(page, typeof(PotentialController), "potentialUI", main), Value(main, typeof(PotentialUI), "potentialMain", main),
+            Obj(main + "/Button_PotentialUp", typeof(UIButton)), Value(main, typeof(PotentialMain), "buildUpButton", main + "/Button_PotentialUp"),
+            Button(main + "/Button_PotentialUp", page, typeof(PotentialController), "OnPressButtonToPotentialUp"),
+            Obj(up, typeof(Animation), typeof(PotentialUp)), Clips(up, 0.3f, "Myself_PopupWindow_Close"), Value(main, typeof(PotentialUI), "potentialUp", up),
+            Member(page, typeof(PotentialController), "popupList", "potentialUp", up),
+            Obj(up + "/Item/Item_01", typeof(PotentialUpItem)),
+            Obj(up + "/Item/Item_01/Button/Button_Plus", typeof(UIButton)), Obj(up + "/Item/Item_01/Button/Button_Minus", typeof(UIButton)),
+            Obj(up + "/Button_Use", typeof(UIButton)), Value(up, typeof(PotentialUp), "useButton", up + "/Button_Use"),
+            Button(up + "/Button_Use", page, typeof(PotentialController), "OnPressButtonToConfirm"),
+            Button(up + "/Button_Close", page, typeof(PotentialController), "OnPressButtonToMain"),
+            Obj(confirm, typeof(Animation), typeof(PotentialConfirm)), Clips(confirm, 0.3f, "Myself_PopupWindow_Close"), Hidden(confirm), Value(main, typeof(PotentialUI), "potentialConfirm", confirm),
+            Member(page, typeof(PotentialController), "popupList", "confirm", confirm),
+            Button(confirm + "/Button_OK", page, typeof(PotentialController), "OnPressButtonToResult"),
+            Button(confirm + "/Button_Cancel", page, typeof(PotentialController), "OnPressButtonToPotentialUp"),
+            Obj(result, typeof(PotentialResult)), Hidden(result), Value(main, typeof(PotentialUI), "potentialResult", result),
+            Member(page, typeof(PotentialController), "popupList", "result", result),
+            Button(result + "/Button_Close", page, typeof(PotentialController), "OnPressButtonToMain"),
+            Obj(effect + "/MainPanel/Character_Back", typeof(UITexture)), Obj(effect + "/MainPanel/Character_Silhouette", typeof(UITexture)),
+            Obj(effect, typeof(cfFullSizeCharacter)), Value(page, typeof(PotentialController), "lvUpEffect", effect),
+            Button(effect, page, typeof(PotentialController), "OnSkipLvupEffect"),
+        };
+        for (int i = 1; i <= 4; i++) parts.Add(Obj(main + "/PotentialList/ScrollView/ScrollArea/Potential_LV0" + i, typeof(PotentialAbility)));
+        return Group(parts.ToArray());
+    }
+
+    /// The awakening seats of a guild battle party (the server lists as many).
+    const int AwakeningSeats = 3;
+
+    /// The awakening skill select (from the GvG party's member page): a slot's button
+    /// ("AwakingSkill_0N", its empty mark or its panel) opens the list of characters with an
+    /// awakening skill (copies of the list's item, a tap picks one), the shift popup's OK sends the
+    /// party's awakening seats, its cancel goes back to the list; the list's close closes it.
+    static Action AwakeningSkillSelectPage()
+    {
+        string page = CrewPage("AwakeningSkillSelect"), main = page + "/MainPanel", popups = page + "/PopUpPanel/";
+        string list = popups + "Popup_AwakingSkillList", scroll = list + "/AwakingSkillList/ScrollView", shift = popups + "Popup_AwakingSkillShift";
+        string item = "Prefabs/Crew/Potential/Panel_AwakeningSkill";
+        var parts = new List<Action>
+        {
+            Obj(page, typeof(Animator)), Obj(main, typeof(Animation)), Clips(main, 0.3f, "Myself_FadeOut"), Obj(main + "/Popup_Warning"),
+            Obj(scroll, typeof(NguiScrollViewExtention), typeof(UIScrollView), typeof(UIPanel)), Obj(scroll + "/Grid", typeof(UIWidget), typeof(BoxCollider)),
+            Value(scroll, typeof(NguiScrollViewExtention), "itemRoot", scroll + "/Grid"), PrefabValue(scroll, typeof(NguiScrollViewExtention), "itemPrefab", item),
+            Prefab(item, typeof(BoxCollider), typeof(UIButton), typeof(PanelAwakeningSkill)),
+            Value(scroll, typeof(NguiScrollViewExtention), "scrollDirection", NguiScrollViewExtention.ScrollDirectionType.Vertical),
+            Value(scroll, typeof(NguiScrollViewExtention), "itemCountVertical", 3),
+            Button(list + "/Button_Close", page, typeof(AwakeningSkillSelectController), "OnClosePopupAwakingSkillList"),
+            Hidden(popups + "Popup_Help"), Obj(shift, typeof(Animation)), Clips(shift, 0.3f, "Myself_GvGShift_Close"), Hidden(shift),
+            Group(Enumerable.Range(0, 2).Select(i => Group(Obj(shift + "/Panel0" + i, typeof(PanelAwakeningSkill)), Obj(shift + "/Panel0" + i + "/Empty/Text_Number", typeof(UISprite)),
+                Value(shift + "/Panel0" + i, typeof(PanelAwakeningSkill), "empty", shift + "/Panel0" + i + "/Empty"))).ToArray()),
+            Values(page, typeof(AwakeningSkillSelectController), "shiftPanel", 2, i => shift + "/Panel0" + i),
+            Button(shift + "/Button_OK", page, typeof(AwakeningSkillSelectController), "OnConnect"),
+            Button(shift + "/Button_Cancel", page, typeof(AwakeningSkillSelectController), "OnCloseShiftPopup"),
+            Obj(popups + "Window_Sort/Black_base/Button_Rank_high/Background", typeof(UISprite)), Hidden(popups + "Window_Sort", typeof(Animation)),
+            Obj(popups + "Window_Filter/Black_base/Button_All_Sort/Background", typeof(UISprite)), Hidden(popups + "Window_Filter", typeof(Animation)),
+        };
+        for (int i = 1; i <= AwakeningSeats; i++)
+        {
+            string slot = main + "/AwakingSkillSelect/AwakingSkill_0" + i;
+            parts.Add(Group(Obj(slot + "/Panel_AwakeningSkill", typeof(PanelAwakeningSkill)),
+                Button(slot + "/Empty", page, typeof(AwakeningSkillSelectController), "OnOpenPopup"),
+                Button(slot + "/Panel_AwakeningSkill", page, typeof(AwakeningSkillSelectController), "OnOpenPopup")));
+        }
+        return Group(parts.ToArray());
+    }
+
+    /// The ships for a guild battle party (from its member page): pages of ship cards (the code
+    /// copies its board and card prefabs; a card sends "SelectShip" to the page's machine, which
+    /// saves the ship for the party and goes back).
+    static Action ShipListGvgPage()
+    {
+        string page = CrewPage("ShipListGvG"), scroll = page + "/MainPanel/ScrollPanel";
+        return Group(Obj(scroll, typeof(ShipListGvGBaseUI), typeof(UIPanel), typeof(UIGrid)),
+            Value(page, typeof(ShipListGvGViewController), "m_uiShipListBase", scroll),
+            Value(page, typeof(ShipListGvGViewController), "scroll_panel_obj", scroll),
+            Value(page, typeof(ShipListGvGViewController), "scroll_panel_uipanel", scroll),
+            Value(scroll, typeof(ShipListGvGBaseUI), "m_objParent", page),
+            PrefabEvent("Prefabs/Crew/Prepare/ButtonGvGShip00", "SelectShip"),
+            Graph(page, new FsmGraph("Idle")
+                .State("Idle").On("SelectShip", "Select")
+                .State("Select", FsmAction.SendMessage("OnSelectedShip", page)).On("FINISHED", "Idle")),
+            Value(page, typeof(ShipListGvGViewController), "main_fsm", page));
+    }
+
+    /// A ship's passive skills (from the party page's skill list button): one window a skill.
+    static Action SkillListPage()
+    {
+        string page = CrewPage("SkillList"), scroll = page + "/MainPanel/ScrollView";
+        return Group(Obj(scroll, typeof(SkillWindowBaseUI), typeof(UIGrid), typeof(UIScrollView)),
+            Value(page, typeof(SkillListController), "m_clsSkillWindowBaseUI", scroll));
+    }
+
+    /// The clips of an object's Animation, each playing for the given time (the page and popup
+    /// transitions the code waits for).
+    static Action Clips(string path, float length, params string[] clips) => () =>
+    {
+        Animation anim = Make(path, typeof(Animation)).GetComponent<Animation>();
+        foreach (string clip in clips) anim.AddClip(new AnimationClip { name = clip, length = length }, clip);
+    };
+
+    /// A reference inside a serializable class instance that a component's field holds (a
+    /// PopupList, say), as the scene file sets it; the child the engine made for it goes.
+    static Action Member(string path, Type type, string field, string member, string target) => () =>
+    {
+        Make(target);
+        settings.Add(() =>
+        {
+            Component c = At(path, type);
+            object holder = Field(type, field).GetValue(c);
+            System.Reflection.FieldInfo f = Field(holder.GetType(), member);
+            object old = f.GetValue(holder);
+            GameObject made = old is Component oc ? oc.gameObject : old as GameObject;
+            f.SetValue(holder, f.FieldType == typeof(GameObject) ? Make(target) : (object)At(target, f.FieldType));
+            if (made != null && made.name == member && made.transform.parent == c.transform) UnityEngine.Object.DestroyImmediate(made);
+        });
+    };
+
     /// The event that a prefab's NGuiEventsToPlaymakerFsmEvents sends on a click (the code sets its
     /// FSM on each copy).
     static Action PrefabEvent(string prefab, string eventName) => () =>
@@ -312,10 +451,11 @@ public static partial class SceneTable
     static Action PrefabValue(string path, Type type, string field, string prefab) => () =>
     {
         Make(path);
-        settings.Add(() => Field(type, field).SetValue(At(path, type), Resources.Load<GameObject>(prefab)));
+        settings.Add(() => Engine.SceneValue(At(path, type), Field(type, field), Resources.Load<GameObject>(prefab)));
     };
 
-    /// A serialized array or list of n objects (the component of the element type at each path).
+    /// A serialized array or list of n objects (the component of the element type at each path); the
+    /// children the engine made for the field's empty elements go.
     static Action Values(string path, Type type, string field, int n, Func<int, string> paths) => () =>
     {
         Make(path);
@@ -326,7 +466,14 @@ public static partial class SceneTable
             Type element = list ? f.FieldType.GetGenericArguments()[0] : f.FieldType.GetElementType();
             Array array = Array.CreateInstance(element, n);
             for (int i = 0; i < n; i++) array.SetValue(element == typeof(GameObject) ? Make(paths(i)) : (object)At(paths(i), element), i);
-            f.SetValue(At(path, type), list ? Activator.CreateInstance(f.FieldType, array) : array);
+            Component c = At(path, type);
+            var old = f.GetValue(c) as System.Collections.IEnumerable;
+            f.SetValue(c, list ? Activator.CreateInstance(f.FieldType, array) : array);
+            foreach (object o in old ?? Array.Empty<object>())
+            {
+                GameObject made = o is Component oc ? oc.gameObject : o as GameObject;
+                if (made != null && made.name == field && made.transform.parent == c.transform && Array.IndexOf(array, o) < 0) UnityEngine.Object.DestroyImmediate(made);
+            }
         });
     };
 

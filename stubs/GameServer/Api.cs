@@ -75,7 +75,7 @@ public partial class GameServer
 			st.Touch("t_user_party_gvg_info");
 			return Ok(new Dictionary<string, object> { ["name"] = name });
 		};
-		routes["/charGvg/partyGvgShipDoChange"] = r => Select(2, r.I("ship_id"));
+		routes["/charGvg/partyGvgShipDoChange"] = GvgSetShip;
 		routes["/charGvg/partyGvgAwakeingDoChange"] = r =>
 		{
 			AwakeMembers[r.I("party_id")] = r.S("awake_char_ids");
@@ -129,6 +129,10 @@ public partial class GameServer
 	/// <summary>The seats of a guild battle party (the client's MAX_GVG_CREW).</summary>
 	private const int GvgSeats = 20;
 	private readonly Dictionary<int, string> AwakeMembers = new Dictionary<int, string>();
+	/// <summary>The awakening seats of a guild battle party.</summary>
+	private const int GvgAwakeSeats = 3;
+	/// <summary>Each guild battle party's ship, when it is not the party's own (a party's id is its ship's).</summary>
+	private readonly Dictionary<int, int> GvgShips = new Dictionary<int, int>();
 	private int DrawCount;
 
 	// ---- start-up ----
@@ -306,7 +310,7 @@ public partial class GameServer
 			foreach (var p in st.GvgParties.Where(p => (int)p["party_id"] == id)) { members[p["position_id"].ToString()] = p["char_id"]; }
 			list.Add(new Dictionary<string, object>
 			{
-				["party_id"] = id, ["ship_id"] = id, ["name"] = PartyNames.TryGetValue(id, out string n) ? n : "Party " + id,
+				["party_id"] = id, ["ship_id"] = GvgShips.GetValueOrDefault(id, id), ["name"] = PartyNames.TryGetValue(id, out string n) ? n : "Party " + id,
 				["t_user_party_gvg"] = members, ["total_hp"] = hp, ["total_attack"] = atk, ["is_select"] = id == selected ? 1 : 0,
 				["awake_char_ids"] = AwakeMembers.TryGetValue(id, out string a) ? a : "",
 			});
@@ -329,13 +333,19 @@ public partial class GameServer
 				if (p != null) { seat["char_id"] = p["char_id"]; }
 				return (object)seat;
 			}).ToList();
-			var awake = ((string)info["awake_char_ids"]).Split(',').Select((c, i) => (c, i)).Where(x => int.TryParse(x.c, out _))
-				.Select(x => (object)new Dictionary<string, object> { ["position_id"] = x.i + 1, ["char_id"] = int.Parse(x.c) }).ToList();
+			// Every awakening seat is listed too (the client's ids "a,,c" by seat; an empty one has no char_id).
+			var ids = ((string)info["awake_char_ids"]).Split(',');
+			var awake = Enumerable.Range(1, GvgAwakeSeats).Select(pos =>
+			{
+				var seat = new Dictionary<string, object> { ["position_id"] = pos };
+				if (pos <= ids.Length && int.TryParse(ids[pos - 1], out int c)) { seat["char_id"] = c; }
+				return (object)seat;
+			}).ToList();
 			int cost = st.GvgParties.Where(p => (int)p["party_id"] == id).Sum(p => Convert.ToInt32(master.Row("m_char", "id", (int)p["char_id"])["cost"]));
 			parties.Add(new Dictionary<string, object>
 			{
 				["party_name"] = info["name"], ["party_id"] = id, ["total_hp"] = info["total_hp"], ["total_attack"] = info["total_attack"], ["total_cost"] = cost,
-				["ship_info"] = new Dictionary<string, object> { ["ship_id"] = id, ["passive_skill"] = new List<object>() },
+				["ship_info"] = new Dictionary<string, object> { ["ship_id"] = GvgShips.GetValueOrDefault(id, id), ["passive_skill"] = new List<object>() },
 				["potential_info"] = new List<object>(), ["char_info"] = members, ["awakening_char_info"] = awake,
 			});
 		}
@@ -487,8 +497,23 @@ public partial class GameServer
 		if (r.S("name").Length > 0) { PartyNames[partyId] = r.S("name"); }
 		AwakeMembers[partyId] = r.S("awake_char_ids");
 		st.Touch("t_user_party_gvg", "t_user_party_gvg_info");
-		return Ok(new Dictionary<string, object> { ["party_gvg_info"] = GvgPartyUserInfo(partyId) });
+		return Ok(GvgPartyAnswer(partyId));
 	}
+
+	/// <summary>A guild battle party's ship; answered with the party, as the client reads it.</summary>
+	private object GvgSetShip(Req r)
+	{
+		int partyId = r.I("party_id"), shipId = r.I("ship_id");
+		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
+		if (!st.Ships.Any(s => (int)s["ship_id"] == shipId)) { return Fail(404, "No such ship."); }
+		GvgShips[partyId] = shipId;
+		st.Touch("t_user_party_gvg_info");
+		return Ok(GvgPartyAnswer(partyId));
+	}
+
+	/// <summary>The party after a change, nested twice under "party_gvg_info" as CharManager reads it.</summary>
+	private Dictionary<string, object> GvgPartyAnswer(int partyId) =>
+		new Dictionary<string, object> { ["party_gvg_info"] = new Dictionary<string, object> { ["party_gvg_info"] = GvgPartyUserInfo(partyId) } };
 
 	private object Sell(Req r)
 	{
@@ -521,7 +546,7 @@ public partial class GameServer
 		var quest = master.Row("m_active_skill_quest", "skill_id", Convert.ToInt64(m["quest_skill_id"]));
 		var regular = master.Row("m_active_skill_guild", "skill_id", Convert.ToInt64(m["gvg_regular_skill_id"]));
 		var support = master.Row("m_active_skill_guild", "skill_id", Convert.ToInt64(m["gvg_support_skill_id"]));
-		int maxLv = Math.Max(Convert.ToInt32(m["rarity"]) * 10, 20) + 5 * Math.Min(4, (int)c["rank"]);
+		int maxLv = st.MaxLv(c);
 		long cost = 0;
 		var levels = new Dictionary<string, int>();
 		foreach (var (key, row, up, cap) in new[]
@@ -586,24 +611,31 @@ public partial class GameServer
 		return values[Math.Clamp(Convert.ToInt32(master.Row("m_char", "id", charId)["rarity"]), 0, 7)];
 	}
 
+	/// <summary>The items' values add to the experience within the potential level; each level's need (m_potential_exp
+	/// by rarity, the need to reach that level) is spent in turn, up to the limit breaks; at that cap the experience
+	/// stops one short of the next level, as the client shows it. The client sends every item slot, unused ones as 0.</summary>
 	private object ActivatePotential(Req r)
 	{
 		var c = st.FindChar(r.I("char_id"));
 		if (c == null) { return Fail(402, "No such character."); }
+		var used = new Dictionary<int, int>();
 		int gained = 0;
 		for (int i = 0; r.P.ContainsKey("use_items[" + i + "][item_id]"); i++)
 		{
 			int itemId = r.I("use_items[" + i + "][item_id]"), amount = r.I("use_items[" + i + "][amount]");
-			if (amount <= 0 || st.ItemCount(itemId) < amount) { return Fail(503, "Not enough items."); }
-			st.AddItem(itemId, -amount);
+			if (amount < 0 || st.ItemCount(itemId) < amount) { return Fail(503, "Not enough items."); }
+			if (amount == 0) { continue; }
+			used[itemId] = amount;
 			gained += amount * Convert.ToInt32(master.Row("m_item", "id", itemId)["value"]);
 		}
-		int rarity = Convert.ToInt32(master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
-		int exp = (int)c["potential_exp"] + gained, lv = 0;
-		foreach (var row in master.Rows("m_potential_exp", "char_rarity = $r AND exp <= $e", ("$r", (long)rarity), ("$e", (long)exp)))
-		{
-			lv = Math.Max(lv, Convert.ToInt32(row["potential_lv"]));
-		}
+		if (gained == 0) { return Fail(504, "No items."); }
+		foreach (var (itemId, amount) in used) { st.AddItem(itemId, -amount); }
+		long rarity = Convert.ToInt64(master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
+		int Need(int to) => master.Rows("m_potential_exp", "char_rarity = $r AND potential_lv = $l", ("$r", rarity), ("$l", (long)to))
+			.Select(row => Convert.ToInt32(row["exp"])).FirstOrDefault();
+		int lv = (int)c["potential_lv"], exp = (int)c["potential_exp"] + gained, cap = Math.Min(4, (int)c["rank"]);
+		while (lv < cap && Need(lv + 1) > 0 && exp >= Need(lv + 1)) { exp -= Need(++lv); }
+		if (lv >= cap) { exp = Math.Min(exp, Math.Max(0, Need(lv + 1) - 1)); }
 		c["potential_exp"] = exp;
 		c["potential_lv"] = lv;
 		c["potential_rate_atk"] = lv * 2;

@@ -68,6 +68,8 @@ public class PlayerState
 		{
 			Chars.Add(NewChar(Convert.ToInt32(mchars[i]["id"]), 5 + i * 3));
 		}
+		// One character has been limit-broken once, so its potential can be raised.
+		Chars[5]["rank"] = 1;
 		int shipNo = 0;
 		foreach (var ship in master.Rows("m_ship").Take(3))
 		{
@@ -141,10 +143,18 @@ public class PlayerState
 		{
 			c[k] = Convert.ToInt32(m[k]);
 		}
+		c["lv"] = Math.Min(lv, MaxLv(c));
 		c["base_hp"] = Convert.ToInt32(m["min_hp"]);
 		c["base_atk"] = Convert.ToInt32(m["min_attack"]);
 		SetStats(c);
 		return c;
+	}
+
+	/// <summary>A character's level cap: its rarity's (ten a rarity, at least 20), five more for each limit break up to four, as the client's NowMaxLv.</summary>
+	public int MaxLv(Dictionary<string, object> c)
+	{
+		int rarity = Convert.ToInt32(Master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
+		return Math.Max(rarity * 10, 20) + 5 * Math.Min(4, (int)c["rank"]);
 	}
 
 	/// <summary>HP and attack grow linearly from the master minimum at level 1 to the maximum at level 60.</summary>

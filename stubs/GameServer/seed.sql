@@ -121,7 +121,7 @@ INSERT INTO m_item (id,name,description,type,value) VALUES (2,'Mega Energy Drink
 INSERT INTO m_item (id,name,description,type,value) VALUES (3,'Repair Kit','Repair Kit: value 1.',2,1);
 INSERT INTO m_item (id,name,description,type,value) VALUES (4,'Gacha Ticket','Gacha Ticket: value 1.',3,1);
 INSERT INTO m_item (id,name,description,type,value) VALUES (5,'Training Manual','Training Manual: value 100.',4,100);
-INSERT INTO m_item (id,name,description,type,value) VALUES (6,'Potential Crystal','Potential Crystal: value 10.',5,10);
+INSERT INTO m_item (id,name,description,type,value) VALUES (6,'Potential Crystal','Potential Crystal: value 10.',8,10);
 INSERT INTO m_item (id,name,description,type,value) VALUES (7,'Gold Bar','Gold Bar: value 1000.',6,1000);
 INSERT INTO m_item (id,name,description,type,value) VALUES (8,'Clan Flag','Clan Flag: value 1.',7,1);
 INSERT INTO m_mission (id,space_id,type,mission_no,name,description,story_view_flag,kind,ship_plan_id,unlock_id,week,loop_flag,sequence,explanation_image,banner_image,flag_pos_x,flag_pos_y) VALUES (1001,1,1,'1-1','Mission 1-1','Clear the skies of sector 1-1.',0,1,1,0,0,0,1,'','',100,80);

@@ -100,7 +100,7 @@ public class JobTestsCrew
         string chars = host.Get("/char/getUserCharList");
         Assert.DoesNotContain("\"char_id\":108,", chars);
         Assert.Matches("\"char_id\":107,\"rank\":0,\"plus\":1,", chars);
-        Assert.Contains("lv_succession_num_lbl \"23/20 (+1)\"", Jobs.Dump(Compose + "Base"));
+        Assert.Contains("lv_succession_num_lbl \"20/20 (+1)\"", Jobs.Dump(Compose + "Base"));
         Tap(Compose + "Popup_Success/Button_Close");
     }
 
