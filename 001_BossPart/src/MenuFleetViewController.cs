@@ -773,10 +773,8 @@ public class MenuFleetViewController : BaseViewController
 				}
 				else
 				{
-					// A stop request already carries guild_id, so it skips the token suffix below.
-					// The other cases fall through, and for other fleets the ID and token are
-					// appended.
-					NextURL += "/stopRequest" + "?guild_id=" + guildData.GuildId;
+					// For other fleets the ID and token are appended below, as for a request.
+					NextURL += "/stopRequest";
 					break;
 				}
 			}

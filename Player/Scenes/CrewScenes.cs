@@ -38,7 +38,7 @@ public static partial class SceneTable
     /// "Idle" (CharManager.cs waits for that state before it shows the first page), and "GoBack" (the
     /// back key, or the title bar's back button) goes back one page.
     static Action CrewManager() => Group(Obj(Crew, typeof(CharManager)), UiRoot(),
-        Obj(CrewTop + "Anchor_TopLeft/Title", typeof(Animation)),
+        Obj(CrewTop + "Anchor_TopLeft/Title", typeof(Animation)), Clips(CrewTop + "Anchor_TopLeft/Title", 0.3f, "Title_Close", "Title_Open"),
         Obj(CrewTop + "Anchor_TopLeft/Title/Label_Title", typeof(UILabel)),
         Obj(CrewTop + "Anchor_TopLeft/Title/Label_Message", typeof(UILabel)),
         Graph(Crew, new FsmGraph("Loading")
@@ -134,8 +134,9 @@ public static partial class SceneTable
 
     /// The build-up page: "+"/"-" buttons queue levels (the code wires them to OnClickIncreaseButton,
     /// which sends "IncreaseButtonClick" from "Idle"; the total is then worked out again); the build-up
-    /// button sends them (HttpConnect), "POSITIVE" plays the level-up effect until a touch or its end,
-    /// then the panel shows the new values.
+    /// button sends them (HttpConnect), "POSITIVE" plays the level-up effect until its end or a press
+    /// of the screen (one that hits no widget reaches the page, UICamera.fallThrough: a tap on the
+    /// page sends "TouchScreen"), then the panel shows the new values.
     static Action BuildUpPage()
     {
         string page = CrewPage("BuildUp"), main = page + "/MainPanel/", window = main + "Anchor_BottomRight/BuildUp_BRight_Window";

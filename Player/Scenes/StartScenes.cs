@@ -190,6 +190,7 @@ public static partial class SceneTable
     static Action FleetPage()
     {
         string view = Body + "/Scenes_Fleet", page = view + "/page", bottom = page + "/Anchor Bottom/Positioner/", mine = bottom + "NormalButton";
+        string move = Frame + "TopCamera/Top/MainPanel/MoveWindow", notMove = Frame + "TopCamera/Top/MainPanel/NotMoveWindow";
         var parts = new List<Action>
         {
             Obj(page + "/Anchor Top Left/MemberList/Label_MemberNum", typeof(UILabel)), Obj(bottom + "DetailButton"), Obj(bottom + "OtherDetailButton"),
@@ -198,7 +199,21 @@ public static partial class SceneTable
             Value(view, typeof(MenuFleetViewController), "page", page), Value(view, typeof(MenuFleetViewController), "button_myGuild", mine),
             Value(view, typeof(MenuFleetViewController), "button_otherGuild", bottom + "OtherButton"),
             Value(view, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"),
-            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click").State("Click", FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")),
+            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click").On("GoMoveWindowEvent", "Move")
+                .State("Click", FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")
+                // The move (join) window, unless the fleet's state forbids it (isCancel): its message and
+                // button (body_text, button_text, by fleet, auto-join and request); the button goes on as
+                // the view's OnClick ("RightButton"), the cancel closes it.
+                .State("Move", FsmAction.BoolTest("isCancel", "Open", "Refuse")).On("Open", "MoveWindow").On("Refuse", "NotMoveWindow")
+                .State("MoveWindow", FsmAction.SetProperty(move + "/Label_Message", typeof(UILabel), "text", "body_text"),
+                    FsmAction.SetProperty(move + "/Button_RightButton/Label", typeof(UILabel), "text", "button_text"), FsmAction.Activate(move, true))
+                    .On("OnClick", "MoveClick").On("CloseWindow", "Close")
+                .State("MoveClick", FsmAction.Activate(move, false), FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")
+                .State("NotMoveWindow", FsmAction.Activate(notMove, true)).On("CloseWindow", "Close")
+                .State("Close", FsmAction.Activate(move, false), FsmAction.Activate(notMove, false)).On("FINISHED", "Idle")),
+            Obj(move + "/Label_Message", typeof(UILabel)), Obj(move + "/Button_RightButton/Label", typeof(UILabel)), Hidden(move), Hidden(notMove),
+            FsmButton(move + "/Button_RightButton", view, "OnClick"), FsmButton(move + "/Button_Cancel", view, "CloseWindow"),
+            FsmButton(notMove + "/Button_Close", view, "CloseWindow"), FsmButton(bottom + "OtherButton/Button_Move", view, "GoMoveWindowEvent"),
         };
         foreach (string name in new[] { "Master", "SubMaster", "Secession" })
             parts.Add(Value(view, typeof(MenuFleetViewController), "button_" + char.ToLower(name[0]) + name.Substring(1), mine + "/Button_" + name));

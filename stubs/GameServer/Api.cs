@@ -733,9 +733,14 @@ public partial class GameServer
 
 	// ---- guild, profile, boards ----
 
+	/// <summary>The player's fleet, or (by guild_id) the other fleet as a visitor sees it: whether the player
+	/// may ask to join it, the request made, and the token its request pages check.</summary>
 	private object GuildData(Req r)
 	{
-		var members = st.GuildMembers.Select(m =>
+		bool mine = r.I("guild_id", (int)st.Guild["id"]) != (int)st.OtherGuild["id"];
+		var g = mine ? st.Guild : st.OtherGuild;
+		var list = mine ? st.GuildMembers : st.OtherGuildMembers;
+		var members = list.Select(m =>
 		{
 			bool me = (int)m["user_id"] == st.UserId;
 			var (hp, atk) = me ? st.PartyTotals((int)st.Selects.First(s => (int)s["type"] == 2)["select_id"], st.GvgParties) : (8000 + (int)m["user_id"] % 7 * 500, 4000 + (int)m["user_id"] % 5 * 300);
@@ -745,20 +750,25 @@ public partial class GameServer
 				["my_user"] = me ? 1 : 0, ["is_first_support"] = 0, ["is_second_support"] = 0,
 			};
 		}).ToList();
-		var guild = new Dictionary<string, object>(st.Guild)
+		var master = list.First(m => (int)m["user_id"] == (int)g["master_id"]);
+		var guild = new Dictionary<string, object>(g)
 		{
-			["member"] = st.GuildMembers.Count, ["entry"] = new List<object>(), ["leader_char_id"] = st.User["leader_char_id"], ["leader_char_potential_lv"] = 0,
+			["member"] = list.Count, ["entry"] = new List<object>(), ["leader_char_id"] = mine ? st.User["leader_char_id"] : master["leader_char_id"], ["leader_char_potential_lv"] = 0,
 			["title"] = new Dictionary<string, object> { ["id"] = 1, ["name"] = "Vanguard", ["description"] = "First to the skies.", ["rank"] = 1 },
 			["rank_point"] = new Dictionary<string, object> { ["rank_point"] = 300, ["next_rank_point"] = 500, ["next_rank"] = "B", ["prev_rank"] = "D", ["note"] = "" },
 			["restExp"] = 800, ["title_count"] = 1, ["role_count"] = 2, ["guild_start_date"] = PlayerState.Fmt(DateTime.Today.AddDays(-30)), ["rate_rank"] = "C",
 		};
 		return Ok(new Dictionary<string, object>
 		{
-			["is_disp_rank"] = 1, ["isMaster"] = 1, ["isSubMaster"] = 0, ["isMove"] = 0, ["isMyGuild"] = r.I("guild_id", 501) == 501 ? 1 : 0,
-			["guildMaster"] = new Dictionary<string, object> { ["user_id"] = st.UserId, ["name"] = st.User["name"] },
+			["is_disp_rank"] = 1, ["isMaster"] = mine ? 1 : 0, ["isSubMaster"] = 0, ["isMove"] = 0, ["isMyGuild"] = mine ? 1 : 0,
+			["canRequest"] = mine ? 0 : 1, ["isJoinRequest"] = !mine && st.JoinRequested ? 1 : 0, ["token"] = GuildToken,
+			["guildMaster"] = new Dictionary<string, object> { ["user_id"] = master["user_id"], ["name"] = mine ? st.User["name"] : master["name"] },
 			["guild"] = guild, ["members"] = members, ["unReadCount"] = st.GuildBoard.Count.ToString(),
 		});
 	}
+
+	/// <summary>The token a visitor's join and stop requests carry back (from the fleet's data).</summary>
+	private readonly string GuildToken = Guid.NewGuid().ToString("N");
 
 	private Dictionary<string, object> Board(List<Dictionary<string, object>> board)
 	{

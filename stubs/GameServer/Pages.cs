@@ -29,6 +29,7 @@ public partial class GameServer
 			"/exchange" or "/exchange/do" => Exchange(path, r),
 			"/profile" => Profile(),
 			"/guild" or "/guild/recruit" => Guild(path),
+			"/char/party/doRequest" or "/char/party/stopRequest" => JoinRequest(path, r),
 			"/char/list" => CharList(),
 			"/char/party" => Parties(),
 			"/achievement" or "/achievement/reward" or "/achievement/receive" => Achievements(path, r),
@@ -136,11 +137,23 @@ public partial class GameServer
 			.P(st.Guild["name"] + " Lv " + st.Guild["lv"] + ", members " + st.GuildMembers.Count + "/" + st.Guild["max_member"]);
 		if (path == "/guild/recruit")
 		{
-			return page.P((int)st.Guild["auto_join"] == 1 ? "Recruiting: anyone may join." : "Recruiting: by request.").P(st.Guild["comment"]?.ToString()).A("Guild", "/guild");
+			return page.P((int)st.Guild["auto_join"] == 1 ? "Recruiting: anyone may join." : "Recruiting: by request.").P(st.Guild["comment"]?.ToString())
+				.P("Fleets recruiting:").Unity((string)st.OtherGuild["name"], new() { ["next_scene"] = "guild/index", ["guild_id"] = st.OtherGuild["id"].ToString() })
+				.A("Guild", "/guild");
 		}
 		foreach (var m in st.GuildMembers) { page.P(m["name"] + ((int)m["user_id"] == (int)st.Guild["master_id"] ? " (master)" : "")); }
 		return page.Unity("Fleet", new() { ["next_scene"] = "guild/index", ["guild_id"] = st.Guild["id"].ToString() })
 			.Unity("Guild board", new() { ["next_scene"] = "guild/board", ["board_type"] = "0" }).A("Recruit", "/guild/recruit");
+	}
+
+	/// <summary>A visitor's request to join the other fleet (by the token of its data), or its withdrawal; back to its page.</summary>
+	private Html JoinRequest(string path, Req r)
+	{
+		string name = (string)st.OtherGuild["name"];
+		if (r.I("guild_id") != (int)st.OtherGuild["id"] || r.S("token") != GuildToken) { return Html.Titled("Error").P("The request is no longer valid."); }
+		st.JoinRequested = path.EndsWith("doRequest");
+		return Html.Titled(name).P(st.JoinRequested ? "Your request to join " + name + " was sent." : "Your request to join " + name + " was withdrawn.")
+			.Unity("Fleet", new() { ["next_scene"] = "guild/index", ["guild_id"] = st.OtherGuild["id"].ToString() });
 	}
 
 	private Html CharList()

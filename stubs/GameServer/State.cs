@@ -33,6 +33,10 @@ public class PlayerState
 	public List<Dictionary<string, object>> ProfileBoard = new List<Dictionary<string, object>>();
 	public List<Dictionary<string, object>> GuildMembers = new List<Dictionary<string, object>>();
 	public Dictionary<string, object> Guild;
+	/// <summary>Another fleet, recruiting by request; the player may ask to join it (JoinRequested).</summary>
+	public Dictionary<string, object> OtherGuild;
+	public List<Dictionary<string, object>> OtherGuildMembers = new List<Dictionary<string, object>>();
+	public bool JoinRequested;
 	public Dictionary<string, DateTime> TableUpdated = new Dictionary<string, DateTime>();
 	public HashSet<string> GachaTokens = new HashSet<string>();
 	public Dictionary<string, object> CurrentMission;
@@ -119,6 +123,14 @@ public class PlayerState
 			["max_member"] = 20, ["guildRank"] = 3, ["auto_join"] = 1, ["king_hp"] = 50000, ["win_count"] = 7, ["lose_count"] = 3,
 			["max_gp"] = "120", ["wins"] = 2, ["comment"] = "Weekly battles on weekends.", ["max_support_num"] = 2,
 		};
+		OtherGuild = new Dictionary<string, object>
+		{
+			["id"] = 502, ["name"] = "Sky Wardens", ["lv"] = 2, ["exp"] = 300, ["point"] = 100, ["master_id"] = 2001, ["sub_master_id"] = 0,
+			["max_member"] = 20, ["guildRank"] = 1, ["auto_join"] = 0, ["king_hp"] = 30000, ["win_count"] = 2, ["lose_count"] = 4,
+			["max_gp"] = "60", ["wins"] = 0, ["comment"] = "Newcomers welcome.", ["max_support_num"] = 2,
+		};
+		OtherGuildMembers.Add(Member(2001, "Skipper", 104));
+		OtherGuildMembers.Add(Member(2002, "Lookout", 106));
 		GuildMembers.Add(Member(UserId, "Captain", 101));
 		GuildMembers.Add(Member(1002, "Navigator", 103));
 		GuildMembers.Add(Member(1003, "Gunner", 105));

@@ -1,5 +1,6 @@
 // The crew and preparation jobs from My Page: characters, parties, build-up, compose, formation, the
-// guild battle party and the fleet page, driven only by the Player's tap, frames and dump.
+// potential, the guild battle party with its awakening seats and ship, and the fleet page, driven
+// only by the Player's tap, frames and dump.
 using System;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -14,6 +15,8 @@ public class JobTestsCrew
     const string Formation = Body + "Scenes_Formation/MainPanel/Anchor_Center/Scroll_FormationList/Items/";
     const string Compose = Body + "Scenes_Compose/MainPanel/";
     const string Gvg = Body + "Scenes_PartyGvG/MainPanel/Pages/";
+    const string Potential = Body + "Scenes_Potential/";
+    const string Awake = Body + "Scenes_AwakeningSkillSelect/";
 
     [Fact]
     public void Characters_BuildUpRaisesTheLevelOnTheServer()
@@ -125,6 +128,71 @@ public class JobTestsCrew
         Tap(Back);
         Tap(Crew + "Button_PartyGvG");
         Until(() => Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position002").Contains("charNameLabel \"Pilot 8\""));
+    }
+
+    [Fact]
+    public void Potential_ItemsRaiseThePotentialLevelOnTheServer()
+    {
+        using var host = new TestHost();
+        OpenCrew(host);
+        // The potential list; Pilot 6, limit-broken once, can reach potential level 1.
+        Tap(Crew + "Button_Potential");
+        Tap(Icon("Pilot 6"));
+        Until(() => Jobs.Dump(Potential + "MainPanel").Contains("labelPotentialLv \"0/4\""));
+        // Ten crystals of 10 are the level's 100; used, confirmed, the level-up effect skipped.
+        string up = Potential + "PopUpPanel/Popup_PotentialUp/";
+        Tap(Potential + "MainPanel/Button_PotentialUp");
+        for (int i = 0; i < 10; i++) Assert.Equal("", Jobs.Run("tap " + up + "Item/Item_01/Button/Button_Plus"));
+        Assert.Contains("labelSelected \"10\"", Jobs.Dump(up + "Item"));
+        Tap(up + "Button_Use");
+        Tap(Potential + "PopUpPanel/Popup_Confirm/Button_OK");
+        Tap(Potential + "LvUP_Effect");
+        Tap(Potential + "PopUpPanel/Popup_Result/Button_Close");
+        Assert.Matches("\"char_id\":106,[^}]*\"potential_lv\":1,\"potential_exp\":0,", host.Get("/char/getUserCharList"));
+        Assert.Contains("{\"item_id\":6,\"count\":5}", host.Get("/nativeApi/getUserData?table={\"t_user_item\":\"\"}"));
+        // Back to the list and in again: the new level shows.
+        Tap(Back);
+        Tap(Icon("Pilot 6"));
+        Until(() => Jobs.Dump(Potential + "MainPanel").Contains("labelPotentialLv \"1/4\""));
+    }
+
+    [Fact]
+    public void AwakeningSkill_SeatIsSavedOnTheServer()
+    {
+        using var host = new TestHost();
+        OpenCrew(host);
+        // The guild battle party's awakening seats; the first seat's list (by rarity, after the row
+        // that empties a seat) offers Pilot 5's skill, confirmed in the shift popup.
+        Tap(Crew + "Button_PartyGvG");
+        Tap(Gvg + "SelectMember/Awakening/Button_Edit");
+        string seat = Awake + "MainPanel/AwakingSkillSelect/AwakingSkill_01", shift = Awake + "PopUpPanel/Popup_AwakingSkillShift/";
+        Tap(seat + "/Empty");
+        Tap(Awake + "PopUpPanel/Popup_AwakingSkillList/AwakingSkillList/ScrollView/Grid/item_0_1");
+        Assert.Contains("labelSkillName \"Awakening 3\"", Jobs.Dump(shift + "Panel01"));
+        Tap(shift + "Button_OK");
+        Until(() => host.Get("/charGvg/getPartyGvgInfo?party_id=1").Contains("{\"position_id\":1,\"char_id\":105}"));
+        // Back to the party and into the awakening seats again: the seat holds the skill.
+        Tap(Back);
+        Tap(Gvg + "SelectMember/Awakening/Button_Edit");
+        Until(() => Jobs.Dump(seat).Contains("labelSkillName \"Awakening 3\""));
+    }
+
+    [Fact]
+    public void GvgShip_ChangeIsSavedOnTheServer()
+    {
+        using var host = new TestHost();
+        OpenCrew(host);
+        // The guild battle party's ship opens the ship list; a tap on the second ship picks it.
+        Tap(Crew + "Button_PartyGvG");
+        Assert.Contains("shipNameLabel \"Airship 1\"", Jobs.Dump(Gvg + "SelectMember/Ship"));
+        Tap(Gvg + "SelectMember/Ship");
+        Tap(Body + "Scenes_ShipListGvG/MainPanel/ScrollPanel/GvGShipPage00(Clone)00/obj_uiGrid/ButtonGvGShip00(Clone)01");
+        Until(() => Jobs.Dump(Gvg + "SelectMember/Ship").Contains("shipNameLabel \"Airship 2\""));
+        Assert.Contains("\"ship_info\":{\"ship_id\":2,", host.Get("/charGvg/getPartyGvgInfo?party_id=1"));
+        // Back to the menu and into the GvG party again: it keeps the ship.
+        Tap(Back);
+        Tap(Crew + "Button_PartyGvG");
+        Until(() => Jobs.Dump(Gvg + "SelectMember/Ship").Contains("shipNameLabel \"Airship 2\""));
     }
 
     [Fact]

@@ -103,6 +103,19 @@ namespace HutongGames.PlayMaker
 		public static FsmAction SetBool(string variable, bool value) =>
 			new Do((fsm, self) => fsm.FsmVariables.GetFsmBool(variable).Value = value);
 
+		/// <summary>Bool Test: sends isTrue or isFalse by one of this FSM's bool variables.</summary>
+		public static FsmAction BoolTest(string variable, string isTrue, string isFalse) =>
+			new Do((fsm, self) => fsm.SendEvent(fsm.FsmVariables.GetFsmBool(variable).Value ? isTrue : isFalse));
+
+		/// <summary>Set Property: a string property of the component of the given type at path, to one of this
+		/// FSM's string variables.</summary>
+		public static FsmAction SetProperty(string path, Type type, string property, string variable) =>
+			new Do((fsm, self) =>
+			{
+				Component c = Any(fsm, path)?.GetComponent(type);
+				if (c != null) type.GetProperty(property).SetValue(c, fsm.FsmVariables.GetFsmString(variable).Value);
+			});
+
 		/// <summary>Activate Game Object: sets the object at path active or not (the action holds the object
 		/// itself, so an inactive one is found too).</summary>
 		public static FsmAction Activate(string path, bool active) =>
