@@ -1,13 +1,13 @@
-// The program's jobs reached from My Page after sign-in: gacha, story, profile, board.
+// The program's jobs reached from My Page after sign-in: gacha, story, profile, board; and the
+// login bonus on the way there.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class JobTestsMyPage
 {
-    const string Page = "UI Root (2D)/Frame/BodyCamera/";
-    const string Menu = "UI Root (2D)/Frame/TopCamera/Top/MainPanel/";
-    const string Back = Menu + "Anchor_TopLeft/Title/Title_base/Button_back";
+    static readonly string Page = Jobs.Body;
+    static readonly string Back = Jobs.Header + "Anchor_TopLeft/Title/Title_base/Button_back";
 
     [Fact]
     public void Gacha_DrawSpendsPointsAndShowsTheDrawnCharacter()
@@ -15,7 +15,7 @@ public class JobTestsMyPage
         using var host = new TestHost();
         Jobs.SignIn(host);
         int points = Number(host.Get("/gacha/getGachaData"), "gacha_point");
-        Tap(Page + "Scenes_MyPage/Button_Agency");
+        Tap(Jobs.MyPageMenu + "Button_Agency");
         Assert.True(JobSteps.Scene("GachaTop"), "scene: " + Engine.LoadedScene);
         Assert.True(Until("\"Point Gacha\""), Jobs.Dump());
         // The point gacha's tab, its one-draw button, the confirm window's OK.
@@ -46,7 +46,7 @@ public class JobTestsMyPage
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        Tap(Page + "Scenes_MyPage/Button_FlashBack");
+        Tap(Jobs.MyPageMenu + "Button_FlashBack");
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
         Tap(Page + "Chapters/1001");
         Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
@@ -101,11 +101,32 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Page + "Board/ScrollView/Board_0").Contains("myBoard"), 300), Jobs.Dump());
     }
 
+    [Fact]
+    public void LoginBonus_ShowsTheDaysCardAndMovesOnToMyPage()
+    {
+        using var host = new TestHost();
+        Jobs.Download(host);
+        // The day's first sign-in shows the bonus; a card turned shows the day's reward, and a touch
+        // of the screen goes on to My Page, with the reward in the gift box.
+        string page = UIManager.UIFRAME_PATH + "LogInCamera/Panel/page";
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "LogInBonus" && GameObject.Find(page + "/Cards/Card01") != null, 900),
+            "scene: " + Engine.LoadedScene);
+        Tap(page + "/Cards/Card01");
+        string reward = host.Get("/mypage/loginBonus");
+        Assert.Contains("Label_GET \"" + Text(reward, "name") + "\\n", Jobs.Dump(page + "/Cards/Card01"));
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (Engine.LoadedScene == "LogInBonus") Jobs.Run("touch " + page);
+            return Engine.LoadedScene == "MyPage";
+        }, 900), "scene: " + Engine.LoadedScene);
+        Assert.Contains("Login bonus day 1", host.Get("/present"));
+    }
+
     /// From My Page, the panel menu's profile entry.
     static void OpenProfile()
     {
-        Tap(Menu + "Anchor_TopRight/Menu_Button/Button_menu");
-        Tap(Menu + "Panel_Menu/Window/Black_base/Button_Profile");
+        Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Tap(Jobs.MenuPanel + "Button_Profile");
         Assert.True(Until("userIdLabel \"1001\"", 900), Jobs.Dump());
     }
 
