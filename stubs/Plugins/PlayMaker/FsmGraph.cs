@@ -103,7 +103,8 @@ namespace HutongGames.PlayMaker
 		public static FsmAction SetBool(string variable, bool value) =>
 			new Do((fsm, self) => fsm.FsmVariables.GetFsmBool(variable).Value = value);
 
-		/// <summary>Activate Game Object: sets the object at path active or not.</summary>
+		/// <summary>Activate Game Object: sets the object at path active or not (the action holds the object
+		/// itself, so an inactive one is found too).</summary>
 		public static FsmAction Activate(string path, bool active) =>
 			new Do((fsm, self) => { GameObject go = Any(fsm, path); if (go != null) go.SetActive(active); });
 
