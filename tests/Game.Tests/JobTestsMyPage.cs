@@ -112,8 +112,8 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "LogInBonus" && GameObject.Find(page + "/Cards/Card01") != null, 900),
             "scene: " + Engine.LoadedScene);
         Tap(page + "/Cards/Card01");
-        string reward = host.Get("/mypage/loginBonus");
-        Assert.Contains("Label_GET \"" + Text(reward, "name") + "\\n", Jobs.Dump(page + "/Cards/Card01"));
+        var reward = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/loginBonus")).RootElement.GetProperty("bonus").GetProperty("total");
+        Assert.Contains("Label_GET \"" + reward.GetProperty("detail").GetProperty("name").GetString() + "\\n", Jobs.Dump(page + "/Cards/Card01"));
         Assert.True(TestHost.RunUntil(() =>
         {
             if (Engine.LoadedScene == "LogInBonus") Jobs.Run("touch " + page);
