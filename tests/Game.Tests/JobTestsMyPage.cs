@@ -1,5 +1,5 @@
-// The program's jobs reached from My Page after sign-in: gacha, story, profile, board; and the
-// login bonus on the way there.
+// The program's jobs reached from My Page after sign-in: gacha, story, profile, board, a purchase;
+// and the login bonus on the way there.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -120,6 +120,24 @@ public class JobTestsMyPage
             return Engine.LoadedScene == "MyPage";
         }, 900), "scene: " + Engine.LoadedScene);
         Assert.Contains("Login bonus day 1", host.Get("/present"));
+    }
+
+    [Fact]
+    public void Purchase_IsRefusedAsUnpaid()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // The web view's shop (My Page's missions page, then the native menu's shop button).
+        Tap(Jobs.MyPageMenu + "Button_Mission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal("", Jobs.Run("menu SubMenuShopButton"));
+        Assert.Contains("Crystals: 300", Jobs.Run("page"));
+        // A pack's buy link asks the store's billing for it; the store answers that nothing was paid,
+        // and the purchase manager shows the store's message. No crystals come.
+        Assert.Equal("", Jobs.Run("link Buy 60 crystals"));
+        Assert.True(Until(TFIAPHandlerPlugin.Unpaid), Jobs.Dump());
+        Assert.Contains("nothing was bought", Jobs.Run("page"));
+        Assert.Equal(300, Number(host.Get("/gacha/getGachaData"), "crystal_count"));
     }
 
     /// From My Page, the panel menu's profile entry.

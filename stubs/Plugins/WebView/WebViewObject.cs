@@ -68,6 +68,9 @@ public class WebViewObject : MonoBehaviour
 	/// <summary>A tap on the plug-in's native menu button with this name.</summary>
 	public void PressMenuButton(string buttonName) => onMenuButton?.Invoke(buttonName);
 
+	/// <summary>Other native plug-ins that watch the page's navigation (as the billing plug-in does) hear each link followed.</summary>
+	public static event Action<string> LinkFollowed;
+
 	/// <summary>
 	/// A tap on the shown page's link whose text is (or contains) TEXT: a `unity:MESSAGE` link hands MESSAGE to
 	/// the app as the page's window.Unity.call does, any other loads that page. Returns the link's address, or
@@ -78,6 +81,7 @@ public class WebViewObject : MonoBehaviour
 		var link = Browser.FindLink(text);
 		if (link == null) return null;
 		string href = link.Value.Value;
+		LinkFollowed?.Invoke(href);
 		if (href.StartsWith("unity:", StringComparison.OrdinalIgnoreCase)) CallFromJS(href.Substring(6));
 		else LoadURL(href);
 		return href;
