@@ -140,6 +140,26 @@ public class JobTestsMyPage
         Assert.Equal(300, Number(host.Get("/gacha/getGachaData"), "crystal_count"));
     }
 
+    [Fact]
+    public void ShipDataTool_WritesThePartsFileOnTheDesktop()
+    {
+        using var host = new TestHost(withServer: false);
+        // The editor tool writes to the user's desktop folder (under HOME here).
+        string home = System.Environment.GetEnvironmentVariable("HOME");
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(host.DataDir, "Desktop"));
+        System.Environment.SetEnvironmentVariable("HOME", host.DataDir);
+        try
+        {
+            host.Start("CreateAllShipAndPartsInfo");
+            Jobs.Run("frames 5");
+            // No ship art is here: the parts file holds its header alone.
+            string file = System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv");
+            Assert.True(System.IO.File.Exists(file));
+            Assert.Equal("ID,Name,Group,Power,Memo", System.IO.File.ReadAllText(file).Trim());
+        }
+        finally { System.Environment.SetEnvironmentVariable("HOME", home); }
+    }
+
     /// From My Page, the panel menu's profile entry.
     static void OpenProfile()
     {

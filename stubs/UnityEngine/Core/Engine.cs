@@ -23,6 +23,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
+        // The engine's runtime has the code-page encodings (Shift_JIS and others) that .NET keeps apart.
+        static Engine() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
