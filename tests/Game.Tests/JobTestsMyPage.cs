@@ -141,6 +141,22 @@ public class JobTestsMyPage
     }
 
     [Fact]
+    public void Movie_FromTheSettingsPagePlaysAndReturns()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        Tap(Jobs.MyPageMenu + "Button_Mission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal("", Jobs.Run("menu SubMenuSetteiButton"));
+        Assert.Contains("[Play the opening movie]", Jobs.Run("page"));
+        // The movie plays (no video here: it ends at once), then the settings page is back.
+        Assert.Equal("", Jobs.Run("link Play the opening movie"));
+        Assert.True(JobSteps.Scene("Movie"), "scene: " + Engine.LoadedScene);
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("[Play the opening movie]", Jobs.Run("page"));
+    }
+
+    [Fact]
     public void ShipDataTool_WritesThePartsFileOnTheDesktop()
     {
         using var host = new TestHost(withServer: false);
