@@ -272,13 +272,6 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
-    /// The fleet page of My Page (its controller reads the scene manager and owns a state machine).
-    static Action FleetPage()
-    {
-        string fleet = Body + "/Scenes_Fleet";
-        return Group(Value(fleet, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"), Obj(fleet, typeof(PlayMakerFSM)));
-    }
-
     /// The event that a prefab's NGuiEventsToPlaymakerFsmEvents sends on a click (the code sets its
     /// FSM on each copy).
     static Action PrefabEvent(string prefab, string eventName) => () =>
