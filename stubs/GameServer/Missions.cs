@@ -22,7 +22,8 @@ public partial class GameServer
 		routes["/mission/get_normal_mission_data"] = MissionMap;
 		routes["/mission/stage"] = StageList;
 		routes["/mission/party"] = MissionParties;
-		routes["/mission/start"] = MissionStart;
+		// The client reads every answer of the battle's start through its decryption, failures too.
+		routes["/mission/start"] = r => Crypto.Encrypt(Crypto.Key2, Crypto.Iv2, Serialize(MissionStart(r)));
 		routes["/quest/tutorialStart"] = MissionStart;
 		routes["/mission/consumeAp"] = ConsumeAp;
 		routes["/mission/result"] = MissionResult;
@@ -185,10 +186,9 @@ public partial class GameServer
 		});
 	}
 
-	/// <summary>The battle data for one stage: the party's ships and crews, enemies from the stage's phases; encrypted with key2/iv2 unless a tutorial.</summary>
-	private object MissionStart(Req r)
+	/// <summary>The battle data for one stage: the party's ships and crews, enemies from the stage's phases (/mission/start encrypts it with key2/iv2).</summary>
+	private Dictionary<string, object> MissionStart(Req r)
 	{
-		if (!r.P.ContainsKey("stage_id")) { return Ok(new Dictionary<string, object> { ["play_id"] = st.CurrentMission?["play_id"] ?? 0 }); }
 		int stageId = r.I("stage_id"), partyId = r.I("party_id", (int)st.Ships[0]["ship_id"]), tutorial = r.I("tutorial_type");
 		var stage = master.Row("m_mission_stage", "id", stageId);
 		if (stage == null) { return Fail(1102, "No such stage."); }
@@ -199,33 +199,35 @@ public partial class GameServer
 		for (int phase = 0; phase < 2; phase++)
 		{
 			var g = groups[(stageId + phase) % groups.Count];
-			var p = new Dictionary<string, object> { ["ship_num"] = 2, ["appear_type"] = 1, ["sally_interval"] = 2.0, ["grouping_interval"] = 1.0 };
+			// Intervals and times in hundredths of a second.
+			var p = new Dictionary<string, object> { ["ship_num"] = 2, ["appear_type"] = 1, ["sally_interval"] = 200, ["grouping_interval"] = 400 };
 			for (int i = 0; i < 2; i++)
 			{
 				int lv = Convert.ToInt32(g["lv_" + (i + 1)]) + Convert.ToInt32(stage["stage_no"]);
-				string code = "enemy_" + Convert.ToInt32(g["enemy_id_" + (i + 1)]).ToString("000");
+				string code = "ship5" + Convert.ToInt32(g["enemy_id_" + (i + 1)]).ToString("000");
 				p[i.ToString()] = new Dictionary<string, object>
 				{
-					["model_code"] = code, ["element"] = 1 + (i + phase) % 3, ["hp"] = 400 * lv, ["attack"] = 60 * lv, ["defense"] = 10 * lv, ["defense_type"] = 1,
-					["target_disp_time"] = 1.5, ["attack_time"] = 3.0, ["score"] = 100 * lv, ["skill_point"] = 5, ["get_gold"] = 20 * lv, ["get_cp"] = 2 * lv,
-					["comp_timing_per"] = 50, ["minus_for_min_per"] = 10, ["limit_per"] = 30, ["current_hp"] = 400 * lv,
+					["model_code"] = code, ["element"] = 1 + (i + phase) % 3, ["hp"] = 100 * lv, ["attack"] = 60 * lv, ["defense"] = 10 * lv, ["defense_type"] = 1,
+					["target_disp_time"] = 100, ["attack_time"] = 600, ["score"] = 100 * lv, ["skill_point"] = 5, ["get_gold"] = 20 * lv, ["get_cp"] = 2 * lv,
+					["comp_timing_per"] = 50, ["minus_for_min_per"] = 10, ["limit_per"] = 30, ["current_hp"] = 100 * lv,
 				};
-				enemies[code] = Ship(code, lv, 400 * lv, 60 * lv);
+				enemies[code] = Ship(code, lv, 100 * lv, 60 * lv);
 			}
 			followers.Add(p);
 		}
 		int bossLv = 5 * Convert.ToInt32(stage["stage_no"]);
 		string bossCode = "boss_" + stageId;
-		enemies[bossCode] = Ship(bossCode, bossLv, 3000 * bossLv, 120 * bossLv);
+		string bossModel = "ship" + (1 + stageId % 4).ToString("000");
+		enemies[bossCode] = Ship(bossModel, bossLv, 40 * bossLv, 40 * bossLv);
 		var boss = new Dictionary<string, object>
 		{
 			["is_boss"] = 1, ["ship_num"] = 1, ["lesserEnemy"] = new List<object>(),
 			["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["rate"] = d["rate"] }).ToList(),
 			["0"] = new Dictionary<string, object>
 			{
-				["id"] = bossCode, ["model_code"] = bossCode, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 3000 * bossLv, ["attack"] = 120 * bossLv,
-				["defense"] = 20 * bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 3000 * bossLv,
-				["lv_timing"] = 1, ["attack_time"] = 4.0, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
+				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 40 * bossLv, ["attack"] = 40 * bossLv,
+				["defense"] = bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 40 * bossLv,
+				["lv_timing"] = 1, ["attack_time"] = 4.0, ["z_away"] = 3000, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
 				["enemy_enter_condition"] = 0, ["enemy_revive_condition"] = 0, ["main_gun_revive_count"] = 0, ["battle_end_condition"] = 0, ["rank"] = 1, ["alert"] = new List<object>(),
 			},
 		};
@@ -249,9 +251,8 @@ public partial class GameServer
 			};
 		}
 		var ship = st.Ships.First(s => (int)s["ship_id"] == partyId);
-		var mship = master.Row("m_ship", "id", partyId);
 		var (hp, atk) = st.PartyTotals(partyId, st.Parties);
-		var myShip = Ship((string)mship["code"], (int)ship["lv"], hp, atk);
+		var myShip = Ship("ship" + partyId.ToString("000"), (int)ship["lv"], hp, atk);
 		myShip["skill"] = new List<object>();
 		var mission = master.Row("m_mission", "id", Convert.ToInt32(stage["mission_id"]));
 		var data = new Dictionary<string, object>
@@ -269,12 +270,11 @@ public partial class GameServer
 			{
 				["id"] = mission["id"], ["space_id"] = mission["space_id"], ["type"] = mission["type"], ["name"] = mission["name"], ["description"] = mission["description"],
 				["story_view_flag"] = mission["story_view_flag"], ["sequence"] = mission["sequence"], ["banner_image"] = mission["banner_image"],
-				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 3000 * bossLv, ["add_damage"] = 0,
+				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 40 * bossLv, ["add_damage"] = 0,
 			},
 		};
 		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false };
-		string text = Serialize(data);
-		return tutorial == 0 ? Crypto.Encrypt(Crypto.Key2, Crypto.Iv2, text) : data;
+		return data;
 	}
 
 	private Dictionary<string, object> QuestTables(int stageId)
@@ -321,12 +321,13 @@ public partial class GameServer
 		});
 	}
 
-	private static Dictionary<string, object> Ship(string code, int lv, int hp, int attack)
+	/// <summary>A ship by its model ("shipNNN", the client's name for the hull of ship NNN): the hull alone, as the parts' joints are the model's.</summary>
+	private static Dictionary<string, object> Ship(string model, int lv, int hp, int attack)
 	{
 		return new Dictionary<string, object>
 		{
-			["name"] = code, ["body"] = code + "_body", ["bot"] = new List<object> { code + "_bot" }, ["head"] = new List<object> { code + "_head" }, ["side"] = new List<object> { code + "_side" }, ["tail"] = new List<object> { code + "_tail" },
-			["top"] = new List<object> { code + "_top" }, ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
+			["name"] = model, ["body"] = model, ["bot"] = new List<object>(), ["head"] = new List<object>(), ["side"] = new List<object>(), ["tail"] = new List<object>(),
+			["top"] = new List<object>(), ["rarity"] = 1, ["lv"] = lv, ["max_lv"] = 50, ["exp"] = 0, ["next_exp"] = 100, ["next_total_exp"] = 100 * lv, ["attack"] = attack, ["hp"] = hp,
 		};
 	}
 
@@ -408,13 +409,20 @@ public partial class GameServer
 			}
 			st.Touch("t_user", "t_user_char", "t_user_ship_plan", "t_user_quest_stage", "t_user_party_info");
 			var mission = master.Row("m_mission", "id", Convert.ToInt32(stage["mission_id"]));
+			int playId = (int)st.CurrentMission["play_id"];
+			var drops = StageDrops(playId);
+			var ship = st.Ships.First(s => (int)s["ship_id"] == (int)st.CurrentMission["party_id"]);
+			var shipBefore = ShipResult(ship);
+			AddShipExp(ship, Convert.ToInt32(stage["ship_exp"]));
+			st.Touch("t_user_item", "t_user_ship");
 			lastResult = new Dictionary<string, object>
 			{
 				["now_ap"] = st.CurrentAp(), ["is_mission_limit"] = 0, ["is_ltv_level_up"] = lvUp > 0 ? 1 : 0, ["next_url"] = "/mission/stage?space_id=" + stage["space_id"] + "&mission_id=" + stage["mission_id"],
 				["story_id"] = "", ["requirement_drop"] = new List<object>(),
+				["shipResult"] = new Dictionary<string, object> { ["beforeShip"] = shipBefore, ["afterShip"] = ShipResult(ship) },
 				["result"] = new Dictionary<string, object>
 				{
-					["afterUser"] = new Dictionary<string, object>(st.User) { ["id"] = st.UserId }, ["beforeUser"] = new Dictionary<string, object>(before) { ["id"] = st.UserId },
+					["afterUser"] = UserResult(st.User), ["beforeUser"] = UserResult(before),
 					["baseCp"] = cp, ["baseGold"] = gold, ["dropCp"] = 0, ["dropGold"] = 0, ["cpRate"] = 1.0, ["expRate"] = 1.0, ["enemyCp"] = cp, ["enemyGold"] = values.GetValueOrDefault("get_gold"),
 					["isBonusTime"] = 0, ["shipPlanComplete"] = false, ["first_reward"] = new List<object>(), ["giftPartsList"] = new List<object>(),
 					["isNextNormalStage"] = master.Row("m_mission_stage", "id", stageId + 1) != null, ["is_open_raid"] = 0,
@@ -422,13 +430,87 @@ public partial class GameServer
 					["lvUpResult"] = new Dictionary<string, object> { ["isLevelUp"] = lvUp > 0, ["status"] = new Dictionary<string, object> { ["max_ap"] = st.User["max_ap"], ["now_ap"] = st.CurrentAp() } },
 					["missionClear"] = master.Rows("m_mission_stage", "mission_id = $m", ("$m", mission["id"])).All(s => StageCleared(Convert.ToInt32(s["id"]))),
 					["missionInfo"] = new Dictionary<string, object>(mission) { ["banner_image"] = 0, ["explanation_image"] = 0 },
-					["score"] = score, ["high_score"] = stageHighScores[stageId], ["play_id"] = st.CurrentMission["play_id"],
+					["spaceClear"] = master.Rows("m_mission_stage", "space_id = $s", ("$s", stage["space_id"])).All(s => StageCleared(Convert.ToInt32(s["id"]))),
+					["spaceInfo"] = master.Row("m_mission_airspace", "id", Convert.ToInt32(stage["space_id"])),
+					["stageInfo"] = new Dictionary<string, object>(stage) { ["sky_path"] = "sky_" + stage["background"], ["cloud_path"] = "cloud_" + stage["background"] },
+					["stageClear"] = new Dictionary<string, object>
+					{
+						["stage_id"] = stageId, ["clear_flag"] = 1, ["cleared_count"] = stageClears[stageId], ["score"] = score, ["high_score"] = stageHighScores[stageId],
+						["is_highscore"] = score >= stageHighScores[stageId], ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+					},
+					["regularDropList"] = drops, ["requirementDropList"] = new List<object>(),
+					["score"] = score, ["high_score"] = stageHighScores[stageId], ["play_id"] = playId,
 				},
 			};
 			st.CurrentMission = null;
 			return Ok(new Dictionary<string, object> { ["url"] = "/mission/result?data1=" + ((Dictionary<string, object>)lastResult["result"])["play_id"] });
 		}
 		return lastResult == null ? Fail(1203, "No result yet.") : Ok(new Dictionary<string, object>(lastResult));
+	}
+	/// <summary>The stage's drops for this play: each row of the drop table comes with its rate (a roll seeded by the play); they go to the items.</summary>
+	private List<object> StageDrops(int playId)
+	{
+		var roll = new Random(playId);
+		var drops = new List<object>();
+		foreach (var d in master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)))
+		{
+			if (roll.Next(100) >= Convert.ToInt32(d["rate"])) { continue; }
+			int itemId = Convert.ToInt32(d["item_id"]);
+			var item = master.Row("m_item", "id", itemId);
+			st.AddItem(itemId, 1);
+			drops.Add(new Dictionary<string, object>
+			{
+				["drop_id"] = d["drop_id"], ["drop_no"] = d["drop_no"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["item_id"] = itemId, ["rate"] = d["rate"],
+				["drop_cnt"] = 1, ["group_id"] = 1, ["is_regular"] = 1, ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+				["info"] = new Dictionary<string, object>
+				{
+					["id"] = itemId, ["name"] = item["name"], ["description"] = item["description"], ["type"] = item["type"], ["value"] = item["value"],
+					["count"] = st.ItemCount(itemId), ["gold"] = 0, ["cp"] = 0, ["updated_at"] = PlayerState.Fmt(DateTime.Now),
+				},
+			});
+		}
+		return drops;
+	}
+
+	/// <summary>A user's result: the user with the experience of its level and of the next one.</summary>
+	private Dictionary<string, object> UserResult(Dictionary<string, object> user)
+	{
+		int lv = (int)user["lv"], exp = (int)user["exp"];
+		int now = Convert.ToInt32(master.Row("m_user_lv", "lv", lv)["total_exp"]);
+		int next = Convert.ToInt32(master.Row("m_user_lv", "lv", lv + 1)?["total_exp"] ?? now);
+		return new Dictionary<string, object>(user)
+		{
+			["id"] = st.UserId, ["currentTotalExp"] = exp, ["nextTotalExp"] = next, ["nextRestExp"] = Math.Max(0, next - exp),
+			["gaugeExp"] = next > now ? 100 * (exp - now) / (next - now) : 100,
+		};
+	}
+
+	/// <summary>A ship's total experience at a level, by its growth (the m_grow curve).</summary>
+	private int ShipLvExp(Dictionary<string, object> mship, int lv)
+	{
+		var g = master.Row("m_grow", "id", Convert.ToInt32(mship["grow_type"]));
+		return (int)(Convert.ToInt32(g["base"]) * (lv - 1) + (int)Math.Pow(lv - 1, Convert.ToDouble(g["coefficient1"])) * Convert.ToDouble(g["coefficient2"]));
+	}
+
+	private void AddShipExp(Dictionary<string, object> ship, int exp)
+	{
+		var mship = master.Row("m_ship", "id", (int)ship["ship_id"]);
+		int total = (ship.TryGetValue("exp", out var e) ? (int)e : ShipLvExp(mship, (int)ship["lv"])) + exp;
+		ship["exp"] = total;
+		while ((int)ship["lv"] < Convert.ToInt32(mship["max_lv"]) && ShipLvExp(mship, (int)ship["lv"] + 1) <= total) { ship["lv"] = (int)ship["lv"] + 1; }
+	}
+
+	/// <summary>A ship's result: the master's ship with its level and experience.</summary>
+	private Dictionary<string, object> ShipResult(Dictionary<string, object> ship)
+	{
+		var mship = master.Row("m_ship", "id", (int)ship["ship_id"]);
+		int lv = (int)ship["lv"], now = ShipLvExp(mship, lv), next = ShipLvExp(mship, lv + 1);
+		int exp = ship.TryGetValue("exp", out var e) ? (int)e : now;
+		return new Dictionary<string, object>(mship)
+		{
+			["ship_id"] = ship["ship_id"], ["user_id"] = st.UserId, ["lv"] = lv, ["exp"] = exp, ["hp_correction"] = ship["hp_correction"], ["attack_correction"] = ship["attack_correction"],
+			["currentTotalExp"] = exp, ["nextTotalExp"] = next, ["nextRestExp"] = Math.Max(0, next - exp), ["gaugeExp"] = next > now ? 100 * (exp - now) / (next - now) : 100,
+		};
 	}
 }
 
