@@ -9,9 +9,7 @@ public abstract class UIRect : MonoBehaviour
 	[Serializable]
 	public class AnchorPoint
 	{
-		// Set by the code (SetAnchor) or a scene value; never filled with a new object, since an
-		// anchor to one would resize the rectangle to it.
-		[NonSerialized] public Transform target;
+		public Transform target;
 		public float relative;
 		public int absolute;
 
