@@ -15,10 +15,11 @@ public class JobTestsGuildBattle
         // Rounds of 12 s (truces of 3 s): the whole battle takes 42 s.
         using var host = new TestHost(serverOptions: new[] { "--gvg-round-seconds", "12" });
         Jobs.SignIn(host);
-        // The fleet-battle button opens the guild battle page, which sends the app to the battle.
+        // The fleet-battle button opens the guild battle page; its link sends the app to the battle.
         JobSteps.MyPageButton("Button_FleetBattle");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        JobSteps.WebMessage("{\"next_scene\":\"Communication\",\"next_next_scene\":\"GuildBattle\",\"tutorial_type\":\"0\"}");
+        Assert.Contains("Iron Lancers: 7 wins, 3 losses", Jobs.Run("page"));
+        Assert.Equal("", Jobs.Run("link Join the battle"));
         Assert.True(JobSteps.Scene("GuildBattle", 1800), "scene: " + Engine.LoadedScene);
         // The join answer fills the HUD: both guilds and the player's TP.
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "MainPanel").Contains("TPLabel \"50 / 100\""), 900), Jobs.Dump());
@@ -49,7 +50,13 @@ public class JobTestsGuildBattle
         Assert.Equal("00:00", Regex.Match(Jobs.Dump(Hud + "MainPanel/Anchor Top/TimeLabel"), "\"(.*)\"").Groups[1].Value);
         Jobs.Run("tap " + Hud + "FrontPanel/touch_next(Clone)/Button_next");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
-        Assert.Matches("Battle over: Iron Lancers (won|lost|drawn)", Standing(host));
+        // Rounds 2 and 3, with no attack of the player's, went to the raiders: the battle is lost,
+        // and the guild's record counts it.
+        string page = Jobs.Run("page");
+        Assert.Contains("Round 1: Iron Lancers won.", page);
+        Assert.Contains("Round 3: Storm Raiders won.", page);
+        Assert.Contains("Battle over: Iron Lancers lost.", page);
+        Assert.Contains("Iron Lancers: 7 wins, 4 losses", page);
     }
 
     /// The guild battle page's account of the battle.
