@@ -75,7 +75,7 @@ public static partial class SceneTable
             // serialized menuUserStatus, a child of the page) until its data is in.
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
-            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage());
+            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), Obj(Body),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/Title"),
             Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/PlayerStatus"));

@@ -371,7 +371,29 @@ public partial class GameServer
 			["ship"] = new Dictionary<string, object> { ["id"] = selected, ["lv"] = ship["lv"] },
 			["banner"] = master.Rows("m_gacha").Select(g => (object)new Dictionary<string, object> { ["url"] = "/gacha", ["image_path"] = "banner/gacha_" + g["gacha_id"] + ".png" }).ToList(),
 			["newUserLoginInfo"] = new Dictionary<string, object> { ["login_days"] = st.LoginDays, ["first_flag"] = 0 },
+			["promotion"] = Promotions(),
 		});
+	}
+
+	/// <summary>The presents not yet told of, each told once: My Page shows them one by one as it opens.</summary>
+	private List<object> Promotions()
+	{
+		var list = new List<object>();
+		foreach (var g in st.Gifts.Where(g => !g.ContainsKey("told")))
+		{
+			g["told"] = true;
+			string image = "item/" + g["item_id"] + ".png";
+			list.Add(new Dictionary<string, object>
+			{
+				["type"] = 2, ["gift_message"] = g["description"], ["object_category"] = 1, ["object_id"] = g["item_id"], ["is_tutorial_clear"] = 1, ["border_level"] = 0,
+				["info"] = new Dictionary<string, object>
+				{
+					["detail_message"] = g["description"] + ": " + g["name"] + " x" + g["count"], ["name"] = g["name"], ["count"] = g["count"],
+					["img"] = image, ["image_path"] = image, ["unit"] = "",
+				},
+			});
+		}
+		return list;
 	}
 
 	private static int RankOf(int value) { return Math.Clamp(value / 2000 + 1, 1, 10); }

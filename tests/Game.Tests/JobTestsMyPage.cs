@@ -1,5 +1,5 @@
-// The program's jobs reached from My Page after sign-in: gacha, story, profile, board, a purchase;
-// and the login bonus on the way there.
+// The program's jobs reached from My Page after sign-in: its present notices, gacha, story, profile,
+// board, a purchase; and the login bonus on the way there.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -120,6 +120,26 @@ public class JobTestsMyPage
             return Engine.LoadedScene == "MyPage";
         }, 900), "scene: " + Engine.LoadedScene);
         Assert.Contains("Login bonus day 1", host.Get("/present"));
+    }
+
+    [Fact]
+    public void Presents_MyPageTellsOfEachPresentThenCloses()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // Each present of the box (the day's login bonus among them) in its window, one after the
+        // other on OK; after the last the window closes, and none is told of again.
+        string window = Jobs.Header + "Mypage_popup/MenuGiftWindow";
+        var presents = Regex.Matches(host.Get("/present"), @"Receive (.+?) x(\d+) \((.+?)\)");
+        Assert.NotEmpty(presents);
+        foreach (Match p in presents)
+        {
+            string told = "Label \"" + p.Groups[3].Value + ": " + p.Groups[1].Value + " x" + p.Groups[2].Value + "\"";
+            Assert.True(TestHost.RunUntil(() => Jobs.Dump(window).Contains(told), 300), Jobs.Dump());
+            Tap(window + "/Button_OK");
+        }
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(window) == null, 300), Jobs.Dump(window));
+        Assert.Contains("\"promotion\":[]", host.Get("/mypage/getMypageInfo"));
     }
 
     [Fact]
