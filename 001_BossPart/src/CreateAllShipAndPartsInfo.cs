@@ -168,6 +168,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			// A new BattleShipInfo is added for each ship and destroyed at the end of the loop, so
 			// bsi only points to the current ship's loaded body.
 			bsi = gameObject.AddComponent<BattleShipInfo>();
+			bsi.ShipName = shipID;
 			bsi.ClearPrefabPartsName();
 			bsi.SetPrefabPartsName(ShipPartsLocation.BODY, 0, shipID);
 			bsi.LoadPrefab(0);

@@ -188,10 +188,13 @@ public class JobTestsMyPage
         {
             host.Start("CreateAllShipAndPartsInfo");
             Jobs.Run("frames 5");
-            // No ship art is here: the parts file holds its header alone.
-            string file = System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv");
-            Assert.True(System.IO.File.Exists(file));
-            Assert.Equal("ID,Name,Group,Power,Memo", System.IO.File.ReadAllText(file).Trim());
+            // The master data's ships, by their placeholder art: each body and part a row of the parts
+            // file, each ship's default parts in the list.
+            string[] rows = System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv"));
+            Assert.Equal("ID,Name,Group,Power,Memo", rows[0]);
+            Assert.Contains("ship001,,,,", rows);
+            Assert.Contains("ship001_HEADP00,,,,", rows);
+            Assert.Contains("ship001_HEADP00", System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "DefaultPartsList.txt")));
         }
         finally { System.Environment.SetEnvironmentVariable("HOME", home); }
     }

@@ -9,7 +9,9 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
-        static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+        // Every folder named Resources in the build is one, as each Resources folder of a project is in the engine.
+        static string[] roots;
+        static string[] Roots => roots ??= Directory.GetDirectories(AppContext.BaseDirectory, "Resources", SearchOption.AllDirectories);
 
         static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
         static Resources() => Engine.OnReset += () => { cache.Clear(); prefabs.Clear(); };
@@ -28,7 +30,7 @@ namespace UnityEngine
             if (cache.TryGetValue(key, out var hit) && hit) return hit;
             Object r = null;
             string file = FindFile(path);
-            if (file != null && type.IsAssignableFrom(typeof(TextAsset))) r = TextFrom(file);
+            if (file != null && !IsPrefab(file) && type.IsAssignableFrom(typeof(TextAsset))) r = TextFrom(file);
             else if (type == typeof(TextAsset)) Debug.LogWarning("Resources.Load: no text asset at Resources/" + path);
             else r = Placeholder(Path.GetFileName(path), type);
             if (r) cache[key] = r;
@@ -38,10 +40,20 @@ namespace UnityEngine
         public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
+            // The folder's assets and its subfolders': a text file is a text asset, a prefab file (blank: the
+            // art is not here) a placeholder of the asked type.
             var r = new List<Object>();
-            string dir = Path.Combine(Root, path);
-            if (Directory.Exists(dir) && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-                foreach (var f in Directory.GetFiles(dir)) if (!f.EndsWith(".meta")) r.Add(TextFrom(f));
+            foreach (string root in Roots)
+            {
+                string dir = Path.Combine(root, path);
+                if (!Directory.Exists(dir)) continue;
+                var files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (var f in files)
+                    if (IsPrefab(f) ? systemTypeInstance.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(systemTypeInstance)
+                        : !f.EndsWith(".meta") && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+                        r.Add(IsPrefab(f) ? Placeholder(Path.GetFileNameWithoutExtension(f), systemTypeInstance) : TextFrom(f));
+            }
             return r.ToArray();
         }
 
@@ -58,13 +70,18 @@ namespace UnityEngine
 
         static string FindFile(string path)
         {
-            string dir = Path.GetDirectoryName(Path.Combine(Root, path));
             string stem = Path.GetFileName(path);
-            if (!Directory.Exists(dir)) return null;
-            foreach (var f in Directory.GetFiles(dir))
-                if (string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta")) return f;
+            foreach (string root in Roots)
+            {
+                string dir = Path.GetDirectoryName(Path.Combine(root, path));
+                if (!Directory.Exists(dir)) continue;
+                foreach (var f in Directory.GetFiles(dir))
+                    if (string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta")) return f;
+            }
             return null;
         }
+
+        static bool IsPrefab(string file) => file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase);
 
         static TextAsset TextFrom(string file)
         {
