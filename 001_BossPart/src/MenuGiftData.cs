@@ -155,9 +155,9 @@ public class MenuGiftData : MonoBehaviour
 			endEvent = null;
 		}
 
-		// Clearing makes Count equal 0; once listIndex is also 0 again, Update treats the queue as
-		// finished.
+		// Clearing makes Count equal 0; with listIndex back at 0, Update treats the queue as finished.
 		giftDataList.Clear();
+		listIndex = 0;
 
 		if(activeWindow.activeSelf) {
 			activeWindow.GetComponent< PlayMakerFSM >().SendEvent("GoCloseWindow");
