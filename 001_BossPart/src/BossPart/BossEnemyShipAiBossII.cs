@@ -23,6 +23,7 @@ namespace BossPart
 		STEP step;
 		int shot_cnt;
 		Vector3 ap = Vector3.zero;
+		float move_timer;
 
 		BossShotTargetNormalMissile shot_target_missile;
 		BossShotTargetBullet shot_target_bullet;
@@ -216,6 +217,7 @@ namespace BossPart
 				forward_rate = Random.Range(1.0f, 1.5f);
 				side_rate = Random.Range(1.0f, 1.2f);
 
+				move_timer = 0.0f;
 				step = STEP.MOVE_PHASE;
 				break;
 			case STEP.MOVE_PHASE:
@@ -260,7 +262,11 @@ namespace BossPart
 				}
 				// Arrival is checked against the previous frame's target before ap is recomputed
 				// below. There is no timeout here, unlike the approach in BossEnemyShipAiBoss.
-				if ((ap - m_pEnemyShipCtrl.GetCollisionCenter()).magnitude < 0.1f)
+				// The target moves with the stage each frame (5 units/s, 0.17 per frame at 30 fps),
+				// so arrival within 0.1 of last frame's target may never come; leave the approach
+				// after 6 seconds as BossEnemyShipAiBoss does.
+				move_timer += Time.deltaTime;
+				if ((ap - m_pEnemyShipCtrl.GetCollisionCenter()).magnitude < 0.1f || move_timer > 6.0f)
 				{
 					shot_cnt = 0;
 					amw = TARGET_APPEAR_NORMAL_TIME;

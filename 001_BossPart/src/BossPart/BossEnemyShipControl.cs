@@ -827,6 +827,9 @@ namespace BossPart
             if( damage > 0)
             {
                 BaseSingleton<MissionBattle.MissionScoreBoard>.Instance.TotalBossDamage += damage;
+                // The raid boss's damage of this battle, which the end sends and compares with its HP.
+                MissionInfo mi = BaseSingleton<MissionBattleWork>.Instance.Model.mission_info;
+                if( this.IsBoss && mi.is_raid_event ) mi.add_damage += (int)damage;
 
                 SetDrop( damage);
             }
