@@ -69,9 +69,19 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component))
+            if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && !OtherKind(type))
                 return Engine.AddComponent(this, type, new List<Type>());
             return null;
+        }
+
+        // A placeholder that carries a game's component of the asked type's family (a base class
+        // of the game's own) is that other kind of object: asked "are you this kind?", it says no.
+        bool OtherKind(Type type)
+        {
+            foreach (var c in components)
+                for (Type t = c.GetType().BaseType; !c.destroyed && t != null && t.IsSubclassOf(typeof(MonoBehaviour)); t = t.BaseType)
+                    if (t.IsAssignableFrom(type) && t.Assembly != typeof(Object).Assembly && t.Assembly.GetName().Name != "Plugins") return true;
+            return false;
         }
         public Component GetComponent(string type)
         {

@@ -70,14 +70,24 @@ namespace UnityEngine
         {
             Rigidbody.all.RemoveAll(r => !Object.Alive(r));
             Collider.all.RemoveAll(c => !Object.Alive(c));
+            var moved = new Dictionary<Rigidbody, Vector3>();
             foreach (Rigidbody rb in Rigidbody.all.ToArray())
-                if (rb.Live && !rb.isKinematic) rb.Step(dt);
+                if (rb.Live && !rb.isKinematic)
+                {
+                    Vector3 before = rb.transform.position;
+                    rb.Step(dt);
+                    moved[rb] = rb.transform.position - before;
+                }
 
             var live = new List<(Collider c, Rigidbody rb, Shape s, Bounds b)>();
             foreach (Collider c in Collider.all)
             {
                 if (!c.Live) continue;
                 Shape s = c.WorldShape();
+                // A sphere that moved more than its radius sweeps its path (continuous detection),
+                // so a fast shot meets what lies on its way instead of passing through it.
+                if (s.kind == Shape.Point && c.attachedRigidbody != null && moved.TryGetValue(c.attachedRigidbody, out Vector3 d) && d.magnitude > s.r)
+                    s = new Shape { kind = Shape.Segment, a = s.a - d, b = s.a, r = s.r };
                 live.Add((c, c.attachedRigidbody, s, s.WorldBounds()));
             }
 
