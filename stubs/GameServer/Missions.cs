@@ -14,6 +14,8 @@ public partial class GameServer
 	private readonly Dictionary<int, int> stageHighScores = new Dictionary<int, int>();
 	private int nextPlayId = 1;
 	private Dictionary<string, object> lastResult;
+	/// <summary>The damage each raid boss (by user_boss_id) has taken over its battles.</summary>
+	private readonly Dictionary<int, int> raidDamage = new Dictionary<int, int>();
 
 	private void MapMissions()
 	{
@@ -30,6 +32,7 @@ public partial class GameServer
 		routes["/quest/end"] = QuestEnd;
 		routes["/mission/loseEnd"] = r =>
 		{
+			RaidDamage(r);
 			st.CurrentMission = null;
 			return Ok(new Dictionary<string, object> { ["url"] = "/mission/stage?space_id=" + r.S("space_id") + "&mission_id=" + r.S("mission_id") });
 		};
@@ -196,7 +199,9 @@ public partial class GameServer
 		var enemies = new Dictionary<string, object>();
 		var followers = new List<object>();
 		var groups = master.Rows("m_enemy_group");
-		for (int phase = 0; phase < 2; phase++)
+		int raidId = r.I("user_boss_id", -1);
+		// A raid boss comes alone, with what is left of its HP.
+		for (int phase = 0; raidId == -1 && phase < 2; phase++)
 		{
 			var g = groups[(stageId + phase) % groups.Count];
 			// Intervals and times in hundredths of a second.
@@ -216,6 +221,7 @@ public partial class GameServer
 			followers.Add(p);
 		}
 		int bossLv = 5 * Convert.ToInt32(stage["stage_no"]);
+		int bossHp = RaidBossHp(stage, raidId), bossLeft = bossHp - (raidId == -1 ? 0 : raidDamage.GetValueOrDefault(raidId));
 		string bossCode = "boss_" + stageId;
 		string bossModel = "ship" + (1 + stageId % 4).ToString("000");
 		enemies[bossCode] = Ship(bossModel, bossLv, 40 * bossLv, 40 * bossLv);
@@ -225,8 +231,8 @@ public partial class GameServer
 			["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["rate"] = d["rate"] }).ToList(),
 			["0"] = new Dictionary<string, object>
 			{
-				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = 40 * bossLv, ["attack"] = 40 * bossLv,
-				["defense"] = bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = 40 * bossLv,
+				["id"] = bossCode, ["model_code"] = bossModel, ["element"] = 1 + stageId % 3, ["alert_id"] = 1, ["hp"] = bossHp, ["attack"] = 40 * bossLv,
+				["defense"] = bossLv, ["defense_type"] = 1, ["score"] = 2000 * bossLv, ["get_gold"] = 200 * bossLv, ["get_cp"] = 20 * bossLv, ["current_hp"] = bossLeft,
 				["lv_timing"] = 1, ["attack_time"] = 4.0, ["z_away"] = 3000, ["chain_cut_speed"] = 1, ["chain_cut_interval"] = 2.0, ["chain_cut_rate"] = 10, ["sp_effect"] = 0, ["effect_value"] = 0,
 				["enemy_enter_condition"] = 0, ["enemy_revive_condition"] = 0, ["main_gun_revive_count"] = 0, ["battle_end_condition"] = 0, ["rank"] = 1, ["alert"] = new List<object>(),
 			},
@@ -270,10 +276,10 @@ public partial class GameServer
 			{
 				["id"] = mission["id"], ["space_id"] = mission["space_id"], ["type"] = mission["type"], ["name"] = mission["name"], ["description"] = mission["description"],
 				["story_view_flag"] = mission["story_view_flag"], ["sequence"] = mission["sequence"], ["banner_image"] = mission["banner_image"],
-				["user_boss_id"] = r.I("user_boss_id", -1), ["is_raid_event"] = 0, ["turn_limit"] = 0.0, ["boss_hp"] = 40 * bossLv, ["add_damage"] = 0,
+				["user_boss_id"] = raidId, ["is_raid_event"] = raidId == -1 ? 0 : 1, ["turn_limit"] = raidId == -1 ? 0 : 10, ["boss_hp"] = bossLeft, ["add_damage"] = 0,
 			},
 		};
-		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false };
+		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false, ["raid_id"] = raidId };
 		return data;
 	}
 
@@ -387,6 +393,7 @@ public partial class GameServer
 			}
 			catch (JsonException) { }
 			if (r.P.ContainsKey("score")) { values["score"] = r.I("score"); }
+			RaidDamage(r);
 			int stageId = (int)st.CurrentMission["stage_id"];
 			var stage = master.Row("m_mission_stage", "id", stageId);
 			var before = new Dictionary<string, object>(st.User);
@@ -447,6 +454,20 @@ public partial class GameServer
 		}
 		return lastResult == null ? Fail(1203, "No result yet.") : Ok(new Dictionary<string, object>(lastResult));
 	}
+	/// <summary>The HP of the stage's boss, which a raid boss (a user_boss_id) keeps losing over its battles.</summary>
+	private static int RaidBossHp(Dictionary<string, object> stage, int raidId)
+	{
+		return 40 * 5 * Convert.ToInt32(stage["stage_no"]);
+	}
+
+	/// <summary>The raid boss's damage of a battle that ends (param, encrypted with key/iv), added to what it took before.</summary>
+	private void RaidDamage(Req r)
+	{
+		if (st.CurrentMission == null || (int)st.CurrentMission["raid_id"] == -1 || !int.TryParse(Crypto.Decrypt(Crypto.Key, Crypto.Iv, r.S("param")), out int damage)) { return; }
+		int raidId = (int)st.CurrentMission["raid_id"];
+		raidDamage[raidId] = raidDamage.GetValueOrDefault(raidId) + damage;
+	}
+
 	/// <summary>The stage's drops for this play: each row of the drop table comes with its rate (a roll seeded by the play); they go to the items.</summary>
 	private List<object> StageDrops(int playId)
 	{

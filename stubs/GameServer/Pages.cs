@@ -334,6 +334,7 @@ public partial class GameServer
 		foreach (var s in master.Rows("m_mission_stage").Where(s => Convert.ToInt32(s["mighty_boss_flag"]) == 1))
 		{
 			n++;
+			page.P("HP " + (RaidBossHp(s, n) - raidDamage.GetValueOrDefault(n)) + "/" + RaidBossHp(s, n));
 			page.A("Raid boss of " + s["name"] + " (AP " + s["use_ap"] + ")", "/mission/party?space_id=" + s["space_id"] + "&mission_id=" + s["mission_id"] + "&stage_id=" + s["id"] + "&user_boss_id=" + n);
 		}
 		return page.A("Missions", "/mission/index?method=1");
