@@ -57,6 +57,42 @@ public class JobTestsBattle
     }
 
     [Fact]
+    public void RaidBoss_BeatenIsSavedShownAndLeadsBackToMyPage()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        var user = User(host);
+        int ap = Ap(host);
+        Assert.StartsWith("HP 600/600", RaidBoss(host, "Stage 1-1-3"));
+
+        // My Page's missions page, the raid bosses, a party and the sortie: the boss comes alone.
+        Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
+        foreach (string link in new[] { "Raid bosses", "Raid boss of Stage 1-1-3", "Choose", "Sortie" }) Link(link);
+        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
+        Assert.Equal(ap - 8, Ap(host));
+        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<MissionBattle.MissionBattleManager>()?.IsBoss == true, 300));
+
+        Play(3600);
+        Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
+
+        // The server saved the boss's damage, all of its HP, and the stage's experience and gold.
+        Assert.StartsWith("HP 0/600", RaidBoss(host, "Stage 1-1-3"));
+        var after = User(host);
+        Assert.Equal(300, after.GetProperty("exp").GetInt32() - user.GetProperty("exp").GetInt32());
+        long gold = after.GetProperty("gold").GetInt64() - user.GetProperty("gold").GetInt64();
+        Assert.True(gold > 0);
+
+        // The result screen shows it; touches go through its pages to the mission's stages, and My Page.
+        string page = Body + "Scenes_MissionResult";
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(page).Contains("gold_total_lbl \"" + gold + "\""), 600), Jobs.Dump(page));
+        Assert.Contains("area_name_lbl \"Stage 1-1-3\"", Jobs.Dump(page));
+        Assert.Contains("user_gained_exp_lbl \"300\"", Jobs.Dump(page));
+        Assert.True(TouchUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW), Jobs.Dump());
+        Link("My Page");
+        Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
+    }
+
+    [Fact]
     public void BattleStart_AFailureComesInTheEncryptionTheClientReads()
     {
         using var host = new TestHost();
@@ -113,6 +149,14 @@ public class JobTestsBattle
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 900),
             "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
         Assert.Equal("", Jobs.Run("link " + text));
+    }
+
+    /// The raid boss page's lines from the boss's HP to its link (of the stage).
+    static string RaidBoss(TestHost host, string stage)
+    {
+        string html = host.Get("/mission/raidboss");
+        int link = html.IndexOf("Raid boss of " + stage);
+        return html.Substring(html.LastIndexOf("HP ", link), link - html.LastIndexOf("HP ", link));
     }
 
     /// A table of the player's on the server.
