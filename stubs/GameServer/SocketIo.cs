@@ -236,7 +236,9 @@ public partial class GameServer
 				replies.Add((sid, "battle_field_status_get_result", FieldStatus(me)));
 				break;
 			case "skill_exe":
-				replies.Add((null, "skill_exe_result", SkillExe(me, Convert.ToInt32(args.GetValueOrDefault("character_id") ?? 0L), Convert.ToInt32(args.GetValueOrDefault("skill_id") ?? 0L))));
+				// A strike is heard by everyone in the battle, a refusal by the one who asked.
+				var strike = SkillExe(me, Convert.ToInt32(args.GetValueOrDefault("character_id") ?? 0L), Convert.ToInt32(args.GetValueOrDefault("skill_id") ?? 0L));
+				replies.Add(((int)strike["result"] == 0 ? null : sid, "skill_exe_result", strike));
 				break;
 			case "awakeing_skill_exe":
 				replies.Add((null, "awakeing_skill_exe_result", Result(new Dictionary<string, object>
@@ -538,7 +540,7 @@ public partial class GameServer
 			["user_status"] = UserStatus(m),
 			["ship"] = player ? Ship((string)master.Row("m_ship", "id", SelectedGvgShip())["code"], (int)st.Ships.First(s => (int)s["ship_id"] == SelectedGvgShip())["lv"], (int)m["max_hp"], (int)m["attack"])
 				: Ship("ship_001", 10, (int)m["max_hp"], (int)m["attack"]),
-			["user_item"] = !player ? new List<object>() : st.Items.Where(i => (int)i["count"] > 0).Select(i =>
+			["user_item"] = !player ? new List<object>() : st.Items.Where(i => (int)i["count"] > 0 && BattleItem((int)i["item_id"])).Select(i =>
 			{
 				var mi = master.Row("m_item", "id", (int)i["item_id"]);
 				return (object)new Dictionary<string, object> { ["item_id"] = i["item_id"], ["name"] = mi["name"], ["description"] = mi["description"], ["num"] = i["count"], ["rest"] = i["count"], ["icon_id"] = i["item_id"] };
@@ -563,8 +565,12 @@ public partial class GameServer
 		return Strike(me, battle.Own, battle.Rival, damage, charId, skillId, (string)skill["name"], Convert.ToInt32(skill["element"]) & 3);
 	}
 
+	/// <summary>The items of type 1 (drinks) restore their value in TP in battle.</summary>
+	private bool BattleItem(int itemId) => Convert.ToInt32(master.Row("m_item", "id", itemId)?["type"] ?? 0L) == 1;
+
 	private Dictionary<string, object> ItemUse(Dictionary<string, object> me, int itemId)
 	{
+		if (!BattleItem(itemId)) { return Failure(2, "That item cannot be used in battle."); }
 		if (st.ItemCount(itemId) <= 0) { return Failure(1, "You have none of that item."); }
 		st.AddItem(itemId, -1);
 		int value = Convert.ToInt32(master.Row("m_item", "id", itemId)["value"]);

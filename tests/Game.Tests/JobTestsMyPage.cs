@@ -1,13 +1,13 @@
-// The program's jobs reached from My Page after sign-in: gacha, story, profile, board.
+// The program's jobs reached from My Page after sign-in: its present notices, gacha, story, profile,
+// board, a purchase; and the login bonus on the way there.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class JobTestsMyPage
 {
-    const string Page = "UI Root (2D)/Frame/BodyCamera/";
-    const string Menu = "UI Root (2D)/Frame/TopCamera/Top/MainPanel/";
-    const string Back = Menu + "Anchor_TopLeft/Title/Title_base/Button_back";
+    static readonly string Page = Jobs.Body;
+    static readonly string Back = Jobs.Header + "Anchor_TopLeft/Title/Title_base/Button_back";
 
     [Fact]
     public void Gacha_DrawSpendsPointsAndShowsTheDrawnCharacter()
@@ -101,11 +101,109 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Page + "Board/ScrollView/Board_0").Contains("myBoard"), 300), Jobs.Dump());
     }
 
+    [Fact]
+    public void LoginBonus_ShowsTheDaysCardAndMovesOnToMyPage()
+    {
+        using var host = new TestHost();
+        Jobs.Download(host);
+        // The day's first sign-in shows the bonus; a card turned shows the day's reward, and a touch
+        // of the screen goes on to My Page, with the reward in the gift box.
+        string page = UIManager.UIFRAME_PATH + "LogInCamera/Panel/page";
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "LogInBonus" && GameObject.Find(page + "/Cards/Card01") != null, 900),
+            "scene: " + Engine.LoadedScene);
+        Tap(page + "/Cards/Card01");
+        var reward = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/loginBonus")).RootElement.GetProperty("bonus").GetProperty("total");
+        Assert.Contains("Label_GET \"" + reward.GetProperty("detail").GetProperty("name").GetString() + "\\n", Jobs.Dump(page + "/Cards/Card01"));
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (Engine.LoadedScene == "LogInBonus") Jobs.Run("touch " + page);
+            return Engine.LoadedScene == "MyPage";
+        }, 900), "scene: " + Engine.LoadedScene);
+        Assert.Contains("Login bonus day 1", host.Get("/present"));
+    }
+
+    [Fact]
+    public void Presents_MyPageTellsOfEachPresentThenCloses()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // Each present of the box (the day's login bonus among them) in its window, one after the
+        // other on OK; after the last the window closes, and none is told of again.
+        string window = Jobs.Header + "Mypage_popup/MenuGiftWindow";
+        var presents = Regex.Matches(host.Get("/present"), @"Receive (.+?) x(\d+) \((.+?)\)");
+        Assert.NotEmpty(presents);
+        foreach (Match p in presents)
+        {
+            string told = "Label \"" + p.Groups[3].Value + ": " + p.Groups[1].Value + " x" + p.Groups[2].Value + "\"";
+            Assert.True(TestHost.RunUntil(() => Jobs.Dump(window).Contains(told), 300), Jobs.Dump());
+            Tap(window + "/Button_OK");
+        }
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(window) == null, 300), Jobs.Dump(window));
+        Assert.Contains("\"promotion\":[]", host.Get("/mypage/getMypageInfo"));
+    }
+
+    [Fact]
+    public void Purchase_IsRefusedAsUnpaid()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // The web view's shop (My Page's missions page, then the native menu's shop button).
+        Tap(Jobs.MyPageMenu + "Button_Mission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal("", Jobs.Run("menu SubMenuShopButton"));
+        Assert.Contains("Crystals: 300", Jobs.Run("page"));
+        // A pack's buy link asks the store's billing for it; the store answers that nothing was paid,
+        // and the purchase manager shows the store's message. No crystals come.
+        Assert.Equal("", Jobs.Run("link Buy 60 crystals"));
+        Assert.True(Until(TFIAPHandlerPlugin.Unpaid), Jobs.Dump());
+        Assert.Contains("nothing was bought", Jobs.Run("page"));
+        Assert.Equal(300, Number(host.Get("/gacha/getGachaData"), "crystal_count"));
+    }
+
+    [Fact]
+    public void Movie_FromTheSettingsPagePlaysAndReturns()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        Tap(Jobs.MyPageMenu + "Button_Mission");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal("", Jobs.Run("menu SubMenuSetteiButton"));
+        Assert.Contains("[Play the opening movie]", Jobs.Run("page"));
+        // The movie plays (no video here: it ends at once), then the settings page is back.
+        Assert.Equal("", Jobs.Run("link Play the opening movie"));
+        Assert.True(JobSteps.Scene("Movie"), "scene: " + Engine.LoadedScene);
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("[Play the opening movie]", Jobs.Run("page"));
+    }
+
+    [Fact]
+    public void ShipDataTool_WritesThePartsFileOnTheDesktop()
+    {
+        using var host = new TestHost(withServer: false);
+        // The editor tool writes to the user's desktop folder (under HOME here).
+        string home = System.Environment.GetEnvironmentVariable("HOME");
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(host.DataDir, "Desktop"));
+        System.Environment.SetEnvironmentVariable("HOME", host.DataDir);
+        try
+        {
+            host.Start("CreateAllShipAndPartsInfo");
+            Jobs.Run("frames 5");
+            // The master data's ships, by their placeholder art: each body and part a row of the parts
+            // file, each ship's default parts in the list.
+            string[] rows = System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv"));
+            Assert.Equal("ID,Name,Group,Power,Memo", rows[0]);
+            Assert.Contains("ship001,,,,", rows);
+            Assert.Contains("ship001_HEADP00,,,,", rows);
+            Assert.Contains("ship001_HEADP00", System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "DefaultPartsList.txt")));
+        }
+        finally { System.Environment.SetEnvironmentVariable("HOME", home); }
+    }
+
     /// From My Page, the panel menu's profile entry.
     static void OpenProfile()
     {
-        Tap(Menu + "Anchor_TopRight/Menu_Button/Button_Menu");
-        Tap("UI Root (2D)/Frame/TopCamera/Top/Panel_Menu/Window/Black_base/Button_Profile");
+        Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Tap(Jobs.MenuPanel + "Button_Profile");
         Assert.True(Until("userIdLabel \"1001\"", 900), Jobs.Dump());
     }
 
