@@ -397,10 +397,12 @@ public class AssetBundleLoadScene : MonoBehaviour
         DownloadProgress = 0;
         SetAssetName("DB更新");
         bool isDatabaseLoad = false;
+        // Always synced, as DownloadManager's start-up does: nothing else loads the master data
+        // when the database is already up to date.
         MasterDBManager.Instance.UpdateMasterDb(() =>
         {
             isDatabaseLoad = true;
-        });
+        }, sync: MasterDBManager.SYNC.ALWAYS);
 
         while (!isDatabaseLoad)
         {

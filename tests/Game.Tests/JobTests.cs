@@ -76,6 +76,23 @@ public class JobTests
     }
 
     [Fact]
+    public void Restart_AReturningPlayerGoesFromTheTitleToMyPage()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        Jobs.Run("quit");
+        host.Quit();
+        // The app launched again on the same data: the bundles and the master database are up to
+        // date, so the start button leads through the download's checks to My Page (today's login
+        // bonus is already in the gift box), which shows the player.
+        Jobs.ToTitle(host);
+        Jobs.Tap(Jobs.Title + "Button_Start");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && Jobs.Dump().Contains("label_playerName \"Captain\""), 900),
+            "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
+        Assert.Contains("label_playerLv \"12\"", Jobs.Dump());
+    }
+
+    [Fact]
     public void Tutorial_ANewPlayerGoesFromTheTutorialCheckIntoTheTutorial()
     {
         using var host = new TestHost(newPlayer: true);

@@ -70,10 +70,12 @@ public sealed class TestHost : IDisposable
         return condition();
     }
 
-    public void Dispose()
+    /// The program stops, as the Player's process ends on `quit`; its data stays, and the next
+    /// Start is a new launch on it.
+    public void Quit()
     {
         // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
-        // database files the code opened are closed before the server stops.
+        // database files the code opened are closed.
         foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
         Engine.Reset();
         HostRedirect.Clear();
@@ -83,6 +85,11 @@ public sealed class TestHost : IDisposable
         // Likewise the scene history My Page keeps (a new process starts with none).
         MyPageSceneManager.sceneStack.Clear();
         MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
+    }
+
+    public void Dispose()
+    {
+        Quit();
         server?.StopAsync().GetAwaiter().GetResult();
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
     }
