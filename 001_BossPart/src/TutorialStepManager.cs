@@ -57,6 +57,8 @@ public class TutorialStepManager : BaseSingleton<TutorialStepManager>
 	{
 		isChecking = false;
 		Dictionary<string, object> dic = ((JsonWrapper)result).Dic;
+		// The step the tutorial's My Page and mission result show.
+		BaseSingleton<GameWork>.Instance.mypage_work.tutorial_type = (MyPageWork.TUTORIAL_TYPE)dic.GetObject<int>("tutorial_type", false);
 		string url = dic.GetObject<string>("url");
 		if (!string.IsNullOrEmpty(url))
 		{

@@ -76,9 +76,60 @@ public static partial class SceneTable
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
             MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage());
-        Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), Obj(Body),
-            Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/Title"),
-            Obj(Frame + "TopCamera/Top/MainPanel/Anchor_TopLeft/PlayerStatus"));
+        Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), MyPageTop(),
+            Pages(("MyPage", typeof(MenuTutorialViewController)), ("PreparationTop", null), ("DockTop", null)), TutorialMyPage());
+    }
+
+    /// The tutorial's My Page: the manager's Start shows its view, which takes the step from
+    /// GameWork.mypage_work.tutorial_type, opens the guide's lines in a MenuWindow (a copy of the
+    /// tutorial panel, whose backdrop a tap moves on) and then moves the step's button onto the
+    /// tutorial panel and lets it be pressed. The armory button opens the preparation page (its crew
+    /// or dock button is next), the dock button the dock page (its ship list button). The buttons
+    /// send the view's OnClick, which reads the button's name; the ship list and fleet battle buttons
+    /// OnClickWebView, which opens the step's page.
+    static Action TutorialMyPage()
+    {
+        string view = Body + "/Scenes_MyPage", bottom = view + "/Anchor Bottom/", armory = Body + "/Scenes_PreparationTop/",
+            dock = Body + "/Scenes_DockTop/", top = Frame + "TopCamera/Top/MainPanel/", title = top + "Anchor_TopLeft/Title/",
+            panel = Frame + "TutorialCamera/Top/TutorialPanel";
+        Type manager = typeof(MenuTutorialManager), tutorial = typeof(MenuTutorialViewController);
+        var parts = new List<Action>
+        {
+            Obj(view, typeof(UIPanel), typeof(PlayMakerFSM)), Obj(bottom + "Button_Mission/Button_Eff"),
+            Obj(bottom + "Button_Agency/info"), Obj(bottom + "Button_Guild/info"), Obj(bottom + "Button_FleetBattle/Effect"),
+            Obj(bottom + "Button_FleetBattle/Button_Cover", typeof(UISprite)), Obj(bottom + "Button_FleetBattle/Label_Time", typeof(UILabel)),
+            Obj(top + "Anchor_TopRight/Menu_Button/Button_home", typeof(UISprite)), Value(view, tutorial, "homeBtn", top + "Anchor_TopRight/Menu_Button/Button_home"),
+            Value(view, tutorial, "menuUserStatus", top + "PlayerStatus"), Value(view, tutorial, "ArmoryTop", armory.TrimEnd('/')),
+            Value(view, tutorial, "dockTop", dock.TrimEnd('/')), Objects(view, tutorial, "mypageTop", bottom.TrimEnd('/')),
+            // The scene's sample menu data: the view writes the tutorial's level and experience over it.
+            Value(view, tutorial, "mypage_info_data", new TextAsset("{}")),
+            Obj(title + "Title_base/icon", typeof(UISprite)), Obj(title + "Title_base/Label_Title", typeof(UILabel)),
+            Obj(title + "Message_base/Label_Message", typeof(UILabel)),
+            Value("SceneObj", manager, "menuTutoView", view), Value("SceneObj", manager, "sceneTitleUI", title.TrimEnd('/')),
+            Value("SceneObj", manager, "playerStatus", top + "PlayerStatus"), Value("SceneObj", manager, "titleIcon", title + "Title_base/icon"),
+            // The tutorial panel: the finger and the black backdrop that point at a button, and what
+            // MenuWindow's copy of it reads (skip button, guide character, message, backdrop, tips).
+            Hidden(panel, typeof(UIPanel)), Obj(panel + "/Button_Skip"), Obj(panel + "/Anchor_BottomRight/NaviChara", typeof(Animation)),
+            Obj(panel + "/Anchor_BottomRight/NaviChara/Face", typeof(UISprite)), Obj(panel + "/MessageWindow/Label_Message", typeof(UILabel)),
+            Obj(panel + "/Anchor_Center/BG_Black", typeof(UISprite)), Obj(panel + "/Anchor_TopLeft/Tutorial_Image", typeof(UITexture)),
+            Obj(panel + "/Tutorial_Finger/Finger_Rotation/Icon_Finger", typeof(UISprite)),
+            Value("SceneObj", manager, "tutorialPanel", panel), Value("SceneObj", manager, "fingerIcon", panel + "/Tutorial_Finger"),
+            Value("SceneObj", manager, "bg_Black", panel + "/Anchor_Center/BG_Black"),
+        };
+        foreach (var (name, field) in new[] { ("Agency", "button_agency"), ("Armory", "button_Armory"), ("FleetBattle", "button_FleetBattle"),
+            ("Guild", "button_Guild"), ("Mission", "button_Mission") })
+        {
+            string path = bottom + "Button_" + name;
+            parts.Add(Obj(path, typeof(UIButton), typeof(UISprite), typeof(BoxCollider)));
+            parts.Add(Value(view, tutorial, field, path));
+            parts.Add(MessageButton(path, view, name == "FleetBattle" ? "OnClickWebView" : "OnClick"));
+        }
+        foreach (string path in new[] { armory + "Button_CrewTop", armory + "Button_Dock", dock + "Button_ShipList" })
+        {
+            parts.Add(Obj(path, typeof(UISprite), typeof(BoxCollider)));
+            parts.Add(MessageButton(path, view, path.EndsWith("ShipList") ? "OnClickWebView" : "OnClick"));
+        }
+        return Group(parts.ToArray());
     }
 
     const string Api = "Initialize/common/GameApiManager";

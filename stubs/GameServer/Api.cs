@@ -35,8 +35,7 @@ public partial class GameServer
 		{
 			["date"] = PlayerState.Fmt(DateTime.Now), ["rate"] = 1, ["ap"] = st.CurrentAp(), ["bp"] = 3, ["event_point"] = 0,
 		});
-		// The tutorial's save point: My Page once the tutorial is done, else the tutorial's My Page.
-		routes["/tutorial/tutorial_start"] = r => Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = st.TutorialDone ? "MyPage" : "TutorialMyPage" });
+		routes["/tutorial/tutorial_start"] = TutorialSavePoint;
 
 		// my page
 		routes["/mypage/getBadgeCount"] = r => Ok(Badges());
@@ -133,8 +132,36 @@ public partial class GameServer
 
 	// ---- start-up ----
 
+	/// <summary>
+	/// The tutorial's steps in the order the code goes through them: the scene (or page) each opens,
+	/// and for the tutorial's My Page and mission result the step they show (MyPageWork.TUTORIAL_TYPE:
+	/// 2 to 6 are its My Page's first to fifth). The dock and the guild battle are opened from My Page's
+	/// pages, not from here.
+	/// </summary>
+	private static readonly (string scene, string url, int type)[] TutorialSteps =
+	{
+		("TutorialMyPage", "", 2), ("TutorialGacha", "", 0), ("TutorialMyPage", "", 3), ("TutorialCrewManagement", "", 0),
+		("TutorialMyPage", "", 4), ("TutorialMissionSelect", "", 0), ("TutorialMissionResult", "", 4), ("TutorialMyPage", "", 5),
+		("", "/dock/finishTutorial", 0), ("TutorialMyPage", "", 6),
+	};
+
+	/// <summary>
+	/// The tutorial's save point: the step the player is on. The first ask after the app's start
+	/// (its title's /initializeCheck) answers that step again, so a new launch resumes it; any later ask
+	/// says the step is done and answers the next. Past the last step the tutorial is done: My Page.
+	/// </summary>
+	private object TutorialSavePoint(Req r)
+	{
+		if (!st.TutorialDone && !st.TutorialResume && ++st.TutorialStep >= TutorialSteps.Length) { st.TutorialDone = true; }
+		st.TutorialResume = false;
+		if (st.TutorialDone) { return Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage" }); }
+		var step = TutorialSteps[st.TutorialStep];
+		return Ok(new Dictionary<string, object> { ["url"] = step.url, ["scene"] = step.scene, ["tutorial_type"] = step.type });
+	}
+
 	private object InitializeCheck(Req r)
 	{
+		st.TutorialResume = true;
 		var d = new Dictionary<string, object> { ["user_id"] = st.UserId, ["terms_version"] = st.TermsVersion };
 		if (!st.TermsAgreed)
 		{

@@ -15,6 +15,9 @@ public class PlayerState
 	public bool TermsAgreed;
 	/// <summary>The seeded player is past the tutorial; a new player has not started it.</summary>
 	public bool TutorialDone;
+	/// <summary>The tutorial's step the player is on, and whether the next ask for it is a launch's first.</summary>
+	public int TutorialStep;
+	public bool TutorialResume = true;
 	public string TermsVersion = "3";
 	public Dictionary<string, object> User;
 	public List<Dictionary<string, object>> Chars = new List<Dictionary<string, object>>();
