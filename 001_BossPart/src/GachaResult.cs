@@ -46,7 +46,7 @@ public class GachaResult : MonoBehaviour
     /// <summary>
     /// The last draw's result and its characters, one by one.
     /// </summary>
-    public GachaResultModel Data { get; private set; }
+    public GachaResultModel Data { get; private set; } = new GachaResultModel();
     public GachaCharaUtil.Iterator<int, GachaResultModel.GachaResultDetail> CharaIter { get; private set; }
 
     public GachaResult Set(Dictionary<string, object> data)
