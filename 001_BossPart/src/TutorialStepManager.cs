@@ -69,6 +69,8 @@ public class TutorialStepManager : BaseSingleton<TutorialStepManager>
 		string scene = dic.GetObject<string>("scene");
 		if (!string.IsNullOrEmpty(scene))
 		{
+			// Entered as My Page's screens are, into its history with the page it opens on.
+			MyPageSceneManager.PushScene(scene, dic.GetObject<string>("page") ?? string.Empty);
 			TFSceneManager.ChangeScene(scene, false);
 		}
 	}

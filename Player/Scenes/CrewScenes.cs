@@ -16,7 +16,7 @@ public static partial class SceneTable
         Scene("CrewManagementTop", CrewManager(), Pages(CrewPages()), CrewPageParts());
         // The crew tutorial drives CharManager's pages (Formation, PartyQuest).
         Scene("TutorialCrewManagement", Obj(Crew, typeof(CharManager), typeof(CrewTutorialController)), CrewManager(),
-            Pages(CrewPages()), CrewPageParts());
+            Pages(CrewPages()), CrewPageParts(), CrewTutorial());
     }
 
     static (string, Type)[] CrewPages() => new (string, Type)[]
@@ -321,4 +321,44 @@ public static partial class SceneTable
         }
         f.SetValue(p.GetComponent(type), array);
     };
+
+    /// The crew tutorial (CrewTutorialController on the scene's machine, which it shares with
+    /// CharManager): over each page a mask with the one thing to press, whose press moves the machine
+    /// on: the top's mask to the formation page (OnNextFormationScene, OnDispFormationObject), its first
+    /// party to the party page (OnNextPartyScene), its empty seat to the crew list in the tutorial's mode
+    /// (OnNextCharaScene, OnDispChangeChar), the crew shown to the change popup (OnNextCharaPopup), its OK
+    /// back to the party with that crew seated (OnNextPartyLastScene), and then the tutorial's next step
+    /// (OnNextTutorial).
+    static Action CrewTutorial()
+    {
+        string ui = Body + "/Tutorial/";
+        Type tutorial = typeof(CrewTutorialController);
+        FsmAction Do(string method) => FsmAction.SendMessage(method, Crew);
+        var parts = new List<Action>
+        {
+            Graph(Crew, new FsmGraph("Loading")
+                .State("Loading").On("DisableTouch", "Loading").On("Activate", "Idle")
+                .State("Idle").On("DisableTouch", "Loading").On("Formation", "Formation")
+                .State("Formation", Do("OnNextFormationScene"), FsmAction.Activate(ui + "MaskFormation", true), Do("OnDispFormationObject")).On("Party", "Party")
+                .State("Party", Do("OnNextPartyScene"), FsmAction.Activate(ui + "MaskParty", true)).On("Chara", "Chara")
+                .State("Chara", Do("OnNextCharaScene"), FsmAction.Activate(ui + "MaskChara", true), Do("OnDispChangeChar")).On("Popup", "Popup")
+                .State("Popup", Do("OnNextCharaPopup"), FsmAction.Activate(ui + "MaskPopup", true)).On("Decide", "PartyLast")
+                .State("PartyLast", Do("OnNextPartyLastScene"), FsmAction.Wait(1f)).On("FINISHED", "End")
+                .State("End", Do("OnNextTutorial"))),
+            Obj(ui + "MessageWindow/Label", typeof(UILabel)), Value(Crew, tutorial, "m_labelWindowMes", ui + "MessageWindow/Label"),
+            Value(Crew, tutorial, "m_objButtonTutorialFormation", ui + "MaskFormation/Button_Formation"),
+            Value(Crew, tutorial, "m_objButtonTutorialParty", ui + "MaskParty/Button_Crew"),
+            Value(Crew, tutorial, "m_objButtonTutorialChara", ui + "MaskChara/Button_Chara"),
+            Value(Crew, tutorial, "m_objBasePopup", ui + "MaskPopup/Popup"),
+            Obj(ui + "MaskFormation/Button_Formation", typeof(PartyFormationView)), Obj(ui + "MaskParty/Button_Crew", typeof(ButtonCrewView)),
+            Obj(ui + "MaskChara/Button_Chara", typeof(CharaContentUI)), Obj(ui + "MaskPopup/Popup", typeof(CharaSwitchingUI)),
+            Value(ui + "MaskPopup/Popup", typeof(CharaSwitchingUI), "view_con", CrewPage("CharaList")),
+            FsmButton(ui + "MaskTop/Button_Formation", Crew, "Formation"), FsmButton(ui + "MaskFormation/Button_Formation", Crew, "Party"),
+            FsmButton(ui + "MaskParty/Button_Crew", Crew, "Chara"), FsmButton(ui + "MaskChara/Button_Chara", Crew, "Popup"),
+            FsmButton(ui + "MaskPopup/Popup/Button_OK", Crew, "Decide"),
+        };
+        foreach (string mask in new[] { "Top", "Formation", "Party", "Chara", "Popup" })
+            parts.Add(Group(Value(Crew, tutorial, "m_objMask" + mask, ui + "Mask" + mask), Hidden(ui + "Mask" + mask)));
+        return Group(parts.ToArray());
+    }
 }

@@ -133,16 +133,16 @@ public partial class GameServer
 	// ---- start-up ----
 
 	/// <summary>
-	/// The tutorial's steps in the order the code goes through them: the scene (or page) each opens,
-	/// and for the tutorial's My Page and mission result the step they show (MyPageWork.TUTORIAL_TYPE:
-	/// 2 to 6 are its My Page's first to fifth). The dock and the guild battle are opened from My Page's
-	/// pages, not from here.
+	/// The tutorial's steps in the order the code goes through them: the scene (and its first page) or
+	/// the web page each opens, and for the tutorial's My Page and mission result the step they show
+	/// (MyPageWork.TUTORIAL_TYPE: 2 to 6 are its My Page's first to fifth). The dock and the guild
+	/// battle are opened from My Page's pages, not from here.
 	/// </summary>
-	private static readonly (string scene, string url, int type)[] TutorialSteps =
+	private static readonly (string scene, string page, string url, int type)[] TutorialSteps =
 	{
-		("TutorialMyPage", "", 2), ("TutorialGacha", "", 0), ("TutorialMyPage", "", 3), ("TutorialCrewManagement", "", 0),
-		("TutorialMyPage", "", 4), ("TutorialMissionSelect", "", 0), ("TutorialMissionResult", "", 4), ("TutorialMyPage", "", 5),
-		("", "/dock/finishTutorial", 0), ("TutorialMyPage", "", 6),
+		("TutorialMyPage", "", "", 2), ("TutorialGacha", "", "", 0), ("TutorialMyPage", "", "", 3),
+		("TutorialCrewManagement", "CrewManagementTop", "", 0), ("TutorialMyPage", "", "", 4), ("TutorialMissionSelect", "", "", 0),
+		("TutorialMissionResult", "", "", 4), ("TutorialMyPage", "", "", 5), ("", "", "/dock/finishTutorial", 0), ("TutorialMyPage", "", "", 6),
 	};
 
 	/// <summary>
@@ -154,9 +154,9 @@ public partial class GameServer
 	{
 		if (!st.TutorialDone && !st.TutorialResume && ++st.TutorialStep >= TutorialSteps.Length) { st.TutorialDone = true; }
 		st.TutorialResume = false;
-		if (st.TutorialDone) { return Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage" }); }
+		if (st.TutorialDone) { return Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage", ["page"] = "MyPage" }); }
 		var step = TutorialSteps[st.TutorialStep];
-		return Ok(new Dictionary<string, object> { ["url"] = step.url, ["scene"] = step.scene, ["tutorial_type"] = step.type });
+		return Ok(new Dictionary<string, object> { ["url"] = step.url, ["scene"] = step.scene, ["page"] = step.page, ["tutorial_type"] = step.type });
 	}
 
 	private object InitializeCheck(Req r)
