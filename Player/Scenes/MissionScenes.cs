@@ -151,7 +151,7 @@ public static partial class SceneTable
         FsmAction Do(string method) => FsmAction.SendMessage(method);
         FsmAction Touch(bool on) => FsmAction.SendMessage("TouchEnable", null, on);
         var graph = new FsmGraph("Ready")
-            .State("Ready").On("GO_NEXT", "MapOpen")
+            .State("Ready").On("GO_NEXT", "MapOpen").On("GO_SKIP", "MapOpen")
             .State("MapOpen", Do("MapOpenMessageWindow"), Touch(true)).On("GO_SKIP", "MapWait").On("GO_NEXT", "MapTouch")
             .State("MapWait", Touch(true)).On("GO_NEXT", "MapTouch")
             .State("MapTouch", Touch(false), Do("MapCloseMessageWindow"), Do("MapTouchFlag")).On("GO_NEXT", "ListFinger")
