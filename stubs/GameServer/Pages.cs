@@ -215,10 +215,12 @@ public partial class GameServer
 	/// <summary>The guild battle (also the total war and the tutorial's): joining sends the app to GuildBattle.</summary>
 	private Html GuildBattle(string path)
 	{
+		// The standing first: a battle that ended since the last look is recorded in the guild's counts.
+		var standing = GvgStanding();
 		var page = Html.Titled(path == "/totalWar" ? "Total war" : "Guild battle")
 			.P(st.Guild["name"] + ": " + st.Guild["win_count"] + " wins, " + st.Guild["lose_count"] + " losses");
 		foreach (var s in st.Ships) { page.P(PartyLine(s)); }
-		foreach (string line in GvgStanding()) { page.P(line); }
+		foreach (string line in standing) { page.P(line); }
 		return page.Unity("Join the battle", new() { ["next_scene"] = "Communication", ["next_next_scene"] = "GuildBattle", ["tutorial_type"] = path == "/tutorial/gvg" ? "1" : "0" })
 			.Unity("GvG party", new() { ["next_scene"] = "char/partyGvg" });
 	}
@@ -286,7 +288,8 @@ public partial class GameServer
 		int stageId = path == "/quest/connect" ? r.I("area_id") : r.I("stage_id");
 		var stage = master.Row("m_mission_stage", "id", stageId);
 		if (stage == null) { return Html.Titled("Sortie").P("No such stage."); }
-		string boss = r.S("user_boss_id", "-1"), tutorial = r.S("tutorial_type", "0");
+		// The app's sortie sends an empty user_boss_id for a stage with no raid boss.
+		string boss = r.S("user_boss_id") is { Length: > 0 } b ? b : "-1", tutorial = r.S("tutorial_type", "0");
 		string ids = "space_id=" + stage["space_id"] + "&mission_id=" + stage["mission_id"] + "&stage_id=" + stageId;
 		int useAp = Convert.ToInt32(stage["use_ap"]);
 		var page = Html.Titled(stage["name"] + (boss != "-1" ? ": raid boss" : "")).P("AP " + st.CurrentAp() + "/" + st.User["max_ap"] + ", this stage takes " + useAp);

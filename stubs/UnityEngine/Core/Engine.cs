@@ -181,11 +181,14 @@ namespace UnityEngine
                     Messages.Message(mb, message, null, false);
         }
 
+        static long awakeCount;
+
         static void RunPendingStarts()
         {
             while (pendingStart.Count > 0)
             {
-                var list = pendingStart.ToArray();
+                // As the engine does, a behaviour starts before those its Awake added.
+                var list = pendingStart.OrderBy(m => m.awakeOrder).ToArray();
                 pendingStart.Clear();
                 foreach (var mb in list)
                 {
@@ -231,6 +234,7 @@ namespace UnityEngine
             if (!mb.awoken)
             {
                 mb.awoken = true;
+                mb.awakeOrder = ++awakeCount;
                 Messages.Message(mb, "Awake", null, false);
                 if (mb.destroyed || !mb.go.Live) return;
             }
