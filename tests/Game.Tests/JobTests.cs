@@ -93,12 +93,78 @@ public class JobTests
     }
 
     [Fact]
-    public void Tutorial_ANewPlayerGoesFromTheTutorialCheckIntoTheTutorial()
+    public void Tutorial_NewPlayerGoesThroughToMyPage()
     {
         using var host = new TestHost(newPlayer: true);
         Jobs.StartTutorial(host);
-        Assert.True(JobSteps.Scene("TutorialMyPage", 300), "scene: " + Engine.LoadedScene);
+        // My Page's first step points at the agency: the first recruitment, by its guide's touches,
+        // its button, the OK, the slot and the result.
+        Guide("Button_Agency", "TutorialGacha");
+        string gacha = Jobs.Body + "Tutorial/";
+        TouchUntil(gacha + "BackgroundTouch", () => GameObject.Find(gacha + "Finger") != null);
+        Jobs.Tap(Jobs.Body + "Gacha_Top/Button_Point");
+        Jobs.Tap(gacha + "Popup/Button_OK");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Jobs.Body + "Result") != null, 900), Jobs.Dump());
+        TouchUntil(gacha + "BackgroundTouch", () => Engine.LoadedScene == "TutorialMyPage");
+        // The second points at the armory's crew button: the crew tutorial seats a crew member in the
+        // first party, one mask's button after another.
+        Guide("Button_Armory", null);
+        Guide("Button_CrewTop", "TutorialCrewManagement");
+        string crew = Jobs.Body + "Tutorial/";
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Jobs.Body + "Scenes_CrewManagementTop") != null, 900), Jobs.Dump());
+        foreach (string button in new[] { "MaskTop/Button_Formation", "MaskFormation/Button_Formation", "MaskParty/Button_Crew",
+            "MaskChara/Button_Chara", "MaskPopup/Popup/Button_OK" })
+        {
+            Assert.True(TestHost.RunUntil(() => GameObject.Find(crew + button) != null, 600), button + " in " + Engine.LoadedScene + "\n" + Jobs.Dump());
+            Jobs.Tap(crew + button);
+        }
+        Assert.True(JobSteps.Scene("TutorialMyPage"), "scene: " + Engine.LoadedScene);
+        // The third points at the missions: the mission tutorial's map, training, party and sortie,
+        // then the stage's page, where a party is chosen and sent into the tutorial battle.
+        Guide("Button_Mission", "TutorialMissionSelect");
+        const string ui = "TutorialMissionSelect/UI/";
+        foreach (string button in new[] { "Map/Flag", "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" })
+        {
+            Assert.True(TestHost.RunUntil(() => GameObject.Find(ui + button) != null, 300), button + "\n" + Jobs.Dump());
+            Jobs.Run("frames 30");
+            Jobs.Tap(ui + button);
+        }
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("tutorial_type=2", BaseSingleton<GameWork>.Instance.simple_webview_url);
+        Link("Choose");
+        Link("Sortie");
+        Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
     }
+
+    /// The tutorial's My Page: a touch of the guide window's backdrop for each of its lines, then a
+    /// tap on the button it points at (moved onto the tutorial panel), which leads to the scene given.
+    static void Guide(string button, string scene)
+    {
+        string top = UIManager.UIFRAME_PATH + "TutorialCamera/Top/", pointed = top + "TutorialPanel/" + button;
+        Assert.True(JobSteps.Scene("TutorialMyPage"), "scene: " + Engine.LoadedScene);
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (GameObject.Find(top + "TutorialPanel(Clone)") != null) Jobs.Run("tap " + top + "TutorialPanel(Clone)/Anchor_Center/BG_Black");
+            return GameObject.Find(top + "TutorialPanel(Clone)") == null && GameObject.Find(pointed) != null;
+        }, 600), button + "\n" + Jobs.Dump());
+        Jobs.Tap(pointed);
+        if (scene != null) Assert.True(JobSteps.Scene(scene), "scene: " + Engine.LoadedScene);
+    }
+
+    /// The link of the web view's page that holds the text, once the page shows it.
+    static void Link(string text)
+    {
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 600),
+            "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
+        Assert.Equal("", Jobs.Run("link " + text));
+    }
+
+    /// Touches of the screen (the object at path, while it is shown) until the condition holds.
+    static void TouchUntil(string path, Func<bool> done) => Assert.True(TestHost.RunUntil(() =>
+    {
+        if (GameObject.Find(path) != null) Jobs.Run("tap " + path);
+        return done();
+    }, 900), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
 }
 
 /// Steps the job tests share: the user's input, and the way from the first scene to My Page.
