@@ -41,6 +41,9 @@ public partial class GameServer
 			"/maintenance" => Html.Titled("Maintenance").P("The servers are under maintenance.").Unity("Title", new() { ["next_scene"] = "Top" }),
 			"/error" => Html.Titled("Error").P("Something went wrong. Please go back to My Page."),
 			"/gvg" or "/gvgready" or "/totalWar" or "/tutorial/gvg" => GuildBattle(path),
+			// The tutorial's dock and guild battle end here; going on asks for its next step (a "tutorial/" path).
+			"/dock/finishTutorial" or "/tutorial/gvgEnd" => Html.Titled("Tutorial").P(path == "/tutorial/gvgEnd" ? "The guild battle's lesson is over." : "The dock's lesson is over.")
+				.Unity("Next", new() { ["next_scene"] = "tutorial/tutorial_start" }),
 			"/dock" or "/dock/index" or "/dock/connect" => Dock(r),
 			"/dock/partsCategory" => DockParts(),
 			"/mission/index" => MissionTop(),
