@@ -69,8 +69,13 @@ public class TutorialStepManager : BaseSingleton<TutorialStepManager>
 		string scene = dic.GetObject<string>("scene");
 		if (!string.IsNullOrEmpty(scene))
 		{
-			// Entered as My Page's screens are, into its history with the page it opens on.
-			MyPageSceneManager.PushScene(scene, dic.GetObject<string>("page") ?? string.Empty);
+			// A scene that opens on one of its pages is entered as My Page's screens are: into its
+			// history with that page, which the scene reads.
+			string page = dic.GetObject<string>("page");
+			if (!string.IsNullOrEmpty(page))
+			{
+				MyPageSceneManager.PushScene(scene, page);
+			}
 			TFSceneManager.ChangeScene(scene, false);
 		}
 	}

@@ -154,7 +154,7 @@ public partial class GameServer
 	{
 		if (!st.TutorialDone && !st.TutorialResume && ++st.TutorialStep >= TutorialSteps.Length) { st.TutorialDone = true; }
 		st.TutorialResume = false;
-		if (st.TutorialDone) { return Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage", ["page"] = "MyPage" }); }
+		if (st.TutorialDone) { return Ok(new Dictionary<string, object> { ["url"] = "", ["scene"] = "MyPage" }); }
 		var step = TutorialSteps[st.TutorialStep];
 		return Ok(new Dictionary<string, object> { ["url"] = step.url, ["scene"] = step.scene, ["page"] = step.page, ["tutorial_type"] = step.type });
 	}
