@@ -36,6 +36,10 @@ public class PlayerState
 	public List<Dictionary<string, object>> ProfileBoard = new List<Dictionary<string, object>>();
 	public List<Dictionary<string, object>> GuildMembers = new List<Dictionary<string, object>>();
 	public Dictionary<string, object> Guild;
+	/// <summary>Another fleet, recruiting by request; the player may ask to join it (JoinRequested).</summary>
+	public Dictionary<string, object> OtherGuild;
+	public List<Dictionary<string, object>> OtherGuildMembers = new List<Dictionary<string, object>>();
+	public bool JoinRequested;
 	public Dictionary<string, DateTime> TableUpdated = new Dictionary<string, DateTime>();
 	public HashSet<string> GachaTokens = new HashSet<string>();
 	public Dictionary<string, object> CurrentMission;
@@ -71,6 +75,8 @@ public class PlayerState
 		{
 			Chars.Add(NewChar(Convert.ToInt32(mchars[i]["id"]), 5 + i * 3));
 		}
+		// One character has been limit-broken once, so its potential can be raised.
+		Chars[5]["rank"] = 1;
 		int shipNo = 0;
 		foreach (var ship in master.Rows("m_ship").Take(3))
 		{
@@ -120,6 +126,14 @@ public class PlayerState
 			["max_member"] = 20, ["guildRank"] = 3, ["auto_join"] = 1, ["king_hp"] = 50000, ["win_count"] = 7, ["lose_count"] = 3,
 			["max_gp"] = "120", ["wins"] = 2, ["comment"] = "Weekly battles on weekends.", ["max_support_num"] = 2,
 		};
+		OtherGuild = new Dictionary<string, object>
+		{
+			["id"] = 502, ["name"] = "Sky Wardens", ["lv"] = 2, ["exp"] = 300, ["point"] = 100, ["master_id"] = 2001, ["sub_master_id"] = 0,
+			["max_member"] = 20, ["guildRank"] = 1, ["auto_join"] = 0, ["king_hp"] = 30000, ["win_count"] = 2, ["lose_count"] = 4,
+			["max_gp"] = "60", ["wins"] = 0, ["comment"] = "Newcomers welcome.", ["max_support_num"] = 2,
+		};
+		OtherGuildMembers.Add(Member(2001, "Skipper", 104));
+		OtherGuildMembers.Add(Member(2002, "Lookout", 106));
 		GuildMembers.Add(Member(UserId, "Captain", 101));
 		GuildMembers.Add(Member(1002, "Navigator", 103));
 		GuildMembers.Add(Member(1003, "Gunner", 105));
@@ -144,10 +158,18 @@ public class PlayerState
 		{
 			c[k] = Convert.ToInt32(m[k]);
 		}
+		c["lv"] = Math.Min(lv, MaxLv(c));
 		c["base_hp"] = Convert.ToInt32(m["min_hp"]);
 		c["base_atk"] = Convert.ToInt32(m["min_attack"]);
 		SetStats(c);
 		return c;
+	}
+
+	/// <summary>A character's level cap: its rarity's (ten a rarity, at least 20), five more for each limit break up to four, as the client's NowMaxLv.</summary>
+	public int MaxLv(Dictionary<string, object> c)
+	{
+		int rarity = Convert.ToInt32(Master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
+		return Math.Max(rarity * 10, 20) + 5 * Math.Min(4, (int)c["rank"]);
 	}
 
 	/// <summary>HP and attack grow linearly from the master minimum at level 1 to the maximum at level 60.</summary>

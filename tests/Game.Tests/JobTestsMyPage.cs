@@ -1,5 +1,5 @@
-// The program's jobs reached from My Page after sign-in: gacha, story, profile, board, a purchase;
-// and the login bonus on the way there.
+// The program's jobs reached from My Page after sign-in: its present notices, gacha, story, profile,
+// board, a purchase; and the login bonus on the way there.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -123,6 +123,26 @@ public class JobTestsMyPage
     }
 
     [Fact]
+    public void Presents_MyPageTellsOfEachPresentThenCloses()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        // Each present of the box (the day's login bonus among them) in its window, one after the
+        // other on OK; after the last the window closes, and none is told of again.
+        string window = Jobs.Header + "Mypage_popup/MenuGiftWindow";
+        var presents = Regex.Matches(host.Get("/present"), @"Receive (.+?) x(\d+) \((.+?)\)");
+        Assert.NotEmpty(presents);
+        foreach (Match p in presents)
+        {
+            string told = "Label \"" + p.Groups[3].Value + ": " + p.Groups[1].Value + " x" + p.Groups[2].Value + "\"";
+            Assert.True(TestHost.RunUntil(() => Jobs.Dump(window).Contains(told), 300), Jobs.Dump());
+            Tap(window + "/Button_OK");
+        }
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(window) == null, 300), Jobs.Dump(window));
+        Assert.Contains("\"promotion\":[]", host.Get("/mypage/getMypageInfo"));
+    }
+
+    [Fact]
     public void Purchase_IsRefusedAsUnpaid()
     {
         using var host = new TestHost();
@@ -168,10 +188,13 @@ public class JobTestsMyPage
         {
             host.Start("CreateAllShipAndPartsInfo");
             Jobs.Run("frames 5");
-            // No ship art is here: the parts file holds its header alone.
-            string file = System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv");
-            Assert.True(System.IO.File.Exists(file));
-            Assert.Equal("ID,Name,Group,Power,Memo", System.IO.File.ReadAllText(file).Trim());
+            // The master data's ships, by their placeholder art: each body and part a row of the parts
+            // file, each ship's default parts in the list.
+            string[] rows = System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "AllShipParts.csv"));
+            Assert.Equal("ID,Name,Group,Power,Memo", rows[0]);
+            Assert.Contains("ship001,,,,", rows);
+            Assert.Contains("ship001_HEADP00,,,,", rows);
+            Assert.Contains("ship001_HEADP00", System.IO.File.ReadAllLines(System.IO.Path.Combine(host.DataDir, "Desktop", "DefaultPartsList.txt")));
         }
         finally { System.Environment.SetEnvironmentVariable("HOME", home); }
     }
