@@ -57,6 +57,8 @@ public class TutorialStepManager : BaseSingleton<TutorialStepManager>
 	{
 		isChecking = false;
 		Dictionary<string, object> dic = ((JsonWrapper)result).Dic;
+		// The step the tutorial's My Page and mission result show.
+		BaseSingleton<GameWork>.Instance.mypage_work.tutorial_type = (MyPageWork.TUTORIAL_TYPE)dic.GetObject<int>("tutorial_type", false);
 		string url = dic.GetObject<string>("url");
 		if (!string.IsNullOrEmpty(url))
 		{
@@ -67,6 +69,13 @@ public class TutorialStepManager : BaseSingleton<TutorialStepManager>
 		string scene = dic.GetObject<string>("scene");
 		if (!string.IsNullOrEmpty(scene))
 		{
+			// A scene that opens on one of its pages is entered as My Page's screens are: into its
+			// history with that page, which the scene reads.
+			string page = dic.GetObject<string>("page");
+			if (!string.IsNullOrEmpty(page))
+			{
+				MyPageSceneManager.PushScene(scene, page);
+			}
 			TFSceneManager.ChangeScene(scene, false);
 		}
 	}
