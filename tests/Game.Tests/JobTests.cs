@@ -199,23 +199,6 @@ public static class Jobs
 
     static bool Shown(string path) => GameObject.Find(path) != null;
 
-    /// A press of the scene's button that sends `function` to the target, by a UIButtonMessage the
-    /// test adds (a shortcut of the last round, left for the tests that still use it).
-    public static void Press(string button, Component target, string function)
-    {
-        Assert.True(target != null, "no target for " + button + " in " + Engine.LoadedScene);
-        var root = new GameObject("SceneButtons");
-        var go = new GameObject(button);
-        go.transform.SetParent(root.transform, false);
-        var message = go.AddComponent<UIButtonMessage>();
-        message.target = target.gameObject;
-        message.functionName = function;
-        string output = Run("tap SceneButtons/" + button);
-        UnityEngine.Object.Destroy(root);
-        Assert.Equal("", output);
-        Engine.Frame();
-    }
-
     /// From the first scene to the title, its user's terms fetched.
     public static void ToTitle(TestHost host)
     {
@@ -280,16 +263,6 @@ public static class Jobs
 
 public static class JobSteps
 {
-    /// A message from the page shown in the web view (the page itself is the server's, not here):
-    /// the JSON the page passes to the app, base64-encoded as the web view hands it on.
-    public static void WebMessage(string json)
-    {
-        WebViewObject view = null;
-        Assert.True(TestHost.RunUntil(() => (view = UnityEngine.Object.FindObjectOfType<WebViewObject>()) != null, 300), "no web view in " + Engine.LoadedScene);
-        view.CallFromJS(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(json)));
-        Engine.Frame();
-    }
-
     /// From My Page, a tap on a menu button of its view.
     public static void MyPageButton(string name) => Jobs.Tap(Jobs.MyPageMenu + name);
 
