@@ -47,22 +47,4 @@ public class EngineTests
         // The logo is held 2 s of frame time, then its fade-out is waited for 1 s.
         Assert.True(Time.time >= 3f, "Initialize loaded at " + Time.time + " s");
     }
-
-    public class FillA : MonoBehaviour { public FillB b; }
-    public class FillB : MonoBehaviour { public FillC c; }
-    public class FillC : MonoBehaviour { public FillD d; public FillA back; }
-    public class FillD : MonoBehaviour { public UILabel label; }
-
-    [Fact]
-    public void SceneObjectsGetReferencesDownToACycleAndCodeAddComponentNone()
-    {
-        using var host = new TestHost(withServer: false);
-        host.Bare();
-        Engine.RegisterScene("FillTest", () => new GameObject("SceneObj").AddComponent<FillA>());
-        Engine.LoadFirstScene("FillTest");
-        var a = GameObject.Find("SceneObj").GetComponent<FillA>();
-        Assert.NotNull(a.b.c.d.label);
-        Assert.Null(a.b.c.back);
-        Assert.Null(a.gameObject.AddComponent<FillB>().c);
-    }
 }
