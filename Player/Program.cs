@@ -1,6 +1,6 @@
 // The start: does the engine's part for the game's code. It registers the scene table, loads the
 // first scene (or --scene), runs frames paced to the wall clock and reads typed commands:
-//   frames N | tap PATH | hold PATH N | type PATH TEXT | touch PATH | link TEXT | menu NAME | page | dump [PATH] | scene | quit
+//   frames N | tap PATH | hold PATH N | type PATH TEXT | touch PATH | swipe PATH DX DY | link TEXT | menu NAME | page | dump [PATH] | scene | quit
 // With no input it runs frames until the scene stops changing.
 using System;
 using System.Collections.Concurrent;
@@ -134,6 +134,34 @@ public static class Program
                     Vector3 p = root != null ? UiScreenPoint(root, go.transform.position) : cam.WorldToScreenPoint(go.transform.position);
                     Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Began);
                     Input.SimulateTouch(new Vector2(p.x, p.y), TouchPhase.Ended);
+                    Engine.RunFrames(2, true);
+                    break;
+                }
+            case "swipe":
+                {
+                    // A swipe: the screen pressed where the object at PATH appears, the finger moved
+                    // by DX, DY screen pixels (right and up are positive), then lifted; the object
+                    // gets the press and the release, as NGUI gives them, with the touch's positions.
+                    string[] parts = arg == null ? new string[0] : arg.Split(' ');
+                    float dx = 0, dy = 0;
+                    if (parts.Length < 3 || !float.TryParse(parts[parts.Length - 2], out dx) || !float.TryParse(parts[parts.Length - 1], out dy))
+                    { output.WriteLine("swipe needs a path and DX DY"); break; }
+                    string path = string.Join(" ", parts, 0, parts.Length - 2);
+                    GameObject go = Find(path, output);
+                    if (go == null) break;
+                    UIRoot root = go.GetComponentInParent<UIRoot>();
+                    if (root == null && Camera.main == null) { output.WriteLine("no main camera"); break; }
+                    Vector3 at = root != null ? UiScreenPoint(root, go.transform.position) : Camera.main.WorldToScreenPoint(go.transform.position);
+                    Vector2 from = new Vector2(at.x, at.y), to = from + new Vector2(dx, dy);
+                    Input.SimulateTouch(from, TouchPhase.Began);
+                    Engine.Frame();
+                    UICamera.lastTouchPosition = from;
+                    if (!UICamera.Press(go, true)) { output.WriteLine("not pressable: " + path); Input.SimulateTouch(from, TouchPhase.Ended); Engine.Frame(); break; }
+                    Input.SimulateTouch(to, TouchPhase.Moved);
+                    Engine.Frame();
+                    UICamera.lastTouchPosition = to;
+                    if (go) UICamera.Press(go, false);
+                    Input.SimulateTouch(to, TouchPhase.Ended);
                     Engine.RunFrames(2, true);
                     break;
                 }

@@ -8,7 +8,10 @@ using UnityEngine;
 /// </summary>
 public class WorldTimeManager : MonoBehaviour
 {
-	public const float STOP_TIME = 0f;
+	// Near-zero rather than zero, as BossContinueWindow stops time: MessageWindow (the tutorials'
+	// captions) counts its closing waits in Time.deltaTime against durations scaled by
+	// Time.timeScale, which never pass at a scale of exactly zero.
+	public const float STOP_TIME = 0.00001f;
 
 	private static WorldTimeManager _instance;
 	private float defaultTimeScale = 1f;

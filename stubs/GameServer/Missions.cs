@@ -16,6 +16,8 @@ public partial class GameServer
 	private Dictionary<string, object> lastResult;
 	/// <summary>The damage each raid boss (by user_boss_id) has taken over its battles.</summary>
 	private readonly Dictionary<int, int> raidDamage = new Dictionary<int, int>();
+	/// <summary>How many times the player has taken the special lesson (the trial battle) to its end.</summary>
+	private int lessonsTaken;
 
 	private void MapMissions()
 	{
@@ -50,7 +52,13 @@ public partial class GameServer
 		routes["/mission/recover"] = Recover;
 		routes["/quest/recover"] = Recover;
 		routes["/mission/setStoryView"] = r => Ok(new Dictionary<string, object> { ["story_id"] = r.S("story_id") });
-		routes["/mission/tutorial_end"] = r => Ok(new Dictionary<string, object> { ["url"] = "/mypage" });
+		// The special lesson's end (its result's last page): the lesson is taken.
+		routes["/mission/tutorial_end"] = r =>
+		{
+			if (st.CurrentMission != null && (int)st.CurrentMission["tutorial"] == 3) { lessonsTaken++; }
+			st.CurrentMission = null;
+			return Ok(new Dictionary<string, object> { ["url"] = "/mypage" });
+		};
 		routes["/quest/stage"] = r => Ok(QuestTables(r.I("stage_id")));
 		routes["/quest/getQuestData"] = r => Ok(QuestTables(0));
 		routes["/quest/start"] = r => Ok(new Dictionary<string, object> { ["play_id"] = st.CurrentMission?["play_id"] ?? 0 });
@@ -279,7 +287,7 @@ public partial class GameServer
 				["user_boss_id"] = raidId, ["is_raid_event"] = raidId == -1 ? 0 : 1, ["turn_limit"] = raidId == -1 ? 0 : 10, ["boss_hp"] = bossLeft, ["add_damage"] = 0,
 			},
 		};
-		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false, ["raid_id"] = raidId };
+		st.CurrentMission = new Dictionary<string, object> { ["play_id"] = playId, ["stage_id"] = stageId, ["party_id"] = partyId, ["consumed"] = false, ["raid_id"] = raidId, ["tutorial"] = tutorial };
 		return data;
 	}
 

@@ -249,7 +249,7 @@ public partial class GameServer
 		var page = Html.Titled("Missions").P("AP " + st.CurrentAp() + "/" + st.User["max_ap"]);
 		foreach (var a in master.Rows("m_mission_airspace")) { page.A(a["name"]?.ToString(), "/mission/normal_mission?space_id=" + a["id"]); }
 		return page.Unity("World map", new() { ["next_scene"] = "mission/airspace" }).A("Limit missions", "/eventMission").A("Raid bosses", "/mission/raidboss")
-			.Unity("Special lesson", new() { ["next_scene"] = "mission/trial" });
+			.Unity("Special lesson" + (lessonsTaken > 0 ? " (taken)" : ""), new() { ["next_scene"] = "mission/trial" });
 	}
 
 	private Html MissionList(int spaceId)

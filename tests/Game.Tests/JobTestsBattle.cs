@@ -93,6 +93,86 @@ public class JobTestsBattle
     }
 
     [Fact]
+    public void TutorialBattle_TheSpecialLessonPlayedToItsResultAndMyPage()
+    {
+        using var host = new TestHost();
+        Jobs.SignIn(host);
+        Assert.Contains(">Special lesson</a>", WebPage(host, "/mission/index"));
+
+        // The missions page's special lesson: the trial's guide (the map's flag, the buttons its
+        // finger points at, a touch for each of its lines), a party and the sortie.
+        Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
+        Link("Special lesson");
+        Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
+        const string guide = "TutorialMissionSelect/UI/";
+        TapWhen(guide + "Map/Flag");
+        string[] buttons = { "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" };
+        for (int i = 0; i < buttons.Length; i++) TapWhen(guide + buttons[i], guide + "Finger" + i);
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (GameObject.Find(guide + "BackgroundTouch") != null) Jobs.Run("tap " + guide + "BackgroundTouch");
+            return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
+        }, 900), "scene: " + Engine.LoadedScene);
+        Link("Choose");
+        Link("Sortie");
+        Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
+
+        // The lesson: Hal's lines, a touch each; the escorts by the crew's icons (the copy the
+        // lesson shows first); the flagship by the skill the finger shows (a swipe up on the first
+        // icon, then its target), the target marks and the rush button.
+        var lines = new List<string>();
+        for (int i = 0; i < 2400 && Engine.LoadedScene == "TutorialMissionBattle"; i++)
+        {
+            var caption = GameObject.Find(Caption + "/CaptionMessage(Clone)");
+            if (caption != null && GameObject.Find(Caption + "/ButtonNext") != null)
+            {
+                string line = caption.GetComponent<UILabel>().text;
+                if (lines.Count == 0 || lines[lines.Count - 1] != line) lines.Add(line);
+                Jobs.Run("tap " + Caption + "/ButtonNext");
+                Jobs.Run("frames 10");
+                continue;
+            }
+            var manager = Object.FindObjectOfType<MissionBattle.MissionBattleManager>();
+            if (manager != null && manager.IsBoss)
+            {
+                if (GameObject.Find(Hud + "MainPanel/target01(Clone)/Button") != null) Jobs.Run("tap " + Hud + "MainPanel/target01(Clone)/Button");
+                if (GameObject.Find(Hud + "TutorialPanel/FingerIcon(Clone)") != null) Jobs.Run("swipe " + Icon0 + " 60 200");
+                GameObject marks = GameObject.Find(Marks);
+                if (marks != null)
+                    foreach (string mark in marks.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToList())
+                        Jobs.Run("touch " + Marks + "/" + mark);
+                Jobs.Run("tap " + Hud + "CharaIconPanel/AnchorBottom/Rush_Gauge/btnRush");
+            }
+            else
+            {
+                Jobs.Run("tap " + Hud + "FollowerTutorialPanel/chara_icon_copy/Main/Button_Chara");
+                for (int c = 0; c < 5; c++) Jobs.Run("tap " + Hud + "CharaIconPanel/AnchorBottom/CharaIcon" + c + "/Main/Button_Chara");
+            }
+            Jobs.Run("frames 5");
+        }
+        Assert.True(JobSteps.Scene("TutorialMissionResult", 600), "scene: " + Engine.LoadedScene + "\n" + string.Join("\n", lines));
+        Assert.Contains("Welcome to the special lesson, Captain!", lines);
+        Assert.Contains("The escorts are down!", lines);
+        Assert.Contains("The enemy flagship is here.", lines);
+
+        // The result shows the lesson, then Hal's closing lines, a touch on the screen each; the
+        // last goes back to My Page once the server has the lesson's end.
+        string page = Body + "Scenes_MissionResult_Tutorial";
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(page).Contains("area_name_lbl \"ハルの特別レッスン\""), 600), Jobs.Dump(page));
+        Assert.Contains("score_lbl \"0\"", Jobs.Dump(page));
+        string screen = Hud + "TutorialContainer/ScreenBtn", said = "";
+        for (int i = 0; i < 60 && Engine.LoadedScene == "TutorialMissionResult"; i++)
+        {
+            if (GameObject.Find(screen) != null) Jobs.Run("tap " + screen);
+            said += GameObject.Find(Hud + "TutorialTop/Message")?.GetComponent<UILabel>().text + "\n";
+            Jobs.Run("frames 15");
+        }
+        Assert.Contains("新しい空の世界", said);
+        Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
+        Assert.Contains(">Special lesson (taken)</a>", WebPage(host, "/mission/index"));
+    }
+
+    [Fact]
     public void BattleStart_AFailureComesInTheEncryptionTheClientReads()
     {
         using var host = new TestHost();
@@ -107,6 +187,17 @@ public class JobTestsBattle
             .Result.Content.ReadAsStringAsync().Result;
         var answer = DataSerializer.Deserialize(Encryptor.Decrypt(Encryptor.key2, Encryptor.iv2, text));
         Assert.NotEqual(0, System.Convert.ToInt32(answer["status"]));
+    }
+
+    const string Caption = Hud + "MessageWindow(Clone)", Icon0 = Hud + "CharaIconPanel/AnchorBottom/CharaIcon0/Main/Button_Chara";
+
+    /// A tap on the object at path once it is shown (and the object at cue, when given).
+    static void TapWhen(string path, string cue = null)
+    {
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(path) != null && (cue == null || GameObject.Find(cue) != null), 600),
+            "no " + path + " in " + Engine.LoadedScene);
+        Assert.Equal("", Jobs.Run("tap " + path));
+        Jobs.Run("frames 5");
     }
 
     /// The user in the battle: taps the party's icons while the escorts come in range, touches the
@@ -157,6 +248,15 @@ public class JobTestsBattle
         string html = host.Get("/mission/raidboss");
         int link = html.IndexOf("Raid boss of " + stage);
         return html.Substring(html.LastIndexOf("HP ", link), link - html.LastIndexOf("HP ", link));
+    }
+
+    /// A page of the server's as the web view asks for it (a browser's Accept).
+    static string WebPage(TestHost host, string path)
+    {
+        using var http = new System.Net.Http.HttpClient();
+        var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, host.ServerUrl.TrimEnd('/') + path);
+        request.Headers.Accept.ParseAdd("text/html");
+        return http.Send(request).Content.ReadAsStringAsync().Result;
     }
 
     /// A table of the player's on the server.

@@ -79,7 +79,7 @@ namespace UnityEngine
                     moved[rb] = rb.transform.position - before;
                 }
 
-            var live = new List<(Collider c, Rigidbody rb, Shape s, Bounds b)>();
+            var live = new List<(Collider c, Rigidbody rb, Shape s, Bounds b, bool ui)>();
             foreach (Collider c in Collider.all)
             {
                 if (!c.Live) continue;
@@ -88,7 +88,7 @@ namespace UnityEngine
                 // so a fast shot meets what lies on its way instead of passing through it.
                 if (s.kind == Shape.Point && c.attachedRigidbody != null && moved.TryGetValue(c.attachedRigidbody, out Vector3 d) && d.magnitude > s.r)
                     s = new Shape { kind = Shape.Segment, a = s.a - d, b = s.a, r = s.r };
-                live.Add((c, c.attachedRigidbody, s, s.WorldBounds()));
+                live.Add((c, c.attachedRigidbody, s, s.WorldBounds(), UnderUiRoot(c.transform)));
             }
 
             var now = new Dictionary<(int, int), Contact>();
@@ -100,6 +100,9 @@ namespace UnityEngine
                     bool trigger = x.c.isTrigger || y.c.isTrigger;
                     if (!trigger && (x.rb == null || x.rb.isKinematic) && (y.rb == null || y.rb.isKinematic)) continue;
                     if (GetIgnoreLayerCollision(x.c.gameObject.layer, y.c.gameObject.layer)) continue;
+                    // The screen's UI (under an NGUI root, in the game's UI layers, which its layer
+                    // matrix keeps apart from the world's) and the 3D world do not touch.
+                    if (x.ui != y.ui) continue;
                     var key = Key(x.c, y.c);
                     if (pairIgnore.Contains(key) || !x.b.Intersects(y.b)) continue;
                     if (!Geo.Overlap(x.s, y.s, out Vector3 p, out Vector3 n)) continue;
@@ -112,6 +115,14 @@ namespace UnityEngine
                 Raise(kv.Value, prev.ContainsKey(kv.Key) ? "Stay" : "Enter");
             foreach (var kv in prev)
                 if (!now.ContainsKey(kv.Key) && kv.Value.a.Live && kv.Value.b.Live) Raise(kv.Value, "Exit");
+        }
+
+        static bool UnderUiRoot(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.GetComponents<Component>())
+                    if (c != null && c.GetType().Name == "UIRoot") return true;
+            return false;
         }
 
         static void Raise(Contact k, string phase)
