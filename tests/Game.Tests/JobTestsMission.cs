@@ -29,7 +29,8 @@ public class JobTestsMission
         using var host = new TestHost();
         Jobs.SignIn(host);
         OpenWorld();
-        Tap(Body + "Scenes_World/Button_LimitedMission");
+        // Once the world has shown its airspaces (while they load, the loading screen covers it).
+        Tap(Body + "Scenes_World/Button_LimitedMission", Body + "Scenes_World/grid/Button_World1");
         Assert.True(JobSteps.Scene("LimitMission", 600), "scene: " + Engine.LoadedScene);
         Tap(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
         int ap = Ap(host);
