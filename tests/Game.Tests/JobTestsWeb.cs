@@ -31,6 +31,9 @@ public class JobTestsWeb
         string shop = Page("link Buy 60 crystals");
         Assert.Contains("nothing was bought", shop);
         Assert.Contains("Crystals: 300", shop);
+        // The store's message is closed with its OK (a tap while it still opens is not heard).
+        string ok = UIManager.UIFRAME_PATH + "MessageWindow(Clone)/ButtonCenter";
+        Assert.True(TestHost.RunUntil(() => { if (GameObject.Find(ok) != null) Jobs.Run("tap " + ok); return GameObject.Find(ok) == null; }, 300), Jobs.Dump());
         Assert.Equal("", Jobs.Run("link My Page"));
         Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
         Assert.True(TestHost.RunUntil(() => MenuSceneManager.instance != null, 300));
