@@ -24,10 +24,10 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 
-	/// <summary>The nearest rectangle above this one.</summary>
+	/// <summary>The nearest rectangle above this one, active or not (NGUITools.FindInParents walks with GetComponent).</summary>
 	public UIRect parent
 	{
-		get { Transform p = transform.parent; return p != null ? p.GetComponentInParent<UIRect>() : null; }
+		get { for (Transform p = transform.parent; p != null; p = p.parent) { UIRect r = p.GetComponent<UIRect>(); if (r != null) return r; } return null; }
 	}
 
 	/// <summary>Corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
