@@ -6,6 +6,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -238,6 +239,17 @@ public static class Program
     {
         GameObject go = string.IsNullOrEmpty(path) ? null : GameObject.Find(path);
         if (go == null) output.WriteLine("no active object at " + path);
+        else
+        {
+            // Of same-named siblings the newest is drawn over the others, where the user sees it:
+            // the path goes down through the last active one at each level.
+            string[] parts = path.Trim('/').Split('/');
+            Transform t = go.transform;
+            for (int i = 1; i < parts.Length && t.parent != null; i++) t = t.parent;
+            for (int i = 1; i < parts.Length && t != null; i++)
+                t = t.Cast<Transform>().LastOrDefault(c => c.name == parts[i] && c.gameObject.activeInHierarchy);
+            if (t != null) go = t.gameObject;
+        }
         return go;
     }
 

@@ -134,7 +134,8 @@ namespace UnityEngine
                 foreach (var c in t.children) if (c.go.name == part && !c.destroyed) { next = c; break; }
                 if (next == null)
                 {
-                    if (!t.go.isPlaceholder) return null;
+                    // A copy made at run time ("(Clone)") is never part of the missing asset.
+                    if (!t.go.isPlaceholder || part.EndsWith("(Clone)")) return null;
                     next = Engine.NewPlaceholderChild(t, part);
                 }
                 t = next;
