@@ -2,6 +2,8 @@
 // title, download, My Page, the tutorial's start. Shared steps for the other job tests are at the bottom.
 using System;
 using System.IO;
+using System.Linq;
+using Object = UnityEngine.Object;
 using UnityEngine;
 using Xunit;
 
@@ -134,6 +136,31 @@ public class JobTests
         Link("Choose");
         Link("Sortie");
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
+        // The battle: Hal's lines, a touch each; the escorts by the crew's icons and the rush; the
+        // flagship by the skill the finger shows (a swipe up on the first icon, again as it fills)
+        // and the target marks.
+        const string hud = "UI Root (2D)/Frame/", marks = hud + "TargetMarkPanel/TargetMarks", icons = hud + "CharaIconPanel/AnchorBottom/CharaIcon";
+        for (int i = 0; i < 2400 && Engine.LoadedScene == "TutorialMissionBattle"; i++)
+        {
+            if (GameObject.Find(hud + "MessageWindow(Clone)/ButtonNext") != null) Jobs.Run("tap " + hud + "MessageWindow(Clone)/ButtonNext");
+            else if (!Object.FindObjectOfType<MissionBattle.MissionBattleManager>().IsBoss)
+                for (int c = 0; c < 5; c++) Jobs.Run("tap " + icons + c + "/Main/Button_Chara");
+            else if (GameObject.Find(hud + "TutorialPanel/FingerIcon(Clone)") != null || i % 10 == 0) Jobs.Run("swipe " + icons + "0/Main/Button_Chara 60 200");
+            if (GameObject.Find(hud + "MainPanel/target01(Clone)/Button") != null) Jobs.Run("tap " + hud + "MainPanel/target01(Clone)/Button");
+            foreach (Transform mark in GameObject.Find(marks)?.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).ToList() ?? new())
+                Jobs.Run("touch " + marks + "/" + mark.name);
+            Jobs.Run("tap " + hud + "CharaIconPanel/AnchorBottom/Rush_Gauge/btnRush");
+            Jobs.Run("frames 5");
+        }
+        Assert.True(JobSteps.Scene("TutorialMissionResult", 600), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
+        // The result, then Hal's lines, a touch on the screen each, and the next step: My Page's
+        // fourth, which points at the armory's dock and its ship list, the dock's page.
+        TouchUntil(hud + "TutorialContainer/ScreenBtn", () => Engine.LoadedScene == "TutorialMyPage");
+        Guide("Button_Armory", null);
+        Guide("Button_Dock", null);
+        Guide("Button_ShipList", TFSceneManager.SIMPLE_WEBVIEW);
+        Link("Dock");
+        Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
     }
 
     /// The tutorial's My Page: a touch of the guide window's backdrop for each of its lines, then a
