@@ -728,7 +728,6 @@ public partial class GameServer
 				["bonus_hp_correction"] = m["bonus_hp_correction"], ["bonus_attack_correction"] = m["bonus_attack_correction"],
 				["hp_correction"] = s["hp_correction"], ["attack_correction"] = s["attack_correction"], ["is_get"] = true, ["message"] = "", ["private_only_flag"] = 0,
 				["quest_skill"] = NameDescription("m_passive_skill_quest", m["quest_skill_id"]), ["gvg_skill"] = NameDescription("m_passive_skill_guild", m["gvg_skill_id"]),
-				["ship_plan"] = st.ShipPlans.Select(sp => (object)new Dictionary<string, object> { ["id"] = sp["piece_no"].ToString(), ["plan_id"] = sp["plan_id"].ToString(), ["piece_no"] = sp["piece_no"].ToString(), ["count"] = sp["count"], ["name"] = "Plan piece " + sp["piece_no"] }).ToList(),
 			};
 			foreach (var set in st.PartsSets.Where(x => (int)x["ship_id"] == id))
 			{

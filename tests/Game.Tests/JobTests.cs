@@ -161,6 +161,9 @@ public class JobTests
         Guide("Button_ShipList", TFSceneManager.SIMPLE_WEBVIEW);
         Link("Dock");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
+        // The dock's lesson points at the ship's parts button (its detail view's left button).
+        string ships = UIManager.UIFRAME_PATH + "ShipSelectPanel/Anchor Bottom Right/";
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(ships + "FingerIcon(Clone)") != null && GameObject.Find(ships + "ShipDetailView(Clone)/LeftButton") != null, 600), Jobs.Dump());
     }
 
     /// The tutorial's My Page: a touch of the guide window's backdrop for each of its lines, then a
