@@ -248,10 +248,10 @@ public class UISprite : UIBasicSprite
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 
-	/// <summary>The atlas entry named by spriteName, or null.</summary>
+	/// <summary>The atlas entry named by spriteName, or null; with the atlas missing (its art is not here), a blank entry of the sprite's size.</summary>
 	public UISpriteData GetAtlasSprite()
 	{
-		return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
+		return mAtlas != null ? mAtlas.GetSprite(mSpriteName) : new UISpriteData { name = mSpriteName, width = width, height = height };
 	}
 
 	public override void MakePixelPerfect()
