@@ -695,7 +695,7 @@ public partial class GameServer
 
 	private static readonly string[] Places = { "", "head", "top", "side", "bot", "tail" };
 
-	/// <summary>The dock: every part with how many are free, the parts owned by place, and each ship with its fitted parts.</summary>
+	/// <summary>The dock: every part with how many are free, the parts owned by place, and each ship with its fitted parts by place.</summary>
 	private Dictionary<string, object> DockInfo(int userId)
 	{
 		var partsInfo = new Dictionary<string, object>();
@@ -722,7 +722,7 @@ public partial class GameServer
 			var m = master.Row("m_ship", "id", id);
 			var ship = new Dictionary<string, object>
 			{
-				["id"] = id.ToString(), ["name"] = m["name"], ["description"] = m["description"], ["code"] = m["code"], ["body"] = m["code"] + "_body",
+				["id"] = id.ToString(), ["name"] = m["name"], ["description"] = m["description"], ["code"] = m["code"], ["body"] = m["code"],
 				["lv"] = lv.ToString(), ["max_lv"] = m["max_lv"].ToString(), ["rarity"] = m["rarity"].ToString(), ["grow_type"] = m["grow_type"].ToString(),
 				["exp"] = (lv * 100).ToString(), ["prev_exp"] = ((lv - 1) * 100).ToString(), ["next_exp"] = "100", ["next_total_exp"] = ((lv + 1) * 100).ToString(),
 				["bonus_hp_correction"] = m["bonus_hp_correction"], ["bonus_attack_correction"] = m["bonus_attack_correction"],
@@ -736,6 +736,8 @@ public partial class GameServer
 				if (!ship.ContainsKey(key)) { ship[key] = new List<object>(); }
 				((List<object>)ship[key]).Add(part["code"]);
 			}
+			// A ship has a slot at each place; an empty one is null.
+			foreach (string key in Places.Skip(1)) { if (!ship.ContainsKey(key)) { ship[key] = new List<object> { null }; } }
 			ships[id.ToString()] = ship;
 		}
 		return new Dictionary<string, object>

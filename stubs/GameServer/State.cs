@@ -78,7 +78,8 @@ public class PlayerState
 		// One character has been limit-broken once, so its potential can be raised.
 		Chars[5]["rank"] = 1;
 		int shipNo = 0;
-		foreach (var ship in master.Rows("m_ship").Take(3))
+		// A new player has the starter airship alone (the dock's lesson names it: ship000).
+		foreach (var ship in master.Rows("m_ship").Where(s => newPlayer == ((string)s["code"] == "ship000")).Take(3))
 		{
 			int shipId = Convert.ToInt32(ship["id"]);
 			Ships.Add(new Dictionary<string, object> { ["ship_id"] = shipId, ["lv"] = 5 + shipNo * 4, ["hp_correction"] = 10, ["attack_correction"] = 10 });

@@ -153,6 +153,7 @@ INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_sk
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (6,'Part 6','Ship part 6.','parts_006',2,3,1,1,600,0);
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (7,'Part 7','Ship part 7.','parts_007',3,4,2,2,700,0);
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (8,'Part 8','Ship part 8.','parts_008',4,1,3,3,800,0);
+INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (211006,'Starter mast','The top part the dock''s lesson fits.','parts_211006',2,1,1,1,100,0);
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (1,1,2,0,1,0,2,'Two Wind pilots aboard');
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (2,1,3,0,1,0,2,'Two Aqua pilots aboard');
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (3,1,1,0,1,0,2,'Two Flame pilots aboard');
@@ -273,6 +274,7 @@ INSERT INTO m_ship (id,name,description,code,rarity,max_lv,bonus_hp_correction,b
 INSERT INTO m_ship (id,name,description,code,rarity,max_lv,bonus_hp_correction,bonus_attack_correction,get_condition_type,get_condition_id,quest_skill_id,gvg_skill_id,display_from,grow_type) VALUES (2,'Airship 2','Airship number 2.','ship_002',3,50,200,100,0,0,2,2,'2000-01-01 00:00:00',3);
 INSERT INTO m_ship (id,name,description,code,rarity,max_lv,bonus_hp_correction,bonus_attack_correction,get_condition_type,get_condition_id,quest_skill_id,gvg_skill_id,display_from,grow_type) VALUES (3,'Airship 3','Airship number 3.','ship_003',4,50,300,150,0,0,3,3,'2000-01-01 00:00:00',1);
 INSERT INTO m_ship (id,name,description,code,rarity,max_lv,bonus_hp_correction,bonus_attack_correction,get_condition_type,get_condition_id,quest_skill_id,gvg_skill_id,display_from,grow_type) VALUES (4,'Airship 4','Airship number 4.','ship_004',1,50,400,200,0,0,4,4,'2000-01-01 00:00:00',2);
+INSERT INTO m_ship (id,name,description,code,rarity,max_lv,bonus_hp_correction,bonus_attack_correction,get_condition_type,get_condition_id,quest_skill_id,gvg_skill_id,display_from,grow_type) VALUES (1001,'Starter airship','The airship a new captain starts with.','ship000',1,50,100,50,0,0,1,1,'2000-01-01 00:00:00',2);
 INSERT INTO m_ship_plan_piece (id,plan_id,piece_no,name) VALUES (1,1,1,'Plan piece 1');
 INSERT INTO m_ship_plan_piece (id,plan_id,piece_no,name) VALUES (2,1,2,'Plan piece 2');
 INSERT INTO m_ship_plan_piece (id,plan_id,piece_no,name) VALUES (3,1,3,'Plan piece 3');

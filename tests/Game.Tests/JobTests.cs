@@ -122,7 +122,7 @@ public class JobTests
         }
         Assert.True(JobSteps.Scene("TutorialMyPage"), "scene: " + Engine.LoadedScene);
         // The third points at the missions: the mission tutorial's map, training, party and sortie,
-        // then the stage's page, where a party is chosen and sent into the tutorial battle.
+        // then the stage's page, whose party (the starter airship) is sent into the tutorial battle.
         Guide("Button_Mission", "TutorialMissionSelect");
         const string ui = "TutorialMissionSelect/UI/";
         foreach (string button in new[] { "Map/Flag", "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" })
@@ -133,7 +133,6 @@ public class JobTests
         }
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         Assert.Contains("tutorial_type=2", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        Link("Choose");
         Link("Sortie");
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
         // The battle: Hal's lines, a touch each; the escorts by the crew's icons and the rush; the
@@ -161,9 +160,21 @@ public class JobTests
         Guide("Button_ShipList", TFSceneManager.SIMPLE_WEBVIEW);
         Link("Dock");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
-        // The dock's lesson points at the ship's parts button (its detail view's left button).
-        string ships = UIManager.UIFRAME_PATH + "ShipSelectPanel/Anchor Bottom Right/";
-        Assert.True(TestHost.RunUntil(() => GameObject.Find(ships + "FingerIcon(Clone)") != null && GameObject.Find(ships + "ShipDetailView(Clone)/LeftButton") != null, 600), Jobs.Dump());
+        // The dock's lesson: its finger points at the ship's parts button (its detail view's left
+        // button), the top slot, the starter part and its fit button; then its lines, a tap each.
+        Pointed("ShipSelectPanel/Anchor Bottom Right/", "ShipDetailView(Clone)/LeftButton");
+        Pointed("PartsTypeSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/1_TOP0");
+        Pointed("PartsSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/8_211006_TOP");
+        Pointed("PartsSelectPanel/Anchor Bottom Right/", "PartsDetailView(Clone)/Base/LeftButton");
+        Assert.True(TestHost.RunUntil(() => false, 300), Jobs.Dump());
+    }
+
+    /// The dock's lesson: the finger shown on the panel's anchor, a tap on the button it points at.
+    static void Pointed(string anchor, string button)
+    {
+        string at = UIManager.UIFRAME_PATH + anchor;
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(at + "FingerIcon(Clone)") != null && GameObject.Find(at + button) != null, 600), button + "\n" + Jobs.Dump());
+        Jobs.Tap(at + button);
     }
 
     /// The tutorial's My Page: a touch of the guide window's backdrop for each of its lines, then a
