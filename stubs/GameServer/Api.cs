@@ -707,7 +707,7 @@ public partial class GameServer
 			partsInfo[(string)p["code"]] = new Dictionary<string, object>
 			{
 				["rest"] = Math.Max(0, 1 - used), ["count"] = 1, ["m_parts_id"] = id.ToString(), ["code"] = p["code"], ["name"] = p["name"],
-				["private_ship_id"] = p["private_ship_id"].ToString(), ["rarity"] = p["rarity"], ["place"] = place, ["place_sub"] = 1,
+				["private_ship_id"] = Convert.ToInt32(p["private_ship_id"]) == 0 ? null : p["private_ship_id"].ToString(), ["rarity"] = p["rarity"], ["place"] = place, ["place_sub"] = 1,
 				["quest_skill"] = NameDescription("m_passive_skill_quest", p["quest_skill_id"]), ["gvg_skill"] = NameDescription("m_passive_skill_guild", p["gvg_skill_id"]),
 				["condition"] = master.Rows("m_parts_skill_condition", "parts_id = $p", ("$p", (long)id)).Select(c => (object)c["description"]).ToList(),
 			};

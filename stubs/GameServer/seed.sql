@@ -153,7 +153,7 @@ INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_sk
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (6,'Part 6','Ship part 6.','parts_006',2,3,1,1,600,0);
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (7,'Part 7','Ship part 7.','parts_007',3,4,2,2,700,0);
 INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (8,'Part 8','Ship part 8.','parts_008',4,1,3,3,800,0);
-INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (211006,'Starter mast','The top part the dock''s lesson fits.','parts_211006',2,1,1,1,100,0);
+INSERT INTO m_parts (id,name,description,code,place,rarity,quest_skill_id,gvg_skill_id,gold,private_ship_id) VALUES (211006,'Starter bridge','The top part the dock''s lesson fits.','ship000_TOPP00',2,1,1,1,100,0);
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (1,1,2,0,1,0,2,'Two Wind pilots aboard');
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (2,1,3,0,1,0,2,'Two Aqua pilots aboard');
 INSERT INTO m_parts_skill_condition (parts_id,condition_no,element,rarity,type,char_id,count,description) VALUES (3,1,1,0,1,0,2,'Two Flame pilots aboard');

@@ -165,7 +165,7 @@ public class JobTests
         Pointed("ShipSelectPanel/Anchor Bottom Right/", "ShipDetailView(Clone)/LeftButton");
         Pointed("PartsTypeSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/1_TOP0");
         Pointed("PartsSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/8_211006_TOP");
-        Pointed("PartsSelectPanel/Anchor Bottom Right/", "PartsDetailView(Clone)/Base/LeftButton");
+        Pointed("PartsSelectPanel/Anchor Bottom Right/", "PartsDetailView(Clone)/LeftButton");
         Assert.True(TestHost.RunUntil(() => false, 300), Jobs.Dump());
     }
 
