@@ -166,6 +166,13 @@ public class JobTests
         Pointed("PartsTypeSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/1_TOP0");
         Pointed("PartsSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/8_211006_TOP");
         Pointed("PartsSelectPanel/Anchor Bottom Right/", "PartsDetailView(Clone)/LeftButton");
+        TouchUntil(UIManager.UIFRAME_PATH + "MessageWindow(Clone)/ButtonNext", () => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW);
+        // The dock's lesson is over; the next step is My Page's fifth, which points at the fleet battle:
+        // the guild battle's lesson.
+        Link("Next");
+        Guide("Button_FleetBattle", TFSceneManager.SIMPLE_WEBVIEW);
+        Link("Join");
+        Assert.True(JobSteps.Scene("GuildBattle", 1200), "scene: " + Engine.LoadedScene);
         Assert.True(TestHost.RunUntil(() => false, 300), Jobs.Dump());
     }
 
