@@ -167,13 +167,27 @@ public class JobTests
         Pointed("PartsSelectPanel/Anchor Top Left/", "GridCommonScrollPanel(Clone)/Grid/8_211006_TOP");
         Pointed("PartsSelectPanel/Anchor Bottom Right/", "PartsDetailView(Clone)/LeftButton");
         TouchUntil(UIManager.UIFRAME_PATH + "MessageWindow(Clone)/ButtonNext", () => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW);
+        Assert.Contains("The dock's lesson is over.", Jobs.Run("page"));
         // The dock's lesson is over; the next step is My Page's fifth, which points at the fleet battle:
         // the guild battle's lesson.
         Link("Next");
         Guide("Button_FleetBattle", TFSceneManager.SIMPLE_WEBVIEW);
         Link("Join");
         Assert.True(JobSteps.Scene("GuildBattle", 1200), "scene: " + Engine.LoadedScene);
-        Assert.True(TestHost.RunUntil(() => false, 300), Jobs.Dump());
+        // The guild battle's lesson: its lines, a tap each; where the finger shows, the attack button
+        // and a long press on the skill window's "use", three times; then its end page, whose Next
+        // ends the tutorial: My Page.
+        string use = hud + "SkillWindowPanel(Clone)/status/Button_Use/ButtonLeft";
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (GameObject.Find(hud + "MessageWindow(Clone)/ButtonNext") != null) Jobs.Run("tap " + hud + "MessageWindow(Clone)/ButtonNext");
+            else if (GameObject.Find(use) != null) Jobs.Run("hold " + use + " 18");
+            else if (GameObject.Find(hud + "FingerPanel/FingerIcon(Clone)") != null) Jobs.Run("tap " + hud + "MainPanel/Anchor Bottom Left/Buttons/AttackSkillButton");
+            return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
+        }, 3000), Jobs.Dump());
+        Assert.Contains("The guild battle's lesson is over.", Jobs.Run("page"));
+        Link("Next");
+        Assert.True(JobSteps.Scene("MyPage", 1200), "scene: " + Engine.LoadedScene);
     }
 
     /// The dock's lesson: the finger shown on the panel's anchor, a tap on the button it points at.
