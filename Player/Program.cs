@@ -241,13 +241,17 @@ public static class Program
         if (go == null) output.WriteLine("no active object at " + path);
         else
         {
-            // Of same-named siblings the newest is drawn over the others, where the user sees it:
-            // the path goes down through the last active one at each level.
+            // Of same-named windows (panels) the one NGUI draws on top is where the user sees it:
+            // the highest depth, the newest of equal ones; the path goes down through it.
             string[] parts = path.Trim('/').Split('/');
             Transform t = go.transform;
             for (int i = 1; i < parts.Length && t.parent != null; i++) t = t.parent;
             for (int i = 1; i < parts.Length && t != null; i++)
-                t = t.Cast<Transform>().LastOrDefault(c => c.name == parts[i] && c.gameObject.activeInHierarchy);
+            {
+                var same = t.Cast<Transform>().Where(c => c.name == parts[i] && c.gameObject.activeInHierarchy).ToList();
+                t = same.Count > 1 && same.All(c => c.GetComponents<UIPanel>().Length > 0)
+                    ? same.OrderBy(c => c.GetComponents<UIPanel>()[0].depth).Last() : same.FirstOrDefault();
+            }
             if (t != null) go = t.gameObject;
         }
         return go;
