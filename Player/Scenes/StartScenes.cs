@@ -72,8 +72,9 @@ public static partial class SceneTable
                 ("DockTop", typeof(MenuDockTopViewController)), ("Fleet", typeof(MenuFleetViewController)),
                 ("Profile", typeof(MenuProfile))),
             // My Page's view hides its own panel and the one two levels above its status bar (its
-            // serialized menuUserStatus, a child of the page) until its data is in.
-            Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)),
+            // serialized menuUserStatus, the header's) until its data is in.
+            Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)), Obj(Frame + "TopCamera/Top", typeof(UIPanel)),
+            Value(Body + "/Scenes_MyPage", typeof(MenuSceneViewController), "menuUserStatus", Frame + "TopCamera/Top/MainPanel/PlayerStatus"),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
             MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), MyPageTop(),

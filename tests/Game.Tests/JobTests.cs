@@ -66,7 +66,7 @@ public class JobTests
         Jobs.SignIn(host);
         // The day's login bonus went to the gift box; the status bar shows the server's player.
         Assert.Contains("Login bonus day 1", host.Get("/present"));
-        Assert.Contains("label_playerLv \"12\"", Jobs.Dump());
+        Assert.Contains("label_playerLv \"12\"", Jobs.Dump(Jobs.Header + "PlayerStatus"));
         // The armory button opens the preparation page; the menu panel's present button leaves My
         // Page for the present page in the web view.
         Jobs.Tap(Jobs.MyPageMenu + "Button_Armory");
