@@ -85,6 +85,8 @@ public sealed class TestHost : IDisposable
         // Likewise the scene history My Page keeps (a new process starts with none).
         MyPageSceneManager.sceneStack.Clear();
         MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
+        // And the ship settings ShipData keeps, whose placeholder prefabs the engine's reset destroyed.
+        ShipData.ClearSettingCache();
     }
 
     public void Dispose()
