@@ -11,6 +11,8 @@ namespace UnityEngine
         internal bool keepOnLoad;
         internal bool isAsset;
         internal bool isPlaceholder;
+        // The kinds of component it has carried: one removed since is not there any more, placeholder or not.
+        readonly HashSet<Type> had = new HashSet<Type>();
         Transform tr;
 
         public GameObject() : this("New Game Object") { }
@@ -29,6 +31,7 @@ namespace UnityEngine
         {
             c.go = this;
             components.Add(c);
+            had.Add(c.GetType());
         }
 
         public Transform transform => tr;
@@ -69,7 +72,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
-            if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && !OtherKind(type))
+            if (isPlaceholder && !destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && !OtherKind(type) && !Had(type))
                 return Engine.AddComponent(this, type, new List<Type>());
             return null;
         }
@@ -81,6 +84,11 @@ namespace UnityEngine
             foreach (var c in components)
                 for (Type t = c.GetType().BaseType; !c.destroyed && t != null && t.IsSubclassOf(typeof(MonoBehaviour)); t = t.BaseType)
                     if (t.IsAssignableFrom(type) && t.Assembly != typeof(Object).Assembly && t.Assembly.GetName().Name != "Plugins") return true;
+            return false;
+        }
+        bool Had(Type type)
+        {
+            foreach (var t in had) if (type.IsAssignableFrom(t)) return true;
             return false;
         }
         public Component GetComponent(string type)
