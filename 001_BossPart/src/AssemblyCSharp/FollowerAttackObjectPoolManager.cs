@@ -150,40 +150,40 @@ namespace AssemblyCSharp
 		}
 
 		/// <summary>
-		/// Destroys one shot per frame to spread the cost; the queues keep their now destroyed
-		/// entries.
+		/// Destroys one shot per frame to spread the cost, over a copy of each queue, since shots
+		/// still in flight are queued meanwhile; the queues keep their now destroyed entries.
 		/// </summary>
 		public IEnumerator AttackObjectDestory()
 		{
-			foreach (GameObject gm in redBulletQueue)
+			foreach (GameObject gm in redBulletQueue.ToArray())
 			{
 				Destroy(gm);
 
 				yield return null;
 			}
 
-			foreach (GameObject gm in blueBulletQueue)
+			foreach (GameObject gm in blueBulletQueue.ToArray())
 			{
 				Destroy(gm);
 
 				yield return null;
 			}
 
-			foreach (GameObject gm in greenBulletQueue)
+			foreach (GameObject gm in greenBulletQueue.ToArray())
 			{
 				Destroy(gm);
 
 				yield return null;
 			}
 
-			foreach (GameObject gm in rushBulletQueue)
+			foreach (GameObject gm in rushBulletQueue.ToArray())
 			{
 				Destroy(gm);
 
 				yield return null;
 			}
 
-			foreach (GameObject gm in burstBulletQueue)
+			foreach (GameObject gm in burstBulletQueue.ToArray())
 			{
 				Destroy(gm);
 
