@@ -62,7 +62,13 @@ namespace UnityEngine
         List<string> clipNames = new List<string>();
         readonly List<AnimationState> live = new List<AnimationState>();
 
-        public AnimationClip clip { get; set; }
+        AnimationClip defaultClip;
+        // A placeholder's Animation has the default clip the real prefab's would (a blank one named after its object).
+        public AnimationClip clip
+        {
+            get { if (defaultClip == null && go != null && go.isPlaceholder) AddClip(new AnimationClip { name = go.name }, go.name); return defaultClip; }
+            set => defaultClip = value;
+        }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
 
@@ -97,7 +103,7 @@ namespace UnityEngine
             if (i >= 0) { clipNames.RemoveAt(i); clips.RemoveAt(i); live.RemoveAll(s => s.name == newName); }
             clipNames.Add(newName);
             clips.Add(clip);
-            if (this.clip == null) this.clip = clip;
+            if (defaultClip == null) defaultClip = clip;
         }
         public AnimationClip GetClip(string name) => this[name]?.clip;
 
