@@ -74,8 +74,9 @@ public sealed class TestHost : IDisposable
     /// Start is a new launch on it.
     public void Quit()
     {
-        // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
-        // database files the code opened are closed.
+        // As when the player stops: every object is disabled (OnDisable), then destroyed (OnDestroy), so
+        // sockets and database files the code opened are closed.
+        foreach (GameObject root in Engine.Roots()) root.SetActive(false);
         foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
         Engine.Reset();
         HostRedirect.Clear();
