@@ -74,8 +74,9 @@ public sealed class TestHost : IDisposable
     /// Start is a new launch on it.
     public void Quit()
     {
-        // As when the player stops: every object is destroyed (OnDisable, OnDestroy), so sockets and
-        // database files the code opened are closed.
+        // As when the player stops: every object is disabled (OnDisable), then destroyed (OnDestroy), so
+        // sockets and database files the code opened are closed.
+        foreach (GameObject root in Engine.Roots()) root.SetActive(false);
         foreach (GameObject root in Engine.Roots()) UnityEngine.Object.DestroyImmediate(root);
         Engine.Reset();
         HostRedirect.Clear();
@@ -85,6 +86,8 @@ public sealed class TestHost : IDisposable
         // Likewise the scene history My Page keeps (a new process starts with none).
         MyPageSceneManager.sceneStack.Clear();
         MyPageSceneManager.currentScene = MyPageSceneManager.prevScene = null;
+        // And the ship settings ShipData keeps, whose placeholder prefabs the engine's reset destroyed.
+        ShipData.ClearSettingCache();
     }
 
     public void Dispose()
