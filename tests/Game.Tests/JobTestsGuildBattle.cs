@@ -48,6 +48,9 @@ public class JobTestsGuildBattle
         // Time up: the battle's end is shown, and a touch leads back to the guild battle page with the result.
         Assert.True(TestHost.RunUntil(() => GameObject.Find(Hud + "FrontPanel/touch_next(Clone)/Button_next") != null, 1500), Standing(host));
         Assert.Equal("00:00", Regex.Match(Jobs.Dump(Hud + "MainPanel/Anchor Top/TimeLabel"), "\"(.*)\"").Groups[1].Value);
+        // The app's clock may reach the end a moment before the server's (a busy machine): the user
+        // looks at the end a little while before going on.
+        Assert.True(TestHost.RunUntil(() => Standing(host).Contains("Battle over"), 300), Standing(host));
         Jobs.Run("tap " + Hud + "FrontPanel/touch_next(Clone)/Button_next");
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         // Rounds 2 and 3, with no attack of the player's, went to the raiders: the battle is lost,
