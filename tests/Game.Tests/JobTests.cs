@@ -133,7 +133,7 @@ public class JobTests
         }
         Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
         Assert.Contains("tutorial_type=2", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        Link("Sortie");
+        Jobs.Link("Sortie");
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
         // The battle: Hal's lines, a touch each; the escorts by the crew's icons and the rush; the
         // flagship by the skill the finger shows (a swipe up on the first icon, again as it fills)
@@ -158,7 +158,7 @@ public class JobTests
         Guide("Button_Armory", null);
         Guide("Button_Dock", null);
         Guide("Button_ShipList", TFSceneManager.SIMPLE_WEBVIEW);
-        Link("Dock");
+        Jobs.Link("Dock");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
         // The dock's lesson: its finger points at the ship's parts button (its detail view's left
         // button), the top slot, the starter part and its fit button; then its lines, a tap each.
@@ -170,9 +170,9 @@ public class JobTests
         Assert.Contains("The dock's lesson is over.", Jobs.Run("page"));
         // The dock's lesson is over; the next step is My Page's fifth, which points at the fleet battle:
         // the guild battle's lesson.
-        Link("Next");
+        Jobs.Link("Next");
         Guide("Button_FleetBattle", TFSceneManager.SIMPLE_WEBVIEW);
-        Link("Join");
+        Jobs.Link("Join");
         Assert.True(JobSteps.Scene("GuildBattle", 1200), "scene: " + Engine.LoadedScene);
         // The guild battle's lesson: its lines, a tap each; where the finger shows, the attack button
         // and a long press on the skill window's "use", three times; then its end page, whose Next
@@ -186,7 +186,7 @@ public class JobTests
             return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
         }, 3000), Jobs.Dump());
         Assert.Contains("The guild battle's lesson is over.", Jobs.Run("page"));
-        Link("Next");
+        Jobs.Link("Next");
         Assert.True(JobSteps.Scene("MyPage", 1200), "scene: " + Engine.LoadedScene);
     }
 
@@ -211,14 +211,6 @@ public class JobTests
         }, 600), button + "\n" + Jobs.Dump());
         Jobs.Tap(pointed);
         if (scene != null) Assert.True(JobSteps.Scene(scene), "scene: " + Engine.LoadedScene);
-    }
-
-    /// The link of the web view's page that holds the text, once the page shows it.
-    static void Link(string text)
-    {
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 600),
-            "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
-        Assert.Equal("", Jobs.Run("link " + text));
     }
 
     /// Touches of the screen (the object at path, while it is shown) until the condition holds.
@@ -257,6 +249,23 @@ public static class Jobs
     {
         string output = Run("tap " + path);
         Assert.True(output == "", output + "in " + Engine.LoadedScene + ":\n" + Dump());
+    }
+
+    /// A tap on the object at path once it is shown (and the object at cue, when given).
+    public static void TapWhen(string path, string cue = null)
+    {
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(path) != null && (cue == null || GameObject.Find(cue) != null), 600),
+            "no " + path + " in " + Engine.LoadedScene + "\n" + Dump());
+        Assert.Equal("", Run("tap " + path));
+        Engine.RunFrames(5, true);
+    }
+
+    /// The link of the web view's page that holds the text, followed once the page shows it.
+    public static void Link(string text, int frames = 600)
+    {
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Run("page").Contains("[" + text), frames),
+            "no link " + text + " in " + Engine.LoadedScene + "\n" + Run("page"));
+        Assert.Equal("", Run("link " + text));
     }
 
     static bool Shown(string path) => GameObject.Find(path) != null;

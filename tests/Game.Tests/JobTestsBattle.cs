@@ -22,7 +22,7 @@ public class JobTestsBattle
 
         // My Page's missions page, the mission's stage, a party and the sortie.
         Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
-        foreach (string link in new[] { "Airspace 1", "Mission 1-1", "Stage 1-1-1", "Choose", "Sortie" }) Link(link);
+        foreach (string link in new[] { "Airspace 1", "Mission 1-1", "Stage 1-1-1", "Choose", "Sortie" }) Jobs.Link(link, 900);
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
         Assert.Equal(ap - 6, Ap(host));
 
@@ -52,7 +52,7 @@ public class JobTestsBattle
         // The pages go on to the mission's stages, where the stage is cleared, and My Page.
         Assert.True(TouchUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW), Jobs.Dump());
         Assert.True(TestHost.RunUntil(() => Jobs.Run("page").Contains("[Stage 1-1-1 (AP 6, cleared)]"), 600), Jobs.Run("page"));
-        Link("My Page");
+        Jobs.Link("My Page", 900);
         Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
     }
 
@@ -67,7 +67,7 @@ public class JobTestsBattle
 
         // My Page's missions page, the raid bosses, a party and the sortie: the boss comes alone.
         Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
-        foreach (string link in new[] { "Raid bosses", "Raid boss of Stage 1-1-3", "Choose", "Sortie" }) Link(link);
+        foreach (string link in new[] { "Raid bosses", "Raid boss of Stage 1-1-3", "Choose", "Sortie" }) Jobs.Link(link, 900);
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
         Assert.Equal(ap - 8, Ap(host));
         Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<MissionBattle.MissionBattleManager>()?.IsBoss == true, 300));
@@ -88,7 +88,7 @@ public class JobTestsBattle
         Assert.Contains("area_name_lbl \"Stage 1-1-3\"", Jobs.Dump(page));
         Assert.Contains("user_gained_exp_lbl \"300\"", Jobs.Dump(page));
         Assert.True(TouchUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW), Jobs.Dump());
-        Link("My Page");
+        Jobs.Link("My Page", 900);
         Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
     }
 
@@ -102,19 +102,21 @@ public class JobTestsBattle
         // The missions page's special lesson: the trial's guide (the map's flag, the buttons its
         // finger points at, a touch for each of its lines), a party and the sortie.
         Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
-        Link("Special lesson");
+        Jobs.Link("Special lesson", 900);
         Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
         const string guide = "TutorialMissionSelect/UI/";
-        TapWhen(guide + "Map/Flag");
+        Jobs.TapWhen(guide + "Map/Flag");
         string[] buttons = { "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" };
-        for (int i = 0; i < buttons.Length; i++) TapWhen(guide + buttons[i], guide + "Finger" + i);
+        for (int i = 0; i < buttons.Length; i++) Jobs.TapWhen(guide + buttons[i], guide + "Finger" + i);
         Assert.True(TestHost.RunUntil(() =>
         {
             if (GameObject.Find(guide + "BackgroundTouch") != null) Jobs.Run("tap " + guide + "BackgroundTouch");
             return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
         }, 900), "scene: " + Engine.LoadedScene);
-        Link("Choose");
-        Link("Sortie");
+        Assert.Contains("tutorial_type=3", BaseSingleton<GameWork>.Instance.simple_webview_url);
+        // The trial's party is none of the player's: the page has one of the player's chosen.
+        Jobs.Link("Choose", 900);
+        Jobs.Link("Sortie", 900);
         Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
 
         // The lesson: Hal's lines, a touch each; the escorts by the crew's icons (the copy the
@@ -191,15 +193,6 @@ public class JobTestsBattle
 
     const string Caption = Hud + "MessageWindow(Clone)", Icon0 = Hud + "CharaIconPanel/AnchorBottom/CharaIcon0/Main/Button_Chara";
 
-    /// A tap on the object at path once it is shown (and the object at cue, when given).
-    static void TapWhen(string path, string cue = null)
-    {
-        Assert.True(TestHost.RunUntil(() => GameObject.Find(path) != null && (cue == null || GameObject.Find(cue) != null), 600),
-            "no " + path + " in " + Engine.LoadedScene);
-        Assert.Equal("", Jobs.Run("tap " + path));
-        Jobs.Run("frames 5");
-    }
-
     /// The user in the battle: taps the party's icons while the escorts come in range, touches the
     /// boss part's target marks as they show, and skips its closing scenes with a tap on the screen.
     static void Play(int frames)
@@ -232,14 +225,6 @@ public class JobTestsBattle
             Jobs.Run("frames 15");
         }
         return done();
-    }
-
-    /// The link of the web view's page that holds the text, followed once the page shows it.
-    static void Link(string text)
-    {
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 900),
-            "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
-        Assert.Equal("", Jobs.Run("link " + text));
     }
 
     /// The raid boss page's lines from the boss's HP to its link (of the stage).

@@ -13,11 +13,11 @@ public class JobTestsMission
         using var host = new TestHost();
         Jobs.SignIn(host);
         OpenWorld();
-        Tap(Body + "Scenes_World/grid/Button_World1");
+        Jobs.TapWhen(Body + "Scenes_World/grid/Button_World1");
         // The map opens the newest mission's name plate; a flag's first tap opens its own, the second
         // its stages.
-        Tap(Body + "Scenes_Map/Flags/Flag1");
-        Tap(Body + "Scenes_Map/Flags/Flag1");
+        Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
+        Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
         int ap = Ap(host);
         Sortie("10011");
         Assert.Equal(ap - 6, Ap(host));
@@ -30,9 +30,9 @@ public class JobTestsMission
         Jobs.SignIn(host);
         OpenWorld();
         // Once the world has shown its airspaces (while they load, the loading screen covers it).
-        Tap(Body + "Scenes_World/Button_LimitedMission", Body + "Scenes_World/grid/Button_World1");
+        Jobs.TapWhen(Body + "Scenes_World/Button_LimitedMission", Body + "Scenes_World/grid/Button_World1");
         Assert.True(JobSteps.Scene("LimitMission", 600), "scene: " + Engine.LoadedScene);
-        Tap(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
+        Jobs.TapWhen(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
         int ap = Ap(host);
         Sortie("20011");
         Assert.Equal(ap - 10, Ap(host));
@@ -44,10 +44,10 @@ public class JobTestsMission
         using var host = new TestHost();
         Jobs.SignIn(host);
         // The menu's dock opens My Page's dock page, whose ship list is the dock's page in the web view.
-        Tap(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
-        Tap(Jobs.MenuPanel + "Button_Dock");
-        Tap(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
-        Link("Dock");
+        Jobs.TapWhen(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Jobs.TapWhen(Jobs.MenuPanel + "Button_Dock");
+        Jobs.TapWhen(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
+        Jobs.Link("Dock");
         Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
         // The dock data came from the server: the ship in the dock is the player's selected ship.
         Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
@@ -57,41 +57,13 @@ public class JobTestsMission
         Assert.NotNull(DockManager.instance.touchManager);
     }
 
-    [Fact]
-    public void Tutorials_TrialMissionGoesToTheTutorialBattle()
-    {
-        using var host = new TestHost();
-        Jobs.SignIn(host);
-        OpenMissions();
-        Link("Special lesson");
-        Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
-        // The trial's guide: the map's flag, then the training, the troop and the sortie button as its
-        // finger points at each, then one touch for each of its lines, after which it opens the trial's
-        // connect page.
-        const string ui = "TutorialMissionSelect/UI/";
-        Tap(ui + "Map/Flag");
-        string[] buttons = { "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" };
-        for (int i = 0; i < buttons.Length; i++) Tap(ui + buttons[i], ui + "Finger" + i);
-        Assert.True(TestHost.RunUntil(() =>
-        {
-            if (GameObject.Find(ui + "BackgroundTouch") != null) Jobs.Run("tap " + ui + "BackgroundTouch");
-            return Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW;
-        }, 900), "scene: " + Engine.LoadedScene);
-        Assert.Contains("tutorial_type=3", BaseSingleton<GameWork>.Instance.simple_webview_url);
-        // The trial's party is none of the player's: the page has one of the player's chosen.
-        Link("Choose");
-        Link("Sortie");
-        Assert.True(JobSteps.Scene("TutorialMissionBattle", 1200), "scene: " + Engine.LoadedScene);
-    }
-
-    /// From My Page, the mission button opens the missions' page in the web view.
-    static void OpenMissions() => Tap(Jobs.MyPageMenu + "Button_Mission");
+    static void OpenMissions() => Jobs.TapWhen(Jobs.MyPageMenu + "Button_Mission");
 
     /// From My Page, the missions' page leads to the Mission scene's world.
     static void OpenWorld()
     {
         OpenMissions();
-        Link("World map");
+        Jobs.Link("World map");
         Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
     }
 
@@ -99,28 +71,11 @@ public class JobTestsMission
     /// goes through Communication into the battle.
     static void Sortie(string stage)
     {
-        Tap(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
-        Tap(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
-        Tap(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
-        Link("Sortie");
+        Jobs.TapWhen(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
+        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
+        Jobs.TapWhen(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
+        Jobs.Link("Sortie");
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
-    }
-
-    /// A tap on the object at path once it is shown (and the object at cue, when given).
-    static void Tap(string path, string cue = null)
-    {
-        Assert.True(TestHost.RunUntil(() => GameObject.Find(path) != null && (cue == null || GameObject.Find(cue) != null), 600),
-            "no " + path + " in " + Engine.LoadedScene + "\n" + Jobs.Dump());
-        Assert.Equal("", Jobs.Run("tap " + path));
-        Engine.RunFrames(5, true);
-    }
-
-    /// The link of the web view's page that holds the text, followed once the page shows it.
-    static void Link(string text)
-    {
-        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").Contains("[" + text), 600),
-            "no link " + text + " in " + Engine.LoadedScene + "\n" + Jobs.Run("page"));
-        Assert.Equal("", Jobs.Run("link " + text));
     }
 
     static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
