@@ -822,16 +822,24 @@ public partial class GameServer
 
 	private Dictionary<string, object> Board(List<Dictionary<string, object>> board)
 	{
-		var posts = board.OrderByDescending(p => (string)((Dictionary<string, object>)p["board"])["created_at"]).Cast<object>().ToList();
+		var posts = board.OrderByDescending(p => (string)((Dictionary<string, object>)p["board"])["created_at"])
+			.ThenByDescending(p => (int)((Dictionary<string, object>)p["board"])["id"]).Cast<object>().ToList();
 		var stamps = Enumerable.Range(1, 8).Select(i => (object)new Dictionary<string, object> { ["id"] = i }).ToList();
-		return new Dictionary<string, object> { ["board"] = posts, ["stamp"] = stamps, ["stampSummary"] = stamps.Take(4).ToList(), ["userId"] = st.UserId };
+		// The stamps of the player's posts (on either board), newest first, each once.
+		var recent = st.GuildBoard.Concat(st.ProfileBoard).Where(p => (int)((Dictionary<string, object>)p["board"])["type"] == 2 && (int)((Dictionary<string, object>)p["user"])["id"] == st.UserId)
+			.OrderByDescending(p => (int)((Dictionary<string, object>)p["board"])["id"]).Select(p => StampOf((string)((Dictionary<string, object>)p["board"])["comment"]))
+			.Distinct().Select(i => (object)new Dictionary<string, object> { ["id"] = i }).ToList();
+		return new Dictionary<string, object> { ["board"] = posts, ["stamp"] = stamps, ["stampSummary"] = recent, ["userId"] = st.UserId };
 	}
+
+	/// <summary>A stamp post's comment is its stamp as "(s:id)", as the client reads it back.</summary>
+	private static int StampOf(string comment) => int.Parse(comment.Trim('(', 's', ':', ')'));
 
 	private object AddPost(List<Dictionary<string, object>> board, Req r)
 	{
 		// The client sends its BoardCommentType (0 text, 1 stamp); a post's type reads 1 text, 2 stamp.
 		int type = r.I("type", 0) + 1;
-		string text = type == 2 ? "stamp:" + r.I("stamp_id") : r.S("comment").Trim();
+		string text = type == 2 ? "(s:" + r.I("stamp_id") + ")" : r.S("comment").Trim();
 		if (text.Length == 0) { return Fail(601, "The comment is empty."); }
 		if (text.Length > 140) { return Fail(602, "The comment is too long."); }
 		board.Add(st.Post(st.UserId, (string)st.User["name"], (int)st.User["leader_char_id"], text, DateTime.Now, type));

@@ -99,6 +99,23 @@ public class JobTestsMyPage
         Assert.Contains("Good luck out there.", host.Get("/profile/getBoard"));
         // The newest post is listed first, as the player's own.
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Page + "Board/ScrollView/Board_0").Contains("myBoard"), 300), Jobs.Dump());
+        // A stamp of the stamp window (the second: stamp 2) is posted and listed first; its delete
+        // button, confirmed in the delete popup, takes it off the server.
+        string board = Page + "Board/";
+        Tap(board + "Button_Stamp");
+        Tap(board + "StampWindow/ScrollView/Grid/item_1_0");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(board + "ScrollView/Board_0").Contains("texStamp"), 300), Jobs.Dump());
+        Assert.Contains("(s:2)", host.Get("/profile/getBoard"));
+        Tap(board + "ScrollView/Board_0/myBoard/deleteButton");
+        Assert.Contains("lblDoDelete \"スタンプを削除しますか？\"", Jobs.Dump(board + "DeletePopup"));
+        Tap(board + "DeletePopup/Button_OK");
+        Assert.True(TestHost.RunUntil(() => !host.Get("/profile/getBoard").Contains("(s:2)") && !Jobs.Dump(board).Contains("texStamp"), 300), Jobs.Dump());
+        // The update button fetches the list again; a poster's icon opens the poster's profile.
+        Tap(board + "Button_Update");
+        Jobs.Run("frames 60");
+        Tap(board + "ScrollView/Board_1/otherBoard/texChar");
+        Assert.True(Until("userIdLabel \"1003\""), Jobs.Dump());
+        Assert.Contains("userNameLabel \"Gunner\"", Jobs.Dump());
     }
 
     [Fact]
