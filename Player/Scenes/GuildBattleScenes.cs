@@ -30,7 +30,7 @@ public static partial class SceneTable
             Obj(logs + "/LogsView/ScrollPanel", typeof(UIPanel), typeof(UIScrollView)),
             Obj(logs + "/LogsView/ScrollPanel/Grid", typeof(UITable)),
             Obj(top + "TimeLabel", typeof(UILabel)), Obj(top + "BarObjectSprite"),
-            GuildStatus(top + "OwnGuildStatus/", "Own"), GuildStatus(top + "RivalGuildStatus/", "Rival"),
+            GuildStatus(top + "OwnGuildStatus/", "Own", "OnClickOwnStatusButton"), GuildStatus(top + "RivalGuildStatus/", "Rival", "OnClickRivalStatusButton"),
             Obj(main + "Anchor Top Left"), Obj(main + "BGTexture", typeof(UITexture)), Obj(main + "Cutin"),
             Obj(buttons + "AttackSkillButton", typeof(UIButton)), Obj(buttons + "SupportSkillButton", typeof(UIButton)),
             Obj(buttons + "AwakeSkillButton", typeof(UIButton), typeof(BoxCollider)), Obj(buttons + "AwakeSkillButton/Background", typeof(UISprite)),
@@ -38,13 +38,18 @@ public static partial class SceneTable
             // RestTimeController gives the revival button its handlers when the ship can be revived;
             // it fades the button's sprite in with that sprite's TweenColor.
             Obj(buttons + "RevivalButton/Background", typeof(UISprite), typeof(TweenColor)),
-            // The menu (GvGUIManager's GvgMenuButtonWindow, closed at first) holds the camera change and
-            // home buttons; the menu button opens it.
+            // The menu (GvGUIManager's GvgMenuButtonWindow, closed at first) holds the camera change,
+            // home and close buttons; the menu button opens it. The home button's press and release go
+            // to their handlers too, and its click asks whether to leave the battle for My Page.
             Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CameraChangeButton", typeof(UIButton)),
             Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", typeof(UIButton)),
             Hidden(main + "Anchor Bottom/GvGMenuButton"), Obj(main + "Anchor Bottom Right/MenuButton", typeof(UIButton)),
             MessageButton(main + "Anchor Bottom Right/MenuButton", "SceneObj", "OnClickMenuWindowOpen"),
             MessageButton(main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", "SceneObj", "OnClickHomeButton"),
+            MessageOn(UIButtonMessage.Trigger.OnPress, main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", "SceneObj", "OnPressHomeButton"),
+            MessageOn(UIButtonMessage.Trigger.OnRelease, main + "Anchor Bottom/GvGMenuButton/Panel_Background/Home Button", "SceneObj", "OnReleaseHomeButton"),
+            Obj(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CloseButton", typeof(UIButton)),
+            MessageButton(main + "Anchor Bottom/GvGMenuButton/Panel_Background/CloseButton", "SceneObj", "OnClickMenuWindowClose"),
             // The tutorial's pointing finger.
             Obj(Frame + "FingerPanel"),
             // The HUD's buttons send the pressed button to the handlers of GvGUIManager (added to SceneObj
@@ -73,13 +78,27 @@ public static partial class SceneTable
         settings.Add(() => ((UIInput)At(path, typeof(UIInput))).onSubmit.Add(new EventDelegate((MonoBehaviour)At(path, type), method)));
     };
 
+    /// A UIButtonMessage of the object at path that sends the method to the target on the trigger
+    /// given (a press or a release), beside the object's click message.
+    static Action MessageOn(UIButtonMessage.Trigger trigger, string path, string target, string method) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            UIButtonMessage m = Make(path).AddComponent<UIButtonMessage>();
+            m.target = Make(target);
+            m.functionName = method;
+            m.trigger = trigger;
+        });
+    };
+
     /// A guild's status block at the top of the guild battle's main panel ("Own" or "Rival").
-    static Action GuildStatus(string path, string side)
+    static Action GuildStatus(string path, string side, string statusHandler)
     {
         string capital = path + "Capital " + side, countdown = path + "AwakeningSkill_Countdown";
         // Its status button opens the field status window with the guild's members and ships.
         return Group(Obj(path + "GuildName", typeof(UILabel)), Obj(path + "StatusButton", typeof(UIButton)),
-            MessageButton(path + "StatusButton", "SceneObj", "OnClick" + side + "StatusButton"), Obj(path + "AssistIcon_All", typeof(UIGrid)),
+            MessageButton(path + "StatusButton", "SceneObj", statusHandler), Obj(path + "AssistIcon_All", typeof(UIGrid)),
             Icons(path + "AssistIcon_All/Icon", 4, true), Obj(capital, typeof(Animation)),
             Obj(capital + "/Capital Sprite " + side, typeof(UISprite)),
             Obj(path + "GP/GPLabel", typeof(UILabel)), Obj(path + "GP/GPGauge", typeof(UISlider), typeof(UISprite)),

@@ -44,6 +44,24 @@ public class JobTestsGuildBattle
         Assert.Contains("Round 1: Iron Lancers won.", Standing(host));
         Assert.True(TestHost.RunUntil(() => Standing(host).Contains("Round 2 of 3."), 300), Standing(host));
         Assert.Contains("Storm Raiders: flagship 6000 / 6000", Standing(host));
+        // Each guild's status button shows its members in the field status window, which its close
+        // button shuts. The menu's close button shuts the menu; its home button asks whether to go
+        // back to My Page, and "No" stays in the battle.
+        string window = Hud + "FieldStatusWindowPanel(Clone)", menu = Hud + "MainPanel/Anchor Bottom/GvGMenuButton/Panel_Background/";
+        foreach (var (side, member) in new[] { ("Own", "Captain"), ("Rival", "Raider 1") })
+        {
+            Jobs.Tap(Hud + "MainPanel/Anchor Top/" + side + "GuildStatus/StatusButton");
+            Assert.Contains("NameLabel \"" + member + "\"", Jobs.Dump(window));
+            Jobs.Tap(window + "/FrontObject/Close Button");
+        }
+        Jobs.Tap(Hud + "MainPanel/Anchor Bottom Right/MenuButton");
+        Jobs.Tap(menu + "CloseButton");
+        Assert.Null(GameObject.Find(menu));
+        Jobs.Tap(Hud + "MainPanel/Anchor Bottom Right/MenuButton");
+        Jobs.Tap(menu + "Home Button");
+        Jobs.Run("frames 15");
+        Jobs.Tap(Hud + "MessageWindow(Clone)/ButtonLeft");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Hud + "MessageWindow(Clone)") == null, 60), Jobs.Dump());
 
         // Time up: the battle's end is shown, and a touch leads back to the guild battle page with the result.
         Assert.True(TestHost.RunUntil(() => GameObject.Find(Hud + "FrontPanel/touch_next(Clone)/Button_next") != null, 1500), Standing(host));
