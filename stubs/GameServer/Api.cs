@@ -56,9 +56,10 @@ public partial class GameServer
 		routes["/char/partyDoChange"] = r => SetMember(st.Parties, r.I("party_id"), r.I("char_id"), r.I("section_id", 1), r.I("position_id"), "t_user_party");
 		routes["/char/partyDoReject"] = r => SetMember(st.Parties, r.I("party_id"), 0, 1, r.I("position_id"), "t_user_party");
 		routes["/char/replaceParty"] = ReplaceParty;
-		routes["/char/getAutoFormationParty"] = r => Ok(new Dictionary<string, object> { ["party"] = AutoFormation(r.I("party_id"), r.I("party_type", 1) == 2 ? st.GvgParties : st.Parties) });
+		routes["/char/getAutoFormationParty"] = r => Ok(r.I("party_type", 1) == 2 ? GvgAutoFormation()
+			: new Dictionary<string, object> { ["party"] = AutoFormation(r.I("party_id"), st.Parties) });
 		routes["/char/doPartyAutoFormation"] = r => ApplyAutoFormation(r.I("party_id"), st.Parties, "t_user_party");
-		routes["/char/doPartyGvgAutoFormation"] = r => ApplyAutoFormation(r.I("party_id"), st.GvgParties, "t_user_party_gvg");
+		routes["/char/doPartyGvgAutoFormation"] = ApplyGvgAutoFormation;
 		routes["/char/changePartyGvg"] = r => Select(2, r.I("party_id"));
 		routes["/char/changeShipGvg"] = r => Select(2, r.I("ship_id"));
 		routes["/char/doSell"] = Sell;
@@ -372,8 +373,8 @@ public partial class GameServer
 			parties.Add(new Dictionary<string, object>
 			{
 				["party_name"] = info["name"], ["party_id"] = id, ["total_hp"] = info["total_hp"], ["total_attack"] = info["total_attack"], ["total_cost"] = cost,
-				["ship_info"] = new Dictionary<string, object> { ["ship_id"] = GvgShips.GetValueOrDefault(id, id), ["passive_skill"] = new List<object>() },
-				["potential_info"] = new List<object>(), ["char_info"] = members, ["awakening_char_info"] = awake,
+				["ship_info"] = new Dictionary<string, object> { ["ship_id"] = GvgShips.GetValueOrDefault(id, id), ["passive_skill"] = GvgPassiveSkills(id) },
+				["potential_info"] = GvgPotentials(id), ["char_info"] = members, ["awakening_char_info"] = awake,
 			});
 		}
 		return new Dictionary<string, object>
@@ -381,6 +382,59 @@ public partial class GameServer
 			["selected_party_id"] = st.Selects.First(s => (int)s["type"] == 2)["select_id"], ["party_info"] = parties,
 			["guild_battle_entry_time"] = GvgTimes(),
 		};
+	}
+
+	/// <summary>
+	/// A guild battle party's passive skills: its ship's own (always on), then each set part's, on
+	/// when the part's conditions hold for the party's crew (each a count of members of the element,
+	/// at least the rarity, of the type, or the character, that it names).
+	/// </summary>
+	private List<object> GvgPassiveSkills(int partyId)
+	{
+		int shipId = GvgShips.GetValueOrDefault(partyId, partyId);
+		var crew = st.GvgParties.Where(p => (int)p["party_id"] == partyId).Select(p => master.Row("m_char", "id", (int)p["char_id"])).ToList();
+		var list = new List<object>();
+		void Add(object skillId, int type, bool active)
+		{
+			var skill = master.Row("m_passive_skill_guild", "skill_id", Convert.ToInt64(skillId));
+			if (skill == null) { return; }
+			list.Add(new Dictionary<string, object>
+			{
+				["skill_id"] = skill["skill_id"], ["skill_name"] = skill["name"], ["skill_description"] = skill["description"],
+				["active"] = active ? 1 : 0, ["skill_type"] = type,
+			});
+		}
+		Add(master.Row("m_ship", "id", shipId)["gvg_skill_id"], 1, true);
+		foreach (var set in st.PartsSets.Where(x => (int)x["ship_id"] == shipId))
+		{
+			int partsId = (int)set["m_parts_id"];
+			bool Holds(Dictionary<string, object> c, string key, Func<Dictionary<string, object>, bool> match) =>
+				Convert.ToInt32(c[key]) == 0 || crew.Count(match) >= Convert.ToInt32(c["count"]);
+			bool active = master.Rows("m_parts_skill_condition", "parts_id = $id", ("$id", partsId)).All(c =>
+				Holds(c, "element", m => Convert.ToInt32(m["element"]) == Convert.ToInt32(c["element"]))
+				&& Holds(c, "rarity", m => Convert.ToInt32(m["rarity"]) >= Convert.ToInt32(c["rarity"]))
+				&& Holds(c, "type", m => Convert.ToInt32(m["char_type"]) == Convert.ToInt32(c["type"]))
+				&& Holds(c, "char_id", m => Convert.ToInt32(m["id"]) == Convert.ToInt32(c["char_id"])));
+			Add(master.Row("m_parts", "id", partsId)["gvg_skill_id"], 2, active);
+		}
+		return list;
+	}
+
+	/// <summary>The potentials the party's crew have opened: each member's first potential_lv potentials.</summary>
+	private List<object> GvgPotentials(int partyId)
+	{
+		var list = new List<object>();
+		foreach (var p in st.GvgParties.Where(p => (int)p["party_id"] == partyId).OrderBy(p => (int)p["position_id"]))
+		{
+			var c = st.FindChar((int)p["char_id"]);
+			var m = master.Row("m_char", "id", (int)p["char_id"]);
+			for (int n = 1; n <= Math.Min(4, (int)c["potential_lv"]); n++)
+			{
+				var potential = master.Row("m_char_potential", "potential_id", Convert.ToInt64(m["potential_id_" + n]));
+				if (potential != null) { list.Add(new Dictionary<string, object> { ["label"] = m["name"], ["value"] = potential["description"] }); }
+			}
+		}
+		return list;
 	}
 
 	// ---- my page ----
@@ -537,16 +591,52 @@ public partial class GameServer
 		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
 		var ids = r.S("char_ids").Split(',').Select(s => int.TryParse(s, out int v) ? v : 0).ToList();
 		st.GvgParties.RemoveAll(p => (int)p["party_id"] == partyId);
+		// Each guild battle party is a line-up of its own (the client copies one onto another), so a
+		// character may stand in several.
 		for (int i = 0; i < ids.Count; i++)
 		{
 			if (ids[i] == 0 || st.FindChar(ids[i]) == null) { continue; }
-			st.GvgParties.RemoveAll(p => (int)p["char_id"] == ids[i]);
 			st.GvgParties.Add(PlayerState.Party(partyId, ids[i], 1, i + 1));
 		}
 		if (r.S("name").Length > 0) { PartyNames[partyId] = r.S("name"); }
+		if (st.Ships.Any(s => (int)s["ship_id"] == r.I("ship_id"))) { GvgShips[partyId] = r.I("ship_id"); }
 		AwakeMembers[partyId] = r.S("awake_char_ids");
 		st.Touch("t_user_party_gvg", "t_user_party_gvg_info");
 		return Ok(GvgPartyAnswer(partyId));
+	}
+
+	/// <summary>
+	/// A guild battle party by auto formation: the strongest characters (by attack plus HP) while their
+	/// cost stays within the player's, every seat listed (an empty one has no char_id), with the totals.
+	/// </summary>
+	private Dictionary<string, object> GvgAutoFormation()
+	{
+		int cap = Convert.ToInt32(st.User["cost"]), cost = 0, hp = 0, atk = 0;
+		var chosen = new List<Dictionary<string, object>>();
+		foreach (var c in st.Chars.OrderByDescending(c => (int)c["attack"] + (int)c["hp"]))
+		{
+			int cc = Convert.ToInt32(master.Row("m_char", "id", (int)c["char_id"])["cost"]);
+			if (chosen.Count == GvgSeats || cost + cc > cap) { continue; }
+			chosen.Add(c);
+			cost += cc; hp += (int)c["hp"]; atk += (int)c["attack"];
+		}
+		var seats = Enumerable.Range(1, GvgSeats).Select(pos => (object)(pos <= chosen.Count
+			? new Dictionary<string, object> { ["position_id"] = pos, ["char_id"] = chosen[pos - 1]["char_id"] }
+			: new Dictionary<string, object> { ["position_id"] = pos })).ToList();
+		return new Dictionary<string, object> { ["party"] = seats, ["total_hp"] = hp, ["total_attack"] = atk, ["total_cost"] = cost };
+	}
+
+	private object ApplyGvgAutoFormation(Req r)
+	{
+		int partyId = r.I("party_id");
+		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
+		st.GvgParties.RemoveAll(p => (int)p["party_id"] == partyId);
+		foreach (Dictionary<string, object> seat in (List<object>)GvgAutoFormation()["party"])
+		{
+			if (seat.ContainsKey("char_id")) { st.GvgParties.Add(PlayerState.Party(partyId, (int)seat["char_id"], 1, (int)seat["position_id"])); }
+		}
+		st.Touch("t_user_party_gvg", "t_user_party_info", "t_user_party_gvg_info");
+		return Ok(new Dictionary<string, object> { ["t_user_party_gvg"] = st.GvgParties });
 	}
 
 	/// <summary>A guild battle party's ship; answered with the party, as the client reads it.</summary>
