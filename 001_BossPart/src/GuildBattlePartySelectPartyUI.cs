@@ -248,7 +248,7 @@ public class GuildBattlePartySelectPartyUI : GuildBattlePartyPageBase
 								                    int charId = charData.GetObject<int>("char_id");
 								                    int positionId = charData.GetObject<int>("position_id");
 								                    if (BaseSingleton<UserDataManager>.Instance.UserChars.ContainsKey(charId)) cost += BaseSingleton<UserDataManager>.Instance.UserChars[charId].Cost;
-								                    partyInfo.SetChar(BaseSingleton<UserDataManager>.Instance.UserChars.ContainsKey(charId) ? BaseSingleton<UserDataManager>.Instance.UserChars[charId] : null, positionId);
+								                    partyInfo.SetChar(BaseSingleton<UserDataManager>.Instance.UserChars.ContainsKey(charId) ? BaseSingleton<UserDataManager>.Instance.UserChars[charId].CharId : -1, positionId);
 							                    }
 						                    }
 						                    partyInfo.TotalAttack = totalAtk;
