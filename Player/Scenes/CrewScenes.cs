@@ -246,7 +246,7 @@ public static partial class SceneTable
             Obj(seat + "/Button", typeof(BoxCollider)),
             Value(member, typeof(GuildBattlePartySelectMemberUI), "charPrefab", seat),
             Value(seat, typeof(GuildBattlePartySelectMemberChar), "charButtonCollider", seat + "/Button"),
-            Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 1, i => seat + "/Status"),
+            Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 3, i => seat + "/" + GvgStatusPages[i]),
             Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"),
             Button(member + "/Button_PartyList", member, typeof(GuildBattlePartySelectMemberUI), "OnPartyListButton"),
             // The party's ship (a tap opens the ship list) and its awakening seats (the edit button
@@ -261,8 +261,95 @@ public static partial class SceneTable
             Value(party, typeof(GuildBattlePartySelectPartyUI), "listTable", party + "/Scroll/Table"),
             Obj(partyItem, typeof(GuildBattlePartySelectPartyObject)),
             Value(party, typeof(GuildBattlePartySelectPartyUI), "partyObjectPrefab", partyItem),
-            Button(partyItem, partyItem, typeof(GuildBattlePartySelectPartyObject), "OnSelectedParty"));
+            Button(partyItem, partyItem, typeof(GuildBattlePartySelectPartyObject), "OnSelectedParty"), PartyGvgButtons(page, member, party));
     }
+
+    /// The seat's status pages, in the order the member page's status button cycles them (its ShowStatusType).
+    static readonly string[] GvgStatusPages = { "Status", "RegularSkill", "SupportSkill" };
+
+    /// The guild battle party pages' other buttons and the popups they open (the page's PopUpPanel).
+    /// The party page: "Button_AutoParty" shows the auto formation's totals, whose OK forms the party;
+    /// "Button_AllRemove" (confirmed) empties it but for its leader; "Button_Copy" (confirmed) makes
+    /// the next party tapped the copy's target (the copy confirmed in its own popup; a second press of
+    /// "Button_Copy" leaves copy mode, and the party's other buttons are off meanwhile);
+    /// "Button_SetGvGParty" makes the chosen party the one that fights; "Button_SelectMember" opens its
+    /// members. The member page: "Button_PartyName" opens the name popup; "Button_ShipSkill" and
+    /// "Button_AwakeningSkill" show the ship's and the crew's skills; "Button_MemberChange" turns the
+    /// drag mode on and off (its touch block then covers the page, with the status button on top);
+    /// "Button_Status" shows each seat's next status page (the button's icon follows); an awakening
+    /// seat shows its skill while pressed. The recommended party (1) cannot be changed: its buttons
+    /// show the change error popup.
+    static Action PartyGvgButtons(string page, string member, string party)
+    {
+        string popups = page + "/PopUpPanel/", drag = member + "/DragModeTouchBlock", awake = member + "/Awakening/Popup_AwakeningSkill";
+        Type partyUi = typeof(GuildBattlePartySelectPartyUI), memberUi = typeof(GuildBattlePartySelectMemberUI);
+        string[] off = { party + "/Button_AllRemove", party + "/Button_AutoParty", party + "/Button_SelectMember", party + "/Button_SetGvGParty" };
+        var parts = new List<Action>
+        {
+            Button(off[0], party, partyUi, "OnAllRemoveButton"), Button(off[1], party, partyUi, "OnAutoPartyButton"),
+            Button(off[2], party, partyUi, "OnSelectMemberButton"), Button(off[3], party, partyUi, "OnSetGvGParty"),
+            Button(party + "/Button_Copy", party, partyUi, "OnCopyPartyButton"), Objects(party, partyUi, "copyModeDisableButton", off),
+            ConfirmPopup(popups + "Popup_AutoParty", typeof(GuildBattlePartyAutoPartyConfirmPopup), party, partyUi, "autoPartyConfirmPopup"),
+            ConfirmPopup(popups + "Popup_AllRemove", typeof(GuildBattlePartyAllRemoveConfirmPopup), party, partyUi, "allRemoveConfirmPopup"),
+            ConfirmPopup(popups + "Popup_CopyTo", typeof(GuildBattlePartyCopyToConfirmPopup), party, partyUi, "copyToConfirmPopup"),
+            ConfirmPopup(popups + "Popup_Copy", typeof(GuildBattlePartyCopyConfirmPopup), party, partyUi, "copyConfirmPopup"),
+            ConfirmPopup(popups + "Popup_ChangeError", typeof(GuildBattlePartyChangeErrorPopup), page, typeof(GuildBattlePartyUI), "partyChangeErrorPopup"),
+            Hidden(popups + "Popup_PartyName", typeof(InputPopupBase)), InputPopup(popups + "Popup_PartyName", typeof(InputPopupBase)),
+            Value(page, typeof(GuildBattlePartyUI), "inputPopup", popups + "Popup_PartyName"),
+            Button(member + "/Button_PartyName", member, memberUi, "OnPartyNameChangeButton"),
+            // The name's error (the server's message) in the page's message window, closed by its one button.
+            Hidden(popups + "Popup_Error", typeof(PopupWindow)), Obj(popups + "Popup_Error/PopupWindow/Label_Message", typeof(UILabel)),
+            Obj(popups + "Popup_Error/PopupWindow/Button_Yes/Label", typeof(UILabel)), Obj(popups + "Popup_Error/PopupWindow/Button_No", typeof(UIButton)),
+            Obj(popups + "Popup_Error/PopupWindow/Button_No/Label", typeof(UILabel)),
+            Value(popups + "Popup_Error/PopupWindow/Button_Yes/Label", typeof(UILabel), "mText", "OK"),
+            Button(popups + "Popup_Error/PopupWindow/Button_Yes", popups + "Popup_Error", typeof(PopupWindow), "OnYesButton"),
+            Value(member, memberUi, "errorPopupWindow", popups + "Popup_Error"),
+            Button(member + "/Button_ShipSkill", member, memberUi, "OnShipInfoButton"),
+            ConfirmPopup(popups + "Popup_ShipSkill", typeof(GuildBattlePartyShipSkillPopup), member, memberUi, "shipSkillPopup"),
+            SkillList(popups + "Popup_ShipSkill", typeof(GuildBattlePartyShipSkillPopup), "partsSkillPrefab", typeof(GuildBattlePartyShipSkillInfo)),
+            Button(member + "/Button_AwakeningSkill", member, memberUi, "OnAwakeningSkillButton"),
+            ConfirmPopup(popups + "Popup_PotentialSkill", typeof(GuildBattlePartyPotentialSkillPopup), member, memberUi, "potentialSkillPopup"),
+            SkillList(popups + "Popup_PotentialSkill", typeof(GuildBattlePartyPotentialSkillPopup), "potentialSkillPrefab", typeof(GuildBattlePartyPotentialInfoObject)),
+            Button(member + "/Button_MemberChange", member, memberUi, "OnMemberChangeModeButton"),
+            Hidden(drag), Value(member, memberUi, "dragModeTouchBlock", drag),
+            StatusButton(member + "/Button_Status", member, "bodyStatusChangeButton"), StatusButton(drag + "/Button_Status", member, "topStatusChangeButton"),
+            Hidden(awake, typeof(GuildBattlePartyAwakeningSkillPopup)), Value(member, memberUi, "awakeningSkillPopup", awake),
+        };
+        for (int i = 1; i <= AwakeningSeats; i++)
+            parts.Add(PressButton(member + "/Awakening/Awakening0" + i, typeof(GuildBattlePartySelectMemberAwakeningChar), "OnCharPress", "OnCharPressRelease"));
+        return Group(parts.ToArray());
+    }
+
+    /// A confirmation popup (ConfirmPopupBase), hidden until opened, on the owner's field: its OK and
+    /// cancel buttons.
+    static Action ConfirmPopup(string path, Type type, string owner, Type ownerType, string field) => Group(Hidden(path, type),
+        Value(owner, ownerType, field, path), Button(path + "/Button_OK", path, type, "OnOkButton"), Button(path + "/Button_Cancel", path, type, "OnCancelButton"));
+
+    /// A skill popup's list: its scroll view and table, and the row it copies for each skill.
+    static Action SkillList(string path, Type type, string field, Type row) => Group(Obj(path + "/Scroll", typeof(UIScrollView), typeof(UIPanel)),
+        Obj(path + "/Scroll/Table", typeof(UITable)), Value(path, type, "scrollView", path + "/Scroll"), Value(path, type, "table", path + "/Scroll/Table"),
+        Obj(path + "/Row", row), Value(path, type, field, path + "/Row"));
+
+    /// The member page's status button: a click shows the seats' next status page (the page's
+    /// handler) and its next icon (NguiButtonSpriteChanger's own OnClick), the first shown.
+    static Action StatusButton(string path, string member, string field) => Group(
+        Button(path, member, typeof(GuildBattlePartySelectMemberUI), "OnStatusChangeButton"),
+        Obj(path + "/" + GvgStatusPages[0]), Hidden(path + "/" + GvgStatusPages[1]), Hidden(path + "/" + GvgStatusPages[2]),
+        Obj(path, typeof(NguiButtonSpriteChanger)), Objects(path, typeof(NguiButtonSpriteChanger), "objects", GvgStatusPages.Select(p => path + "/" + p).ToArray()),
+        Value(member, typeof(GuildBattlePartySelectMemberUI), field, path));
+
+    /// A press and its release (UIEventTrigger onPress/onRelease) calling the object's own methods.
+    static Action PressButton(string path, Type type, string press, string release) => () =>
+    {
+        Make(path);
+        settings.Add(() =>
+        {
+            GameObject go = Make(path);
+            UIEventTrigger trigger = go.GetComponent<UIEventTrigger>() ?? go.AddComponent<UIEventTrigger>();
+            trigger.onPress.Add(new EventDelegate((MonoBehaviour)At(path, type), press));
+            trigger.onRelease.Add(new EventDelegate((MonoBehaviour)At(path, type), release));
+        });
+    };
 
     /// The compose page: the base, five material slots (a tap opens the crew list to pick
     /// materials), the compose button with its confirmation, and the result popups.
@@ -384,13 +471,18 @@ public static partial class SceneTable
         return Group(parts.ToArray());
     }
 
-    /// The ships for a guild battle party (from its member page): pages of ship cards (the code
-    /// copies its board and card prefabs; a card sends "SelectShip" to the page's machine, which
-    /// saves the ship for the party and goes back).
+    /// The ships for a guild battle party (from its member page): pages of ship cards, nine a page (the
+    /// code copies its board and card prefabs; a card sends "SelectShip" to the page's machine, which
+    /// saves the ship for the party and goes back); "Button_Next" and "Button_Prev" turn the page,
+    /// shown only where there is one to turn to.
     static Action ShipListGvgPage()
     {
-        string page = CrewPage("ShipListGvG"), scroll = page + "/MainPanel/ScrollPanel";
+        string page = CrewPage("ShipListGvG"), main = page + "/MainPanel/", scroll = main + "ScrollPanel";
         return Group(Obj(scroll, typeof(ShipListGvGBaseUI), typeof(UIPanel), typeof(UIGrid)),
+            MessageButton(main + "Button_Next", page, "OnNextPage"), MessageButton(main + "Button_Prev", page, "OnPrevPage"),
+            Value(page, typeof(ShipListGvGViewController), "move_next_page_obj", main + "Button_Next"),
+            Value(page, typeof(ShipListGvGViewController), "move_prev_page_obj", main + "Button_Prev"),
+            Obj(main + "Label_Page", typeof(UILabel)), Value(page, typeof(ShipListGvGViewController), "page_num_label", main + "Label_Page"),
             Value(page, typeof(ShipListGvGViewController), "m_uiShipListBase", scroll),
             Value(page, typeof(ShipListGvGViewController), "scroll_panel_obj", scroll),
             Value(page, typeof(ShipListGvGViewController), "scroll_panel_uipanel", scroll),
