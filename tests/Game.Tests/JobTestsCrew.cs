@@ -15,6 +15,7 @@ public class JobTestsCrew
     const string Formation = Body + "Scenes_Formation/MainPanel/Anchor_Center/Scroll_FormationList/Items/";
     const string Compose = Body + "Scenes_Compose/MainPanel/";
     const string Gvg = Body + "Scenes_PartyGvG/MainPanel/Pages/";
+    const string GvgPopup = Body + "Scenes_PartyGvG/PopUpPanel/";
     const string Potential = Body + "Scenes_Potential/";
     const string Awake = Body + "Scenes_AwakeningSkillSelect/";
 
@@ -112,13 +113,42 @@ public class JobTestsCrew
     {
         using var host = new TestHost();
         OpenCrew(host);
-        // The guild battle parties: party 1 is the recommended one, so party 2 is chosen in the
-        // party list (a tap selects it, a second opens its members) and its third seat filled.
+        // The guild battle parties: party 1 is the recommended one. In the party list, party 3 (a tap
+        // selects it) is formed by auto formation (all eight fit the cost), emptied but for its leader,
+        // then made a copy of party 2.
+        string party = Gvg + "SelectParty/", info = "/charGvg/getPartyGvgInfo?party_id=";
         Tap(Crew + "Button_PartyGvG");
         Tap(Gvg + "SelectMember/Button_PartyList");
-        Tap(Gvg + "SelectParty/Scroll/Table/_02");
-        Tap(Gvg + "SelectParty/Scroll/Table/_02");
+        Tap(party + "Scroll/Table/_03");
+        Tap(party + "Button_AutoParty");
+        Assert.Contains("costLabel \"40\"", Jobs.Dump(GvgPopup + "Popup_AutoParty"));
+        Tap(GvgPopup + "Popup_AutoParty/Button_OK");
+        Until(() => host.Get(info + 3).Contains("{\"position_id\":8,\"char_id\":101}"));
+        Tap(party + "Button_AllRemove");
+        Tap(GvgPopup + "Popup_AllRemove/Button_OK");
+        Until(() => Jobs.Dump(party + "Scroll/Table/_03").Contains("costLabel \"6/54\""));
+        Tap(party + "Scroll/Table/_02");
+        Tap(party + "Button_Copy");
+        Tap(GvgPopup + "Popup_CopyTo/Button_OK");
+        Tap(party + "Scroll/Table/_03");
+        Tap(GvgPopup + "Popup_Copy/Button_OK");
+        Until(() => host.Get(info + 3).Contains("{\"position_id\":2,\"char_id\":104},{\"position_id\":3}"));
+        // Party 2 (still chosen) is made the one that fights, its members opened and it is renamed.
+        Tap(party + "Button_SetGvGParty");
+        Until(() => host.Get(info + 2).Contains("\"selected_party_id\":2"));
+        Tap(party + "Button_SelectMember");
         Assert.Contains("charNameLabel \"Pilot 4\"", Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position001"));
+        Tap(Gvg + "SelectMember/Button_PartyName");
+        Assert.Equal("", Jobs.Run("type " + GvgPopup + "Popup_PartyName/Input Vanguard"));
+        Tap(GvgPopup + "Popup_PartyName/Button_OK");
+        Until(() => host.Get(info + 2).Contains("\"party_name\":\"Vanguard\""));
+        // The drag mode on (its touch block shown) and off; the status button shows the skills.
+        Tap(Gvg + "SelectMember/Button_MemberChange");
+        Assert.Contains("Button_Status", Jobs.Dump(Gvg + "SelectMember/DragModeTouchBlock"));
+        Tap(Gvg + "SelectMember/Button_MemberChange");
+        Tap(Gvg + "SelectMember/Button_Status");
+        Assert.Contains("RegularSkill", Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position000"));
+        // Its third seat filled.
         Tap(Gvg + "SelectMember/Scroll/Table/_position002/Button");
         Tap(Icon("Pilot 8"));
         Tap(List + "Popup_MemberChangeGvG/Button_OK");
@@ -171,8 +201,14 @@ public class JobTestsCrew
         Assert.Contains("labelSkillName \"Awakening 3\"", Jobs.Dump(shift + "Panel01"));
         Tap(shift + "Button_OK");
         Until(() => host.Get("/charGvg/getPartyGvgInfo?party_id=1").Contains("{\"position_id\":1,\"char_id\":105}"));
-        // Back to the party and into the awakening seats again: the seat holds the skill.
+        // Back to the party: the seat shows its skill while pressed; the party's crew have no potential.
         Tap(Back);
+        Assert.Equal("", Jobs.Run("hold " + Gvg + "SelectMember/Awakening/Awakening01 10"));
+        Assert.StartsWith("no active object", Jobs.Dump(Gvg + "SelectMember/Awakening/Popup_AwakeningSkill"));
+        Tap(Gvg + "SelectMember/Button_AwakeningSkill");
+        Assert.Contains("nonSkillLabel", Jobs.Dump(GvgPopup + "Popup_PotentialSkill"));
+        Tap(GvgPopup + "Popup_PotentialSkill/Button_OK");
+        // Into the awakening seats again: the seat holds the skill.
         Tap(Gvg + "SelectMember/Awakening/Button_Edit");
         Until(() => Jobs.Dump(seat).Contains("labelSkillName \"Awakening 3\""));
     }
@@ -183,9 +219,18 @@ public class JobTestsCrew
         using var host = new TestHost();
         OpenCrew(host);
         // The guild battle party's ship opens the ship list; a tap on the second ship picks it.
+        // The recommended party cannot be changed: its drag mode button gives the error popup. The
+        // ship skill popup lists its ship's skill.
         Tap(Crew + "Button_PartyGvG");
         Assert.Contains("shipNameLabel \"Airship 1\"", Jobs.Dump(Gvg + "SelectMember/Ship"));
+        Tap(Gvg + "SelectMember/Button_MemberChange");
+        Tap(GvgPopup + "Popup_ChangeError/Button_OK");
+        Tap(Gvg + "SelectMember/Button_ShipSkill");
+        Assert.Matches("_1_1\\s+dataNameLabel[^\\n]*\\s+descriptionLabel \"Raises allied attack by 5%.\"", Jobs.Dump(GvgPopup + "Popup_ShipSkill"));
+        Tap(GvgPopup + "Popup_ShipSkill/Button_OK");
+        // The ship list: its three ships on one page, so its page buttons are hidden.
         Tap(Gvg + "SelectMember/Ship");
+        Assert.Contains("Label_Page \"Page 1 / 1\"", Jobs.Dump(Body + "Scenes_ShipListGvG/MainPanel"));
         Tap(Body + "Scenes_ShipListGvG/MainPanel/ScrollPanel/GvGShipPage00(Clone)00/obj_uiGrid/ButtonGvGShip00(Clone)01");
         Until(() => Jobs.Dump(Gvg + "SelectMember/Ship").Contains("shipNameLabel \"Airship 2\""));
         Assert.Contains("\"ship_info\":{\"ship_id\":2,", host.Get("/charGvg/getPartyGvgInfo?party_id=1"));
