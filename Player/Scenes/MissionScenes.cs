@@ -30,6 +30,10 @@ public static partial class SceneTable
         // Loaded additively by TrialMissionSelect, under a root of its own.
         Scene("TutorialMissionSelect", TutorialMissionSelect());
         // DockManager adds its parts, UI, touch and tutorial managers itself: the scene leaves them empty.
+        // Its buttons send their messages to SceneObj, where those managers stand once added: back (a
+        // panel back, or out of the dock), home (the web My Page), the view mode (the ship alone, or
+        // with its panel again) and the parts type panel's dock button (back to the ship list); back
+        // and the view mode turn their background on their press and back on their release.
         Scene("DockScene", Obj("SceneObj", typeof(DockManager)), UiRoot(),
             Value("SceneObj", typeof(DockManager), "partsManager", null), Value("SceneObj", typeof(DockManager), "uiManager", null),
             Value("SceneObj", typeof(DockManager), "touchManager", null), Value("SceneObj", typeof(DockManager), "tutorialManager", null),
@@ -37,7 +41,11 @@ public static partial class SceneTable
             Obj(Frame + "Panel/Anchor Top Left/Sprite (tips_bar)"), Obj(Frame + "Panel/Anchor Top Left/TipsLabel"),
             DockPanel("PartsSelectPanel", "Anchor Bottom Right"), DockPanel("ShipSelectPanel", "Anchor Bottom Right"),
             DockPanel("ShipDetailPanel", "Anchor Top Right"), DockPanel("PartsTypeSelectPanel", "Anchor Bottom Right"),
-            Obj("View Mode Button"), Obj("dummy000"), MainCamera("Main Camera"));
+            DockButton(Frame + "Panel/Anchor Top Left/Back Button", "OnClickBackButton", "OnPressBackButton", "OnReleaseBackButton"),
+            MessageButton(Frame + "Panel/Anchor Top Right/Home Button", "SceneObj", "OnTapHomeButton"),
+            DockButton(Frame + "Panel/Anchor Bottom Left/View Mode Button", "OnClickChangeViewButton", "OnPressViewModeButton", "OnReleaseViewModeButton"),
+            MessageButton(Frame + "PartsTypeSelectPanel/Anchor Top Left/Dock Button", "SceneObj", "OnClickGoDockButton"),
+            Obj("dummy000"), MainCamera("Main Camera"));
     }
 
     static string MissionPage(string page) => Body + "/Scenes_" + page;
@@ -169,6 +177,24 @@ public static partial class SceneTable
     /// A dock panel under the UI frame with the two anchors its controller fills.
     static Action DockPanel(string name, string second) =>
         Group(Obj(Frame + name + "/Anchor Top Left"), Obj(Frame + name + "/" + second));
+
+    /// A dock button with its background sprite, whose UIButtonMessages send its click, press and
+    /// release (each with the button) to SceneObj.
+    static Action DockButton(string path, string click, string press, string release) => () =>
+    {
+        Make(path + "/Background", typeof(UISprite));
+        settings.Add(() =>
+        {
+            foreach (var (method, trigger) in new[] { (click, UIButtonMessage.Trigger.OnClick), (press, UIButtonMessage.Trigger.OnPress),
+                (release, UIButtonMessage.Trigger.OnRelease) })
+            {
+                UIButtonMessage m = Make(path).AddComponent<UIButtonMessage>();
+                m.target = Make("SceneObj");
+                m.functionName = method;
+                m.trigger = trigger;
+            }
+        });
+    };
 
     static (string, Type)[] MissionPages(params (string, Type)[] own)
     {
