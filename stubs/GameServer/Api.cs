@@ -744,6 +744,8 @@ public partial class GameServer
 		{
 			["user_id"] = userId, ["parts_info"] = partsInfo, ["parts"] = owned, ["my_ship"] = ships,
 			["set_ship"] = master.Row("m_ship", "id", (int)st.Selects.First(x => (int)x["type"] == 2)["select_id"])["code"],
+			// Not the dock's lesson unless its address asks for it (the client's start-up sample data says it is).
+			["tutorial_type"] = "0",
 		};
 	}
 
