@@ -20,7 +20,7 @@ public partial class GameServer
 		Console.WriteLine("page " + path);
 		Html page = path switch
 		{
-			"/mypage" => Html.Titled("My Page").P(st.User["name"] + " Lv " + st.User["lv"]).P("AP " + st.CurrentAp() + "/" + st.User["max_ap"])
+			"/mypage" or "/mypage/index" => Html.Titled("My Page").P(st.User["name"] + " Lv " + st.User["lv"]).P("AP " + st.CurrentAp() + "/" + st.User["max_ap"])
 				.P("Crystals " + st.User["crystal"] + ", gold " + st.User["gold"]).A("Presents (" + st.Gifts.Count + ")", "/present"),
 			"/information" => Information(),
 			"/present" or "/present/receive" => Presents(path, r),
