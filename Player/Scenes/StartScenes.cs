@@ -238,11 +238,14 @@ public static partial class SceneTable
 
     /// The fleet (guild) page: its page and bottom buttons as the view reads them; each button sends
     /// OnClick to the page's machine, which calls the view's OnClick (it reads the touched button's
-    /// name: the notice board opens the Board scene, the others the guild's web pages).
+    /// name: the notice board opens the Board scene, the others the guild's web pages). The page's top
+    /// button opens the fleet's window of choices, whose icons go on as the view's OnClickWindowIcon
+    /// (by the icon's name, a web page of the fleet); its rank point button calls OnClickGuildRankRewardBtn.
     static Action FleetPage()
     {
         string view = Body + "/Scenes_Fleet", page = view + "/page", bottom = page + "/Anchor Bottom/Positioner/", mine = bottom + "NormalButton";
         string move = Frame + "TopCamera/Top/MainPanel/MoveWindow", notMove = Frame + "TopCamera/Top/MainPanel/NotMoveWindow";
+        string icons = Frame + "TopCamera/Top/MainPanel/FleetMenuWindow", rankPoint = page + "/Anchor Top Left/Button_RankPoint";
         var parts = new List<Action>
         {
             Obj(page + "/Anchor Top Left/MemberList/Label_MemberNum", typeof(UILabel)), Obj(bottom + "DetailButton"), Obj(bottom + "OtherDetailButton"),
@@ -251,7 +254,7 @@ public static partial class SceneTable
             Value(view, typeof(MenuFleetViewController), "page", page), Value(view, typeof(MenuFleetViewController), "button_myGuild", mine),
             Value(view, typeof(MenuFleetViewController), "button_otherGuild", bottom + "OtherButton"),
             Value(view, typeof(MenuFleetViewController), "basescenemanager", "SceneObj"),
-            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click").On("GoMoveWindowEvent", "Move")
+            Graph(view, new FsmGraph("Idle").State("Idle").On("OnClick", "Click").On("GoMoveWindowEvent", "Move").On("OpenIconWindow", "IconWindow")
                 .State("Click", FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")
                 // The move (join) window, unless the fleet's state forbids it (isCancel): its message and
                 // button (body_text, button_text, by fleet, auto-join and request); the button goes on as
@@ -262,11 +265,18 @@ public static partial class SceneTable
                     .On("OnClick", "MoveClick").On("CloseWindow", "Close")
                 .State("MoveClick", FsmAction.Activate(move, false), FsmAction.SendMessage("OnClick")).On("FINISHED", "Idle")
                 .State("NotMoveWindow", FsmAction.Activate(notMove, true)).On("CloseWindow", "Close")
-                .State("Close", FsmAction.Activate(move, false), FsmAction.Activate(notMove, false)).On("FINISHED", "Idle")),
+                .State("IconWindow", FsmAction.Activate(icons, true)).On("OnClickWindowIcon", "IconClick").On("CloseWindow", "Close")
+                .State("IconClick", FsmAction.Activate(icons, false), FsmAction.SendMessage("OnClickWindowIcon")).On("FINISHED", "Idle")
+                .State("Close", FsmAction.Activate(move, false), FsmAction.Activate(notMove, false), FsmAction.Activate(icons, false)).On("FINISHED", "Idle")),
             Obj(move + "/Label_Message", typeof(UILabel)), Obj(move + "/Button_RightButton/Label", typeof(UILabel)), Hidden(move), Hidden(notMove),
             FsmButton(move + "/Button_RightButton", view, "OnClick"), FsmButton(move + "/Button_Cancel", view, "CloseWindow"),
             FsmButton(notMove + "/Button_Close", view, "CloseWindow"), FsmButton(bottom + "OtherButton/Button_Move", view, "GoMoveWindowEvent"),
+            Hidden(icons), FsmButton(page + "/Anchor Top Right/Button_FleetMenu", view, "OpenIconWindow"), FsmButton(icons + "/Button_Close", view, "CloseWindow"),
+            Ref(view, typeof(MenuFleetViewController), "rankPointButton", rankPoint),
+            Button(rankPoint, view, typeof(MenuFleetViewController), "OnClickGuildRankRewardBtn"),
         };
+        foreach (string name in new[] { "Shop", "Search", "Request", "Setting", "PostChange", "InformationEdit", "Expulsion", "Secession" })
+            parts.Add(FsmButton(icons + "/Button_" + name, view, "OnClickWindowIcon"));
         foreach (string name in new[] { "Master", "SubMaster", "Secession" })
             parts.Add(Value(view, typeof(MenuFleetViewController), "button_" + char.ToLower(name[0]) + name.Substring(1), mine + "/Button_" + name));
         foreach (string name in new[] { "NoticeBoard", "Member", "Role", "Title", "gvgRecord", "Secession" })
