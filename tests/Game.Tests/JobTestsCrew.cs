@@ -204,6 +204,16 @@ public class JobTestsCrew
         Assert.Contains("\"name\":\"Iron Lancers\"", host.Get("/guild/getGuildData"));
         Until(() => Jobs.Dump(Body + "Scenes_Fleet").Contains("labelTitle \"Iron Lancers\""));
         Assert.Contains("guildMasterName \"[8ff3ff]船団長 [-]Captain\"", Jobs.Dump(Body + "Scenes_Fleet"));
+        // The rank point button answers (its handler does nothing); the top button opens the fleet's
+        // window of choices, its close button closes it, and its shop icon opens the fleet's shop page.
+        string page = Body + "Scenes_Fleet/page/", window = Jobs.Header + "FleetMenuWindow";
+        Tap(page + "Anchor Top Left/Button_RankPoint");
+        Tap(page + "Anchor Top Right/Button_FleetMenu");
+        Tap(window + "/Button_Close");
+        Assert.StartsWith("no active object", Jobs.Dump(window));
+        Tap(page + "Anchor Top Right/Button_FleetMenu");
+        Tap(window + "/Button_Shop");
+        Until(() => Jobs.Run("page").StartsWith(EnvironmentConfig.SendanPageURL + "/shop" + Environment.NewLine));
     }
 
     /// From My Page: the armory button, then the preparation page's crew management button.

@@ -43,19 +43,49 @@ public class JobTestsMission
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
-        // The menu's dock opens My Page's dock page, whose ship list is the dock's page in the web view.
-        Jobs.TapWhen(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
-        Jobs.TapWhen(Jobs.MenuPanel + "Button_Dock");
-        Jobs.TapWhen(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
-        Jobs.Link("Dock");
-        Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
+        OpenDock();
         // The dock data came from the server: the ship in the dock is the player's selected ship.
         Assert.True(TestHost.RunUntil(() => DockManager.instance != null && DockManager.instance.partsManager != null, 300));
         Assert.Equal(FirstShip(), DockShipPartsManager.instance.currentShipData?.dbCode);
         // The ship list panel is shown under the menu title, and the ship answers touches.
         Assert.Contains("\"" + DockStrings.ShipListMenuTitle + "\"", Jobs.Dump());
         Assert.NotNull(DockManager.instance.touchManager);
+        // The view mode shows the ship alone, then its panel again (its background turned back on
+        // release); the ship's parts button opens the parts type list, whose dock button goes back.
+        string frame = UIManager.UIFRAME_PATH, viewMode = frame + "Panel/Anchor Bottom Left/View Mode Button";
+        Jobs.Tap(viewMode);
+        Assert.DoesNotContain("ShipSelectPanel", Jobs.Dump());
+        Jobs.Tap(viewMode);
+        Assert.Equal("btn_change", GameObject.Find(viewMode + "/Background").GetComponent<UISprite>().spriteName);
+        Jobs.TapWhen(frame + "ShipSelectPanel/Anchor Bottom Right/ShipDetailView(Clone)/LeftButton");
+        Jobs.TapWhen(frame + "PartsTypeSelectPanel/Anchor Top Left/Dock Button");
+        Assert.Contains("\"" + DockStrings.ShipListMenuTitle + "\"", Jobs.Dump());
+        Assert.DoesNotContain("PartsTypeSelectPanel", Jobs.Dump());
+        // Back leaves the dock for the web view's last page (My Page's); from there, the dock again,
+        // whose home button opens the web My Page.
+        Jobs.Tap(frame + "Panel/Anchor Top Left/Back Button");
+        Assert.True(WebPage(EnvironmentConfig.BaseURL + "/mypage/index"), Jobs.Run("page"));
+        Jobs.Link("My Page");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && Jobs.Dump().Contains("\"Captain\""), 900), Jobs.Dump());
+        OpenDock();
+        Jobs.TapWhen(frame + "Panel/Anchor Top Right/Home Button");
+        Assert.True(WebPage(EnvironmentConfig.MyPageURL), Jobs.Run("page"));
     }
+
+    /// From My Page: the menu's dock opens My Page's dock page, whose ship list is the dock's page in
+    /// the web view, which opens the dock.
+    static void OpenDock()
+    {
+        Jobs.TapWhen(Jobs.Header + "Anchor_TopRight/Menu_Button/Button_Menu");
+        Jobs.TapWhen(Jobs.MenuPanel + "Button_Dock");
+        Jobs.TapWhen(Body + "Scenes_DockTop/MainPanel/Anchor_Center/Button_ShipList");
+        Jobs.Link("Dock");
+        Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
+    }
+
+    /// Whether the web view comes to show the page at url.
+    static bool WebPage(string url) => TestHost.RunUntil(() =>
+        Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW && Jobs.Run("page").StartsWith(url + System.Environment.NewLine), 600);
 
     static void OpenMissions() => Jobs.TapWhen(Jobs.MyPageMenu + "Button_Mission");
 

@@ -80,6 +80,15 @@ public class JobTestsMyPage
         Tap(Page + "Scenes_Profile/Popup/Button_OK");
         Assert.True(Until("commentLabel \"Ready for the weekend.\""), Jobs.Dump());
         Assert.Equal("Ready for the weekend.", Text(host.Get("/profile/getProfileData"), "comment"));
+        // The ship count shows the player's ship in the dock, whose back returns to the profile; the
+        // fleet button opens the player's fleet.
+        Tap(Page + "Scenes_Profile/Button_Ship");
+        Assert.True(JobSteps.Scene("DockScene", 1200), "scene: " + Engine.LoadedScene);
+        Assert.True(Until("\"" + DockStrings.showShipTitle + "\""), Jobs.Dump());
+        Tap(UIManager.UIFRAME_PATH + "Panel/Anchor Top Left/Back Button");
+        Assert.True(Until("userIdLabel \"1001\"", 900), Jobs.Dump());
+        Tap(Page + "Scenes_Profile/Button_Guild");
+        Assert.True(Until("labelTitle \"" + Text(profile, "guildName") + "\""), Jobs.Dump());
     }
 
     [Fact]
@@ -87,6 +96,12 @@ public class JobTestsMyPage
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
+        OpenProfile();
+        // The profile's titles are a web page, whose My Page link leads back.
+        Tap(Page + "Scenes_Profile/Button_Title");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW
+            && Jobs.Run("page").StartsWith(EnvironmentConfig.BaseURL + "/profile/title" + System.Environment.NewLine), 600), Jobs.Run("page"));
+        Jobs.Link("My Page");
         OpenProfile();
         // The profile's greeting board: its posts, then a new one typed in the comment popup.
         Tap(Page + "Scenes_Profile/Button_Greeting");
