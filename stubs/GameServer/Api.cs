@@ -569,12 +569,15 @@ public partial class GameServer
 		var c = st.FindChar(r.I("char_id"));
 		if (c == null) { return Fail(402, "No such character."); }
 		if (st.Parties.Any(p => (int)p["char_id"] == (int)c["char_id"])) { return Fail(405, "A character in a party cannot be sold."); }
-		int gold = 100 * (int)c["lv"];
+		// Retiring pays CP, as the client's retire popup shows it (TUserChar.RetirenessCP).
+		int rarity = Convert.ToInt32(master.Row("m_char", "id", (int)c["char_id"])["rarity"]);
+		float basis = rarity switch { 1 => 50f, 2 => 100f, 3 => 1000f, 4 => 5000f, 5 => 10000f, 6 => 30000f, _ => 0f };
+		long cp = (long)(basis * ((int)c["rank"] / 2f + 1f) * (1f + (int)c["plus"] / 50f) + (int)c["lv"] / 10f);
 		st.Chars.Remove(c);
 		st.GvgParties.RemoveAll(p => (int)p["char_id"] == (int)c["char_id"]);
-		st.User["gold"] = (long)st.User["gold"] + gold;
+		st.User["cp"] = (long)st.User["cp"] + cp;
 		st.Touch("t_user", "t_user_char", "t_user_party_gvg");
-		return Ok(new Dictionary<string, object> { ["gold"] = gold });
+		return Ok(new Dictionary<string, object> { ["cp"] = cp });
 	}
 
 	private object Favorite(Req r, int on)
@@ -583,7 +586,7 @@ public partial class GameServer
 		if (c == null) { return Fail(402, "No such character."); }
 		c["favorite"] = on;
 		st.Touch("t_user_char");
-		return Ok();
+		return Ok(new Dictionary<string, object> { ["char_id"] = c["char_id"], ["favorite"] = on });
 	}
 
 	/// <summary>Raises level and skill levels up to their caps; costs the CP of the master growth curves, as the client shows it.</summary>
