@@ -85,6 +85,7 @@ public class CharaViewViewController : BaseViewController {
 				currentPageNum = (int)page_move_args[1] + 1;
 			}
 			SwitchScrollPageLamp();
+			CheckMovePageBtnsState();
 			Vector3 pos = detail_scroll_obj.transform.localPosition;
 			// Page n sits (n-1) cell widths left of the default position; with a 250 cell width,
 			// page 3 gives offset 500. The clip offset moves the same amount so the visible area
