@@ -75,13 +75,19 @@ public static partial class SceneTable
 
     /// The crew list: nine icons a page on three page objects copied from prefabs; a tap on an icon
     /// (the icon prefab's event "TapChara") selects it, and what follows depends on the list's use.
-    /// "Button_Sort" opens the sort popup, whose "Sort_<category>_<order>" buttons sort the list.
+    /// "Button_Sort" opens the sort popup, whose "Sort_<category>_<order>" buttons sort the list. The
+    /// arrows turn the pages (shown when there is more than one). Where a seat's member is being
+    /// changed, the first icon of the first page is the unset button (the prefab's event "TapUnset"),
+    /// which empties the seat.
     static Action CharaListPage()
     {
         string page = CrewPage("CharaList"), main = page + "/MainPanel/", scroll = main + "Anchor_Center/ScrollPanel";
         string popup = main + "Popup_MemberChange", gvgPopup = main + "Popup_MemberChangeGvG", sort = main + "Popup_Sort";
         return Group(Obj(scroll, typeof(UIPanel), typeof(UIScrollView), typeof(UIGrid)), Obj(scroll + "/WrapContent", typeof(UIWidget)),
-            PrefabEvent("Prefabs/Crew/Prepare/Button_CharaList00", "TapChara"),
+            PrefabEvent("Prefabs/Crew/Prepare/Button_CharaList00", "TapChara"), PrefabEvent("Prefabs/Crew/Prepare/Button_CharaClear", "TapUnset"),
+            Value(page, typeof(CharaListViewController), "move_next_page_obj", main + "Anchor_Center/Button_Next"),
+            Value(page, typeof(CharaListViewController), "move_prev_page_obj", main + "Anchor_Center/Button_Prev"),
+            MessageButton(main + "Anchor_Center/Button_Next", page, "OnNextPage"), MessageButton(main + "Anchor_Center/Button_Prev", page, "OnPrevPage"),
             Value(page, typeof(CharaListViewController), "scroll_panel_obj", scroll),
             Value(page, typeof(CharaListViewController), "scroll_panel_uipanel", scroll),
             Value(page, typeof(CharaListViewController), "scroll_panel_uiscrollview", scroll),
@@ -95,7 +101,8 @@ public static partial class SceneTable
             Value(popup, typeof(CharaSwitchingUI), "view_con", page), Value(gvgPopup, typeof(CharaSwitchingGvGUI), "view_con", page),
             // The member change popup (a party's list): its OK sends the change, its cancel closes it.
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok").On("OpenSort", "SortPopup")
+                .State("Idle").On("TapChara", "Select").On("OkButton", "Ok").On("OpenSort", "SortPopup").On("TapUnset", "Unset")
+                .State("Unset", FsmAction.SendMessage("OnUnsetContent", page)).On("TransitionClose", "Idle")
                 .State("SortPopup", FsmAction.Activate(sort, true)).On("Sort", "Sort").On("ClosePopup", "ClosePopup")
                 .State("Sort", FsmAction.SendMessage("SortContents", page), FsmAction.Activate(sort, false)).On("FINISHED", "Idle")
                 .State("Ok", FsmAction.SendMessage("OnOkButton", page)).On("FINISHED", "Idle")
@@ -115,39 +122,80 @@ public static partial class SceneTable
     }
 
     /// A character's details; its build-up and compose buttons lead to those pages with the character.
+    /// Its four detail pages scroll by the arrows (the view opens on the second; the page lamps and
+    /// arrows follow). The favourite button marks the character (or clears it) on the server and tells
+    /// so in a popup, whose close button closes it; the potential button opens the potential page. The
+    /// retire button (enabled for a character in no party, from the crew list) opens the retire popup,
+    /// whose OK retires the character ("TransitionClose" then goes back to the list, "ClosePopup" on an
+    /// error) and whose cancel closes it.
     static Action CharaViewPage()
     {
-        string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons";
+        string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons", status = page + "/MainPanel/CharaStatus";
+        string detail = page + "/MainPanel/Detail", favorite = page + "/MainPanel/Popup_Favorite", retire = page + "/MainPanel/Popup_Retire";
+        Type view = typeof(CharaViewViewController);
         return Group(Obj(buttons + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
-            Obj(buttons + "/Button_Favorite/Icon", typeof(UISprite)), Obj(buttons + "/Button_Retire", typeof(BoxCollider)),
-            Obj(page + "/MainPanel/CharaStatus", typeof(CharaViewUI)),
-            Value(page, typeof(CharaViewViewController), "chara_view_ui", page + "/MainPanel/CharaStatus"),
-            Value(page + "/MainPanel/CharaStatus", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
-            Value(page, typeof(CharaViewViewController), "m_objButton", buttons),
+            Obj(buttons + "/Button_Favorite/Icon", typeof(UISprite)), Obj(buttons + "/Button_Retire", typeof(UIButton), typeof(BoxCollider)),
+            Obj(status, typeof(CharaViewUI)),
+            Value(page, view, "chara_view_ui", status),
+            Value(status, typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
+            Value(page, view, "m_objButton", buttons),
+            Obj(detail + "/ScrollView", typeof(UIPanel), typeof(UIGrid)),
+            Value(page, view, "detail_scroll_obj", detail + "/ScrollView"), Value(page, view, "scroll_panel_uipanel", detail + "/ScrollView"),
+            Group(Enumerable.Range(1, 4).Select(i => Obj(detail + "/PageLamps/Lamp0" + i, typeof(UISprite))).ToArray()),
+            Values(page, view, "scroll_page_lamps", 4, i => detail + "/PageLamps/Lamp0" + (i + 1)),
+            Value(page, view, "move_next_page_obj", detail + "/Button_Next"), Value(page, view, "move_prev_page_obj", detail + "/Button_Prev"),
+            MessageButton(detail + "/Button_Next", page, "OnNextPage"), MessageButton(detail + "/Button_Prev", page, "OnPrevPage"),
+            Button(buttons + "/Button_Favorite", page, view, "OnFavorite"),
+            Obj(favorite + "/Black_base/Label_BookMark", typeof(UILabel)), Clips(favorite, 0.1f, "window_open", "window_close"), Hidden(favorite),
+            Value(status, typeof(CharaViewUI), "favoritePopup", favorite),
+            Button(favorite + "/Black_base/Button_Close", page, view, "OnCloseFavoritePopup"),
+            Value(page, view, "goPotentialButton", buttons + "/Button_Potential"),
+            Button(buttons + "/Button_Potential", page, view, "OnPotential"),
+            Value(status, typeof(CharaViewUI), "retireBtn", buttons + "/Button_Retire"),
+            Obj(retire + "/Label_Message", typeof(UILabel)), Obj(retire + "/Label_CP", typeof(UILabel)), Hidden(retire),
+            Value(status, typeof(CharaViewUI), "retiringPopup", retire),
+            Value(status, typeof(CharaViewUI), "retiring_desc_lbl", retire + "/Label_Message"),
+            Value(status, typeof(CharaViewUI), "retiring_ct_lbl", retire + "/Label_CP"),
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("BuildUp", "BuildUp").On("Compose", "Compose")
+                .State("Idle").On("BuildUp", "BuildUp").On("Compose", "Compose").On("Retire", "RetirePopup")
                 .State("BuildUp", FsmAction.SendMessage("OnBuildUp", page)).On("FINISHED", "Idle")
-                .State("Compose", FsmAction.SendMessage("OnCompose", page)).On("FINISHED", "Idle")),
-            Value(page, typeof(CharaViewViewController), "fsm", page),
-            FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"), FsmButton(buttons + "/Button_Compose", page, "Compose"));
+                .State("Compose", FsmAction.SendMessage("OnCompose", page)).On("FINISHED", "Idle")
+                .State("RetirePopup", FsmAction.SendMessage("OnActiveRetirePopup", page)).On("RetireOK", "Retire").On("ClosePopup", "ClosePopup")
+                .State("Retire", FsmAction.SendMessage("OnRetire", page)).On("TransitionClose", "Idle").On("ClosePopup", "ClosePopup")
+                .State("ClosePopup", FsmAction.Activate(retire, false)).On("FINISHED", "Idle")),
+            Value(page, view, "fsm", page),
+            FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"), FsmButton(buttons + "/Button_Compose", page, "Compose"),
+            FsmButton(buttons + "/Button_Retire", page, "Retire"),
+            FsmButton(retire + "/Button_OK", page, "RetireOK"), FsmButton(retire + "/Button_Cancel", page, "ClosePopup"));
     }
 
     /// The build-up page: "+"/"-" buttons queue levels (the code wires them to OnClickIncreaseButton,
     /// which sends "IncreaseButtonClick" from "Idle"; the total is then worked out again); the build-up
     /// button sends them (HttpConnect), "POSITIVE" plays the level-up effect until its end or a press
     /// of the screen (one that hits no widget reaches the page, UICamera.fallThrough: a tap on the
-    /// page sends "TouchScreen"), then the panel shows the new values.
+    /// page sends "TouchScreen"), then the panel shows the new values. A tap on a skill's level
+    /// ("FloatEffect"'s boxes, each sending "SkillGuide") shows that skill's guide; while it shows, the
+    /// levels wait, and the next press on the page closes it.
     static Action BuildUpPage()
     {
         string page = CrewPage("BuildUp"), main = page + "/MainPanel/", window = main + "Anchor_BottomRight/BuildUp_BRight_Window";
+        string guide = main + "Popup_SkillGuide", skills = window + "/FloatEffect/";
         return Group(Obj(main + "Anchor_BottomLeft/BrildUp_Detailed01"), Obj(main + "LvUP_Effect"),
+            Obj(guide, typeof(SkillGuidePopup)), Obj(guide + "/Label_Name", typeof(UILabel)), Obj(guide + "/Label_Guide", typeof(UILabel)),
+            Value(guide, typeof(SkillGuidePopup), "m_labelName", guide + "/Label_Name"),
+            Value(guide, typeof(SkillGuidePopup), "m_labelGuide", guide + "/Label_Guide"),
+            Value(page, typeof(BuildUpController), "m_objMesWindow", guide),
+            FsmButton(skills + "MissionSkillLv", page, "SkillGuide"), FsmButton(skills + "GvRegularSkillLv", page, "SkillGuide"),
+            FsmButton(skills + "GvSupportSkillLv", page, "SkillGuide"),
             Obj(window, typeof(BuildUpUI)), Obj(window + "/Lv/Button_Up", typeof(UIButton), typeof(BoxCollider)),
             Obj(window + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
             Value(window, typeof(BuildUpUI), "upLvBtn", window + "/Lv/Button_Up"),
             Value(window, typeof(BuildUpUI), "execBtn", window + "/Button_BuildUp"),
             Value(page, typeof(BuildUpController), "build_up_ui", window),
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("IncreaseButtonClick", "Increase").On("BuildUp", "Connect")
+                .State("Idle").On("IncreaseButtonClick", "Increase").On("BuildUp", "Connect").On("SkillGuide", "SkillGuide")
+                .State("SkillGuide", FsmAction.SendMessage("OnDispSkillGuidePopup", page)).On("SkillGuide", "SkillGuide").On("TouchScreen", "GuideClose")
+                .State("GuideClose", FsmAction.Activate(guide, false)).On("FINISHED", "Idle")
                 .State("Increase", FsmAction.SendMessage("UpdateTotalCP", window)).On("FINISHED", "Idle")
                 .State("Connect", FsmAction.SendMessage("PlayDecide", page), FsmAction.SendMessage("HttpConnect", page))
                     .On("POSITIVE", "Effect").On("NEGATIVE", "Idle")
@@ -265,11 +313,12 @@ public static partial class SceneTable
     }
 
     /// The compose page: the base, five material slots (a tap opens the crew list to pick
-    /// materials), the compose button with its confirmation, and the result popups.
+    /// materials), the compose button with its confirmation, and the result popups. The clear button
+    /// (enabled once a base is set) asks in the reset popup, whose OK empties the base and materials.
     static Action ComposePage()
     {
         string page = CrewPage("Compose"), main = page + "/MainPanel/", ready = main + "Popup_ComposeReady";
-        string success = main + "Popup_Success", miss = main + "Popup_Miss";
+        string success = main + "Popup_Success", miss = main + "Popup_Miss", reset = main + "Popup_ComposeReset";
         var parts = new List<Action>
         {
             Obj(Crew + "/FeatherCamera", typeof(FeatherUI)), Value(Crew, typeof(CharManager), "feather_camera_obj", Crew + "/FeatherCamera"),
@@ -286,8 +335,14 @@ public static partial class SceneTable
             Obj(ready, typeof(ComposeReadyUI)), Hidden(ready), Value(page, typeof(ComposeViewController), "m_uiComposeReady", ready),
             Obj(success, typeof(Animation)), Hidden(success), Value(page, typeof(ComposeViewController), "m_objComposeAlert", success),
             Obj(miss, typeof(Animation)), Hidden(miss), Value(page, typeof(ComposeViewController), "m_objComposeMiss", miss),
+            Obj(main + "Button_ClearAll", typeof(UIButton), typeof(BoxCollider)),
+            Value(page, typeof(ComposeViewController), "clear_all_uibtn", main + "Button_ClearAll"),
+            Hidden(reset), Value(page, typeof(ComposeViewController), "m_objComposeResetAlert", reset),
             Graph(page, new FsmGraph("Idle")
-                .State("Idle").On("TapChara", "TapChara").On("Compose", "Confirm")
+                .State("Idle").On("TapChara", "TapChara").On("Compose", "Confirm").On("ClearAll", "ResetConfirm")
+                .State("ResetConfirm", FsmAction.Activate(reset, true)).On("ResetOK", "Reset").On("ClosePopup", "CloseReset")
+                .State("Reset", FsmAction.SendMessage("OnResetMaterialCrew", page)).On("ClosePopup", "CloseReset")
+                .State("CloseReset", FsmAction.Activate(reset, false)).On("FINISHED", "Idle")
                 .State("TapChara", FsmAction.SendMessage("OnCharaPress", page), FsmAction.SendMessage("OnCharaPressUp", page))
                     .On("FINISHED", "Idle").On("TransitionClose", "Idle")
                 .State("Confirm", FsmAction.SendMessage("OnComposeAlartPopup", page), FsmAction.Activate(ready, true))
@@ -300,6 +355,8 @@ public static partial class SceneTable
             Value(page, typeof(ComposeViewController), "main_fsm", page),
             FsmButton(main + "Button_Compose", page, "Compose"),
             FsmButton(ready + "/Button_OK", page, "ComposeOK"), FsmButton(ready + "/Button_Cancel", page, "ClosePopup"),
+            FsmButton(main + "Button_ClearAll", page, "ClearAll"),
+            FsmButton(reset + "/Button_OK", page, "ResetOK"), FsmButton(reset + "/Button_Cancel", page, "ClosePopup"),
             FsmButton(success + "/Button_Close", page, "CloseResult"), FsmButton(miss + "/Button_Close", page, "CloseResult"),
         };
         for (int i = 0; i < 5; i++)
@@ -311,11 +368,14 @@ public static partial class SceneTable
     /// its four ability rows and the button that opens the item popup; the popup's item slots
     /// ("Item_0N", one a potential-up item of the master data; the code wires their "+"/"-"), its use
     /// button to the confirmation, whose OK sends the items; the level-up effect (a tap skips it)
-    /// and the result, whose close goes back to the main panel.
+    /// and the result, whose close goes back to the main panel. The awakening skill's info button (shown
+    /// for a character with one) opens its levels' popup, the help button the help popup; each one's
+    /// close goes back to the main panel.
     static Action PotentialPage()
     {
         string page = CrewPage("Potential"), main = page + "/MainPanel", popups = page + "/PopUpPanel/";
         string up = popups + "Popup_PotentialUp", confirm = popups + "Popup_Confirm", result = popups + "Popup_Result", effect = page + "/LvUP_Effect";
+        string awaken = popups + "Popup_AwakeningSkill", help = popups + "Popup_Help";
         var parts = new List<Action>
         {
             Obj(main, typeof(Animation), typeof(PotentialUI), typeof(PotentialMain)), Clips(main, 0.3f, "Myself_FadeOut"),
@@ -339,6 +399,15 @@ public static partial class SceneTable
             Obj(effect + "/MainPanel/Character_Back", typeof(UITexture)), Obj(effect + "/MainPanel/Character_Silhouette", typeof(UITexture)),
             Obj(effect, typeof(cfFullSizeCharacter)), Value(page, typeof(PotentialController), "lvUpEffect", effect),
             Button(effect, page, typeof(PotentialController), "OnSkipLvupEffect"),
+            Obj(main + "/Button_AwakeningSkill", typeof(UIButton)), Value(main, typeof(PotentialMain), "awakeningInfoButton", main + "/Button_AwakeningSkill"),
+            Button(main + "/Button_AwakeningSkill", page, typeof(PotentialController), "OnPressButtonToAwakenSkill"),
+            Obj(awaken, typeof(AwakeningSkill)), Clips(awaken, 0.3f, "Myself_PopupWindow_Close"), Value(main, typeof(PotentialUI), "awakeningSkill", awaken),
+            Member(page, typeof(PotentialController), "popupList", "awakeningSkill", awaken),
+            Button(awaken + "/Button_Close", page, typeof(PotentialController), "OnPressButtonToMain"),
+            Button(main + "/Button_Help", page, typeof(PotentialController), "OnPressButtonToHelp"),
+            Obj(help + "/About_AwakeningSkill/ScrollView", typeof(UIScrollView)), Clips(help, 0.3f, "Climb_PopupWindow_Close"),
+            Member(page, typeof(PotentialController), "popupList", "help", help),
+            Button(help + "/Button_Close", page, typeof(PotentialController), "OnPressButtonToMain"),
         };
         for (int i = 1; i <= 4; i++) parts.Add(Obj(main + "/PotentialList/ScrollView/ScrollArea/Potential_LV0" + i, typeof(PotentialAbility)));
         return Group(parts.ToArray());
@@ -350,7 +419,10 @@ public static partial class SceneTable
     /// The awakening skill select (from the GvG party's member page): a slot's button
     /// ("AwakingSkill_0N", its empty mark or its panel) opens the list of characters with an
     /// awakening skill (copies of the list's item, a tap picks one), the shift popup's OK sends the
-    /// party's awakening seats, its cancel goes back to the list; the list's close closes it.
+    /// party's awakening seats, its cancel goes back to the list; the list's close closes it. The list's
+    /// sort and filter buttons open their windows, whose buttons re-order the list (by rarity or skill
+    /// level, high or low) or keep one colour (or all); each window's close closes it. The help button
+    /// opens the help popup, its close closes it.
     static Action AwakeningSkillSelectPage()
     {
         string page = CrewPage("AwakeningSkillSelect"), main = page + "/MainPanel", popups = page + "/PopUpPanel/";
@@ -373,7 +445,22 @@ public static partial class SceneTable
             Button(shift + "/Button_Cancel", page, typeof(AwakeningSkillSelectController), "OnCloseShiftPopup"),
             Obj(popups + "Window_Sort/Black_base/Button_Rank_high/Background", typeof(UISprite)), Hidden(popups + "Window_Sort", typeof(Animation)),
             Obj(popups + "Window_Filter/Black_base/Button_All_Sort/Background", typeof(UISprite)), Hidden(popups + "Window_Filter", typeof(Animation)),
+            Clips(popups + "Window_Sort", 0.3f, "window_close"), Clips(popups + "Window_Filter", 0.3f, "window_close"),
+            Button(list + "/Button_Sort", page, typeof(AwakeningSkillSelectController), "OnOpenSort"),
+            Button(popups + "Window_Sort/Button_Close", page, typeof(AwakeningSkillSelectController), "OnCloseSort"),
+            Button(list + "/Button_Filter", page, typeof(AwakeningSkillSelectController), "OnOpenFilter"),
+            Button(popups + "Window_Filter/Button_Close", page, typeof(AwakeningSkillSelectController), "OnCloseFilter"),
+            Obj(popups + "Popup_Help/About_AwakeningSkill/ScrollView", typeof(UIScrollView)), Clips(popups + "Popup_Help", 0.3f, "Climb_PopupWindow_Close"),
+            Button(main + "/Button_Help", page, typeof(AwakeningSkillSelectController), "OnOpenHelp"),
+            Button(popups + "Popup_Help/Button_Close", page, typeof(AwakeningSkillSelectController), "OnCloseHelp"),
         };
+        foreach (var (button, method) in new[] { ("Rank_high", "OnSortTypeRarityHigh"), ("Rank_low", "OnSortTypeRarityLow"),
+            ("SkillLv_high", "OnSortTypeSkillLvHigh"), ("SkillLv_low", "OnSortTypeSkillLvLow") })
+            parts.Add(Group(Obj(popups + "Window_Sort/Black_base/Button_" + button + "/Background", typeof(UISprite)),
+                Button(popups + "Window_Sort/Black_base/Button_" + button, page, typeof(AwakeningSkillSelectController), method)));
+        foreach (var (colour, method) in new[] { ("All", "OnFilterAll"), ("Red", "OnFilterRed"), ("Green", "OnFilterGreen"), ("Blue", "OnFilterBlue") })
+            parts.Add(Group(Obj(popups + "Window_Filter/Black_base/Button_" + colour + "_Sort/Background", typeof(UISprite)),
+                Button(popups + "Window_Filter/Black_base/Button_" + colour + "_Sort", page, typeof(AwakeningSkillSelectController), method)));
         for (int i = 1; i <= AwakeningSeats; i++)
         {
             string slot = main + "/AwakingSkillSelect/AwakingSkill_0" + i;
