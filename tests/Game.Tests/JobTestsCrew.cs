@@ -2,6 +2,7 @@
 // potential, the guild battle party with its awakening seats and ship, and the fleet page, driven
 // only by the Player's tap, frames and dump.
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -17,27 +18,57 @@ public class JobTestsCrew
     const string Gvg = Body + "Scenes_PartyGvG/MainPanel/Pages/";
     const string Potential = Body + "Scenes_Potential/";
     const string Awake = Body + "Scenes_AwakeningSkillSelect/";
+    const string View = Body + "Scenes_CharaView/MainPanel/";
 
     [Fact]
     public void Characters_BuildUpRaisesTheLevelOnTheServer()
     {
         using var host = new TestHost();
         OpenCrew(host);
-        // The crew list; the character's view; its build-up page: one level up, then build up.
+        // The crew list; the character's view, on its second detail page: the left arrow turns to
+        // the first, where it hides.
         Tap(Crew + "Button_CharaList");
         Tap(Icon("Pilot 5"));
-        Until(() => Jobs.Dump(Body + "Scenes_CharaView/MainPanel/CharaStatus").Contains("\"17/50(+0)\""));
-        Tap(Body + "Scenes_CharaView/MainPanel/Anchor_BottomRight/Buttons/Button_BuildUp");
+        Until(() => Jobs.Dump(View + "CharaStatus").Contains("\"17/50(+0)\""));
+        Tap(View + "Detail/Button_Prev");
+        Until(() => Jobs.Dump(View + "Detail/Button_Prev").StartsWith("no active object"));
+        // The favourite button marks the character on the server; its popup tells so and closes.
+        Tap(View + "Anchor_BottomRight/Buttons/Button_Favorite");
+        Until(() => Jobs.Dump(View + "Popup_Favorite").Contains("Label_BookMark \"お気に入りに設定しました\""));
+        Assert.Matches("\"char_id\":105,[^}]*\"favorite\":1,", host.Get("/char/getUserCharList"));
+        Tap(View + "Popup_Favorite/Black_base/Button_Close");
+        Assert.StartsWith("no active object", Jobs.Dump(View + "Popup_Favorite"));
+        // The build-up page: a skill's level shows its guide until the page is pressed; one level
+        // up, then build up.
+        Tap(View + "Anchor_BottomRight/Buttons/Button_BuildUp");
         string window = Body + "Scenes_BuildUp/MainPanel/Anchor_BottomRight/BuildUp_BRight_Window/";
+        Tap(window + "FloatEffect/MissionSkillLv");
+        Assert.Contains("Label_Name \"Quest Skill 5\"", Jobs.Dump(Body + "Scenes_BuildUp/MainPanel/Popup_SkillGuide"));
+        Tap(Body + "Scenes_BuildUp");
+        Assert.StartsWith("no active object", Jobs.Dump(Body + "Scenes_BuildUp/MainPanel/Popup_SkillGuide"));
         Tap(window + "Lv/Button_Up");
         Assert.Contains("toLv \"18[FFFFFF](+1)[-]\"", Jobs.Dump(window));
         Tap(window + "Button_BuildUp");
         Until(() => Jobs.Dump(window).Contains("fromLv \"18\""));
         Assert.Matches("\"char_id\":105,[^}]*\"lv\":18,", host.Get("/char/getUserCharList"));
         Assert.Contains("\"cp\":4699", host.Get("/nativeApi/getUserData?table={\"t_user\":\"\"}"));
-        // Back on the character's view, the new level shows.
+        // Back on the character's view, the new level shows; its potential button opens the
+        // character's potential page.
         Tap(Back);
-        Until(() => Jobs.Dump(Body + "Scenes_CharaView/MainPanel/CharaStatus").Contains("lv_succession_num_lbl \"18/50(+0)\""));
+        Until(() => Jobs.Dump(View + "CharaStatus").Contains("lv_succession_num_lbl \"18/50(+0)\""));
+        Tap(View + "Anchor_BottomRight/Buttons/Button_Potential");
+        Until(() => Jobs.Dump(Potential + "MainPanel").Contains("labelName \"Pilot 5\""));
+        // Back to the list: Pilot 8, in no party, is retired from its view (the popup tells the CP
+        // it brings); the list goes on without it.
+        Tap(Back);
+        Tap(Back);
+        Tap(Icon("Pilot 8"));
+        Tap(View + "Anchor_BottomRight/Buttons/Button_Retire");
+        Assert.Contains("Label_CP \"獲得: 1002CP\"", Jobs.Dump(View + "Popup_Retire"));
+        Tap(View + "Popup_Retire/Button_OK");
+        Until(() => FindIcon("Pilot 7") != null && FindIcon("Pilot 8") == null);
+        Assert.DoesNotContain("\"char_id\":108,", host.Get("/char/getUserCharList"));
+        Assert.Contains("\"cp\":5701", host.Get("/nativeApi/getUserData?table={\"t_user\":\"\"}"));
     }
 
     [Fact]
@@ -60,6 +91,11 @@ public class JobTestsCrew
         Tap(Crew + "Button_Formation");
         Tap(Formation + "item_0_0");
         Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew02").Contains("\"Pilot 8\""));
+        // The seat again: the list's unset button (first on its first page) empties it.
+        Tap(Party + "Anchor_Center/PartyChara/Button_Crew02");
+        Tap(List + "Anchor_Center/ScrollPanel/WrapContent/Chara_page00(Clone)0/Grid/Button_CharaClear(Clone)");
+        Until(() => !Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew02").Contains("\"Pilot 8\""));
+        Assert.DoesNotContain("\"char_id\":108,", host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}"));
     }
 
     [Fact]
@@ -105,6 +141,10 @@ public class JobTestsCrew
         Assert.Matches("\"char_id\":107,\"rank\":0,\"plus\":1,", chars);
         Assert.Contains("lv_succession_num_lbl \"20/20 (+1)\"", Jobs.Dump(Compose + "Base"));
         Tap(Compose + "Popup_Success/Button_Close");
+        // The clear button asks first; its OK empties the base.
+        Tap(Compose + "Button_ClearAll");
+        Tap(Compose + "Popup_ComposeReset/Button_OK");
+        Until(() => !Jobs.Dump(Compose + "Base").Contains("\"Pilot 7\""));
     }
 
     [Fact]
@@ -139,6 +179,13 @@ public class JobTestsCrew
         Tap(Crew + "Button_Potential");
         Tap(Icon("Pilot 6"));
         Until(() => Jobs.Dump(Potential + "MainPanel").Contains("labelPotentialLv \"0/4\""));
+        // Its awakening skill's levels, then the help, each opened and closed.
+        Tap(Potential + "MainPanel/Button_AwakeningSkill");
+        Assert.Contains("labelSkillName \"Awakening 1\"", Jobs.Dump(Potential + "PopUpPanel/Popup_AwakeningSkill"));
+        Tap(Potential + "PopUpPanel/Popup_AwakeningSkill/Button_Close");
+        Tap(Potential + "MainPanel/Button_Help");
+        Tap(Potential + "PopUpPanel/Popup_Help/Button_Close");
+        Assert.StartsWith("no active object", Jobs.Dump(Potential + "PopUpPanel/Popup_Help"));
         // Ten crystals of 10 are the level's 100; used, confirmed, the level-up effect skipped.
         string up = Potential + "PopUpPanel/Popup_PotentialUp/";
         Tap(Potential + "MainPanel/Button_PotentialUp");
@@ -166,7 +213,23 @@ public class JobTestsCrew
         Tap(Crew + "Button_PartyGvG");
         Tap(Gvg + "SelectMember/Awakening/Button_Edit");
         string seat = Awake + "MainPanel/AwakingSkillSelect/AwakingSkill_01", shift = Awake + "PopUpPanel/Popup_AwakingSkillShift/";
+        Tap(Awake + "MainPanel/Button_Help");
+        Tap(Awake + "PopUpPanel/Popup_Help/Button_Close");
+        Assert.StartsWith("no active object", Jobs.Dump(Awake + "PopUpPanel/Popup_Help"));
         Tap(seat + "/Empty");
+        // The list re-sorted (rarity, low first) and filtered (blue only), then back to all by rarity.
+        string list = Awake + "PopUpPanel/Popup_AwakingSkillList/", sort = Awake + "PopUpPanel/Window_Sort/", filter = Awake + "PopUpPanel/Window_Filter/";
+        Tap(list + "Button_Sort");
+        Tap(sort + "Black_base/Button_Rank_low");
+        Assert.Equal("Awakening 1,Awakening 2,Awakening 2", SkillNames(list));
+        Tap(sort + "Black_base/Button_Rank_high");
+        Tap(sort + "Button_Close");
+        Tap(list + "Button_Filter");
+        Tap(filter + "Black_base/Button_Blue_Sort");
+        Assert.Equal("Awakening 1,Awakening 1", SkillNames(list));
+        Tap(filter + "Black_base/Button_All_Sort");
+        Tap(filter + "Button_Close");
+        Assert.Equal("Awakening 3,Awakening 2,Awakening 3", SkillNames(list));
         Tap(Awake + "PopUpPanel/Popup_AwakingSkillList/AwakingSkillList/ScrollView/Grid/item_0_1");
         Assert.Contains("labelSkillName \"Awakening 3\"", Jobs.Dump(shift + "Panel01"));
         Tap(shift + "Button_OK");
@@ -228,6 +291,10 @@ public class JobTestsCrew
         for (int i = 0; i < frames && !condition(); i++) Jobs.Run("frames 1");
         Assert.True(condition(), Jobs.Dump());
     }
+
+    /// The awakening skills the list's rows show, in order (the row that empties a seat shows none).
+    static string SkillNames(string list) =>
+        string.Join(",", Regex.Matches(Jobs.Dump(list + "AwakingSkillList/ScrollView/Grid"), "labelSkillName \"([^\"]+)\"").Select(m => m.Groups[1].Value));
 
     /// The crew list's icon that shows the named character (read from the list's labels).
     static string Icon(string name)
