@@ -130,15 +130,16 @@ public static partial class SceneTable
     /// error) and whose cancel closes it.
     static Action CharaViewPage()
     {
-        string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons", status = page + "/MainPanel/CharaStatus";
-        string detail = page + "/MainPanel/Detail", favorite = page + "/MainPanel/Popup_Favorite", retire = page + "/MainPanel/Popup_Retire";
+        string page = CrewPage("CharaView"), buttons = page + "/MainPanel/Anchor_BottomRight/Buttons";
+        string status = page + "/MainPanel/CharaStatus", detail = page + "/MainPanel/Detail";
+        string favorite = page + "/MainPanel/Popup_Favorite", retire = page + "/MainPanel/Popup_Retire";
         Type view = typeof(CharaViewViewController);
         return Group(Obj(buttons + "/Button_BuildUp", typeof(UIButton), typeof(BoxCollider)),
-            Obj(buttons + "/Button_Favorite/Icon", typeof(UISprite)), Obj(buttons + "/Button_Retire", typeof(UIButton), typeof(BoxCollider)),
-            Obj(status, typeof(CharaViewUI)),
-            Value(page, view, "chara_view_ui", status),
-            Value(status, typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
-            Value(page, view, "m_objButton", buttons),
+            Obj(buttons + "/Button_Favorite/Icon", typeof(UISprite)), Obj(buttons + "/Button_Retire", typeof(BoxCollider)),
+            Obj(page + "/MainPanel/CharaStatus", typeof(CharaViewUI)),
+            Value(page, typeof(CharaViewViewController), "chara_view_ui", page + "/MainPanel/CharaStatus"),
+            Value(page + "/MainPanel/CharaStatus", typeof(CharaViewUI), "buildupBtn", buttons + "/Button_BuildUp"),
+            Value(page, typeof(CharaViewViewController), "m_objButton", buttons),
             Obj(detail + "/ScrollView", typeof(UIPanel), typeof(UIGrid)),
             Value(page, view, "detail_scroll_obj", detail + "/ScrollView"), Value(page, view, "scroll_panel_uipanel", detail + "/ScrollView"),
             Group(Enumerable.Range(1, 4).Select(i => Obj(detail + "/PageLamps/Lamp0" + i, typeof(UISprite))).ToArray()),
@@ -151,7 +152,7 @@ public static partial class SceneTable
             Button(favorite + "/Black_base/Button_Close", page, view, "OnCloseFavoritePopup"),
             Value(page, view, "goPotentialButton", buttons + "/Button_Potential"),
             Button(buttons + "/Button_Potential", page, view, "OnPotential"),
-            Value(status, typeof(CharaViewUI), "retireBtn", buttons + "/Button_Retire"),
+            Obj(buttons + "/Button_Retire", typeof(UIButton)), Value(status, typeof(CharaViewUI), "retireBtn", buttons + "/Button_Retire"),
             Obj(retire + "/Label_Message", typeof(UILabel)), Obj(retire + "/Label_CP", typeof(UILabel)), Hidden(retire),
             Value(status, typeof(CharaViewUI), "retiringPopup", retire),
             Value(status, typeof(CharaViewUI), "retiring_desc_lbl", retire + "/Label_Message"),
@@ -163,7 +164,7 @@ public static partial class SceneTable
                 .State("RetirePopup", FsmAction.SendMessage("OnActiveRetirePopup", page)).On("RetireOK", "Retire").On("ClosePopup", "ClosePopup")
                 .State("Retire", FsmAction.SendMessage("OnRetire", page)).On("TransitionClose", "Idle").On("ClosePopup", "ClosePopup")
                 .State("ClosePopup", FsmAction.Activate(retire, false)).On("FINISHED", "Idle")),
-            Value(page, view, "fsm", page),
+            Value(page, typeof(CharaViewViewController), "fsm", page),
             FsmButton(buttons + "/Button_BuildUp", page, "BuildUp"), FsmButton(buttons + "/Button_Compose", page, "Compose"),
             FsmButton(buttons + "/Button_Retire", page, "Retire"),
             FsmButton(retire + "/Button_OK", page, "RetireOK"), FsmButton(retire + "/Button_Cancel", page, "ClosePopup"));
