@@ -225,6 +225,7 @@ public class TopTermsManager : MonoBehaviour
 
     public static void CloseWindow()
     {
+        TopTermsManager.Instance.termsPanel.gameObject.SetActive(false);
     }
 
     /// <summary>

@@ -37,15 +37,25 @@ public static partial class SceneTable
             Obj(UIManager.UICAMERA_PATH + "Anchor/Panel"));
         Scene("Movie", Obj("SceneObj", typeof(MovieManager)));
         // Top: the start button (TopManager.OnStartClick: the user's terms, then the terms window, then
-        // the download); the terms window (shown by TopTermsManager.OpenWindow) and its agree button.
-        string terms = Frame + "Panel_Terms";
+        // the download); the terms window (shown by TopTermsManager.OpenWindow) and its agree button, its
+        // disagree button (the refusal window, whose close closes the terms), and its terms and privacy
+        // buttons, which open the detail window on that page (its tabs, its close); the settings menu.
+        string terms = Frame + "Panel_Terms", detail = terms + "/TermsWindow_Detail";
         Scene("Top", Obj("SceneObj", typeof(TopManager), typeof(TopTermsManager)), UiRoot(),
             Obj(Frame + "Panel_Title/Anchor_TopLeft/Button_Debug"),
             Obj(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", typeof(NGuiEventsToPlaymakerFsmEvents)),
             Button(Frame + "Panel_Title/Button_Start", "SceneObj", typeof(TopManager), "OnStartClick"),
             Obj(terms, typeof(UIPanel)), Value("SceneObj", typeof(TopTermsManager), "termsPanel", terms),
             Value("SceneObj", typeof(TopTermsManager), "termsWindow", terms + "/TermsWindow"),
-            Button(terms + "/TermsWindow/Button_Agree", "SceneObj", typeof(TopTermsManager), "OnAgreeYesButton"));
+            Button(terms + "/TermsWindow/Button_Agree", "SceneObj", typeof(TopTermsManager), "OnAgreeYesButton"),
+            Button(terms + "/TermsWindow/Button_Disagree", "SceneObj", typeof(TopTermsManager), "OnAgreeNgButton"),
+            Button(terms + "/TermsWindow/Button_Terms", "SceneObj", typeof(TopTermsManager), "OnTermsButton"),
+            Button(terms + "/TermsWindow/Button_Privacy", "SceneObj", typeof(TopTermsManager), "OnPrivacyButton"),
+            Value("SceneObj", typeof(TopTermsManager), "termsWindow_NG", terms + "/TermsWindow_NG"),
+            Button(terms + "/TermsWindow_NG/Button_Close", "SceneObj", typeof(TopTermsManager), "OnAgreeNgWindowCloseButton"),
+            Value("SceneObj", typeof(TopTermsManager), "termsWindow_Detail", detail), TermsPages(detail),
+            Button(detail + "/Button_Close", "SceneObj", typeof(TopTermsManager), "OnCloseDetailWindow"),
+            SettingMenu(Frame + "Panel_Setting"));
         // TutorialCheck: its state machine asks for the tutorial's save point (TutorialStepManager.Check),
         // whose answer names the next scene.
         Scene("TutorialCheck", UiRoot(), Obj(Frame + "TopCamera"),
@@ -131,6 +141,55 @@ public static partial class SceneTable
             parts.Add(MessageButton(path, view, path.EndsWith("ShipList") ? "OnClickWebView" : "OnClick"));
         }
         return Group(parts.ToArray());
+    }
+
+    /// The terms detail window's pages, as TopTermsManager.pageInfo holds them (in the order Terms,
+    /// Privacy, FundSettlement, SpecificTrade): each page (also the manager's termsDetail_<page>) with the
+    /// label that takes the server's text, and its tab, a button with its label, which shows that page.
+    static Action TermsPages(string detail)
+    {
+        string[] pages = { "Terms", "Privacy", "FundSettlement", "SpecificTrade" };
+        var parts = new List<Action>();
+        foreach (string page in pages)
+            parts.Add(Group(Obj(detail + "/Page_" + page + "/Label", typeof(UILabel)), Obj(detail + "/Tab_" + page + "/Label", typeof(UILabel)),
+                Value("SceneObj", typeof(TopTermsManager), "termsDetail_" + page, detail + "/Page_" + page),
+                Button(detail + "/Tab_" + page, "SceneObj", typeof(TopTermsManager), "OnDetailTab_" + page)));
+        parts.Add(() => settings.Add(() =>
+        {
+            var manager = At("SceneObj", typeof(TopTermsManager));
+            var infos = (Array)Field(typeof(TopTermsManager), "pageInfo").GetValue(manager);
+            for (int i = 0; i < pages.Length; i++)
+            {
+                object info = infos.GetValue(i);
+                string page = detail + "/Page_" + pages[i], tab = detail + "/Tab_" + pages[i];
+                foreach (var (field, value) in new (string, UnityEngine.Object)[] { ("contentRoot", Make(page)),
+                    ("termsLabel", At(page + "/Label", typeof(UILabel))), ("tabSprite", At(tab, typeof(UIButton))), ("tabLabel", At(tab + "/Label", typeof(UILabel))) })
+                {
+                    var f = info.GetType().GetField(field);
+                    // The child the engine filled in for the field while the scene was not yet set goes.
+                    GameObject filled = (f.GetValue(info) as Component)?.gameObject ?? f.GetValue(info) as GameObject;
+                    if (filled != null && filled.transform.parent == manager.transform && filled.name == field) UnityEngine.Object.DestroyImmediate(filled);
+                    f.SetValue(info, value);
+                }
+            }
+        }));
+        return Group(parts.ToArray());
+    }
+
+    /// The title's settings menu (TopManager.settingMenu): its machine opens the Android menu on
+    /// OpenAndroidMenu (the config button's event, as TopManager.Start sets it) and closes it on
+    /// CloaseEnvMenu (its close button's, which OnClearCache sends too); its data repair button asks
+    /// whether to clear the cache (OnClearCache).
+    static Action SettingMenu(string setting)
+    {
+        string menu = setting + "/AndroidMenu";
+        return Group(Value("SceneObj", typeof(TopManager), "settingMenu", setting), Hidden(menu),
+            Graph(setting, new FsmGraph("Idle").State("Idle").On("OpenAndroidMenu", "Open")
+                .State("Open", FsmAction.Activate(menu, true)).On("CloaseEnvMenu", "Close")
+                .State("Close", FsmAction.Activate(menu, false)).On("FINISHED", "Idle")),
+            FsmButton(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", setting, "OpenEnvMenu"),
+            Button(menu + "/Button_DataRepair", "SceneObj", typeof(TopManager), "OnClearCache"),
+            FsmButton(menu + "/Button_Close", setting, "CloaseEnvMenu"));
     }
 
     const string Api = "Initialize/common/GameApiManager";

@@ -33,10 +33,35 @@ public class JobTests
         Jobs.ToTitle(host);
         // The user id is shown; the first press opens the terms (not yet agreed on the server).
         Assert.Contains("\"USER ID: 1001\"", Jobs.Dump());
+        var texts = System.Text.Json.JsonDocument.Parse(host.Get("/initializeCheck")).RootElement.GetProperty("terms");
+        string Text(string key) => "Label \"" + texts.GetProperty(key).GetString() + "\"";
         Jobs.Tap(Jobs.Title + "Button_Start");
+        // The terms button opens the detail window on the terms of use; each tab shows its page alone,
+        // with the server's text; the privacy button opens it on the privacy policy.
+        string terms = UIManager.UIFRAME_PATH + "Panel_Terms/", detail = terms + "TermsWindow_Detail/";
+        Jobs.Tap(terms + "TermsWindow/Button_Terms");
+        Assert.Contains(Text("use_policy"), Jobs.Dump(detail + "Page_Terms"));
+        foreach (var (tab, key) in new[] { ("Privacy", "privacy_policy"), ("FundSettlement", "payment_law"), ("SpecificTrade", "transaction_law"), ("Terms", "use_policy") })
+        {
+            Jobs.Tap(detail + "Tab_" + tab);
+            Assert.Contains(Text(key), Jobs.Dump(detail + "Page_" + tab));
+            Assert.Single(GameObject.Find(detail.TrimEnd('/')).transform.Cast<Transform>(), t => t.name.StartsWith("Page_") && t.gameObject.activeSelf);
+        }
+        Jobs.Tap(detail + "Button_Close");
+        Jobs.Tap(terms + "TermsWindow/Button_Privacy");
+        Assert.Contains(Text("privacy_policy"), Jobs.Dump(detail + "Page_Privacy"));
+        Jobs.Tap(detail + "Button_Close");
+        Assert.Null(GameObject.Find(detail + "Page_Privacy"));
+        // Refused: the refusal window, whose close closes the terms; the next press shows them again.
+        Jobs.Tap(terms + "TermsWindow/Button_Disagree");
+        Jobs.Tap(terms + "TermsWindow_NG/Button_Close");
+        Assert.Null(GameObject.Find(terms + "TermsWindow"));
+        Jobs.Tap(Jobs.Title + "Button_Start");
+        // Agreed on the server, the terms close.
         Jobs.Tap(Jobs.Agree);
         Assert.True(TestHost.RunUntil(() => !TopTermsManager.IsNeedTermsWindow(), 300));
         Assert.DoesNotContain("\"terms\"", host.Get("/initializeCheck"));
+        Assert.Null(GameObject.Find(terms + "TermsWindow"));
         // The next press goes on to the download scene.
         Jobs.Tap(Jobs.Title + "Button_Start");
         Assert.True(JobSteps.Scene("Download", 300), "scene: " + Engine.LoadedScene);
@@ -92,6 +117,24 @@ public class JobTests
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && Jobs.Dump().Contains("label_playerName \"Captain\""), 900),
             "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
         Assert.Contains("label_playerLv \"12\"", Jobs.Dump());
+        // Launched once more: the settings menu's data repair, confirmed, clears the master database
+        // and the bundles, so the start button offers the download again.
+        Jobs.Run("quit");
+        host.Quit();
+        Jobs.ToTitle(host);
+        string db = Path.Combine(Application.persistentDataPath, AssetBundleDef.DB_FIlE_NAME);
+        string version = Path.Combine(AssetBundleSetting.AssetBundleDirectory, AssetBundleSetting.BUILD_VERSION_FILE_NAME);
+        Assert.True(File.Exists(db) && File.Exists(version));
+        Jobs.Tap(Jobs.Title + "Anchor_BottomRight/Button_Config");
+        Jobs.Tap(UIManager.UIFRAME_PATH + "Panel_Setting/AndroidMenu/Button_DataRepair");
+        Assert.Null(GameObject.Find(UIManager.UIFRAME_PATH + "Panel_Setting/AndroidMenu"));
+        Jobs.Run("frames 30");
+        Jobs.Tap(UIManager.UIFRAME_PATH + "MessageWindow(Clone)/ButtonRight");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(UIManager.UIFRAME_PATH + "MessageWindow(Clone)") == null, 300), Jobs.Dump());
+        Assert.False(File.Exists(db) || File.Exists(version));
+        Jobs.Tap(Jobs.Title + "Button_Start");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "Download" && GameObject.Find(UIManager.UIFRAME_PATH + "RecommendWindow/Button_Download") != null, 600),
+            "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
     }
 
     [Fact]
