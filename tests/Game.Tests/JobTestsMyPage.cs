@@ -50,13 +50,27 @@ public class JobTestsMyPage
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
         Tap(Page + "Chapters/1001");
         Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
-        // The story's only line, spoken by the character at the first position.
+        // The story's first line, spoken by the character at the first position; a tap on the story
+        // shows the next, by the second, and the back-log button the one before again.
         Assert.True(Until("StoryText \"Briefing for mission 1-1.\"", 900), Jobs.Dump());
         Assert.Contains("CharNameText \"Pilot 1\"", Jobs.Dump());
         Assert.Contains("Character101", Jobs.Dump(Page + "Scenes_Story/CharPositions/Left0"));
-        // A tap on the story after its last line goes back to the chapters (a new entry of the
-        // scene history: back goes through the chapters opened before), then back to My Page.
         Tap(Page + "Scenes_Story");
+        Assert.True(Until("StoryText \"Enemy airships were seen over sector 1-1.\""), Jobs.Dump());
+        Assert.Contains("CharNameText \"Pilot 2\"", Jobs.Dump());
+        Tap(Page + "Scenes_Story/Button_BackLog");
+        Assert.True(Until("StoryText \"Briefing for mission 1-1.\""), Jobs.Dump());
+        // The skip button leaves the story at once, back to the chapters (a new entry of the scene
+        // history: back goes through the chapters opened before). The next chapter's story, after
+        // its last line, goes back on a tap; then back to My Page.
+        Tap(Page + "Scenes_Story/Button_Skip");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Page + "Chapters/1002");
+        Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
+        Assert.True(Until("StoryText \"Briefing for mission 1-2.\"", 900), Jobs.Dump());
+        Tap(Page + "Scenes_Story");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Back);
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
         Tap(Back);
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
