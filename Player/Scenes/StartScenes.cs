@@ -21,8 +21,9 @@ public static partial class SceneTable
                 typeof(MissionWork), typeof(MissionBattleWork), typeof(CheckUpdateBundle),
                 typeof(ImagesPoolLoader), typeof(FullSizeImagePoolLoader), typeof(GvGNetworkManager)),
             Obj("Initialize/common/SoundManager", typeof(SoundManager), typeof(AudioListener)),
-            // MenuGiftData reads the loading indicator's "Container" child.
+            // MenuGiftData reads the loading indicator's "Container" child: the container it shows and hides.
             Obj("Initialize/common/Loading/Container"), Obj("Initialize/common/Loading", typeof(Loading)),
+            Value("Initialize/common/Loading", typeof(Loading), "container", "Initialize/common/Loading/Container"),
             // These rename or destroy their own object, so each has one of its own (the tutorial's
             // step manager goes away at the first My Page visit).
             Obj("Initialize/common/TFIAPManager", typeof(TFIAPManager)),
@@ -77,6 +78,7 @@ public static partial class SceneTable
             Value("SceneObj", typeof(LoginSceneViewController), "loginPage", page), Hidden(page), LoginCards(page),
             Graph(login, new FsmGraph("Start").State("Start").On("OpenCard", "OpenCard")
                 .State("OpenCard", FsmAction.Wait(1f)).On("FINISHED", "touchIdle").State("touchIdle").On("GO_NEXT", "End").State("End")));
+        CampaignPopup();
         Scene("MyPage", Obj("SceneObj", typeof(MenuSceneManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuSceneViewController)), ("PreparationTop", typeof(MenuPreparationTopViewController)),
                 ("DockTop", typeof(MenuDockTopViewController)), ("Fleet", typeof(MenuFleetViewController)),
@@ -86,6 +88,8 @@ public static partial class SceneTable
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)), Obj(Frame + "TopCamera/Top", typeof(UIPanel)),
             Value(Body + "/Scenes_MyPage", typeof(MenuSceneViewController), "menuUserStatus", Frame + "TopCamera/Top/MainPanel/PlayerStatus"),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
+            // The manager's header, a UI camera: the view puts the campaign popup on its Top/MainPanel/Mypage_popup.
+            Obj(Frame + "TopCamera", typeof(UICamera)), Value("SceneObj", typeof(MenuSceneManager), "header", Frame + "TopCamera"),
             MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuTutorialViewController)), ("PreparationTop", null), ("DockTop", null)), TutorialMyPage());
@@ -191,6 +195,21 @@ public static partial class SceneTable
             Button(menu + "/Button_DataRepair", "SceneObj", typeof(TopManager), "OnClearCache"),
             FsmButton(menu + "/Button_Close", setting, "CloaseEnvMenu"));
     }
+
+    /// My Page's campaign popup (the prefab Popup_BeginnersBonus, which the view copies when the server
+    /// tells of a campaign): its title and caption, its closing animation, and its buttons: the single
+    /// one (a campaign with no page) and the pair, whose OK opens the campaign's page and whose close
+    /// closes it.
+    static void CampaignPopup() => PrefabContent("Popup_BeginnersBonus", go =>
+    {
+        var window = go.AddComponent<CampaignLoginBonusWindow>();
+        Set(window, "label_title", Child(go, "Popup/Label_Title", typeof(UILabel)).GetComponent<UILabel>());
+        Set(window, "label_caption", Child(go, "Popup/Label_Caption", typeof(UILabel)).GetComponent<UILabel>());
+        go.AddComponent<Animation>().AddClip(new AnimationClip { name = "Popup_Close", length = 0.3f }, "Popup_Close");
+        foreach (var (path, method) in new[] { ("Popup/Button_Single", "OnClickOKBtn"), ("Popup/Button_Double/Button_OK", "OnClickOKBtn"),
+            ("Popup/Button_Double/Button_Close", "OnClickClose") })
+            Child(go, path, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(window, method));
+    });
 
     const string Api = "Initialize/common/GameApiManager";
 

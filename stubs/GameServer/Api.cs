@@ -396,7 +396,7 @@ public partial class GameServer
 		var (hp, atk) = st.PartyTotals(selected, st.GvgParties);
 		var ship = st.Ships.First(s => (int)s["ship_id"] == selected);
 		var user = new Dictionary<string, object>(u) { ["ap"] = st.CurrentAp(), ["rare_emblem"] = 0, ["is_max_lv"] = next == null ? 1 : 0 };
-		return Ok(new Dictionary<string, object>
+		var info = new Dictionary<string, object>
 		{
 			["leader"] = u["leader_char_id"], ["now"] = PlayerState.Fmt(DateTime.Now), ["t_user"] = user,
 			["nowExp"] = (int)u["exp"] - curExp, ["nextExp"] = next == null ? 0 : Convert.ToInt32(next["total_exp"]) - curExp,
@@ -409,7 +409,17 @@ public partial class GameServer
 			["banner"] = master.Rows("m_gacha").Select(g => (object)new Dictionary<string, object> { ["url"] = "/gacha", ["image_path"] = "banner/gacha_" + g["gacha_id"] + ".png" }).ToList(),
 			["newUserLoginInfo"] = new Dictionary<string, object> { ["login_days"] = st.LoginDays, ["first_flag"] = 0 },
 			["promotion"] = Promotions(),
-		});
+		};
+		// The campaign's popup, while its reward waits in the present box: it leads to the box.
+		var reward = st.Gifts.FirstOrDefault(g => (string)g["description"] == PlayerState.Campaign);
+		if (reward != null)
+		{
+			info["transition_popup_data"] = new Dictionary<string, object>
+			{
+				["title"] = PlayerState.Campaign, ["caption"] = reward["name"] + " x" + reward["count"] + " waits in the present box.", ["url"] = "/present",
+			};
+		}
+		return Ok(info);
 	}
 
 	/// <summary>The presents not yet told of, each told once: My Page shows them one by one as it opens.</summary>

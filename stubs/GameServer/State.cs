@@ -47,6 +47,8 @@ public class PlayerState
 	public DateTime ApAt = DateTime.Now;
 	public int LoginDays;
 	public DateTime LastLoginBonus = DateTime.MinValue;
+	/// <summary>The running campaign: its reward waits in the present box until received, and My Page tells of it meanwhile.</summary>
+	public const string Campaign = "Campaign reward";
 	private int nextId = 1;
 
 	public int NextId() { return nextId++; }
@@ -119,7 +121,7 @@ public class PlayerState
 			Visited[key] = 1;
 		}
 		Gifts.Add(Gift(1, 3, "Login reward"));
-		Gifts.Add(Gift(4, 1, "Campaign reward"));
+		Gifts.Add(Gift(4, 1, Campaign));
 		Gifts.Add(Gift(7, 2, "Maintenance apology"));
 		Guild = new Dictionary<string, object>
 		{

@@ -154,6 +154,19 @@ public class JobTestsMyPage
         }
         Assert.True(TestHost.RunUntil(() => GameObject.Find(window) == null, 300), Jobs.Dump(window));
         Assert.Contains("\"promotion\":[]", host.Get("/mypage/getMypageInfo"));
+        // Then the campaign's popup tells of its reward, waiting in the box; its OK opens the present
+        // box, which holds it. Back on My Page it tells of it again, and its close plays its closing.
+        string campaign = Jobs.Header + "Mypage_popup/Popup_BeginnersBonus(Clone)";
+        var offered = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/getMypageInfo")).RootElement.GetProperty("transition_popup_data");
+        Assert.True(Until("Label_Caption \"" + offered.GetProperty("caption").GetString() + "\""), Jobs.Dump(Jobs.Header + "Mypage_popup"));
+        Assert.Contains("Label_Title \"" + offered.GetProperty("title").GetString() + "\"", Jobs.Dump(campaign));
+        Tap(campaign + "/Popup/Button_Double/Button_OK");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal(EnvironmentConfig.PresentPageURL, BaseSingleton<GameWork>.Instance.simple_webview_url);
+        Jobs.Link("My Page");
+        Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
+        Tap(campaign + "/Popup/Button_Double/Button_Close");
+        Assert.True(GameObject.Find(campaign).GetComponent<Animation>().IsPlaying("Popup_Close"));
     }
 
     [Fact]
