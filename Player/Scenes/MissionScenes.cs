@@ -82,13 +82,18 @@ public static partial class SceneTable
     static Action LimitMissionListPage() =>
         Value(MissionPage("LimitMissionList"), typeof(LimitMissionListViewController), "LimitMissionBaseSceneManager", "SceneObj");
 
-    /// A mission's stages (a Button_StageList each), in a scroll view.
+    /// A mission's stages (a Button_StageList each), in a scroll view; the alert the page shows over them
+    /// (a tip after a lost or retreated sortie, or the server's notice), whose OK closes it.
     static Action MissionListPage()
     {
-        string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid";
+        string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid", alert = l + "/AlertPopUpWindow";
         Type view = typeof(MissionListViewController);
         return Group(Value(l, view, "basescenemanager", "SceneObj"), Value(l, view, "MissionManager", "SceneObj"),
-            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid));
+            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid),
+            Hidden(alert, typeof(AlertInformation)), Obj(alert + "/Label_Title", typeof(UILabel)), Obj(alert + "/Label_Message", typeof(UILabel)),
+            Value(alert, typeof(AlertInformation), "titleLabel", alert + "/Label_Title"),
+            Value(alert, typeof(AlertInformation), "messageLabel", alert + "/Label_Message"),
+            Value(l, view, "alertPopUpWindow", alert), Button(alert + "/Button_OK", alert, typeof(AlertInformation), "OnClickOkButton"));
     }
 
     /// The parties for a stage (a Button_PartyFormation each): a party opens the sortie window, whose OK

@@ -1,5 +1,6 @@
 // The program's jobs that leave My Page for the missions: the world, map, stages and parties of the
 // Mission scene and the sortie into a battle, the limit missions, the trial mission and the dock.
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,22 @@ public class JobTestsMission
         int ap = Ap(host);
         Sortie("10011");
         Assert.Equal(ap - 6, Ap(host));
+        // Retreated (the pause window's retire, then yes), the sortie goes back to the mission's stages,
+        // where a tip tells how to win; its OK closes it.
+        string window = UIManager.UIFRAME_PATH + "MessageWindow(Clone)", alert = Body + "Scenes_MissionList/AlertPopUpWindow";
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            if (GameObject.Find(window) == null) Jobs.Run("tap " + UIManager.UIFRAME_PATH + "CharaIconPanel/AnchorBottom/ButtonPause");
+            return GameObject.Find(window) != null;
+        }, 300), Jobs.Dump());
+        Jobs.Run("frames 15");
+        Jobs.Tap(window + "/ButtonLeft");
+        Jobs.Run("frames 15");
+        Jobs.Tap(window + "/ButtonRight");
+        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
+        Assert.True(TestHost.RunUntil(() => Regex.IsMatch(Jobs.Dump(alert), "Label_Title \"[^\"]+\""), 300), Jobs.Dump());
+        Jobs.Tap(alert + "/Button_OK");
+        Assert.Null(GameObject.Find(alert));
     }
 
     [Fact]
