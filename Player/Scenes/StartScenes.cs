@@ -153,11 +153,12 @@ public static partial class SceneTable
     static Action TermsPages(string detail)
     {
         string[] pages = { "Terms", "Privacy", "FundSettlement", "SpecificTrade" };
+        string[] tabs = { "OnDetailTab_Terms", "OnDetailTab_Privacy", "OnDetailTab_FundSettlement", "OnDetailTab_SpecificTrade" };
         var parts = new List<Action>();
-        foreach (string page in pages)
-            parts.Add(Group(Obj(detail + "/Page_" + page + "/Label", typeof(UILabel)), Obj(detail + "/Tab_" + page + "/Label", typeof(UILabel)),
-                Value("SceneObj", typeof(TopTermsManager), "termsDetail_" + page, detail + "/Page_" + page),
-                Button(detail + "/Tab_" + page, "SceneObj", typeof(TopTermsManager), "OnDetailTab_" + page)));
+        for (int i = 0; i < pages.Length; i++)
+            parts.Add(Group(Obj(detail + "/Page_" + pages[i] + "/Label", typeof(UILabel)), Obj(detail + "/Tab_" + pages[i] + "/Label", typeof(UILabel)),
+                Value("SceneObj", typeof(TopTermsManager), "termsDetail_" + pages[i], detail + "/Page_" + pages[i]),
+                Button(detail + "/Tab_" + pages[i], "SceneObj", typeof(TopTermsManager), tabs[i])));
         parts.Add(() => settings.Add(() =>
         {
             var manager = At("SceneObj", typeof(TopTermsManager));
