@@ -21,8 +21,9 @@ public static partial class SceneTable
                 typeof(MissionWork), typeof(MissionBattleWork), typeof(CheckUpdateBundle),
                 typeof(ImagesPoolLoader), typeof(FullSizeImagePoolLoader), typeof(GvGNetworkManager)),
             Obj("Initialize/common/SoundManager", typeof(SoundManager), typeof(AudioListener)),
-            // MenuGiftData reads the loading indicator's "Container" child.
+            // MenuGiftData reads the loading indicator's "Container" child: the container it shows and hides.
             Obj("Initialize/common/Loading/Container"), Obj("Initialize/common/Loading", typeof(Loading)),
+            Value("Initialize/common/Loading", typeof(Loading), "container", "Initialize/common/Loading/Container"),
             // These rename or destroy their own object, so each has one of its own (the tutorial's
             // step manager goes away at the first My Page visit).
             Obj("Initialize/common/TFIAPManager", typeof(TFIAPManager)),
@@ -37,15 +38,25 @@ public static partial class SceneTable
             Obj(UIManager.UICAMERA_PATH + "Anchor/Panel"));
         Scene("Movie", Obj("SceneObj", typeof(MovieManager)));
         // Top: the start button (TopManager.OnStartClick: the user's terms, then the terms window, then
-        // the download); the terms window (shown by TopTermsManager.OpenWindow) and its agree button.
-        string terms = Frame + "Panel_Terms";
+        // the download); the terms window (shown by TopTermsManager.OpenWindow) and its agree button, its
+        // disagree button (the refusal window, whose close closes the terms), and its terms and privacy
+        // buttons, which open the detail window on that page (its tabs, its close); the settings menu.
+        string terms = Frame + "Panel_Terms", detail = terms + "/TermsWindow_Detail";
         Scene("Top", Obj("SceneObj", typeof(TopManager), typeof(TopTermsManager)), UiRoot(),
             Obj(Frame + "Panel_Title/Anchor_TopLeft/Button_Debug"),
             Obj(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", typeof(NGuiEventsToPlaymakerFsmEvents)),
             Button(Frame + "Panel_Title/Button_Start", "SceneObj", typeof(TopManager), "OnStartClick"),
             Obj(terms, typeof(UIPanel)), Value("SceneObj", typeof(TopTermsManager), "termsPanel", terms),
             Value("SceneObj", typeof(TopTermsManager), "termsWindow", terms + "/TermsWindow"),
-            Button(terms + "/TermsWindow/Button_Agree", "SceneObj", typeof(TopTermsManager), "OnAgreeYesButton"));
+            Button(terms + "/TermsWindow/Button_Agree", "SceneObj", typeof(TopTermsManager), "OnAgreeYesButton"),
+            Button(terms + "/TermsWindow/Button_Disagree", "SceneObj", typeof(TopTermsManager), "OnAgreeNgButton"),
+            Button(terms + "/TermsWindow/Button_Terms", "SceneObj", typeof(TopTermsManager), "OnTermsButton"),
+            Button(terms + "/TermsWindow/Button_Privacy", "SceneObj", typeof(TopTermsManager), "OnPrivacyButton"),
+            Value("SceneObj", typeof(TopTermsManager), "termsWindow_NG", terms + "/TermsWindow_NG"),
+            Button(terms + "/TermsWindow_NG/Button_Close", "SceneObj", typeof(TopTermsManager), "OnAgreeNgWindowCloseButton"),
+            Value("SceneObj", typeof(TopTermsManager), "termsWindow_Detail", detail), TermsPages(detail),
+            Button(detail + "/Button_Close", "SceneObj", typeof(TopTermsManager), "OnCloseDetailWindow"),
+            SettingMenu(Frame + "Panel_Setting"));
         // TutorialCheck: its state machine asks for the tutorial's save point (TutorialStepManager.Check),
         // whose answer names the next scene.
         Scene("TutorialCheck", UiRoot(), Obj(Frame + "TopCamera"),
@@ -67,6 +78,7 @@ public static partial class SceneTable
             Value("SceneObj", typeof(LoginSceneViewController), "loginPage", page), Hidden(page), LoginCards(page),
             Graph(login, new FsmGraph("Start").State("Start").On("OpenCard", "OpenCard")
                 .State("OpenCard", FsmAction.Wait(1f)).On("FINISHED", "touchIdle").State("touchIdle").On("GO_NEXT", "End").State("End")));
+        CampaignPopup();
         Scene("MyPage", Obj("SceneObj", typeof(MenuSceneManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuSceneViewController)), ("PreparationTop", typeof(MenuPreparationTopViewController)),
                 ("DockTop", typeof(MenuDockTopViewController)), ("Fleet", typeof(MenuFleetViewController)),
@@ -76,6 +88,8 @@ public static partial class SceneTable
             Obj(Body + "/Scenes_MyPage", typeof(UIPanel)), Obj(Body, typeof(UIPanel)), Obj(Frame + "TopCamera/Top", typeof(UIPanel)),
             Value(Body + "/Scenes_MyPage", typeof(MenuSceneViewController), "menuUserStatus", Frame + "TopCamera/Top/MainPanel/PlayerStatus"),
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
+            // The manager's header, a UI camera: the view puts the campaign popup on its Top/MainPanel/Mypage_popup.
+            Obj(Frame + "TopCamera", typeof(UICamera)), Value("SceneObj", typeof(MenuSceneManager), "header", Frame + "TopCamera"),
             MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuTutorialViewController)), ("PreparationTop", null), ("DockTop", null)), TutorialMyPage());
@@ -132,6 +146,71 @@ public static partial class SceneTable
         }
         return Group(parts.ToArray());
     }
+
+    /// The terms detail window's pages, as TopTermsManager.pageInfo holds them (in the order Terms,
+    /// Privacy, FundSettlement, SpecificTrade): each page (also the manager's termsDetail_<page>) with the
+    /// label that takes the server's text, and its tab, a button with its label, which shows that page.
+    static Action TermsPages(string detail)
+    {
+        string[] pages = { "Terms", "Privacy", "FundSettlement", "SpecificTrade" };
+        string[] tabs = { "OnDetailTab_Terms", "OnDetailTab_Privacy", "OnDetailTab_FundSettlement", "OnDetailTab_SpecificTrade" };
+        var parts = new List<Action>();
+        for (int i = 0; i < pages.Length; i++)
+            parts.Add(Group(Obj(detail + "/Page_" + pages[i] + "/Label", typeof(UILabel)), Obj(detail + "/Tab_" + pages[i] + "/Label", typeof(UILabel)),
+                Value("SceneObj", typeof(TopTermsManager), "termsDetail_" + pages[i], detail + "/Page_" + pages[i]),
+                Button(detail + "/Tab_" + pages[i], "SceneObj", typeof(TopTermsManager), tabs[i])));
+        parts.Add(() => settings.Add(() =>
+        {
+            var manager = At("SceneObj", typeof(TopTermsManager));
+            var infos = (Array)Field(typeof(TopTermsManager), "pageInfo").GetValue(manager);
+            for (int i = 0; i < pages.Length; i++)
+            {
+                object info = infos.GetValue(i);
+                string page = detail + "/Page_" + pages[i], tab = detail + "/Tab_" + pages[i];
+                foreach (var (field, value) in new (string, UnityEngine.Object)[] { ("contentRoot", Make(page)),
+                    ("termsLabel", At(page + "/Label", typeof(UILabel))), ("tabSprite", At(tab, typeof(UIButton))), ("tabLabel", At(tab + "/Label", typeof(UILabel))) })
+                {
+                    var f = info.GetType().GetField(field);
+                    // The child the engine filled in for the field while the scene was not yet set goes.
+                    GameObject filled = (f.GetValue(info) as Component)?.gameObject ?? f.GetValue(info) as GameObject;
+                    if (filled != null && filled.transform.parent == manager.transform && filled.name == field) UnityEngine.Object.DestroyImmediate(filled);
+                    f.SetValue(info, value);
+                }
+            }
+        }));
+        return Group(parts.ToArray());
+    }
+
+    /// The title's settings menu (TopManager.settingMenu): its machine opens the Android menu on
+    /// OpenAndroidMenu (the config button's event, as TopManager.Start sets it) and closes it on
+    /// CloaseEnvMenu (its close button's, which OnClearCache sends too); its data repair button asks
+    /// whether to clear the cache (OnClearCache).
+    static Action SettingMenu(string setting)
+    {
+        string menu = setting + "/AndroidMenu";
+        return Group(Value("SceneObj", typeof(TopManager), "settingMenu", setting), Hidden(menu),
+            Graph(setting, new FsmGraph("Idle").State("Idle").On("OpenAndroidMenu", "Open")
+                .State("Open", FsmAction.Activate(menu, true)).On("CloaseEnvMenu", "Close")
+                .State("Close", FsmAction.Activate(menu, false)).On("FINISHED", "Idle")),
+            FsmButton(Frame + "Panel_Title/Anchor_BottomRight/Button_Config", setting, "OpenEnvMenu"),
+            Button(menu + "/Button_DataRepair", "SceneObj", typeof(TopManager), "OnClearCache"),
+            FsmButton(menu + "/Button_Close", setting, "CloaseEnvMenu"));
+    }
+
+    /// My Page's campaign popup (the prefab Popup_BeginnersBonus, which the view copies when the server
+    /// tells of a campaign): its title and caption, its closing animation, and its buttons: the single
+    /// one (a campaign with no page) and the pair, whose OK opens the campaign's page and whose close
+    /// closes it.
+    static void CampaignPopup() => PrefabContent("Popup_BeginnersBonus", go =>
+    {
+        var window = go.AddComponent<CampaignLoginBonusWindow>();
+        Set(window, "label_title", Child(go, "Popup/Label_Title", typeof(UILabel)).GetComponent<UILabel>());
+        Set(window, "label_caption", Child(go, "Popup/Label_Caption", typeof(UILabel)).GetComponent<UILabel>());
+        go.AddComponent<Animation>().AddClip(new AnimationClip { name = "Popup_Close", length = 0.3f }, "Popup_Close");
+        foreach (var (path, method) in new[] { ("Popup/Button_Single", "OnClickOKBtn"), ("Popup/Button_Double/Button_OK", "OnClickOKBtn"),
+            ("Popup/Button_Double/Button_Close", "OnClickClose") })
+            Child(go, path, typeof(UIButton)).GetComponent<UIButton>().onClick.Add(new EventDelegate(window, method));
+    });
 
     const string Api = "Initialize/common/GameApiManager";
 

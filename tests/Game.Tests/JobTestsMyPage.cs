@@ -50,13 +50,27 @@ public class JobTestsMyPage
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
         Tap(Page + "Chapters/1001");
         Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
-        // The story's only line, spoken by the character at the first position.
+        // The story's first line, spoken by the character at the first position; a tap on the story
+        // shows the next, by the second, and the back-log button the one before again.
         Assert.True(Until("StoryText \"Briefing for mission 1-1.\"", 900), Jobs.Dump());
         Assert.Contains("CharNameText \"Pilot 1\"", Jobs.Dump());
         Assert.Contains("Character101", Jobs.Dump(Page + "Scenes_Story/CharPositions/Left0"));
-        // A tap on the story after its last line goes back to the chapters (a new entry of the
-        // scene history: back goes through the chapters opened before), then back to My Page.
         Tap(Page + "Scenes_Story");
+        Assert.True(Until("StoryText \"Enemy airships were seen over sector 1-1.\""), Jobs.Dump());
+        Assert.Contains("CharNameText \"Pilot 2\"", Jobs.Dump());
+        Tap(Page + "Scenes_Story/Button_BackLog");
+        Assert.True(Until("StoryText \"Briefing for mission 1-1.\""), Jobs.Dump());
+        // The skip button leaves the story at once, back to the chapters (a new entry of the scene
+        // history: back goes through the chapters opened before). The next chapter's story, after
+        // its last line, goes back on a tap; then back to My Page.
+        Tap(Page + "Scenes_Story/Button_Skip");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Page + "Chapters/1002");
+        Assert.True(JobSteps.Scene("Story"), "scene: " + Engine.LoadedScene);
+        Assert.True(Until("StoryText \"Briefing for mission 1-2.\"", 900), Jobs.Dump());
+        Tap(Page + "Scenes_Story");
+        Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
+        Tap(Back);
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
         Tap(Back);
         Assert.True(JobSteps.Scene("FlashBackStory"), "scene: " + Engine.LoadedScene);
@@ -172,6 +186,19 @@ public class JobTestsMyPage
         }
         Assert.True(TestHost.RunUntil(() => GameObject.Find(window) == null, 300), Jobs.Dump(window));
         Assert.Contains("\"promotion\":[]", host.Get("/mypage/getMypageInfo"));
+        // Then the campaign's popup tells of its reward, waiting in the box; its OK opens the present
+        // box, which holds it. Back on My Page it tells of it again, and its close plays its closing.
+        string campaign = Jobs.Header + "Mypage_popup/Popup_BeginnersBonus(Clone)";
+        var offered = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/getMypageInfo")).RootElement.GetProperty("transition_popup_data");
+        Assert.True(Until("Label_Caption \"" + offered.GetProperty("caption").GetString() + "\""), Jobs.Dump(Jobs.Header + "Mypage_popup"));
+        Assert.Contains("Label_Title \"" + offered.GetProperty("title").GetString() + "\"", Jobs.Dump(campaign));
+        Tap(campaign + "/Popup/Button_Double/Button_OK");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Equal(EnvironmentConfig.PresentPageURL, BaseSingleton<GameWork>.Instance.simple_webview_url);
+        Jobs.Link("My Page");
+        Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
+        Tap(campaign + "/Popup/Button_Double/Button_Close");
+        Assert.True(GameObject.Find(campaign).GetComponent<Animation>().IsPlaying("Popup_Close"));
     }
 
     [Fact]
