@@ -160,8 +160,9 @@ public class GachaManager : BaseSceneManager
         SoundManager.PlaySelectSound();
 
         // The web view URL is the base URL plus "/" plus the given path, so the path should not
-        // start with a slash.
-        string url = EnvironmentConfig.BaseURL + "/" + webviewUrl;
+        // start with a slash; a full address (the crystal shop's, EnvironmentConfig.CrystalPageURL)
+        // is opened as it is.
+        string url = webviewUrl.StartsWith(EnvironmentConfig.BaseURL) ? webviewUrl : EnvironmentConfig.BaseURL + "/" + webviewUrl;
 
         BaseSingleton<GameWork>.Instance.simple_webview_url = url;
 

@@ -10,6 +10,7 @@ public class GachaPage_TopTab : MonoBehaviour
 {
 	private static readonly string TAB_PREFAB_PATH = "Prefabs/Gacha/GachaTab";
 	private static readonly string JSON_TAB_NAME = "tab_name";
+	private static readonly string JSON_WEBVIEW_URL = "webview_url";
 
 	public int TabId { get; private set; }
 
@@ -40,6 +41,8 @@ public class GachaPage_TopTab : MonoBehaviour
 		}
 		tab.TabId = tabId;
 		tab.banner = banner;
+		// The tab's crew rate page (its button hidden when the tab has none).
+		banner.WebviewUrl = data.GetObject<string>(JSON_WEBVIEW_URL);
 		UILabel label = obj.GetComponentInChildren<UILabel>();
 		if (label != null)
 		{

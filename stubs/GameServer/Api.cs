@@ -117,9 +117,9 @@ public partial class GameServer
 		routes["/gacha/executePointGacha"] = r => Draw(r, "gacha_p");
 		routes["/gacha/executeTicketGacha"] = r => Draw(r, "ticket");
 		routes["/gacha/getBonusSheet"] = BonusSheet;
-		routes["/gacha/canTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["can_treasure_route"] = false });
+		routes["/gacha/canTreasureRoute"] = r => Ok(new Dictionary<string, object> { ["can_treasure_route"] = TreasurePending > 0 });
 		routes["/gacha/getTreasureRoute"] = TreasureRoute;
-		routes["/gacha/executeTreasureRoute"] = r => Fail(301, "The treasure route is not open.");
+		routes["/gacha/executeTreasureRoute"] = ExecuteTreasureRoute;
 
 		MapMissions();
 	}
@@ -132,7 +132,10 @@ public partial class GameServer
 	private const int GvgAwakeSeats = 3;
 	/// <summary>Each guild battle party's ship, when it is not the party's own (a party's id is its ship's).</summary>
 	private readonly Dictionary<int, int> GvgShips = new Dictionary<int, int>();
-	private int DrawCount;
+	/// <summary>The bonus sheet's stamps (one a draw, ten a sheet).</summary>
+	private int SheetStamps;
+	/// <summary>The treasure route: the gauge walked so far, and the points drawn that it has yet to walk.</summary>
+	private int TreasureGauge, TreasurePending;
 
 	// ---- start-up ----
 
@@ -883,64 +886,126 @@ public partial class GameServer
 			var info = new List<object>
 			{
 				Banner(id, type, 1, price, label),
-				Banner(id, type, 10, price * 10, label),
+				Banner(id, type, Convert.ToInt32(g["max_gacha_num"]), price, label),
 			};
 			tabs.Add(new Dictionary<string, object>
 			{
 				["id"] = id, ["tab_name"] = label + " Gacha", ["banner_name"] = "GachaPage_TopBanner", ["banner_image_path"] = "banner/gacha_" + id + ".png",
 				["gacha_info"] = info, ["char_info"] = master.Rows("m_gacha_draw_table").Take(3).Select(d => (object)new Dictionary<string, object> { ["char_id"] = d["object_id"] }).ToList(),
+				["webview_url"] = "gacha/rate?gacha_id=" + id,
 			});
 		}
+		// The featured crew (the master's recommendations): a banner to look at, with no draw of its own.
+		tabs.Add(new Dictionary<string, object>
+		{
+			["tab_name"] = "Featured", ["banner_name"] = "GachaPage_TopBannerRecommend", ["banner_image_path"] = "banner/gacha_recommend.png",
+			["char_info"] = master.Rows("m_gacha_recommendation").Select(d => (object)new Dictionary<string, object> { ["char_id"] = d["object_id"] }).ToList(),
+		});
 		var items = new Dictionary<string, object>
 		{
 			["item_list"] = st.Items.Select(i => (object)new Dictionary<string, object> { ["item_id"] = i["item_id"], ["count"] = i["count"] }).ToList(),
 			["crystal_count"] = st.User["crystal"], ["gacha_point"] = st.User["gacha_p"],
+			["ticket"] = master.Rows("m_item").Where(m => Convert.ToInt32(m["type"]) == 3 && st.ItemCount(Convert.ToInt32(m["id"])) > 0)
+				.Select(m => (object)new Dictionary<string, object> { ["id"] = m["id"], ["count"] = st.ItemCount(Convert.ToInt32(m["id"])) }).ToList(),
 		};
 		return Ok(new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["Gacha"] = new Dictionary<string, object> { ["Tab"] = tabs }, ["Items"] = items } });
 	}
 
-	/// <summary>The bonus sheet: one cell per draw, ten cells a sheet, each cell an item from the master table.</summary>
-	private object BonusSheet(Req r)
+	/// <summary>The bonus sheet: ten cells a sheet, each an item from the master table; a draw stamps the next cell.</summary>
+	private object BonusSheet(Req r) => Ok(Sheet(-1));
+
+	/// <summary>The sheet as it stands, the cell <paramref name="got"/> (if any) stamped by the draw just made.</summary>
+	private Dictionary<string, object> Sheet(int got)
 	{
 		var items = master.Rows("m_item");
 		var cells = new List<object>();
 		var masterCells = new List<object>();
+		int stamped = got >= 0 ? got : SheetStamps % 10;
 		for (int i = 0; i < 10; i++)
 		{
 			var item = items[i % items.Count];
-			cells.Add(new Dictionary<string, object> { ["object_category"] = 2, ["object_id"] = item["id"], ["get_flag"] = i < DrawCount % 10 ? 1 : 0, ["is_already"] = i < DrawCount % 10 ? 1 : 0, ["amount"] = 1 + i % 3 });
-			masterCells.Add(new Dictionary<string, object> { ["nameNum"] = item["name"] + " x" + (1 + i % 3), ["description"] = item["description"], ["object_category"] = 2, ["object_id"] = item["id"] });
+			cells.Add(new Dictionary<string, object>
+			{
+				["object_category"] = 1, ["object_id"] = item["id"], ["get_flag"] = i == got ? 1 : 0, ["is_already"] = i < stamped ? 1 : 0, ["amount"] = 1 + i % 3,
+				["nameNum"] = item["name"] + " x" + (1 + i % 3), ["description"] = item["description"],
+			});
+			masterCells.Add(new Dictionary<string, object> { ["nameNum"] = item["name"] + " x" + (1 + i % 3), ["description"] = item["description"], ["object_category"] = 1, ["object_id"] = item["id"] });
 		}
-		return Ok(new Dictionary<string, object>
+		return new Dictionary<string, object>
 		{
-			["sheet_name"] = "Bonus Sheet", ["sheet_no"] = DrawCount / 10 + 1, ["max_sheet_count"] = 10, ["start_at"] = PlayerState.Fmt(DateTime.Today.AddDays(-7)),
+			["sheet_name"] = "Bonus Sheet", ["sheet_no"] = SheetStamps / 10 + 1, ["max_sheet_count"] = 10, ["start_at"] = PlayerState.Fmt(DateTime.Today.AddDays(-7)),
 			["end_at"] = PlayerState.Fmt(DateTime.Today.AddDays(23)), ["adspace_image_path"] = "banner/gacha/sheet.png", ["sheet_info"] = cells,
 			["master"] = new Dictionary<string, object> { ["1"] = masterCells },
+		};
+	}
+
+	/// <summary>The gacha whose draw a crew island of the treasure route gives.</summary>
+	private const int TreasureGachaId = 1;
+
+	/// <summary>The treasure route's islands, walked in a loop a hundred gauge points each: a crew draw, then three master items.</summary>
+	private List<Dictionary<string, object>> TreasureIslands()
+	{
+		var islands = new List<Dictionary<string, object>>
+		{
+			new Dictionary<string, object> { ["object_category"] = 17, ["object_id"] = TreasureGachaId, ["amount"] = 1, ["island_type"] = 3, ["name"] = "Crew draw", ["nameNum"] = "Crew draw x1" },
+		};
+		islands.AddRange(master.Rows("m_item").Take(3).Select((item, i) => new Dictionary<string, object>
+		{
+			["object_category"] = 1, ["object_id"] = item["id"], ["amount"] = 1, ["island_type"] = i % 2 + 1, ["name"] = item["name"], ["nameNum"] = item["name"] + " x1",
+		}));
+		return islands;
+	}
+
+	/// <summary>The treasure route as it stands: where the gauge is.</summary>
+	private object TreasureRoute(Req r) => Ok(new Dictionary<string, object>
+	{
+		["item_list"] = TreasureIslands().Cast<object>().ToList(), ["gauge_value_position"] = TreasureGauge, ["gauge_value_progress"] = 0, ["webview_url"] = "gacha/treasure",
+	});
+
+	/// <summary>Walks the route by the points drawn since the last walk: each island passed gives its item, a crew island a draw.</summary>
+	private object ExecuteTreasureRoute(Req r)
+	{
+		if (TreasurePending <= 0) { return Fail(301, "The treasure route has nothing to walk."); }
+		var islands = TreasureIslands();
+		int from = TreasureGauge, move = TreasurePending;
+		var chars = new List<object>();
+		var items = new List<object>();
+		for (int c = from / 100; c < (from + move) / 100; c++)
+		{
+			var island = islands[c % islands.Count];
+			int category = (int)island["object_category"], id = Convert.ToInt32(island["object_id"]), amount = (int)island["amount"];
+			if (category == 17) { chars.Add(DrawResult(DrawChar(id))); continue; }
+			st.AddItem(id, amount);
+			items.Add(new Dictionary<string, object> { ["object_category"] = category, ["object_id"] = id, ["amount"] = amount });
+		}
+		TreasureGauge += move;
+		TreasurePending = 0;
+		st.Touch("t_user_char", "t_user_item");
+		var walk = new Dictionary<string, object>
+		{
+			["item_list"] = islands.Cast<object>().ToList(), ["gauge_value_position"] = from, ["gauge_value_progress"] = move, ["webview_url"] = "gacha/treasure",
+		};
+		return Ok(new Dictionary<string, object>
+		{
+			["treasure"] = new Dictionary<string, object> { ["treasureResult"] = walk, ["gachaResultDetail"] = chars, ["itemGetList"] = items },
 		});
 	}
 
-	/// <summary>The treasure route: four islands of master items, the gauge moved ten a draw.</summary>
-	private object TreasureRoute(Req r)
-	{
-		var islands = master.Rows("m_item").Take(4).Select((item, i) => (object)new Dictionary<string, object>
-		{
-			["object_category"] = 2, ["object_id"] = item["id"], ["amount"] = 1, ["island_type"] = i % 3 + 1, ["name"] = item["name"], ["nameNum"] = item["name"] + " x1",
-		}).ToList();
-		return Ok(new Dictionary<string, object> { ["item_list"] = islands, ["gauge_value_position"] = DrawCount * 10, ["gauge_value_progress"] = 0, ["webview_url"] = "gacha/treasure" });
-	}
-
+	/// <summary>A draw button of a gacha's banner: the price of one draw and the most draws it makes at once.</summary>
 	private Dictionary<string, object> Banner(int id, int type, int count, int price, string label)
 	{
 		int have = type == 1 ? (int)(long)st.User["crystal"] : type == 2 ? (int)st.User["gacha_p"] : st.ItemCount(4);
 		return new Dictionary<string, object>
 		{
-			["gacha_id"] = id, ["object_category"] = 1, ["item_id"] = type == 3 ? 4 : 0, ["api_type"] = type, ["gacha_max_count"] = count, ["item_have_count"] = have,
-			["price"] = price, ["item_use_label"] = label + " x" + price, ["button_label"] = count + " draw" + (count > 1 ? "s" : ""),
-			["confirm_message"] = "Use " + price + " " + label + "?", ["rest_days"] = 30, ["is_play"] = have < price,
+			["gacha_id"] = id, ["object_category"] = type == 1 ? 14 : type == 2 ? 12 : 1, ["item_id"] = type == 3 ? 4 : 0, ["api_type"] = type, ["gacha_max_count"] = count,
+			["item_have_count"] = have, ["price"] = price, ["item_use_label"] = label + " x" + price + (count > 1 ? " a draw" : ""),
+			["button_label"] = (count > 1 ? "Up to " : "") + count + " draw" + (count > 1 ? "s" : ""),
+			["confirm_message"] = "Use " + price + " " + label + (count > 1 ? " a draw?" : "?"), ["rest_days"] = 30, ["is_play"] = have < price,
 		};
 	}
 
-	/// <summary>Draws by the master rank rates and draw table; the price comes out of crystals, gacha points or tickets.</summary>
+	/// <summary>Draws by the master rank rates and draw table; the price comes out of crystals, gacha points or tickets. Each
+	/// draw stamps the bonus sheet's next cell (its item is the player's) and gives each drawn crew member treasure points.</summary>
 	private object Draw(Req r, string currency)
 	{
 		if (!st.GachaTokens.Remove(r.S("token"))) { return Fail(901, "The draw token is not valid."); }
@@ -965,26 +1030,38 @@ public partial class GameServer
 				st.AddItem(ticket, -count);
 				break;
 		}
-		var detail = master.Row("m_gacha_detail", "gacha_id", gachaId);
-		var ranks = master.Rows("m_gacha_draw_rank", "draw_rank_id = $d", ("$d", (long)detail["draw_rank_id"]));
-		var table = master.Rows("m_gacha_draw_table", "draw_table_id = $d", ("$d", (long)detail["draw_table_id"]));
 		var results = new List<object>();
 		for (int n = 0; n < count; n++)
 		{
-			int roll = st.Rng.Next(ranks.Sum(x => Convert.ToInt32(x["rate"]))), rank = 1;
-			foreach (var x in ranks) { roll -= Convert.ToInt32(x["rate"]); if (roll < 0) { rank = Convert.ToInt32(x["rank"]); break; } }
-			var pool = table.Where(t => Convert.ToInt32(t["rank"]) == rank).ToList();
-			if (pool.Count == 0) { pool = table; }
-			int charId = Convert.ToInt32(pool[st.Rng.Next(pool.Count)]["object_id"]);
-			results.Add(DrawResult(charId));
+			var result = DrawResult(DrawChar(gachaId));
+			// A crew member already at the limit is worth twice as much to the treasure route.
+			result["treasure_point"] = (bool)result["is_max"] ? 200 : 100;
+			TreasurePending += (int)result["treasure_point"];
+			results.Add(result);
 		}
-		DrawCount += count;
+		var sheet = Sheet(SheetStamps % 10);
+		var cell = (Dictionary<string, object>)((List<object>)sheet["sheet_info"])[SheetStamps % 10];
+		st.AddItem(Convert.ToInt32(cell["object_id"]), (int)cell["amount"]);
+		SheetStamps++;
 		st.Touch("t_user", "t_user_char", "t_user_item");
 		return Ok(new Dictionary<string, object>
 		{
 			["gachaThema"] = 1, ["gachaId"] = gachaId, ["token"] = "", ["slotType"] = 1, ["gachaResultDetail"] = results, ["gachaBonus"] = new List<object>(),
-			["crystalNum"] = st.User["crystal"],
+			["crystalNum"] = st.User["crystal"], ["bonusSheetResult"] = sheet, ["isTreasureRoute"] = 1,
 		});
+	}
+
+	/// <summary>A crew member drawn from the gacha's draw table, its rank by the master rank rates.</summary>
+	private int DrawChar(int gachaId)
+	{
+		var detail = master.Row("m_gacha_detail", "gacha_id", gachaId);
+		var ranks = master.Rows("m_gacha_draw_rank", "draw_rank_id = $d", ("$d", (long)detail["draw_rank_id"]));
+		var table = master.Rows("m_gacha_draw_table", "draw_table_id = $d", ("$d", (long)detail["draw_table_id"]));
+		int roll = st.Rng.Next(ranks.Sum(x => Convert.ToInt32(x["rate"]))), rank = 1;
+		foreach (var x in ranks) { roll -= Convert.ToInt32(x["rate"]); if (roll < 0) { rank = Convert.ToInt32(x["rank"]); break; } }
+		var pool = table.Where(t => Convert.ToInt32(t["rank"]) == rank).ToList();
+		if (pool.Count == 0) { pool = table; }
+		return Convert.ToInt32(pool[st.Rng.Next(pool.Count)]["object_id"]);
 	}
 
 	/// <summary>A new character joins at level 1; a character already owned breaks its limit (rank +1) instead.</summary>

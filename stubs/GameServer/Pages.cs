@@ -53,9 +53,38 @@ public partial class GameServer
 			"/mission/party" or "/mission/connect" or "/quest/connect" => Sortie(path, r),
 			"/eventMission" => LimitMissions(),
 			"/mission/raidboss" => RaidBosses(),
+			"/gacha/rate" => GachaRates(r.I("gacha_id", 1)),
+			"/gacha/treasure" => TreasurePage(),
 			_ => Html.Titled(path.Trim('/').Length == 0 ? "top" : path.Trim('/').Replace('/', ' ')).P(st.User["name"] + " Lv " + st.User["lv"]),
 		};
 		return page.Unity("My Page", new() { ["next_scene"] = "mypage/index" }).ToString();
+	}
+
+	/// <summary>A gacha's crew rates: each rank's rate and the crew it draws from.</summary>
+	private Html GachaRates(int gachaId)
+	{
+		var detail = master.Row("m_gacha_detail", "gacha_id", gachaId);
+		var page = Html.Titled("Crew rates");
+		if (detail == null) { return page.P("No such gacha."); }
+		var ranks = master.Rows("m_gacha_draw_rank", "draw_rank_id = $d", ("$d", (long)detail["draw_rank_id"]));
+		var table = master.Rows("m_gacha_draw_table", "draw_table_id = $d", ("$d", (long)detail["draw_table_id"]));
+		int total = ranks.Sum(x => Convert.ToInt32(x["rate"]));
+		foreach (var x in ranks)
+		{
+			var crew = table.Where(t => Convert.ToInt64(t["rank"]) == Convert.ToInt64(x["rank"])).Select(t => master.Row("m_char", "id", Convert.ToInt32(t["object_id"]))?["name"]);
+			page.P("Rank " + x["rank"] + ": " + (100 * Convert.ToInt32(x["rate"]) / Math.Max(1, total)) + "% (" + string.Join(", ", crew) + ")");
+		}
+		return page;
+	}
+
+	/// <summary>The treasure route: where its gauge stands, the points drawn it has yet to walk, and its islands.</summary>
+	private Html TreasurePage()
+	{
+		var page = Html.Titled("Treasure route").P("Gauge " + TreasureGauge + ", next island in " + (100 - TreasureGauge % 100) + " points")
+			.P("Points drawn, to walk: " + TreasurePending);
+		var islands = TreasureIslands();
+		for (int i = 0; i < islands.Count; i++) { page.P("Island " + (i + 1) + ": " + islands[i]["nameNum"]); }
+		return page;
 	}
 
 	private Html Information()
