@@ -107,6 +107,7 @@ public class JobTests
         Jobs.Tap(Jobs.Body + "Gacha_Top/Button_Point");
         Jobs.Tap(gacha + "Popup/Button_OK");
         Assert.True(TestHost.RunUntil(() => GameObject.Find(Jobs.Body + "Result") != null, 900), Jobs.Dump());
+        Jobs.Tap(Jobs.Body + "Result/Button_Prev");
         TouchUntil(gacha + "BackgroundTouch", () => Engine.LoadedScene == "TutorialMyPage");
         // The second points at the armory's crew button: the crew tutorial seats a crew member in the
         // first party, one mask's button after another.

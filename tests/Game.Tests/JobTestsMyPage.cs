@@ -18,28 +18,77 @@ public class JobTestsMyPage
         Tap(Jobs.MyPageMenu + "Button_Agency");
         Assert.True(JobSteps.Scene("GachaTop"), "scene: " + Engine.LoadedScene);
         Assert.True(Until("\"Point Gacha\""), Jobs.Dump());
-        // The point gacha's tab, its one-draw button, the confirm window's OK.
-        const string top = "SceneObj/pagesParent/Top/";
+        // The bonus sheet's tab and its list of every sheet's items; the gauge gacha's tab and its
+        // list of the treasure route's islands.
+        const string top = "SceneObj/pagesParent/Top/", result = "SceneObj/pagesParent/Result/", detailed = result + "Detailed/";
+        Tap(top + "bonusSheetTab/bonusSheetButton");
+        Tap(top + "bonusSheetTab/bonusSheetObject/Button_ItemList");
+        Assert.Contains("Label_ItemName \"Energy Drink x1\"", Jobs.Dump(top + "bonusSheetTab/itemMasterSheetInfo"));
+        Tap(top + "gaugeGachaTab/gaugeGachaButton");
+        Tap(top + "gaugeGachaTab/gaugeGachaTop/Button_ItemList");
+        Assert.Contains("itemNameLabel \"Crew draw\"", Jobs.Dump(top + "gaugeGachaTab/itemListPopupObject"));
+        // The point gacha's tab, its draw of several: two picked in the count's pull-down, then OK.
+        const string multi = "SceneObj/ConfirmPopup/Multi/";
         Tap(top + "gachaTabParentTable/Tab1");
-        Tap(top + "gachaBannerParent/GachaPage_TopBanner(Clone)/Button1");
-        Assert.Contains("Use 200 Point?", Jobs.Dump("SceneObj/ConfirmPopup"));
-        Tap("SceneObj/ConfirmPopup/Once/positiveButton");
-        // The slot spins, then the drawn character's page shows the character the server added.
-        const string detailed = "SceneObj/pagesParent/Result/Detailed/";
-        Assert.True(Until("Label \"O K\"", 900), Jobs.Dump("SceneObj/pagesParent"));
-        Assert.Equal(points - 200, Number(host.Get("/gacha/getGachaData"), "gacha_point"));
-        string name = Regex.Match(Jobs.Dump(detailed + "charStatus"), "lblCharName \"([^\"]+)\"").Groups[1].Value;
-        var drawn = MasterDataManager.Instance.MCharList.Data.Find(c => c.Name == name);
-        Assert.True(drawn != null, "no character named " + name);
-        Assert.Contains("\"char_id\":" + drawn.Id + ",", host.Get("/char/getUserCharList"));
-        // OK: the list of the draw, then its OK back to the gacha top with the points left.
-        Tap(detailed + "Button/Button_Next");
-        Assert.True(Until("GachaResultListCharacter"), Jobs.Dump("SceneObj/pagesParent"));
-        Tap("SceneObj/pagesParent/Result/List/btnRight");
-        Assert.True(Until("countLabel \"" + (points - 200) + "\""), Jobs.Dump("SceneObj/pagesParent"));
+        Tap(top + "gachaBannerParent/GachaPage_TopBanner(Clone)/Button2");
+        Tap(multi + "pullDownButton");
+        Tap(multi + "pulldownWindow/ScrollView/Grid/2_PulldownButton");
+        Assert.True(Until("lblGachaCount \"2\""), Jobs.Dump("SceneObj/ConfirmPopup"));
+        Assert.Contains("→ [F56363FF]" + (points - 400), Jobs.Dump(multi));
+        Tap(multi + "positiveButton");
+        // The slot (skipped), then the first drawn crew member's page shows one the server added: its
+        // skill pages turn with the arrows, and its potential shows in the popup.
+        Tap(result + "Slot/Button_Skip");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(detailed + "Button/Button_Next") != null, 900), Jobs.Dump("SceneObj/pagesParent"));
+        Assert.Equal(points - 400, Number(host.Get("/gacha/getGachaData"), "gacha_point"));
+        AssertDrawn(host, Jobs.Dump(detailed + "charStatus"));
+        Jobs.Run("frames 15");
+        Tap(detailed + "charStatus/SkillPage/Arrow/RightArrow");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(detailed + "charStatus/SkillPage/Arrow/RightArrow") == null), Jobs.Dump(detailed));
+        Tap(detailed + "Button/Button_Potential");
+        Assert.Contains("lblPotentialLv", Jobs.Dump(detailed + "PotentialPopup"));
+        // OK (twice for one already had: its limit break first) to the bonus sheet's stamp, skipped
+        // to the list of the draw and the sheet's item.
+        NextUntil(detailed + "Button/Button_Next", () => GameObject.Find(result + "BonusSheet") != null);
+        Tap(result + "BonusSheet/Button_Skip");
+        Assert.True(Until("labelCaption \"ボーナスシート取得アイテム\""), Jobs.Dump(result + "List"));
+        // The treasure route waits for the points the draw gave: back on My Page and in again, its
+        // window asks to walk it; the road walks (skipped to its end) to the crew island's draw.
+        Assert.Contains("\"can_treasure_route\":true", host.Get("/gacha/canTreasureRoute"));
+        Tap(Back);
+        Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
+        Assert.True(Until("label_playerName \"Captain\""), Jobs.Dump());
+        Tap(Jobs.MyPageMenu + "Button_Agency");
+        Assert.True(JobSteps.Scene("GachaTop"), "scene: " + Engine.LoadedScene);
+        Tap(top + "gaugeGachaConfirmWindow/Button_OK");
+        Tap(result + "GaugeGacha/Button_Skip");
+        Tap(result + "Slot/Button_Skip");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(detailed + "Button/Button_Next") != null, 900), Jobs.Dump("SceneObj/pagesParent"));
+        AssertDrawn(host, Jobs.Dump(detailed + "charStatus"));
+        Assert.Contains("\"can_treasure_route\":false", host.Get("/gacha/canTreasureRoute"));
+        // OK: the list of the road's crew member and items, then its OK back to the gacha top with the points left.
+        NextUntil(detailed + "Button/Button_Next", () => GameObject.Find(result + "List/btnRight") != null);
+        Tap(result + "List/btnRight");
+        Assert.True(Until("countLabel \"" + (points - 400) + "\""), Jobs.Dump("SceneObj/pagesParent"));
         Tap(Back);
         Assert.True(JobSteps.Scene("MyPage"), "scene: " + Engine.LoadedScene);
     }
+
+    /// The crew member a drawn crew member's page shows is the player's on the server.
+    static void AssertDrawn(TestHost host, string status)
+    {
+        string name = Regex.Match(status, "lblCharName \"([^\"]+)\"").Groups[1].Value;
+        var drawn = MasterDataManager.Instance.MCharList.Data.Find(c => c.Name == name);
+        Assert.True(drawn != null, "no character named " + name);
+        Assert.Contains("\"char_id\":" + drawn.Id + ",", host.Get("/char/getUserCharList"));
+    }
+
+    /// Taps of a page's OK (the object at path, while it is shown) until the condition holds.
+    static void NextUntil(string path, System.Func<bool> done) => Assert.True(TestHost.RunUntil(() =>
+    {
+        if (GameObject.Find(path) != null) Jobs.Run("tap " + path);
+        return done();
+    }, 900), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump("SceneObj/pagesParent"));
 
     [Fact]
     public void Story_FlashbackChapterPlaysToItsEndAndReturns()
@@ -207,10 +256,10 @@ public class JobTestsMyPage
         Assert.True(Until("userIdLabel \"1001\"", 900), Jobs.Dump());
     }
 
-    /// A tap on the object at path once it shows.
+    /// A tap on the object at path once it shows (and its button is enabled).
     static void Tap(string path)
     {
-        TestHost.RunUntil(() => GameObject.Find(path) != null, 300);
+        TestHost.RunUntil(() => GameObject.Find(path) != null && GameObject.Find(path).GetComponent<UIButton>()?.isEnabled != false, 300);
         Assert.Equal("", Jobs.Run("tap " + path));
     }
 
