@@ -150,7 +150,11 @@ public partial class GameServer
 				["clear_flag"] = StageCleared(id) ? 1 : 0, ["auto_flg"] = StageCleared(id) ? 1 : 0, ["campaign_name"] = "", ["is_daily_unplayable"] = 0,
 				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0, ["condition"] = NoCondition, ["check_condition"] = 1,
 				["requirement_drop"] = new List<object>(),
-				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object> { ["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"] }).ToList(),
+				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object>
+				{
+					["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["item_type"] = d["drop_category"],
+					["name"] = master.Row("m_item", "id", Convert.ToInt32(d["item_id"]))?["name"], ["description"] = master.Row("m_item", "id", Convert.ToInt32(d["item_id"]))?["description"],
+				}).ToList(),
 			};
 		}).ToList();
 		return Ok(new Dictionary<string, object>
@@ -357,7 +361,8 @@ public partial class GameServer
 		return Ok(new Dictionary<string, object> { ["ap"] = st.Ap });
 	}
 
-	/// <summary>Recovery while AP is below the maximum: use=item spends a drink (its value in AP), use=crystal spends 10 crystals for a full refill.</summary>
+	/// <summary>Recovery while AP is below the maximum: use=item spends a drink (its value in AP), use=crystal spends a crystal for a full refill.
+	/// The recovery window reads the AP after it and the maximum (nowAp, maxAp).</summary>
 	private object Recover(Req r)
 	{
 		string use = r.S("use");
@@ -372,12 +377,12 @@ public partial class GameServer
 		}
 		else
 		{
-			if ((long)st.User["crystal"] < 10) { return Fail(1302, "Not enough crystals."); }
-			st.User["crystal"] = (long)st.User["crystal"] - 10;
+			if ((long)st.User["crystal"] < 1) { return Fail(1302, "Not enough crystals."); }
+			st.User["crystal"] = (long)st.User["crystal"] - 1;
 			st.Ap = (int)st.User["max_ap"];
 		}
 		st.Touch("t_user", "t_user_item");
-		return Ok(new Dictionary<string, object> { ["ap"] = st.Ap, ["now_ap"] = st.Ap, ["max_ap"] = st.User["max_ap"] });
+		return Ok(new Dictionary<string, object> { ["nowAp"] = st.Ap, ["maxAp"] = st.User["max_ap"] });
 	}
 
 	/// <summary>
@@ -430,9 +435,11 @@ public partial class GameServer
 			var shipBefore = ShipResult(ship);
 			AddShipExp(ship, Convert.ToInt32(stage["ship_exp"]));
 			st.Touch("t_user_item", "t_user_ship");
+			// No next_url: the result goes on in the app, to its retry page (no play limit here), then the
+			// mission's stages, its map or the world.
 			lastResult = new Dictionary<string, object>
 			{
-				["now_ap"] = st.CurrentAp(), ["is_mission_limit"] = 0, ["is_ltv_level_up"] = lvUp > 0 ? 1 : 0, ["next_url"] = "/mission/stage?space_id=" + stage["space_id"] + "&mission_id=" + stage["mission_id"],
+				["now_ap"] = st.CurrentAp(), ["is_mission_limit"] = 0, ["is_ltv_level_up"] = lvUp > 0 ? 1 : 0,
 				["story_id"] = "", ["requirement_drop"] = new List<object>(),
 				["shipResult"] = new Dictionary<string, object> { ["beforeShip"] = shipBefore, ["afterShip"] = ShipResult(ship) },
 				["result"] = new Dictionary<string, object>

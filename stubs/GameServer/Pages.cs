@@ -53,6 +53,7 @@ public partial class GameServer
 			"/mission/party" or "/mission/connect" or "/quest/connect" => Sortie(path, r),
 			"/eventMission" => LimitMissions(),
 			"/mission/raidboss" => RaidBosses(),
+			"/mission/rankingWeekly" => RankingWeekly(r),
 			_ => Html.Titled(path.Trim('/').Length == 0 ? "top" : path.Trim('/').Replace('/', ' ')).P(st.User["name"] + " Lv " + st.User["lv"]),
 		};
 		return page.Unity("My Page", new() { ["next_scene"] = "mypage/index" }).ToString();
@@ -343,6 +344,17 @@ public partial class GameServer
 			}
 		}
 		return page.Unity("Limit mission list", new() { ["next_scene"] = "mission/sp_mission" }).A("Missions", "/mission/index?method=1");
+	}
+
+	/// <summary>A stage's weekly ranking (the one player's best score on it); its link goes back to the mission's stages in the app.</summary>
+	private Html RankingWeekly(Req r)
+	{
+		int id = r.I("stage_id");
+		var stage = master.Row("m_mission_stage", "id", id);
+		if (stage == null) { return Html.Titled("Weekly ranking").P("No such stage."); }
+		return Html.Titled("Weekly ranking: " + stage["name"])
+			.P(stageHighScores.TryGetValue(id, out int score) ? "1. " + st.User["name"] + ": " + score : "No score on this stage this week yet.")
+			.Unity("Back to the stages", new() { ["next_scene"] = "mission/stage", ["space_id"] = stage["space_id"].ToString(), ["mission_id"] = stage["mission_id"].ToString() });
 	}
 
 	/// <summary>The raid bosses: one on each stage of a mighty boss, numbered in stage order; fought with its user_boss_id.</summary>

@@ -68,7 +68,8 @@ public class PlayerState
 		User["exp"] = Convert.ToInt32(lvRow["total_exp"]);
 		User["max_ap"] = Convert.ToInt32(lvRow["max_ap"]);
 		User["cost"] = Convert.ToInt32(lvRow["max_cost"]);
-		Ap = (int)User["max_ap"];
+		// The seeded player has flown today: 10 AP left, enough for one sortie and too little for a second.
+		Ap = newPlayer ? (int)User["max_ap"] : 10;
 
 		var mchars = master.Rows("m_char");
 		for (int i = 0; i < 8 && i < mchars.Count; i++)
