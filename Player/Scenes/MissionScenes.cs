@@ -18,14 +18,14 @@ public static partial class SceneTable
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
                 ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(MissionManager), "mapViewController", MissionPage("Map")),
-            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages());
+            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeader());
         // The limit missions' pages run on MissionManager (its instance), as the Mission scene's do;
         // LimitMissionManager shows the list first. The scene has no map.
         Scene("LimitMission", Obj("SceneObj", typeof(MissionManager), typeof(LimitMissionManager)), UiRoot(),
             Obj(Frame + "TopCamera/Top"), Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
             Value("SceneObj", typeof(MissionManager), "mapViewController", null),
-            LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages());
+            LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeader());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect, under a root of its own.
         Scene("TutorialMissionSelect", TutorialMissionSelect());
@@ -82,13 +82,64 @@ public static partial class SceneTable
     static Action LimitMissionListPage() =>
         Value(MissionPage("LimitMissionList"), typeof(LimitMissionListViewController), "LimitMissionBaseSceneManager", "SceneObj");
 
-    /// A mission's stages (a Button_StageList each), in a scroll view.
+    /// A mission's stages (a Button_StageList each), in a scroll view; a stage's information button opens
+    /// the stage's information window (StageInformation, over a dark back; its close and ranking buttons),
+    /// its drop button the stage's drops page (StageDropList): the conditions' and the drops' lists, one
+    /// shown at a time, switched by its two tabs (DropButtonSetting, each with the list it shows).
     static Action MissionListPage()
     {
-        string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid";
-        Type view = typeof(MissionListViewController);
-        return Group(Value(l, view, "basescenemanager", "SceneObj"), Value(l, view, "MissionManager", "SceneObj"),
-            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid));
+        string l = MissionPage("MissionList"), grid = l + "/ScrollView/Grid", info = l + "/StageInformation", d = MissionPage("StageDropList");
+        Type view = typeof(MissionListViewController), window = typeof(StageInformation), drops = typeof(StageDropListViewController), tab = typeof(DropButtonSetting);
+        var parts = new List<Action>
+        {
+            Value(l, view, "basescenemanager", "SceneObj"), Value(l, view, "MissionManager", "SceneObj"),
+            Obj(l + "/ScrollView", typeof(UIScrollView)), Obj(grid, typeof(UIGrid)), Value(l, view, "grid", grid),
+            Hidden(l + "/BackGround"), Ref(l, view, "BackGround", l + "/BackGround"),
+            Hidden(info, window), Clips(info, "MissionSelect_PopUpWindow_Open", "MissionSelect_PopUpWindow_Close"), Ref(l, view, "popUpWindow", info),
+            Ref(info, window, "Button_Ranking", info + "/Button_Ranking"), Button(info + "/Button_Ranking", info, window, "OnClickRanking"),
+            Button(info + "/Button_Close", info, window, "OnClickClose"),
+            Value(d, drops, "basescenemanager", "SceneObj"),
+            Obj(d + "/Condition/Label_None", typeof(UILabel)), Ref(d, drops, "NonConditionItem", d + "/Condition/Label_None"),
+        };
+        foreach (var (list, type) in new[] { ("Condition", StageDropListViewController.ENUM_DROP_TYPE.CONDITION), ("Luck", StageDropListViewController.ENUM_DROP_TYPE.LUCK) })
+        {
+            string at = d + "/" + list, button = d + "/Tabs/Button_" + list, field = list.ToLower();
+            parts.Add(Group(Ref(d, drops, field + "Object", at), Obj(at + "/Grid", typeof(UIGrid), typeof(UIScrollView)), Ref(d, drops, field + "Grid", at + "/Grid"),
+                Obj(at + "/ScrollBar", typeof(UIScrollBar)), Ref(d, drops, field + "Bar", at + "/ScrollBar"),
+                Obj(button, tab), Value(button, tab, "selectType", type), Button(button, button, tab, "OnClickDropButton")));
+        }
+        return Group(parts.ToArray());
+    }
+
+    /// What the mission scenes hold beside their pages: the header's back button (MissionManager.OnBack:
+    /// the page before, or the scene before the missions), and the AP recovery window
+    /// (MissionManager.apRecoveryWindow) that a stage or a retry taken with too little AP opens: its choice
+    /// of a recovery item or crystals (ItemSelect), then the confirmation of the one chosen (ItemUse), whose
+    /// OK asks the server for the recovery; each opens and closes by its animation.
+    static Action MissionHeader()
+    {
+        string w = Body + "/ApRecoveryWindow", select = w + "/ItemSelect", use = w + "/ItemUse";
+        Type window = typeof(ApRecoveryWindow);
+        var parts = new List<Action>
+        {
+            Button(BackButton, "SceneObj", typeof(MissionManager), "OnBack"),
+            Hidden(w, window), Ref("SceneObj", typeof(MissionManager), "apRecoveryWindow", w),
+            Clips(select, "window_open", "window_close"), Clips(use, "window_open", "window_close"),
+            Ref(w, window, "itemSelectWindow", select), Ref(w, window, "itemUseWindow", use),
+            Button(select + "/Button_Item", w, window, "OnApItemUseButton"), Button(select + "/Button_Crystal", w, window, "OnCrystalUseButton"),
+            Button(select + "/Button_Cancel", w, window, "OnCancelButton"),
+            Button(use + "/Button_OK", w, window, "OnRecoveryButton"), Button(use + "/Button_Cancel", w, window, "OnCancelButton"),
+        };
+        foreach (var (field, at, type) in new[]
+        {
+            ("apLabel", select + "/Label_Ap", typeof(UILabel)), ("apGaugeSprite", select + "/Gauge_Ap", typeof(UISprite)),
+            ("apItemCountLabel", select + "/Label_ItemCount", typeof(UILabel)), ("crystalCountLabel", select + "/Label_CrystalCount", typeof(UILabel)),
+            ("apItemUseButtonLabel", select + "/Button_Item/Label", typeof(UILabel)), ("ctystalUseButtonLabel", select + "/Button_Crystal/Label", typeof(UILabel)),
+            ("apAfterLabel", use + "/Label_Ap", typeof(UILabel)), ("apAfterGaugeSprite", use + "/Gauge_Ap", typeof(UISprite)),
+            ("afterItemCountLabel", use + "/Label_Count", typeof(UILabel)), ("useItemIconSprite", use + "/Icon", typeof(UISprite)),
+        })
+            parts.Add(Group(Obj(at, type), Ref(w, window, field, at)));
+        return Group(parts.ToArray());
     }
 
     /// The parties for a stage (a Button_PartyFormation each): a party opens the sortie window, whose OK
@@ -159,6 +210,8 @@ public static partial class SceneTable
             Value(root, manager, "backgroundTouch", touch), Value(root, manager, "backgroundBlack", ui + "BackgroundBlack"),
             Value(root, manager, "naviChara", ui + "NaviChara"), Button(map + "/Flag", root, manager, "TouchNext"),
             Button(touch, root, manager, "TouchNext"),
+            // The trial's back button (shown only in the trial) goes back to My Page.
+            Hidden(ui + "Button_Back"), Ref(root, manager, "btnBackObj", ui + "Button_Back"), Button(ui + "Button_Back", root, manager, "OnBackMyPage"),
         };
         foreach (string b in buttons) parts.Add(Button(b, root, manager, "TouchNext"));
         foreach (string h in new[] { ui + "Finger0", ui + "Finger1", ui + "Finger2", touch, ui + "BackgroundBlack", ui + "NaviChara" })
@@ -189,8 +242,9 @@ public static partial class SceneTable
     }
 
     /// The buttons the mission pages copy, as their prefab files wire them (each click calls the
-    /// handler of the button's own component): an airspace, a limit mission's banner, a stage's sortie
-    /// button (its missionBtnGO) and a party, with its five crew slots.
+    /// handler of the button's own component): an airspace, a limit mission's banner, a stage's sortie,
+    /// information and drop buttons (its missionBtnGO, informationBtn, dropBtn) and a party, with its five
+    /// crew slots.
     static void MissionPrefabs()
     {
         PrefabContent("Button_World", p => OnClick(p, Part<AirForceButton>(p), "OnClickButton", p));
@@ -200,6 +254,10 @@ public static partial class SceneTable
             StageListButton stage = Part<StageListButton>(p);
             stage.missionBtnGO = p.transform.Find("missionBtnGO").gameObject;
             OnClick(stage.missionBtnGO, stage, "OnClickStartButton", p);
+            stage.informationBtn = p.transform.Find("informationBtn").gameObject;
+            OnClick(stage.informationBtn, stage, "OnClickInformationButton", p);
+            stage.dropBtn = p.transform.Find("dropBtn").gameObject;
+            OnClick(stage.dropBtn, stage, "OnClickDropButton", p);
         });
         PrefabContent("Button_PartyFormation", p =>
         {
