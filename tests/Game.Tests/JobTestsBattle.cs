@@ -13,7 +13,7 @@ public class JobTestsBattle
     static readonly string Body = Jobs.Body;
 
     [Fact]
-    public void QuestBattle_WonIsSavedShownAndLeadsBackToMyPage()
+    public void QuestBattle_WonIsSavedShownThenFlownAgainOnAuto()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
@@ -49,15 +49,40 @@ public class JobTestsBattle
         for (int i = 0; i < drops.Count; i++)
             Assert.Equal(drops[i].ToString(), GameObject.Find(Body + "Scenes_MissionResultItem1/Items/Item" + i).GetComponent<ResultDopItemUI>().item_img_sp.spriteName);
 
-        // The pages go on to the mission's stages, where the stage is cleared, and My Page.
-        Assert.True(TouchUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW), Jobs.Dump());
-        Assert.True(TestHost.RunUntil(() => Jobs.Run("page").Contains("[Stage 1-1-1 (AP 6, cleared)]"), 600), Jobs.Run("page"));
-        Jobs.Link("My Page", 900);
-        Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
+        // The pages end on the retry page, which goes on to the mission's stages, where the stage is
+        // cleared. With too little AP left (4), the stage opens the AP recovery window: a drink recovers
+        // 50 on the server.
+        string list = Body + "Scenes_MissionList/", stage = list + "ScrollView/Grid/Button_MissionList10011/", window = Body + "ApRecoveryWindow/";
+        Assert.True(TouchUntil(() => GameObject.Find(Body + "Scenes_RetryCheck/Button_MissionSelect") != null), Jobs.Dump());
+        int low = Ap(host), drinks = Item(host, 1);
+        Jobs.Tap(Body + "Scenes_RetryCheck/Button_MissionSelect");
+        Jobs.TapWhen(stage + "missionBtnGO", stage + "clearSprite");
+        Jobs.TapWhen(window + "ItemSelect/Button_Item");
+        Jobs.TapWhen(window + "ItemUse/Button_OK");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(list).Contains("apGaugeLabel \"" + (low + 50) + "/32\"")), Jobs.Dump(list));
+        Assert.Equal(low + 50, Ap(host));
+        Assert.Equal(drinks - 1, Item(host, 1));
+
+        // The stage again, now cleared: the battle allows auto. The switch's up button turns it on and
+        // the party's icons attack by themselves; its down button turns it off.
+        Jobs.Tap(stage + "missionBtnGO");
+        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
+        Jobs.TapWhen(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
+        Jobs.Link("Sortie");
+        Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
+        string auto = Hud + "MainPanel/AnchorRight/AutoMode/";
+        Assert.True(TestHost.RunUntil(() => MissionAutoManager.CanAutoPlay, 300));
+        Jobs.TapWhen(auto + "ButtonUp");
+        Assert.True(TestHost.RunUntil(() => MissionAutoManager.AutoMode == MissionAutoMode.Auto, 300));
+        Assert.NotNull(GameObject.Find(auto + "Blink"));
+        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<MissionBattle.MissionBattleManager>().IsBoss, 1800), "the escorts stand");
+        Jobs.Tap(auto + "ButtonDown");
+        Assert.True(TestHost.RunUntil(() => MissionAutoManager.AutoMode == MissionAutoMode.Manual, 300));
+        Assert.Null(GameObject.Find(auto + "Blink"));
     }
 
     [Fact]
-    public void RaidBoss_BeatenIsSavedShownAndLeadsBackToMyPage()
+    public void RaidBoss_BeatenIsSavedShownAndItsStageCleared()
     {
         using var host = new TestHost();
         Jobs.SignIn(host);
@@ -82,14 +107,15 @@ public class JobTestsBattle
         long gold = after.GetProperty("gold").GetInt64() - user.GetProperty("gold").GetInt64();
         Assert.True(gold > 0);
 
-        // The result screen shows it; touches go through its pages to the mission's stages, and My Page.
+        // The result screen shows it; touches go through its pages to the retry page, which goes on to
+        // the mission's stages, where the boss's stage is cleared.
         string page = Body + "Scenes_MissionResult";
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(page).Contains("gold_total_lbl \"" + gold + "\""), 600), Jobs.Dump(page));
         Assert.Contains("area_name_lbl \"Stage 1-1-3\"", Jobs.Dump(page));
         Assert.Contains("user_gained_exp_lbl \"300\"", Jobs.Dump(page));
-        Assert.True(TouchUntil(() => Engine.LoadedScene == TFSceneManager.SIMPLE_WEBVIEW), Jobs.Dump());
-        Jobs.Link("My Page", 900);
-        Assert.True(JobSteps.Scene("MyPage", 900), "scene: " + Engine.LoadedScene);
+        Assert.True(TouchUntil(() => GameObject.Find(Body + "Scenes_RetryCheck/Button_MissionSelect") != null), Jobs.Dump());
+        Jobs.Tap(Body + "Scenes_RetryCheck/Button_MissionSelect");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList10013/clearSprite") != null, 600), Jobs.Dump());
     }
 
     [Fact]
@@ -105,6 +131,12 @@ public class JobTestsBattle
         Jobs.Link("Special lesson", 900);
         Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
         const string guide = "TutorialMissionSelect/UI/";
+        // The trial's back button goes back to My Page; the lesson is taken from the missions page again.
+        Jobs.TapWhen(guide + "Button_Back");
+        Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "MyPage" && Jobs.Dump().Contains("\"Captain\"")), "scene: " + Engine.LoadedScene);
+        Jobs.Tap(Jobs.MyPageMenu + "Button_Mission");
+        Jobs.Link("Special lesson", 900);
+        Assert.True(JobSteps.Scene("TrialMissionSelect"), "scene: " + Engine.LoadedScene);
         Jobs.TapWhen(guide + "Map/Flag");
         string[] buttons = { "List/Button_Training", "Party/Button_Troop", "Party/Button_Sortie" };
         for (int i = 0; i < buttons.Length; i++) Jobs.TapWhen(guide + buttons[i], guide + "Finger" + i);
@@ -249,6 +281,8 @@ public class JobTestsBattle
         JsonDocument.Parse(host.Get("/nativeApi/getUserData")).RootElement.GetProperty("getData").GetProperty(table);
 
     static JsonElement User(TestHost host) => Table(host, "t_user");
+
+    static int Item(TestHost host, int id) => Table(host, "t_user_item").EnumerateArray().First(i => i.GetProperty("item_id").GetInt32() == id).GetProperty("count").GetInt32();
 
     static int ItemTotal(TestHost host) => Table(host, "t_user_item").EnumerateArray().Sum(i => i.GetProperty("count").GetInt32());
 

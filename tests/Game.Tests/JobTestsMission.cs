@@ -6,6 +6,7 @@ using Xunit;
 public class JobTestsMission
 {
     static readonly string Body = Jobs.Body;
+    const string Hud = "UI Root (2D)/Frame/";
 
     [Fact]
     public void Missions_ListThenSortieStartsTheBattleAndSpendsAp()
@@ -18,9 +19,58 @@ public class JobTestsMission
         // its stages.
         Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
         Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
+        // A stage's information: its name and condition, and its ranking (a page of the web view, whose
+        // link goes back to the stages); its drops: the conditions' list, then (its second tab) the
+        // drops', and the header's back to the stages.
+        string list = Body + "Scenes_MissionList/", stage = list + "ScrollView/Grid/Button_MissionList10011/";
+        Jobs.TapWhen(stage + "informationBtn");
+        Assert.Contains("Label_InfoExplain \"『Stage 1-1-1』\"", Jobs.Dump(list + "StageInformation"));
+        Jobs.Tap(list + "StageInformation/Button_Close");
+        Jobs.Tap(stage + "informationBtn");
+        Jobs.Tap(list + "StageInformation/Button_Ranking");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("Weekly ranking: Stage 1-1-1", Jobs.Run("page"));
+        Jobs.Link("Back to the stages");
+        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
+        Jobs.TapWhen(stage + "dropBtn");
+        string drops = Body + "Scenes_StageDropList/";
+        Jobs.TapWhen(drops + "Tabs/Button_Luck");
+        Assert.Contains("Label_PartsName \"Mega Energy Drink\"", Jobs.Dump(drops + "Luck"));
+        Assert.Null(GameObject.Find(drops + "Condition"));
+        Jobs.Tap(Jobs.Header + "Anchor_TopLeft/Title/Title_base/Button_back");
         int ap = Ap(host);
         Sortie("10011");
         Assert.Equal(ap - 6, Ap(host));
+        // Retired from the battle, back on the stages with too little AP (4): the stage opens the AP recovery window.
+        // An item's recovery is shown and taken back; crystals are used instead: the server spends one
+        // and fills the AP, and the stage goes on to its parties.
+        string pause = Hud + "MessageWindow(Clone)";
+        Assert.True(TestHost.RunUntil(() =>
+        {
+            Jobs.Run("tap " + Hud + "CharaIconPanel/AnchorBottom/ButtonPause");
+            return Jobs.Dump(pause).Contains("\"リタイア\"");
+        }, 600), Jobs.Dump());
+        Jobs.Run("frames 15");
+        Jobs.Tap(pause + "/ButtonLeft");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(pause + "/ButtonRight").Contains("\"はい\"")), Jobs.Dump());
+        Jobs.Run("frames 15");
+        Jobs.Tap(pause + "/ButtonRight");
+        Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
+        string window = Body + "ApRecoveryWindow/";
+        long crystals = Crystals(host);
+        int low = Ap(host);
+        Jobs.TapWhen(stage + "missionBtnGO");
+        Assert.Contains("Label_Ap \"" + low + "/100\"", Jobs.Dump(window + "ItemSelect"));
+        Jobs.Tap(window + "ItemSelect/Button_Item");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(window).Contains("Label_Ap \"[ffea37]" + (low + 50) + "[-]/100\"")), Jobs.Dump(window));
+        Jobs.Tap(window + "ItemUse/Button_Cancel");
+        Jobs.TapWhen(window + "ItemSelect/Button_Crystal");
+        Jobs.TapWhen(window + "ItemUse/Button_OK");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(list).Contains("apGaugeLabel \"32/32\"")), Jobs.Dump(list));
+        Assert.Equal(32, Ap(host));
+        Assert.Equal(crystals - 1, Crystals(host));
+        Jobs.Tap(stage + "missionBtnGO");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Body + "Scenes_SallySelect/grid/Button_PartyFormation00") != null), Jobs.Dump());
     }
 
     [Fact]
@@ -80,6 +130,10 @@ public class JobTestsMission
 
     static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
         ? System.Linq.Enumerable.First(keys).ToString() : "1";
+
+    /// The player's crystals on the server.
+    static long Crystals(TestHost host) => System.Text.Json.JsonDocument.Parse(host.Get("/nativeApi/getUserData")).RootElement
+        .GetProperty("getData").GetProperty("t_user").GetProperty("crystal").GetInt64();
 
     /// The player's AP on the server.
     static int Ap(TestHost host)
