@@ -71,6 +71,22 @@ public partial class GameServer
 	// A stage's entry condition as the client reads "none".
 	private const string NoCondition = "なし";
 
+	/// <summary>
+	/// A limit mission's entry condition, which its stages show and each party must meet to start: 2001 a
+	/// ship of Lv 9 or higher, 2010 a party of five crew, 2014 a ship fitted with two parts or more. Other
+	/// missions have none.
+	/// </summary>
+	private (string text, Func<int, bool> met) EntryCondition(int missionId)
+	{
+		switch (missionId)
+		{
+			case 2001: return ("Ship Lv 9 or higher", ship => (int)st.Ships.First(s => (int)s["ship_id"] == ship)["lv"] >= 9);
+			case 2010: return ("A party of five crew", ship => st.Parties.Count(p => (int)p["party_id"] == ship) >= 5);
+			case 2014: return ("A ship with two parts or more", ship => st.PartsSets.Count(p => (int)p["ship_id"] == ship) >= 2);
+			default: return (NoCondition, ship => true);
+		}
+	}
+
 	private bool StageCleared(int stageId) { return stageClears.TryGetValue(stageId, out int n) && n > 0; }
 
 	private object AirSpaces(Req r)
@@ -100,7 +116,7 @@ public partial class GameServer
 			return (object)new Dictionary<string, object>
 			{
 				["id"] = m["id"], ["is_cleared"] = cleared == stages.Count ? 1 : 0, ["total_stage_count"] = stages.Count, ["cleared_count"] = cleared,
-				["campaign_name"] = 0, ["condition"] = NoCondition, ["check_condition"] = 1, ["can_play"] = 1, ["campaignAp"] = 0, ["eventMission"] = 0,
+				["campaign_name"] = 0, ["condition"] = EntryCondition(Convert.ToInt32(m["id"])).text, ["check_condition"] = 1, ["can_play"] = 1, ["campaignAp"] = 0, ["eventMission"] = 0,
 				["interval"] = left == null ? "" : left.Value.Days + " days", ["story_id"] = "", ["banner_image"] = m["banner_image"], ["campaignMission"] = new List<object>(),
 			};
 		}).ToList();
@@ -148,7 +164,7 @@ public partial class GameServer
 			{
 				["id"] = id, ["use_ap"] = s["use_ap"], ["story_id"] = "", ["cleared_count"] = stageClears.TryGetValue(id, out int n) ? n : 0,
 				["clear_flag"] = StageCleared(id) ? 1 : 0, ["auto_flg"] = StageCleared(id) ? 1 : 0, ["campaign_name"] = "", ["is_daily_unplayable"] = 0,
-				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0, ["condition"] = NoCondition, ["check_condition"] = 1,
+				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0, ["condition"] = EntryCondition(missionId).text, ["check_condition"] = 1,
 				["requirement_drop"] = new List<object>(),
 				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object>
 				{
@@ -178,6 +194,7 @@ public partial class GameServer
 		var stage = master.Row("m_mission_stage", "id", r.I("stage_id"));
 		if (stage == null) { return Fail(1102, "No such stage."); }
 		int useAp = Convert.ToInt32(stage["use_ap"]);
+		var condition = EntryCondition(Convert.ToInt32(stage["mission_id"]));
 		var list = st.Ships.Select(s =>
 		{
 			int id = (int)s["ship_id"];
@@ -191,7 +208,7 @@ public partial class GameServer
 			{
 				["ship"] = new Dictionary<string, object> { ["party_id"] = id, ["ship_id"] = id, ["max_lv"] = master.Row("m_ship", "id", id)["max_lv"], ["lv"] = s["lv"] },
 				["total_hp"] = info["total_hp"], ["attack_flame"] = info["attack_flame"], ["attack_wind"] = info["attack_wind"], ["attack_aqua"] = info["attack_aqua"],
-				["can_start"] = chars.Count > 0 && st.CurrentAp() >= useAp ? 1 : 0, ["chars"] = chars,
+				["can_start"] = chars.Count > 0 && st.CurrentAp() >= useAp && condition.met(id) ? 1 : 0, ["chars"] = chars,
 			};
 		}).ToList();
 		return Ok(new Dictionary<string, object>

@@ -322,6 +322,8 @@ public partial class GameServer
 		}
 		page.P("Party: " + PartyLine(ship));
 		if (tutorial == "0" && st.CurrentAp() < useAp) { return page.P("Not enough AP.").A("Items", "/item"); }
+		var condition = EntryCondition(Convert.ToInt32(stage["mission_id"]));
+		if (!condition.met((int)ship["ship_id"])) { return page.P("This party does not meet the mission's condition: " + condition.text + "."); }
 		return page.Unity("Sortie", new()
 		{
 			["next_scene"] = "Communication", ["next_next_scene"] = "MissionBattle", ["space_id"] = stage["space_id"].ToString(), ["mission_id"] = stage["mission_id"].ToString(),
