@@ -143,17 +143,26 @@ public static partial class SceneTable
     }
 
     /// The parties for a stage (a Button_PartyFormation each): a party opens the sortie window, whose OK
-    /// button starts the sortie.
+    /// button starts the sortie. A party that can't start (one that fails a limit mission's condition)
+    /// opens an alert instead: limit mission 2010's (to the party formation, or cancel), 2014's (to the
+    /// dock, or cancel), any other mission's (cancel).
     static Action SallySelectPage()
     {
         string s = MissionPage("SallySelect"), popup = s + "/PopupObject", window = popup + "/Window";
+        string alert = popup + "/Alert", parts2 = popup + "/AlertParts", limit = popup + "/AlertLimitMission";
         Type view = typeof(MissionSallySelectViewController), info = typeof(SallyInformation);
         var images = new string[5];
         var backs = new string[5];
         var levels = new string[5];
         var parts = new List<Action>
         {
-            Value(s, view, "basescenemanager", "SceneObj"), Obj(popup, info), Obj(window, typeof(Animation)),
+            Hidden(alert), Clips(alert, "window_open", "window_close"), Ref(s, view, "PopupAlert", alert),
+            Button(alert + "/Button_Party", s, view, "OnClickPartyChoice"), Button(alert + "/Button_Cancel", s, view, "OnClickCancel"),
+            Hidden(parts2), Clips(parts2, "window_open", "window_close"), Ref(s, view, "PopupAlert2", parts2),
+            Button(parts2 + "/Button_Dock", s, view, "OnClickDockTop"), Button(parts2 + "/Button_Cancel", s, view, "OnClickCancelParts"),
+            Hidden(limit), Clips(limit, "window_open", "window_close"), Ref(s, view, "PopupAlert3", limit),
+            Button(limit + "/Button_Cancel", s, view, "OnClickCancelLimitMission"),
+            Value(s, view, "basescenemanager", "SceneObj"), Obj(popup, info), Obj(window, typeof(Animation)), Clips(window, "window_open", "window_close"),
             Value(s, view, "PopupObject", popup), Value(s, view, "PopupWindowObject", window),
             Value(popup, info, "basesceneManager", "SceneObj"), Value(popup, info, "AnimationObj", window),
             Value(popup, info, "OKButton", window + "/OKButton"), Button(window + "/OKButton", popup, info, "OnClickOK"),
