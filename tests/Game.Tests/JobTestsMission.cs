@@ -84,7 +84,14 @@ public class JobTestsMission
         Assert.True(JobSteps.Scene("LimitMission", 600), "scene: " + Engine.LoadedScene);
         Jobs.TapWhen(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
         int ap = Ap(host);
-        Sortie("20011");
+        // The limit mission takes a ship of Lv 9 or higher: the first party (Lv 5) can't start, and its
+        // alert is cancelled; the second goes.
+        string sally = Body + "Scenes_SallySelect/";
+        Jobs.TapWhen(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList20011/missionBtnGO");
+        Jobs.TapWhen(sally + "grid/Button_PartyFormation00");
+        Jobs.TapWhen(sally + "PopupObject/AlertLimitMission/Button_Cancel");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(sally + "PopupObject") == null), Jobs.Dump(sally));
+        Party("01");
         Assert.Equal(ap - 10, Ap(host));
     }
 
@@ -117,12 +124,18 @@ public class JobTestsMission
         Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
     }
 
-    /// A stage's sortie button, the first party and its OK open the stage's connect page, whose sortie
-    /// goes through Communication into the battle.
+    /// A stage's sortie button, then the first party (Party).
     static void Sortie(string stage)
     {
         Jobs.TapWhen(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
-        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
+        Party("00");
+    }
+
+    /// A party of the stage's parties and its OK open the stage's connect page, whose sortie goes
+    /// through Communication into the battle.
+    static void Party(string party)
+    {
+        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation" + party);
         Jobs.TapWhen(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
         Jobs.Link("Sortie");
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
