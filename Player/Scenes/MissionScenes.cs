@@ -18,14 +18,14 @@ public static partial class SceneTable
             Pages(MissionPages(("World", typeof(WorldViewController)), ("Map", typeof(MapViewController)),
                 ("Drop", typeof(MissionDropViewController)), ("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(MissionManager), "mapViewController", MissionPage("Map")),
-            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeader());
+            WorldPage(), MapPage(), LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeaderAndApRecovery());
         // The limit missions' pages run on MissionManager (its instance), as the Mission scene's do;
         // LimitMissionManager shows the list first. The scene has no map.
         Scene("LimitMission", Obj("SceneObj", typeof(MissionManager), typeof(LimitMissionManager)), UiRoot(),
             Obj(Frame + "TopCamera/Top"), Pages(MissionPages(("LimitMissionList", typeof(LimitMissionListViewController)))),
             Value("SceneObj", typeof(LimitMissionManager), "limitmission_top_scene", MissionPage("LimitMissionList")),
             Value("SceneObj", typeof(MissionManager), "mapViewController", null),
-            LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeader());
+            LimitMissionListPage(), MissionListPage(), SallySelectPage(), MissionResultPages(), MissionHeaderAndApRecovery());
         Scene("TrialMissionSelect", Obj("SceneObj", typeof(TrialMissionSelect)), UiRoot(), Obj(Body));
         // Loaded additively by TrialMissionSelect, under a root of its own.
         Scene("TutorialMissionSelect", TutorialMissionSelect());
@@ -116,7 +116,7 @@ public static partial class SceneTable
     /// (MissionManager.apRecoveryWindow) that a stage or a retry taken with too little AP opens: its choice
     /// of a recovery item or crystals (ItemSelect), then the confirmation of the one chosen (ItemUse), whose
     /// OK asks the server for the recovery; each opens and closes by its animation.
-    static Action MissionHeader()
+    static Action MissionHeaderAndApRecovery()
     {
         string w = Body + "/ApRecoveryWindow", select = w + "/ItemSelect", use = w + "/ItemUse";
         Type window = typeof(ApRecoveryWindow);
@@ -149,7 +149,7 @@ public static partial class SceneTable
     static Action SallySelectPage()
     {
         string s = MissionPage("SallySelect"), popup = s + "/PopupObject", window = popup + "/Window";
-        string alert = popup + "/Alert", parts2 = popup + "/AlertParts", limit = popup + "/AlertLimitMission";
+        string alert = popup + "/Alert", dock = popup + "/AlertParts", limit = popup + "/AlertLimitMission";
         Type view = typeof(MissionSallySelectViewController), info = typeof(SallyInformation);
         var images = new string[5];
         var backs = new string[5];
@@ -158,8 +158,8 @@ public static partial class SceneTable
         {
             Hidden(alert), Clips(alert, "window_open", "window_close"), Ref(s, view, "PopupAlert", alert),
             Button(alert + "/Button_Party", s, view, "OnClickPartyChoice"), Button(alert + "/Button_Cancel", s, view, "OnClickCancel"),
-            Hidden(parts2), Clips(parts2, "window_open", "window_close"), Ref(s, view, "PopupAlert2", parts2),
-            Button(parts2 + "/Button_Dock", s, view, "OnClickDockTop"), Button(parts2 + "/Button_Cancel", s, view, "OnClickCancelParts"),
+            Hidden(dock), Clips(dock, "window_open", "window_close"), Ref(s, view, "PopupAlert2", dock),
+            Button(dock + "/Button_Dock", s, view, "OnClickDockTop"), Button(dock + "/Button_Cancel", s, view, "OnClickCancelParts"),
             Hidden(limit), Clips(limit, "window_open", "window_close"), Ref(s, view, "PopupAlert3", limit),
             Button(limit + "/Button_Cancel", s, view, "OnClickCancelLimitMission"),
             Value(s, view, "basescenemanager", "SceneObj"), Obj(popup, info), Obj(window, typeof(Animation)), Clips(window, "window_open", "window_close"),
