@@ -7,6 +7,7 @@ using Xunit;
 public class JobTestsMission
 {
     static readonly string Body = Jobs.Body;
+    const string Hud = "UI Root (2D)/Frame/";
 
     [Fact]
     public void Missions_ListThenSortieStartsTheBattleAndSpendsAp()
@@ -19,25 +20,63 @@ public class JobTestsMission
         // its stages.
         Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
         Jobs.TapWhen(Body + "Scenes_Map/Flags/Flag1");
+        // A stage's information: its name and condition, and its ranking (a page of the web view, whose
+        // link goes back to the stages); its drops: the conditions' list, then (its second tab) the
+        // drops', and the header's back to the stages.
+        string list = Body + "Scenes_MissionList/", stage = list + "ScrollView/Grid/Button_MissionList10011/";
+        Jobs.TapWhen(stage + "informationBtn");
+        Assert.Contains("Label_InfoExplain \"『Stage 1-1-1』\"", Jobs.Dump(list + "StageInformation"));
+        Jobs.Tap(list + "StageInformation/Button_Close");
+        Jobs.Tap(stage + "informationBtn");
+        Jobs.Tap(list + "StageInformation/Button_Ranking");
+        Assert.True(JobSteps.Scene(TFSceneManager.SIMPLE_WEBVIEW), "scene: " + Engine.LoadedScene);
+        Assert.Contains("Weekly ranking: Stage 1-1-1", Jobs.Run("page"));
+        Jobs.Link("Back to the stages");
+        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
+        Jobs.TapWhen(stage + "dropBtn");
+        string drops = Body + "Scenes_StageDropList/";
+        Jobs.TapWhen(drops + "Tabs/Button_Luck");
+        Assert.Contains("Label_PartsName \"Mega Energy Drink\"", Jobs.Dump(drops + "Luck"));
+        Assert.Null(GameObject.Find(drops + "Condition"));
+        Jobs.Tap(Jobs.Header + "Anchor_TopLeft/Title/Title_base/Button_back");
         int ap = Ap(host);
         Sortie("10011");
         Assert.Equal(ap - 6, Ap(host));
-        // Retreated (the pause window's retire, then yes), the sortie goes back to the mission's stages,
-        // where a tip tells how to win; its OK closes it.
-        string window = UIManager.UIFRAME_PATH + "MessageWindow(Clone)", alert = Body + "Scenes_MissionList/AlertPopUpWindow";
+        // Retired from the battle, back on the stages, where a tip tells how to win (its OK closes it), with
+        // too little AP (4): the stage opens the AP recovery window.
+        // An item's recovery is shown and taken back; crystals are used instead: the server spends one
+        // and fills the AP, and the stage goes on to its parties.
+        string pause = Hud + "MessageWindow(Clone)";
         Assert.True(TestHost.RunUntil(() =>
         {
-            if (GameObject.Find(window) == null) Jobs.Run("tap " + UIManager.UIFRAME_PATH + "CharaIconPanel/AnchorBottom/ButtonPause");
-            return GameObject.Find(window) != null;
-        }, 300), Jobs.Dump());
+            Jobs.Run("tap " + Hud + "CharaIconPanel/AnchorBottom/ButtonPause");
+            return Jobs.Dump(pause).Contains("\"リタイア\"");
+        }, 600), Jobs.Dump());
         Jobs.Run("frames 15");
-        Jobs.Tap(window + "/ButtonLeft");
+        Jobs.Tap(pause + "/ButtonLeft");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(pause + "/ButtonRight").Contains("\"はい\"")), Jobs.Dump());
         Jobs.Run("frames 15");
-        Jobs.Tap(window + "/ButtonRight");
-        Assert.True(JobSteps.Scene("Mission"), "scene: " + Engine.LoadedScene);
+        Jobs.Tap(pause + "/ButtonRight");
+        Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
+        string alert = Body + "Scenes_MissionList/AlertPopUpWindow";
         Assert.True(TestHost.RunUntil(() => Regex.IsMatch(Jobs.Dump(alert), "Label_Title \"[^\"]+\""), 300), Jobs.Dump());
         Jobs.Tap(alert + "/Button_OK");
         Assert.Null(GameObject.Find(alert));
+        string window = Body + "ApRecoveryWindow/";
+        long crystals = Crystals(host);
+        int low = Ap(host);
+        Jobs.TapWhen(stage + "missionBtnGO");
+        Assert.Contains("Label_Ap \"" + low + "/100\"", Jobs.Dump(window + "ItemSelect"));
+        Jobs.Tap(window + "ItemSelect/Button_Item");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(window).Contains("Label_Ap \"[ffea37]" + (low + 50) + "[-]/100\"")), Jobs.Dump(window));
+        Jobs.Tap(window + "ItemUse/Button_Cancel");
+        Jobs.TapWhen(window + "ItemSelect/Button_Crystal");
+        Jobs.TapWhen(window + "ItemUse/Button_OK");
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(list).Contains("apGaugeLabel \"32/32\"")), Jobs.Dump(list));
+        Assert.Equal(32, Ap(host));
+        Assert.Equal(crystals - 1, Crystals(host));
+        Jobs.Tap(stage + "missionBtnGO");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(Body + "Scenes_SallySelect/grid/Button_PartyFormation00") != null), Jobs.Dump());
     }
 
     [Fact]
@@ -51,7 +90,14 @@ public class JobTestsMission
         Assert.True(JobSteps.Scene("LimitMission", 600), "scene: " + Engine.LoadedScene);
         Jobs.TapWhen(Body + "Scenes_LimitMissionList/grid/Button_LimitMission2001");
         int ap = Ap(host);
-        Sortie("20011");
+        // The limit mission takes a ship of Lv 9 or higher: the first party (Lv 5) can't start, and its
+        // alert is cancelled; the second goes.
+        string sally = Body + "Scenes_SallySelect/";
+        Jobs.TapWhen(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList20011/missionBtnGO");
+        Jobs.TapWhen(sally + "grid/Button_PartyFormation00");
+        Jobs.TapWhen(sally + "PopupObject/AlertLimitMission/Button_Cancel");
+        Assert.True(TestHost.RunUntil(() => GameObject.Find(sally + "PopupObject") == null), Jobs.Dump(sally));
+        Party("01");
         Assert.Equal(ap - 10, Ap(host));
     }
 
@@ -114,12 +160,18 @@ public class JobTestsMission
         Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene);
     }
 
-    /// A stage's sortie button, the first party and its OK open the stage's connect page, whose sortie
-    /// goes through Communication into the battle.
+    /// A stage's sortie button, then the first party (Party).
     static void Sortie(string stage)
     {
         Jobs.TapWhen(Body + "Scenes_MissionList/ScrollView/Grid/Button_MissionList" + stage + "/missionBtnGO");
-        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation00");
+        Party("00");
+    }
+
+    /// A party of the stage's parties and its OK open the stage's connect page, whose sortie goes
+    /// through Communication into the battle.
+    static void Party(string party)
+    {
+        Jobs.TapWhen(Body + "Scenes_SallySelect/grid/Button_PartyFormation" + party);
         Jobs.TapWhen(Body + "Scenes_SallySelect/PopupObject/Window/OKButton");
         Jobs.Link("Sortie");
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
@@ -127,6 +179,10 @@ public class JobTestsMission
 
     static string FirstShip() => BaseSingleton<UserDataManager>.Instance.UserShips.Keys is var keys && keys.Count > 0
         ? System.Linq.Enumerable.First(keys).ToString() : "1";
+
+    /// The player's crystals on the server.
+    static long Crystals(TestHost host) => System.Text.Json.JsonDocument.Parse(host.Get("/nativeApi/getUserData")).RootElement
+        .GetProperty("getData").GetProperty("t_user").GetProperty("crystal").GetInt64();
 
     /// The player's AP on the server.
     static int Ap(TestHost host)
