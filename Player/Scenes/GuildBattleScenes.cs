@@ -79,7 +79,7 @@ public static partial class SceneTable
     };
 
     /// A UIButtonMessage of the object at path that sends the method to the target on the trigger
-    /// given (a press or a release), beside the object's click message.
+    /// given (a click, a press or a release), beside the object's other messages.
     static Action MessageOn(UIButtonMessage.Trigger trigger, string path, string target, string method) => () =>
     {
         Make(path);

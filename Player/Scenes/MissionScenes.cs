@@ -248,21 +248,9 @@ public static partial class SceneTable
 
     /// A dock button with its background sprite, whose UIButtonMessages send its click, press and
     /// release (each with the button) to SceneObj.
-    static Action DockButton(string path, string click, string press, string release) => () =>
-    {
-        Make(path + "/Background", typeof(UISprite));
-        settings.Add(() =>
-        {
-            foreach (var (method, trigger) in new[] { (click, UIButtonMessage.Trigger.OnClick), (press, UIButtonMessage.Trigger.OnPress),
-                (release, UIButtonMessage.Trigger.OnRelease) })
-            {
-                UIButtonMessage m = Make(path).AddComponent<UIButtonMessage>();
-                m.target = Make("SceneObj");
-                m.functionName = method;
-                m.trigger = trigger;
-            }
-        });
-    };
+    static Action DockButton(string path, string click, string press, string release) =>
+        Group(Obj(path + "/Background", typeof(UISprite)), MessageOn(UIButtonMessage.Trigger.OnClick, path, "SceneObj", click),
+            MessageOn(UIButtonMessage.Trigger.OnPress, path, "SceneObj", press), MessageOn(UIButtonMessage.Trigger.OnRelease, path, "SceneObj", release));
 
     static (string, Type)[] MissionPages(params (string, Type)[] own)
     {
