@@ -194,6 +194,8 @@ public class JobTestsMyPage
         Tap(board + "ScrollView/Board_1/otherBoard/texChar");
         Assert.True(Until("userIdLabel \"1003\""), Jobs.Dump());
         Assert.Contains("userNameLabel \"Gunner\"", Jobs.Dump());
+        // Another's profile has none of the player's own buttons (the name and comment edits, say).
+        Assert.StartsWith("no active object", Jobs.Dump(Page + "Scenes_Profile/Button_Name"));
     }
 
     [Fact]
