@@ -166,10 +166,14 @@ public partial class GameServer
 				["clear_flag"] = StageCleared(id) ? 1 : 0, ["auto_flg"] = StageCleared(id) ? 1 : 0, ["campaign_name"] = "", ["is_daily_unplayable"] = 0,
 				["can_take_off"] = unlock == 0 || StageCleared(unlock) ? 1 : 0, ["condition"] = EntryCondition(missionId).text, ["check_condition"] = 1,
 				["requirement_drop"] = new List<object>(),
-				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d => (object)new Dictionary<string, object>
+				["drop"] = master.Rows("m_quest_drop", "drop_id = $d", ("$d", 1L)).Select(d =>
 				{
-					["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["item_type"] = d["drop_category"],
-					["name"] = master.Row("m_item", "id", Convert.ToInt32(d["item_id"]))?["name"], ["description"] = master.Row("m_item", "id", Convert.ToInt32(d["item_id"]))?["description"],
+					var item = master.Row("m_item", "id", Convert.ToInt32(d["item_id"]));
+					return (object)new Dictionary<string, object>
+					{
+						["item_id"] = d["item_id"], ["rank"] = d["rank"], ["drop_category"] = d["drop_category"], ["item_type"] = d["drop_category"],
+						["name"] = item?["name"], ["description"] = item?["description"],
+					};
 				}).ToList(),
 			};
 		}).ToList();
