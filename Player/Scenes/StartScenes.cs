@@ -90,7 +90,7 @@ public static partial class SceneTable
             Obj(Body + "/Scenes_MyPage/MenuManager"), Obj(Body + "/Scenes_MyPage/Scroll Bar"),
             // The manager's header, a UI camera: the view puts the campaign popup on its Top/MainPanel/Mypage_popup.
             Obj(Frame + "TopCamera", typeof(UICamera)), Value("SceneObj", typeof(MenuSceneManager), "header", Frame + "TopCamera"),
-            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup());
+            MyPageButtons(), PanelMenu(), PreparationTop(), DockTop(), FleetPage(), ProfilePage(), GiftPopup(), LeaderPicture());
         Scene("TutorialMyPage", Obj("SceneObj", typeof(MenuTutorialManager)), UiRoot(), MyPageTop(),
             Pages(("MyPage", typeof(MenuTutorialViewController)), ("PreparationTop", null), ("DockTop", null)), TutorialMyPage());
     }
@@ -361,6 +361,19 @@ public static partial class SceneTable
         foreach (string name in new[] { "NoticeBoard", "Member", "Role", "Title", "gvgRecord", "Secession" })
             parts.Add(FsmButton(mine + "/Button_" + name, view, "OnClick"));
         return Group(parts.ToArray());
+    }
+
+    /// The leader's full-size picture (MenuSceneManager.fullSizeChar), which My Page and the fleet page
+    /// share (the fleet view's own imageChara stays empty, so it takes the manager's): the view shown
+    /// puts itself in the machine of the picture's texture as voiceTarget, and a tap on the picture
+    /// has the machine send that view OnClickCharaSe (the leader's voice).
+    static Action LeaderPicture()
+    {
+        string picture = "SceneObj/fullSizeChar/CharTexture";
+        return Group(Value(Body + "/Scenes_Fleet", typeof(MenuFleetViewController), "imageChara", null),
+            Graph(picture, new FsmGraph("Idle").State("Idle").On("TapChara", "Voice")
+                .State("Voice", FsmAction.SendMessageToVariable("OnClickCharaSe", "voiceTarget")).On("FINISHED", "Idle")),
+            FsmButton(picture, picture, "TapChara"));
     }
 
     static Action MyPageTop()

@@ -92,6 +92,13 @@ public class JobTests
         // The day's login bonus went to the gift box; the status bar shows the server's player.
         Assert.Contains("Login bonus day 1", host.Get("/present"));
         Assert.Contains("label_playerLv \"12\"", Jobs.Dump(Jobs.Header + "PlayerStatus"));
+        // A tap on the leader's picture plays the server's leader's voice (the code loads it into a
+        // voice source named after it).
+        Assert.Contains("\"leader\":101", host.Get("/mypage/getMypageInfo"));
+        Jobs.Run("frames 30");
+        Assert.DoesNotContain("cv_101_s", Jobs.Dump("Initialize/common/SoundManager"));
+        Jobs.Tap("SceneObj/fullSizeChar/CharTexture");
+        Assert.Contains("cv_101_s", Jobs.Dump("Initialize/common/SoundManager/VoiceRoot"));
         // The armory button opens the preparation page; the menu panel's present button leaves My
         // Page for the present page in the web view.
         Jobs.Tap(Jobs.MyPageMenu + "Button_Armory");

@@ -312,6 +312,11 @@ public class JobTestsCrew
         Assert.Contains("\"name\":\"Iron Lancers\"", host.Get("/guild/getGuildData"));
         Until(() => Jobs.Dump(Body + "Scenes_Fleet").Contains("labelTitle \"Iron Lancers\""));
         Assert.Contains("guildMasterName \"[8ff3ff]船団長 [-]Captain\"", Jobs.Dump(Body + "Scenes_Fleet"));
+        // A tap on the leader's picture plays the guild's leader's voice (a voice source named after it).
+        Assert.Contains("\"leader_char_id\":101", host.Get("/guild/getGuildData"));
+        Assert.DoesNotContain("cv_101_s", Jobs.Dump("Initialize/common/SoundManager"));
+        Tap("SceneObj/fullSizeChar/CharTexture");
+        Assert.Contains("cv_101_s", Jobs.Dump("Initialize/common/SoundManager/VoiceRoot"));
         // The rank point button answers (its handler does nothing); the top button opens the fleet's
         // window of choices, its close button closes it, and its shop icon opens the fleet's shop page.
         string page = Body + "Scenes_Fleet/page/", window = Jobs.Header + "FleetMenuWindow";

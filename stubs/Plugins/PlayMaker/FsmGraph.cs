@@ -89,6 +89,16 @@ namespace HutongGames.PlayMaker
 				else go.SendMessage(method, argument, SendMessageOptions.RequireReceiver);
 			});
 
+		/// <summary>Send Message to the object held in one of this FSM's GameObject variables (the action's
+		/// game object given as that variable).</summary>
+		public static FsmAction SendMessageToVariable(string method, string variable) =>
+			new Do((fsm, self) =>
+			{
+				GameObject go = fsm.FsmVariables.GetFsmGameObject(variable).Value;
+				if (go == null) Debug.LogError("PlayMaker " + fsm.FsmName + "/" + fsm.ActiveStateName + ": no object in " + variable);
+				else go.SendMessage(method, SendMessageOptions.RequireReceiver);
+			});
+
 		/// <summary>Send Event: to this FSM, or to the FSM at path (by name when given), after delay seconds.</summary>
 		public static FsmAction SendEvent(string eventName, string path = null, string fsmName = null, float delay = 0f) =>
 			new SendEventAction { eventName = eventName, path = path, fsmName = fsmName, delay = delay };
