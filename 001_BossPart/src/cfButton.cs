@@ -15,6 +15,7 @@ public class cfButton : MonoBehaviour
 
 	private const float LONG_TAP_TIME = 0.5f;
 
+	[System.Serializable]
 	private class ButtonEvent
 	{
 		public GameObject target;
@@ -22,6 +23,7 @@ public class cfButton : MonoBehaviour
 		public ButtonTrigger trigger;
 	}
 
+	[SerializeField]
 	private List<ButtonEvent> events = new List<ButtonEvent>();
 	private bool isPressed = false;
 	private bool longTapSent = false;

@@ -269,9 +269,10 @@ public static partial class SceneTable
 
     /// The guild battle parties (GuildBattlePartyUI: the crew list's GvG mode and the awakening
     /// select read it): the member page ("SelectMember") shows the chosen party's seats, copies of
-    /// its seat prefab whose button picks a member in the crew list; "Button_PartyList" opens the
-    /// party page ("SelectParty"), where a tap on a party (copies of its prefab) chooses it and a
-    /// second tap opens its members. The title bar's GvG back button goes back a page.
+    /// its seat prefab whose button picks a member in the crew list (a long tap shows the seat's
+    /// character's view, on its guild battle skill page); "Button_PartyList" opens the party page
+    /// ("SelectParty"), where a tap on a party (copies of its prefab) chooses it and a second tap
+    /// opens its members. The title bar's GvG back button goes back a page.
     static Action PartyGvgPage()
     {
         string page = CrewPage("PartyGvG"), pages = page + "/MainPanel/Pages/", member = pages + "SelectMember", party = pages + "SelectParty";
@@ -296,7 +297,7 @@ public static partial class SceneTable
             Value(member, typeof(GuildBattlePartySelectMemberUI), "charPrefab", seat),
             Value(seat, typeof(GuildBattlePartySelectMemberChar), "charButtonCollider", seat + "/Button"),
             Values(seat, typeof(GuildBattlePartySelectMemberChar), "statusChangeList", 3, i => seat + "/" + GvgStatusPages[i]),
-            Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"),
+            Button(seat + "/Button", seat, typeof(GuildBattlePartySelectMemberChar), "OnSelected"), LongTapButton(seat + "/Button", seat, "OnLongTouch"),
             Button(member + "/Button_PartyList", member, typeof(GuildBattlePartySelectMemberUI), "OnPartyListButton"),
             // The party's ship (a tap opens the ship list) and its awakening seats (the edit button
             // opens the awakening skill select).
@@ -386,6 +387,13 @@ public static partial class SceneTable
         Obj(path + "/" + GvgStatusPages[0]), Hidden(path + "/" + GvgStatusPages[1]), Hidden(path + "/" + GvgStatusPages[2]),
         Obj(path, typeof(NguiButtonSpriteChanger)), Objects(path, typeof(NguiButtonSpriteChanger), "objects", GvgStatusPages.Select(p => path + "/" + p).ToArray()),
         Value(member, typeof(GuildBattlePartySelectMemberUI), field, path));
+
+    /// A long tap (cfButton's LongTap: held for half a second) sending the method to the object at target.
+    static Action LongTapButton(string path, string target, string method) => () =>
+    {
+        Make(path);
+        settings.Add(() => (Make(path).GetComponent<cfButton>() ?? Make(path).AddComponent<cfButton>()).AddEvent(Make(target), method, cfButton.ButtonTrigger.LongTap));
+    };
 
     /// A press and its release (UIEventTrigger onPress/onRelease) calling the object's own methods.
     static Action PressButton(string path, Type type, string press, string release) => () =>

@@ -178,6 +178,14 @@ public class JobTestsCrew
         Until(() => host.Get(info + 2).Contains("\"selected_party_id\":2"));
         Tap(party + "Button_SelectMember");
         Assert.Contains("charNameLabel \"Pilot 4\"", Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position001"));
+        // A long press on an empty seat does nothing; on Pilot 4's, it shows its view; back returns.
+        Assert.Equal("", Jobs.Run("hold " + Gvg + "SelectMember/Scroll/Table/_position002/Button 30"));
+        Jobs.Run("frames 30");
+        Assert.StartsWith("no active object", Jobs.Dump(View));
+        Assert.Equal("", Jobs.Run("hold " + Gvg + "SelectMember/Scroll/Table/_position001/Button 30"));
+        Until(() => Jobs.Dump(View + "CharaStatus").Contains("chara_name_lbl \"Pilot 4\""));
+        Tap(Back);
+        Until(() => Jobs.Dump(Gvg + "SelectMember/Scroll/Table/_position001").Contains("charNameLabel \"Pilot 4\""));
         Tap(Gvg + "SelectMember/Button_PartyName");
         Assert.Equal("", Jobs.Run("type " + GvgPopup + "Popup_PartyName/Input Vanguard"));
         Tap(GvgPopup + "Popup_PartyName/Button_OK");
