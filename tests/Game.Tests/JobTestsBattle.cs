@@ -227,7 +227,7 @@ public class JobTestsBattle
 
     /// The user in the battle: taps the party's icons while the escorts come in range, touches the
     /// boss part's target marks as they show, and skips its closing scenes with a tap on the screen.
-    static void Play(int frames)
+    internal static void Play(int frames)
     {
         for (int i = 0; i < frames && Engine.LoadedScene.Contains("Battle"); i++)
         {

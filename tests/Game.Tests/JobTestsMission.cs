@@ -77,6 +77,11 @@ public class JobTestsMission
         Assert.Equal(crystals - 1, Crystals(host));
         Jobs.Tap(stage + "missionBtnGO");
         Assert.True(TestHost.RunUntil(() => GameObject.Find(Body + "Scenes_SallySelect/grid/Button_PartyFormation00") != null), Jobs.Dump());
+        // The next sortie after the retire is a battle as the first: played, it ends in its result.
+        Party("00");
+        JobTestsBattle.Play(3600);
+        Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
+        Assert.True(TestHost.RunUntil(() => Jobs.Dump(Body + "Scenes_MissionResult").Contains("area_name_lbl \"Stage 1-1-1\""), 600), Jobs.Dump());
     }
 
     [Fact]
