@@ -392,7 +392,11 @@ public static partial class SceneTable
     static Action LongTapButton(string path, string target, string method) => () =>
     {
         Make(path);
-        settings.Add(() => (Make(path).GetComponent<cfButton>() ?? Make(path).AddComponent<cfButton>()).AddEvent(Make(target), method, cfButton.ButtonTrigger.LongTap));
+        settings.Add(() =>
+        {
+            GameObject go = Make(path);
+            (go.GetComponent<cfButton>() ?? go.AddComponent<cfButton>()).AddEvent(Make(target), method, cfButton.ButtonTrigger.LongTap);
+        });
     };
 
     /// A press and its release (UIEventTrigger onPress/onRelease) calling the object's own methods.
