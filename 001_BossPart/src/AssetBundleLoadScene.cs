@@ -186,6 +186,11 @@ public class AssetBundleLoadScene : MonoBehaviour
                 isDownloadFinished = new bool[updateFileCount];
                 DownloadProgress = 0;
                 yield return StartCoroutine(DownloadAsset(arRetryList.ToArray()));
+                // DownloadAsset leaves isDownloadedAsset set when it stops on an error; keep the retry list then.
+                if (isDownloadedAsset)
+                {
+                    yield break;
+                }
             }
             else
             {
