@@ -362,7 +362,8 @@ public class AssetReattacher : MonoBehaviour
 			// the atlas is set. If loading fails, the name stays cleared.
 			var spn = ui_sp.spriteName;
 			ui_sp.spriteName = null;
-			ui_sp.atlas = ResourceLoader.Load<GameObject>(ad.assetPath , ResourceLoader.LoadType.BundleAndLocal).GetComponent<UIAtlas>();
+			var atlasObj = ResourceLoader.Load<GameObject>(ad.assetPath , ResourceLoader.LoadType.BundleAndLocal);
+			ui_sp.atlas = (atlasObj != null) ? atlasObj.GetComponent<UIAtlas>() : null;
 			if (ui_sp.atlas == null) {
 				ErrorLog("UISprite : Cant Reattach resource.(" + ad.assetPath + ")");
 				continue;
