@@ -136,6 +136,7 @@ public class BaseSceneManager : MonoBehaviour
 			// No scene back is started from MyPage itself.
 			if(scene.pageName == MyPageSceneManager.PAGE_NAMES.MyPage.ToString())
 			{
+				isBack = false;
 				return;
 			}
 			AsyncOperation ao = MyPageSceneManager.BackSceneAsync();
