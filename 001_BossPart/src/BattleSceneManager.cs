@@ -215,8 +215,8 @@ public class BattleSceneManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Step moves from INIT to WAIT_MATCHING after one frame and nothing here moves it to BATTLE,
-	/// so the death check below only runs once another path sets the step.
+	/// Step moves from INIT to WAIT_MATCHING after one frame and to BATTLE on the next,
+	/// where the death check below runs.
 	/// </summary>
 	private void Update()
 	{
@@ -236,6 +236,7 @@ public class BattleSceneManager : MonoBehaviour
 				break;
 
 			case STEP.WAIT_MATCHING:
+				step = STEP.BATTLE;
 				break;
 
 			case STEP.BATTLE:
