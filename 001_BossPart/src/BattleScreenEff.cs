@@ -35,7 +35,8 @@ public class BattleScreenEff : MonoBehaviour {
 
 	IEnumerator FinishAnims() {
 		frame_light_obj.SetActive(false);
-		while(!animator.GetCurrentAnimatorStateInfo(0).IsName("Idle")) {
+		yield return null;
+		while(animator.IsInTransition(0) || !animator.GetCurrentAnimatorStateInfo(0).IsName("Idle")) {
 			yield return null;
 		}
 		flash_obj.SetActive(false);
