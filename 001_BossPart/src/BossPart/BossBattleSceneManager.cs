@@ -277,13 +277,13 @@ namespace BossPart
 			// タイマー更新.
 			UpdateGameTimer ();
 
-			// Nothing in this class sets BATTLE, so after INIT the scene stays in WAIT_MATCHING
-			// until something outside moves it on.
+			// No matching is done in this class, so WAIT_MATCHING moves straight on to BATTLE.
 			switch (step) {
 			case STEP.INIT:
 				step = STEP.WAIT_MATCHING;
 				break;
 			case STEP.WAIT_MATCHING:
+				step = STEP.BATTLE;
 				break;
 			case STEP.BATTLE:
 				// 戦闘中.
