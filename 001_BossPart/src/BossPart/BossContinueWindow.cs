@@ -165,12 +165,13 @@ namespace BossPart
 
 				MissionBattleModel crystal_model = MissionBattleWork.Instance.Model;
 				// Checked only after the server has accepted; with no crystals left the window
-				// stays open and the client is not cleaned up because of the early return.
+				// stays open for another choice and the client is cleaned up below.
 				if( crystal_model.crystal <= 0 )
 				{
 					/* クリスタル足りない */
 					UnityEngine.Debug.Log( "クリスタルが足りない" );
-					return;
+					this.isSelectContinue = false;
+					this.step = STEP.SELECT;
 				}
 				else
 				{
