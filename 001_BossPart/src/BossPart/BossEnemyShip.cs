@@ -34,7 +34,7 @@ namespace BossPart {
 			enemy_ship_info_combind.max_hp = enemy_ship_info.max_hp;
 					
 			// With no ship model Init stops early, leaving ship and ship_ctrl null, and ShotBullet
-			// then fails.
+			// then does nothing.
 			if (enemy_ship_info_combind.obj_ship == null) {
 				return;
 			}
@@ -62,6 +62,9 @@ namespace BossPart {
 		}
 
 		public void ShotBullet(){
+			if (ship == null) {
+				return;
+			}
 			var ctrl = ship.GetComponent<BossEnemyShipControl> ();
 			if (ctrl.IsDead ()) {
 				return;
