@@ -508,6 +508,15 @@ namespace BossPart
             gameObject.transform.position = position - dist;
         }
 
+        private MoveTarget CopyMoveTarget(MoveTarget src)
+        {
+            MoveTarget dst = new MoveTarget();
+            dst.tx = src.tx;
+            dst.ty = src.ty;
+            dst.tz = src.tz;
+            return dst;
+        }
+
         /// <summary>
         /// True when the cell is taken by another ship or was marked blocked. Matching uses the
         /// field-wise ==, not reference identity.
@@ -547,6 +556,7 @@ namespace BossPart
 
             // 他の列車のターゲットをリストに加える
             other_ship_target.Clear();
+            cant_select_target.Clear();
 
             // With one ship or none, there are no other targets to avoid.
             if (lst.Count >= 2)
@@ -575,6 +585,7 @@ namespace BossPart
             set_target = now_target;
             for (int x = (int)now_target.tx; x < (int)BossEnemyShipAiBase.TARGET_X.MAX; ++x)
             {
+                set_target = CopyMoveTarget(now_target);
                 set_target.tx = (BossEnemyShipAiBase.TARGET_X)x;
                 if (CheckMoveTarget(set_target) == true)
                 {
@@ -591,6 +602,7 @@ namespace BossPart
             set_target = now_target;
             for (int x = (int)now_target.tx; x >= 0; --x)
             {
+                set_target = CopyMoveTarget(now_target);
                 set_target.tx = (BossEnemyShipAiBase.TARGET_X)x;
                 if (CheckMoveTarget(set_target) == true)
                 {
@@ -606,6 +618,7 @@ namespace BossPart
             set_target = now_target;
             for (int y = (int)now_target.ty; y < (int)BossEnemyShipAiBase.TARGET_Y.MAX; ++y)
             {
+                set_target = CopyMoveTarget(now_target);
                 set_target.ty = (BossEnemyShipAiBase.TARGET_Y)y;
                 if (CheckMoveTarget(set_target) == true)
                 {
@@ -621,6 +634,7 @@ namespace BossPart
             set_target = now_target;
             for (int y = (int)now_target.ty; y >= 0; --y)
             {
+                set_target = CopyMoveTarget(now_target);
                 set_target.ty = (BossEnemyShipAiBase.TARGET_Y)y;
                 if (CheckMoveTarget(set_target) == true)
                 {
@@ -1086,9 +1100,7 @@ namespace BossPart
             int len = 0;
 
             len = pattern_rank.Length;
-            // Random.Range with ints excludes the upper bound, so with len - 1 the last entry of
-            // the table is never picked. A one-entry table always yields index 0.
-            rankpattern = pattern_rank[UnityEngine.Random.Range(0, len - 1)];
+            rankpattern = pattern_rank[UnityEngine.Random.Range(0, len)];
 
             AppearTarget(rankpattern);
         }
