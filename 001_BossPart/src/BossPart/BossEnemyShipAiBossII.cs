@@ -159,7 +159,7 @@ namespace BossPart
 		// 更新
 		void Update()
 		{
-			if (shot_target_bullet == null )
+			if (shot_target_bullet == null && shot_target_missile == null)
 			{
 				if (m_pEnemyShipCtrl.SpecialAttackAfterAction != null)
 				{
