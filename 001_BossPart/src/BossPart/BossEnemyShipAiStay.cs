@@ -167,8 +167,7 @@ namespace BossPart
 
 						if (BaseSingleton<BossPlayerAttackStepManager>.Instance.TutorialCountStop == false)
 						{
-							// The tutorial can stop this countdown, but the countdown a few lines
-							// below still runs.
+							// The tutorial can stop this countdown.
 							attack_turn_info.Now_attack_time -= Time.deltaTime;
 						}
 
@@ -186,9 +185,12 @@ namespace BossPart
 						shot_obst_timer += Time.deltaTime;
 					}		
 		            
-					// The attack time is decremented a second time per frame here, whatever the
-					// phase; reaching zero ends defence.
-					attack_turn_info.Now_attack_time -= Time.deltaTime;
+					// Outside the player attack phase the attack time is decremented here;
+					// reaching zero ends defence.
+					if (!m_pBattleStepMng.IsPlayerAttackPhase())
+					{
+						attack_turn_info.Now_attack_time -= Time.deltaTime;
+					}
 		            
 					if (attack_turn_info.Now_attack_time <= 0.0f)
 					{
