@@ -644,7 +644,14 @@ namespace BossPart
             if(oldHP == 0)
                 oldHP = NowHP;
 
-            this.NowHP -= damage;
+            if( isNotDestroy && this.NowHP - damage <= 0)
+            {
+                this.NowHP = 1;
+            }
+            else
+            {
+                this.NowHP -= damage;
+            }
             // An isNotDestroy ship is held at 1 HP, so it can never be shot down by collision
             // damage.
             if( this.NowHP <= 0)
@@ -911,7 +918,7 @@ namespace BossPart
 		/// </summary>
 		public void UpdateExplosiveLoop() {
 
-			if (this.isExplosiveStarted == false) {
+			if (this.isExplosiveStarted == false || bossExplosion == null) {
 				SoundManager.PlaySound("se_crush", true);
 				this.isExplosiveStarted = true;
 
