@@ -47,6 +47,7 @@ namespace BossPart
 		//
 		//撃破した尖兵キャラと、再出撃カウンタ用
 		private List<DeadEnemyData> deadEnemyList;
+		private HashSet<BossEnemyShip> countedDeadShips = new HashSet<BossEnemyShip>();
 
 		
 		private BossShipControl		pShipCtl = null;		// シップコントロールオブジェクト
@@ -573,13 +574,17 @@ namespace BossPart
 				{
 					// An escort is queued for revival only while the boss lives and it still has
 					// revives left; revive_cnt is the cap and revived_count is the number used.
-					if (!defeatBossEnemy && esi.revive_cnt > esi.revived_count)
+					bool firstDeath = countedDeadShips.Add(es);
+					if (firstDeath && !defeatBossEnemy && esi.revive_cnt > esi.revived_count)
 					{
 						DeadEnemyData data = new DeadEnemyData(esi, es.posIndex);
 						deadEnemyList.Add(data);
 					}
 
-					++esi.dead_cnt;
+					if (firstDeath)
+					{
+						++esi.dead_cnt;
+					}
 
 					BossEnemyShipAiBase pEAB = es_ship.GetComponent<BossEnemyShipAiBase>();
 
@@ -850,7 +855,7 @@ namespace BossPart
 			{
 				if (EnemyShipList[i] != null)
 				{
-					enemy[i - 1] = EnemyShipList[ i].GetComponent<BossEnemyShipAiStay>();
+					enemy[i - 1] = EnemyShipList[ i].ship.GetComponent<BossEnemyShipAiStay>();
 				}
 			}
 
