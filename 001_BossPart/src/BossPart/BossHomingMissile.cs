@@ -151,7 +151,7 @@ namespace BossPart
 			// in OnCollisionEnter.
 			if (flash_time > 0.2f)
 			{
-				if (flash_light != null)
+				if (flash_light != null && flash_light.transform.parent == gameObject.transform)
 				{
 					Destroy(flash_light);
 					flash_light = null;
