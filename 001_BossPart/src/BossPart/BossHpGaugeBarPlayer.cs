@@ -106,6 +106,9 @@ namespace BossPart{
 			} else if (disp_main_hp < now_hp) {
 
 				// 回復演出(白ゲージを使った演出)
+				if(prev_tween_id != 0 ) {
+					LeanTween.cancel( gameObject, prev_tween_id);
+				}
 				LeanTween.value(
 					gameObject,
 					(float newvalue) => {
@@ -144,7 +147,7 @@ namespace BossPart{
 			disp_damage_hp = newvalue;
 			
 			float new_ratio = newvalue / max_hp;
-			hpHandler.spriteGaugeHP.fillAmount = new_ratio;
+			hpHandler.spriteGaugeHP.fillAmount = Mathf.Min(hpHandler.spriteGaugeHP.fillAmount, new_ratio);
 			hpHandler.spriteDamageGaugeHP.fillAmount = new_ratio;
 		}
 
