@@ -555,6 +555,7 @@ namespace BossPart
 					if( i < 4 ) {
 						if( bpd == null ) {
 							bpd = new BattlePartyData();
+							work.Model.battle_party_data[i] = bpd;
 							// For slots 0 to 3 the element cycles 1, 2, 3, 1.
 							bpd.Element = ( i % 3 ) + 1;
 							bpd.TotalHP = 2000;
