@@ -15,6 +15,7 @@ namespace BossPart
 
 		private GameObject	effect_obj;
 		private BossEnemyShipAiBossII waitBossObj;
+		private List<BossEnemyShipAiBossII> waitBossList = new List<BossEnemyShipAiBossII>();
 
 		enum STEP
 		{
@@ -83,13 +84,13 @@ namespace BossPart
 							if( !cs.IsDead() )
 							{
 								ship_list.Add( es.ship );
-								// Only the last live ship that has BossEnemyShipAiBossII is kept,
-								// so with two such ships the earlier one is never released from
-								// skill-wait.
+								// Every live ship that has BossEnemyShipAiBossII is kept, so each
+								// one is released from skill-wait.
 								waitBossObj = cs.GetComponent<BossEnemyShipAiBossII>();
 								if( waitBossObj != null )
 								{
 									waitBossObj.SetSkillWait(true);
+									waitBossList.Add( waitBossObj );
 								}
 							}
 						}
@@ -107,8 +108,7 @@ namespace BossPart
 				// Damage lands 2 seconds after the effect starts, in step with the effect.
 				if( skill_timer > 2.0f )
 				{
-					// Marks on dead ships are hidden before the damage pass, which also hits dead
-					// ships.
+					// Marks on dead ships are hidden before the damage pass, which skips dead ships.
 					foreach( BossEnemyShip es in BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList )
 					{
 						if( es.ship != null )
@@ -250,11 +250,11 @@ namespace BossPart
 					break;
 				}
 				effect_obj = GameObject.Instantiate( ress ) as GameObject;
-				// The prefab's own local position is reused as the world position once it is
-				// parented to the camera.
+				// The prefab's own local position is reused as the offset from the camera once
+				// it is parented to it.
 				Vector3		cpos	= effect_obj.transform.localPosition;
 				effect_obj.transform.SetParent( main_camera.transform );
-				effect_obj.transform.position = cpos;
+				effect_obj.transform.localPosition = cpos;
 				break;
 			}
 
@@ -270,6 +270,10 @@ namespace BossPart
 			{
 				foreach( BossEnemyShip es  in BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList )
 				{
+					if( es.ship == null || es.ship.GetComponent<BossEnemyShipControl>().IsDead() )
+					{
+						continue;
+					}
 					BossEnemyShipControl esc2 = es.EnemyShipControl;
 					int			apply_damage = CalcDamage( esc2 );
 					esc2.ApplyDamage( apply_damage );
@@ -292,6 +296,8 @@ namespace BossPart
 					waitBossObj.SetSkillWait(false);
 					waitBossObj =null;
 				}
+				foreach( BossEnemyShipAiBossII boss in waitBossList ) { if( boss != null ) boss.SetSkillWait(false); }
+				waitBossList.Clear();
 				return true;
 			}
 			else
@@ -303,6 +309,8 @@ namespace BossPart
 					waitBossObj.SetSkillWait(false);
 					waitBossObj =null;
 				}
+				foreach( BossEnemyShipAiBossII boss in waitBossList ) { if( boss != null ) boss.SetSkillWait(false); }
+				waitBossList.Clear();
 				effect_obj = null;
 				return true;
 			}
