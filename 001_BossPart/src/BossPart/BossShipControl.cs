@@ -33,9 +33,8 @@ namespace BossPart
 
 		public void Init(int _index, BossBattleShipInfo _battle_ship_info, int bulletType, float _vector)
 		{
-			// Passes this.vector, not _vector, so the base keeps whatever vector this object
-			// already holds; _vector and bulletType are not used here.
-			base.Init(_index, _battle_ship_info, this.vector, true);
+			// Passes _vector on to the base; bulletType is not used here.
+			base.Init(_index, _battle_ship_info, _vector, true);
 
 			spring = new GameObject[4];
 			
