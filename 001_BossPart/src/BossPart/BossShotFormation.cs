@@ -104,7 +104,7 @@ namespace BossPart {
 			BossShipControlBase tgt_ctrl = target.GetComponent<BossShipControlBase>();
 			Vector3 tgt_center = tgt_ctrl.GetCollisionCenter();
 			// Whatever ShotPoint is chosen here is replaced by the formation switch below; SPIRAL
-			// gets null and fails at shotPoint.Length.
+			// fires from temporary copies of it.
 			if( res > 0 ) {
 				// shotpointは撃ってくる方からのが欲しい
 				// targetは仲間側 -> 撃ってくるのは敵側
@@ -144,7 +144,7 @@ namespace BossPart {
 					shotPoint = CreateShotPointCircle(ship_ctrl.GetCollisionCenter(), 6);
 					break;
 				default:
-					shotPoint = null;
+					shotPoint = CreateShotPointCopy(shotPoint);
 					break;
 			}
 			bullet_obj = new GameObject[shotPoint.Length];
@@ -406,6 +406,18 @@ namespace BossPart {
 				ret[i].transform.position = center + right * px + up * py;
 			}
 			
+			return ret;
+		}
+
+		//!< 射撃ポイント生成
+		private GameObject[] CreateShotPointCopy( GameObject[] src ) {
+			GameObject[] ret = new GameObject[ src.Length ];
+			for( int i=0; i<ret.Length; ++i ) {
+				if( src[i] != null ) {
+					ret[i] = new GameObject( "ShotPoint" );
+					ret[i].transform.position = src[i].transform.position;
+				}
+			}
 			return ret;
 		}
 	}
