@@ -149,8 +149,8 @@ namespace BossPart
 
             // 発射口の数を算出
             int shotNum = 0;
-            // Only non-null slots are counted; lag and velocity are computed for the first shotNum
-            // indices.
+            // Only non-null slots are counted; lag and velocity are computed for the non-null
+            // slots.
             for (int i = 0; i < shot_point.Length; i++)
             {
                 if (shot_point[i] != null)
@@ -161,7 +161,7 @@ namespace BossPart
 
             // 発射タイミングをずらす
             float[] rand_lag = new float[shotNum];
-            shot_vel[0] = new Vector3[shotNum];
+            shot_vel[0] = new Vector3[shot_point.Length];
             for (int i = 0; i < shot_point.Length; i++)
             {
                 if (i < shotNum)
@@ -169,6 +169,9 @@ namespace BossPart
                     // Lags are 0, 0.1, 0.2, ... seconds; shuffling below randomizes which launcher
                     // fires when while keeping a fixed 0.1 s spacing.
                     rand_lag[i] = SHOT_INTERVAL * i;
+                }
+                if (shot_point[i] != null)
+                {
 
                     // 敵ターゲッティングポイントを決める
                     Vector3 target_pos = enemy_center_pos;
@@ -184,8 +187,15 @@ namespace BossPart
             }
             rand_lag = ArrayUtil.ShuffleArray(rand_lag);
 
-            // Slots at or past shotNum keep a lag of 0 and are marked fired on the first update.
-            rand_lag.CopyTo(shot_lag[0], 0);
+            // Empty slots keep a lag of 0 and are marked fired on the first update.
+            int lag_index = 0;
+            for (int i = 0; i < shot_point.Length; i++)
+            {
+                if (shot_point[i] != null)
+                {
+                    shot_lag[0][i] = rand_lag[lag_index++];
+                }
+            }
         }
 
         /// <summary>
@@ -231,12 +241,15 @@ namespace BossPart
 
             // 発射タイミングをずらす
             float[] rand_lag = new float[shotNum];
-            shot_vel[1] = new Vector3[shotNum];
+            shot_vel[1] = new Vector3[shot_point.Length];
             for (int i = 0; i < shot_point.Length; i++)
             {
                 if (i < shotNum)
                 {
                     rand_lag[i] = SHOT_INTERVAL * i;
+                }
+                if (shot_point[i] != null)
+                {
 
                     // 敵ターゲッティングポイントを決める
                     Vector3 target_pos = enemy_center_pos;
@@ -252,7 +265,14 @@ namespace BossPart
             }
             rand_lag = ArrayUtil.ShuffleArray(rand_lag);
 
-            rand_lag.CopyTo(shot_lag[1], 0);
+            int lag_index = 0;
+            for (int i = 0; i < shot_point.Length; i++)
+            {
+                if (shot_point[i] != null)
+                {
+                    shot_lag[1][i] = rand_lag[lag_index++];
+                }
+            }
         }
 
         // Update is called once per frame
