@@ -141,14 +141,16 @@ namespace BossPart
 
             // 発射タイミングをずらす
             float[] rand_lag = new float[shotNum];
-            shot_vel [0] = new Vector3[shotNum];
+            shot_vel [0] = new Vector3[shot_point.Length];
 
             for (int i = 0; i < shot_point.Length; i++)
             {
                 if (i < shotNum)
                 {
                     rand_lag [i] = SHOT_INTERVAL * i;
-
+                }
+                if (shot_point [i] != null)
+                {
                     // 敵ターゲッティングポイントを決める
                     Vector3 target_pos = enemy_center_pos;
                     float rand_range = col.height * 0.5f - col.radius;
@@ -201,13 +203,15 @@ namespace BossPart
 
             // 発射タイミングをずらす
             float[] rand_lag = new float[shotNum];
-            shot_vel [ 1] = new Vector3[shotNum];
+            shot_vel [ 1] = new Vector3[shot_point.Length];
             for (int i = 0; i < shot_point.Length; i++)
             {
                 if (i < shotNum)
                 {
                     rand_lag [i] = SHOT_INTERVAL * i;
-
+                }
+                if (shot_point [i] != null)
+                {
                     // 敵ターゲッティングポイントを決める
                     Vector3 target_pos = enemy_center_pos;
                     float rand_range = col.height * 0.5f - col.radius;
@@ -298,9 +302,9 @@ namespace BossPart
 
                             float second = arrival_time * shoot_out_ratio;
 
-                            // Solves p + v*t + a*t^2 = target for a constant acceleration a over a
+                            // Solves p + v*t + a*t^2/2 = target for a constant acceleration a over a
                             // further second seconds.
-                            Vector3 target_vel = (target_pos - bullet.transform.position - rigidbody.velocity * second) / (second * second);
+                            Vector3 target_vel = 2.0f * (target_pos - bullet.transform.position - rigidbody.velocity * second) / (second * second);
 
                             // 高低差
                             var constantForce = bullet.GetComponent<ConstantForce> ();
