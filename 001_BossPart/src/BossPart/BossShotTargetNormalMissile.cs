@@ -238,15 +238,18 @@ namespace BossPart
 				}
 			}
 			float[] shotLagBuff = new float[shooting_count];
-			shot_vel[SLOT_UPPER] = new Vector3[shooting_count];
+			shot_vel[SLOT_UPPER] = new Vector3[max];
 
 			for (int i = 0; i < max; i++)
 			{
-				// Lags and velocities are filled for the first shooting_count indices, where
-				// shooting_count is the number of non-null points.
+				// Lags are filled for the first shooting_count indices, where shooting_count is
+				// the number of non-null points. Velocities are filled for every non-null point.
 				if (i < shooting_count)
 				{
 					shotLagBuff[i] = SHOT_INTERVAL * i;
+				}
+				if (shooting[i] != null)
+				{
 					Vector3 cometo = targetCenter;
 					///////最終的にCapsuleColliderをmodelにきちんと一致させるために必要なよくわからない変換処理
 					float max01 = cap.height * 0.5f - cap.radius;
@@ -311,13 +314,16 @@ namespace BossPart
 				}
 			}
 			float[] shotLagBuff = new float[shooting_count];
-			shot_vel[SLOT_UNDER] = new Vector3[shooting_count];
+			shot_vel[SLOT_UNDER] = new Vector3[max];
 
 			for (int i = 0; i < max; i++)
 			{
 				if (i < shooting_count)
 				{
 					shotLagBuff[i] = SHOT_INTERVAL * i;
+				}
+				if (shooting[i] != null)
+				{
 					Vector3 cometo = targetCenter;
 
 					///////最終的にCapsuleColliderをmodelにきちんと一致させるために必要なよくわからない変換処理
@@ -580,6 +586,9 @@ namespace BossPart
 					}
 				}
 			}
+			oldPos.Clear();
+			oldVel.Clear();
+			oldAngVel.Clear();
 			isStart = true;
 		}
 
