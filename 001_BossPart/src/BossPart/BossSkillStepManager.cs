@@ -67,9 +67,8 @@ namespace BossPart
 			}
 
 			isThroughTapScreen = false;
-			// The step stays on the check, so the player phase is re-armed every frame this path
-			// passes.
-			step = STEP.CHECK_SKILL_ENABLE_PHASE;
+			// The step moves on to the tap-screen phase once the player phase is armed.
+			step = STEP.PHASE_TAP_SCREEN;
 			
 			BaseSingleton<BossPlayerAttackStepManager>.Instance.step = BossPlayerAttackStepManager.STEP.MAIN_PHASE;
 			BaseSingleton<BossBattleStepManager>.Instance.step = BossBattleStepManager.STEP.PHASE_PLAYER_ATTACK;
