@@ -69,8 +69,8 @@ public class BossTargetNormalMissile : BossTargetBulletBase
 		}
 		flash_time += Time.deltaTime;
 		// The shared flash lasts 0.2 seconds after the latest hit of any missile, because
-		// flash_time is reset per missile.
-		if (flash_time > 0.2f && flash_light != null)
+		// only the missile it is parented to (the latest hitter) removes it.
+		if (flash_time > 0.2f && flash_light != null && flash_light.transform.parent == gameObject.transform)
 		{
 			GameObject.Destroy(flash_light);
 			flash_light = null;
