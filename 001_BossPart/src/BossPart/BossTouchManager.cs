@@ -745,6 +745,7 @@ namespace BossPart
                         color_list.Clear();
                         for (int i = 0; i < count; ++i)
                         {
+                            if (obj_list[i] == null) continue;
                             BossTargetMark mark = obj_list[i].GetComponent<BossTargetMark>();
                             if (mark != null)
                             {
