@@ -71,7 +71,7 @@ public class BossPhaseInfo
             Dictionary<string, object> lesserJson = json.GetObject<Dictionary<string, object>>("lesserEnemy");
 
             //残念ながら配列に "0" が入っているデータもあるのでそういうデータはスルー
-            if (!lesserJson["1"].GetType().Equals(typeof(List<object>)))
+            if (lesserJson.ContainsKey("1") && !lesserJson["1"].GetType().Equals(typeof(List<object>)))
             {
                 // Only the entry under key "1" is read.
                 Dictionary<string, object> tmp = lesserJson.GetObject<Dictionary<string, object>>("1", true);
