@@ -152,6 +152,7 @@ public class CapitalGaugeManager : MonoBehaviour
 
 	void Awake()
 	{
+		instance = this;
 		ownGauge = new CapitalGauge(CapitalType.Own);	
 		rivalGauge = new CapitalGauge(CapitalType.Rival);
 
