@@ -213,8 +213,9 @@ public class CharTips : MonoBehaviour
 
         foreach (var item in this.charaIds)
         {
-            StartCoroutine(SetFullCharaWeb(item));
+            StartCoroutine(InitLoadChara(item));
         }
+        SetChara(this.charaIds[this.currentIndex]);
     }
 
 }
