@@ -136,6 +136,7 @@ public class CharaSwitchingGvGUI : MonoBehaviour {
 				//===========================================================
 				//á潜在ガシャ所有有効フラグ設定
 				if (chara_info.HasCharPotential) {
+					ui.spritePotentialIcon.gameObject.SetActive(true);
 					ui.spritePotentialIcon.enabled = true;
 					// Sprite names are built with one leading zero, so PotentialLv 2 gives
 					// "PotentialIcon_Lv02".
@@ -187,9 +188,8 @@ public class CharaSwitchingGvGUI : MonoBehaviour {
 		}
 
 
-		// Only tmp[0] is checked for null, so a swap with a character in slot 0 needs tmp[1] to be
-		// non-null as well.
-		if (tmp[0] != null) {
+		// The differences are shown only when both characters are present.
+		if (tmp[0] != null && tmp[1] != null) {
 			if (tmp[0].Hp != tmp[1].Hp)
 			{
 				chara_ui[1].hp_lbl.text += GetFluctuationString(tmp[0].Hp,tmp[1].Hp);
