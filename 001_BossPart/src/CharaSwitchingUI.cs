@@ -108,7 +108,7 @@ public class CharaSwitchingUI : MonoBehaviour {
 
 		// With an empty outgoing slot, every stat of the incoming character is shown as a gain
 		// measured from 0.
-		if (tmp[0] != null) {
+		if (tmp[0] != null && tmp[1] != null) {
 			if(tmp[0].Hp != tmp[1].Hp)
 			{
 				chara_ui[1].hp_lbl.text += GetFluctuationString(tmp[0].Hp,tmp[1].Hp);
@@ -122,10 +122,9 @@ public class CharaSwitchingUI : MonoBehaviour {
 				chara_ui[1].cost_lbl.text += GetFluctuationString(tmp[0].Cost,tmp[1].Cost);
 			}
 		}
-		else
+		else if (tmp[1] != null)
         {
-			// The else branch reads tmp[1] without a null check, so at least one of the two
-			// characters must be non-null.
+			// This branch runs only when the incoming character is present.
 			chara_ui[1].hp_lbl.text += GetFluctuationString(0,tmp[1].Hp);
 			chara_ui[1].atk_lbl.text += GetFluctuationString(0, tmp[1].Attack);
 			chara_ui[1].cost_lbl.text += GetFluctuationString(0, tmp[1].Cost);
