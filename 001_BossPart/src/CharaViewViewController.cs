@@ -122,6 +122,13 @@ public class CharaViewViewController : BaseViewController {
 		if(CharManager.instance.m_objCamButton != null) {
 			CharManager.instance.m_objCamButton.SetActive(false);
 		}
+		if(!m_swCam) {
+			if(coFullScreen != null) {
+				StopCoroutine(coFullScreen);
+				coFullScreen = null;
+			}
+			goImageChara.transform.localPosition = vImageCharaPos;
+		}
 		m_swCam = true;
 		m_objCharaStatus.SetActive(m_swCam);
 		m_objButton.SetActive(m_swCam);
