@@ -81,6 +81,7 @@ public class ChatCutInAnimationManager : MonoBehaviour
 		ChatCutinAnim c = cca [chat_counter];
 		if (c == null) {
 			c = gameObject.AddComponent<ChatCutinAnim> ();
+			cca [chat_counter] = c;
 			// Board cut-ins are always started with isPlayer set to false.
 			bool isPlayer = false;
 
