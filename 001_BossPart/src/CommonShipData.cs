@@ -563,9 +563,11 @@ public class CommonShipData
 	/// </summary>
 	public void UpdateBattleShipInfo(MissionBattle.Follower.LoadShipManager lsm)
 	{
-		// This reads index 0 before the null check below, so an empty body list throws here; the
-		// constructor never leaves the list null.
-		lsm.ShipName = BodyPartsIDs[0];
+		// The ship name is taken from the first body part when there is one.
+		if(BodyPartsIDs != null && BodyPartsIDs.Count > 0)
+		{
+			lsm.ShipName = BodyPartsIDs[0];
+		}
 		//Body
 		if(BodyPartsIDs != null)
 		{
