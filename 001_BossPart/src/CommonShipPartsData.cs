@@ -98,8 +98,9 @@ public class CommonShipPartsData
 		case ShipPartsLocation.HEAD:
 			return HeadPartsIDs;
 			
-		// SIDE_L returns the shared side list, while BODY and SIDE_R return null.
+		// SIDE_L and SIDE_R return the shared side list, while BODY returns null.
 		case ShipPartsLocation.SIDE_L:
+		case ShipPartsLocation.SIDE_R:
 			return SidePartsIDs;
 
 		case ShipPartsLocation.TAIL:
