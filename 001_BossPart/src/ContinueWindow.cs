@@ -97,7 +97,9 @@ public class ContinueWindow : MessageWindow {
             if (missionBattleModel.crystal <= 0)
             {
                 Debug.Log("クリスタルが足りない");
-                return;
+                httpClient.HttpResponseReceived -= OnHttpResponseReceived;
+                isSelectContinue = false;
+                step = STEP.SELECT;
 
             } else {
 
