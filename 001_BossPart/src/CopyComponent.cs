@@ -100,8 +100,8 @@ public static class CopyComponent{
 		//コンポーネントのTypeを取得
 		Type baseType = type.BaseType;
 		
-		//MonoBehaviourになったら抜ける
-		if(baseType == typeof(MonoBehaviour))
+		//MonoBehaviour等のエンジン基底クラスになったら抜ける
+		if(baseType == null || baseType == typeof(MonoBehaviour) || baseType == typeof(Behaviour) || baseType == typeof(Component))
 		{
 			return;
 		}
