@@ -363,7 +363,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				{
 					// The pattern matches IDs ending in 90 to 99, the empty-slot range that starts
 					// at NO_EQUIPMENT_PARTS_INDEX. These become null so the slot stays empty.
-					if (Regex.IsMatch(str, "9[0-9]$"))
+					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
 						botIDsDict.Add(null);
 					else
 						botIDsDict.Add(str);
@@ -376,7 +376,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				List<object> headIDsDict = new List<object>();
 				foreach (string str in data.HeadIDs)
 				{
-					if (Regex.IsMatch(str, "9[0-9]$"))
+					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
 						headIDsDict.Add(null);
 					else
 						headIDsDict.Add(str);
@@ -389,7 +389,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				List<object> sideIDsDict = new List<object>();
 				foreach (string str in data.SideIDs)
 				{
-					if (Regex.IsMatch(str, "9[0-9]$"))
+					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
 						sideIDsDict.Add(null);
 					else
 						sideIDsDict.Add(str);
@@ -402,7 +402,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				List<object> tailIDsDict = new List<object>();
 				foreach (string str in data.TailIDs)
 				{
-					if (Regex.IsMatch(str, "9[0-9]$"))
+					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
 						tailIDsDict.Add(null);
 					else
 						tailIDsDict.Add(str);
@@ -415,7 +415,7 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 				List<object> topIDsDict = new List<object>();
 				foreach (string str in data.TopIDs)
 				{
-					if (Regex.IsMatch(str, "9[0-9]$"))
+					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
 						topIDsDict.Add(null);
 					else
 						topIDsDict.Add(str);
