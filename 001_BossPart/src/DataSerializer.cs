@@ -27,7 +27,11 @@ public class DataSerializer
 		foreach (PropertyInfo property in properties)
 		{
 			int argLength = property.GetIndexParameters().Length;
-			// For an indexed property this passes the parameter count as the index argument.
+			// Indexed properties need index values and cannot be read as a single value, so they are skipped.
+			if (argLength > 0)
+			{
+				continue;
+			}
 			object[] args = new object[]{argLength};
 			
 			//引数がない時はnullを渡す
@@ -46,7 +50,7 @@ public class DataSerializer
 	{
 		object CurrentData = Json.Deserialize(data.ToString());
 		
-		Type type = CurrentData.GetType();
+		Type type = CurrentData != null ? CurrentData.GetType() : typeof(object);
 		
 		if (typeof(IDictionary).IsAssignableFrom(type))
 		{
@@ -66,7 +70,7 @@ public class DataSerializer
 				else if(CurrentData2.GetType().Equals(typeof(string)))
 				{
 					object JSONData = Json.Deserialize(CurrentData2.ToString());
-					if(typeof(IDictionary).IsAssignableFrom(JSONData.GetType()))
+					if(JSONData != null && typeof(IDictionary).IsAssignableFrom(JSONData.GetType()))
 					{
 						return (Dictionary<string, object>)JSONData;
 					}
