@@ -629,10 +629,10 @@ class DebugConfig : ConfigXmlNode
             skill_data.value_2              = GetIntNode( member , "value_2" , 0 );
             skill_data.value_3              = GetIntNode( member , "value_3" , 0 );
             skill_data.value_4              = GetIntNode( member , "value_4" , 0 );
-            // The skill's element and the member's element share the tag name "element" inside the
-            // same member node. Which node is read therefore depends on how GetIntNode resolves
-            // the first match.
-            skill_data.element              = GetIntNode( member , "element" , 1 );
+            // The skill's element shares the tag name "element" with the member's and is written
+            // after it, so it is read from the second "element" node of the member node.
+            XmlElement skill_element        = (XmlElement)((XmlElement)member).GetElementsByTagName( "element" ).Item( 1 );
+            skill_data.element              = ( skill_element != null && skill_element.GetAttribute( "_type" ) == "int" ) ? Convert.ToInt32( skill_element.InnerText ) : 1;
             skill_data.target_type          = (BattlePartyData.QuestSkillData.TARGET_TYPE)GetIntNode( member , "target_type" , 0 );
             skill_data.target_num           = GetIntNode( member , "target_num" , 0 );
             skill_data.target_type_2        = (BattlePartyData.QuestSkillData.TARGET_TYPE)GetIntNode( member , "target_type_2" , 0 );
