@@ -211,6 +211,9 @@ public class DockShipPartsManager : MonoBehaviour
         {
 			ChangeHavePartsRestCount(DockShipPartsManager.instance.afterPartsData.location, DockShipPartsManager.instance.afterPartsData.dbCode, -1);
         }
+		// The counts are moved here, once per slot, so CommitShipData must not move them again.
+		DockShipPartsManager.instance.beforePartsData = null;
+		DockShipPartsManager.instance.afterPartsData = null;
 
 		// Only the visible data changes here; currentShipData keeps the old part until
 		// CommitShipData.
@@ -235,8 +238,8 @@ public class DockShipPartsManager : MonoBehaviour
 		// 元に戻す
 		if (this.beforePartsData != null)
 		{
-			// Adjusts the counts again with the same before/after pair, on top of any adjustment
-			// ResetShipPartsData already made.
+			// Adjusts the counts once for the pair set by the parts change; ResetShipPartsData has
+			// already moved its own counts and left no pair.
 			ChangeHavePartsRestCount(this.beforePartsData.location, this.beforePartsData.dbCode, 1);
 		}
 		
@@ -245,6 +248,8 @@ public class DockShipPartsManager : MonoBehaviour
 		{
 			ChangeHavePartsRestCount(this.afterPartsData.location, this.afterPartsData.dbCode, -1);
 		}
+		this.beforePartsData = null;
+		this.afterPartsData = null;
 		
 		currentShipData = this.currentVisibleShipData.Clone();
 		// The committed copy replaces the dictionary entry only when the ship code already exists;
