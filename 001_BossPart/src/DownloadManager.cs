@@ -448,6 +448,7 @@ public class DownloadManager : MonoBehaviour
 			Debug.Log("package_data[i].name="+package_data[i].name);
 
 			if( package_data[i].name.LastIndexOf(".mp4") >= 0 ) {
+				downloadStatus = DownloadState.NEXT;
 				CheckContentLength( package_data[i] );
 				if (downloadStatus != DownloadState.RETRY) {
 					// ムービーファイルダウンロード
@@ -650,7 +651,7 @@ public class DownloadManager : MonoBehaviour
 	/// </summary>
 	/// <returns>The movie folder path.</returns>
 	static public string GetMovieFolderPath() {
-		string path_name = Application.streamingAssetsPath;
+		string path_name = Application.persistentDataPath;
 
 		DebugUtils.Log("path_name="+path_name);
 
