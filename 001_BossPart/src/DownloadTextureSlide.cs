@@ -221,6 +221,17 @@ public class DownloadTextureSlide : MonoBehaviour
 			disableObjectList[ ii ].SetActive( true );
 		}
 
+		if( pagedotSprites != null )
+		{
+			for( int ii = 1; ii < pagedotSprites.Length; ii++ )
+			{
+				if( pagedotSprites[ ii ] != null )
+				{
+					pagedotSprites[ ii ].transform.SetParent( null );
+					UnityEngine.Object.Destroy( pagedotSprites[ ii ].gameObject );
+				}
+			}
+		}
 		pagedotSprites = new UISprite[ textures.Length ];
 
 		// The template dot is reused as the first page dot, and only Length-1 copies are made. If
@@ -362,8 +373,7 @@ public class DownloadTextureSlide : MonoBehaviour
 			disableObjectList[ ii ].SetActive( false );
 		}
 
-		// Reloads the settings file and rebuilds the textures array. The page dots added on the
-		// previous run are not removed here.
+		// Reloads the settings file and rebuilds the textures array and the page dots.
 		loadCoroutine = StartCoroutine( this.LoadTextureData( ) );
 	}
 
