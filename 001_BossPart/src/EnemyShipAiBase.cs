@@ -346,6 +346,15 @@ public class EnemyShipAiBase : MonoBehaviour
 		this.gameObject.transform.position = my_pos - offset;
 	}
 
+	private static MoveTarget CopyMoveTarget(MoveTarget src)
+	{
+		MoveTarget mt = new MoveTarget();
+		mt.tx = src.tx;
+		mt.ty = src.ty;
+		mt.tz = src.tz;
+		return mt;
+	}
+
 	private bool CheckMoveTarget(MoveTarget mt)
 	{
 		for (int i = 0; i < this.other_ship_target.Count; i++) {
@@ -374,6 +383,7 @@ public class EnemyShipAiBase : MonoBehaviour
 		List<EnemyShip> ship_list = m_pEnemyShipMng2.EnemyShipList;
 		// ターゲットリスト
 		this.other_ship_target.Clear();
+		this.cant_select_target.Clear();
 		// With a single ship there are no other targets to avoid.
 		if (ship_list.Count >= 2) {
 			foreach (EnemyShip ship in ship_list) {
@@ -386,56 +396,56 @@ public class EnemyShipAiBase : MonoBehaviour
 
 		// 存在出来ない場所
 		// 右、左
-		MoveTarget tempMoveTarget = move_target;
+		MoveTarget tempMoveTarget = CopyMoveTarget(move_target);
 		MoveTarget temptemp = tempMoveTarget;
 		bool bp = true;
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.tx; n < (int)TARGET_X.MAX; n++) {
 			temptemp.tx = (TARGET_X)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.tx; n >= 0; n--) {
 			temptemp.tx = (TARGET_X)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		// 上、下
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.ty; n < (int)TARGET_Y.MAX; n++) {
 			temptemp.ty = (TARGET_Y)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.ty; n >= 0; n--) {
 			temptemp.ty = (TARGET_Y)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
@@ -472,6 +482,7 @@ public class EnemyShipAiBase : MonoBehaviour
 		List<EnemyShip> ship_list = m_pEnemyShipMng2.EnemyShipList;
 		// ターゲットリスト
 		this.other_ship_target.Clear();
+		this.cant_select_target.Clear();
 		if (ship_list.Count >= 2) {
 			foreach (EnemyShip ship in ship_list) {
 				if (ship.ship_id != self_id) {
@@ -483,56 +494,56 @@ public class EnemyShipAiBase : MonoBehaviour
 
 		// 存在出来ない場所
 		// 右、左
-		MoveTarget tempMoveTarget = move_target;
+		MoveTarget tempMoveTarget = CopyMoveTarget(move_target);
 		MoveTarget temptemp = tempMoveTarget;
 		bool bp = true;
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.tx; n < (int)TARGET_X.MAX; n++) {
 			temptemp.tx = (TARGET_X)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.tx; n >= 0; n--) {
 			temptemp.tx = (TARGET_X)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		// 上、下
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.ty; n < (int)TARGET_Y.MAX; n++) {
 			temptemp.ty = (TARGET_Y)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
 		bp = true;
-		temptemp = tempMoveTarget;
+		temptemp = CopyMoveTarget(tempMoveTarget);
 		for (int n = (int)tempMoveTarget.ty; n >= 0; n--) {
 			temptemp.ty = (TARGET_Y)n;
 			if (CheckMoveTarget(temptemp)) {
 				bp = false;
 			}
 			if (bp == false) {
-				cant_select_target.Add(temptemp);
+				cant_select_target.Add(CopyMoveTarget(temptemp));
 			}
 		}
 
@@ -811,7 +822,7 @@ public class EnemyShipAiBase : MonoBehaviour
 
 		nMaxRank = pattern_rank.Length;
 
-		pattern = pattern_rank[UnityEngine.Random.Range(0, nMaxRank - 1)];
+		pattern = pattern_rank[UnityEngine.Random.Range(0, nMaxRank)];
 
 		AppearTarget(pattern);
 	}
