@@ -65,6 +65,7 @@ public class EnemyShipAiSlip : EnemyShipAiBase
 				shot_cnt ++;
 			}
 		}
+		prev_vp = cp;
 
 		Vector3 c = Vector3.zero;
 		switch (step) {
