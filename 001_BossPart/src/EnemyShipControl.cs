@@ -176,9 +176,8 @@ public class EnemyShipControl : ShipControlBase
     // 初期化.
 	public void Init(int _index, BattleShipInfo _battle_ship_info, float _vector, int ship_id, EnemyShipInfo enemy_ship_info)
 	{
-        // The three-argument base Init is called with the existing vector field, so _vector is not
-        // used.
-        this.Init(_index, _battle_ship_info, this.vector);
+        // The three-argument base Init is called with the passed vector.
+        this.Init(_index, _battle_ship_info, _vector);
 		this.ship_id = ship_id;
 
 		this.enemy_ship_info = enemy_ship_info;
@@ -791,7 +790,7 @@ public class EnemyShipControl : ShipControlBase
 	/// </summary>
 	public void UpdateExplosiveLoop()
 	{
-		if(this.isExplosiveStarted == false)
+		if(this.isExplosiveStarted == false || this.bossExplosion == null)
 		{
 			SoundManager.PlaySound("se_crush", true);			
 			this.isExplosiveStarted = true;
