@@ -187,9 +187,9 @@ public class FeverGauge : MonoBehaviour {
 		GameWork gw = BaseSingleton<GameWork>.Instance;
 		if( gw.quest_battle_work.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.SCENE_2 ) {
 			fever_point = 140f;
+		} else {
+			fever_point = DebugConfig.QuestBattleSetting.init_fever_point;
 		}
-
-		fever_point = DebugConfig.QuestBattleSetting.init_fever_point;
 		fever_slider_normal.fillAmount = 0.0f;
 	}
 
@@ -212,7 +212,7 @@ public class FeverGauge : MonoBehaviour {
 		}
 		if (m_pPlayerAttackStepManager.PlayerAttackTime < 1.0f && fever_point >= MAX_FEVER_POINT) {
 			// プレイヤー攻撃ターンカウントの残りが 1 sec 未満ならフィーバーしないようにする
-			fever_point--;
+			fever_point = MAX_FEVER_POINT - 1f;
 		}
 		//clamp
 		fever_point = Mathf.Clamp (fever_point, 0f, MAX_FEVER_POINT);
