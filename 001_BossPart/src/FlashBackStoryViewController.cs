@@ -10,8 +10,7 @@ public class FlashBackStoryViewController : BaseViewController {
 	private List<int> MasterQuestStoryIdList = new List<int>();
 
 	/// <summary>
-	/// Runs on every enable and adds a button per story each time, without removing the earlier
-	/// ones.
+	/// Runs on every enable, removes the earlier story buttons and adds a button per story.
 	/// </summary>
 	protected override void OnEnable()
 	{
@@ -22,6 +21,13 @@ public class FlashBackStoryViewController : BaseViewController {
 		// Duplicate story ids collapse, so each chapter gets exactly one button.
 		MasterQuestStoryIdList = MasterDataManager.Instance.MQuestStoryList.Data.Select(story => story.Id).Distinct().ToList();
 		Debug.Log("MasterQuestStoryIdList.count=" + MasterQuestStoryIdList.Count);
+		for (var c = StoryGrid.transform.childCount - 1; c >= 0; c--)
+		{
+			var child = StoryGrid.transform.GetChild(c);
+			if (child.GetComponent<FlashBackButton>() == null) continue;
+			child.parent = null;
+			GameObject.Destroy(child.gameObject);
+		}
 		for (var i = 0; i < MasterQuestStoryIdList.Count; i++)
 		{
 			var storyItem = GameObject.Instantiate(ButtonFlashback) as GameObject;
