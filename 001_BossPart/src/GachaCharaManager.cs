@@ -97,7 +97,7 @@ public class GachaCharaManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Always reports true once the id leaves the download list, even if that download failed.
+    /// Reports whether the texture is present once the id leaves the download list.
     /// </summary>
     IEnumerator WaitCurrentDownload(int charaId, System.Action<bool> complete)
     {
@@ -105,7 +105,7 @@ public class GachaCharaManager : MonoBehaviour
         {
             yield return null;
         }
-        complete(true);
+        complete(CheckExistChara(charaId));
     }
 
     IEnumerator DownloadCharaImage(int charaId, System.Action<bool> complete)
