@@ -868,18 +868,23 @@ namespace GachaData
             }
 
             /// <summary>
-            /// Prefers the first paid-currency draw's image and falls back to the second; the
-            /// detail of the chosen draw must have been sent, because detailData is only created
-            /// when "detail" is present.
+            /// Prefers the first paid-currency draw's image and falls back to the second; a draw
+            /// whose "detail" was not sent has no detailData and is skipped, and null comes back
+            /// when neither draw has one.
             /// </summary>
             public string GetImagePath()
             {
-                if (crystalData != null)
+                if (crystalData != null && crystalData.detailData != null)
                 {
                     return crystalData.detailData.imagePath;
                 }
 
-                return crystal11Data.detailData.imagePath;
+                if (crystal11Data != null && crystal11Data.detailData != null)
+                {
+                    return crystal11Data.detailData.imagePath;
+                }
+
+                return null;
             }
 
             /// <summary>
