@@ -465,7 +465,7 @@ public class GachaPage_ResultModel
     /// they are declared below it.
     /// </summary>
     private int gachaMaxRarity = GACHA_MAX_RARITY;
-    private int gachaMinRarity = 1;
+    private int gachaMinRarity = GACHA_MAX_RARITY;
     private const int GACHA_MIN_THRESHOLD = 3;
     private const int GACHA_MAX_RARITY = 6;
 
