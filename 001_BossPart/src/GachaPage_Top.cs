@@ -289,9 +289,9 @@ public class GachaPage_Top : MonoBehaviour
 		yield return StartCoroutine(SetData(data));
 
 		// ガチャタブを再表示
-		for (int i = 0; i < tabList.Count; ++i)
+		foreach (var tab in tabList)
 		{
-			tabList[i].SetRenderActive(true);
+			tab.Value.SetRenderActive(true);
 		}
 
 		// フッターを表示
@@ -318,7 +318,10 @@ public class GachaPage_Top : MonoBehaviour
 		//そのガチャのタブを表示しておく
 		if (currentTabId != -1)
 		{
-			SetTab(currentTabId);
+			if (!SetTab(currentTabId))
+			{
+				SetTab(0);
+			}
 		}
 		else
 		{
