@@ -59,6 +59,8 @@ public class GachaPage_TopBannerRecommend : GachaPage_TopBannerBase
 	/// </summary>
 	private float autoChangeTime;
 
+	private Coroutine charTextureCoroutine = null;
+
 	#endregion // field
 
 	#region const_field
@@ -236,7 +238,11 @@ public class GachaPage_TopBannerRecommend : GachaPage_TopBannerBase
 
 		// Only shows the portrait once it is in the shared cache. Until then the loading indicator
 		// stays up.
-		StartCoroutine(SetCharTextureCor(charId, isPlayAnimation));
+		if (charTextureCoroutine != null)
+		{
+			StopCoroutine(charTextureCoroutine);
+		}
+		charTextureCoroutine = StartCoroutine(SetCharTextureCor(charId, isPlayAnimation));
 	}
 
 	private IEnumerator SetCharTextureCor(int charId, bool isPlayAnimation)
