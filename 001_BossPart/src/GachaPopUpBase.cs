@@ -139,7 +139,7 @@ public class GachaPopUpBase : MonoBehaviour
 			
 			Vector3 titlePos = new Vector3(0,dimensionH/2 - labelFix - height_title/2,0);
 			label_title.transform.localPosition = titlePos;
-			label_message.transform.localPosition = new Vector3(0,titlePos.y -height_title/2 - label_title.fontSize*1.5f,0);
+			label_message.transform.localPosition = new Vector3(0,titlePos.y -height_title/2 - labelFix - height_message/2,0);
 			button_close.transform.localPosition = new Vector3(dimensionW*0.5f -  button_close.GetComponent<UISprite>().width*0.5f,dimensionH*0.5f -  button_close.GetComponent<UISprite>().height*0.5f,0);
 		};
 	}
