@@ -124,6 +124,13 @@ public class GachaResultController : BaseViewController
 			// 引数が渡された場合
 			int id = (int)page_move_args[0];
 
+			// 最初のキャラ表示演出を止め、指定idまで進める
+			StopAllCoroutines();
+			while (CharaIter.Index < id && CharaIter.HasNext())
+			{
+				var skipped = CharaIter.Next;
+			}
+
 			var pair = CharaIter[id];
 
 			ShowCharaInfo(pair);
