@@ -103,6 +103,7 @@ public class GachaResultListController : BaseViewController {
                     tmpItem.transform.FindChild("ItemCount_x").gameObject.SetActive(false);
                     itemnum.gameObject.SetActive(false);
                     tmpItem.transform.FindChild("ItemCount_cp").gameObject.SetActive(true);
+                    tmpItem.transform.FindChild("ItemCount_cp").GetComponent<UILabel>().text = string.Empty + item.num;
                     image.spriteName = string.Empty + item.object_category;
                     name.text = item.object_id + string.Empty;
                 } else {
