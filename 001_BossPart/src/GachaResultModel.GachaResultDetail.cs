@@ -70,6 +70,7 @@ public partial class GachaResultModel
 			// The exact type check skips the skill when the reply sends a non-dictionary value in
 			// this slot.
 			if(data.ContainsKey("quest_skill")
+			   && data["quest_skill"] != null
 			   && data["quest_skill"].GetType().Equals(typeof(Dictionary<string,object>))){
 				var q = data.GetObject<Dictionary<string, object>>("quest_skill");
 				quest_skill.SetData (q);
@@ -77,12 +78,14 @@ public partial class GachaResultModel
 			}
 
 			if(data.ContainsKey("gvg_regular_skill")
+			   && data["gvg_regular_skill"] != null
 			   &&data["gvg_regular_skill"].GetType().Equals(typeof(Dictionary<string,object>))){
 				var g1 = data.GetObject<Dictionary<string, object>>("gvg_regular_skill");
 				gvg_regular_skill.SetData (g1);
 				IsExistGvGRegularSkill = true;
 			}
 			if(data.ContainsKey("gvg_support_skill")
+			   && data["gvg_support_skill"] != null
 			   && data["gvg_support_skill"].GetType().Equals(typeof(Dictionary<string,object>))){
 				var g2 = data.GetObject<Dictionary<string, object>>("gvg_support_skill");
 				gvg_support_skill.SetData (g2);
