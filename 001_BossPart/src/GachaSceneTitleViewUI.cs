@@ -31,9 +31,11 @@ public class GachaSceneTitleViewUI : MonoBehaviour {
             } else if(!m_title.text.Equals("船員管理")) {//船員管理以外だった場合、変更しない
                 return;
             }
-        } else if(TITLE_NAME[name].Equals(string.Empty)) {
+        }
+        string title;
+        if(!TITLE_NAME.TryGetValue(name, out title) || title.Equals(string.Empty)) {
             return;
         }
-        m_title.text = TITLE_NAME[name];
+        m_title.text = title;
     }
 }
