@@ -353,10 +353,11 @@ public class GachaSlotEasing
 	/// </summary>
 	public void Finish()
 	{
-		// Writes the field directly and skips the setter, so isUpdate is not set. CurrentValue may
-		// keep returning the cached value.
+		// Writes the field directly and skips the setter, so isUpdate is set here to refresh
+		// CurrentValue.
 		currentTime = easingTime;
 		IsLoop = false;
+		isUpdate = true;
 	}
 
 	#endregion // 終了
