@@ -1168,7 +1168,7 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 
 	/// <summary>
 	/// Enqueueing and starting the waiter must stay paired. A request queued without a waiter would
-	/// never be sent, and a waiter without a request would dequeue from an empty queue.
+	/// never be sent, and a waiter without a request ends without sending anything.
 	/// </summary>
 	private void SetRequestURL(string url, WWWForm data, Action<object> success, Action<string> error, bool no_retry = false)
 	{
@@ -1197,7 +1197,11 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 		}
 
 		// The dequeued item comes from the queue head, not necessarily the request that started
-		// this coroutine. Only the count of waiters and requests has to match.
+		// this coroutine. A waiter left over after the queue was cleared ends without sending.
+		if (queue.Count == 0)
+		{
+			yield break;
+		}
 		Request req = queue.Dequeue();
 		DebugUtils.Log("queue.Dequeue : " + req.url);
 
@@ -1384,8 +1388,8 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 		// must register that exact URL to match.
 		if (errorCallback.ContainsKey(current_request.url))
 		{
-			// Taking an error path drops every queued request. Waiters already started will still
-			// try to dequeue.
+			// Taking an error path drops every queued request. Waiters already started end without
+			// sending.
 			queue.Clear();
 			this.www.Dispose();
 			fsm.SendEvent("NEGATIVE");
