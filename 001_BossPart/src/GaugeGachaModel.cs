@@ -66,8 +66,8 @@ public class GaugeGachaModel
         }
         int beforeValue = data.GetObject<int>("gauge_value_position");
         // The start is reduced to one lap of the loop: with 4 items, 950 becomes 950 % 400 = 150.
-        // An empty item list makes this a division by zero.
-        fromGaugeValue = beforeValue % (GachaGaugeGachaItemRoad.GAUGE_OF_ONE_ITEM * ItemList.Count);
+        // An empty item list leaves the start unwrapped.
+        fromGaugeValue = ItemList.Count > 0 ? beforeValue % (GachaGaugeGachaItemRoad.GAUGE_OF_ONE_ITEM * ItemList.Count) : beforeValue;
         int nowValue = data.GetObject<int>("gauge_value_progress");
         // Read as the amount to move from the start, not wrapped.
         toGaugeValue =  nowValue;
