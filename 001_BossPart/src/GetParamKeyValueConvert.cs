@@ -79,7 +79,7 @@ public class GetParamKeyValueConvert : MonoBehaviour {
 			}
 
 			//名前と値をDictionaryに追加。名前と値が==連続してたとかだったら怖いので無視
-			resultDictionary.Add(nameAndValue[0], nameAndValue[1]);
+			resultDictionary[nameAndValue[0]] = nameAndValue[1];
 		}
 
 		return resultDictionary;
