@@ -193,8 +193,7 @@ public class GuildShipManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only own-guild ship objects are searched, so rival members in dataList never match and rival
-	/// HP is not pushed here.
+	/// Both guilds' ship objects are searched; a ship whose model never loaded is skipped.
 	/// </summary>
 	public void UpdateShipHp( GvG.GvGFieldStatus fieldStatus){
 		GvG.GuildStatus	own_guild;
@@ -206,10 +205,14 @@ public class GuildShipManager : MonoBehaviour {
 		dataList.AddRange(own_guild.GetRegularMembers());
 		dataList.AddRange(rival_guild.GetRegularMembers());
 
+		var infoList = new List<ShipInfo>(my_guild_ship_info);
+		infoList.AddRange(rival_guild_ship_info);
+
 		foreach( var data in dataList ){
-			foreach( var shipInfo in my_guild_ship_info ){
+			foreach( var shipInfo in infoList ){
 				if( shipInfo.userID == data.userID )
 				{
+					if( shipInfo.bsi.obj_ship == null ) continue;
 					var ctr = shipInfo.bsi.obj_ship.GetComponent<GuildShipControl>();
 					// continue only moves to the next shipInfo; a ship without GuildShipControl is
 					// skipped.
@@ -512,9 +515,9 @@ public class GuildShipManager : MonoBehaviour {
 		}
 		go.transform.parent = parent.transform;
 		var gsc = go.AddComponent<GuildShipControl>();
-		// Own and rival guild ships are both given 0 as the first Init argument here, while the
-		// rival capital gets 1.
-		gsc.Init(0, bsi, 0);
+		// Each guild ship is given its guild index as the first Init argument, as the capitals
+		// are.
+		gsc.Init(guildIndex, bsi, 0);
 		Rigidbody rb = go.GetComponent<Rigidbody>();
 		rb.isKinematic = true;
 		int	error_count=0;
@@ -642,15 +645,15 @@ public class GuildShipManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Relies on the two lists being index-aligned; returns -1 when not found.
+	/// Matches the ship against each info entry's object; returns -1 when not found.
 	/// </summary>
 	public	int		GetMyGuildUserIDByGameObject( GameObject ship )
 	{
-		for( int i = 0; i < my_guild_ship.Count; i++ )
+		for( int i = 0; i < my_guild_ship_info.Count; i++ )
 		{
-			if( ship == my_guild_ship[i] )
+			var data = my_guild_ship_info[i];
+			if( ship != null && ship == data.bsi.obj_ship )
 			{
-				var data = my_guild_ship_info[i];
 				return data.userID;
 			}
 		}
@@ -659,11 +662,11 @@ public class GuildShipManager : MonoBehaviour {
 
 	public	int		GetRivalGuildUserIDByGameObject( GameObject ship )
 	{
-		for( int i = 0; i < rival_guild_ship.Count; i++ )
+		for( int i = 0; i < rival_guild_ship_info.Count; i++ )
 		{
-			if( ship == rival_guild_ship[i] )
+			var data = rival_guild_ship_info[i];
+			if( ship != null && ship == data.bsi.obj_ship )
 			{
-				var data = rival_guild_ship_info[i];
 				return data.userID;
 			}
 		}
@@ -688,9 +691,8 @@ public class GuildShipManager : MonoBehaviour {
 			var data = my_guild_ship_info[i];
 			if( userID == data.userID )
 			{
-				// If an earlier load failed, the lists drift apart and this index may point at
-				// another ship or go out of range.
-				return my_guild_ship[i];
+				// The object comes from the info entry, so it is null if this ship's load failed.
+				return data.bsi.obj_ship;
 			}
 		}
 		return null;
@@ -703,7 +705,7 @@ public class GuildShipManager : MonoBehaviour {
 			var data = rival_guild_ship_info[i];
 			if( userID == data.userID )
 			{
-				return rival_guild_ship[i];
+				return data.bsi.obj_ship;
 			}
 		}
 		return null;
