@@ -124,10 +124,10 @@ namespace GvG{
 		}
 		
 		public GvGFieldStatus( SkillExeResult result, GvGFieldStatus fieldStatus ){
-			// A zero DateTime from the server means no value, but the fallback reads this new
-			// object's own field, which is still zero.
-			matchBeginTime = result.matchBeginTime==new DateTime(0)?matchBeginTime:result.matchBeginTime;
-			matchEndTime = result.matchEndTime==new DateTime(0)?matchEndTime:result.matchEndTime;
+			// A zero DateTime from the server means no value, so the fallback keeps the
+			// previous status's time.
+			matchBeginTime = result.matchBeginTime==new DateTime(0)?fieldStatus.matchBeginTime:result.matchBeginTime;
+			matchEndTime = result.matchEndTime==new DateTime(0)?fieldStatus.matchEndTime:result.matchEndTime;
 			truceInfoData = result.truceInfoData;
 			// The server's "own" guild may be the rival from this client's view; when the ids
 			// differ both sides and icons are swapped so ownGuildStatus stays the local guild.
