@@ -128,8 +128,9 @@ public class GvGInitializer : MonoBehaviour
             // 休戦中
             this.uiManager.SetEnableButtonTruceTime(false);
             // Reset so the next init decides its step afresh instead of reusing this truce step.
+            GvGManager.STEP truceStep = this.trueStep;
             this.trueStep = GvGManager.STEP.INIT;
-            GvGManager.instance.SetStep(step, true);
+            GvGManager.instance.SetStep(truceStep, true);
         }
     }
 
