@@ -78,7 +78,7 @@ public class GvGItemManager : GvGUseActionManager
 
         // The number is shown directly when the cut-in is off, ships are not loaded, or another
         // performance is running.
-        if (!isDispCutin || !GvGManager.instance.guildShipManager.IsFinish() || GvGManager.instance.IsPerformance())
+        if (performanceManager == null || !isDispCutin || !GvGManager.instance.guildShipManager.IsFinish() || GvGManager.instance.IsPerformance())
         {
             DispCureNumber((int)recoveredTP);
             return;
