@@ -1164,7 +1164,7 @@ public class GvGManager : MonoBehaviour {
 	public void SetDiffTime(DateTime accessTime, bool endTime = false) {
 		this.accessTime = accessTime;
 
-		if (!uiManager.restTimeController) {
+		if (uiManager.restTimeController) {
 			uiManager.restTimeController.SetDiffTime(accessTime);
 		}
 
@@ -1188,16 +1188,16 @@ public class GvGManager : MonoBehaviour {
 		//休憩時間.
 
 		if (endTime) {
-			if (!uiManager.truceTimeController) {
+			if (uiManager.truceTimeController) {
 				uiManager.truceTimeController.SetEndTime();
 			}
 
-			if (!uiManager.restTimeController) {
+			if (uiManager.restTimeController) {
 				uiManager.restTimeController.SetEndTime();
 			}
 		}
 		else {
-			if (!uiManager.truceTimeController) {
+			if (uiManager.truceTimeController) {
 				uiManager.truceTimeController.SetDiffTime(accessTime);
 			}
 		}
