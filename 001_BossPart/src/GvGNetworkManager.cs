@@ -109,7 +109,7 @@ public class GvGNetworkManager : MonoBehaviour {
 
 	/// <summary>
 	/// Close runs before the new lookup so the old client is torn down; Close also turns off
-	/// auto-reconnect, and it is never set true again outside Awake.
+	/// auto-reconnect until the next socket connect turns it back on.
 	/// </summary>
 	public void ReConnectToSocketIOBalancer() {
 		DebugUtils.Log("ReConnectToSocketIOBalancer");
@@ -123,6 +123,7 @@ public class GvGNetworkManager : MonoBehaviour {
 		if (e.url == null) {
 			OnConnectionFailed(sender, new EventArgs());
 		} else {
+			forceKeepConnection = true;
 			socketClient.Connect(e.url);
 		}
 	}
