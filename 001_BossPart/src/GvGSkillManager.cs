@@ -200,12 +200,9 @@ public class GvGSkillManager : GvGUseActionManager
                 if (type == PerformanceBase.PerformanceType.Attack)
                 {
                     OnCallbackAttackDispNumber(type, guildIndex, dstShip, point, pw_true, stunnedThisTimeList);
-                    // For attacks the numbers are shown first; the cut-in still runs if the player
-                    // cast it or is involved and the display is allowed.
-                    if (((isMyCutin == false) && (pw_true == false)) || (isDispCutin == false))
-                    {
-                        return;
-                    }
+                    // For attacks the numbers are shown with the attack callback; the cut-in is
+                    // skipped as for the other types.
+                    return;
                 }
                 else
                 {
@@ -230,10 +227,7 @@ public class GvGSkillManager : GvGUseActionManager
                 if (type == PerformanceBase.PerformanceType.AttackWhole)
                 {
                     OnCallbackAttackDispNumberArray(type, guildIndex, dstShipList.ToArray(), pointList.ToArray(), pw_true, stunnedThisTimeList);
-                    if (((isMyCutin == false) && (pw_true == false)) || (isDispCutin == false))
-                    {
-                        return;
-                    }
+                    return;
                 }
                 else
                 {
