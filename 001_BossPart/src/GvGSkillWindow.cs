@@ -52,8 +52,7 @@ public class GvGSkillWindow : WindowFrame
 	bool useButtonEnable = false;
 	bool isAwakeSkill = false;
 	/// <summary>
-	/// Never reset, so the filler entry is added at most once for the life of this window even if
-	/// later skill lists change length.
+	/// Reset whenever the grid is cleared, so the filler entry is added at most once per fill.
 	/// </summary>
 	bool isPutDummyButton = false;
 
@@ -124,6 +123,7 @@ public class GvGSkillWindow : WindowFrame
 	void DestroyGridChildren()
 	{
 		skillItemList.Clear();
+		isPutDummyButton = false;
 
 		var targetTable = gridObject.GetComponent<UITable>();
 
@@ -332,13 +332,13 @@ public class GvGSkillWindow : WindowFrame
 			// 技が無い場合は空表示
 			if(charSkills.Count <= 0)
 			{
-				// Only the empty case clears the grid. A non-empty list reuses entries by index,
-				// so entries beyond the new count stay in the grid.
+				// The grid is cleared before each fill, so no entries from an earlier Open remain.
 				DestroyGridChildren();
 				AddNoSkillButton();
 			}
 			else
 			{
+				DestroyGridChildren();
 				AddSkillButtons(charSkills, currentTP);
 			}
 		}
