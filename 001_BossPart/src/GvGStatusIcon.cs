@@ -101,7 +101,7 @@ public class GvGStatusIcon : MonoBehaviour {
 				bool bOwn = this.IsOwnIcon(skillInfo.arSt[i].type);
 				if (bOwn == true) {
 					this.arTimer.Add(new IconTimer());
-					this.SetIconTimer(skillInfo, nRow);
+					this.SetIconTimer(skillInfo, nRow, i);
 					nRow++;
 				}
 			}
@@ -171,21 +171,21 @@ public class GvGStatusIcon : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Row i and entry i of skillInfo.arSt are read with the same index.
+	/// Row i is filled from skillInfo.arSt[entry].
 	/// </summary>
-	private void SetIconTimer(SkillEffectInfo skillInfo, int i) {
+	private void SetIconTimer(SkillEffectInfo skillInfo, int i, int entry) {
 		GameObject obj = this.GetIconGameObject(i);
 		obj.SetActive(true);
-		switch ((IconType)skillInfo.arSt[i].type) {
+		switch ((IconType)skillInfo.arSt[entry].type) {
 		case IconType.PROTECT:		// no break;
 		case IconType.REDUCE:		// no break;
 		case IconType.BOOST:{
 			UISprite icon = obj.GetComponent<UISprite>();
-			icon.spriteName = GetSpriteName((IconType)skillInfo.arSt[i].type, skillInfo.arSt[i].element);
+			icon.spriteName = GetSpriteName((IconType)skillInfo.arSt[entry].type, skillInfo.arSt[entry].element);
 			// An unparsable expiry string logs the error and hides the row instead of leaving a
 			// running timer.
 			try {
-				this.arTimer[i].remainTime = System.DateTime.Parse(skillInfo.arSt[i].time);
+				this.arTimer[i].remainTime = System.DateTime.Parse(skillInfo.arSt[entry].time);
 				this.arTimer[i].isTimer = true;
 			}
 			catch (System.Exception e) {
@@ -200,12 +200,12 @@ public class GvGStatusIcon : MonoBehaviour {
 		case IconType.STACK_BOOST:{
 			this.arTimer[i].isTimer = false;
 
-			this.arStackSkill[i].SetSkillEffectInfoSt(skillInfo.arSt[i]);
+			this.arStackSkill[i].SetSkillEffectInfoSt(skillInfo.arSt[entry]);
 			
 			bool enableColor = false;
 			// A null or empty stock stops the cycling coroutine and hides the icon; a non-empty
 			// one starts it once and leaves a running one untouched.
-			if (skillInfo.arSt[i].stock != null && skillInfo.arSt[i].stock.Count > 0) {
+			if (skillInfo.arSt[entry].stock != null && skillInfo.arSt[entry].stock.Count > 0) {
 				enableColor = true;
 			}
 			if (enableColor == false) {
@@ -223,7 +223,7 @@ public class GvGStatusIcon : MonoBehaviour {
 			}
 			}break;
 		default:
-			Debug.LogError("type:"+skillInfo.arSt[i].type);
+			Debug.LogError("type:"+skillInfo.arSt[entry].type);
 			obj.SetActive(false);
 			return;
 		}
