@@ -124,11 +124,12 @@ public class HttpClient : MonoBehaviour
 
     private IEnumerator WaitForRequest()
     {
-        yield return www;
+        WWW request = www;
+        yield return request;
 
         // Cancel nulls www, so a request that was cancelled while still in flight does not raise a
         // response.
-        if (www != null)
+        if (www != null && www == request)
         {
             OnHttpResponseReceived();
         }
