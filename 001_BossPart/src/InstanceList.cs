@@ -33,7 +33,7 @@ public class InstanceList
 	{
 		List<GameObject> list = new List<GameObject> ();
 		foreach (GameObject obj in instance_list) {
-			if (obj.activeSelf) {
+			if (obj != null && obj.activeSelf) {
 				list.Add (obj);
 			}
 		}
