@@ -16,6 +16,9 @@ public class ItemGridViewItem : MonoBehaviour
 	UISprite iconBaseSprite = null;
 	UISprite iconSprite = null;
 
+	Color iconBaseColor = Color.white;
+	Color iconColor = Color.white;
+
 	UIButton button = null;
 	UISprite background = null;
 
@@ -33,6 +36,8 @@ public class ItemGridViewItem : MonoBehaviour
 		// Icon
 		iconBaseSprite = transform.FindChild("Icon/IconBaseSprite").GetComponent<UISprite>();
 		iconSprite = transform.FindChild("Icon/IconSprite").GetComponent<UISprite>();
+		iconBaseColor = iconBaseSprite.color;
+		iconColor = iconSprite.color;
 
 		button = gameObject.GetComponent<UIButton>();
 		background = transform.FindChild("Background").GetComponent<UISprite>();
@@ -51,6 +56,7 @@ public class ItemGridViewItem : MonoBehaviour
 
 	public void SetNoItemData()
 	{
+		usable = false;
 		SetGameObjectName(0, 0, false);
 		SetName(GvGStrings.DontHaveItem, DontHaveCountColor);
 		SetDescription(null, DontHaveCountColor);
@@ -171,9 +177,9 @@ public class ItemGridViewItem : MonoBehaviour
 
 		iconBaseSprite.spriteName = "bg_" + elementID;
 
-		var color = iconBaseSprite.color;
-		// The existing color is multiplied, so each unusable refresh halves it again, e.g. 1.0,
-		// then 0.5, then 0.25; usable calls never restore it.
+		var color = iconBaseColor;
+		// The original color is multiplied, so an unusable refresh halves it once, e.g. 1.0
+		// becomes 0.5; usable calls restore it.
 		color.r *= (usable ? 1.0f : 0.5f);
 		color.g *= (usable ? 1.0f : 0.5f);
 		color.b *= (usable ? 1.0f : 0.5f);
@@ -192,7 +198,7 @@ public class ItemGridViewItem : MonoBehaviour
 			iconSprite.spriteName = "no_item";
 		}
 
-		var color = iconSprite.color;
+		var color = iconColor;
 		color.r *= (usable ? 1.0f : 0.5f);
 		color.g *= (usable ? 1.0f : 0.5f);
 		color.b *= (usable ? 1.0f : 0.5f);
