@@ -125,9 +125,9 @@ public class LimitMissionBanner : MonoBehaviour
 			// The bonus label only shows minutes and seconds; hours over one are dropped.
 			lastTime = new System.TimeSpan(0, 0, (int)eventMissionData.UserInfoDataList.Bonus_Limit_Sec);
 			this.lblBonusTime.text = lastTime.Minutes.ToString("D2") + ":" + lastTime.Seconds.ToString("D2");
-			// realNowTime starts from the server timestamp, so the first Update subtracts the gap
-			// between that and realtimeSinceStartup.
-			this.realNowTime = eventMissionData.UserInfoDataList.TimeStamp;
+			// realNowTime starts from realtimeSinceStartup, so the first Update subtracts only the
+			// time elapsed since setup.
+			this.realNowTime = UnityEngine.Time.realtimeSinceStartup;
 			this.bonusTime = eventMissionData.UserInfoDataList.Bonus_Limit_Sec;
 		}
 		else
