@@ -88,11 +88,11 @@ public class LimitMissionListModel
             CampaignMissionDetailDataList.Add(campaignMissionDetailData);
         }
 
-        if (data.ContainsKey("campaignAp") && data.GetObject<Dictionary<string, object>>("campaignAp") != null)
+        if (data.ContainsKey("campaignAp") && data["campaignAp"] != null)
         {
             this.CampaignApDataList = new List<CampaignApData>();
-            missionDataList.Clear();
-            missionDataList = data.GetObject<List<object>>("campaignAp");
+            var campaignAp = data["campaignAp"];
+            missionDataList = campaignAp as List<object> ?? new List<object> { campaignAp };
             for (int i = 0; i < missionDataList.Count; i++)
             {
                 var ap = new CampaignApData();
