@@ -35,6 +35,11 @@ public class LoadManager : MonoBehaviour
 		yield return null;
 
 		MyPageSceneManager.Scene scene_data = MyPageSceneManager.GetCurrentScene();
+		if (scene_data == null)
+		{
+			TFSceneManager.ChangeSceneAsync(TFSceneManager.TOP);
+			yield break;
+		}
         string sceneName = scene_data.sceneName;
         string pageName = scene_data.pageName;
 		string beforeUrl = scene_data.beforeUrl;
