@@ -55,7 +55,10 @@ public class LoginBonusModel
             }
 
             //累計獲得アイテム
-            this.Card[0] = SetCardData((Dictionary<string,object>)Bonus["total"]);
+            if (!IsDicErrorCheck(Bonus, "total"))
+            {
+                this.Card[0] = SetCardData((Dictionary<string,object>)Bonus["total"]);
+            }
 
             //当日獲得アイテム
             if (!IsDicErrorCheck(Bonus, "view"))
@@ -175,7 +178,7 @@ public class LoginBonusModel
             return false;
 
         var objectList = (List<object>)Object;
-        if (objectList != null || objectList.Count > 0)
+        if (objectList != null && objectList.Count > 0)
             return false;
 
         return true;
