@@ -183,7 +183,7 @@ public class LoginSceneViewController : BaseViewController
         // Islands before today are dimmed. loginDays 3 dims indexes 0 to 1 and the ship goes to
         // index 2; a multiple of seven dims 0 to 5 and lights index 6. loginDays 0 also counts as
         // a seventh day.
-        int until = (loginData.loginDays % 7) == 0 ? 6 : loginData.loginDays % 7;
+        int until = (loginData.loginDays % 7) == 0 ? 6 : (loginData.loginDays % 7) - 1;
         for (int i = 0; i < until; i++)
         {
             Island[i].GetComponent<UISprite>().spriteName = (loginData.IsBeginnerSP == 0) ? "irand_icon_off" : "Island_BeginnerBonus_Off";
