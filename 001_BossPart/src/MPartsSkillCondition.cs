@@ -36,6 +36,11 @@ public class MPartsSkillCondition : BaseMasterModel
             FieldInfo field = GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
             SetValueForMember(name, data[name], field);
         }
+        // デリゲートの初期化
+        condition = CheckElement;
+        condition += CheckRarity;
+        condition += CheckType;
+        condition += CheckCharId;
     }
 
     public int PartsId { get { return parts_id; } }
