@@ -68,9 +68,14 @@ public class MShipPlanReword : BaseMasterModel
             this.SetSQLData(qr, name, field);
         }
 
-        // Queues the plan's ship, and for parts rewards the part, so their masters load with this
-        // row.
+        // Queues the plan's ship, for ship rewards the ship, and for parts rewards the part, so their
+        // masters load with this row.
         MasterDataManager.Instance.MShipList.AddLoadingId(plan_id);
+
+        if (IsShip)
+        {
+            MasterDataManager.Instance.MShipList.AddLoadingId(item_id);
+        }
 
         if (IsParts)
         {
