@@ -149,7 +149,14 @@ public class MasterDBManager : BaseSingleton<MasterDBManager>
 					else
 					{
 						// 中断時間が長すぎた場合強制DL
-						UpdateMasterDb(onComplete, isDispProgress, true, SYNC.ALWAYS);
+						if (m_pPopUpHandler != null)
+						{
+							CloseProgress(() => UpdateMasterDb(onComplete, isDispProgress, true, SYNC.ALWAYS));
+						}
+						else
+						{
+							UpdateMasterDb(onComplete, isDispProgress, true, SYNC.ALWAYS);
+						}
 					}
 				}, url);
 			}
