@@ -290,6 +290,7 @@ public class MasterDataManager : MonoBehaviour
 			// On an open failure isFinish is still set so waiting callers stop blocking; the lists
 			// stay empty.
 			if (!succeed) {
+				IsUpdateError = true;
 				isFinish = true;
 				Exception("MasterDataManager:DBOpenError");
 				return;
@@ -615,6 +616,10 @@ public class MasterDataManager : MonoBehaviour
 			try
 			{
 				csv = qr.Names.ContainsTarget(check_name);
+				if (!csv)
+				{
+					break;
+				}
 			}
 			catch
 			{
@@ -828,6 +833,11 @@ public class MasterDataManager : MonoBehaviour
 	{
 		this.callback = callback;
 		m_pMasterDB.Open(delegate(bool succeed, object state) {
+			if (!succeed) {
+				Exception("MasterDataManager:DBOpenError");
+				callback.Invoke();
+				return;
+			}
 			db = (SQLiteAsync)state; //db登録
 			db.Query(query, SelectQueryInit<T>, baseMasterModelList); });
 	}
