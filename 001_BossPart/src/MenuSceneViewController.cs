@@ -352,11 +352,11 @@ public class MenuSceneViewController : BaseViewController
         }
         button_ActiveBattle.gameObject.SetActive(true);
 
-        // These child lookups are cached on the first call only. After that they keep pointing at
-        // the children of whichever button was active at that time.
-        if(m_pFleetBattleBtnEffectObj == null) m_pFleetBattleBtnEffectObj = button_ActiveBattle.transform.FindChild("Effect").gameObject;
+        // These child lookups are refreshed whenever the mode changes, so they always point at
+        // the children of the button that is active now.
+        m_pFleetBattleBtnEffectObj = button_ActiveBattle.transform.FindChild("Effect").gameObject;
         m_pFleetBattleBtnEffectObj.SetActive(false);
-        if (m_pBtnCoverSprite == null) m_pBtnCoverSprite = button_ActiveBattle.transform.FindChild("Button_Cover").GetComponent<UISprite>();
+        m_pBtnCoverSprite = button_ActiveBattle.transform.FindChild("Button_Cover").GetComponent<UISprite>();
 
         if( BaseSingleton<UserDataManager>.Instance.isTotalWar != 0 ){
             // In the non-zero mode the countdown label is the one inside the active button, which
