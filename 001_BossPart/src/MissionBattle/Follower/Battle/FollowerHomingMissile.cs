@@ -141,7 +141,7 @@ namespace MissionBattle.Follower.Battle
 
 			flash_time += Time.deltaTime;
 			// The flash lasts 0.2 seconds after the latest hit.
-			if (flash_time > 0.2f && flash_light != null) {
+			if (flash_time > 0.2f && flash_light != null && flash_light.transform.parent == gameObject.transform) {
 				Destroy(flash_light);
 				flash_light = null;
 			}
