@@ -24,7 +24,7 @@ namespace MissionBattle.Follower
 		{
 			switch(step)
 			{
-			// Nothing in this class leaves INIT.
+			// INIT waits until Init() moves the step on.
 			case STEP.INIT:
 				break;
 			// The sound steps play once and advance on the next frame.
@@ -88,6 +88,7 @@ namespace MissionBattle.Follower
 			// The world position is kept so UpdateShipIn holds the camera still while the ship
 			// flies past.
 			cameraWorldPosition = mainCamera.transform.position;
+			step = STEP.SE_BEFORE_SHIP_IN;
 		}
 		
 		private bool UpdateShipIn()
