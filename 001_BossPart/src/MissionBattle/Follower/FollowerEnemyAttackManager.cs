@@ -221,13 +221,14 @@ namespace MissionBattle.Follower
         /// <returns>攻撃オブジェクト</returns>
         public FollowerAttackObj InitBullet(GameObject enemyObj)
         {
-            // An empty pool is not an error: a new bullet is built, which is also queued into the
-            // pool at once.
+            // An empty pool is not an error: a new bullet is built, and taken straight back out of
+            // the pool it is queued into.
             GameObject bulletObj = attackObjPoolManager.BulletDequeue();
             FollowerEnemyBullet createBullet = null;
             if (bulletObj == null)
             {
                 createBullet = CreateBullet();
+                attackObjPoolManager.BulletDequeue();
             }
             else
             {
@@ -259,6 +260,7 @@ namespace MissionBattle.Follower
             if (redBulletObj == null)
             {
                 createRedBullet = CreateRedBullet();
+                attackObjPoolManager.RedBulletDequeue();
             }
             else
             {
@@ -287,6 +289,7 @@ namespace MissionBattle.Follower
             if (blueBulletObj == null)
             {
                 createBlueBullet = CreateBlueBullet();
+                attackObjPoolManager.BlueBulletDequeue();
             }
             else
             {
@@ -315,6 +318,7 @@ namespace MissionBattle.Follower
             if (greenBulletObj == null)
             {
                 createGreenBullet = CreateGreenBullet();
+                attackObjPoolManager.GreenBulletDequeue();
             }
             else
             {
@@ -343,6 +347,7 @@ namespace MissionBattle.Follower
             if (rushBulletObj == null)
             {
                 createRushBullet = CreateRushBullet();
+                attackObjPoolManager.RushBulletDequeue();
             }
             else
             {
@@ -371,6 +376,7 @@ namespace MissionBattle.Follower
             if (burstBulletObj == null)
             {
                 createBurstBullet = CreateBurstBullet();
+                attackObjPoolManager.BurstBulletDequeue();
             }
             else
             {
@@ -565,11 +571,11 @@ namespace MissionBattle.Follower
                 // The bullet hit the player
                 if (targetDistance < 1f)
                 {
-                    // Only the shot whose atkNo equals the group's recorded player attack count
+                    // Only the shot whose atkNo equals the group's recorded enemy attack count
                     // applies damage, so a volley deals its damage once, on its last-numbered
                     // shot.
-                    if (attackObjPoolManager.ContainPlayerGroupID(groupID) &&
-                        atkNo == attackObjPoolManager.GetPlayerAtkCount(groupID))
+                    if (attackObjPoolManager.ContainEnemyGroupID(groupID) &&
+                        atkNo == attackObjPoolManager.GetEnemyAtkCount(groupID))
                     {
                             // ダメージ処理
                             PlayerDamageAction();
