@@ -185,6 +185,9 @@ namespace MissionBattle.Follower
 
 			foreach (EncountEnemy ee in encountEnemys.Values) {
 				Transform enemy = ee.Transform;
+				if (enemy == null) {
+					continue;
+				}
 				float nowDestance = Vector3.Distance(playerTransform.position, enemy.position);
 				if (nowDestance < distance) {
                     // Fesc is null until SetTargetEnable has run for this enemy, so it must run
