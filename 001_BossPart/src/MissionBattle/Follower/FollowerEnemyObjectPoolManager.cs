@@ -274,7 +274,17 @@ namespace MissionBattle.Follower
 		{
 			FollowerBattleShipInfo info = null;
 			FollowerEnemyShipControl ctrl = null;
-			GameObject result = EnemyObjDequeue();
+			Queue<GameObject> queue = FollowerEnemyManager.CurrentPhaseCount % 2 == 0 ? enemyQueueEven : enemyQueueOdd;
+			GameObject result;
+			if (queue.Count > 0)
+			{
+				result = queue.Dequeue();
+			}
+			else
+			{
+				loadShip.SetStandardPartsName("ship5001");
+				result = loadShip.LoadPrefab(28);
+			}
 			// Random.Range with ints excludes the upper bound, so only the first four elements are
 			// picked.
 			int random = Random.Range(0, 4);
