@@ -73,12 +73,12 @@ namespace MissionBattle.Follower
         }
 
         /// <summary>
-        /// _vector is not passed on; the base receives the field vector. Resets every per-spawn
+        /// _vector is passed on to the base. Resets every per-spawn
         /// flag so a pooled ship starts fresh.
         /// </summary>
         public void Init(int _index, FollowerBattleShipInfo shipInfo, float _vector, int ship_id)
         {
-            base.Init(_index, shipInfo, vector);
+            base.Init(_index, shipInfo, _vector);
 			this.shipId = ship_id;
             this.IsExplosion = false;
             this.IsShoted = false;
