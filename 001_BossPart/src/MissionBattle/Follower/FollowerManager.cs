@@ -199,9 +199,9 @@ namespace MissionBattle.Follower
 		}
 
 		private IEnumerator NextStepBattelStart(){
-			// The loop ends as soon as either manager reports InitComplete, not only when both do.
+			// The loop ends only when both managers report InitComplete.
 			while(!followerPlayerManager.InitComplete 
-			      && !followerEnemyManager.InitComplete
+			      || !followerEnemyManager.InitComplete
 			      ){
 				yield return null;
 			}
