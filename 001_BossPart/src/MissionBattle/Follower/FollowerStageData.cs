@@ -194,10 +194,9 @@ namespace MissionBattle.Follower
                             PhaseIntervalList.Add(phase.grouping_interval * 0.01f);       // 終了演出秒数
                             EnemyInterValList.Add(phase.sally_interval * 0.01f);          // 敵非出現時間
 
-                            // Random.value lies in 0..1 inclusive, so % 3 leaves it unchanged. The
-                            // int cast gives Type1 unless the value is exactly 1, which gives
-                            // Type2. One type is drawn per phase and shared by all of its enemies.
-                            EnemyType enemyType = (EnemyType)((int)(UnityEngine.Random.value % 3));
+                            // Picks Type1, Type2 or Type3 at random. One type is drawn per phase
+                            // and shared by all of its enemies.
+                            EnemyType enemyType = (EnemyType)UnityEngine.Random.Range(0, 3);
                             if (enemyDataArray != null && enemyDataArray.Count > 0)
                             {
                                 enemyDataArray.Each((enemy, j) =>
