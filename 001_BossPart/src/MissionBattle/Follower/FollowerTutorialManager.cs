@@ -341,11 +341,11 @@ namespace MissionBattle.Follower
 
         IEnumerator NextStepBattelStart()
         {
-            // Waits only while both managers are still initialising, so the step advances as soon
-            // as either one reports InitComplete; TutorialStartFlag then checks that the enemy
+            // Waits while either manager is still initialising, so the step advances only once
+            // both report InitComplete; TutorialStartFlag then checks that the enemy
             // manager exists and the tutorial scene has finished loading before any dialogue
             // starts.
-            while (!followerPlayerManager.InitComplete && !followerEnemyManager.InitComplete)
+            while (!followerPlayerManager.InitComplete || !followerEnemyManager.InitComplete)
             {
                 yield return null;
             }
