@@ -232,9 +232,11 @@ namespace MissionBattle.Follower {
 
 			stageEnemyStatus [enemyControl.encountID] = true;
 
-			// Example: maxEncount 10 and encountID 3 gives 7. The number comes from the ship's ID,
-			// not from how many ships have been reported.
-			int enemyNum = maxEncount - enemyControl.encountID;
+			// Example: maxEncount 10 with 3 ships reported gives 7. The number comes from how many
+			// ships have been reported, not from the ship's ID.
+			int reportedCount = 0;
+			foreach(bool reported in stageEnemyStatus.Values) { if(reported) reportedCount++; }
+			int enemyNum = maxEncount - reportedCount;
 
 			var EnemyCountHandler = new global::MissionBattle.UI.EnemyCountHandler (enemyNum);
 			EnemyCountHandler.SendEvent ();
@@ -282,7 +284,7 @@ namespace MissionBattle.Follower {
 
 			for(int i = 0; i < lineCount; i++)
 			{
-				CreateLineObject();
+				shipLineQueue.Enqueue(CreateLineObject());
 			}
 		}
 
@@ -294,8 +296,6 @@ namespace MissionBattle.Follower {
 			shipLine.AddCurve();
 			lineObj.transform.parent = shipLineRoot.transform;
 
-			shipLineQueue.Enqueue(lineObj);
-
 			return lineObj;
 		}
 
@@ -303,7 +303,7 @@ namespace MissionBattle.Follower {
 		{
 			GameObject lineObj = null;
 
-			// If the queue is empty, a new line is made. CreateLineObject also enqueues it.
+			// If the queue is empty, a new line is made. It is handed out without being enqueued.
 			if(shipLineQueue.Count != 0)
 			{
 				lineObj = shipLineQueue.Dequeue();
