@@ -317,9 +317,9 @@ namespace MissionBattle.Follower
 					{
 						for (int j = 0; j < this.iconElement.Count; j++)
 						{
-							// This loop covers indices 0 to Count - 1, while the fingers set above
-							// used 1 to Count. Finger 0 was already hidden earlier in the step.
-							this.fingerIcons[j].SetActive(false);
+							// This loop hides fingers 1 to Count, the ones set above. Finger 0 was
+							// already hidden earlier in the step.
+							this.fingerIcons[j + 1].SetActive(false);
 						}
 						this.attackFilter.SetActive(false);
 						this.SetTalkEvent(delegate
@@ -760,7 +760,7 @@ namespace MissionBattle.Follower
 					{
 						for (int j = 0; j < this.iconElement.Count; j++)
 						{
-							this.fingerIcons[j].SetActive(false);
+							this.fingerIcons[j + 1].SetActive(false);
 						}
 						this.attackFilter.SetActive(false);
 						this.SetTalkEvent(delegate
