@@ -218,7 +218,6 @@ namespace MissionBattle.Follower
             Vector3 pos = old_obj.transform.position;
             Transform parent_obj = old_obj.transform.parent;
                       
-            GameObject.Destroy(old_obj);
             
             if (parts_data == null) {
                 // With no part data the ship falls back to the default ship000 layout.
@@ -229,6 +228,10 @@ namespace MissionBattle.Follower
             }
 
             GameObject ret = this.LoadPrefab (layer);
+            if (ret == null) {
+                return old_obj;
+            }
+            GameObject.Destroy(old_obj);
             // LoadPrefab enables gravity on the hull; a reloaded ship is kept still here.
             ret.GetComponent<Rigidbody>().useGravity = false;
 
