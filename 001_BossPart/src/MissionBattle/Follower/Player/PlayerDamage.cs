@@ -110,7 +110,10 @@ namespace MissionBattle.Follower.Player
                 targetControl.NowHP = 0;
                 targetControl.BreakPin();
                 BaseSingleton<FollowerCameraManager>.Instance.BeginPlayerDeadCameraWork(targetControl.gameObject);
-                BaseSingleton<FollowerManager>.Instance.FollowerPartDeadEnd(5.0f);
+                if (BaseSingleton<FollowerManager>.Instance != null)
+                {
+                    BaseSingleton<FollowerManager>.Instance.FollowerPartDeadEnd(5.0f);
+                }
             }
         }
 	}
