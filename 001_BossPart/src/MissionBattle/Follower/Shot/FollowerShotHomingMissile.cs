@@ -193,7 +193,7 @@ public class FollowerShotHomingMissile : MonoBehaviour
                 // Half the capsule height minus its radius is the length of the straight part from
                 // the centre, so aim points stay on the capsule's straight body. cc is only set
                 // when the target has a FollowerShipControlBase.
-                float target_distanc = (cc.height * 0.5f - cc.radius);
+                float target_distanc = (cc != null) ? (cc.height * 0.5f - cc.radius) : 0f;
 
                 float offset = target_distanc;
                 float rand = Random.Range(-offset, offset);
@@ -282,7 +282,7 @@ public class FollowerShotHomingMissile : MonoBehaviour
                 temp[i] = SHOT_INTERVAL * i;
 
                 Vector3 aim_pos = target_pos;
-                float target_distanc = (cc.height * 0.5f - cc.radius);
+                float target_distanc = (cc != null) ? (cc.height * 0.5f - cc.radius) : 0f;
 
                 float offset = target_distanc;
                 float rand = Random.Range(-offset, offset);
