@@ -205,7 +205,7 @@ namespace MissionBattle.Follower.Shot
         //=========================================================================
         void DestroyBullet()
         {
-
+            m_pAtkObjMng.Remove(gameObject);
             Destroy(gameObject);
         }
 
