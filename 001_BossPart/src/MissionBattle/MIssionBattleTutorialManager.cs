@@ -185,7 +185,7 @@ public class MIssionBattleTutorialManager : BaseSingleton<MIssionBattleTutorialM
 		for (int i = 0; i < targetMarkerList.Count; i++)
 		{
 			if (listColor == TargetMark.COLOR.MAX ||
-				targetMarkerList[i].GetComponent<TargetMark>().marker_color == listColor)
+				(targetMarkerList[i] != null && targetMarkerList[i].GetComponent<TargetMark>().marker_color == listColor))
 			{
 				targetListCount++;
 			}
@@ -221,6 +221,7 @@ public class MIssionBattleTutorialManager : BaseSingleton<MIssionBattleTutorialM
 		// With 4 matching markers span is 1/3, so each leg between neighbours takes a third of the
 		// cycle.
 		float span = 1.0f / (targetListCount - 1);
+		int k = 0;
 
 		for (int i=0; i<targetMarkerList.Count; ++i)
 		{
@@ -230,19 +231,24 @@ public class MIssionBattleTutorialManager : BaseSingleton<MIssionBattleTutorialM
 				continue;
 			}
 
-			// Index i counts all markers, not only matching ones, so with a colour filter the leg
-			// boundaries follow positions in the full sorted list.
-			if (fingerMoveRatio < span * (i+1))
+			// Index k counts only matching markers, which sit next to each other in the sorted list,
+			// so the leg boundaries follow positions among the matching markers.
+			if (k + 1 >= targetListCount)
+			{
+				break;
+			}
+			if (fingerMoveRatio < span * (k+1))
 			{
 				Vector3 start = targetMarkerList[i].transform.localPosition;
 				Vector3 end   = targetMarkerList[i +1].transform.localPosition;
 				Vector3 diff = start - end;
 				float diffMax = (diff.x > diff.y) ? diff.x : (diff.y > diff.z) ? diff.y : diff.z;
-				t = (fingerMoveRatio - span * i) * (diffMax * 0.002f + 2.0f);
+				t = (fingerMoveRatio - span * k) * (diffMax * 0.002f + 2.0f);
 				Vector3 pos = start * (1.0f - t) + end * t;
 				fingerIcon.transform.localPosition = pos;
 				break;
 			}
+			k++;
 		}
 
 		return true;
