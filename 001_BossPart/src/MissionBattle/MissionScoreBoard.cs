@@ -144,8 +144,8 @@ namespace MissionBattle {
 
 			// string[] => string
 			if(_dropItemGetFlagTbl != null) {
-				// Unused tail entries stay null, and string.Join writes them as empty, so the
-				// result ends with commas for every slot that was not obtained.
+				// Unused tail entries stay null, so only the first cnt entries are joined into
+				// the result.
 				string[] table = new string[_dropItemGetFlagTbl.Length];
 				int cnt = 0;
 				for (int i=0; i<_dropItemGetFlagTbl.Length; i++) {
@@ -154,7 +154,7 @@ namespace MissionBattle {
 						cnt++;
 					}
 				}
-				result = string.Join(",", table);
+				result = string.Join(",", table, 0, cnt);
 			}
 
 			return result;
