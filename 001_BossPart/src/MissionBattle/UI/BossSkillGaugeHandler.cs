@@ -106,6 +106,7 @@ namespace MissionBattle.UI
 		public void SetSkillDecreaseTime(float time,long basePoint = 0)
 		{
 			this.isDecreasing = true;
+			this.isComplete = false;
 			this.targetValueSkillGauge = basePoint;
 
 			// While isDecreasing is set, SetSkillGauge ignores every call, so points arriving
