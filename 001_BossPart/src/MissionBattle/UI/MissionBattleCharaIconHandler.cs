@@ -226,7 +226,7 @@ namespace MissionBattle.UI
         public void RegisterRushEvent()
         {
             missionBattleButtonCharaHandler.RegisterDragOverEvent(OnRushAttack);
-            missionBattleButtonCharaHandler.RemoveOnPressEvent(OnPlayerAttack);
+            missionBattleButtonCharaHandler.RemoveEvent(OnPlayerAttack);
         }
 
         public void RemoveRushEvent()
@@ -238,7 +238,7 @@ namespace MissionBattle.UI
         public void RegisterBurstRushEvent()
         {
             missionBattleButtonCharaHandler.RegisterDragOverEvent(OnBurstRushAttack);
-            missionBattleButtonCharaHandler.RemoveOnPressEvent(OnPlayerAttack);
+            missionBattleButtonCharaHandler.RemoveEvent(OnPlayerAttack);
         }
 
         public void RemoveBurstRushEvent()
