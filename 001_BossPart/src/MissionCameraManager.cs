@@ -393,7 +393,7 @@ public class MissionCameraManager : MonoBehaviour
 		// どちらも使用していない
 		else
 		{
-			cam = null;
+			cam = cam_main;
 		}
 
 		return WorldToScreenPoint(pos3d, cam, is_limit);
