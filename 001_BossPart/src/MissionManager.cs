@@ -53,6 +53,7 @@ public class MissionManager : BaseSceneManager
 	
 	public static MissionManager instance { get; private set; }
 	public string InfoCount { get; set; }
+	private Color? infoCountLabelColor;
 
 	public MapViewController mapViewController;
 	public GameObject setGameObject;
@@ -206,16 +207,22 @@ public class MissionManager : BaseSceneManager
 			info_count.SetActive(true);
 			UISprite sprite = info_count.transform.FindChild("Base").GetComponent<UISprite>();
 			UILabel count_label = info_count.GetComponentInChildren<UILabel>();
+			if (infoCountLabelColor == null) {
+				infoCountLabelColor = count_label.color;
+			}
 			
 			// A request label gets the "申請" prefix, and the count is appended after it.
 			if(count_label.name.Equals("Label_Request")){
 				count_label.text = "申請";
+			}else{
+				count_label.text = string.Empty;
 			}
 			
 			// Up to two digits are shown as they are. Longer text such as "150" becomes "99+" on a
 			// wider, yellow badge.
 			if(InfoCount.Length <= 2){
 				count_label.text += InfoCount;
+				count_label.color = infoCountLabelColor.Value;
 				sprite.SetDimensions(60, 40);
 			}else{
 				count_label.text += "99+";
