@@ -159,8 +159,11 @@ public class MissionRaidBossViewController : BaseViewController
 
 	private IEnumerator LoadCharaImage ()
 	{
-		// Waits a frame before loading the portrait.
+		// Waits a frame, then until the raid data is ready, before loading the portrait.
 		yield return new WaitForEndOfFrame();
+		while (raid_data == null) {
+			yield return null;
+		}
 		string path = AssetBundlePath.GetCharacterTexturePath(AssetBundlePath.CharacterTextureType.RaidBoss, raid_data.CharId);
 		Texture2D texture = ResourceLoader.Load<Texture2D>(path, true, false);
 		bossTexture.mainTexture = texture;
