@@ -203,7 +203,7 @@ MyPageSceneManager.PushSceneRemoveAndCheck();
 if(get_state == ChARA_GET_STATE){
 StartCoroutine("CharaGetPopUpAnimationEnd");
 } else if(get_state == SHIP_PLAN_GET_STATE){
-StartCoroutine("ShipPlanGetPopUpAnimationEnd");
+StartCoroutine(ShipPlanGetPopUpAnimationEnd(PopUpGameObject, "Popup_GainPlan_Close"));
 } else if (get_state == SHIP_GET_STATE) {
 			if (receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData != null) {
 				StartCoroutine ("ShipGetPopUpAnimationEnd");
@@ -386,6 +386,7 @@ storyArgsArry.Add(rerurn_id);	// どこから着て、どこに戻るか
             // From here the state jumps straight to SHIP_GET_STATE_END. The next tap then goes to
             // page navigation without opening the ship popup.
             get_state = SHIP_GET_STATE_END;
+            sceneChangeFlg = true;
         }
 	}
 
@@ -414,6 +415,7 @@ storyArgsArry.Add(rerurn_id);	// どこから着て、どこに戻るか
         // with the list count to decide whether another character popup follows.
         dropCharIndex++;
 		get_state = ChARA_GET_STATE;
+		sceneChangeFlg = true;
 	}
 
 	IEnumerator CharaGetPopUpAnimationEnd(){
@@ -474,6 +476,7 @@ storyArgsArry.Add(rerurn_id);	// どこから着て、どこに戻るか
 
 		yield return base.StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Open"));
 		get_state = SHIP_PLAN_GET_STATE;
+		sceneChangeFlg = true;
 	}
 
 	IEnumerator ShipPlanGetPopUpAnimationEnd(GameObject AnimeObj , string animeName)
@@ -483,7 +486,7 @@ storyArgsArry.Add(rerurn_id);	// どこから着て、どこに戻るか
 
         yield return base.StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Close"));
         get_state = SHIP_PLAN_GET_STATE_END;
-        chara_PopupObj.SetActive(false);
+        ship_Plan_PopupObj.SetActive(false);
 		SoundManager.PlayResultWindow();
 
         CheckPopUpAnimation();
