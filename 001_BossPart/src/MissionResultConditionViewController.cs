@@ -260,8 +260,9 @@ public class MissionResultConditionViewController : BaseViewController {
 			
 			string tmp = receiveMissionResultData.Requirement_Drop_Condition_List[i].Name;
 			
-			// This call also sets setItemString, which is then copied into the reward label in
-			// place of the raw name.
+			// setItemString starts as the raw name. This call may replace it, and it is then
+			// copied into the reward label.
+			setItemString = tmp;
 			ItemCategorySelector(receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Type,receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Id, scr.Texture_Reward,receiveMissionResultData.Requirement_Drop_Condition_List[i].Name,tmp);
 			scr.Label_Reward.text = setItemString;
 			
