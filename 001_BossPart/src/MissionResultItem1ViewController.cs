@@ -103,6 +103,19 @@ public class MissionResultItem1ViewController : BaseViewController
         // エリア内のスコア
         score_lbl.text = receiveMissionResultData.MissionResultDataList.ResultDetailData.StageClearData.score.ToString();
 
+        // 前回の結果をクリア
+        dropCharList = null;
+        dropShipPlanPieceList = null;
+        foreach (ResultDopItemUI item_ui in drop_item_uis)
+        {
+            if (item_ui == null) continue;
+            item_ui.base_img.gameObject.SetActive(false);
+            item_ui.item_img_sp.gameObject.SetActive(false);
+            item_ui.item_img_texture.gameObject.SetActive(false);
+            item_ui.rare_img.gameObject.SetActive(false);
+            item_ui.price_num_label.gameObject.SetActive(false);
+        }
+
         // ドロップなし
         no_item_notice_label.gameObject.SetActive (receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList.Count <= 0);
 
