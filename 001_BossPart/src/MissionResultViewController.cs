@@ -166,6 +166,8 @@ public class MissionResultViewController : BaseViewController
         // Resetting se_state to 0 lets the sound loops from the first count-up stages run again
         // each time the screen opens.
         se_state = 0;
+        lv_state = OFFSET_STATE;
+        neo_lvup_flag = false;
 		StartCoroutine ("WaitReadyMapAction");
     }
 
@@ -1055,6 +1057,7 @@ public class MissionResultViewController : BaseViewController
         if (neo_lv_up_popupui != null)
         {
             yield return new WaitForSeconds(1f);
+            TweenAlpha.Begin(neo_lv_up_popupui.user_popup, 0f, 1f);
             neo_lv_up_popupui.user_popup.SetActive(true);
             yield return new WaitForSeconds(0.4f);
         }
