@@ -69,12 +69,8 @@ public class MissionSallySelectViewUI : MonoBehaviour
 				//船情報の反映
 				ui.SetShipInfo( ships[i], i + 1 );
 				//船がグレーアウトするかどうか
-				if( condition != null )
-				{
-					// Without a condition the grey-out overlay keeps whatever state it had from an
-					// earlier call.
-					ui.chanageBaseTroop.SetActive( !condition.CheckCondition( ships[ i ] ) );
-				}
+				// Without a condition the grey-out overlay is cleared.
+				ui.chanageBaseTroop.SetActive( condition != null && !condition.CheckCondition( ships[ i ] ) );
 				//船情報を表示する
 				ui.gameObject.SetActive( true );
 			}
