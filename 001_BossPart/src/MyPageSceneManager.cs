@@ -170,13 +170,13 @@ public class MyPageSceneManager
 		{"mission/story",			new ScenePageName(SCENE_NAMES.Story.ToString(), PAGE_NAMES.Story.ToString())},
 		//汎用バックで使用する。webpath→scene
 		{"/mission/sp_mission", 	new ScenePageName(SCENE_NAMES.LimitMission.ToString(), PAGE_NAMES.LimitMissionList.ToString())},
-		{"/mission/normal_mission",	new ScenePageName(SCENE_NAMES.LimitMission.ToString(), PAGE_NAMES.LimitMissionList.ToString())},
+		{"/mission/normal_mission",	new ScenePageName(SCENE_NAMES.Mission.ToString(), PAGE_NAMES.Map.ToString())},
 		{"guild/board",	new ScenePageName(SCENE_NAMES.Board.ToString(), PAGE_NAMES.Board.ToString())},
 		{"profile/board",	new ScenePageName(SCENE_NAMES.Board.ToString(), PAGE_NAMES.Board.ToString())},
 	};
 	/// <summary>
 	/// Lookups by key throw KeyNotFoundException when the path is not registered;
-	/// MissionListSceneNames uses "quest/area", which the table above does not contain.
+	/// MissionListSceneNames uses "mission/stage", the mission list entry of the table above.
 	/// </summary>
 	public static Dictionary<string, ScenePageName> WebPathSceneRels{get{return web_path_scene_rels;}}
 
@@ -186,7 +186,7 @@ public class MyPageSceneManager
 	public static ScenePageName DockTopSceneNames{get{return web_path_scene_rels["dock/index"];}}
 	public static ScenePageName WorldSceneNames{get{return web_path_scene_rels["mission/airspace"];}}
 	public static ScenePageName MissionPartySceneNames{get{return web_path_scene_rels["mission/party"];}}
-	public static ScenePageName MissionListSceneNames{get{return web_path_scene_rels["quest/area"];}}
+	public static ScenePageName MissionListSceneNames{get{return web_path_scene_rels["mission/stage"];}}
 	public static ScenePageName MissionResultSceneNames{get{return web_path_scene_rels["quest/end"];}}
 	public static ScenePageName CrewTopSceneNames{get{return web_path_scene_rels["char/index"];}}
 	public static ScenePageName GachaSceneNames{get{return web_path_scene_rels["gacha/index"];}}
