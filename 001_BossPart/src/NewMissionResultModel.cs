@@ -552,7 +552,6 @@ public class NewMissionResultModel
 		}
 		if (data.ContainsKey ("url")) {
 			next_url = data.GetObject <string>("url");
-			next_url = null;
 		}
 
 		// result_next_url is set on every call and becomes null when the key is absent.
@@ -1436,7 +1435,7 @@ public class NewMissionResultModel
 				MissionResultDataList.ResultDetailData.ShipPlanDataList = new ShipPlan ();
 				Dictionary<string,object> ship_plan_data = new Dictionary<string, object> ();
 				ship_plan_data = result.GetObject<Dictionary<string,object>>("ship_plan");
-				MissionResultDataList.ResultDetailData.ShipPlanDataList.bonus_attack_correction = ship_plan_data.GetObject<int>("dicShipPlanData");
+				MissionResultDataList.ResultDetailData.ShipPlanDataList.bonus_attack_correction = ship_plan_data.GetObject<int>("bonus_attack_correction");
 				MissionResultDataList.ResultDetailData.ShipPlanDataList.bonus_hp_correction = ship_plan_data.GetObject<int>("bonus_hp_correction");
 				MissionResultDataList.ResultDetailData.ShipPlanDataList.code = ship_plan_data.GetObject<string>("code");
 				MissionResultDataList.ResultDetailData.ShipPlanDataList.description = ship_plan_data.GetObject<string>("description");
@@ -2024,8 +2023,8 @@ public class NewMissionResultModel
 			addReward.FirstRewardDetail.gvg_regular_skill_id_open_limit_break_count = rewardDetail.GetObject<int>("gvg_regular_skill_id_open_limit_break_count");
 		}
 
-		if(rewardDetail.ContainsKey("vg_support_skill_id")){
-			addReward.FirstRewardDetail.gvg_support_skill_id = rewardDetail.GetObject<int>("vg_support_skill_id");
+		if(rewardDetail.ContainsKey("gvg_support_skill_id")){
+			addReward.FirstRewardDetail.gvg_support_skill_id = rewardDetail.GetObject<int>("gvg_support_skill_id");
 		}
 
 		if(rewardDetail.ContainsKey("gvg_support_skill_id_open_limit_break_count")){
