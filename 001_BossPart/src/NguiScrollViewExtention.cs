@@ -496,7 +496,7 @@ public class NguiScrollViewExtention : MonoBehaviour
     BoxCollider myBoxCollider = ItemRoot.GetComponent<BoxCollider> ();
     // ItemRoot is anchored at the panel's top-left corner, so the collider centre is shifted right
     // and down to cover content that extends past the panel.
-    myBoxCollider.center = new Vector3 ((Panel.width - resultWidth) / 2.0f, (Panel.height - resultHeight) / 2.0f);
+    myBoxCollider.center = new Vector3 ((resultWidth - Panel.width) / 2.0f, (Panel.height - resultHeight) / 2.0f);
 
     ItemRoot.transform.localPosition = new Vector3 (-Panel.width / 2.0f, Panel.height / 2.0f, 0.0f);
     ItemRoot.width = resultWidth;
