@@ -76,7 +76,7 @@ public class NormalMissile : AttackObject{
 			is_init = false;
 		}
 		flash_time += Time.deltaTime;
-		if(flash_time > 0.2f)
+		if(flash_time > 0.2f && flash_light != null && flash_light.transform.parent == gameObject.transform)
 		{
 			if(flash_light != null)
 			{
