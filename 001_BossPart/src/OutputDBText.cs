@@ -63,6 +63,7 @@ public class OutputDBText : MonoBehaviour
 		}
 
 		WWW www = new WWW("file://" + InputFolderPath + "/" + "Db.unity3d");
+		yield return www;
 		AssetBundle bundle = www.assetBundle;
 		bundle.name = "Db.unity3d";
 
@@ -197,6 +198,8 @@ public class OutputDBText : MonoBehaviour
 					outputString += ",";
 				} else if (fieldType == FIELD_TYPE_TEXT) {
 					outputString += sqlq.GetString (names).ToString();
+					outputString += ",";
+				} else {
 					outputString += ",";
 				}
 			}
