@@ -219,9 +219,9 @@ public class PlayerAttackStepManager : BaseSingleton<PlayerAttackStepManager>
         }
 
         ShipControl ship_ctrl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
-		// The fever check tests the component reference, not IsFever(), so it is true only when
-		// that reference is missing.
-		if (link_num <= 1 && !m_pFeverGauge) {
+		// A single link outside fever fires one normal bullet; anything else fires a
+		// multi-shot missile.
+		if (link_num <= 1 && !m_pFeverGauge.IsFever()) {
 			// 1発単体弾
 			ship_ctrl.ShotTargetBullet(0, target_ship, AttackObject.TYPE.BULLET_NORMAL, target_color, 1, damage);
 		} else {
