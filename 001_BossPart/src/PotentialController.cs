@@ -90,6 +90,8 @@ public class PotentialController : BaseViewController
 		popupList.help.SetActive(false);
 		popupList.awakeningSkill.SetActive(false);
 		popupList.potentialUp.SetActive(false);
+		popupList.confirm.SetActive(false);
+		popupList.result.SetActive(false);
 
 		currentPage = PageType.MainPage;
 
@@ -585,6 +587,7 @@ public class PotentialController : BaseViewController
 		yield return CloseWindowAnim(popupList.confirm, "Myself_PopupWindow_Close");
 		StartCoroutine(ToResult(awakeEffectTime));
 		Loading.Instance.SetActive(false);
+		CharManager.instance.IsBackEnabled = true;
 	}
 
 
