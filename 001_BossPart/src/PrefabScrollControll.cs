@@ -56,12 +56,11 @@ public class PrefabScrollControll : MonoBehaviour
 					this.m_selectTarget--;
 				}
 			}
-			// Target x is -page*640 and the duration is x/3200. Page 3 gives -1920 over -0.6 s,
-			// and page 0 gives a zero duration, so the sign and size of the tween time follow the
-			// page.
+			// Target x is -page*640 and the duration is the distance still to travel over 3200
+			// units per second, so the tween time is never negative.
 			float num = -this.m_selectTarget * 640f;
 			float num2 = 3200f;
-			LeanTween.moveLocalX(base.gameObject, num, num / num2);
+			LeanTween.moveLocalX(base.gameObject, num, Mathf.Abs(base.transform.localPosition.x - num) / num2);
 		}
 	}
 
