@@ -704,9 +704,9 @@ public class QuestBattleManager : MonoBehaviour
 				{
 					if( bpd == null )
 					{
-						// This new party data is held only in the local variable and is not
-						// written back to the array.
+						// This new party data is written back to the array slot.
 						bpd	= new BattlePartyData();
+						work.quest_battle_work.battle_party_data[i]	= bpd;
 						// Elements cycle 1, 2, 3, 1 for slots 0 to 3.
 						bpd.Element	= (i % 3) + 1;
 						bpd.TotalHP	        = 2000;
