@@ -59,8 +59,8 @@ public class QuestSkillElementAttackWhole : QuestSkillBase
 				var ships = new List<GameObject>();
 				
 				foreach (var e_ship in BaseSingleton<EnemyShipManager2>.Instance.EnemyShipList) {
-					// Only living ships with an object take part in the effects; ApplyDamage still
-					// goes through the full enemy list.
+					// Only living ships with an object take part in the effects; ApplyDamage skips
+					// the same entries.
 					if (e_ship.ship != null) {
 						var esc = e_ship.ship.GetComponent<EnemyShipControl>();
 						if (esc.IsDead() == false) {
@@ -184,6 +184,9 @@ public class QuestSkillElementAttackWhole : QuestSkillBase
 	{
 		if (BaseSingleton<EnemyShipManager2>.Instance.EnemyShipList.Count > 0) {
 			foreach (var e_ship in BaseSingleton<EnemyShipManager2>.Instance.EnemyShipList) {
+				if (e_ship.ship == null || e_ship.ship.GetComponent<EnemyShipControl>().IsDead()) {
+					continue;
+				}
 				var esc = e_ship.EnemyShipControl;
 				var damage = CalcDamage(e_ship.ship.GetComponent<EnemyShipControl>());
 				esc.ApplyDamage(damage);
