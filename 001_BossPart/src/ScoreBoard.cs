@@ -91,7 +91,7 @@ public class ScoreBoard : BaseSingleton<ScoreBoard>
 
 		if(esc.IsDead()) {
 			int turn = BaseSingleton<BattlePhaseManager>.Instance.turn;
-			float ratioDisplacement = (attackTime / time + 5) / (float)System.Math.Pow(1.5, turn - 1);
+			float ratioDisplacement = ((time > 0 ? (float)attackTime / time : 0f) + 5) / (float)System.Math.Pow(1.5, turn - 1);
 			if(ratioDisplacement < 1f) {
 				ratioDisplacement = 1f;
 			}
@@ -221,7 +221,7 @@ public long CalcPointG(EnemyShipControl esc)
 					cnt++;
 				}
 			}
-			result = string.Join(",", getBattles);
+			result = string.Join(",", getBattles, 0, cnt);
 		}
 		return result;
 	}
