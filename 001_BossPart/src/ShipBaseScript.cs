@@ -396,6 +396,10 @@ public class ShipBaseScript : MonoBehaviour
 
 	public void SetAlphaAnimation(float to , float time)
 	{
+		if(this.CombineInfo == null)
+		{
+			return;
+		}
 		this.CombineInfo.SetAlphaAnimation(to, time);
 	}
 
