@@ -72,8 +72,12 @@ public class ShotHomingMissile : MonoBehaviour
 			ShotDownerMissile( index, target, missile_type, downer_num );
 		}
 		
-		// If the target ship is not found, shotPoint rows stay null and the first Update will
-		// throw.
+		// If the target ship is not found, nothing is fired and the component removes itself.
+		if ( enemyShip == null ) {
+			UnityEngine.Object.Destroy( this );
+			step = STEP.END;
+			return;
+		}
 		step = STEP.UPDATE;
 	}
 
