@@ -106,12 +106,13 @@ public class ShotNormalMissile : MonoBehaviour {
 		}
 
 		float[] tmp_lag = new float[count];
-		shot_vel [0] = new Vector3[count];
+		shot_vel [0] = new Vector3[shotPoint.Length];
 		for(int i = 0; i < shotPoint.Length; i++)
 		{
 			if (i < count) {
 				tmp_lag [i] = SHOT_INTERVAL * i;
-
+			}
+			if (shotPoint [i] != null) {
 	            Vector3 pos = target_center;
 	            // Each missile aims at a random z along the straight part of the target capsule.
 	            // cc stays null if the target has neither control component.
@@ -119,14 +120,17 @@ public class ShotNormalMissile : MonoBehaviour {
 	            float rnd = Random.Range(-height, height);
 	            pos.z += rnd;
 
-	            // Only the first count points get velocities, so a null point before that index
-	            // throws here.
+	            // Each non-null point gets its own velocity at its own index.
 	            shot_vel [0] [i] = CalcShotVel (shotPoint [i].transform.position, pos, GRAVITY);
 			}
             is_shot [0] [i] = false;
         }
 		tmp_lag = ArrayUtil.ShuffleArray(tmp_lag);
-		tmp_lag.CopyTo(shot_lag[0], 0);
+		for(int i = 0, k = 0; i < shotPoint.Length; i++){
+			if (shotPoint [i] != null) {
+				shot_lag [0] [i] = tmp_lag [k++];
+			}
+		}
 
 	}
 	void ShotDownerMissile(int index, GameObject target, AttackObject.TYPE missile_type){
@@ -159,12 +163,13 @@ public class ShotNormalMissile : MonoBehaviour {
 		}
 
 		float[] tmp_lag = new float[count];
-		shot_vel [1] = new Vector3[count];
+		shot_vel [1] = new Vector3[shotPoint.Length];
 		for(int i = 0; i < shotPoint.Length; i++)
 		{
 			if (i < count) {
 				tmp_lag [i] = SHOT_INTERVAL * i;
-
+			}
+			if (shotPoint [i] != null) {
 				Vector3 pos = target_center;
 				float height = cc.height * 0.5f - cc.radius;
 				float rnd = Random.Range(-height, height);
@@ -177,7 +182,11 @@ public class ShotNormalMissile : MonoBehaviour {
 			is_shot [1] [i] = false;
 		}
 		tmp_lag = ArrayUtil.ShuffleArray(tmp_lag);
-		tmp_lag.CopyTo(shot_lag[1], 0);
+		for(int i = 0, k = 0; i < shotPoint.Length; i++){
+			if (shotPoint [i] != null) {
+				shot_lag [1] [i] = tmp_lag [k++];
+			}
+		}
 	}
 
 	void Update () {
