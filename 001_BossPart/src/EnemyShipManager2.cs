@@ -671,7 +671,7 @@ public class EnemyShipManager2 : BaseSingleton<EnemyShipManager2>
 
 		for( int i = 1; i < EnemyShipList.Count; i++ )
 		{
-			enemy[i - 1] = EnemyShipList[i].GetComponent<EnemyShipAiStay>();
+			enemy[i - 1] = EnemyShipList[i].ship.GetComponent<EnemyShipAiStay>();
 		}
 
 		// 敵艦の全部が、画面に入るまでか
