@@ -101,16 +101,18 @@ public class ShotNormalMissile2 : MonoBehaviour {
 				valid_shot_point_num++;
 			}
 		}
-		// Sized by the non-null count, but indexed by position i, so any null slot before the end
-		// shifts which points get a lag and velocity.
+		// Lags are sized by the non-null count; velocities are kept by position i for every
+		// non-null point.
 		float[]	shot_lag = new float[valid_shot_point_num];
-		shot_vel[0] = new UnityEngine.Vector3[valid_shot_point_num];
+		shot_vel[0] = new UnityEngine.Vector3[shot_point_list.Length];
 
 		CapsuleCollider capsule = this.gameObject.GetComponent<CapsuleCollider>();
 		for(int i=0;i<shot_point_list.Length;i++){
 			if(i < valid_shot_point_num){
 				//ショット間隔を設定
 				shot_lag[i] = SHOT_INTERVAL * (float)i;
+			}
+			if(shot_point_list[i] != null){
 				//ターゲットが被弾間隔の長さの間でランダムに散らばる
 				Vector3 rand_target_pos = target_pos;
 				// Half the capsule's straight section, so the random z offset stays along the
@@ -154,12 +156,14 @@ public class ShotNormalMissile2 : MonoBehaviour {
 			}
 		}
 		float[]	shot_lag = new float[valid_shot_point_num];
-		shot_vel[1] = new UnityEngine.Vector3[valid_shot_point_num];
+		shot_vel[1] = new UnityEngine.Vector3[shot_point_list.Length];
 
 		for(int i=0;i<shot_point_list.Length;i++){
 			if(i < valid_shot_point_num){
 				//ショット間隔を設定
 				shot_lag[i] = SHOT_INTERVAL * (float)i;
+			}
+			if(shot_point_list[i] != null){
 				//下方向から撃つ
 				Vector3 rand_target_pos = target_pos;
 				float	up_down = enemyCapsule.height*0.5f - enemyCapsule.radius;
@@ -237,7 +241,7 @@ public class ShotNormalMissile2 : MonoBehaviour {
 
 					float	t = (arrival_time * 0.5f);//飛翔時間を半分に設定
 					//ある程度は上に昇るからそこを考慮して、今の速度に残りの上昇速度を足して求める
-					Vector3	target_velocity = ((rand_target_pos - shot_pos) - (rigid.velocity*t)) / (t*t);
+					Vector3	target_velocity = 2.0f * ((rand_target_pos - shot_pos) - (rigid.velocity*t)) / (t*t);
 
 					ConstantForce constantForce = bullet.GetComponent<ConstantForce>();
 					Vector3	force = rigid.mass * target_velocity;
