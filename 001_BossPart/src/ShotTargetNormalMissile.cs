@@ -245,17 +245,19 @@ public class ShotTargetNormalMissile : MonoBehaviour
 		}
 
 		// The timings are sized by the count of non-null entries, but they are filled by position.
-		// Only the first shot_point_count slots get a velocity.
+		// Every non-null slot gets a velocity at its own index.
 		float[] shot_timing_list	= new float[ shot_point_count];// 0.1秒間隔でぶっ放すときのタイミング（0.1. 0.2, .....)
 
-		shot_vel[0]					= new Vector3[ shot_point_count];	// 弾速度
+		shot_vel[0]					= new Vector3[ shot_point_num];	// 弾速度
 
 		for( int i=0; i < shot_point_num; i++)
 		{
 			if( i < shot_point_count)
 			{
 				shot_timing_list[i]		= SHOT_INTERVAL * i;	// 0.1 0.2 0.3 ...
-
+			}
+			if( shot_point[i] != null)
+			{
 				// 着弾位置
 				Vector3 impact_point = target_pos;
 				// The z spread stays within the straight part of the capsule. For example, height
@@ -329,13 +331,15 @@ public class ShotTargetNormalMissile : MonoBehaviour
 
 		float[] shot_timing_list	= new float[ shot_point_count];	// 0.1秒間隔でぶっ放すときのタイミング（0.1. 0.2, .....)
 
-		shot_vel[1]					= new Vector3[ shot_point_count];	// 弾速度
+		shot_vel[1]					= new Vector3[ shot_point_num];	// 弾速度
 		for( int i=0; i < shot_point_num; i++)
 		{
 			if( i < shot_point_count)
 			{
 				shot_timing_list[i]	= SHOT_INTERVAL * i;
-
+			}
+			if( shot_point[i] != null)
+			{
 				// 着弾位置
 				Vector3 impact_point = target_pos;
 				float halfH = (capsuleCollider.height * 0.5f) - capsuleCollider.radius;
