@@ -18,8 +18,8 @@ public class ShotFormation : MonoBehaviour
 		SPIRAL		= 6,
 
 		/// <summary>
-		/// MAX is a count, not a formation; SPIRAL and MAX have no case in Start, so they leave
-		/// shotPoint null.
+		/// MAX is a count, not a formation; SPIRAL and MAX have no case in Start, so they fire
+		/// from temporary copies of the ship's own shot points.
 		/// </summary>
 		MAX		    = 7,
 	}
@@ -88,8 +88,8 @@ public class ShotFormation : MonoBehaviour
 		var targetShipBase = target.GetComponent<ShipControlBase>();
 		var targetPos = targetShipBase.GetCollisionCenter();
 
-		// Whatever is picked here is overwritten by the switch below, which assigns shotPoint for
-		// every formation.
+		// Whatever is picked here is replaced by the switch below; SPIRAL fires from temporary
+		// copies of it.
 		if ( side > 0 ) {
 			if ( shipCtrl != null ) {
 				shotPoint = shipCtrl.battle_ship_info.ShotPoint[3];
@@ -120,7 +120,7 @@ public class ShotFormation : MonoBehaviour
 			shotPoint = CreateShotPointCircle( shipCtrl.GetCollisionCenter(), 6 );
 			break;
 		default:
-			shotPoint = null;
+			shotPoint = CreateShotPointCopy( shotPoint );
 			break;
 		}
 
@@ -446,6 +446,22 @@ public class ShotFormation : MonoBehaviour
 			float x = Mathf.Sin( deg * Mathf.Deg2Rad ) * radius;
 			float y = Mathf.Cos( deg * Mathf.Deg2Rad ) * radius;
 			result[i].transform.position = center + right * x + up * y;
+		}
+
+		return result;
+	}
+
+	// 船の発射口を複製した発射口作成
+	private GameObject[] CreateShotPointCopy( GameObject[] src )
+	{
+		GameObject[] result = new GameObject[src.Length];
+		for ( int i = 0; i < result.Length; ++i )
+		{
+			if ( src[i] != null )
+			{
+				result[i] = new GameObject( "ShotPoint" );
+				result[i].transform.position = src[i].transform.position;
+			}
 		}
 
 		return result;
