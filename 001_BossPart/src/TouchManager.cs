@@ -735,6 +735,10 @@ public class TouchManager : MonoBehaviour
                 List<TargetMark.COLOR> colorList = new List<TargetMark.COLOR>();
                 for (int i = 0; i < num; i++)
                 {
+                    if (this.obj_list[i] == null)
+                    {
+                        continue;
+                    }
                     TargetMark mark = this.obj_list[i].GetComponent<TargetMark>();
                     if (mark)
                     {
