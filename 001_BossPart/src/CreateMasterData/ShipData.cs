@@ -95,31 +95,31 @@ namespace CreateMasterData
 			// Bot
 			for (int i = 0; i < BotIDs.Count; ++i)
 			{
-				BotIDs[i] = BotIDs[i].Replace(origColor, newShipID);
+				if (BotIDs[i] != null) BotIDs[i] = BotIDs[i].Replace(origColor, newShipID);
 			}
 
 			// Head
 			for (int i = 0; i < HeadIDs.Count; ++i)
 			{
-				HeadIDs[i] = HeadIDs[i].Replace(origColor, newShipID);
+				if (HeadIDs[i] != null) HeadIDs[i] = HeadIDs[i].Replace(origColor, newShipID);
 			}
 
 			// Side
 			for (int i = 0; i < SideIDs.Count; ++i)
 			{
-				SideIDs[i] = SideIDs[i].Replace(origColor, newShipID);
+				if (SideIDs[i] != null) SideIDs[i] = SideIDs[i].Replace(origColor, newShipID);
 			}
 
 			// Tail
 			for (int i = 0; i < TailIDs.Count; ++i)
 			{
-				TailIDs[i] = TailIDs[i].Replace(origColor, newShipID);
+				if (TailIDs[i] != null) TailIDs[i] = TailIDs[i].Replace(origColor, newShipID);
 			}
 
 			// Top
 			for (int i = 0; i < TopIDs.Count; ++i)
 			{
-				TopIDs[i] = TopIDs[i].Replace(origColor, newShipID);
+				if (TopIDs[i] != null) TopIDs[i] = TopIDs[i].Replace(origColor, newShipID);
 			}
 		}
 
