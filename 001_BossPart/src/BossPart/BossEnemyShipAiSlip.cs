@@ -65,6 +65,7 @@ namespace BossPart
 					shot_cnt ++;
 				}
 			}
+			prev_vp = now_vp;
 
 			Vector3 dummy = Vector3.zero;
 			
