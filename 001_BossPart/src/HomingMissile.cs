@@ -26,7 +26,8 @@ public class HomingMissile : AttackObject
 
     /// <summary>
     /// The flash light is static and shared by all missiles, so whichever missile passes its
-    /// timeout or the 0.2 second flash window destroys it for all of them.
+    /// timeout, or the missile it is parented to after the 0.2 second flash window, destroys it
+    /// for all of them.
     /// </summary>
     private static GameObject flash_light = null;  // 光の発生源
     private static bool[] is_disp_exp = new bool[2];    // 爆発エフェクトを表示したかどうかのフラグ
@@ -222,7 +223,7 @@ public class HomingMissile : AttackObject
         flash_time += Time.deltaTime;
         if (flash_time > 0.2f)
         {
-            if (flash_light != null)
+            if (flash_light != null && flash_light.transform.parent == gameObject.transform)
             {
                 Destroy(flash_light);
                 flash_light = null;
