@@ -77,7 +77,7 @@ namespace BossPart {
 			}
 			flash_time+=Time.deltaTime;
 			// The shared flash is destroyed 0.2 s after the most recent hit.
-			if(flash_time > 0.2f && flash_light!=null)
+			if(flash_time > 0.2f && flash_light!=null && flash_light.transform.parent == gameObject.transform)
 			{
 				GameObject.Destroy(flash_light);
 				flash_light = null;
