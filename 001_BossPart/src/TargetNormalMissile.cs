@@ -75,7 +75,7 @@ public class TargetNormalMissile : TargetBulletBase
 
         flash_time += Time.deltaTime;
         // flash_time is reset on each hit, so the light lasts 0.2 seconds after the latest hit.
-        if (flash_time > 0.2f && flash_light != null)
+        if (flash_time > 0.2f && flash_light != null && flash_light.transform.parent == gameObject.transform)
         {
             Object.Destroy(flash_light);
             flash_light = null;
