@@ -337,7 +337,7 @@ namespace MissionBattle.Follower{
 			if (!MissionBattleManager.IsTutorial) 
 				lineCount = maxEncount;
 			for (int i = 0; i < lineCount; i++) {
-				CreateLineObject ();
+				shipLineQueue.Enqueue (CreateLineObject ());
 			}
 		}
 
@@ -348,8 +348,6 @@ namespace MissionBattle.Follower{
 			bs.Reset ();
 			bs.AddCurve ();
 			go.transform.parent = shipLineRoot.transform;
-
-			shipLineQueue.Enqueue(go);
 
 			return go;
 		}
