@@ -194,6 +194,7 @@ public abstract class TargetBulletBase : AttackObject {
 	private void DestroyBullet()
 	{
 		m_pTouchMng.Unlink( gameObject);
+		m_pAtkObjMng.Remove(gameObject);
 
 		Destroy( gameObject);
 	}
