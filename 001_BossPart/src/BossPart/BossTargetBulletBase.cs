@@ -155,6 +155,7 @@ namespace BossPart
 
             //NGUI撃墜バグ対策
             m_pTouchMng.Unlink( this.gameObject );
+            m_pAtkObjMng.Remove (this.gameObject);
 
             MonoBehaviour.Destroy (this.gameObject);
         }
