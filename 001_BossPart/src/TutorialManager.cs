@@ -135,7 +135,7 @@ public class TutorialManager : BaseSingleton<TutorialManager> {
 
 		int marker_num_per_color = 0; 
 		for(int i = 0 ; i < markerList.Count ; i++) {
-			if(listColor == Element.ELEMENT.MAX || markerList[i].GetComponent<BossTargetMark>().marker_color == listColor) {
+			if(listColor == Element.ELEMENT.MAX || (markerList[i] != null && markerList[i].GetComponent<BossTargetMark>().marker_color == listColor)) {
 				marker_num_per_color++;
 			}
 		}
@@ -167,24 +167,29 @@ public class TutorialManager : BaseSingleton<TutorialManager> {
 		float ratio = 0f;
 		// Length of one segment: with 3 markers r is 1.0 and each of the 2 segments spans 0.5.
 		float ratio1 = r / (marker_num_per_color - 1);
+		int k = 0;
 		for(int i = 0 ; i < markerList.Count ; i++) {
 			if(listColor != Element.ELEMENT.MAX && markerList[i].GetComponent<BossTargetMark>().marker_color != listColor) {
 				continue;
 			}
-			// The index i counts the whole list, so with a colour filter the segment bounds use
-			// positions in the full sorted list, not within that colour.
-			if(fingerMoveRatio < ratio1 * (i + 1)) {
+			// The index k counts only the markers of that colour, which sit next to each other in
+			// the sorted list, so the segment bounds use positions within that colour.
+			if(k + 1 >= marker_num_per_color) {
+				break;
+			}
+			if(fingerMoveRatio < ratio1 * (k + 1)) {
 				Vector3 from_pos = markerList[i].transform.localPosition;
 				Vector3 to_pos = markerList[i + 1].transform.localPosition;
 				Vector3 distance = (from_pos - to_pos);
 				float diff = distance.x > distance.y ? distance.x : (distance.y > distance.z ? distance.y : distance.z);
 				// The segment progress is scaled by a distance-based speed factor, so the icon can
 				// reach the next marker before the segment time ends.
-				ratio = (fingerMoveRatio - ratio1 * i) * (diff * 0.002f + 2f);
+				ratio = (fingerMoveRatio - ratio1 * k) * (diff * 0.002f + 2f);
 				Vector3 newPos = from_pos * (1f - ratio) + to_pos * ratio;
 				fingerIcon.transform.localPosition = newPos;
 				break;
 			}
+			k++;
 		}
 		return true;
 	}
