@@ -441,8 +441,6 @@ public class QuestCameraManager : MonoBehaviour
 	public Vector3 WorldToScreenPoint( Vector3 pos3d, bool is_limit = false )
 	{
         Camera used_camera = null;
-        // Works only when exactly one of the two cameras is enabled. If both or neither are
-        // enabled, a null camera is passed on and the conversion below dereferences it.
         if (cam_main.enabled == true && cam_sub.enabled == false)
         {
             used_camera = cam_main;
@@ -453,7 +451,7 @@ public class QuestCameraManager : MonoBehaviour
         }
         else
         {
-            used_camera = null;  
+            used_camera = cam_main;  
         }
 
         // 検出したカメラで変換する
