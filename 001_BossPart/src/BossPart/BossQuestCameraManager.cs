@@ -464,8 +464,6 @@ public class BossQuestCameraManager : MonoBehaviour
     public Vector3 WorldToScreenPoint(Vector3 pos3d, bool is_limit = false)
     {
         UnityEngine.Camera camera = null;
-        // A camera is chosen only when exactly one of main and sub is enabled; otherwise null is
-        // passed on and the call that uses it throws.
         if (cam_main.enabled == true && cam_sub.enabled == false)
         {
             camera = cam_main;
@@ -476,7 +474,7 @@ public class BossQuestCameraManager : MonoBehaviour
         }
         else
         {
-            camera = null;
+            camera = cam_main;
         }
 
         return WorldToScreenPoint(pos3d, camera, is_limit);
