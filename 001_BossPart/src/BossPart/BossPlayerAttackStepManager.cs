@@ -152,9 +152,8 @@ namespace BossPart
 			{
 				return;
 			}
-			// The fever gauge reference is tested only for existence here, so a single link fires
-			// a normal bullet only while it is missing.
-			if (link_num <= 1 && ! m_pFeverGauge)
+			// A single link outside fever fires a normal bullet.
+			if (link_num <= 1 && ! m_pFeverGauge.IsFever())
 			{
 				ship_controller.ShotTargetBullet (0, target_ship, AttackObject.TYPE.BULLET_NORMAL, target_color, 1, damage);					
 			} else {

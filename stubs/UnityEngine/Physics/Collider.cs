@@ -85,7 +85,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public GameObject gameObject => collider != null ? collider.gameObject : null;
+        public GameObject gameObject => collider == null ? null : (collider.attachedRigidbody ?? (Component)collider).gameObject;
     }
 
     public struct RaycastHit
