@@ -86,6 +86,8 @@ public class MenuSceneManager : BaseSceneManager
 		/// The on clicked.
 		/// </summary>
 		public bool OnClicked;
+		
+		private Dictionary<UILabel, UnityEngine.Color> infoCountLabelColors = new Dictionary<UILabel, UnityEngine.Color>();
 	
 	#region Singleton
 	
@@ -492,6 +494,10 @@ public class MenuSceneManager : BaseSceneManager
 			infoObj.SetActive(true);
 			UISprite baseSpr = infoObj.transform.FindChild ("Base").GetComponent<UISprite>();
 			UILabel tmpLabel = infoObj.GetComponentInChildren<UILabel>();
+			if (infoCountLabelColors.ContainsKey(tmpLabel) == false)
+			{
+				infoCountLabelColors[tmpLabel] = tmpLabel.color;
+			}
 			
 			tmpLabel.text = string.Empty;
 			// Only a label with this name gets the fixed prefix, which counts toward the length
@@ -506,6 +512,7 @@ public class MenuSceneManager : BaseSceneManager
 			if (tmpInfoCount.Length <= 2)
 			{
 				tmpLabel.text += tmpInfoCount;
+				tmpLabel.color = infoCountLabelColors[tmpLabel];
 			}
 			else
 			{
