@@ -217,6 +217,7 @@ public class RestTimeController : MonoBehaviour
 	/// </summary>
 	public void SetEndTime()
 	{
+		if( !IsRestTime() ) return;
 		SetRemainingTime(0);
 		step = STEP.REVIVAL_NOW;
 	}
