@@ -163,7 +163,7 @@ public class GachaGaugeGachaItemRoad : MonoBehaviour {
         int nowItemCount = GaugeToItemCount(currentScrollValue + scrollValue);
 
         // At most one effect is spawned per call even if the step crosses several islands.
-        if (preItemCount < nowItemCount && isItemGetAnimation)
+        if (preItemCount < nowItemCount && isItemGetAnimation && modelData.ItemList.Count > 0)
         {
             // ここでアイテム獲得演出
             GachaGaugeGachaItemGetEffect itemGetEffect = Instantiate(itemGetEffectPrefab);
@@ -176,7 +176,7 @@ public class GachaGaugeGachaItemRoad : MonoBehaviour {
             itemGetEffect.transform.localScale = Vector3.one;
 
             // The index wraps with modulo, so the item list loops once the gauge passes its
-            // length. An empty item list makes this throw.
+            // length.
             GaugeGachaModel.ItemInfo itemInfo = modelData.ItemList[(preItemCount % modelData.ItemList.Count)];
             getItemInfo.Add(new ItemInfo(itemInfo.category, itemInfo.id));
 
@@ -205,7 +205,7 @@ public class GachaGaugeGachaItemRoad : MonoBehaviour {
 
     void SetScrollPosition(int gaugeValue)
     {
-        if (modelData == null)
+        if (modelData == null || modelData.ItemList.Count == 0)
         {
             return;
         }
