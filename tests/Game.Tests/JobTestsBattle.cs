@@ -26,6 +26,11 @@ public class JobTestsBattle
         Assert.True(JobSteps.Scene("MissionBattle", 1200), "scene: " + Engine.LoadedScene);
         Assert.Equal(ap - 6, Ap(host));
 
+        // In the boss part, one mark touched outside the fever fires one bullet, not a missile volley.
+        List<string> shown = null;
+        for (int i = 0; i < 1800 && (shown = Shown()).Count == 0; i++) Play(1);
+        Jobs.Run("touch " + Marks + "/" + shown[0]);
+        Assert.True(TestHost.RunUntil(() => Object.FindObjectOfType<BossPart.BossShotPlayerTargetBullet>() != null, 30));
         Play(3600);
         Assert.True(JobSteps.Scene("Mission", 600), "scene: " + Engine.LoadedScene + "\n" + Jobs.Dump());
 
@@ -234,8 +239,8 @@ public class JobTestsBattle
             var manager = Object.FindObjectOfType<MissionBattle.MissionBattleManager>();
             if (manager != null && manager.IsBoss)
             {
-                GameObject marks = GameObject.Find(Marks), skip = GameObject.Find(Hud + "MainPanel/ButtonFullScreen");
-                var shown = marks == null ? new List<string>() : marks.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToList();
+                GameObject skip = GameObject.Find(Hud + "MainPanel/ButtonFullScreen");
+                var shown = Shown();
                 foreach (string mark in shown) Jobs.Run("touch " + Marks + "/" + mark);
                 if (shown.Count == 0 && skip != null) Jobs.Run("tap " + Hud + "MainPanel/ButtonFullScreen");
                 Jobs.Run("frames 6");
@@ -246,6 +251,13 @@ public class JobTestsBattle
                 Jobs.Run("frames 5");
             }
         }
+    }
+
+    /// The boss part's target marks that are shown.
+    static List<string> Shown()
+    {
+        GameObject marks = GameObject.Find(Marks);
+        return marks == null ? new List<string>() : marks.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToList();
     }
 
     /// Touches on the result pages until the condition holds.

@@ -230,6 +230,14 @@ public class JobTestsCrew
         for (int i = 0; i < 10; i++) Assert.Equal("", Jobs.Run("tap " + up + "Item/Item_01/Button/Button_Plus"));
         Assert.Contains("labelSelected \"10\"", Jobs.Dump(up + "Item"));
         Tap(up + "Button_Use");
+        // Left by the header's back while the confirmation is open, the page opens again without it.
+        Tap(Back);
+        Tap(Icon("Pilot 6"));
+        Until(() => Jobs.Dump(Potential + "MainPanel").Contains("labelPotentialLv \"0/4\""));
+        Assert.StartsWith("no active object", Jobs.Dump(Potential + "PopUpPanel/Popup_Confirm"));
+        Tap(Potential + "MainPanel/Button_PotentialUp");
+        for (int i = 0; i < 10; i++) Jobs.Run("tap " + up + "Item/Item_01/Button/Button_Plus");
+        Tap(up + "Button_Use");
         Tap(Potential + "PopUpPanel/Popup_Confirm/Button_OK");
         Tap(Potential + "LvUP_Effect");
         Tap(Potential + "PopUpPanel/Popup_Result/Button_Close");

@@ -209,7 +209,12 @@ public class JobTestsMyPage
         Assert.True(TestHost.RunUntil(() => Engine.LoadedScene == "LogInBonus" && GameObject.Find(page + "/Cards/Card01") != null, 900),
             "scene: " + Engine.LoadedScene);
         Tap(page + "/Cards/Card01");
-        var reward = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/loginBonus")).RootElement.GetProperty("bonus").GetProperty("total");
+        var bonus = System.Text.Json.JsonDocument.Parse(host.Get("/mypage/loginBonus")).RootElement.GetProperty("bonus");
+        var reward = bonus.GetProperty("total");
+        // Today's island is lit; only the days before it are dimmed.
+        int days = bonus.GetProperty("days").GetProperty("total").GetInt32();
+        var islands = Object.FindObjectOfType<LoginSceneViewController>().Island;
+        Assert.DoesNotContain("_off", (islands[(days - 1) % 7].GetComponent<UISprite>().spriteName ?? "").ToLower());
         Assert.Contains("Label_GET \"" + reward.GetProperty("detail").GetProperty("name").GetString() + "\\n", Jobs.Dump(page + "/Cards/Card01"));
         Assert.True(TestHost.RunUntil(() =>
         {
