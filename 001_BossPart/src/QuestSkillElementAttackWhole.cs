@@ -184,10 +184,10 @@ public class QuestSkillElementAttackWhole : QuestSkillBase
 	{
 		if (BaseSingleton<EnemyShipManager2>.Instance.EnemyShipList.Count > 0) {
 			foreach (var e_ship in BaseSingleton<EnemyShipManager2>.Instance.EnemyShipList) {
-				if (e_ship.ship == null || e_ship.ship.GetComponent<EnemyShipControl>().IsDead()) {
+				var esc = e_ship.EnemyShipControl;
+				if (e_ship.ship == null || esc.IsDead()) {
 					continue;
 				}
-				var esc = e_ship.EnemyShipControl;
 				var damage = CalcDamage(e_ship.ship.GetComponent<EnemyShipControl>());
 				esc.ApplyDamage(damage);
 				

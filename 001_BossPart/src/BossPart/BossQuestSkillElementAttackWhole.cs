@@ -270,11 +270,11 @@ namespace BossPart
 			{
 				foreach( BossEnemyShip es  in BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList )
 				{
-					if( es.ship == null || es.ship.GetComponent<BossEnemyShipControl>().IsDead() )
+					BossEnemyShipControl esc2 = es.EnemyShipControl;
+					if( es.ship == null || esc2.IsDead() )
 					{
 						continue;
 					}
-					BossEnemyShipControl esc2 = es.EnemyShipControl;
 					int			apply_damage = CalcDamage( esc2 );
 					esc2.ApplyDamage( apply_damage );
 
