@@ -14,7 +14,6 @@ namespace BossPart
 		private float	skill_timer;
 
 		private GameObject	effect_obj;
-		private BossEnemyShipAiBossII waitBossObj;
 		private List<BossEnemyShipAiBossII> waitBossList = new List<BossEnemyShipAiBossII>();
 
 		enum STEP
@@ -86,7 +85,7 @@ namespace BossPart
 								ship_list.Add( es.ship );
 								// Every live ship that has BossEnemyShipAiBossII is kept, so each
 								// one is released from skill-wait.
-								waitBossObj = cs.GetComponent<BossEnemyShipAiBossII>();
+								BossEnemyShipAiBossII waitBossObj = cs.GetComponent<BossEnemyShipAiBossII>();
 								if( waitBossObj != null )
 								{
 									waitBossObj.SetSkillWait(true);
@@ -288,14 +287,9 @@ namespace BossPart
 		bool UpdateAttack()
 		{
 			// Done when the effect has been destroyed or its particles have stopped; the waiting
-			// boss is released either way.
+			// bosses are released either way.
 			if( effect_obj == null )
 			{
-				if( waitBossObj != null )
-				{
-					waitBossObj.SetSkillWait(false);
-					waitBossObj =null;
-				}
 				foreach( BossEnemyShipAiBossII boss in waitBossList ) { if( boss != null ) boss.SetSkillWait(false); }
 				waitBossList.Clear();
 				return true;
@@ -304,11 +298,6 @@ namespace BossPart
 			if( !BossEffectManager.Instance.IsAliveParticle( effect_obj ) )
 			{
 				Object.Destroy( effect_obj );
-				if( waitBossObj != null )
-				{
-					waitBossObj.SetSkillWait(false);
-					waitBossObj =null;
-				}
 				foreach( BossEnemyShipAiBossII boss in waitBossList ) { if( boss != null ) boss.SetSkillWait(false); }
 				waitBossList.Clear();
 				effect_obj = null;
