@@ -111,7 +111,7 @@ namespace MissionBattle.Follower
 		{
 			FollowerBattleShipInfo info = null;
 			FollowerEnemyShipControl ctrl = null;
-			GameObject result = EnemyObjDequeue(enemyData);
+			GameObject result = EnemyObjDequeue(enemyData.modelCode);
 			if (result != null)
 			{
 				info = result.GetComponent<FollowerBattleShipInfo>();
@@ -139,7 +139,7 @@ namespace MissionBattle.Follower
 		/// Takes from the queue of the current phase's parity; when that queue is empty it loads a
 		/// new prefab, which has no FollowerEnemyShipControl until the caller adds one.
 		/// </summary>
-		private GameObject EnemyObjDequeue(FollowerStageData.FollowerMissionEnemyData enemyData)
+		private GameObject EnemyObjDequeue(string modelCode)
 		{
 			if (FollowerEnemyManager.CurrentPhaseCount % 2 == 0)
 			{
@@ -156,7 +156,7 @@ namespace MissionBattle.Follower
 				}
 			}
 
-			loadShip.SetStandardPartsName(enemyData.modelCode);
+			loadShip.SetStandardPartsName(modelCode);
 			return loadShip.LoadPrefab(28);
 		}
 
@@ -274,17 +274,7 @@ namespace MissionBattle.Follower
 		{
 			FollowerBattleShipInfo info = null;
 			FollowerEnemyShipControl ctrl = null;
-			Queue<GameObject> queue = FollowerEnemyManager.CurrentPhaseCount % 2 == 0 ? enemyQueueEven : enemyQueueOdd;
-			GameObject result;
-			if (queue.Count > 0)
-			{
-				result = queue.Dequeue();
-			}
-			else
-			{
-				loadShip.SetStandardPartsName("ship5001");
-				result = loadShip.LoadPrefab(28);
-			}
+			GameObject result = EnemyObjDequeue("ship5001");
 			// Random.Range with ints excludes the upper bound, so only the first four elements are
 			// picked.
 			int random = Random.Range(0, 4);
