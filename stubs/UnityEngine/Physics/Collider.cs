@@ -13,6 +13,8 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
         internal Rigidbody attachedRigidbody => go == null ? null : GetComponentInParent<Rigidbody>();
+        /// What a collision or a ray hit reports: the rigidbody the collider belongs to, else the collider.
+        internal Component body => attachedRigidbody ?? (Component)this;
         public Bounds bounds => go == null ? new Bounds() : WorldShape().WorldBounds();
 
         internal bool Live => enabled && Alive(this) && go != null && go.Live;
@@ -85,7 +87,7 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public GameObject gameObject => collider == null ? null : (collider.attachedRigidbody ?? (Component)collider).gameObject;
+        public GameObject gameObject => collider == null ? null : collider.body.gameObject;
     }
 
     public struct RaycastHit
@@ -93,6 +95,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider == null ? null : (collider.attachedRigidbody ?? (Component)collider).transform;
+        public Transform transform => collider == null ? null : collider.body.transform;
     }
 }
