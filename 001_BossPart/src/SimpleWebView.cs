@@ -664,7 +664,7 @@ public class SimpleWebView : MonoBehaviour
         }
         if (json.ContainsKey("getHardWareKeyState"))
         {
-            string script = @"resultGetHardWareKeyState(" + isBackHardWareKeyEnabled.ToString() + ");";
+            string script = @"resultGetHardWareKeyState(" + (isBackHardWareKeyEnabled ? "true" : "false") + ");";
             DebugUtils.Log(script);
             webViewObject.EvaluateJS(script);
         }
