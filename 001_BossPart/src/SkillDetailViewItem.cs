@@ -113,8 +113,10 @@ public class SkillDetailViewItem : MonoBehaviour
 			descLabel.text = description;
 			descLabel.color = color;
 		}
-		// When descLabel is null, descLabel.gameObject is still read here.
-		NGUITools.SetActive(descLabel.gameObject, visible);
+		// The label object is toggled only when descLabel exists.
+		if( descLabel != null ) {
+			NGUITools.SetActive(descLabel.gameObject, visible);
+		}
 	}
 
 	// 使用TP
