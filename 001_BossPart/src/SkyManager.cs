@@ -132,6 +132,12 @@ public class SkyManager : MonoBehaviour
 
     void Awake()
     {
+        if (m_pSkyInfo == null)
+        {
+            // スカイインフォ初期化
+            m_pSkyInfo = new SkyInfo();
+        }
+
         // データ設定準備チェック(タイトルシーン対応)
         if (GameObject.Find("Initialize") == null)
         {
@@ -143,12 +149,6 @@ public class SkyManager : MonoBehaviour
 
         // StageObject検索
         m_pStageObj = GameObject.Find("Stage");
-
-        if (m_pSkyInfo == null)
-        {
-            // スカイインフォ初期化
-            m_pSkyInfo = new SkyInfo();
-        }
     }
     
     void Start()
@@ -238,6 +238,8 @@ public class SkyManager : MonoBehaviour
 					{
 						wrapMode = WrapMode.Loop;
 					}
+
+					m_pSkyInfo.SetAnimPath(wrapMode == WrapMode.Loop ? "ANI" : timeLate);
 				}
 			}
         }
@@ -253,6 +255,15 @@ public class SkyManager : MonoBehaviour
 
         // スカイ本体作成
         LoadSkyBox(ref tuto_gvg);
+
+        if (selectType > 0 && tuto_gvg == false)
+        {
+            //アンビエント作成
+            LoadAmbient();
+
+            //光源ロード
+            LoadLight();
+        }
 
 		//ゲーム時
         if (bMission)
