@@ -147,6 +147,7 @@ public class SlideButton : MonoBehaviour
 			moveValue = this.cellHeight * (index - this.selectedIndex);
 			break;
 		}
+		moveValue *= (this.moveReverse ? 1 : -1);
 		if (slideAnimation == false) {
 			this.MoveButton (moveValue);
 			this.selectedIndex = index;
