@@ -142,9 +142,9 @@ public class SlotPatternManager : MonoBehaviour
 	{
 		int pattern_count = slot_patterns[rarity].Count;
 
-		// Random.value can return 1.0, which would give pattern_count; a list of one item then
-		// overflows. Example with 5 patterns: 0.63 gives 3.
-		int resultID = (int)(UnityEngine.Random.value * pattern_count);
+		// Random.value can return 1.0, so the result is capped at pattern_count - 1.
+		// Example with 5 patterns: 0.63 gives 3.
+		int resultID = Mathf.Min((int)(UnityEngine.Random.value * pattern_count), pattern_count - 1);
 
 		CheckResultID(rarity, ref resultID);
 
