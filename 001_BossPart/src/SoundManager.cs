@@ -110,6 +110,7 @@ public class SoundManager : MonoBehaviour
 		threeDSound.playOnAwake = false;
 		threeDSound.rolloffMode = AudioRolloffMode.Linear;
 		threeDSound.maxDistance = 100.0f;
+		threeDSound.spatialBlend = 1.0f;
 		threeDSound.volume = SoundSetting.Instance.Se;
 		Instance.threeDSoundList.Add(threeDSound);
 		return Get3DSound();
@@ -545,6 +546,10 @@ public class SoundManager : MonoBehaviour
 			if (Instance.playingBgm != null)
 			{
 				Instance.playingBgm.volume = SoundSetting.Instance.Bgm;
+				if (!Instance.playingBgm.isPlaying)
+				{
+					Instance.playingBgm.Play();
+				}
 			}
 			return;
 		}
