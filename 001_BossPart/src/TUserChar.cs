@@ -145,9 +145,9 @@ public class TUserChar : BaseModel
 		{
 			return Plus * MChar.MinHp / 50;
 		}
-		// Integer arithmetic: rate/100 truncates, so any rate from 100 to 199 multiplies by 1.
-		// Example: Plus 10, MinHp 500, rate 150 gives 10*500/50*1 = 100.
-		return Plus * MChar.MinHp / 50 * ( PotentialRateHp / 100 );
+		// Integer arithmetic: the rate is applied before dividing by 100, so fractional rates count.
+		// Example: Plus 10, MinHp 500, rate 150 gives 10*500/50*150/100 = 150.
+		return Plus * MChar.MinHp / 50 * PotentialRateHp / 100;
 	}
 
 	/// <summary>
@@ -160,7 +160,7 @@ public class TUserChar : BaseModel
 		{
 			return MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) );
 		}
-		return (int)( MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateHp / 100 ) );
+		return (int)( MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateHp / 100f ) );
 	}
 
 	private int GetPlusAttack()
@@ -169,7 +169,7 @@ public class TUserChar : BaseModel
 		{
 			return Plus * MChar.MinAttack / 50;
 		}
-		return Plus * MChar.MinAttack / 50 * ( PotentialRateAttack / 100 );
+		return Plus * MChar.MinAttack / 50 * PotentialRateAttack / 100;
 	}
 
 	public int GetBuildUpAttack( int lv )
@@ -178,7 +178,7 @@ public class TUserChar : BaseModel
 		{
 			return MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) );
 		}
-		return (int)( MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateAttack / 100 ) );
+		return (int)( MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateAttack / 100f ) );
 	}
 
 	public string Name { get { return MChar.Name; } }
