@@ -182,7 +182,7 @@ public class TUserPartyGvgInfo : BaseModel
     }
 
     /// <summary>
-    /// Rebuilt on every read; needs a ship set, since UserShip is null when ShipId is 0. The ship's
+    /// Rebuilt on every read; empty when no ship is set, since UserShip is null when ShipId is 0. The ship's
     /// own skill is always possible, while part skills depend on the current crew.
     /// </summary>
     public List<PassiveSkill> PassiveSkillList
@@ -194,6 +194,11 @@ public class TUserPartyGvgInfo : BaseModel
                 passiveSkillList = new List<PassiveSkill>();
             }
             passiveSkillList.Clear();
+
+            if (UserShip == null)
+            {
+                return passiveSkillList;
+            }
 
             if (UserShip.MShip.HasGvGSkill)
             {
