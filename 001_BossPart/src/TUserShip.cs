@@ -155,6 +155,7 @@ public class TUserShip : BaseModel
 		}
 		set {
 			members = value;
+			Data[KEY_T_USER_PARTY] = value;
 		}
 	}
 
@@ -244,7 +245,7 @@ public class TUserShip : BaseModel
 				
 				currentUserChar.positionId = positionId;
 				currentUserChar.shipId = shipId;
-				if (currentUserChar.shipId == crew.shipId)
+				if (currentUserChar.shipId == 0)
 				{
 					BaseSingleton<UserDataManager>.Instance.UserChars[currentUserChar.CharId].shipId = 0;
 				}

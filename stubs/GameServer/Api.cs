@@ -547,11 +547,18 @@ public partial class GameServer
 	{
 		if (!st.Ships.Any(s => (int)s["ship_id"] == partyId)) { return Fail(401, "No such party."); }
 		if (charId != 0 && st.FindChar(charId) == null) { return Fail(402, "No such character."); }
+		var occupant = parties.FirstOrDefault(p => (int)p["party_id"] == partyId && (int)p["position_id"] == position);
 		parties.RemoveAll(p => (int)p["party_id"] == partyId && (int)p["position_id"] == position);
 		if (charId != 0)
 		{
-			// A character sits in one place only: moving it empties its old seat.
+			// A character sits in one place only: moving it takes it from its old seat, and the
+			// seat's occupant, if any, takes that old seat, as TUserShip.SetUserChar does.
+			var old = parties.FirstOrDefault(p => (int)p["char_id"] == charId);
 			parties.RemoveAll(p => (int)p["char_id"] == charId);
+			if (occupant != null && old != null && (int)occupant["char_id"] != charId)
+			{
+				parties.Add(PlayerState.Party((int)old["party_id"], (int)occupant["char_id"], (int)old["section_id"], (int)old["position_id"]));
+			}
 			parties.Add(PlayerState.Party(partyId, charId, section, position));
 		}
 		st.Touch(table, "t_user_party_info", "t_user_party_gvg_info");
