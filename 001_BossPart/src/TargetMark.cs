@@ -84,6 +84,7 @@ public class TargetMark : MonoBehaviour
 		this.marker_color					= marker_color;
 
 		SetRingColor(marker_color);
+		SetLock(false);
 
 		// The ring is made almost invisible until the first UpdateNormal sets the alpha to 1.
 		target_ring.GetComponent<UISprite>().alpha = 0.01f;
