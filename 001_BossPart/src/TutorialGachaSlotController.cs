@@ -100,13 +100,13 @@ public class TutorialGachaSlotController : MonoBehaviour {
                     var beforeResult = Reels[i].Result;
                     Reels[i].Move(SlotUtil.Effects[reachType], step);
 
-                    if (isFever && beforeResult > result[4]) {
+                    if (beforeResult > result[4]) {
                         if (!isFever && result[4] >= 4) {
                             isFever = true;
                             Fever();
                         }
                     }
-                    else if (!isPlayFinished) {
+                    if (!isPlayFinished) {
                         EventDelegate.Add(Reels[i].onFinished, Finish, true);
                         isPlayFinished = true;
                     }
