@@ -141,7 +141,7 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			else if (get_state == 3)
 			{
 				Debug.Log("get_state == SHIP_PLAN_GET_STATE");
-				StartCoroutine("ShipPlanGetPopUpAnimationEnd");
+				StartCoroutine(ShipPlanGetPopUpAnimationEnd(PopUpGameObject, "Popup_GainPlan_Close"));
 			}
 			else if (get_state == 5)
 			{
@@ -149,7 +149,7 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 				// The ship popup closes only when there is a ship reward to show.
 				if (receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData != null)
 				{
-					StartCoroutine("ShipGetPopUpAnimationEnd");
+					StartCoroutine(ShipGetPopUpAnimationEnd(PopUpGameObject, "Popup_PlanComp_Close"));
 				}
 			}
 		}
@@ -263,18 +263,18 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 		int dataindex = 0;
 		for (int i = 0; i < loopcnt; i++)
 		{
-			if (dropCharList[dataindex].Id % 10 - 1 == i)
+			if (dataindex < dropShipPlanPieceList.Count && dropShipPlanPieceList[dataindex].Id % 10 - 1 == i)
 			{
 				local_GainShipPlanPopupUI.plan_img_sp[i].GetComponent<AnimatedColor>().color = new Color(0.4f, 0.4f, 0.4f);
 				ship_Plan_PopupObj.GetComponent<GainShipPlanPopupUI>().num_lbl[i].gameObject.SetActive(false);
 				ship_Plan_PopupObj.GetComponent<GainShipPlanPopupUI>().num_bg_sp[i].gameObject.SetActive(false);
+				dataindex++;
 			}
 			else
 			{
 				ship_Plan_PopupObj.GetComponent<GainShipPlanPopupUI>().plan_img_sp[i].GetComponent<AnimatedColor>().color = new Color(1f, 1f, 1f);
 				ship_Plan_PopupObj.GetComponent<GainShipPlanPopupUI>().num_lbl[i].gameObject.SetActive(true);
 				ship_Plan_PopupObj.GetComponent<GainShipPlanPopupUI>().num_bg_sp[i].gameObject.SetActive(true);
-				dropCharIndex++;
 			}
 		}
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Open"));
@@ -285,8 +285,8 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 	{
 		AnimeObj.GetComponent<Animation>().Play(animeName);
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Close"));
-		get_state = 6;
-		chara_PopupObj.SetActive(false);
+		get_state = 4;
+		ship_Plan_PopupObj.SetActive(false);
 		CheckPopUpAnimation();
 	}
 
