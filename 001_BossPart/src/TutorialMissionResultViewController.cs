@@ -259,15 +259,17 @@ public class TutorialMissionResultViewController : BaseViewController
 		if(Input.GetMouseButtonDown(0))
 		{
 			// Taps act only in the states that are set after an open animation completes, so taps
-			// during animations are dropped. Each close coroutine moves lv_state on, which stops a
+			// during animations are dropped. Each close moves lv_state on, which stops a
 			// repeated tap from restarting it.
 			if(lv_state == USER_LVUP_STATE)
 			{
+				lv_state = USER_LVUP_STATE_END;
 				StartCoroutine("UserLvUpPopUpAnimationEnd");
 			}
 			else
 			if(lv_state == SHIP_LVUP_STATE)
 			{
+				lv_state = SHIP_LVUP_STATE_END;
 				StartCoroutine("ShipLvUpPopUpAnimationEnd");
 			}
 			else
@@ -579,9 +581,9 @@ public class TutorialMissionResultViewController : BaseViewController
                 //残りの経験値を最大値で更新
                 restExp = maxValue;
 
-                // This parses the level label as a bare integer. setMissionResult writes it as "Lv
-                // " plus the number, so that text does not parse, and int.Parse throws.
-                user_lv_lbl.text = (int.Parse(user_lv_lbl.text) + 1).ToString();
+                // The level label is rewritten from the new level with the same "Lv " prefix that
+                // setMissionResult uses.
+                user_lv_lbl.text = "Lv " + nowlv;
             }
 
             user_exp_bar_lbl.text = nowValue + "/" + maxValue;
@@ -654,14 +656,14 @@ public class TutorialMissionResultViewController : BaseViewController
 				nowlv += 1;
 				
 				//経験値最大値(次のレベルまでの経験値) 
-				maxValue = MasterDataManager.Instance.MShipList.Get(ship_id).MGrow.GetNextMaxExp(nowlv + 1) - MasterDataManager.Instance.MShipList.Get(ship_id).MGrow.GetNextMaxExp(nowlv);
+				maxValue = MasterDataManager.Instance.MShipList.Get(ship_id).MGrow.GetTotalExp(nowlv + 1) - MasterDataManager.Instance.MShipList.Get(ship_id).MGrow.GetTotalExp(nowlv);
 
 				//残りの経験値を最大値で更新
 				restExp = maxValue;
 
-                // Same bare-integer parse of the level label as the user bar; it depends on the
-                // label holding only digits at that point.
-                ship_lv_lbl.text = (int.Parse(ship_lv_lbl.text) + 1).ToString();
+                // Same as the user bar, the level label is rewritten from the new level with the
+                // "Lv " prefix.
+                ship_lv_lbl.text = "Lv " + nowlv;
 			}
 
 			ship_exp_bar_lbl.text = nowValue + "/" + maxValue;
@@ -1008,7 +1010,8 @@ public class TutorialMissionResultViewController : BaseViewController
 	// ====================================================
 	protected void SetPopupData()
 	{
-		this.neo_lv_up_popupui.SetUserData(this.status.before_lv, this.status.after_lv, this.status.before_cost, this.status.after_cost);
+		if(this.neo_lv_up_popupui != null)
+			this.neo_lv_up_popupui.SetUserData(this.status.before_lv, this.status.after_lv, this.status.before_cost, this.status.after_cost);
 	}
 	
 	// ====================================================
@@ -1039,11 +1042,12 @@ public class TutorialMissionResultViewController : BaseViewController
 	/// <param name="end">End.終了値</param>
 	/// <param name="maxvalue">Maxvalue.レベルMax値</param>
 	/// <param name="time">Time.演出時間</param>
+	/// <param name="delay">Delay before the count starts, the same as its bar sweep's.</param>
 	/// <param name="end_callback">End callback.終了後の処理</param>
-	private void CountUpOnExpBarLabel(UILabel target, int start, int end, int maxvalue, float time, System.Action end_callback = null)
+	private void CountUpOnExpBarLabel(UILabel target, int start, int end, int maxvalue, float time, float delay, System.Action end_callback = null)
 	{
 		// The denominator is fixed when the tween starts, so every frame shows the same max value.
-		LeanTween.value(this.gameObject, (float newvalue)=>{target.text = ((int)newvalue).ToString() + "/" + maxvalue.ToString();}, start, end, time).setOnComplete(end_callback);
+		LeanTween.value(this.gameObject, (float newvalue)=>{target.text = ((int)newvalue).ToString() + "/" + maxvalue.ToString();}, start, end, time).setDelay(delay).setOnComplete(end_callback);
 	}
 	
 	// ====================================================
@@ -1074,7 +1078,7 @@ public class TutorialMissionResultViewController : BaseViewController
 				ExpBarMoving(this.user_exp_bar_sp, start, 1f, duration, duration * delay);
 				// Every intermediate sweep counts up to after_max_exp, the max of the final level,
 				// not to the max of the level being passed.
-				CountUpOnExpBarLabel(this.user_exp_bar_lbl, s_user_label, status.after_max_exp, status.after_max_exp, duration, ()=>{this.user_lv_lbl.text = "Lv " + status.after_lv;});
+				CountUpOnExpBarLabel(this.user_exp_bar_lbl, s_user_label, status.after_max_exp, status.after_max_exp, duration, duration * delay, ()=>{this.user_lv_lbl.text = "Lv " + status.after_lv;});
 				// After the first sweep the bar and its label restart from empty, so later sweeps
 				// and the final fill begin at 0.
 				start = 0f;
@@ -1088,7 +1092,7 @@ public class TutorialMissionResultViewController : BaseViewController
 		ExpBarMoving(this.user_exp_bar_sp, start, end, duration, duration * delay);
 		// Only the final label tween sends GO_NEXT, so the FSM moves on once the last partial fill
 		// has finished counting.
-		CountUpOnExpBarLabel(this.user_exp_bar_lbl, s_user_label, e_user_label, status.after_max_exp, duration, ()=>{fsm.SendEvent("GO_NEXT");});
+		CountUpOnExpBarLabel(this.user_exp_bar_lbl, s_user_label, e_user_label, status.after_max_exp, duration, duration * delay, ()=>{fsm.SendEvent("GO_NEXT");});
 	}
 	
 	// 船経験値演出
@@ -1119,7 +1123,7 @@ public class TutorialMissionResultViewController : BaseViewController
 				target_lv = status.before_ship_lv;
 				// The intermediate label tween runs for countup_time while the matching bar sweep
 				// runs for a full second, so the label finishes before the bar does.
-				CountUpOnExpBarLabel(this.ship_exp_bar_lbl, s_ship_label, status.after_ship_max_exp, status.after_ship_max_exp, countup_time, ()=>{ship_lv_lbl.text = "Lv " + target_lv;});
+				CountUpOnExpBarLabel(this.ship_exp_bar_lbl, s_ship_label, status.after_ship_max_exp, status.after_ship_max_exp, countup_time, duration * delay, ()=>{ship_lv_lbl.text = "Lv " + target_lv;});
 				start = 0f;
 				s_ship_label = (int)0;
 				delay += 1f;
@@ -1129,7 +1133,7 @@ public class TutorialMissionResultViewController : BaseViewController
 		ExpBarMoving(ship_exp_bar_sp, start, end, duration, duration * delay);
 		target_lv = status.after_ship_lv;
 
-		CountUpOnExpBarLabel(this.ship_exp_bar_lbl, s_ship_label, e_ship_label, status.after_ship_max_exp, duration, ()=>{fsm.SendEvent("GO_NEXT");});
+		CountUpOnExpBarLabel(this.ship_exp_bar_lbl, s_ship_label, e_ship_label, status.after_ship_max_exp, duration, duration * delay, ()=>{fsm.SendEvent("GO_NEXT");});
 	}
 
 	private void ExpBarMoving(UISprite target, float start, float end, float time, float delay)
