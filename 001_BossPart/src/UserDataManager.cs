@@ -443,6 +443,9 @@ public class UserDataManager : BaseSingleton<UserDataManager>
 				false);
 		} else {
 			LoadRelationalInformation ();
+			if (endAction != null) {
+				endAction (this.ToString ());
+			}
 		}
 
         // Runs at once, not after the table reply, so the time, AP and BP can refresh in either
@@ -777,6 +780,10 @@ public class UserDataManager : BaseSingleton<UserDataManager>
                     this.data[pair.Key] = json[pair.Key];
                 });
                 this.LoadRelationalInformation();
+                if (this.endAction != null)
+                {
+                    this.endAction(((JsonWrapper)suc).Text);
+                }
             },
             // 通信失敗処理.
             delegate(string err){ this.Error(err); });
@@ -1188,8 +1195,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
         if (this.data.ContainsKey(KEY_T_USER_SHIP_PLAN))
         {
             list = this.data.GetObject<List<object>>(KEY_T_USER_SHIP_PLAN, false);
-            // Rows are appended with no clear, so each reply carrying this table adds its plans
-            // again after the ones already held.
+            // Plans are replaced wholesale, like parties.
+            this.UserShipPlans.Clear();
             foreach (object item in list)
             {
                 TUserShipPlan up = new TUserShipPlan((Dictionary<string, object>)item);
@@ -1234,7 +1241,10 @@ public class UserDataManager : BaseSingleton<UserDataManager>
 		if (this.data.ContainsKey("t_guild_support_request_flag"))
 		{
 			// Match data is read only when the flag table is present. UserGvgSupportRequest is
-			// null after ClearUserDataBufferAll until newUserDataBuffer runs again.
+			// created again here if ClearUserDataBufferAll left it null.
+			if (this.UserGvgSupportRequest == null) {
+				this.UserGvgSupportRequest = new TUserGvgSupportRequest ();
+			}
 			this.UserGvgSupportRequest.Init ();
 			this.UserGvgSupportRequest.SetSupportData (data.GetObject<List<object>> ("t_guild_support_request_flag", false));
 
