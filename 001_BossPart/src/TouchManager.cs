@@ -892,7 +892,7 @@ public class TouchManager : MonoBehaviour
 
     void CloseTarget(GameObject go)
     {
-        TargetMark mark = go.GetComponent<TargetMark>();
+        TargetMark mark = go != null ? go.GetComponent<TargetMark>() : null;
         if (mark)
         {
             mark.Close(TargetMark.CLOSE_TYPE.TOUCH);

@@ -895,7 +895,7 @@ namespace BossPart
 
         void CloseTarget(GameObject go)
         {
-            BossTargetMark target_mark = go.GetComponent<BossTargetMark>();
+            BossTargetMark target_mark = go != null ? go.GetComponent<BossTargetMark>() : null;
             if( target_mark )
             {
                 target_mark.Close(BossTargetMark.CLOSE_TYPE.TOUCH);
