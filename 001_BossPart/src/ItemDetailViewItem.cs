@@ -92,8 +92,10 @@ public class ItemDetailViewItem : MonoBehaviour
 			descLabel.text = description;
 			descLabel.color = color;
 		}
-		// When descLabel is null, descLabel.gameObject is still read here.
-		NGUITools.SetActive(descLabel.gameObject, visible);
+		// The label object is toggled only when descLabel exists.
+		if( descLabel != null ) {
+			NGUITools.SetActive(descLabel.gameObject, visible);
+		}
 	}
 
 	void SetRestCount(int count, Color color)
