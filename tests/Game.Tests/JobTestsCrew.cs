@@ -97,6 +97,18 @@ public class JobTestsCrew
         Tap(List + "Anchor_Center/ScrollPanel/WrapContent/Chara_page00(Clone)0/Grid/Button_CharaClear(Clone)");
         Until(() => !Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew02").Contains("\"Pilot 8\""));
         Assert.DoesNotContain("\"char_id\":108,", host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}"));
+        // Ship 2's Pilot 3 into Pilot 1's seat: the two swap seats, and ship 2's party shows Pilot 1
+        // where Pilot 3 sat, not Pilot 3 on both ships.
+        Tap(Party + "Anchor_Center/PartyChara/Button_Crew00");
+        Tap(Icon("Pilot 3"));
+        Tap(List + "Popup_MemberChange/Button_OK");
+        Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew00").Contains("\"Pilot 3\""));
+        Assert.Contains("{\"party_id\":2,\"char_id\":101,\"section_id\":1,\"position_id\":1}", host.Get("/nativeApi/getUserData?table={\"t_user_party\":\"\"}"));
+        Tap(Back);
+        Tap(Back);
+        Tap(Crew + "Button_Formation");
+        Tap(Formation + "item_0_1");
+        Until(() => Jobs.Dump(Party + "Anchor_Center/PartyChara/Button_Crew00").Contains("\"Pilot 1\""));
     }
 
     [Fact]
