@@ -555,7 +555,7 @@ public partial class GameServer
 			// seat's occupant, if any, takes that old seat, as TUserShip.SetUserChar does.
 			var old = parties.FirstOrDefault(p => (int)p["char_id"] == charId);
 			parties.RemoveAll(p => (int)p["char_id"] == charId);
-			if (occupant != null && old != null && (int)occupant["char_id"] != charId)
+			if (occupant != null && old != null)
 			{
 				parties.Add(PlayerState.Party((int)old["party_id"], (int)occupant["char_id"], (int)old["section_id"], (int)old["position_id"]));
 			}
