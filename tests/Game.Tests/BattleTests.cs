@@ -1,4 +1,4 @@
-// Issue 7: the battle code's damage rules and the follower battle's task queue, on the code's own
+// The battle code's damage rules and the follower battle's task queue, on the code's own
 // components in the engine stand-in.
 using MissionBattle;
 using MissionBattle.Follower;

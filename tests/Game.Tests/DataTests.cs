@@ -1,4 +1,4 @@
-// Issue 5a: the SQLite kit under the code's own master-data loading, on the database file that the
+// The SQLite kit under the code's own master-data loading, on the database file that the
 // server stand-in builds and serves.
 using UnityEngine;
 using Xunit;

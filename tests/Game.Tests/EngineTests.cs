@@ -1,4 +1,4 @@
-// Issue 3: the engine stand-in's loop, lifecycle, coroutines, WWW and scene loads, through the
+// The engine stand-in's loop, lifecycle, coroutines, WWW and scene loads, through the
 // code's own HttpClient and the first scene's CheckServer.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 5b: the socket.io client under the code's own GvG network manager, through the balancer
+// The socket.io client under the code's own GvG network manager, through the balancer
 // (the code's HttpClient) to the GvG server stand-in.
 using GvG;
 using UnityEngine;

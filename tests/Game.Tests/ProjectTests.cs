@@ -1,4 +1,4 @@
-// Issue 6: the project's own missing classes, EnvironmentConfig and TFSceneManager, as the code uses them.
+// The project's own missing classes, EnvironmentConfig and TFSceneManager, as the code uses them.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 4: NGUI screens of the code, clicked as the Player's `tap` clicks them.
+// NGUI screens of the code, clicked as the Player's `tap` clicks them.
 using System.IO;
 using UnityEngine;
 using Xunit;

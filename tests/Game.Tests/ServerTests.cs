@@ -1,4 +1,4 @@
-// Issue 9: the server stand-in's routes as the code's own GameApiManager (over HttpClient.CreateWWW),
+// The server stand-in's routes as the code's own GameApiManager (over HttpClient.CreateWWW),
 // MasterDBDownloader and the mission models (with Encryptor, both ways) request and parse them.
 using System;
 using System.Collections.Generic;
