@@ -305,15 +305,15 @@ public class EnemyShipManager : MonoBehaviour
 		for (int i = 0; i < m_pBattleWork.enemy_ship_list.Count; i++)
 		{
 			BattleShipInfo battleShipInfo = m_pBattleWork.enemy_ship_list[i];
-			GameObject gameObject = new GameObject("Enemy" + i.ToString("d3"));
-			enemy_ship_base_list.Add(gameObject);
+			GameObject shipBase = new GameObject("Enemy" + i.ToString("d3"));
+			enemy_ship_base_list.Add(shipBase);
 			battleShipInfo.LoadPrefab(28);
 			battleShipInfo.obj_ship.transform.position = init_pos;
 			battleShipInfo.obj_ship.transform.rotation = Quaternion.identity;
-			battleShipInfo.obj_ship.transform.parent = gameObject.transform;
-			Rigidbody component = battleShipInfo.obj_ship.GetComponent<Rigidbody>();
-			component.useGravity = false;
-			gameObject.SetActive(false);
+			battleShipInfo.obj_ship.transform.parent = shipBase.transform;
+			Rigidbody shipRigidbody = battleShipInfo.obj_ship.GetComponent<Rigidbody>();
+			shipRigidbody.useGravity = false;
+			shipBase.SetActive(false);
 		}
 		// The drop-flag table is sized to the phase count, so the phase list must be copied before
 		// it is used.
@@ -371,15 +371,15 @@ public class EnemyShipManager : MonoBehaviour
 
 	protected void CreateBossShip(int ship_index, EnemyShipInfo enemy_ship_info)
 	{
-		Vector3 zero = Vector3.zero;
-		zero.x = 0f;
+		Vector3 spawnPos = Vector3.zero;
+		spawnPos.x = 0f;
 		// The boss starts 30 below and 40 behind the camera.
-		zero.y = -30f;
-		zero.z = -40f;
-		zero += m_pCameraMng.main_camera.transform.position;
+		spawnPos.y = -30f;
+		spawnPos.z = -40f;
+		spawnPos += m_pCameraMng.main_camera.transform.position;
 		Vector3 arrival_point2d = new Vector3(0f, 0f, 20f);
-		EnemyShip item = CreateEnemyShip(ship_index, zero, BattlePhase.AI_TYPE.BOSS, true, enemy_ship_info, arrival_point2d);
-		enemy_list.Add(item);
+		EnemyShip bossShip = CreateEnemyShip(ship_index, spawnPos, BattlePhase.AI_TYPE.BOSS, true, enemy_ship_info, arrival_point2d);
+		enemy_list.Add(bossShip);
 		is_boss = true;
 	}
 
@@ -403,7 +403,7 @@ public class EnemyShipManager : MonoBehaviour
 		{
 			questCameraManager.SetLookAt(appear_direction, Vector3.zero, false);
 		}
-		GameObject gameObject = null;
+		GameObject prefab = null;
 		Animation animation = null;
 		BattlePhase battlePhase = null;
 		EnemyShip enemyShip = null;
@@ -414,13 +414,13 @@ public class EnemyShipManager : MonoBehaviour
 		{
 		case STEP.INIT:
 			m_pPlayerShipCtrl.SetAlpha(0f, 0f);
-			gameObject = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/mission_effect00");
-			mission_start = UnityEngine.Object.Instantiate(gameObject);
+			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/mission_effect00");
+			mission_start = UnityEngine.Object.Instantiate(prefab);
 			SoundSetting.Instance.SetSeSound(mission_start);
 			mission_start.transform.parent = m_pHudMng.panel.transform;
 			mission_start.transform.localPosition = Vector3.zero;
 			mission_start.transform.localScale = Vector3.one;
-			gameObject = null;
+			prefab = null;
 			step = STEP.MISSION_START;
 			break;
 		case STEP.MISSION_START:
@@ -541,13 +541,13 @@ public class EnemyShipManager : MonoBehaviour
 			{
 				break;
 			}
-			gameObject = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/warning_alrt");
-			warning_alrt_start = UnityEngine.Object.Instantiate(gameObject);
+			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/warning_alrt");
+			warning_alrt_start = UnityEngine.Object.Instantiate(prefab);
 			SoundSetting.Instance.SetSeSound(warning_alrt_start);
 			warning_alrt_start.transform.parent = m_pHudMng.panel.transform;
 			warning_alrt_start.transform.localPosition = Vector3.zero;
 			warning_alrt_start.transform.localScale = Vector3.one;
-			gameObject = null;
+			prefab = null;
 			step = STEP.BOSS_WAIT;
 			break;
 		case STEP.BOSS_WAIT:
@@ -594,8 +594,8 @@ public class EnemyShipManager : MonoBehaviour
 				ExplosiveBoss(enemyShipControl);
 				enemyShipAi.StopAnim();
 				enemyShip.ship.transform.parent = null;
-				Rigidbody component = enemyShip.ship.GetComponent<Rigidbody>();
-				component.velocity = m_pBattleMng.stage_velocity;
+				Rigidbody bossRigidbody = enemyShip.ship.GetComponent<Rigidbody>();
+				bossRigidbody.velocity = m_pBattleMng.stage_velocity;
 				turn = 0;
 				create_timer = 100f;
 				step = STEP.BOSS_OUT;
@@ -619,7 +619,7 @@ public class EnemyShipManager : MonoBehaviour
 			{
 				break;
 			}
-			bool flag = false;
+			bool isLastPhaseCleared = false;
 			// If the player dies in the last phase with every enemy already dead, or with no
 			// enemies left, the quest is treated as over and no continue is offered. The same
 			// happens when the crystal count is zero.
@@ -627,23 +627,23 @@ public class EnemyShipManager : MonoBehaviour
 			{
 				if (enemy_list.Count == 0)
 				{
-					flag = true;
+					isLastPhaseCleared = true;
 				}
 				else
 				{
-					flag = true;
+					isLastPhaseCleared = true;
 					foreach (EnemyShip enemy in enemy_list)
 					{
-						EnemyShipControl component2 = enemy.ship.GetComponent<EnemyShipControl>();
-						if (!component2.IsDead())
+						EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+						if (!enemyControl.IsDead())
 						{
-							flag = false;
+							isLastPhaseCleared = false;
 							break;
 						}
 					}
 				}
 			}
-			if (m_pGameWork.quest_battle_work.crystal_num == 0 || flag)
+			if (m_pGameWork.quest_battle_work.crystal_num == 0 || isLastPhaseCleared)
 			{
 				m_pBattleMng.BackQuestListPage(3);
 				step = STEP.END;
@@ -670,9 +670,9 @@ public class EnemyShipManager : MonoBehaviour
 			Vector3 position = battle_ship_info.obj_ship.transform.position;
 			position.y = 0f;
 			battle_ship_info.obj_ship.transform.position = position;
-			Rigidbody component3 = battle_ship_info.obj_ship.GetComponent<Rigidbody>();
-			component3.useGravity = false;
-			component3.isKinematic = true;
+			Rigidbody playerRigidbody = battle_ship_info.obj_ship.GetComponent<Rigidbody>();
+			playerRigidbody.useGravity = false;
+			playerRigidbody.isKinematic = true;
 			// A new ShipControl is added to the reloaded ship object, and the cached reference is
 			// replaced so later frames use it.
 			m_pPlayerShipCtrl = battle_ship_info.obj_ship.AddComponent<ShipControl>();
@@ -706,27 +706,27 @@ public class EnemyShipManager : MonoBehaviour
 		{
 			return false;
 		}
-		bool flag = false;
+		bool isEffectFinished = false;
 		if ((bool)clear_effect)
 		{
-			Animation component = clear_effect.GetComponent<Animation>();
-			if (!component.isPlaying)
+			Animation clearAnimation = clear_effect.GetComponent<Animation>();
+			if (!clearAnimation.isPlaying)
 			{
-				flag = true;
+				isEffectFinished = true;
 			}
 		}
 		else
 		{
-			flag = true;
+			isEffectFinished = true;
 		}
-		if (flag || m_pBattleMng.IsTapFullScreen)
+		if (isEffectFinished || m_pBattleMng.IsTapFullScreen)
 		{
 			EndQuest();
 		}
 		// The result is true only when the animation has finished or there is no effect object.
 		// After a tap, EndQuest can run while this still returns false, so it may run again on
 		// later frames.
-		return flag;
+		return isEffectFinished;
 	}
 
 	protected void UpdateEnemyShipList()
@@ -734,25 +734,25 @@ public class EnemyShipManager : MonoBehaviour
 		// Rebuilds the list so that only dead ships whose AI has finished and whose damage sprite
 		// is gone are removed. Their base object is destroyed 3 seconds later, after the explosion
 		// smoke.
-		List<EnemyShip> list = new List<EnemyShip>();
+		List<EnemyShip> remainingShips = new List<EnemyShip>();
 		foreach (EnemyShip enemy in enemy_list)
 		{
 			GameObject ship = enemy.ship;
-			EnemyShipAiBase component = ship.GetComponent<EnemyShipAiBase>();
-			EnemyShipControl component2 = ship.GetComponent<EnemyShipControl>();
+			EnemyShipAiBase enemyAi = ship.GetComponent<EnemyShipAiBase>();
+			EnemyShipControl enemyControl = ship.GetComponent<EnemyShipControl>();
 			// A dead ship's base is detached every frame so it no longer follows its parent while
 			// it sinks.
-			if (component2.IsDead())
+			if (enemyControl.IsDead())
 			{
-				component2.UpdateSmoke(false);
+				enemyControl.UpdateSmoke(false);
 				enemy.ship_base.transform.parent = null;
 			}
-			if (component.IsFinish() && component2.IsDead() && component2.enemy_damage_sprite == null)
+			if (enemyAi.IsFinish() && enemyControl.IsDead() && enemyControl.enemy_damage_sprite == null)
 			{
-				if (component2.IsDead())
+				if (enemyControl.IsDead())
 				{
-					component2.ExplosiveSmokeLost(2f);
-					component2.IsExplosion = true;
+					enemyControl.ExplosiveSmokeLost(2f);
+					enemyControl.IsExplosion = true;
 					UnityEngine.Object.Destroy(enemy.ship_base, 3f);
 				}
 				else
@@ -763,11 +763,11 @@ public class EnemyShipManager : MonoBehaviour
 			}
 			else
 			{
-				list.Add(enemy);
+				remainingShips.Add(enemy);
 			}
 		}
 		enemy_list.Clear();
-		enemy_list = list;
+		enemy_list = remainingShips;
 	}
 
 	public void AttackEnemy(GameObject target_ship, int link_num, TargetMark.COLOR[] target_color)
@@ -776,37 +776,37 @@ public class EnemyShipManager : MonoBehaviour
 		if (!(target_ship == null))
 		{
 			List<EnemyShip> enemyList = instance.EnemyList;
-			List<EnemyShip> list = new List<EnemyShip>();
-			foreach (EnemyShip item in enemyList)
+			List<EnemyShip> aliveShips = new List<EnemyShip>();
+			foreach (EnemyShip enemy in enemyList)
 			{
-				EnemyShipControl component = item.ship.GetComponent<EnemyShipControl>();
-				if (component.NowHP > 0)
+				EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+				if (enemyControl.NowHP > 0)
 				{
-					list.Add(item);
+					aliveShips.Add(enemy);
 				}
 			}
-			if (list.Count != 0)
+			if (aliveShips.Count != 0)
 			{
-				ShipControl component2 = m_pBattleMng.player_ship.GetComponent<ShipControl>();
-				int num = 0;
-				EnemyShipControl component3 = target_ship.GetComponent<EnemyShipControl>();
+				ShipControl playerControl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
+				int damage = 0;
+				EnemyShipControl targetControl = target_ship.GetComponent<EnemyShipControl>();
 				// A single link outside fever fires a normal bullet. Chains or any fever shot fire
 				// a missile whose damage is scaled by the link count. Negative damage fires
 				// nothing.
 				if (link_num <= 1 && !m_pFeverGauge.IsFever())
 				{
-					num = (int)QuestBattleDamageCalculator.CalcDamage(target_color[0], 1, component3.enemy_ship_info);
-					if (num >= 0)
+					damage = (int)QuestBattleDamageCalculator.CalcDamage(target_color[0], 1, targetControl.enemy_ship_info);
+					if (damage >= 0)
 					{
-						component2.ShotTargetBullet(0, target_ship, AttackObject.TYPE.BULLET_NORMAL, target_color, 1, num);
+						playerControl.ShotTargetBullet(0, target_ship, AttackObject.TYPE.BULLET_NORMAL, target_color, 1, damage);
 					}
 				}
 				else
 				{
-					num = (int)QuestBattleDamageCalculator.CalcDamage(target_color[0], link_num, component3.enemy_ship_info);
-					if (num >= 0)
+					damage = (int)QuestBattleDamageCalculator.CalcDamage(target_color[0], link_num, targetControl.enemy_ship_info);
+					if (damage >= 0)
 					{
-						component2.ShotTargetBullet(0, target_ship, AttackObject.TYPE.MISSILE_NORMAL, target_color, link_num, num);
+						playerControl.ShotTargetBullet(0, target_ship, AttackObject.TYPE.MISSILE_NORMAL, target_color, link_num, damage);
 					}
 				}
 			}
@@ -828,11 +828,11 @@ public class EnemyShipManager : MonoBehaviour
 
 	public EnemyShip SearchEnemeyShip(int ship_id)
 	{
-		foreach (EnemyShip item in enemy_list)
+		foreach (EnemyShip enemy in enemy_list)
 		{
-			if (item.ship_id == ship_id)
+			if (enemy.ship_id == ship_id)
 			{
-				return item;
+				return enemy;
 			}
 		}
 		return null;
@@ -916,17 +916,17 @@ public class EnemyShipManager : MonoBehaviour
 			// some enemy's attack turn count is 1 and at least one enemy is still alive.
 			if (player_attack_time > 1f && player_attack_time - Time.deltaTime <= 1f)
 			{
-				bool flag = false;
+				bool hasTurnOneEnemy = false;
 				foreach (EnemyShip enemy in enemy_list)
 				{
-					EnemyShipAiBase component = enemy.ship.GetComponent<EnemyShipAiBase>();
-					if (component.attack_turn_info.now_attack_turn == 1)
+					EnemyShipAiBase enemyAi = enemy.ship.GetComponent<EnemyShipAiBase>();
+					if (enemyAi.attack_turn_info.now_attack_turn == 1)
 					{
-						flag = true;
+						hasTurnOneEnemy = true;
 						break;
 					}
 				}
-				if (flag && !IsAllDead())
+				if (hasTurnOneEnemy && !IsAllDead())
 				{
 					SoundManager.PlaySound("se_1030", true);
 				}
@@ -948,7 +948,7 @@ public class EnemyShipManager : MonoBehaviour
 		}
 		else
 		{
-			ShipControl component2 = m_pBattleMng.player_ship.GetComponent<ShipControl>();
+			ShipControl playerControl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
 			if (battle_phase[now_battle_phase].is_boss)
 			{
 				if (BossDead())
@@ -963,7 +963,7 @@ public class EnemyShipManager : MonoBehaviour
 			}
 			// A player death is checked on the same frame as any wave or boss progression, so
 			// BEFORE_GAME_OVER overrides a step set just above.
-			if (component2.IsDead())
+			if (playerControl.IsDead())
 			{
 				AttackObject.IgnoreCollisionLayer();
 				ceb = base.gameObject.AddComponent<CameraPlayerDead>();
@@ -974,7 +974,7 @@ public class EnemyShipManager : MonoBehaviour
 
 	protected void GenerateEnemyShips(BattlePhase bp)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 spawnPos = Vector3.zero;
 		// One ship spawns per call, at most once every create_interval seconds, until now_ship_num
 		// reaches the phase's ship count. Arrival points for the whole wave are computed when the
 		// first ship spawns.
@@ -985,25 +985,25 @@ public class EnemyShipManager : MonoBehaviour
 				arrival_screen_pos = new Vector3[bp.enemy_ship_info.Length];
 				arrival_screen_pos = CalcArrivalScreenPos(bp);
 			}
-			zero.x = 0f;
-			zero.y = 0f;
-			zero.z = -50f;
+			spawnPos.x = 0f;
+			spawnPos.y = 0f;
+			spawnPos.z = -50f;
 			switch (appear_direction)
 			{
 			case QuestCameraManager.DIRECTION.FRONT:
 			case QuestCameraManager.DIRECTION.FRONT_UP:
 			case QuestCameraManager.DIRECTION.FRONT_DOWN:
-				zero.x = ((UnityEngine.Random.Range(0, 2) != 0) ? (-20) : 20);
-				zero.z = 0f;
+				spawnPos.x = ((UnityEngine.Random.Range(0, 2) != 0) ? (-20) : 20);
+				spawnPos.z = 0f;
 				break;
 			case QuestCameraManager.DIRECTION.BACK:
 			case QuestCameraManager.DIRECTION.BACK_UP:
 			case QuestCameraManager.DIRECTION.BACK_DOWN:
-				zero.x = ((UnityEngine.Random.Range(0, 2) != 0) ? (-20) : 20);
-				zero.z = 0f;
+				spawnPos.x = ((UnityEngine.Random.Range(0, 2) != 0) ? (-20) : 20);
+				spawnPos.z = 0f;
 				break;
 			}
-			zero += m_pCameraMng.main_camera.transform.position;
+			spawnPos += m_pCameraMng.main_camera.transform.position;
 			Vector3 arrivalPos = arrival_screen_pos[now_ship_num];
 			Vector2 screenSize = m_pCameraMng.GetScreenSize();
 			// Pushes the spawn point one full screen width and height further out in the same sign
@@ -1014,9 +1014,9 @@ public class EnemyShipManager : MonoBehaviour
 			arrivalPos.z *= 0.5f;
 			// This overwrites the camera-relative offset built above, so only the screen-derived
 			// point is used as the spawn position.
-			zero = m_pCameraMng.ScreenToWorldPoint(arrivalPos);
-			EnemyShip item = CreateEnemyShip(bp.enemy_ship_info[now_ship_num].ship_index, zero, bp.ai_type, false, bp.enemy_ship_info[now_ship_num], arrival_screen_pos[now_ship_num]);
-			enemy_list.Add(item);
+			spawnPos = m_pCameraMng.ScreenToWorldPoint(arrivalPos);
+			EnemyShip enemyShip = CreateEnemyShip(bp.enemy_ship_info[now_ship_num].ship_index, spawnPos, bp.ai_type, false, bp.enemy_ship_info[now_ship_num], arrival_screen_pos[now_ship_num]);
+			enemy_list.Add(enemyShip);
 			now_ship_num++;
 			create_timer = 0f;
 		}
@@ -1095,25 +1095,25 @@ public class EnemyShipManager : MonoBehaviour
 		{
 			return false;
 		}
-		ShipControl component = m_pBattleMng.player_ship.GetComponent<ShipControl>();
+		ShipControl playerControl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
 		EnemyShip enemyShip = enemy_list[0];
-		EnemyShipControl component2 = enemyShip.ship.GetComponent<EnemyShipControl>();
+		EnemyShipControl bossControl = enemyShip.ship.GetComponent<EnemyShipControl>();
 		// Starts the boss's fall: it is detached from its parent and given the stage velocity.
 		// Turn and spawn timer are reset, and the reward box spawns at the boss's collision centre
 		// if none exists yet.
-		if (component2.IsDead())
+		if (bossControl.IsDead())
 		{
-			ExplosiveBoss(component2);
+			ExplosiveBoss(bossControl);
 			enemyShip.ship.transform.parent = null;
-			Rigidbody component3 = enemyShip.ship.GetComponent<Rigidbody>();
-			component3.velocity = m_pBattleMng.stage_velocity;
+			Rigidbody bossRigidbody = enemyShip.ship.GetComponent<Rigidbody>();
+			bossRigidbody.velocity = m_pBattleMng.stage_velocity;
 			turn = 0;
 			create_timer = 100f;
 			boss_out_timer = 0f;
-			component.SetAlpha(1f, 1f);
+			playerControl.SetAlpha(1f, 1f);
 			if (item_get_effect == null)
 			{
-				CreateItemGetEffect(battle_phase[now_battle_phase], component2.GetCollisionCenter());
+				CreateItemGetEffect(battle_phase[now_battle_phase], bossControl.GetCollisionCenter());
 			}
 			return true;
 		}
@@ -1127,41 +1127,41 @@ public class EnemyShipManager : MonoBehaviour
 
 	protected void UpdateEnemyAttackPhase()
 	{
-		bool flag = true;
+		bool isAllShotFinished = true;
 		if (is_boss)
 		{
 			foreach (EnemyShip enemy in enemy_list)
 			{
-				EnemyShipAiBase component = enemy.ship.GetComponent<EnemyShipAiBase>();
-				if (!component.IsFinishShot())
+				EnemyShipAiBase enemyAi = enemy.ship.GetComponent<EnemyShipAiBase>();
+				if (!enemyAi.IsFinishShot())
 				{
-					flag = false;
+					isAllShotFinished = false;
 					break;
 				}
 			}
 		}
 		else
 		{
-			foreach (EnemyShip enemy2 in enemy_list)
+			foreach (EnemyShip enemy in enemy_list)
 			{
-				EnemyShipAiBase component2 = enemy2.ship.GetComponent<EnemyShipAiBase>();
+				EnemyShipAiBase enemyAi = enemy.ship.GetComponent<EnemyShipAiBase>();
 				// Exact type comparison: a tutorial AI is read as EnemyShipAiTutorial, and every
 				// other non-boss AI is read as EnemyShipAiStay.
-				if (object.ReferenceEquals(component2.GetType(), typeof(EnemyShipAiTutorial)))
+				if (object.ReferenceEquals(enemyAi.GetType(), typeof(EnemyShipAiTutorial)))
 				{
-					EnemyShipAiTutorial component3 = enemy2.ship.GetComponent<EnemyShipAiTutorial>();
-					if (!component3.IsFinishShot())
+					EnemyShipAiTutorial tutorialAi = enemy.ship.GetComponent<EnemyShipAiTutorial>();
+					if (!tutorialAi.IsFinishShot())
 					{
-						flag = false;
+						isAllShotFinished = false;
 						break;
 					}
 				}
 				else
 				{
-					EnemyShipAiStay component4 = enemy2.ship.GetComponent<EnemyShipAiStay>();
-					if (!component4.IsFinishShot())
+					EnemyShipAiStay stayAi = enemy.ship.GetComponent<EnemyShipAiStay>();
+					if (!stayAi.IsFinishShot())
 					{
-						flag = false;
+						isAllShotFinished = false;
 						break;
 					}
 				}
@@ -1169,7 +1169,7 @@ public class EnemyShipManager : MonoBehaviour
 		}
 		// The next player turn waits until every enemy has finished shooting, the damage board is
 		// hidden and the camera has stopped shaking.
-		if (flag && !m_pHudMng.damage_board.activeSelf && !m_pCameraMng.IsShake())
+		if (isAllShotFinished && !m_pHudMng.damage_board.activeSelf && !m_pCameraMng.IsShake())
 		{
 			AttackObject.IgnoreCollisionLayer();
 			m_pSkillMng.UpdateDamageReduce();
@@ -1177,8 +1177,8 @@ public class EnemyShipManager : MonoBehaviour
 			InitSkillEnablePhase();
 			step = STEP.PHASE_SKILL_ENABLE;
 		}
-		ShipControl component5 = m_pBattleMng.player_ship.GetComponent<ShipControl>();
-		if (component5.IsDead())
+		ShipControl playerControl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
+		if (playerControl.IsDead())
 		{
 			AttackObject.IgnoreCollisionLayer();
 			ceb = base.gameObject.AddComponent<CameraPlayerDead>();
@@ -1199,18 +1199,18 @@ public class EnemyShipManager : MonoBehaviour
 		{
 			if (skill_enable == null)
 			{
-				GameObject gameObject = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/skill_charge");
-				skill_enable = UnityEngine.Object.Instantiate(gameObject);
+				GameObject prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/skill_charge");
+				skill_enable = UnityEngine.Object.Instantiate(prefab);
 				SoundSetting.Instance.SetSeSound(skill_enable);
 				skill_enable.transform.parent = m_pHudMng.panel.transform;
 				skill_enable.transform.localPosition = Vector3.zero;
 				skill_enable.transform.localScale = Vector3.one;
-				gameObject = null;
+				prefab = null;
 			}
 			else
 			{
-				Animation component = skill_enable.GetComponent<Animation>();
-				if (!component.isPlaying)
+				Animation skillAnimation = skill_enable.GetComponent<Animation>();
+				if (!skillAnimation.isPlaying)
 				{
 					UnityEngine.Object.Destroy(skill_enable);
 					skill_enable = null;
@@ -1248,7 +1248,7 @@ public class EnemyShipManager : MonoBehaviour
 			step = STEP.PHASE_PLAYER_ATTACK;
 			return;
 		}
-		bool flag = false;
+		bool skipTapScreen = false;
 		if (battle_phase[now_battle_phase].is_boss)
 		{
 			if (BossDead())
@@ -1261,13 +1261,13 @@ public class EnemyShipManager : MonoBehaviour
 		}
 		else
 		{
-			flag = true;
+			skipTapScreen = true;
 			foreach (EnemyShip enemy in enemy_list)
 			{
-				EnemyShipControl component = enemy.ship.GetComponent<EnemyShipControl>();
-				if (!component.IsDead())
+				EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+				if (!enemyControl.IsDead())
 				{
-					flag = false;
+					skipTapScreen = false;
 					break;
 				}
 			}
@@ -1275,10 +1275,10 @@ public class EnemyShipManager : MonoBehaviour
 			// enemy is dead.
 			if (m_pBattleMng.quest_skill_base != null)
 			{
-				flag = false;
+				skipTapScreen = false;
 			}
 		}
-		if (flag)
+		if (skipTapScreen)
 		{
 			m_pHudMng.SetTapStartEnable(false);
 			m_pHudMng.DispSkillBoad(false);
@@ -1298,76 +1298,76 @@ public class EnemyShipManager : MonoBehaviour
 	/// </summary>
 	private Vector3[] CalcArrivalScreenPos(BattlePhase bp)
 	{
-		Vector3[] array = new Vector3[bp.enemy_ship_info.Length];
-		float num = 20f;
+		Vector3[] arrivalPositions = new Vector3[bp.enemy_ship_info.Length];
+		float depth = 20f;
 		float near_z = 0f;
 		float far_z = 0f;
 		int ship_index = bp.enemy_ship_info[0].ship_index;
 		BattleShipInfo battleShipInfo = m_pBattleWork.enemy_ship_list[ship_index];
 		CalcBaseZ(battleShipInfo.bounds.size, bp.enemy_ship_info.Length, ref near_z, ref far_z);
-		num = UnityEngine.Random.Range(near_z, far_z);
-		float num2 = 75f;
-		float num3 = num2 * 4f;
-		float num4 = 308f;
-		float num5 = 262f;
+		depth = UnityEngine.Random.Range(near_z, far_z);
+		float jitterX = 75f;
+		float minSideX = jitterX * 4f;
+		float topMargin = 308f;
+		float bottomMargin = 262f;
 		// The vertical centre is offset by half the difference between the top and bottom margins:
 		// (−308 + 262) × 0.5 = −23.
-		float num6 = (0f - num4 + num5) * 0.5f;
+		float centerY = (0f - topMargin + bottomMargin) * 0.5f;
 		Vector2 screenSize = m_pCameraMng.GetScreenSize();
-		Vector3 center = new Vector3(0f, num6, num);
+		Vector3 center = new Vector3(0f, centerY, depth);
 		if (bp.enemy_ship_info.Length == 1)
 		{
 			Vector3 v = center;
-			float num7 = num2;
+			float rangeX = jitterX;
 			// Vertical jitter uses half the space left between the margins. For example, with a
 			// screen height of 1136 that is (1136 − 308 − 262) / 2 = 283.
-			float num8 = (screenSize.y - num4 - num5) / 2f;
-			v.x -= UnityEngine.Random.Range(0f - num7, num7);
-			v.y += UnityEngine.Random.Range(0f - num8, num8);
-			array[0] = v;
+			float rangeY = (screenSize.y - topMargin - bottomMargin) / 2f;
+			v.x -= UnityEngine.Random.Range(0f - rangeX, rangeX);
+			v.y += UnityEngine.Random.Range(0f - rangeY, rangeY);
+			arrivalPositions[0] = v;
 		}
 		else if (bp.enemy_ship_info.Length == 2)
 		{
 			Vector3 v2 = center;
 			// With two ships, each sits a quarter of the screen width left or right of centre,
 			// plus up to ±75 of jitter.
-			float value = screenSize.x * 0.25f;
-			float num9 = num2;
-			float num10 = (screenSize.y - num4 - num5) / 2f;
-			v2.x -= value + UnityEngine.Random.Range(0f - num9, num9);
-			v2.y += UnityEngine.Random.Range(0f - num10, num10);
-			array[0] = v2;
+			float leftOffset = screenSize.x * 0.25f;
+			float leftRangeX = jitterX;
+			float leftRangeY = (screenSize.y - topMargin - bottomMargin) / 2f;
+			v2.x -= leftOffset + UnityEngine.Random.Range(0f - leftRangeX, leftRangeX);
+			v2.y += UnityEngine.Random.Range(0f - leftRangeY, leftRangeY);
+			arrivalPositions[0] = v2;
 			Vector3 v3 = center;
-			float num11 = screenSize.x * 0.25f;
-			float num12 = num2;
-			float num13 = (screenSize.y - num4 - num5) / 2f;
-			v3.x += num11 + UnityEngine.Random.Range(0f - num12, num12);
-			v3.y += UnityEngine.Random.Range(0f - num13, num13);
-			array[1] = v3;
+			float rightOffset = screenSize.x * 0.25f;
+			float rightRangeX = jitterX;
+			float rightRangeY = (screenSize.y - topMargin - bottomMargin) / 2f;
+			v3.x += rightOffset + UnityEngine.Random.Range(0f - rightRangeX, rightRangeX);
+			v3.y += UnityEngine.Random.Range(0f - rightRangeY, rightRangeY);
+			arrivalPositions[1] = v3;
 		}
 		else if (bp.enemy_ship_info.Length == 3)
 		{
 			// With three ships, the two side ships get a random x between 300 (four times 75) and
 			// half the screen minus 150. The third stays centred on the opposite vertical side,
 			// which is chosen at random through the ±1 sign.
-			float num14 = screenSize.x / 2f - num3 * 0.5f;
-			float min = num3;
-			float num15 = (float)UnityEngine.Random.Range(0, 2) * 2f - 1f;
-			float num16 = (screenSize.y - num4 - num5) / 2f;
+			float maxX = screenSize.x / 2f - minSideX * 0.5f;
+			float min = minSideX;
+			float sign = (float)UnityEngine.Random.Range(0, 2) * 2f - 1f;
+			float offsetY = (screenSize.y - topMargin - bottomMargin) / 2f;
 			Vector3 v4 = center;
-			v4.x = 0f - UnityEngine.Random.Range(min, num14);
-			v4.y -= num16 * num15;
-			array[0] = v4;
+			v4.x = 0f - UnityEngine.Random.Range(min, maxX);
+			v4.y -= offsetY * sign;
+			arrivalPositions[0] = v4;
 			Vector3 v5 = center;
-			v5.x = UnityEngine.Random.Range(min, num14);
-			v5.y -= num16 * num15;
-			array[1] = v5;
+			v5.x = UnityEngine.Random.Range(min, maxX);
+			v5.y -= offsetY * sign;
+			arrivalPositions[1] = v5;
 			Vector3 v6 = center;
 			v6.x = 0f;
-			v6.y += num16 * num15;
-			array[2] = v6;
+			v6.y += offsetY * sign;
+			arrivalPositions[2] = v6;
 		}
-		return array;
+		return arrivalPositions;
 	}
 
 	/// <summary>
@@ -1378,16 +1378,16 @@ public class EnemyShipManager : MonoBehaviour
 	private void CalcBaseZ(Vector3 ship_size, int enemy_ship_num, ref float near_z, ref float far_z)
 	{
 		Camera cam_main = m_pCameraMng.cam_main;
-		float m = cam_main.projectionMatrix.m00;
-		float m2 = cam_main.projectionMatrix.m11;
-		float num = 1.1f * ship_size.y * m2;
-		float num2 = 0f;
+		float m00 = cam_main.projectionMatrix.m00;
+		float m11 = cam_main.projectionMatrix.m11;
+		float heightFit = 1.1f * ship_size.y * m11;
+		float widthFit = 0f;
 		switch (instance.appear_direction)
 		{
 		case QuestCameraManager.DIRECTION.RIGHT:
 		case QuestCameraManager.DIRECTION.LEFT:
-			num2 = 1f * ship_size.z * m;
-			near_z = ((!(num > num2)) ? num2 : num);
+			widthFit = 1f * ship_size.z * m00;
+			near_z = ((!(heightFit > widthFit)) ? widthFit : heightFit);
 			far_z = near_z + ship_size.x;
 			break;
 		case QuestCameraManager.DIRECTION.FRONT:
@@ -1396,8 +1396,8 @@ public class EnemyShipManager : MonoBehaviour
 		case QuestCameraManager.DIRECTION.FRONT_DOWN:
 		case QuestCameraManager.DIRECTION.BACK_UP:
 		case QuestCameraManager.DIRECTION.BACK_DOWN:
-			num2 = 1.75f * ship_size.x * m;
-			near_z = ((!(num > num2)) ? num2 : num);
+			widthFit = 1.75f * ship_size.x * m00;
+			near_z = ((!(heightFit > widthFit)) ? widthFit : heightFit);
 			far_z = near_z + ship_size.z * 0.5f;
 			break;
 		default:
@@ -1411,8 +1411,8 @@ public class EnemyShipManager : MonoBehaviour
 		bool result = false;
 		foreach (EnemyShip enemy in enemy_list)
 		{
-			EnemyShipControl component = enemy.ship.GetComponent<EnemyShipControl>();
-			if (!component.IsDead())
+			EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+			if (!enemyControl.IsDead())
 			{
 				result = true;
 				break;
@@ -1424,11 +1424,11 @@ public class EnemyShipManager : MonoBehaviour
 	protected void EndQuest()
 	{
 		long score = m_pScoreBoard.GetScore();
-		string value = score.ToString();
+		string scoreText = score.ToString();
 		int skill_use_num = m_pHudMng.skill_use_num;
-		string value2 = skill_use_num.ToString();
+		string skillUseNumText = skill_use_num.ToString();
 		int fever_into_count = m_pFeverGauge.fever_into_count;
-		string value3 = fever_into_count.ToString();
+		string feverIntoCountText = fever_into_count.ToString();
 		string dropItemGetBattleNumCsv = m_pScoreBoard.GetDropItemGetBattleNumCsv();
 		if (m_pBattleWork.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.SCENE_1)
 		{
@@ -1448,9 +1448,9 @@ public class EnemyShipManager : MonoBehaviour
 			MyPageSceneManager.ScenePageName missionResultSceneNames = MyPageSceneManager.MissionResultSceneNames;
 			List<object> parameters = new List<object>
 			{
-				value,
-				value2,
-				value3,
+				scoreText,
+				skillUseNumText,
+				feverIntoCountText,
 				dropItemGetBattleNumCsv
 			};
 			MyPageSceneManager.ChangeSceneAsync(missionResultSceneNames.SceneName, missionResultSceneNames.PageName, parameters);
@@ -1464,15 +1464,15 @@ public class EnemyShipManager : MonoBehaviour
 
 	private GameObject CreateClearEffect()
 	{
-		GameObject gameObject = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/clear_effect00");
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject);
-		SoundSetting.Instance.SetSeSound(gameObject2);
-		gameObject2.transform.parent = m_pHudMng.panel.transform;
-		gameObject2.transform.localPosition = Vector3.zero;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject = null;
+		GameObject prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/clear_effect00");
+		GameObject effect = UnityEngine.Object.Instantiate(prefab);
+		SoundSetting.Instance.SetSeSound(effect);
+		effect.transform.parent = m_pHudMng.panel.transform;
+		effect.transform.localPosition = Vector3.zero;
+		effect.transform.localScale = Vector3.one;
+		prefab = null;
 		m_pBattleMng.TapFullScreenEnable(true);
-		return gameObject2;
+		return effect;
 	}
 
 	public void SetAttackTime(float time)
@@ -1489,9 +1489,9 @@ public class EnemyShipManager : MonoBehaviour
 		if (ceb == null)
 		{
 			m_pCameraMng.SetSmoothLookAtEnable(false);
-			GameObject gameObject = GameObject.Find("Stage/BulletEnemy(Clone)");
+			GameObject enemyBullet = GameObject.Find("Stage/BulletEnemy(Clone)");
 			// The phase-change camera waits until no enemy bullet object remains under Stage.
-			if (!(gameObject != null))
+			if (!(enemyBullet != null))
 			{
 				ceb = base.gameObject.AddComponent<CameraPhaseChange>();
 				// For the final transition the camera only shows the ship coming in, and
@@ -1504,7 +1504,7 @@ public class EnemyShipManager : MonoBehaviour
 			}
 			return;
 		}
-		bool flag = false;
+		bool isFinished = false;
 		if (next_step == STEP.QUEST_END)
 		{
 			effect_timer += Time.deltaTime;
@@ -1516,18 +1516,18 @@ public class EnemyShipManager : MonoBehaviour
 			}
 			if ((bool)clear_effect)
 			{
-				Animation component = clear_effect.GetComponent<Animation>();
-				if (!component.isPlaying && ceb.IsFinish())
+				Animation clearAnimation = clear_effect.GetComponent<Animation>();
+				if (!clearAnimation.isPlaying && ceb.IsFinish())
 				{
-					flag = true;
+					isFinished = true;
 				}
 			}
 		}
 		else if (ceb.IsFinish())
 		{
-			flag = true;
+			isFinished = true;
 		}
-		if (flag)
+		if (isFinished)
 		{
 			UnityEngine.Object.Destroy(ceb);
 			ceb = null;
@@ -1556,18 +1556,18 @@ public class EnemyShipManager : MonoBehaviour
 			return;
 		}
 		EnemyShip enemyShip = enemy_list[0];
-		EnemyShipControl component = enemyShip.ship.GetComponent<EnemyShipControl>();
-		ExplosiveBoss(component);
-		Vector3 lookAtPos = component.GetCollisionCenter();
-		ShipControl component2 = m_pBattleMng.player_ship.GetComponent<ShipControl>();
-		Vector3 collisionCenter = component2.GetCollisionCenter();
+		EnemyShipControl bossControl = enemyShip.ship.GetComponent<EnemyShipControl>();
+		ExplosiveBoss(bossControl);
+		Vector3 lookAtPos = bossControl.GetCollisionCenter();
+		ShipControl playerControl = m_pBattleMng.player_ship.GetComponent<ShipControl>();
+		Vector3 collisionCenter = playerControl.GetCollisionCenter();
 		m_pCameraMng.SetLookAt(QuestCameraManager.DIRECTION.FIX, (lookAtPos + collisionCenter) * 0.5f, true);
-		GameObject gameObject = m_pCameraMng.main_camera;
-		Vector3 position = gameObject.transform.position;
+		GameObject mainCamera = m_pCameraMng.main_camera;
+		Vector3 position = mainCamera.transform.position;
 		// The camera pulls back 3 units per second along its forward axis while it frames the
 		// midpoint between the boss and the player.
-		position -= gameObject.transform.forward * 3f * Time.deltaTime;
-		gameObject.transform.position = position;
+		position -= mainCamera.transform.forward * 3f * Time.deltaTime;
+		mainCamera.transform.position = position;
 		// The clear effect appears 5 seconds in, and only after the final phase.
 		if (clear_effect == null && boss_out_timer > 5f && !HasNextPhase)
 		{
@@ -1577,8 +1577,8 @@ public class EnemyShipManager : MonoBehaviour
 		// the screen. Only then does the next phase, the debug boss loop or the quest end begin.
 		if (enemyShip.ship.transform.position.y < -40f || boss_out_timer > 7f || (bool)m_pBattleMng.IsTapFullScreen)
 		{
-			component.IsExplosion = true;
-			component.ExplosiveSmokeLost();
+			bossControl.IsExplosion = true;
+			bossControl.ExplosiveSmokeLost();
 			UnityEngine.Object.Destroy(enemyShip.ship);
 			UnityEngine.Object.Destroy(enemyShip.ship_base);
 			UnityEngine.Object.Destroy(enemyShip);
@@ -1592,7 +1592,7 @@ public class EnemyShipManager : MonoBehaviour
 				// The next phase exists because HasNextPhase was checked, so indexing battle_phase
 				// here stays in range.
 				now_battle_phase++;
-				component2.SetAlpha(0f, 0f);
+				playerControl.SetAlpha(0f, 0f);
 				BattlePhase battlePhase = battle_phase[now_battle_phase];
 				if (battlePhase.is_boss)
 				{
@@ -1634,8 +1634,8 @@ public class EnemyShipManager : MonoBehaviour
 	{
 		foreach (EnemyShip enemy in enemy_list)
 		{
-			EnemyShipControl component = enemy.ship.GetComponent<EnemyShipControl>();
-			if (!component.IsDead())
+			EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+			if (!enemyControl.IsDead())
 			{
 				return false;
 			}
@@ -1674,30 +1674,30 @@ public class EnemyShipManager : MonoBehaviour
 			GameObject original = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/great");
 			great = UnityEngine.Object.Instantiate(original);
 			List<GameObject> objList = m_pTouchMng.ObjList;
-			GameObject gameObject = objList[objList.Count - 1];
-			TargetMark component = gameObject.GetComponent<TargetMark>();
-			EnemyShipAiBase component2 = component.ship_obj.GetComponent<EnemyShipAiBase>();
-			Vector3 zero = Vector3.zero;
-			if (component2.ship_marker != null)
+			GameObject lastTarget = objList[objList.Count - 1];
+			TargetMark targetMark = lastTarget.GetComponent<TargetMark>();
+			EnemyShipAiBase enemyAi = targetMark.ship_obj.GetComponent<EnemyShipAiBase>();
+			Vector3 markCenter = Vector3.zero;
+			if (enemyAi.ship_marker != null)
 			{
-				List<GameObject> mark_list = component2.ship_marker.mark_list;
-				foreach (GameObject item in mark_list)
+				List<GameObject> mark_list = enemyAi.ship_marker.mark_list;
+				foreach (GameObject mark in mark_list)
 				{
-					Vector3 localPosition = item.transform.localPosition;
-					zero += localPosition;
+					Vector3 localPosition = mark.transform.localPosition;
+					markCenter += localPosition;
 				}
 				// The great effect is placed at the average local position of the last target's
 				// ship markers, or at the panel origin if the ship has no markers.
-				zero /= (float)mark_list.Count;
+				markCenter /= (float)mark_list.Count;
 			}
-			Vector3 localPosition2 = zero;
+			Vector3 localPosition2 = markCenter;
 			Transform parent = m_pHudMng.panel.transform;
 			Vector3 vector = localPosition2;
 			great.transform.parent = parent;
 			great.transform.localPosition = vector;
 			great.transform.localScale = Vector3.one;
-			Animation component3 = great.GetComponent<Animation>();
-			float length = component3["great"].length;
+			Animation greatAnimation = great.GetComponent<Animation>();
+			float length = greatAnimation["great"].length;
 			UnityEngine.Object.Destroy(great, length);
 			chain_num++;
 			turn_chain_num++;
@@ -1738,12 +1738,11 @@ public class EnemyShipManager : MonoBehaviour
 	{
 		// Tutorials never add drop boxes. Each phase gives at most one extra box, tracked in the
 		// score board's per-phase flag table.
-		if (m_pBattleWork.tutorial_type != 0)
+		if (m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
 		{
 			return;
 		}
-		bool flag = m_pScoreBoard.IsUpdatedDropItemGetFlagTbl(now_battle_phase);
-		if (!flag)
+		if (!m_pScoreBoard.IsUpdatedDropItemGetFlagTbl(now_battle_phase))
 		{
 			BattlePhase battlePhase = battle_phase[now_battle_phase];
 			// A normal wave must have recorded enemy positions, which shows its ships were alive
@@ -1756,7 +1755,7 @@ public class EnemyShipManager : MonoBehaviour
 		}
 	}
 
-	protected void SwitchHpGaugeBarActivity(bool flag)
+	protected void SwitchHpGaugeBarActivity(bool isEnabled)
 	{
 		if (enemy_list == null || enemy_list.Count == 0)
 		{
@@ -1764,14 +1763,14 @@ public class EnemyShipManager : MonoBehaviour
 		}
 		foreach (EnemyShip enemy in enemy_list)
 		{
-			EnemyShipControl component = enemy.ship.GetComponent<EnemyShipControl>();
-			if (flag)
+			EnemyShipControl enemyControl = enemy.ship.GetComponent<EnemyShipControl>();
+			if (isEnabled)
 			{
-				component.HpGaugeEnable();
+				enemyControl.HpGaugeEnable();
 			}
 			else
 			{
-				component.HpGaugeDisable();
+				enemyControl.HpGaugeDisable();
 			}
 		}
 	}
