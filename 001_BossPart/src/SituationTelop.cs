@@ -13,7 +13,7 @@ public class SituationTelop : MonoBehaviour
 
 	public void Init( int index, GameObject parent, int chara_id, string player_name, string speech )
 	{
-		GameObject gameObject = null;
+		GameObject prefab = null;
 		string path;
 		if ( index == 0 ) {
 			path = "Prefabs/SpriteAnimation/gvg_kill_catin00";
@@ -21,25 +21,25 @@ public class SituationTelop : MonoBehaviour
 		else {
 			path = "Prefabs/SpriteAnimation/gvg_kill_catin01";
 		}
-		gameObject = ResourceLoader.Load<GameObject>( path, false, false );
-		GameObject gameObject2 = UnityEngine.Object.Instantiate( gameObject );
-		this.anim = gameObject2.GetComponent<Animation>();
-		gameObject = null;
-		gameObject2.transform.parent = parent.transform;
+		prefab = ResourceLoader.Load<GameObject>( path, false, false );
+		GameObject telop = UnityEngine.Object.Instantiate( prefab );
+		this.anim = telop.GetComponent<Animation>();
+		prefab = null;
+		telop.transform.parent = parent.transform;
 		// This sets the world position, not the local one, so the banner's place does not depend
 		// on where the parent sits.
-		gameObject2.transform.position = Vector3.zero;
-		gameObject2.transform.localScale = Vector3.one;
-		GameObject gameObject3 = gameObject2.transform.Find( "chara" ).gameObject;
-		UITexture component = gameObject3.GetComponent<UITexture>();
+		telop.transform.position = Vector3.zero;
+		telop.transform.localScale = Vector3.one;
+		GameObject charaObject = telop.transform.Find( "chara" ).gameObject;
+		UITexture charaTexture = charaObject.GetComponent<UITexture>();
 		Texture mainTexture = ResourceLoader.Load<Texture>( AssetBundlePath.GetCharacterTexturePath( AssetBundlePath.CharacterTextureType.Icon, chara_id ), true, false );
-		component.mainTexture = mainTexture;
-		GameObject gameObject4 = gameObject2.transform.Find( "name_user" ).gameObject;
-		UILabel component2 = gameObject4.GetComponent<UILabel>();
-		component2.text = player_name;
-		GameObject gameObject5 = gameObject2.transform.Find( "text_kill_report" ).gameObject;
-		UILabel component3 = gameObject5.GetComponent<UILabel>();
-		component3.text = speech;
+		charaTexture.mainTexture = mainTexture;
+		GameObject nameObject = telop.transform.Find( "name_user" ).gameObject;
+		UILabel nameLabel = nameObject.GetComponent<UILabel>();
+		nameLabel.text = player_name;
+		GameObject reportObject = telop.transform.Find( "text_kill_report" ).gameObject;
+		UILabel reportLabel = reportObject.GetComponent<UILabel>();
+		reportLabel.text = speech;
 	}
 
 	private void Start()
