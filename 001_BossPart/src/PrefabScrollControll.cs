@@ -58,29 +58,28 @@ public class PrefabScrollControll : MonoBehaviour
 			}
 			// Target x is -page*640 and the duration is the distance still to travel over 3200
 			// units per second, so the tween time is never negative.
-			float num = -this.m_selectTarget * 640f;
-			float num2 = 3200f;
-			LeanTween.moveLocalX(base.gameObject, num, Mathf.Abs(base.transform.localPosition.x - num) / num2);
+			float targetX = -this.m_selectTarget * 640f;
+			float speed = 3200f;
+			LeanTween.moveLocalX(base.gameObject, targetX, Mathf.Abs(base.transform.localPosition.x - targetX) / speed);
 		}
 	}
 
 	private GameObject CreateButton(GameObject prf, string btnName)
 	{
-		GameObject original = UnityEngine.Object.Instantiate(prf) as GameObject;
-		return original;
+		return UnityEngine.Object.Instantiate(prf) as GameObject;
 	}
 
-	private void SetPrefabs(int num, string name)
+	private void SetPrefabs(int count, string name)
 	{
-		this.listNum = num;
+		this.listNum = count;
 		this.btnName = name;
 		this.SetPrefabsDirect();
 	}
 
 	public GameObject[] SetPrefabsDirect()
 	{
-		GameObject gameObject = base.gameObject;
-		if (gameObject != null)
+		GameObject root = base.gameObject;
+		if (root != null)
 		{
 			// Only the first m_numBtn old buttons are destroyed. m_numBtn must match the old array
 			// length, which is why it is updated after the rebuild.
@@ -98,19 +97,19 @@ public class PrefabScrollControll : MonoBehaviour
 			GameObject prefabObject = BundleResource.Load(this.btnName) as GameObject;
 			for (int i = 0; i < this.listNum; i++)
 			{
-				GameObject gameObject2 = CreateButton(prefabObject, this.btnName);
-				gameObject2.name += i.ToString("d2");
-				gameObject2.transform.parent = gameObject.transform;
-				gameObject2.transform.localPosition = Vector3.zero;
-				gameObject2.transform.localScale = Vector3.one;
-				this.m_objPrefab[i] = gameObject2;
-				PrefabScrollTouch component = gameObject2.GetComponent<PrefabScrollTouch>();
-				if (component != null)
+				GameObject button = CreateButton(prefabObject, this.btnName);
+				button.name += i.ToString("d2");
+				button.transform.parent = root.transform;
+				button.transform.localPosition = Vector3.zero;
+				button.transform.localScale = Vector3.one;
+				this.m_objPrefab[i] = button;
+				PrefabScrollTouch scrollTouch = button.GetComponent<PrefabScrollTouch>();
+				if (scrollTouch != null)
 				{
 					// Touch forwarding only works on buttons whose prefab carries
 					// PrefabScrollTouch.
-					component.m_parentObj = base.gameObject;
-					component.m_parentFsm = this.m_fsm;
+					scrollTouch.m_parentObj = base.gameObject;
+					scrollTouch.m_parentFsm = this.m_fsm;
 				}
 			}
 			this.m_numBtn = this.listNum;
