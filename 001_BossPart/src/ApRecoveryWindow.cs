@@ -135,17 +135,17 @@ public class ApRecoveryWindow : MonoBehaviour
 		}
 		// The 100 cap is applied only when IsMaxApCheck is set; otherwise the label can show more
 		// than 100, e.g. 80 + 50 = 130, while the gauge is clamped to full.
-		int num = currentAp + 50;
-		if (BaseSingleton<MissionWork>.Instance.IsMaxApCheck && num > 100)
+		int newAp = currentAp + AP_ITEM_UP_VALUE;
+		if (BaseSingleton<MissionWork>.Instance.IsMaxApCheck && newAp > MAX_AP)
 		{
-			num = 100;
+			newAp = MAX_AP;
 		}
-		apAfterGaugeSprite.fillAmount = (float)((num <= 100) ? num : 100) / 100f;
-		apAfterLabel.text = "[ffea37]" + num + "[-]/" + 100;
+		apAfterGaugeSprite.fillAmount = (float)((newAp <= MAX_AP) ? newAp : MAX_AP) / 100f;
+		apAfterLabel.text = "[ffea37]" + newAp + "[-]/" + MAX_AP;
 		afterItemCountLabel.text = apItemCount + " → [ff5858]" + (apItemCount - 1);
 		urlPlusItemOrCrystal = "?use=item";
 		useItemIconSprite.spriteName = "1002";
-		afterAp = num;
+		afterAp = newAp;
 		itemOrCrystal = 1;
 		StartCoroutine(OpenItemUseWindow());
 	}
@@ -163,13 +163,13 @@ public class ApRecoveryWindow : MonoBehaviour
 		SoundManager.PlaySelectSound();
         BaseSingleton<GameApiManager>.Instance.GetMissionRecover(urlPlusItemOrCrystal, delegate(object result)
         {
-            JsonWrapper obj = (JsonWrapper)result;
+            JsonWrapper response = (JsonWrapper)result;
 
             // Falls back to the locally computed values when the response has no nowAp or maxAp.
             var serverAp = this.afterAp;
-            var serverMaxAp = 100;
+            var serverMaxAp = MAX_AP;
 
-            Dictionary<string, object> dic = obj.Dic;
+            Dictionary<string, object> dic = response.Dic;
             if (dic != null)
             {
                 if (dic.ContainsKey("nowAp"))
@@ -216,18 +216,18 @@ public class ApRecoveryWindow : MonoBehaviour
 			MoveShopScene(EnvironmentConfig.CrystalPageURL);
 			return;
 		}
-		int num = currentAp + 100;
-		if (BaseSingleton<MissionWork>.Instance.IsMaxApCheck && num > 100)
+		int newAp = currentAp + CRYSTAL_UP_VALUE;
+		if (BaseSingleton<MissionWork>.Instance.IsMaxApCheck && newAp > MAX_AP)
 		{
-			num = 100;
+			newAp = MAX_AP;
 		}
 		apAfterGaugeSprite.fillAmount = 1f;
-		apAfterLabel.text = "[ffc83c]" + num + "[-]/" + 100;
+		apAfterLabel.text = "[ffc83c]" + newAp + "[-]/" + MAX_AP;
 		afterItemCountLabel.text = crystalCount + " → [ff5858]" + (crystalCount - 1);
 		urlPlusItemOrCrystal = "?use=crystal";
 		useItemIconSprite.spriteName = "14";
 		itemOrCrystal = 2;
-		afterAp = num;
+		afterAp = newAp;
 		StartCoroutine(OpenItemUseWindow());
 	}
 
@@ -237,18 +237,18 @@ public class ApRecoveryWindow : MonoBehaviour
 	/// </summary>
 	public void MoveShopScene(string url)
 	{
-		string text = "?";
+		string separator = "?";
 		if (url.IndexOf("?") >= 0)
 		{
-			text = "&";
+			separator = "&";
 		}
 		if (TFSceneManager.loadedLevelName == "Mission")
 		{
-			BaseSingleton<GameWork>.Instance.simple_webview_url = url + text + "mission_flg=1";
+			BaseSingleton<GameWork>.Instance.simple_webview_url = url + separator + "mission_flg=1";
 		}
 		else if (TFSceneManager.loadedLevelName == "LimitMission")
 		{
-			BaseSingleton<GameWork>.Instance.simple_webview_url = url + text + "mission_flg=3";
+			BaseSingleton<GameWork>.Instance.simple_webview_url = url + separator + "mission_flg=3";
 		}
         MyPageSceneManager.ChangeSceneAsync(TFSceneManager.SIMPLE_WEBVIEW, BaseSingleton<GameWork>.Instance.simple_webview_url, string.Empty, null);
 	}
@@ -260,7 +260,7 @@ public class ApRecoveryWindow : MonoBehaviour
 		this.crystalCount = crystalCount;
 		this.onCancel = onCancel;
 		this.onRecovery = onRecovery;
-		apLabel.text = currentAp + "/" + 100;
+		apLabel.text = currentAp + "/" + MAX_AP;
 		apItemCountLabel.text = apItemCount.ToString();
 		crystalCountLabel.text = crystalCount.ToString();
 		// The gauge reads ApNowCnt rather than the currentAp argument.
