@@ -127,7 +127,7 @@ public class GachaResultListView : MonoBehaviour
     /// Current values come from the drawn result and previous values from after_limit_break; for
     /// example, plus 2→3 shows "Name(+2)→(+3)" with the new plus highlighted.
     /// </summary>
-    public void updateNewStatus(int item1, GachaResultModel.GachaResultDetail item2)
+    public void updateNewStatus(int charaId, GachaResultModel.GachaResultDetail data)
     {
         var LvArrow = this.LvArrow.gameObject;
         LvArrow.SetActive(true);
@@ -141,15 +141,15 @@ public class GachaResultListView : MonoBehaviour
         HP_After.SetActive(true);
         var Atk_After = this.Atk_After.gameObject;
         Atk_After.SetActive(true);
-        var A = item2.after_limit_break;
-		MaxLv_After.GetComponent<UILabel>().text = item2.max_lv.ToString();
-        HP_After.GetComponent<UILabel>().text = item2.hp.ToString();
-        Atk_After.GetComponent<UILabel>().text = item2.attack.ToString();
+        var limitBreak = data.after_limit_break;
+		MaxLv_After.GetComponent<UILabel>().text = data.max_lv.ToString();
+        HP_After.GetComponent<UILabel>().text = data.hp.ToString();
+        Atk_After.GetComponent<UILabel>().text = data.attack.ToString();
         
-        MaxLv.text = A.before_max_lv.ToString();
-        HP.text = A.before_hp.ToString();
-        Atk.text = A.before_attack.ToString();
-        Name.text = item2.name + "(+" + A.before_plus + ")" + "→[ffef00](+" + item2.plus + ")";
+        MaxLv.text = limitBreak.before_max_lv.ToString();
+        HP.text = limitBreak.before_hp.ToString();
+        Atk.text = limitBreak.before_attack.ToString();
+        Name.text = data.name + "(+" + limitBreak.before_plus + ")" + "→[ffef00](+" + data.plus + ")";
     }
     public void OnClick()
     {
