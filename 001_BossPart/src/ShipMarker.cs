@@ -338,12 +338,12 @@ public class ShipMarker : MonoBehaviour {
 		for (int i = 0; i < height_num; i++) {						
 			set_pos = pos2d;			
 			set_pos.y = pos2d.y + (-total_height * 0.5f + celss_size * i);
-			int num = 0;
+			int row_obst_num = 0;
 			if (obst_count < obst_num) {
 				// Each row gets a random share of the obstacles that are still left.
-				num = Random.Range(0, obst_num-obst_count + 1);
+				row_obst_num = Random.Range(0, obst_num-obst_count + 1);
 			}
-			obst_count += CreateMarkerLine(set_pos, color, width_num, num);
+			obst_count += CreateMarkerLine(set_pos, color, width_num, row_obst_num);
 		}		
 	}
 	
