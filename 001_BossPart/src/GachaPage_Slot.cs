@@ -216,11 +216,11 @@ public class GachaPage_Slot : MonoBehaviour
 
                 // Spin distance is three reel turns per second of spinTime, matching
                 // ReelSpinSpeed; e.g. 1 s on a 500 px reel gives 1500 px.
-                reelData[loop].spinMoveValue = ((float)slot.reelEffect[loop].spinTime) * ((float)ReelHeight) * 3.0f;
-                reelData[loop].spinStopMoveValue = ((float)slot.reelEffect[loop].stopTime) * ((float)ReelHeight) * 1.0f;
+                reelData[loop].spinMoveValue = slot.reelEffect[loop].spinTime * ((float)ReelHeight) * 3.0f;
+                reelData[loop].spinStopMoveValue = slot.reelEffect[loop].stopTime * ((float)ReelHeight) * 1.0f;
                 //ストップ後の移動量を丁度いいとこで止まるように調整
                 int odd = ((int)reelData[loop].spinMoveValue + (int)reelData[loop].spinStopMoveValue) % ReelHeight;
-                reelData[loop].spinStopMoveValue -= (int)odd;
+                reelData[loop].spinStopMoveValue -= odd;
 
                 // Pulls the spin short by whole icons so the reel lands on the new rarity instead
                 // of the old one.
