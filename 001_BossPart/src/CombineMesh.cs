@@ -506,14 +506,14 @@ public class CombineMesh : MonoBehaviour
 		if (combineMeshObject != null) {
 			var renderer = combineMeshObject.GetComponent<Renderer>();
 			var col = renderer.material.color;
-			ma += (float)col.a;
+			ma += col.a;
 			ca += 1;
 		}
 
 		if (combineSkinMeshObject != null) {
 			var renderer = combineSkinMeshObject.GetComponent<Renderer>();
 			var col = renderer.material.color;
-			ma += (float)col.a;
+			ma += col.a;
 			ca += 1;
 		}
 
