@@ -211,7 +211,7 @@ public class CameraPlayerDead : CameraEffectBase
 		sub_cam_ctrl.SetLookAt(look_at, is_smooth);
 
 		// 船のアルファ値を変化させる
-		bool flag = false;
+		bool is_end = false;
 		float alpha = 1.0f;
 		if (t2 > 0.5f)
 		{
@@ -219,11 +219,11 @@ public class CameraPlayerDead : CameraEffectBase
 			if(camera_move_time == move_end_time)
 			{
 				alpha = 0.0f;
-				flag = true;
+				is_end = true;
 			}
 			player_ship_ctrl.SetAlpha (alpha, 0.0f);
 		}
-		return flag;
+		return is_end;
 	}
 
 	//==============================
