@@ -114,11 +114,11 @@ public class MissionBattleModel {
 		get {
 			// The follower flag is true only if at least one non-empty phase was loaded.
 			if (ExistFollowerPart) {
-				int num = 0;
+				int enemyCount = 0;
 				foreach(FollowerPhaseInfo info in follower_phase_list) {
-					num += info.EnemyCount;
+					enemyCount += info.EnemyCount;
 				}
-				return num;
+				return enemyCount;
 			} else {
 				return 0;
 			}
