@@ -110,9 +110,9 @@ public class PartyGvgCrewView : MonoBehaviour
 		this.m_crew = inf;
 		// Both setParam and setEmpty point touch events at the parent FSM. PrefabScrollTouch must
 		// already have m_parentFsm, which SetPrefabsDirect assigns.
-		NGuiEventsToPlaymakerFsmEvents component = base.gameObject.GetComponent<NGuiEventsToPlaymakerFsmEvents>();
-		component.targetFSM = base.gameObject.GetComponent<PrefabScrollTouch>().m_parentFsm;
-		component.enabled = true;
+		NGuiEventsToPlaymakerFsmEvents fsmEvents = base.gameObject.GetComponent<NGuiEventsToPlaymakerFsmEvents>();
+		fsmEvents.targetFSM = base.gameObject.GetComponent<PrefabScrollTouch>().m_parentFsm;
+		fsmEvents.enabled = true;
 	}
 
 	public void setEmpty(int pos)
@@ -129,9 +129,9 @@ public class PartyGvgCrewView : MonoBehaviour
 		this.m_labelSupportSkill.text = string.Empty;
 		// A null crew marks the slot as empty for readers of TUserChar.
 		this.m_crew = null;
-		NGuiEventsToPlaymakerFsmEvents component = base.gameObject.GetComponent<NGuiEventsToPlaymakerFsmEvents>();
-		component.targetFSM = base.gameObject.GetComponent<PrefabScrollTouch>().m_parentFsm;
-		component.enabled = true;
+		NGuiEventsToPlaymakerFsmEvents fsmEvents = base.gameObject.GetComponent<NGuiEventsToPlaymakerFsmEvents>();
+		fsmEvents.targetFSM = base.gameObject.GetComponent<PrefabScrollTouch>().m_parentFsm;
+		fsmEvents.enabled = true;
 	}
 
 	private void LoadCharaImage(UITexture tex, int id)
