@@ -24,10 +24,10 @@ public class ShipTrophyDetailView : MonoBehaviour
 		}
 		this.shipNameLabel = base.transform.FindChild("ShipNameLabel").GetComponent<UILabel>();
 		// The star sprite is optional in the prefab.
-		Transform transform = base.transform.FindChild("StarSprite");
-		if (transform != null)
+		Transform starTransform = base.transform.FindChild("StarSprite");
+		if (starTransform != null)
 		{
-			this.starSprite = transform.GetComponent<UISprite>();
+			this.starSprite = starTransform.GetComponent<UISprite>();
 		}
 		this.trophyGetConditionLabel = base.transform.FindChild("TrophyGetConditionLabel").GetComponent<UILabel>();
 		this.trophyNeedConditionLabel = base.transform.FindChild("TrophyNeedConditionLabel").GetComponent<UILabel>();
