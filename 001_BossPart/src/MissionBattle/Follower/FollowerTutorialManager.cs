@@ -208,10 +208,10 @@ namespace MissionBattle.Follower
             long hp = BaseSingleton<MissionBattleWork>.Instance.Model.hp;
             long half_hp = hp / 2;
 
-            int num = hp.ToString().Length;
-            if (num < HP_LABEL_DIGIT)    num = HP_LABEL_DIGIT;
+            int digitCount = hp.ToString().Length;
+            if (digitCount < HP_LABEL_DIGIT)    digitCount = HP_LABEL_DIGIT;
 
-            string format = "D" + num;
+            string format = "D" + digitCount;
 
 
             copyHPLabel.text = half_hp.ToString(format) + "/" + hp.ToString(format);
