@@ -138,7 +138,7 @@ public class FeverGauge : MonoBehaviour {
 			if (fever_band_anim.isPlaying == false) {
 				Destroy (fever_band);
 				fever_band = null;
-				fever_time = 5f + m_pPartsSkillManager.Category202 () - fever_band_anim["fever_eff01"].length/2;
+				fever_time = MAX_FEVER_TIME + m_pPartsSkillManager.Category202 () - fever_band_anim["fever_eff01"].length/2;
 				fever_time_max = fever_time;
 				m_pTouchManager.Unlink (null);
                 ++fever_into_count;
