@@ -615,7 +615,7 @@ public class EnemyShipManager : MonoBehaviour
 		case STEP.PLAYER_DEAD:
 			// Waits for the death camera effect to finish and for the game to be unpaused before
 			// deciding between leaving the quest and offering a continue.
-			if (!(ceb.IsFinish() && !(bool)m_pBattleMng.IsPause))
+			if (!(ceb.IsFinish() && !m_pBattleMng.IsPause))
 			{
 				break;
 			}
@@ -1575,7 +1575,7 @@ public class EnemyShipManager : MonoBehaviour
 		}
 		// The boss is removed once it has sunk below −40, after 7 seconds, or when the player taps
 		// the screen. Only then does the next phase, the debug boss loop or the quest end begin.
-		if (enemyShip.ship.transform.position.y < -40f || boss_out_timer > 7f || (bool)m_pBattleMng.IsTapFullScreen)
+		if (enemyShip.ship.transform.position.y < -40f || boss_out_timer > 7f || m_pBattleMng.IsTapFullScreen)
 		{
 			bossControl.IsExplosion = true;
 			bossControl.ExplosiveSmokeLost();
