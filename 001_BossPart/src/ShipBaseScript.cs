@@ -250,14 +250,14 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			if (prf_parts_name[i] != null && prf_parts_name[i].Length != 0)
 			{
-				string text = prf_parts_name[i];
+				string partsName = prf_parts_name[i];
 				if (location == ShipPartsLocation.SIDE_R)
 				{
 					// Right-side names get "_R" so the right-hand prefab is loaded; the path
 					// builder strips it again for generic side parts.
-					text += "_R";
+					partsName += "_R";
 				}
-				this.SetPrefabPartsName(location, i, text);
+				this.SetPrefabPartsName(location, i, partsName);
 			}
 		}
 	}
@@ -279,57 +279,57 @@ public class ShipBaseScript : MonoBehaviour
 		}
 		else
 		{
-			string text = string.Empty;
+			string partsPath = string.Empty;
 			// Ship-specific part, for example "ship022_SIDEP00" gives folder "ship022" and path
 			// "Ships/ship022/ship022_SIDEP00"; with eight prefix characters the folder takes all
 			// eight. A name matching no rule is stored as an empty string, which LoadPartsPrefab
 			// skips.
-			int num = prf_parts_name.LastIndexOf("ship");
-			if (num >= 0)
+			int shipIndex = prf_parts_name.LastIndexOf("ship");
+			if (shipIndex >= 0)
 			{
-				int num2 = 0;
+				int prefixLength = 0;
 				if (this.IsIdiotShipName(prf_parts_name))
 				{
-					num2 = 8;
+					prefixLength = 8;
 				}
 				else
 				{
-					num2 = 7;
+					prefixLength = 7;
 				}
-				string text2 = prf_parts_name.Substring(num, num2);
-				text = "Ships/" + text2 + "/" + prf_parts_name.Substring(num);
+				string shipFolder = prf_parts_name.Substring(shipIndex, prefixLength);
+				partsPath = "Ships/" + shipFolder + "/" + prf_parts_name.Substring(shipIndex);
 			}
 			// Generic parts start with U plus the location; each prefix must sit at index 0, and a
 			// later match overrides the ship path.
-			int num3 = prf_parts_name.IndexOf("UHEAD");
-			if (num3 == 0)
+			int prefixIndex = prf_parts_name.IndexOf("UHEAD");
+			if (prefixIndex == 0)
 			{
-				text = "Parts/Head/" + prf_parts_name + "/" + prf_parts_name;
+				partsPath = "Parts/Head/" + prf_parts_name + "/" + prf_parts_name;
 			}
-			num3 = prf_parts_name.IndexOf("UTOP");
-			if (num3 == 0)
+			prefixIndex = prf_parts_name.IndexOf("UTOP");
+			if (prefixIndex == 0)
 			{
-				text = "Parts/Top/" + prf_parts_name + "/" + prf_parts_name;
+				partsPath = "Parts/Top/" + prf_parts_name + "/" + prf_parts_name;
 			}
-			num3 = prf_parts_name.IndexOf("UBOT");
-			if (num3 == 0)
+			prefixIndex = prf_parts_name.IndexOf("UBOT");
+			if (prefixIndex == 0)
 			{
-				text = "Parts/Bot/" + prf_parts_name + "/" + prf_parts_name;
+				partsPath = "Parts/Bot/" + prf_parts_name + "/" + prf_parts_name;
 			}
-			num3 = prf_parts_name.IndexOf("UTAIL");
-			if (num3 == 0)
+			prefixIndex = prf_parts_name.IndexOf("UTAIL");
+			if (prefixIndex == 0)
 			{
-				text = "Parts/Tail/" + prf_parts_name + "/" + prf_parts_name;
+				partsPath = "Parts/Tail/" + prf_parts_name + "/" + prf_parts_name;
 			}
-			num3 = prf_parts_name.IndexOf("USIDEP");
-			if (num3 == 0)
+			prefixIndex = prf_parts_name.IndexOf("USIDEP");
+			if (prefixIndex == 0)
 			{
 				// Both sides share one generic side prefab, so the side suffixes are removed from
 				// folder and file name.
 				prf_parts_name = prf_parts_name.Replace("_R", string.Empty).Replace("_L", string.Empty);
-				text = "Parts/Side/" + prf_parts_name + "/" + prf_parts_name;
+				partsPath = "Parts/Side/" + prf_parts_name + "/" + prf_parts_name;
 			}
-			this.prfName[(int)location][index] = text;
+			this.prfName[(int)location][index] = partsPath;
 		}
 	}
 
@@ -340,17 +340,17 @@ public class ShipBaseScript : MonoBehaviour
 			this.prfName[(int)location][index] = null;
 			return;
 		}
-		string text = string.Empty;
+		string digits = string.Empty;
 		// Keeps only the digits, so "P0012" parses as 12; an id with no digits makes int.Parse
 		// throw.
 		for (int i = 0; i < partsId.Length; i++)
 		{
 			if (partsId[i] >= '0' && partsId[i] <= '9')
 			{
-				text += partsId[i];
+				digits += partsId[i];
 			}
 		}
-		this.SetPrefabPartsName(location, index, int.Parse(text), isUnique);
+		this.SetPrefabPartsName(location, index, int.Parse(digits), isUnique);
 	}
 
 	public void SetPrefabPartsName(ShipPartsLocation location, int index, int partsId, bool isUnique)
@@ -372,8 +372,8 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return false;
 		}
-		int num = 0;
-		return int.TryParse(string.Empty + name[7], out num);
+		int digit = 0;
+		return int.TryParse(string.Empty + name[7], out digit);
 	}
 
 	public void SetColorRGB(Color color)
@@ -413,20 +413,20 @@ public class ShipBaseScript : MonoBehaviour
 
 	protected GameObject ResourceLoad(string file_name)
 	{
-		GameObject gameObject = ResourceLoader.Load<GameObject>(file_name, true, false);
+		GameObject resource = ResourceLoader.Load<GameObject>(file_name, true, false);
 		// Missing right-side and "_DMY" resources are tolerated without a warning.
-		if (gameObject == null && file_name.LastIndexOf("_R") == -1 && file_name.LastIndexOf("_DMY") == -1)
+		if (resource == null && file_name.LastIndexOf("_R") == -1 && file_name.LastIndexOf("_DMY") == -1)
 		{
 			DebugUtils.LogWarning("file not found: " + file_name);
 		}
-		return gameObject;
+		return resource;
 	}
 
 	protected void CalcBoundingBox(GameObject go, GameObject ignore_object)
 	{
 		
-		MeshFilter component = go.GetComponent<MeshFilter>();
-		if (component != null)
+		MeshFilter meshFilter = go.GetComponent<MeshFilter>();
+		if (meshFilter != null)
 		{
 			BoxCollider boxCollider = go.AddComponent<BoxCollider>();
             // Throws if ignore_object has no Collider; the added box is disabled at once.
@@ -443,12 +443,11 @@ public class ShipBaseScript : MonoBehaviour
 	protected void AddBoundingBox(GameObject go, GameObject ignore_object)
 	{
 		//Renderが含まれるGameObjectを配列に取り出す
-		Renderer[] componentsInChildren = go.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Renderer[] renderers = go.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
 			//BoxCollider付ける
-			Renderer renderer = array[i];
+			Renderer renderer = renderers[i];
 			BoxCollider boxCollider = renderer.gameObject.AddComponent<BoxCollider>();
 			// Each renderer gets its own box and physic material; the hull's collider is excluded
 			// so parts do not collide with their own hull.
@@ -473,31 +472,31 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return null;
 		}
-        string text = "ship"; //string形の"ship"という変数
-		int num2 = path.IndexOf(text); //path中で"ship"が入っている位置
-        while (num2 >= 0) //num2が"-1"になるまで繰り返す
+        string shipPrefix = "ship"; //string形の"ship"という変数
+		int shipIndex = path.IndexOf(shipPrefix); //path中で"ship"が入っている位置
+        while (shipIndex >= 0) //shipIndexが"-1"になるまで繰り返す
 		{
-            int num = 0;
-            if (IsIdiotShipName(path.Substring(num2)))
+            int prefixLength = 0;
+            if (IsIdiotShipName(path.Substring(shipIndex)))
             {
-                num = 8;
+                prefixLength = 8;
             }
             else
             {
-                num = 7;
+                prefixLength = 7;
             }
-            if (num2 + num >= path.Length)
+            if (shipIndex + prefixLength >= path.Length)
             {
                 break;//path文字列長オーバーでブレイク
             }
-			string text2 = path.Substring(num2 + num, 1); //文字列"ship000"でnum2=0・num=7ならindex 7の文字＝すなわち種類区分（A,B,C...）を切り出して取る
-            if (char.IsLetter(text2, 0) && char.IsUpper(text2, 0))
+			string colorLetter = path.Substring(shipIndex + prefixLength, 1); //文字列"ship000"でshipIndex=0・prefixLength=7ならindex 7の文字＝すなわち種類区分（A,B,C...）を切り出して取る
+            if (char.IsLetter(colorLetter, 0) && char.IsUpper(colorLetter, 0))
 			{
-				path = path.Remove(num2 + num, 1); //色データの文字を消去する
+				path = path.Remove(shipIndex + prefixLength, 1); //色データの文字を消去する
 			}
             // Searching from past the prefix avoids matching the same "ship" again after the
             // letter is removed.
-            num2 = path.IndexOf(text, num2 + num); //次の"ship"を探す
+            shipIndex = path.IndexOf(shipPrefix, shipIndex + prefixLength); //次の"ship"を探す
         }
         return path;
 	}
@@ -508,38 +507,38 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return null;
 		}
-		string text = string.Empty;
-		string text2 = "ship";
-		int num = path.LastIndexOf(text2);
-		while (num >= 0)
+		string color = string.Empty;
+		string shipPrefix = "ship";
+		int shipIndex = path.LastIndexOf(shipPrefix);
+		while (shipIndex >= 0)
 		{
-            int num2 = 0;
-			if (this.IsIdiotShipName(path.Substring(num)))
+            int prefixLength = 0;
+			if (this.IsIdiotShipName(path.Substring(shipIndex)))
 			{
-				num2 = 8;
+				prefixLength = 8;
 			}
 			else
 			{
-				num2 = 7;
+				prefixLength = 7;
 			}
-			if (num + num2 >= path.Length)
+			if (shipIndex + prefixLength >= path.Length)
 			{
 				break;
 			}
-			string text3 = path.Substring(num + num2, 1); //色
-			if (char.IsLetter(text3, 0) && char.IsUpper(text3, 0))
+			string colorLetter = path.Substring(shipIndex + prefixLength, 1); //色
+			if (char.IsLetter(colorLetter, 0) && char.IsUpper(colorLetter, 0))
 			{
 				// Every ship prefix in the path must carry the same colour; a conflict is logged
 				// and the last one found wins. Empty result means no colour.
-				if (!(text == string.Empty) && !(text == text3))
+				if (!(color == string.Empty) && !(color == colorLetter))
 				{
 					DebugUtils.LogError("invalid color data:" + path);
 				}
-				text = text3;
+				color = colorLetter;
 			}
-			num = path.IndexOf(text2, num + num2);
+			shipIndex = path.IndexOf(shipPrefix, shipIndex + prefixLength);
 		}
-		return text;
+		return color;
 	}
 
 	protected string GetShipNameFromPath(string path)
@@ -548,27 +547,26 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return null;
 		}
-		string text = "ship";
-		int num = path.LastIndexOf(text);
-		while (num >= 0)
+		string shipPrefix = "ship";
+		int shipIndex = path.LastIndexOf(shipPrefix);
+		while (shipIndex >= 0)
 		{
-			int num2 = 0;
-			if (this.IsIdiotShipName(path.Substring(num)))
+			int prefixLength = 0;
+			if (this.IsIdiotShipName(path.Substring(shipIndex)))
 			{
-				num2 = 8;
+				prefixLength = 8;
 			}
 			else
 			{
-				num2 = 7;
+				prefixLength = 7;
 			}
 			// Returns the prefix of the last "ship" occurrence; a path with no "ship" comes back
 			// unchanged.
-			if (num + num2 > path.Length)
+			if (shipIndex + prefixLength > path.Length)
 			{
 				break;
 			}
-			string result = path.Substring(num, num2);
-			return result;
+			return path.Substring(shipIndex, prefixLength);
 		}
 		return path;
 	}
@@ -579,44 +577,44 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return null;
 		}
-		string text = "ship";
-		int num = path.LastIndexOf(text);
-		while (num >= 0)
+		string shipPrefix = "ship";
+		int shipIndex = path.LastIndexOf(shipPrefix);
+		while (shipIndex >= 0)
 		{
-			int num2 = 0;
-			if (this.IsIdiotShipName(path.Substring(num)))
+			int prefixLength = 0;
+			if (this.IsIdiotShipName(path.Substring(shipIndex)))
 			{
-				num2 = 8;
+				prefixLength = 8;
 			}
 			else
 			{
-				num2 = 7;
+				prefixLength = 7;
 			}
-			if (num + num2 > path.Length)
+			if (shipIndex + prefixLength > path.Length)
 			{
 				break;
 			}
 			// A texture name ending right at the prefix gets the colour appended; otherwise it is
 			// inserted after each prefix lacking one, and an existing different letter is only
 			// logged.
-			if (num + num2 == path.Length)
+			if (shipIndex + prefixLength == path.Length)
 			{
 				path += color_str;
 				break;
 			}
-			string text2 = path.Substring(num + num2, 1);
-			if (char.IsLetter(text2, 0) && char.IsUpper(text2, 0))
+			string colorLetter = path.Substring(shipIndex + prefixLength, 1);
+			if (char.IsLetter(colorLetter, 0) && char.IsUpper(colorLetter, 0))
 			{
-				if (text2 != color_str)
+				if (colorLetter != color_str)
 				{
 					DebugUtils.LogError("mismatch color");
 				}
 			}
 			else
 			{
-				path = path.Insert(num + num2, color_str);
+				path = path.Insert(shipIndex + prefixLength, color_str);
 			}
-			num = path.IndexOf(text, num + num2);
+			shipIndex = path.IndexOf(shipPrefix, shipIndex + prefixLength);
 		}
 		return path;
 	}
@@ -646,14 +644,14 @@ public class ShipBaseScript : MonoBehaviour
 			Material material = componentsInChildren[i].material;
 			// A copy is assigned so the colour swap does not alter the shared material used by
 			// other ships.
-			Material material2 = new Material(material);
-			componentsInChildren[i].material = material2;
-			string text = material2.mainTexture.name;
-            string text2 = AddColorString(text, colorFromPath);
+			Material materialCopy = new Material(material);
+			componentsInChildren[i].material = materialCopy;
+			string textureName = materialCopy.mainTexture.name;
+            string colorTextureName = AddColorString(textureName, colorFromPath);
             // For example ship "ship022", colour "B" and texture "ship022_body" load
             // "Ships/ship022/ship022Btex/ship022B_body". A missing texture is logged and still
             // assigned as null.
-            string path2 = string.Concat(new string[]
+            string texturePath = string.Concat(new string[]
             {
                 "Ships/",
                 userShipName,
@@ -661,25 +659,25 @@ public class ShipBaseScript : MonoBehaviour
                 userShipName,
                 colorFromPath,
                 "tex/",
-                text2
+                colorTextureName
             });
-            Texture value = ResourceLoader.Load<Texture>(path2, true, false);
-            if (value == null)
+            Texture texture = ResourceLoader.Load<Texture>(texturePath, true, false);
+            if (texture == null)
             {
-                DebugUtils.LogError("texture error!! " + path2);
+                DebugUtils.LogError("texture error!! " + texturePath);
             }
-            material2.SetTexture("_MainTex", value);
+            materialCopy.SetTexture("_MainTex", texture);
 
         }
 		SkinnedMeshRenderer[] componentsInChildren2 = go.GetComponentsInChildren<SkinnedMeshRenderer>();
 		for (int j = 0; j < componentsInChildren2.Length; j++)
 		{
-			Material material3 = componentsInChildren2[j].material;
-			Material material4 = new Material(material3);
-			componentsInChildren2[j].material = material4;
-			string text3 = material4.mainTexture.name;
-			string text4 = this.AddColorString(text3, colorFromPath);
-			string path3 = string.Concat(new string[]
+			Material material = componentsInChildren2[j].material;
+			Material materialCopy = new Material(material);
+			componentsInChildren2[j].material = materialCopy;
+			string textureName = materialCopy.mainTexture.name;
+			string colorTextureName = this.AddColorString(textureName, colorFromPath);
+			string texturePath = string.Concat(new string[]
 			{
 				"Ships/",
 				userShipName,
@@ -687,21 +685,21 @@ public class ShipBaseScript : MonoBehaviour
                 userShipName,
                 colorFromPath,
 				"tex/",
-				text4
+				colorTextureName
 			});
-			Texture value2 = ResourceLoader.Load<Texture>(path3, true, false);
-			if (value2 == null)
+			Texture texture = ResourceLoader.Load<Texture>(texturePath, true, false);
+			if (texture == null)
 			{
-				DebugUtils.LogError("texture error!! " + path3);
+				DebugUtils.LogError("texture error!! " + texturePath);
 			}
-			material4.SetTexture("_MainTex", value2);
+			materialCopy.SetTexture("_MainTex", texture);
 		}
         return true;
     }
 
     protected void LoadPartsPrefab()
 	{
-        string text = string.Empty;
+        string pathPrefix = string.Empty;
         if (this.PrfName == null)
 		{
 			Debug.LogError("LoadPartsPrefab:" + this.ShipName);
@@ -712,7 +710,7 @@ public class ShipBaseScript : MonoBehaviour
 			for (int j = 0; j < this.PrfName[i].Length; j++)
 			{
 				//パーツ名を色抜きのパスに変更
-				string path = text + this.GetPathExceptColor(this.PrfName[i][j]);
+				string path = pathPrefix + this.GetPathExceptColor(this.PrfName[i][j]);
 				if (path == string.Empty)
 				{
 					continue;
@@ -776,7 +774,7 @@ public class ShipBaseScript : MonoBehaviour
         Rigidbody rigidbody = this.obj_ship.AddComponent<Rigidbody>();
         // Same value as BODY_MASS; the hull alone is simulated, while parts below are kinematic
         // and follow it.
-        rigidbody.mass = 500f;
+        rigidbody.mass = BODY_MASS;
         rigidbody.drag = 3f;
         rigidbody.angularDrag = 1f;
         rigidbody.useGravity = true;
@@ -805,7 +803,7 @@ public class ShipBaseScript : MonoBehaviour
                         }
                         this.ChangeColorVariation(this.partsObject[i][j], this.PrfName[i][j]);
                         rigidbody = this.partsObject[i][j].AddComponent<Rigidbody>();
-                        rigidbody.mass = 100f;
+                        rigidbody.mass = PARTS_MASS;
                         rigidbody.useGravity = false;
                         rigidbody.isKinematic = true;
                         rigidbody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
@@ -841,12 +839,11 @@ public class ShipBaseScript : MonoBehaviour
 		{
 			return;
 		}
-		Renderer[] componentsInChildren = this.obj_ship.GetComponentsInChildren<Renderer>(false);
+		Renderer[] renderers = this.obj_ship.GetComponentsInChildren<Renderer>(false);
 		this.bounds = default(Bounds);
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < renderers.Length; i++)
 		{
-			Renderer renderer = array[i];
+			Renderer renderer = renderers[i];
 			if (renderer.enabled)
 			{
 				// default(Bounds) has min equal to max, so the first enabled renderer seeds the
@@ -869,18 +866,17 @@ public class ShipBaseScript : MonoBehaviour
         {
             return;
         }
-		string text = this.PrfName[(int)location][index];
-		if (text == null)
+		string partsPath = this.PrfName[(int)location][index];
+		if (partsPath == null)
 		{
 			return;
 		}
-		if (text.IndexOf("ship022_SIDEP00") >= 0 || text.IndexOf("ship022_SIDEP01") >= 0 || text.IndexOf("ship022_SIDEP02") >= 0)
+		if (partsPath.IndexOf("ship022_SIDEP00") >= 0 || partsPath.IndexOf("ship022_SIDEP01") >= 0 || partsPath.IndexOf("ship022_SIDEP02") >= 0)
 		{
-			Animation[] componentsInChildren = parts.GetComponentsInChildren<Animation>();
-			Animation[] array = componentsInChildren;
-			for (int i = 0; i < array.Length; i++)
+			Animation[] animations = parts.GetComponentsInChildren<Animation>();
+			for (int i = 0; i < animations.Length; i++)
 			{
-				Animation animation = array[i];
+				Animation animation = animations[i];
 				AnimationState animationState = animation["ship022_sidep00_anim"];
 				if (animationState != null)
 				{
@@ -897,36 +893,34 @@ public class ShipBaseScript : MonoBehaviour
 		}
 	}
 
-	protected void SetAnimationEnable(GameObject obj, bool flag)
+	protected void SetAnimationEnable(GameObject obj, bool enable)
 	{
-		Animation[] componentsInChildren = obj.GetComponentsInChildren<Animation>(true);
-		Animation[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		Animation[] animations = obj.GetComponentsInChildren<Animation>(true);
+		for (int i = 0; i < animations.Length; i++)
 		{
-			Animation animation = array[i];
-			animation.enabled = flag;
+			Animation animation = animations[i];
+			animation.enabled = enable;
 		}
 	}
 
 	public void ChangeToonSetting(GameObject obj, float ratio)
 	{
-		float num = 0.03f;
-		Renderer[] componentsInChildren = obj.GetComponentsInChildren<Renderer>();
-		Renderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		float maxOutline = 0.03f;
+		Renderer[] renderers = obj.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
         {
-            Renderer renderer = array[i];
+            Renderer renderer = renderers[i];
 
             if (renderer != null)
             {
                 renderer.shadowCastingMode = ShadowCastingMode.Off;
                 renderer.receiveShadows = false;
-                string text = renderer.material.shader.name;
-                if (text.IndexOf("Toon/") >= 0)
+                string shaderName = renderer.material.shader.name;
+                if (shaderName.IndexOf("Toon/") >= 0)
                 {
                     // Maps ratio 0..1 to outline 0.002..0.03; 0.25 gives 0.009.
-                    float num2 = (num - 0.002f) * ratio + 0.002f;
-                    renderer.material.SetFloat("_Outline", num2);
+                    float outline = (maxOutline - 0.002f) * ratio + 0.002f;
+                    renderer.material.SetFloat("_Outline", outline);
                 }
             }
         }
@@ -934,76 +928,76 @@ public class ShipBaseScript : MonoBehaviour
 
 	protected GameObject AttachCapsule(GameObject ship_obj)
 	{
-		GameObject gameObject = null; //obj_ship複製先
-		int num = 0;
+		GameObject colliderObject = null; //obj_ship複製先
+		int prefixLength = 0;
 		// Throws if the hull name is shorter than the prefix length.
 		if (this.IsIdiotShipName(ship_obj.name))
 		{
-			num = 8;
+			prefixLength = 8;
 		}
 		else
 		{
-			num = 7;
+			prefixLength = 7;
 		}
-		string text = ship_obj.name.Substring(0, num);
-		string text2 = "ShipCollider";
+		string hullName = ship_obj.name.Substring(0, prefixLength);
+		string colliderName = "ShipCollider";
 		if (base.GetType() == typeof(CapitalInfo))
 		{
-			text = ship_obj.name.Substring(0, "capital000".Length);
-			text2 = "CapitalCollider";
+			hullName = ship_obj.name.Substring(0, "capital000".Length);
+			colliderName = "CapitalCollider";
 		}
-		DebugUtils.Log("ship_name->" + text);
-        GameObject path = null;
+		DebugUtils.Log("ship_name->" + hullName);
+        GameObject colliderPrefab = null;
         if (this.ShipSettingResource != null && this.ShipSettingResource.ShipCollider != null)
         {
-            path = this.ShipSettingResource.ShipCollider;
+            colliderPrefab = this.ShipSettingResource.ShipCollider;
         }
 		// A collider prefab from the setting wins; otherwise an existing or new empty
 		// "ShipCollider" child keeps hit_obj non-null.
-		if (path != null)
+		if (colliderPrefab != null)
 		{
-			gameObject = UnityEngine.Object.Instantiate(path);
-			gameObject.transform.position = ship_obj.transform.position;
-			gameObject.transform.parent = ship_obj.transform;
-			gameObject.name = text2;
-			Collider[] componentsInChildren = gameObject.GetComponentsInChildren<Collider>();
+			colliderObject = UnityEngine.Object.Instantiate(colliderPrefab);
+			colliderObject.transform.position = ship_obj.transform.position;
+			colliderObject.transform.parent = ship_obj.transform;
+			colliderObject.name = colliderName;
+			Collider[] componentsInChildren = colliderObject.GetComponentsInChildren<Collider>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
 				componentsInChildren[i].gameObject.layer = this.collision_layer;
 			}
-			path = null;
-			return gameObject;
+			colliderPrefab = null;
+			return colliderObject;
 		}
 
         // エラー回避のための苦肉の策
-        Transform tra = ship_obj.transform.Find(text2);
+        Transform tra = ship_obj.transform.Find(colliderName);
         if (tra == null)
         {
-            gameObject = new GameObject(text2);
-            gameObject.transform.parent = ship_obj.transform;
+            colliderObject = new GameObject(colliderName);
+            colliderObject.transform.parent = ship_obj.transform;
         }
         else
         {
-            gameObject = tra.gameObject;
-            gameObject.transform.parent = ship_obj.transform;
+            colliderObject = tra.gameObject;
+            colliderObject.transform.parent = ship_obj.transform;
         }
         
-        gameObject.layer = this.collision_layer;
-        return gameObject;
+        colliderObject.layer = this.collision_layer;
+        return colliderObject;
 	}
 
 	protected void AttachParts(ShipPartsLocation location, int jnt_index, int parts_index)
 	{
-		GameObject gameObject = this.partsObject[(int)location][parts_index];
-		if (gameObject != null && this.PrfName[(int)location][jnt_index] != null) //partsObjectがnull以外・PrfNameが非null
+		GameObject parts = this.partsObject[(int)location][parts_index];
+		if (parts != null && this.PrfName[(int)location][jnt_index] != null) //partsObjectがnull以外・PrfNameが非null
 		{
 			// Throws if the hull has no ShipDataSetting.
 			GameObject partsLocation = this.MineShipSetting.GetPartsLocation(location, jnt_index);
 			if (partsLocation != null)
 			{
-                gameObject.transform.position = partsLocation.transform.position;
-                gameObject.transform.parent = partsLocation.transform;
-				gameObject.transform.localEulerAngles = Vector3.zero;
+                parts.transform.position = partsLocation.transform.position;
+                parts.transform.parent = partsLocation.transform;
+				parts.transform.localEulerAngles = Vector3.zero;
 			}
 		}
 	}
