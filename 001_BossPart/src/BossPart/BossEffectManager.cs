@@ -68,8 +68,7 @@ namespace BossPart {
         SkyManager m_pSkyMng;
 
         private GameObject LoadPrefab(string path) {
-            GameObject obj = ResourceLoader.Load<GameObject>(path, ResourceLoader.LoadType.BundleAndLocal);
-            return obj;
+            return ResourceLoader.Load<GameObject>(path, ResourceLoader.LoadType.BundleAndLocal);
         }
 
         void Awake()
@@ -130,8 +129,7 @@ namespace BossPart {
 
         public GameObject LoadEffectPrefab(string effect_name) {
             var path = "Effects/skill_effect/Prefabs";
-            var prf_skill = LoadPrefab(path + "/" + effect_name);
-            return prf_skill;
+            return LoadPrefab(path + "/" + effect_name);
         }
 
         public GameObject CreateBullet(string prf_name) {
@@ -168,10 +166,10 @@ namespace BossPart {
             // Spawn yields nothing.
             for (var idx = 0; idx < 30; ++idx)
             {
-                var obj = (GameObject)Instantiate(prefab_explode_07);
-                obj.transform.parent = root.transform;
-                obj.SetActive(false);
-                smoke_list.Add(obj);
+                var obj_smoke = (GameObject)Instantiate(prefab_explode_07);
+                obj_smoke.transform.parent = root.transform;
+                obj_smoke.SetActive(false);
+                smoke_list.Add(obj_smoke);
             }
             m_pPoolMng.RegistObject("explosive_smoke_07", smoke_list);
         }
@@ -253,19 +251,19 @@ namespace BossPart {
         }
 
         public void PlayExplosion(Vector3 pos) {
-            var obj = explosion_object.BossPartPull();
-            obj.SetActive(true);
-            obj.transform.position = pos;
-            var destroy_action = obj.GetComponent<TimerObjectDestroyer>();
+            var obj_explosion = explosion_object.BossPartPull();
+            obj_explosion.SetActive(true);
+            obj_explosion.transform.position = pos;
+            var destroy_action = obj_explosion.GetComponent<TimerObjectDestroyer>();
             if (destroy_action == null)
             {
-                destroy_action = obj.AddComponent<TimerObjectDestroyer>();
+                destroy_action = obj_explosion.AddComponent<TimerObjectDestroyer>();
             }
             // The destroyer timer is set to the longest child duration plus start lifetime, so the
             // pooled object outlives all its particles.
-            destroy_action.SetActivate(GetParticleLifeTime(obj), false);
+            destroy_action.SetActivate(GetParticleLifeTime(obj_explosion), false);
 
-            var particles = obj.GetComponentsInChildren<ParticleSystem>();
+            var particles = obj_explosion.GetComponentsInChildren<ParticleSystem>();
             foreach (var particle in particles)
             {
                 if (particle != null)
@@ -277,28 +275,28 @@ namespace BossPart {
 
         public GameObject CreateTouchEffect()
         {
-            var obj = m_pPoolMng.Spawn("explosive_smoke_07");
-            if (obj == null)
+            var obj_smoke = m_pPoolMng.Spawn("explosive_smoke_07");
+            if (obj_smoke == null)
                 return null;
-            obj.SetActive(true);
-            var ps_list = obj.GetComponentsInChildren<ParticleSystem>();
+            obj_smoke.SetActive(true);
+            var ps_list = obj_smoke.GetComponentsInChildren<ParticleSystem>();
             foreach( var ps in ps_list) {
                 // Stop before Play restarts a reused instance from the beginning instead of
                 // resuming a half-finished run.
                 ps.Stop();
                 ps.Play();
             }
-            float time = GetParticleLifeTime(obj);
+            float time = GetParticleLifeTime(obj_smoke);
             // After one lifetime the object is hidden and given back to the pool; returning it
             // early lets two touches share one instance.
             CoroutineExtensions.WaitThenCallbackRoutine(this, time,
                     () =>
                     {
-                        obj.SetActive(false);
-                        m_pPoolMng.Despawn("explosive_smoke_07", obj);
+                        obj_smoke.SetActive(false);
+                        m_pPoolMng.Despawn("explosive_smoke_07", obj_smoke);
                     }
             );
-            return obj;
+            return obj_smoke;
         }
 
         public bool IsAliveParticle(GameObject effect_obj) {
@@ -331,14 +329,14 @@ namespace BossPart {
 
         public GameObject CreateCameraFrontEffect(GameObject main_camera, float z, string prf_name) {
             var obj_skill = LoadEffectPrefab(prf_name);
-            GameObject obj = (GameObject)Instantiate(obj_skill);
+            GameObject obj_effect = (GameObject)Instantiate(obj_skill);
             // Parenting to the camera with a local z keeps the effect fixed in front of the view
             // as the camera moves.
-            obj.transform.parent = main_camera.transform;
-            obj.transform.localPosition = new Vector3(0, 0, z);
-            obj.transform.localRotation = Quaternion.identity;
+            obj_effect.transform.parent = main_camera.transform;
+            obj_effect.transform.localPosition = new Vector3(0, 0, z);
+            obj_effect.transform.localRotation = Quaternion.identity;
             obj_skill = null;
-            return obj;
+            return obj_effect;
         }
 
         void OnDestroy() {
