@@ -475,7 +475,7 @@ public class HudManager : UIManager
                     icon.btn_skill.isEnabled = true;
                 }
                 // エフェクトON
-                bool flag = false;
+                bool show_effect = false;
                 // During the tutorial, effects show only in the touch-start phase. Outside it,
                 // effects show whenever no skill is running.
                 if (m_pBattleWork.tutorial_type != QuestBattleWork.TUTORIAL_TYPE.NORMAL)
@@ -483,7 +483,7 @@ public class HudManager : UIManager
                     // タッチスタートのフェイズでは、スキル演出フラグをオンにしない
                     if (m_pSkillStepMng.IsTouchStartPhase() && m_pBattleMng.quest_skill_base == null)
                     {
-                        flag = true;
+                        show_effect = true;
                     }
                 }
                 else
@@ -491,10 +491,10 @@ public class HudManager : UIManager
                     // スキルを実行中は、スキル演出フラグをオンにしない
                     if (m_pBattleMng.quest_skill_base == null)
                     {
-                        flag = true;
+                        show_effect = true;
                     }
                 }
-                SetSkillEffect(i, flag);
+                SetSkillEffect(i, show_effect);
 
                 // 敵がいないなら、即解除
                 if (is_alival_enemy_exist == false)
@@ -519,15 +519,15 @@ public class HudManager : UIManager
     /// <summary>
     /// タッチしたらゲーム開始
     /// </summary>
-    public void SetTapStartEnable(bool flag)
+    public void SetTapStartEnable(bool enable)
     {
         // Only disabling clears a pending tap; enabling keeps an earlier tap.
-        if (!flag)
+        if (!enable)
         {
             is_tap_start = false;
         }
 
-        touch_next.SetActive(flag);
+        touch_next.SetActive(enable);
     }
 
     public bool IsTapStart()
@@ -552,30 +552,30 @@ public class HudManager : UIManager
     /// <summary>
     /// スキルが使用可能になるとエフェクトが出る処理
     /// </summary>
-    private void SetSkillEffect(int index, bool flag)
+    private void SetSkillEffect(int index, bool enable)
     {
         SkillData data = skill_data[index];
-        data.ring_eff.SetActive(flag);
-        data.skill_call_text.SetActive(flag);
-        data.over_eff.SetActive(flag);
+        data.ring_eff.SetActive(enable);
+        data.skill_call_text.SetActive(enable);
+        data.over_eff.SetActive(enable);
     }
 
     /// <summary>
     /// スキルを加算
     /// </summary>
-    /// <param name='num'>加算するスキルアイコンの配列番号</param>
+    /// <param name='index'>加算するスキルアイコンの配列番号</param>
     /// <param name="point">加算する値</param>
-    public void AddSkillPoint(int num, int point)
+    public void AddSkillPoint(int index, int point)
     {
         // キャラの有無をチェック
-        BattlePartyData party_member = m_pBattleWork.battle_party_data[num];
+        BattlePartyData party_member = m_pBattleWork.battle_party_data[index];
         if (party_member == null || party_member.SkillId == 0)
         {
             return;
         }
 
         // スキルデータを取得
-        SkillData data = skill_data[num];
+        SkillData data = skill_data[index];
         int point_bar_max = party_member.SkillPoint;
 
         // Points are clamped only at the top; a negative amount can push the value below zero.
@@ -766,11 +766,11 @@ public class HudManager : UIManager
     /// <summary>
     /// スキルアイコンを出したり消したりする処理
     /// </summary>
-    public void DispSkillBoad(bool flag)
+    public void DispSkillBoad(bool is_disp)
     {
         int max = skill_data.Length;
 
-        if (flag)
+        if (is_disp)
         {
             // スキルパネルを出す
             for (int i = 0; i < max; ++i)
@@ -964,7 +964,7 @@ public class HudManager : UIManager
     /// </summary>
     private UISprite m_pPauseBtnBgSprite;
 
-    public void SetPauseEnable(bool flag)
+    public void SetPauseEnable(bool enable)
     {
         if (btn_pause == null)
         {
@@ -974,11 +974,11 @@ public class HudManager : UIManager
         // The background sprite is looked up once and then cached.
         if (m_pPauseBtnBgSprite == null)
         {
-            GameObject obj = btn_pause.gameObject.transform.Find("Background").gameObject;
-            m_pPauseBtnBgSprite = obj.GetComponent<UISprite>();
+            GameObject bg_object = btn_pause.gameObject.transform.Find("Background").gameObject;
+            m_pPauseBtnBgSprite = bg_object.GetComponent<UISprite>();
         }
 
-        if (flag)
+        if (enable)
         {
             m_pPauseBtnBgSprite.spriteName = "btn_pause_on";
         }
@@ -986,7 +986,7 @@ public class HudManager : UIManager
         {
             m_pPauseBtnBgSprite.spriteName = "btn_pause_off";
         }
-        btn_pause.isEnabled = flag;
+        btn_pause.isEnabled = enable;
 
     }
 
@@ -1045,7 +1045,7 @@ public class HudManager : UIManager
         }
     }
 
-    public void SetDebugMenuInvincible(bool flag)
+    public void SetDebugMenuInvincible(bool is_invincible)
     {
         if (debug_menu_window == null)
         {
@@ -1053,7 +1053,7 @@ public class HudManager : UIManager
         }
         GameObject label_obj = debug_menu_window.transform.Find("PlayerInvincible/Label").gameObject;
         UILabel label = label_obj.GetComponent<UILabel>();
-        if (flag)
+        if (is_invincible)
         {
             label.text = "player invincible(on)";
         }
