@@ -118,11 +118,11 @@ public class BossQuestCameraManager : MonoBehaviour
         effectViewCtl.SetDamageEnd();
     }
 
-    public void PauseShakeCamera(bool flag)
+    public void PauseShakeCamera(bool is_pause)
     {
         if (camera_shake != null)
         {
-            camera_shake.enabled = !flag;
+            camera_shake.enabled = !is_pause;
         }
         
     }
@@ -139,8 +139,8 @@ public class BossQuestCameraManager : MonoBehaviour
         camera_shake = itween;
         is_shake = true;
 
-        GameObject obj = m_pCameraMng.gameObject;
-        if (obj == null)
+        GameObject camera_mng_object = m_pCameraMng.gameObject;
+        if (camera_mng_object == null)
         {
             DebugUtils.LogError("null object");
         }
@@ -154,7 +154,7 @@ public class BossQuestCameraManager : MonoBehaviour
         sp_hs_position.Add("time", 0.5f);
         // The completion callback goes to this manager's object, because OnCompleteShake lives
         // here and not on the shake object.
-        sp_hs_position.Add("oncompletetarget", obj);
+        sp_hs_position.Add("oncompletetarget", camera_mng_object);
         sp_hs_position.Add("oncomplete", "OnCompleteShake");
         iTween.ShakePosition(target, sp_hs_position);
 
@@ -179,8 +179,8 @@ public class BossQuestCameraManager : MonoBehaviour
 
         is_shake = true;
 
-        GameObject obj = m_pCameraMng.gameObject;
-        if (obj == null)
+        GameObject camera_mng_object = m_pCameraMng.gameObject;
+        if (camera_mng_object == null)
         {
             DebugUtils.LogError("null object");
         }
@@ -190,7 +190,7 @@ public class BossQuestCameraManager : MonoBehaviour
         var sp_hs_position = new Hashtable();
         // No x, y or z amounts are given here, only the time, unlike the full shake.
         sp_hs_position.Add("time", 0.5f);
-        sp_hs_position.Add("oncompletetarget", obj);
+        sp_hs_position.Add("oncompletetarget", camera_mng_object);
         sp_hs_position.Add("oncomplete", "OnCompleteShake");
         iTween.ShakePosition(target, sp_hs_position);
 
@@ -280,14 +280,14 @@ public class BossQuestCameraManager : MonoBehaviour
 
     }
 
-    public void SetSmoothLookAtEnable(bool flag)
+    public void SetSmoothLookAtEnable(bool enable)
     {
-        is_update_smooth_lookat = flag;     //!< 滑らかに視線移動
+        is_update_smooth_lookat = enable;     //!< 滑らかに視線移動
     }
 
-    public void SetEnableLookAt(bool flag)
+    public void SetEnableLookAt(bool enable)
     {
-        is_enable_look_at = flag;           //!< 視線制御有効フラグ
+        is_enable_look_at = enable;           //!< 視線制御有効フラグ
     }
 
     // カメラを向く
@@ -546,9 +546,9 @@ public class BossQuestCameraManager : MonoBehaviour
     bool is_trace = false;
 
     // 追跡モード
-    public void SetTraceMode(bool flag)
+    public void SetTraceMode(bool enable)
     {
-        is_trace = flag;
+        is_trace = enable;
     }
 
     // 追跡モードか
@@ -558,10 +558,10 @@ public class BossQuestCameraManager : MonoBehaviour
     }
 
     // カメラ切り替え
-    public void ChangeSubCamera(bool flag)
+    public void ChangeSubCamera(bool use_sub)
     {
         // メイン
-        if (flag == false)
+        if (use_sub == false)
         {
             cam_main.enabled = true;
             cam_sub.enabled = false;
