@@ -51,16 +51,16 @@ public class DockShipData : ICloneable {
 		if( myShipJson.head != null ) {
 			heads = new List<DockPartsData>();
 			int slot = 0;
-			foreach( string obj in myShipJson.head ) {
+			foreach( string partsCode in myShipJson.head ) {
 				DockPartsData partsData = null;
-				if( obj == null ) {
+				if( partsCode == null ) {
 					partsData = new DockPartsData( DockPartsData.PartsLocation.HEAD, slot, null );							
 				}
 				else {
 					// A non-null part code that is absent from shipPartsInfoJsonDict throws
 					// KeyNotFoundException; every equipped code must be present in the parts info
 					// reply.
-					partsData = new DockPartsData( DockPartsData.PartsLocation.HEAD, slot, shipPartsInfoJsonDict[obj] );
+					partsData = new DockPartsData( DockPartsData.PartsLocation.HEAD, slot, shipPartsInfoJsonDict[partsCode] );
 				}
 				heads.Add( partsData );
 				slot++;
@@ -70,13 +70,13 @@ public class DockShipData : ICloneable {
 		if( myShipJson.top != null ) {
 			tops = new List<DockPartsData>();
 			int slot = 0;
-			foreach( string obj in myShipJson.top ) {
+			foreach( string partsCode in myShipJson.top ) {
 				DockPartsData partsData = null;
-				if( obj == null ) {
+				if( partsCode == null ) {
 					partsData = new DockPartsData( DockPartsData.PartsLocation.TOP, slot, null );
 				}
 				else {
-					partsData = new DockPartsData( DockPartsData.PartsLocation.TOP, slot, shipPartsInfoJsonDict[obj] );
+					partsData = new DockPartsData( DockPartsData.PartsLocation.TOP, slot, shipPartsInfoJsonDict[partsCode] );
 				}
 				tops.Add( partsData );
 				slot++;
@@ -86,13 +86,13 @@ public class DockShipData : ICloneable {
 		if( myShipJson.bot != null ) {
 			bots = new List<DockPartsData>();
 			int slot = 0;
-			foreach( string obj in myShipJson.bot ) {
+			foreach( string partsCode in myShipJson.bot ) {
 				DockPartsData partsData = null;
-				if( obj == null ) {
+				if( partsCode == null ) {
 					partsData = new DockPartsData( DockPartsData.PartsLocation.BOT, slot, null );
 				}
 				else {
-					partsData = new DockPartsData( DockPartsData.PartsLocation.BOT, slot, shipPartsInfoJsonDict[obj] );
+					partsData = new DockPartsData( DockPartsData.PartsLocation.BOT, slot, shipPartsInfoJsonDict[partsCode] );
 				}
 				bots.Add( partsData );
 				slot++;
@@ -102,13 +102,13 @@ public class DockShipData : ICloneable {
 		if( myShipJson.tail != null ) {
 			tails = new List<DockPartsData>();
 			int slot = 0;
-			foreach( string obj in myShipJson.tail ) {
+			foreach( string partsCode in myShipJson.tail ) {
 				DockPartsData partsData = null;
-				if( obj == null ) {
+				if( partsCode == null ) {
 					partsData = new DockPartsData( DockPartsData.PartsLocation.TAIL, slot, null );
 				}
 				else {
-					partsData = new DockPartsData( DockPartsData.PartsLocation.TAIL, slot, shipPartsInfoJsonDict[obj] );
+					partsData = new DockPartsData( DockPartsData.PartsLocation.TAIL, slot, shipPartsInfoJsonDict[partsCode] );
 				}
 				tails.Add( partsData );
 				slot++;
@@ -118,13 +118,13 @@ public class DockShipData : ICloneable {
 		if( myShipJson.side != null ) {
 			sides = new List<DockPartsData>();
 			int slot = 0;
-			foreach( string obj in myShipJson.side ) {
+			foreach( string partsCode in myShipJson.side ) {
 				DockPartsData partsData = null;
-				if( obj == null ) {
+				if( partsCode == null ) {
 					partsData = new DockPartsData( DockPartsData.PartsLocation.SIDE, slot, null );
 				}
 				else {
-					partsData = new DockPartsData( DockPartsData.PartsLocation.SIDE, slot, shipPartsInfoJsonDict[obj] );
+					partsData = new DockPartsData( DockPartsData.PartsLocation.SIDE, slot, shipPartsInfoJsonDict[partsCode] );
 				}
 				sides.Add( partsData );
 				slot++;
