@@ -110,13 +110,13 @@ public class HomingMissile : AttackObject
     /// <summary>
     /// Colliderの設定
     /// </summary>
-    /// <param name="flag"></param>
-    public void SetColliderEnable(bool flag)
+    /// <param name="enable"></param>
+    public void SetColliderEnable(bool enable)
     {
         SphereCollider collider = gameObject.GetComponent<SphereCollider>();
         if (collider != null)
         {
-            collider.enabled = flag;
+            collider.enabled = enable;
         }
     }
 
