@@ -119,26 +119,26 @@ namespace MissionBattle.Follower
 
 		public void SetCharaIconDammyData(BattlePartyData partyData)
 		{
-			MissionBattleCharaIconHandler component = this.chara_icon_copy.GetComponent<MissionBattleCharaIconHandler>();
-			component.SetChara(partyData);
+			MissionBattleCharaIconHandler iconHandler = this.chara_icon_copy.GetComponent<MissionBattleCharaIconHandler>();
+			iconHandler.SetChara(partyData);
 		}
 
 		public void SetCharaIconCompatible(Element.ELEMENT targetElement)
 		{
-			MissionBattleCharaIconHandler component = this.chara_icon_copy.GetComponent<MissionBattleCharaIconHandler>();
-			component.SetCompatible(targetElement);
+			MissionBattleCharaIconHandler iconHandler = this.chara_icon_copy.GetComponent<MissionBattleCharaIconHandler>();
+			iconHandler.SetCompatible(targetElement);
 		}
 
-		public void SetCharaIconBtnEnable(bool flag)
+		public void SetCharaIconBtnEnable(bool enable)
 		{
-			GameObject gameObject = this.chara_icon_copy.transform.FindChild("Main/Button_Chara").gameObject;
-			gameObject.GetComponent<UIButton>().enabled = flag;
+			GameObject charaButton = this.chara_icon_copy.transform.FindChild("Main/Button_Chara").gameObject;
+			charaButton.GetComponent<UIButton>().enabled = enable;
 		}
 
-		private void SetRushGaugeActive(bool flag)
+		private void SetRushGaugeActive(bool active)
 		{
-			this.rush_bar_copy.SetActive(flag);
-			this.rush_btn_copy.SetActive(flag);
+			this.rush_bar_copy.SetActive(active);
+			this.rush_btn_copy.SetActive(active);
 		}
 
 		public void SetRushGauge(int rushPoint)
@@ -565,15 +565,15 @@ namespace MissionBattle.Follower
 			}, messages);
 		}
 
-		public void SetRunRush(bool flag)
+		public void SetRunRush(bool isRushOn)
 		{
-			this.bg_back.SetActive(flag);
-			this.fingerIcons[0].SetActive(flag);
-			UISprite component = this.rush_btn_copy.transform.FindChild("Sprite_RushButton").GetComponent<UISprite>();
+			this.bg_back.SetActive(isRushOn);
+			this.fingerIcons[0].SetActive(isRushOn);
+			UISprite rushButtonSprite = this.rush_btn_copy.transform.FindChild("Sprite_RushButton").GetComponent<UISprite>();
 			// The sprite names switch the button image between "btn_rush_on" and "btn_rush_off";
-			// the finger is moved only when flag is true.
-			component.spriteName = ((!flag) ? "btn_rush_off" : "btn_rush_on");
-			if (flag)
+			// the finger is moved only when isRushOn is true.
+			rushButtonSprite.spriteName = ((!isRushOn) ? "btn_rush_off" : "btn_rush_on");
+			if (isRushOn)
 			{
 				this.SetMoveFingerIcon(this.rush_btn_copy.transform.position - new Vector3(-0.2f, 0.2f, 0f), new Vector3(0f, 0f, 45f), false);
 			}
