@@ -19,18 +19,18 @@ public static class ShipData
 		{
 			return ShipData.shipDataSetting[shipName];
 		}
-		GameObject gameObject = ResourceLoader.Load<GameObject>("Ships/" + shipName + "/" + shipName, true, false);
-		if (gameObject == null)
+		GameObject shipPrefab = ResourceLoader.Load<GameObject>("Ships/" + shipName + "/" + shipName, true, false);
+		if (shipPrefab == null)
 		{
 			return null;
 		}
-		ShipDataSetting component = gameObject.GetComponent<ShipDataSetting>();
-		if (component == null)
+		ShipDataSetting setting = shipPrefab.GetComponent<ShipDataSetting>();
+		if (setting == null)
 		{
 			return null;
 		}
-		ShipData.shipDataSetting.Add(shipName, component);
-		return component;
+		ShipData.shipDataSetting.Add(shipName, setting);
+		return setting;
 	}
 
 	public static void ClearSettingCache()
@@ -58,15 +58,15 @@ public static class ShipData
 	public static string GetUniquePartsPath(string shipId, ShipPartsLocation location, int partsIndex, ShipData.ObjectType objectType)
 	{
 		shipId = shipId.PadLeft(3, '0');
-		string text = objectType.ToString() + shipId;
+		string shipName = objectType.ToString() + shipId;
 		// For example "22", TOP, 1, ship gives "Ships/ship022/ship022_TOPP01"; SIDE_L maps to
 		// "SIDE" but SIDE_R keeps its enum name.
 		return string.Concat(new string[]
 		{
 			"Ships/",
-			text,
+			shipName,
 			"/",
-			text,
+			shipName,
 			"_",
 			(location != ShipPartsLocation.SIDE_L) ? location.ToString() : "SIDE",
 			"P",
@@ -101,35 +101,35 @@ public static class ShipData
             {
                 return null;
             }
-            string text = id.PadLeft(3, '0');
-            string text2 = "Ships/ship" + text + "/";
-            result = text2 + defaultParts.name;
+            string paddedId = id.PadLeft(3, '0');
+            string shipFolder = "Ships/ship" + paddedId + "/";
+            result = shipFolder + defaultParts.name;
         }
         else
 		{
-			string text3 = location.ToString();
+			string locationName = location.ToString();
 			if (location == ShipPartsLocation.SIDE_L || location == ShipPartsLocation.SIDE_R)
 			{
-				text3 = "SIDE";
+				locationName = "SIDE";
 			}
 			// Generic ids pad to four digits, for example TOP and "12" give
 			// "Parts/Top/UTOPP0012/UTOPP0012"; both sides share the "Side" folder.
-			string text4 = "U" + text3 + "P" + id.PadLeft(4, '0');
+			string partsName = "U" + locationName + "P" + id.PadLeft(4, '0');
 			if (location == ShipPartsLocation.SIDE_L || location == ShipPartsLocation.SIDE_R)
 			{
-				text3 = "SIDE";
-				text4 = text4.Replace("_L", string.Empty);
-				text4 = text4.Replace("_R", string.Empty);
+				locationName = "SIDE";
+				partsName = partsName.Replace("_L", string.Empty);
+				partsName = partsName.Replace("_R", string.Empty);
 			}
-			text3 = text3.ToUpper()[0] + text3.Substring(1).ToLower();
+			locationName = locationName.ToUpper()[0] + locationName.Substring(1).ToLower();
 			result = string.Concat(new string[]
 			{
 				"Parts/",
-				text3,
+				locationName,
 				"/",
-				text4,
+				partsName,
 				"/",
-				text4
+				partsName
 			});
         }
 		return result;
