@@ -156,19 +156,19 @@ public class ShotHomingMissile : MonoBehaviour
 		//--- 変更点
 		shot_lag[0] = new float[shotPointArray.Length];
 		is_shot[0] = new bool[shotPointArray.Length];
-		int num = 0;
+		int shot_point_count = 0;
 		for ( int i = 0; i < shotPointArray.Length; ++i )
 		{
 			if ( shotPointArray[i] != null ) {
-				num++;
+				shot_point_count++;
 			}
 		}
-		float[] lag = new float[num];
-		shot_vel[0] = new Vector3[num];
-		target_offset[0] = new Vector3[num];
+		float[] lag = new float[shot_point_count];
+		shot_vel[0] = new Vector3[shot_point_count];
+		target_offset[0] = new Vector3[shot_point_count];
 		for ( int i = 0; i < shotPointArray.Length; ++i )
 		{
-			if (i < num) {
+			if (i < shot_point_count) {
 				lag[i] = SHOT_INTERVAL * i;
 				Vector3 target_pos_offset = target_pos;
 				Vector3 distance = target_col.height * 0.5f * Vector3.up;
@@ -226,19 +226,19 @@ public class ShotHomingMissile : MonoBehaviour
 		//--- 変更点
 		shot_lag[1] = new float[shotPointArray.Length];
 		is_shot[1] = new bool[shotPointArray.Length];
-		int num = 0;
+		int shot_point_count = 0;
 		for ( int i = 0; i < shotPointArray.Length; ++i )
 		{
 			if ( shotPointArray[i] != null ) {
-				num++;
+				shot_point_count++;
 			}
 		}
-		float[] lag = new float[num];
-		shot_vel[1] = new Vector3[num];
-		target_offset[1] = new Vector3[num];
+		float[] lag = new float[shot_point_count];
+		shot_vel[1] = new Vector3[shot_point_count];
+		target_offset[1] = new Vector3[shot_point_count];
 		for ( int i = 0; i < shotPointArray.Length; ++i )
 		{
-			if (i < num) {
+			if (i < shot_point_count) {
 				lag[i] = SHOT_INTERVAL * i;
 				Vector3 target_pos_offset = target_pos;
 				Vector3 distance = target_col.height * 0.5f * Vector3.up;
