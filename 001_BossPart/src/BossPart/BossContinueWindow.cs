@@ -44,19 +44,19 @@ namespace BossPart
 		{
 			// The window is added as a component of the caller's object, so closing it destroys
 			// only this component, not that object.
-			BossContinueWindow component = add_game_object.AddComponent<BossContinueWindow>();
+			BossContinueWindow continue_window = add_game_object.AddComponent<BossContinueWindow>();
 			
 			//部分ポーズになったのでコールフレームで無効にかける
 			MissionBattle.MissionBattleManager.Instance.mission_battle_frame_view_controller.mb_m_vc.SetBtnPauseEnable( false );
 			
 			// Open runs before Awake has filled window_item, so the parameters are built from
 			// whatever window_item holds at that moment.
-			component.Open();
+			continue_window.Open();
 			if( BaseSingleton< MissionBattle.MissionBattleManager >.Instance.IsBoss && BossTouchManager.Instance != null )
 			{
 				BossTouchManager.Instance.IsTouchEnable = false;
 			}
-			return component;
+			return continue_window;
 		}
 
 		//----------------------------------------------------------------------
