@@ -45,11 +45,11 @@ namespace BossPart
 			this.SetTalkEvent(new BossBattleStepManager.EventTerm(() => {
 				// Assumes at least three ships are present; indexes 1 and 2 are the two ships
 				// given the scripted rifle shot.
-				BossEnemyShipAiBase component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
-				BossEnemyShipAiBase component1 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
+				BossEnemyShipAiBase enemyAi1 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
+				BossEnemyShipAiBase enemyAi2 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
 				// Dialogue opens only after both rifle effects have finished, so the finger marker
 				// does not appear over a running shot.
-				return !component.isWaitRifleEffect && !component1.isWaitRifleEffect;
+				return !enemyAi1.isWaitRifleEffect && !enemyAi2.isWaitRifleEffect;
 			}), () => {
 				GameObject charaIcon = GameObject.Find("CharaIcon0");
 				AnimationClip swipeClip = ResourceLoader.Load<AnimationClip>("Prefabs/Quest/Anim/FingerIcon_Swipe", false, false);
@@ -59,8 +59,8 @@ namespace BossPart
 				fingerAnimation.AddClip(swipeClip, "FingerIcon_Swipe");
 				fingerAnimation.Play("FingerIcon_Swipe");
 				fingerIcon.transform.position = charaIcon.transform.position;
-				Vector3 vector3 = fingerIcon.transform.localPosition;
-				fingerIcon.transform.localPosition = vector3;
+				Vector3 fingerPosition = fingerIcon.transform.localPosition;
+				fingerIcon.transform.localPosition = fingerPosition;
 				// Fills the first character's skill points so the swipe shown by the marker can
 				// actually fire the skill.
 				BossHudManager.Instance.AddSkillPoint(0, 1000);
@@ -80,24 +80,24 @@ namespace BossPart
 		private void StartTalkEvent()
 		{
 			this.SetTalkEvent(new BossBattleStepManager.EventTerm(() => {
-				BossEnemyShipAiBase component = null;
+				BossEnemyShipAiBase enemyAi = null;
 				if (BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList != null && BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count > 0)
 				{
-					component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
+					enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
 					// Keeps ship 0 alive through the tutorial; the flag is released again in
 					// StartAfterSkillEvent.
-					component.GetComponent<BossEnemyShipControl>().isNotDestroy = true;
+					enemyAi.GetComponent<BossEnemyShipControl>().isNotDestroy = true;
 					BossTouchManager.Instance.IsTouchEnable = false;
 				}
 				// Proceeds only once the phase manager is waiting for the first enemy and touch is
 				// still off.
 				return BaseSingleton<BossBattlePhaseManager>.Instance.step == BossBattlePhaseManager.STEP.WAIT_FIRST_ENEMY_COMMING_IN && !BossTouchManager.Instance.IsTouchEnable;
 			}), () => {
-				BossEnemyShipAiBase component = null;
-				component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
-				component.TutorialShotRifleBullet();
-				component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
-				component.TutorialShotRifleBullet();
+				BossEnemyShipAiBase enemyAi = null;
+				enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
+				enemyAi.TutorialShotRifleBullet();
+				enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
+				enemyAi.TutorialShotRifleBullet();
 				this.StartSkillMaxEvent();
 			}, new string[] { "mes_02_13", "mes_02_14", "mes_02_15" });
 		}
@@ -110,8 +110,8 @@ namespace BossPart
 				// Re-enabled every frame while waiting, so the first character's skill stays
 				// usable until a target marker appears.
 				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(battlePartyDatum, true);
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				return transforms != null;
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				return targetMarker != null;
 			}), new System.Action(() => {
 				this.updateEventTerm = null;
 				this.updateAction = null;
@@ -124,25 +124,25 @@ namespace BossPart
 		{
 			GameObject mainPanel = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel");
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
 				// Also passes when the marker is gone, so the chain cannot stall on a target that
 				// vanished before its opening animation ended.
-				return transforms == null || !transforms.GetComponent<Animation>().IsPlaying("target01_open_Boss");
+				return targetMarker == null || !targetMarker.GetComponent<Animation>().IsPlaying("target01_open_Boss");
 			}), new System.Action(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				Transform transforms1 = fingerIcon.transform.FindChild("Sprite");
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				Transform fingerSprite = fingerIcon.transform.FindChild("Sprite");
 				fingerIcon.SetActive(true);
-				transforms1.GetComponent<Animation>().enabled = true;
-				if (transforms != null)
+				fingerSprite.GetComponent<Animation>().enabled = true;
+				if (targetMarker != null)
 				{
-					transforms1.GetComponent<Animation>().Play("FingerIcon");
-					transforms1.localEulerAngles = Vector3.zero;
-					fingerIcon.transform.position = transforms.position;
-					Vector3 vector3 = fingerIcon.transform.localPosition;
+					fingerSprite.GetComponent<Animation>().Play("FingerIcon");
+					fingerSprite.localEulerAngles = Vector3.zero;
+					fingerIcon.transform.position = targetMarker.position;
+					Vector3 fingerPosition = fingerIcon.transform.localPosition;
 					// Shifts the finger 30 units down so it sits just below the target marker's
 					// centre.
-					vector3.y = vector3.y - 30f;
-					fingerIcon.transform.localPosition = vector3;
+					fingerPosition.y = fingerPosition.y - 30f;
+					fingerIcon.transform.localPosition = fingerPosition;
 				}
 				this.updateEventTerm = null;
 				this.updateAction = null;
@@ -154,10 +154,10 @@ namespace BossPart
 		{
 			GameObject mainPanel = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel");
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
 				// The count falls to 2 or fewer once one of the ships has been removed, which ends
 				// the target stage even if the marker is still shown.
-				return transforms == null || BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count <= 2;
+				return targetMarker == null || BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count <= 2;
 			}), new System.Action(() => {
 				fingerIcon.SetActive(false);
 				this.updateEventTerm = null;
@@ -176,8 +176,8 @@ namespace BossPart
 				// moment control returns.
 				BaseSingleton<BossBattleStepManager>.Instance.step = BossBattleStepManager.STEP.PHASE_PLAYER_ATTACK;
 				BaseSingleton<BossSkillStepManager>.Instance.step = BossSkillStepManager.STEP.CHECK_SKILL_ENABLE_PHASE;
-				BossEnemyShipAiBase component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
-				component.GetComponent<BossEnemyShipControl>().isNotDestroy = false;
+				BossEnemyShipAiBase enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
+				enemyAi.GetComponent<BossEnemyShipControl>().isNotDestroy = false;
 				this.EndEvent();
 			}, new string[] { "mes_02_22", "mes_02_23" });
 		}
