@@ -207,7 +207,7 @@ public class CameraPhaseChange : CameraEffectBase
 
 
 		// 船のアルファ値を変化させる
-		bool flag = false;
+		bool is_end = false;
 		float alpha = 1.0f;
 		if (t2 > 0.5f)
 		{
@@ -215,11 +215,11 @@ public class CameraPhaseChange : CameraEffectBase
 			if(camera_move_time == move_end_time)
 			{
 				alpha = 0.0f;
-				flag = true;
+				is_end = true;
 			}
 			m_pShipCtrl.SetAlpha (alpha, 0.0f);
 		}
-		return flag;
+		return is_end;
 	}
 
 	//==============================
@@ -278,8 +278,8 @@ public class CameraPhaseChange : CameraEffectBase
 		}
 	}
 
-	public void SetShipInOnly(bool flag)
+	public void SetShipInOnly(bool enable)
 	{
-		is_ship_in_only = flag;
+		is_ship_in_only = enable;
 	}
 }
