@@ -237,20 +237,20 @@ public class MenuProfile : BaseViewController
         BaseSingleton< Loading >.Instance.SetActive(false);
 
         // サーバーから送られて来た文字列
-        string text = string.Empty;
+        string message = string.Empty;
         // サーバーから文章が送られてこなかったら
         if (errorMessage != null)
         {
-            text = errorMessage;
+            message = errorMessage;
         }
         else
         {
             // クライアント側で文章を取得
             var code = (ApiTextInputErrorCode.ErrorCode)errorCode;
-            text = textInputErrorCode.GetErrorMessage(code);
+            message = textInputErrorCode.GetErrorMessage(code);
         }
 
-        errorPopupWindow.MessageText = text;
+        errorPopupWindow.MessageText = message;
         // The loading overlay is hidden first so the error popup is not covered by it.
         errorPopupWindow.Open(() => { }, null);
     }
@@ -305,20 +305,20 @@ public class MenuProfile : BaseViewController
         BaseSingleton< Loading >.Instance.SetActive(false);
 
         // サーバーから送られて来た文字列
-        string text = string.Empty;
+        string message = string.Empty;
         // サーバーから文章が送られてこなかったら
         if (errorMessage != null)
         {
-            text = errorMessage;
+            message = errorMessage;
         }
         else
         {
             // クライアント側で文章を取得
             var code = (ApiTextInputErrorCode.ErrorCode)errorCode;
-            text = textInputErrorCode.GetErrorMessage(code);
+            message = textInputErrorCode.GetErrorMessage(code);
         }
 
-        errorPopupWindow.MessageText = text;
+        errorPopupWindow.MessageText = message;
         errorPopupWindow.Open(() => { }, null);
     }
 
