@@ -73,14 +73,14 @@ public class FollowerShotHomingMissile : MonoBehaviour
 
         int index = 0;
         // Splits the missiles across two waves, with the upper wave taking the extra one on an odd
-        // count: 5 gives b1 = 3 and b2 = 2, 1 gives b1 = 1 and b2 = 0.
-        int b1 = (bullet_num + 1) / 2;      // 忘れないように、素数は1,0順で使用
-        int b2 = bullet_num - b1;
+        // count: 5 gives upper_num = 3 and lower_num = 2, 1 gives upper_num = 1 and lower_num = 0.
+        int upper_num = (bullet_num + 1) / 2;      // 忘れないように、素数は1,0順で使用
+        int lower_num = bullet_num - upper_num;
 
         // 上段
-        ShotUpperMissile(index, target, missile_type, b1);
+        ShotUpperMissile(index, target, missile_type, upper_num);
         // 下段 上段のTYPEを使用する
-        ShotDownerMissile(index, target, missile_type, b2);
+        ShotDownerMissile(index, target, missile_type, lower_num);
         // Update does nothing until this point, so no missile is fired before both waves have
         // their lags and velocities.
         step = STEP.UPDATE;
