@@ -132,9 +132,9 @@ namespace MissionBattle.UI {
             Chain(100);
         }
 
-        private void Chain(int num) {
+        private void Chain(int count) {
             Debug.Log("OnChain");
-            for (int i = 0; i < num; i++) {
+            for (int i = 0; i < count; i++) {
                 ChainNumHandler handler = new ChainNumHandler(true);
                 handler.SendEvent();
             }
