@@ -71,27 +71,27 @@ public class PerformanceNormalDemo : MonoBehaviour {
 			prf_gvg_attack[i] = EffectManager.Instance.LoadEffectPrefab( "gvg_attack" + i.ToString("d2") );
 		}
 
-		GameObject obj = null;
-		GameObject item = null;
+		GameObject effect_obj = null;
+		GameObject bullet_obj = null;
 		for( int i = 0; i < BULLET_GRADE; i++ )
 		{
 			my_bullet_list[i] = new List<GameObject>();
 			for( int j = 0; j < BULLET_MAX; j++ )
 			{
-				item = Instantiate(prf_my_bullet[i]);
-				item.transform.parent = bullet.transform;
+				bullet_obj = Instantiate(prf_my_bullet[i]);
+				bullet_obj.transform.parent = bullet.transform;
 				// Parked far away and inactive until CreateBulle fires it.
-				item.transform.position = new Vector3(1000.0f,1000.0f,1000.0f);
-				BulletTimer timer = item.AddComponent<BulletTimer>();
+				bullet_obj.transform.position = new Vector3(1000.0f,1000.0f,1000.0f);
+				BulletTimer timer = bullet_obj.AddComponent<BulletTimer>();
 				timer.timer = BULLET_LIFE_TIME;
-				item.SetActive(false);
+				bullet_obj.SetActive(false);
 
 				// The grade effect is a child, so it travels with the bullet.
-				obj = Instantiate(prf_gvg_attack[i]);
-				obj.transform.parent = item.transform;
-				obj.transform.localPosition = Vector3.zero;
+				effect_obj = Instantiate(prf_gvg_attack[i]);
+				effect_obj.transform.parent = bullet_obj.transform;
+				effect_obj.transform.localPosition = Vector3.zero;
 
-				my_bullet_list[i].Add(item);
+				my_bullet_list[i].Add(bullet_obj);
 			}
 		}
 		for( int i = 0; i < BULLET_GRADE; i++ )
@@ -99,18 +99,18 @@ public class PerformanceNormalDemo : MonoBehaviour {
 			rival_bullet_list[i] = new List<GameObject>();
 			for( int j = 0; j < BULLET_MAX; j++ )
 			{
-				item = Instantiate(prf_rival_bullet[i]);
-				item.transform.parent = bullet.transform;
-				item.transform.position = new Vector3(1000.0f,1000.0f,1000.0f);
-				BulletTimer timer = item.AddComponent<BulletTimer>();
+				bullet_obj = Instantiate(prf_rival_bullet[i]);
+				bullet_obj.transform.parent = bullet.transform;
+				bullet_obj.transform.position = new Vector3(1000.0f,1000.0f,1000.0f);
+				BulletTimer timer = bullet_obj.AddComponent<BulletTimer>();
 				timer.timer = BULLET_LIFE_TIME;
-				item.SetActive(false);
+				bullet_obj.SetActive(false);
 
-				obj = Instantiate(prf_gvg_attack[i]);
-				obj.transform.parent = item.transform;
-				obj.transform.localPosition = Vector3.zero;
+				effect_obj = Instantiate(prf_gvg_attack[i]);
+				effect_obj.transform.parent = bullet_obj.transform;
+				effect_obj.transform.localPosition = Vector3.zero;
 
-				rival_bullet_list[i].Add(item);
+				rival_bullet_list[i].Add(bullet_obj);
 			}
 		}
 
