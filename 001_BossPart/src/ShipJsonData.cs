@@ -137,9 +137,9 @@ public class CharPartsData : System.ICloneable
                 // The condition strings are copied into a new list so the part does not share the
                 // json's list.
                 this.skillCondition = new List<string>();
-                foreach (string str in shipPartsInfoJson.condition)
+                foreach (string condition in shipPartsInfoJson.condition)
                 {
-                    this.skillCondition.Add(str);
+                    this.skillCondition.Add(condition);
                 }
             }
         }
@@ -159,9 +159,9 @@ public class CharPartsData : System.ICloneable
         if (this.skillCondition != null)
         {
             dockPartsData.skillCondition = new List<string>();
-            foreach (string str in this.skillCondition)
+            foreach (string condition in this.skillCondition)
             {
-                dockPartsData.skillCondition.Add(str);
+                dockPartsData.skillCondition.Add(condition);
             }
         }
         return dockPartsData;
