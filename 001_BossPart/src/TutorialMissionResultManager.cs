@@ -313,11 +313,11 @@ public class TutorialMissionResultManager : BaseSceneManager
 	/// <summary>
 	/// tutorial_container holds the full-screen ScreenBtn that advances the FSM.
 	/// </summary>
-	private void ScreenBtnActivity(bool flag) {
-		tutorial_container.SetActive(flag);
+	private void ScreenBtnActivity(bool active) {
+		tutorial_container.SetActive(active);
 	}
 
-	private void MessageWindowActivity(bool flag) {
-		tutorial_top.SetActive(flag);
+	private void MessageWindowActivity(bool active) {
+		tutorial_top.SetActive(active);
 	}
 }
