@@ -198,10 +198,10 @@ public class TutorialMissionSelectManager : BaseFSMEvents
 		// Waits one frame after SetScene activates the scene before the list buttons start to
 		// move.
 		yield return new WaitForEndOfFrame();
-		GameObject[] array = listBtns;
-		foreach (GameObject gameObject in array)
+		GameObject[] buttons = listBtns;
+		foreach (GameObject button in buttons)
 		{
-			LeanTween.moveLocalX(gameObject, 0f, 0.5f).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.moveLocalX(button, 0f, 0.5f).setEase(LeanTweenType.easeOutExpo);
 			yield return new WaitForSeconds(0.05f);
 		}
 		// Each button slides to local x 0 over 0.5 s, and the starts are 0.05 s apart. This final
@@ -214,10 +214,10 @@ public class TutorialMissionSelectManager : BaseFSMEvents
 	{
 		SetScene(0);
 		yield return new WaitForEndOfFrame();
-		GameObject[] array = listBtns;
-		foreach (GameObject gameObject in array)
+		GameObject[] buttons = listBtns;
+		foreach (GameObject button in buttons)
 		{
-			LeanTween.moveLocalX(gameObject, 0f, 0.5f).setEase(LeanTweenType.easeOutExpo);
+			LeanTween.moveLocalX(button, 0f, 0.5f).setEase(LeanTweenType.easeOutExpo);
 			yield return new WaitForSeconds(0.05f);
 		}
 		yield return new WaitForSeconds(0.6f);
