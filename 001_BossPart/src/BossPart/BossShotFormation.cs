@@ -236,7 +236,7 @@ namespace BossPart {
 					break;
 				case STEP.UPDATE:
 					timer += Time.deltaTime;
-					bool flag = true;
+					bool is_all_shot = true;
 					for( int i=0; i<is_shot.Length; i++ ) {
 						if( !is_shot[i] && timer >= shot_lag[i] ) {
 							if( shotPoint[i] != null ) {
@@ -249,12 +249,12 @@ namespace BossPart {
 							is_shot[i] = true;
 						}
 						if( !is_shot[i] ) {
-							flag = false;
+							is_all_shot = false;
 						}
 						
 					}
 					//終了
-					if( flag ) {
+					if( is_all_shot ) {
 						for( int i=0; i<shotPoint.Length; i++ ) {
 							// Shot points are temporary objects made by the Create methods and are
 							// destroyed once every one has fired.
