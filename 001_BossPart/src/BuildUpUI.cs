@@ -501,16 +501,16 @@ public class BuildUpUI : MonoBehaviour
 			if (IncreaseLv > 0) {
 				// Cost is a single call with the target level, not a sum of per-level steps; for
 				// example Lv 10 with upLv 3 asks NeedExp for 13.
-				totalCost += (int)chara_info.NeedExp (chara_info.Lv + upLv);
+				totalCost += chara_info.NeedExp (chara_info.Lv + upLv);
 			}
 			if (IncreaseQuestSkillLv > 0) {
-				totalCost += (int)chara_info.QuestSkillNeedExp (chara_info.QuestSkillLv + questUpLv);
+				totalCost += chara_info.QuestSkillNeedExp (chara_info.QuestSkillLv + questUpLv);
 			}
 			if(IncreaseRegularSkillLv > 0) {
-				totalCost += (int)chara_info.GvGRegularSkillNeedExp(chara_info.GvGRegularSkillLv + regularUpLv) ;
+				totalCost += chara_info.GvGRegularSkillNeedExp(chara_info.GvGRegularSkillLv + regularUpLv) ;
 			}
 			if(IncreaseSupportSkillLv > 0) {
-				totalCost += (int)chara_info.GvGSupportSkillNeedExp(chara_info.GvGSupportSkillLv + supportUpLv) ;
+				totalCost += chara_info.GvGSupportSkillNeedExp(chara_info.GvGSupportSkillLv + supportUpLv) ;
 			}
 			
 			return totalCost;
