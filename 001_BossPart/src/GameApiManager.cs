@@ -1535,9 +1535,9 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 				return ENUM_CORRESPOND_STATUS.ERROR;
 			}
 			// HTML判定
-			string text = www.text;
+			string body = www.text;
 			// A body starting with "<" is taken to be an HTML error page, not API data.
-			if (text.StartsWith("<"))
+			if (body.StartsWith("<"))
 			{
 				return ENUM_CORRESPOND_STATUS.ERROR;
 			}
@@ -1550,9 +1550,9 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 			}
 
 			// JSON判定
-			if (text.StartsWith("{"))
+			if (body.StartsWith("{"))
 			{
-				Dictionary<string, object> parsed_hash = DataSerializer.Deserialize(text);
+				Dictionary<string, object> parsed_hash = DataSerializer.Deserialize(body);
 				// A missing "status" key is read as the default and falls to the success branch,
 				// as does any value other than 1 or 2.
 				int response_status = DictionaryExtension.GetObject<int>(parsed_hash, "status", false);
