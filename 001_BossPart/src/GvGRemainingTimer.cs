@@ -115,8 +115,8 @@ public class GvGRemainingTimer : MonoBehaviour
     private void StartTimeUpEffect()
     {
         // FINISH moves to END within the same frame, so the effect component is added only once.
-        GvGTimeUpEffect component = gameObject.AddComponent<GvGTimeUpEffect>();
-        component.StartEffect(frontPanelObject);
+        GvGTimeUpEffect timeUpEffect = gameObject.AddComponent<GvGTimeUpEffect>();
+        timeUpEffect.StartEffect(frontPanelObject);
     }
 
     public void SetDiffTime(DateTime accessTime)
