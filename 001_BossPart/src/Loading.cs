@@ -45,10 +45,10 @@ public class Loading : BaseSingleton<Loading>
         get { return container.activeSelf; }
     }
 
-    public void SetActive(bool flag)
+    public void SetActive(bool active)
     {
         if (0 < loadingIdList.Count) { return; }
-        container.SetActive(flag);
+        container.SetActive(active);
     }
 
     public bool ScalerActivate
