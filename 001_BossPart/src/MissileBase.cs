@@ -8,11 +8,11 @@ public class MissileBase : AttackObject {
 	/// <summary>
 	/// Has no effect on objects without a SphereCollider.
 	/// </summary>
-	public void IsColliderEnable(bool flag)
+	public void IsColliderEnable(bool enable)
 	{
 		var col = this.gameObject.GetComponent<SphereCollider> ();
 		if (col != null) {
-			col.enabled = flag;
+			col.enabled = enable;
 		}
 	}
 }
