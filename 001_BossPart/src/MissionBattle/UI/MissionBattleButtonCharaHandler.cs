@@ -58,9 +58,9 @@ namespace MissionBattle.UI
 			this.textureChara.mainTexture = tex;
 		}
 
-		private void SetCharaIconActive(bool flag)
+		private void SetCharaIconActive(bool active)
 		{
-			Color color = flag ? Color.white : Color.gray;
+			Color color = active ? Color.white : Color.gray;
 
 			// Tweens the colour of this object, so children that follow it fade to grey when
 			// disabled.
