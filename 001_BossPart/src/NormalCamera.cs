@@ -92,9 +92,9 @@ public class NormalCamera : EffectCameraBase
 		step = STEP.INIT;
 	}
 
-	public void SetUpdate(bool flag)
+	public void SetUpdate(bool enable)
 	{
-		is_update = flag;
+		is_update = enable;
 	}
 
 	/// <summary>
