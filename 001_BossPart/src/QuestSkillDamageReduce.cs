@@ -51,9 +51,9 @@ public class QuestSkillDamageReduce : QuestSkillBase
 				// ｶﾒﾗｴﾌｪｸﾄのみ表示
 				this.quest_camera_data = this.gameObject.AddComponent<QuestSkillMyShipCamera>();
 				GameObject prefab = null;
-				var str = this.battle_party_data.quest_skill_data.effect_id;
+				var effect_id = this.battle_party_data.quest_skill_data.effect_id;
 				// Every effect_id currently maps to the same camera prefab.
-				switch(str){
+				switch(effect_id){
 				default: prefab = EffectManager.Instance.LoadEffectPrefab("skill_c_nd00"); break;
 				}
 				quest_camera_data.Init(prefab);
