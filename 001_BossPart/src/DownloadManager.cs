@@ -39,14 +39,12 @@ public class DownloadManager : MonoBehaviour
 
 		public string GetTempFolderPath()
 		{
-			string path = Application.temporaryCachePath + "/" + name;
-			return path;
+			return Application.temporaryCachePath + "/" + name;
 		}
 
 		public string GetTempFolderUrl()
 		{
-			string path = "file://" + GetTempFolderPath();
-			return path;
+			return "file://" + GetTempFolderPath();
 		}
 
 		public string GetDownloadMessage() {
@@ -239,8 +237,7 @@ public class DownloadManager : MonoBehaviour
 	/// <param name="url">URL.</param>
 	private WWW CreateWWW(string url) {
 		//HttpClientからWWWデータ取得
-		WWW www = HttpClient.CreateWWW(url, null);
-		return www;
+		return HttpClient.CreateWWW(url, null);
 	}
 
 	/// <summary>
@@ -383,11 +380,11 @@ public class DownloadManager : MonoBehaviour
 		if( www.error == null ) {
 			string[] line = www.text.Replace("\r", "").Split('\n');
 
-			foreach( string text in line ) {
-				if( string.IsNullOrEmpty(text) )
+			foreach( string entry in line ) {
+				if( string.IsNullOrEmpty(entry) )
 					continue;
 
-				string[] token = text.Split(',');
+				string[] token = entry.Split(',');
 				string data_name = token[0];
 				string data_hash = token[1];
 				int data_version = int.Parse(token[2]);
@@ -713,8 +710,8 @@ public class DownloadManager : MonoBehaviour
 		package_data.Clear();
 
 		// ダウンロード済みのアセットバンドルを解放
-		foreach( AssetBundle b in bundle_data ) {
-			b.Unload( true );
+		foreach( AssetBundle bundle in bundle_data ) {
+			bundle.Unload( true );
 		}
 		bundle_data.Clear();
 
@@ -1114,8 +1111,7 @@ DebugUtils.LogWarning("firstSizeCheck");
 		if (downloader_progress_bar.value == 0) {
 			return ((float)downloaededSize)/((float)totalSize);
 		} else {
-			float time = ((float)downloaededSize)/((float)totalSize);
-			return time;
+			return ((float)downloaededSize)/((float)totalSize);
 		}
 	}
 
