@@ -179,8 +179,7 @@ namespace MissionBattle.Follower
         public float GetHpRatio()
         {
             // Divides by MaxHP, so a max of 0 gives NaN or infinity.
-            float rate = (float)NowHP / (float)MaxHP;
-            return rate;
+            return (float)NowHP / (float)MaxHP;
         }
 
         public STATUS GetStatus()
