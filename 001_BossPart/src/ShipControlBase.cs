@@ -153,8 +153,7 @@ public class ShipControlBase : MonoBehaviour {
 
     public float GetHpRatio() {
         // If MaxHP is 0 this float division gives NaN or infinity instead of throwing.
-        float ret = (float)NowHP / (float)MaxHP;
-        return ret;
+        return (float)NowHP / (float)MaxHP;
     }
 
 	public STATUS GetStatus(){
