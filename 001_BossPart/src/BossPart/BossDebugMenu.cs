@@ -178,8 +178,8 @@ namespace BossPart
 				// プレイヤー船のHPを1にする
 				case "PlayerHp1":
 					DebugUtils.Log( btn.name );
-					BossShipControl control2 = BossQuestBattleManager.Get().player_ship.GetComponent<BossShipControl>();
-					control2.ApplyDamage( control2.NowHP - 1 );
+					BossShipControl playerControl = BossQuestBattleManager.Get().player_ship.GetComponent<BossShipControl>();
+					playerControl.ApplyDamage( playerControl.NowHP - 1 );
 					break;
 
 				// 攻撃タイミングを即時にする
