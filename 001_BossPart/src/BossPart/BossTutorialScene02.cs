@@ -64,8 +64,8 @@ namespace BossPart
 				// Fills the first character's skill points so the swipe shown by the marker can
 				// actually fire the skill.
 				BossHudManager.Instance.AddSkillPoint(0, 1000);
-				BattlePartyData battlePartyDatum = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[0];
-				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(battlePartyDatum, true);
+				BattlePartyData partyData = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[0];
+				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(partyData, true);
 				MissionBattleCharaIconHandler iconHandler = charaIcon.GetComponent<MissionBattleCharaIconHandler>();
 				if (iconHandler != null)
 				{
@@ -106,10 +106,10 @@ namespace BossPart
 		{
 			GameObject mainPanel = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel");
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
-				BattlePartyData battlePartyDatum = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[0];
+				BattlePartyData partyData = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[0];
 				// Re-enabled every frame while waiting, so the first character's skill stays
 				// usable until a target marker appears.
-				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(battlePartyDatum, true);
+				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(partyData, true);
 				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
 				return targetMarker != null;
 			}), new System.Action(() => {
