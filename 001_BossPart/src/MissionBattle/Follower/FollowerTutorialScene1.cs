@@ -416,12 +416,12 @@ namespace MissionBattle.Follower
 		{
 			this.chara_icon_copy.SetActive(true);
 			UISprite[] componentsInChildren = this.chara_icon_copy.GetComponentsInChildren<UISprite>();
-			foreach (UISprite uISprite in componentsInChildren)
+			foreach (UISprite sprite in componentsInChildren)
 			{
-				Color color = uISprite.color;
+				Color color = sprite.color;
 				// This is a name match on a substring, so any sprite whose name contains
 				// "CooldownGauge" stays visible.
-				if (uISprite.name.IndexOf("CooldownGauge") > -1)
+				if (sprite.name.IndexOf("CooldownGauge") > -1)
 				{
 					color.a = 1f;
 				}
@@ -429,7 +429,7 @@ namespace MissionBattle.Follower
 				{
 					color.a = 0f;
 				}
-				uISprite.color = color;
+				sprite.color = color;
 			}
 			this.chara_icon_copy.transform.FindChild("Main/Button_Chara").gameObject.SetActive(false);
 		}
@@ -437,13 +437,13 @@ namespace MissionBattle.Follower
 		public void ResetCoolGaugeActive()
 		{
 			UISprite[] componentsInChildren = this.chara_icon_copy.GetComponentsInChildren<UISprite>();
-			foreach (UISprite uISprite in componentsInChildren)
+			foreach (UISprite sprite in componentsInChildren)
 			{
-				Color color = uISprite.color;
+				Color color = sprite.color;
 				// Every sprite alpha is restored to 1, not to its earlier value, so sprites that
 				// started partly transparent come back fully opaque.
 				color.a = 1f;
-				uISprite.color = color;
+				sprite.color = color;
 			}
 			this.chara_icon_copy.transform.FindChild("Main/Button_Chara").gameObject.SetActive(true);
 			this.chara_icon_copy.SetActive(false);
