@@ -51,16 +51,16 @@ public class GuildBattlePartyPotentialSkillPopup : ConfirmPopupBase
 			{	
 				// A row is only created when the pool is shorter than the list, so the pool grows
 				// to the largest list seen and never shrinks.
-				var obj = Instantiate (potentialSkillPrefab) as GuildBattlePartyPotentialInfoObject;
+				var skillObject = Instantiate (potentialSkillPrefab) as GuildBattlePartyPotentialInfoObject;
 				// The two-digit index suffix, such as "_skill03", keeps the names in list order
 				// when the table sorts its children by name.
-				obj.name = "_skill" + i.ToString ("00");
-				obj.transform.SetParent (table.transform);
-				obj.transform.localScale = Vector3.one;
-				obj.transform.localPosition = Vector3.zero;
+				skillObject.name = "_skill" + i.ToString ("00");
+				skillObject.transform.SetParent (table.transform);
+				skillObject.transform.localScale = Vector3.one;
+				skillObject.transform.localPosition = Vector3.zero;
 
 				// 文言追加.
-				skillObjectList.Add (obj);
+				skillObjectList.Add (skillObject);
 			}
 
 			// データを設定する
