@@ -246,47 +246,47 @@ public class MissionResultConditionViewController : BaseViewController {
 		conditionBar.gameObject.SetActive(true);
 
 		for(int i = 0; i < conditionNum; i++){
-			var obj = Instantiate(this.prefabCondition) as GameObject;
+			var conditionObj = Instantiate(this.prefabCondition) as GameObject;
 
-			obj.name = "Button_DropRequirementList" + string.Format("{0:D2}", i);
+			conditionObj.name = "Button_DropRequirementList" + string.Format("{0:D2}", i);
 			//親子設定
-			obj.transform.parent = conditionGrid.transform;
-			obj.transform.localScale = Vector3.one;
+			conditionObj.transform.parent = conditionGrid.transform;
+			conditionObj.transform.localScale = Vector3.one;
 			
 			//値設定
-			StageDropConditionSetting scr = obj.GetComponent<StageDropConditionSetting>();
-			scr.Label_Condition.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Requirement;
-			scr.Label_Reward.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Name;
+			StageDropConditionSetting conditionSetting = conditionObj.GetComponent<StageDropConditionSetting>();
+			conditionSetting.Label_Condition.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Requirement;
+			conditionSetting.Label_Reward.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Name;
 			
-			string tmp = receiveMissionResultData.Requirement_Drop_Condition_List[i].Name;
+			string rewardName = receiveMissionResultData.Requirement_Drop_Condition_List[i].Name;
 			
 			// setItemString starts as the raw name. This call may replace it, and it is then
 			// copied into the reward label.
-			setItemString = tmp;
-			ItemCategorySelector(receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Type,receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Id, scr.Texture_Reward,receiveMissionResultData.Requirement_Drop_Condition_List[i].Name,tmp);
-			scr.Label_Reward.text = setItemString;
+			setItemString = rewardName;
+			ItemCategorySelector(receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Type,receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Id, conditionSetting.Texture_Reward,receiveMissionResultData.Requirement_Drop_Condition_List[i].Name,rewardName);
+			conditionSetting.Label_Reward.text = setItemString;
 			
 			// Star ranks are shown only for item types 2 and 5.
 			if (receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Type == 2 || receiveMissionResultData.Requirement_Drop_Condition_List[i].Item_Type == 5)
 			{
-				scr.StarObj.SetActive(true);
-				scr.Label_StarNum.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Rank.ToString();
+				conditionSetting.StarObj.SetActive(true);
+				conditionSetting.Label_StarNum.text = receiveMissionResultData.Requirement_Drop_Condition_List[i].Rank.ToString();
 			}
 			else
 			{
-				scr.StarObj.SetActive(false);
+				conditionSetting.StarObj.SetActive(false);
 			}
 			
 			// Any positive Clear_Flag counts as cleared.
 			if (receiveMissionResultData.Requirement_Drop_Condition_List[i].Clear_Flag > 0 )
 			{
-				scr.Sprite_Clear.spriteName = "missionselect_cleared_on";
+				conditionSetting.Sprite_Clear.spriteName = "missionselect_cleared_on";
 			}
 			else
 			{
-				scr.Sprite_Clear.spriteName = "missionselect_cleared_off";
+				conditionSetting.Sprite_Clear.spriteName = "missionselect_cleared_off";
 			}
-			conditionGrid.AddChild(obj.transform);
+			conditionGrid.AddChild(conditionObj.transform);
 
 		}
 		conditionGrid.repositionNow = true;
