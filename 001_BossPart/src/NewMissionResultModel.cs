@@ -1116,87 +1116,87 @@ public class NewMissionResultModel
 				MissionResultDataList.ResultDetailData.missionClear = result.GetObject<bool>("missionClear");
 			}
 			if (result.ContainsKey ("missionInfo")) {
-				Dictionary<string,object> tmp = result.GetObject<Dictionary<string,object>>("missionInfo");
+				Dictionary<string,object> missionInfoJson = result.GetObject<Dictionary<string,object>>("missionInfo");
 				MissionResultDataList.ResultDetailData.MissionInfoData = new MissionInfo();
 
-				if(tmp.ContainsKey("banner_image")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.banner_image = tmp.GetObject<int>("banner_image");
+				if(missionInfoJson.ContainsKey("banner_image")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.banner_image = missionInfoJson.GetObject<int>("banner_image");
 				}
 
-				if(tmp.ContainsKey("description")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.description = tmp.GetObject<string>("description");
+				if(missionInfoJson.ContainsKey("description")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.description = missionInfoJson.GetObject<string>("description");
 				}
 
-				if(tmp.ContainsKey("end_at")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.end_at = tmp.GetObject<string>("end_at");
+				if(missionInfoJson.ContainsKey("end_at")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.end_at = missionInfoJson.GetObject<string>("end_at");
 				}
 
-				if(tmp.ContainsKey("explanation_image")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.explanation_image = tmp.GetObject<int>("explanation_image");
+				if(missionInfoJson.ContainsKey("explanation_image")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.explanation_image = missionInfoJson.GetObject<int>("explanation_image");
 				}
 
-				if(tmp.ContainsKey("flag_pos_x")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.flag_pos_x = tmp.GetObject<int>("flag_pos_x");
+				if(missionInfoJson.ContainsKey("flag_pos_x")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.flag_pos_x = missionInfoJson.GetObject<int>("flag_pos_x");
 				}
 
-				if(tmp.ContainsKey("flag_pos_y")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.flag_pos_y = tmp.GetObject<int>("flag_pos_y");
+				if(missionInfoJson.ContainsKey("flag_pos_y")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.flag_pos_y = missionInfoJson.GetObject<int>("flag_pos_y");
 				}
 
-				if(tmp.ContainsKey("id")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.id = tmp.GetObject<int>("id");
+				if(missionInfoJson.ContainsKey("id")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.id = missionInfoJson.GetObject<int>("id");
 				}
 
-				if(tmp.ContainsKey("kind")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.kind = tmp.GetObject<int>("kind");
+				if(missionInfoJson.ContainsKey("kind")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.kind = missionInfoJson.GetObject<int>("kind");
 				}
 
-				if(tmp.ContainsKey("loop_flag")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.loop_flag = tmp.GetObject<int>("loop_flag");
+				if(missionInfoJson.ContainsKey("loop_flag")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.loop_flag = missionInfoJson.GetObject<int>("loop_flag");
 				}
 
-				if(tmp.ContainsKey("mission_no")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.mission_no = tmp.GetObject<string>("mission_no");
+				if(missionInfoJson.ContainsKey("mission_no")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.mission_no = missionInfoJson.GetObject<string>("mission_no");
 				}
 
-				if(tmp.ContainsKey("name")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.name = tmp.GetObject<string>("name");
+				if(missionInfoJson.ContainsKey("name")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.name = missionInfoJson.GetObject<string>("name");
 				}
 
-				if(tmp.ContainsKey("sequence")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.sequence = tmp.GetObject<int>("sequence");
+				if(missionInfoJson.ContainsKey("sequence")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.sequence = missionInfoJson.GetObject<int>("sequence");
 				}
 
-				if(tmp.ContainsKey("ship_plan_id")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.ship_plan_id = tmp.GetObject<int>("ship_plan_id");
+				if(missionInfoJson.ContainsKey("ship_plan_id")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.ship_plan_id = missionInfoJson.GetObject<int>("ship_plan_id");
 				}
 
-				if(tmp.ContainsKey("space_id")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.space_id = tmp.GetObject<int>("space_id");
+				if(missionInfoJson.ContainsKey("space_id")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.space_id = missionInfoJson.GetObject<int>("space_id");
 				}
 
-				if(tmp.ContainsKey("start_at")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.start_at = tmp.GetObject<string>("start_at");
+				if(missionInfoJson.ContainsKey("start_at")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.start_at = missionInfoJson.GetObject<string>("start_at");
 				}
 
-				if(tmp.ContainsKey("story_view_flag")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.story_view_flag = tmp.GetObject<int>("story_view_flag");
+				if(missionInfoJson.ContainsKey("story_view_flag")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.story_view_flag = missionInfoJson.GetObject<int>("story_view_flag");
 				}
 
-				if(tmp.ContainsKey("type")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.type = tmp.GetObject<int>("type");
+				if(missionInfoJson.ContainsKey("type")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.type = missionInfoJson.GetObject<int>("type");
 				}
 
-				if(tmp.ContainsKey("unlock_id")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.unlock_id = tmp.GetObject<int>("unlock_id");
+				if(missionInfoJson.ContainsKey("unlock_id")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.unlock_id = missionInfoJson.GetObject<int>("unlock_id");
 				}
 
-				if(tmp.ContainsKey("updated_at")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.updated_at = tmp.GetObject<string>("updated_at");
+				if(missionInfoJson.ContainsKey("updated_at")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.updated_at = missionInfoJson.GetObject<string>("updated_at");
 				}
 
-				if(tmp.ContainsKey("week")){
-					MissionResultDataList.ResultDetailData.MissionInfoData.week = tmp.GetObject<int>("week");
+				if(missionInfoJson.ContainsKey("week")){
+					MissionResultDataList.ResultDetailData.MissionInfoData.week = missionInfoJson.GetObject<int>("week");
 				}
 			}
 
@@ -1455,14 +1455,14 @@ public class NewMissionResultModel
 				// The piece map is read under the string keys "1" through "6", and each piece is
 				// stored under the same key. All six keys must be present in the reply.
 				for( int i=0; i<6; i++ ){
-					Dictionary<string,object> tmp = planPieceList.GetObject<Dictionary<string,object>>((i+1).ToString());
+					Dictionary<string,object> pieceJson = planPieceList.GetObject<Dictionary<string,object>>((i+1).ToString());
 					PlanPieceDetail tmpPiece = new PlanPieceDetail();
-					tmpPiece.count = tmp.GetObject<int>("count");
-					tmpPiece.id = tmp.GetObject<int>("id");
-					tmpPiece.name = tmp.GetObject<string>("name");
-					tmpPiece.piece_no = tmp.GetObject<int>("piece_no");
-					tmpPiece.plan_id = tmp.GetObject<int>("plan_id");
-					tmpPiece.updated_at = tmp.GetObject<string>("updated_at");
+					tmpPiece.count = pieceJson.GetObject<int>("count");
+					tmpPiece.id = pieceJson.GetObject<int>("id");
+					tmpPiece.name = pieceJson.GetObject<string>("name");
+					tmpPiece.piece_no = pieceJson.GetObject<int>("piece_no");
+					tmpPiece.plan_id = pieceJson.GetObject<int>("plan_id");
+					tmpPiece.updated_at = pieceJson.GetObject<string>("updated_at");
 					MissionResultDataList.ResultDetailData.ShipPlanDataList.piece.Add((i+1).ToString(),tmpPiece);
 				}
 			}
@@ -1473,39 +1473,39 @@ public class NewMissionResultModel
 					// SpaceInfoData stays null.
 					Type tmpType = result["spaceInfo"].GetType();
 					if(tmpType==typeof(Dictionary<string,object>)){
-						Dictionary<string,object> tmp = result.GetObject<Dictionary<string,object>>("spaceInfo");
+						Dictionary<string,object> spaceInfoJson = result.GetObject<Dictionary<string,object>>("spaceInfo");
 						MissionResultDataList.ResultDetailData.SpaceInfoData = new SpaceInfo();
 
-						if(tmp.ContainsKey("description")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.description = tmp.GetObject<string>("description");
+						if(spaceInfoJson.ContainsKey("description")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.description = spaceInfoJson.GetObject<string>("description");
 						}
 
-						if(tmp.ContainsKey("end_at")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.end_at = tmp.GetObject<string>("end_at");
+						if(spaceInfoJson.ContainsKey("end_at")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.end_at = spaceInfoJson.GetObject<string>("end_at");
 						}
 
-						if(tmp.ContainsKey("id")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.id = tmp.GetObject<int>("id");
+						if(spaceInfoJson.ContainsKey("id")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.id = spaceInfoJson.GetObject<int>("id");
 						}
 
-						if(tmp.ContainsKey("name")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.name = tmp.GetObject<string>("name");
+						if(spaceInfoJson.ContainsKey("name")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.name = spaceInfoJson.GetObject<string>("name");
 						}
 
-						if(tmp.ContainsKey("space_no")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.space_no = tmp.GetObject<int>("space_no");
+						if(spaceInfoJson.ContainsKey("space_no")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.space_no = spaceInfoJson.GetObject<int>("space_no");
 						}
 
-						if(tmp.ContainsKey("start_at")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.start_at = tmp.GetObject<string>("start_at");
+						if(spaceInfoJson.ContainsKey("start_at")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.start_at = spaceInfoJson.GetObject<string>("start_at");
 						}
 
-						if(tmp.ContainsKey("unlock_id")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.unlock_id = tmp.GetObject<int>("unlock_id");
+						if(spaceInfoJson.ContainsKey("unlock_id")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.unlock_id = spaceInfoJson.GetObject<int>("unlock_id");
 						}
 
-						if(tmp.ContainsKey("updated_at")){
-							MissionResultDataList.ResultDetailData.SpaceInfoData.updated_at = tmp.GetObject<string>("updated_at");
+						if(spaceInfoJson.ContainsKey("updated_at")){
+							MissionResultDataList.ResultDetailData.SpaceInfoData.updated_at = spaceInfoJson.GetObject<string>("updated_at");
 						}
 					}
 				}
@@ -1515,39 +1515,39 @@ public class NewMissionResultModel
 				// A stageClear sent as a list is skipped, and StageClearData stays null. Any other
 				// shape is read as an object.
 				if(!result["stageClear"].GetType().Equals(typeof(List<object>))){
-					Dictionary<string,object> tmp = result.GetObject<Dictionary<string,object>>("stageClear");
+					Dictionary<string,object> stageClearJson = result.GetObject<Dictionary<string,object>>("stageClear");
 					MissionResultDataList.ResultDetailData.StageClearData = new StageClear();
 
-					if(tmp.ContainsKey("clear_flag")){
-						MissionResultDataList.ResultDetailData.StageClearData.clear_flag = tmp.GetObject<int>("clear_flag");
+					if(stageClearJson.ContainsKey("clear_flag")){
+						MissionResultDataList.ResultDetailData.StageClearData.clear_flag = stageClearJson.GetObject<int>("clear_flag");
 					}
 
-					if(tmp.ContainsKey("cleared_count")){
-						MissionResultDataList.ResultDetailData.StageClearData.cleared_count = tmp.GetObject<int>("cleared_count");
+					if(stageClearJson.ContainsKey("cleared_count")){
+						MissionResultDataList.ResultDetailData.StageClearData.cleared_count = stageClearJson.GetObject<int>("cleared_count");
 					}
 
-					if(tmp.ContainsKey("high_score")){
-						MissionResultDataList.ResultDetailData.StageClearData.high_score = tmp.GetObject<int>("high_score");
+					if(stageClearJson.ContainsKey("high_score")){
+						MissionResultDataList.ResultDetailData.StageClearData.high_score = stageClearJson.GetObject<int>("high_score");
 					}
 
-					if(tmp.ContainsKey("is_highscore")){
-						MissionResultDataList.ResultDetailData.StageClearData.is_highscore = tmp.GetObject<bool>("is_highscore");
+					if(stageClearJson.ContainsKey("is_highscore")){
+						MissionResultDataList.ResultDetailData.StageClearData.is_highscore = stageClearJson.GetObject<bool>("is_highscore");
 					}
 
-					if(tmp.ContainsKey("one_before_updated_at")){
-						MissionResultDataList.ResultDetailData.StageClearData.one_before_updated_at = tmp.GetObject<string>("one_before_updated_at");
+					if(stageClearJson.ContainsKey("one_before_updated_at")){
+						MissionResultDataList.ResultDetailData.StageClearData.one_before_updated_at = stageClearJson.GetObject<string>("one_before_updated_at");
 					}
 
-					if(tmp.ContainsKey("score")){
-						MissionResultDataList.ResultDetailData.StageClearData.score = tmp.GetObject<int>("score");
+					if(stageClearJson.ContainsKey("score")){
+						MissionResultDataList.ResultDetailData.StageClearData.score = stageClearJson.GetObject<int>("score");
 					}
 
-					if(tmp.ContainsKey("stage_id")){
-						MissionResultDataList.ResultDetailData.StageClearData.stage_id = tmp.GetObject<int>("stage_id");
+					if(stageClearJson.ContainsKey("stage_id")){
+						MissionResultDataList.ResultDetailData.StageClearData.stage_id = stageClearJson.GetObject<int>("stage_id");
 					}
 
-					if(tmp.ContainsKey("updated_at")){
-						MissionResultDataList.ResultDetailData.StageClearData.updated_at = tmp.GetObject<string>("updated_at");
+					if(stageClearJson.ContainsKey("updated_at")){
+						MissionResultDataList.ResultDetailData.StageClearData.updated_at = stageClearJson.GetObject<string>("updated_at");
 					}
 				}
 			}
@@ -1557,90 +1557,90 @@ public class NewMissionResultModel
 				// As with stageClear, a list value here leaves StageInfoData null.
 				if(!result["stageInfo"].GetType().Equals(typeof(List<object>))){
 				
-					Dictionary<string,object> tmp = result.GetObject<Dictionary<string,object>>("stageInfo");
+					Dictionary<string,object> stageInfoJson = result.GetObject<Dictionary<string,object>>("stageInfo");
 					MissionResultDataList.ResultDetailData.StageInfoData = new StageInfo();
-					if(tmp.ContainsKey("background")){
-						MissionResultDataList.ResultDetailData.StageInfoData.background = tmp.GetObject<int>("background");
+					if(stageInfoJson.ContainsKey("background")){
+						MissionResultDataList.ResultDetailData.StageInfoData.background = stageInfoJson.GetObject<int>("background");
 					}
 
-					if(tmp.ContainsKey("bgm")){
-						MissionResultDataList.ResultDetailData.StageInfoData.bgm = tmp.GetObject<string>("bgm");
+					if(stageInfoJson.ContainsKey("bgm")){
+						MissionResultDataList.ResultDetailData.StageInfoData.bgm = stageInfoJson.GetObject<string>("bgm");
 					}
 
-					if(tmp.ContainsKey("boss_bgm")){
-						MissionResultDataList.ResultDetailData.StageInfoData.boss_bgm = tmp.GetObject<string>("boss_bgm");
+					if(stageInfoJson.ContainsKey("boss_bgm")){
+						MissionResultDataList.ResultDetailData.StageInfoData.boss_bgm = stageInfoJson.GetObject<string>("boss_bgm");
 					}
 
-					if(tmp.ContainsKey("cloud_path")){
-						MissionResultDataList.ResultDetailData.StageInfoData.cloud_path = tmp.GetObject<string>("cloud_path");
+					if(stageInfoJson.ContainsKey("cloud_path")){
+						MissionResultDataList.ResultDetailData.StageInfoData.cloud_path = stageInfoJson.GetObject<string>("cloud_path");
 					}
 
-					if(tmp.ContainsKey("daily_playable_count")){
-						MissionResultDataList.ResultDetailData.StageInfoData.daily_playable_count = tmp.GetObject<int>("daily_playable_count");
+					if(stageInfoJson.ContainsKey("daily_playable_count")){
+						MissionResultDataList.ResultDetailData.StageInfoData.daily_playable_count = stageInfoJson.GetObject<int>("daily_playable_count");
 					}
 
-					if(tmp.ContainsKey("description")){
-						MissionResultDataList.ResultDetailData.StageInfoData.description = tmp.GetObject<string>("description");
+					if(stageInfoJson.ContainsKey("description")){
+						MissionResultDataList.ResultDetailData.StageInfoData.description = stageInfoJson.GetObject<string>("description");
 					}
 
-					if(tmp.ContainsKey("exp")){
-						MissionResultDataList.ResultDetailData.StageInfoData.exp = tmp.GetObject<int>("exp");
+					if(stageInfoJson.ContainsKey("exp")){
+						MissionResultDataList.ResultDetailData.StageInfoData.exp = stageInfoJson.GetObject<int>("exp");
 					}
 
-					if(tmp.ContainsKey("icon")){
-						MissionResultDataList.ResultDetailData.StageInfoData.icon = tmp.GetObject<int>("icon");
+					if(stageInfoJson.ContainsKey("icon")){
+						MissionResultDataList.ResultDetailData.StageInfoData.icon = stageInfoJson.GetObject<int>("icon");
 					}
 
-					if(tmp.ContainsKey("icon_view_type")){
-						MissionResultDataList.ResultDetailData.StageInfoData.icon_view_type = tmp.GetObject<int>("icon_view_type");
+					if(stageInfoJson.ContainsKey("icon_view_type")){
+						MissionResultDataList.ResultDetailData.StageInfoData.icon_view_type = stageInfoJson.GetObject<int>("icon_view_type");
 					}
 
-					if(tmp.ContainsKey("id")){
-						MissionResultDataList.ResultDetailData.StageInfoData.id = tmp.GetObject<int>("id");
+					if(stageInfoJson.ContainsKey("id")){
+						MissionResultDataList.ResultDetailData.StageInfoData.id = stageInfoJson.GetObject<int>("id");
 					}
 
-					if(tmp.ContainsKey("mighty_boss_flag")){
-						MissionResultDataList.ResultDetailData.StageInfoData.mighty_boss_flag = tmp.GetObject<int>("mighty_boss_flag");
+					if(stageInfoJson.ContainsKey("mighty_boss_flag")){
+						MissionResultDataList.ResultDetailData.StageInfoData.mighty_boss_flag = stageInfoJson.GetObject<int>("mighty_boss_flag");
 					}
 
-					if(tmp.ContainsKey("mission_id")){
-						MissionResultDataList.ResultDetailData.StageInfoData.mission_id = tmp.GetObject<int>("mission_id");
+					if(stageInfoJson.ContainsKey("mission_id")){
+						MissionResultDataList.ResultDetailData.StageInfoData.mission_id = stageInfoJson.GetObject<int>("mission_id");
 					}
 
-					if(tmp.ContainsKey("name")){
-						MissionResultDataList.ResultDetailData.StageInfoData.name = tmp.GetObject<string>("name");
+					if(stageInfoJson.ContainsKey("name")){
+						MissionResultDataList.ResultDetailData.StageInfoData.name = stageInfoJson.GetObject<string>("name");
 					}
 
-					if(tmp.ContainsKey("ship_exp")){
-						MissionResultDataList.ResultDetailData.StageInfoData.ship_exp = tmp.GetObject<int>("ship_exp");
+					if(stageInfoJson.ContainsKey("ship_exp")){
+						MissionResultDataList.ResultDetailData.StageInfoData.ship_exp = stageInfoJson.GetObject<int>("ship_exp");
 					}
 
-					if(tmp.ContainsKey("sky_path")){
-						MissionResultDataList.ResultDetailData.StageInfoData.sky_path = tmp.GetObject<string>("sky_path");
+					if(stageInfoJson.ContainsKey("sky_path")){
+						MissionResultDataList.ResultDetailData.StageInfoData.sky_path = stageInfoJson.GetObject<string>("sky_path");
 					}
 
-					if(tmp.ContainsKey("space_id")){
-						MissionResultDataList.ResultDetailData.StageInfoData.space_id = tmp.GetObject<int>("space_id");
+					if(stageInfoJson.ContainsKey("space_id")){
+						MissionResultDataList.ResultDetailData.StageInfoData.space_id = stageInfoJson.GetObject<int>("space_id");
 					}
 
-					if(tmp.ContainsKey("stage_no")){
-						MissionResultDataList.ResultDetailData.StageInfoData.stage_no = tmp.GetObject<int>("stage_no");
+					if(stageInfoJson.ContainsKey("stage_no")){
+						MissionResultDataList.ResultDetailData.StageInfoData.stage_no = stageInfoJson.GetObject<int>("stage_no");
 					}
 
-					if(tmp.ContainsKey("total_playable_count")){
-						MissionResultDataList.ResultDetailData.StageInfoData.total_playable_count = tmp.GetObject<int>("total_playable_count");
+					if(stageInfoJson.ContainsKey("total_playable_count")){
+						MissionResultDataList.ResultDetailData.StageInfoData.total_playable_count = stageInfoJson.GetObject<int>("total_playable_count");
 					}
 
-					if(tmp.ContainsKey("unlock_id")){
-						MissionResultDataList.ResultDetailData.StageInfoData.unlock_id = tmp.GetObject<int>("unlock_id");
+					if(stageInfoJson.ContainsKey("unlock_id")){
+						MissionResultDataList.ResultDetailData.StageInfoData.unlock_id = stageInfoJson.GetObject<int>("unlock_id");
 					}
 
-					if(tmp.ContainsKey("updated_at")){
-						MissionResultDataList.ResultDetailData.StageInfoData.updated_at = tmp.GetObject<string>("updated_at");
+					if(stageInfoJson.ContainsKey("updated_at")){
+						MissionResultDataList.ResultDetailData.StageInfoData.updated_at = stageInfoJson.GetObject<string>("updated_at");
 					}
 
-					if(tmp.ContainsKey("use_ap")){
-						MissionResultDataList.ResultDetailData.StageInfoData.use_ap = tmp.GetObject<int>("use_ap");
+					if(stageInfoJson.ContainsKey("use_ap")){
+						MissionResultDataList.ResultDetailData.StageInfoData.use_ap = stageInfoJson.GetObject<int>("use_ap");
 					}
 				}
 			}
