@@ -74,13 +74,13 @@ namespace BossPart
 			}
 		}
 
-		public void SetDebugMenuInvincible( bool flag )
+		public void SetDebugMenuInvincible( bool is_invincible )
 		{
 			if ( debugViewCtl.objDebugMenuWindow == null ) return;
 
 			GameObject objLabel = debugViewCtl.objDebugMenuWindow.transform.Find( "PlayerInvincible/Label" ).gameObject;
 			UILabel label = objLabel.GetComponent<UILabel>();
-			if ( flag )
+			if ( is_invincible )
 			{
 				label.text = "player invincible(on)";
 			}
