@@ -103,8 +103,8 @@ namespace BossPart {
 		/// <summary>
 		/// 動かすか
 		/// </summary>
-		public void SetUpdate(bool flag) {
-			is_update = flag;
+		public void SetUpdate(bool enable) {
+			is_update = enable;
 		}
 
 		//! 角度を制限する
