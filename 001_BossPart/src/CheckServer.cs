@@ -115,10 +115,10 @@ public class CheckServer : MonoBehaviour
         {
             yield return null;
         }
-        GameObject obj = GameObject.Find("Splash_RennotoLogo");
-        if (obj != null)
+        GameObject logo = GameObject.Find("Splash_RennotoLogo");
+        if (logo != null)
         {
-            Animation anim = obj.GetComponent<Animation>();
+            Animation anim = logo.GetComponent<Animation>();
             if (anim != null)
             {
                 anim.Play("Splash_FadeOut_Anim");
