@@ -174,15 +174,15 @@ public class ShipPlanDetailView : MonoBehaviour
         // A null list throws here; an empty list leaves the container empty.
         foreach (var p in plans)
         {
-            var item = UnityEngine.Object.Instantiate(this.planIconPrefab) as GameObject;
-            item.transform.parent = this.planIconsParentObject.transform;
+            var planIcon = UnityEngine.Object.Instantiate(this.planIconPrefab) as GameObject;
+            planIcon.transform.parent = this.planIconsParentObject.transform;
             // Icons form one row at y 82, starting at x -475 and stepping 78 each: the first three
             // sit at -475, -397 and -319, with no wrap for long lists.
-            item.transform.localPosition = new Vector3(posX, 82.0f, 0.0f);
-            item.transform.localScale = Vector3.one;
+            planIcon.transform.localPosition = new Vector3(posX, 82.0f, 0.0f);
+            planIcon.transform.localScale = Vector3.one;
             // The icon component is added after instantiating, so the prefab does not need to
             // carry it; its Awake runs on AddComponent, before SetPlanData.
-            var iconView = item.AddComponent<ShipPlanDetailIconView>();
+            var iconView = planIcon.AddComponent<ShipPlanDetailIconView>();
             iconView.SetPlanData(p);
             posX += 78.0f;
         }
