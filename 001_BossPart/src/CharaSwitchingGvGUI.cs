@@ -80,13 +80,13 @@ public class CharaSwitchingGvGUI : MonoBehaviour {
 	{
 		// Index 0 is the outgoing character and index 1 the incoming one; the stat differences are
 		// always shown on panel 1.
-		List<TUserChar> tmp = new TUserChar[] { chara1 , chara2 }.ToList();
+		List<TUserChar> chara_list = new TUserChar[] { chara1 , chara2 }.ToList();
 		
-		// Fixed at two because chara_ui and tmp both hold exactly two entries.
+		// Fixed at two because chara_ui and chara_list both hold exactly two entries.
 		for(int i = 0; i < 2;i++) 
 		{
 			CharaUIProperty ui = chara_ui[i];
-			var chara_info = tmp [i];
+			var chara_info = chara_list [i];
 			ui.chara_info = chara_info;
 			if (chara_info != null) 
 			{
@@ -189,23 +189,23 @@ public class CharaSwitchingGvGUI : MonoBehaviour {
 
 
 		// The differences are shown only when both characters are present.
-		if (tmp[0] != null && tmp[1] != null) {
-			if (tmp[0].Hp != tmp[1].Hp)
+		if (chara_list[0] != null && chara_list[1] != null) {
+			if (chara_list[0].Hp != chara_list[1].Hp)
 			{
-				chara_ui[1].hp_lbl.text += GetFluctuationString(tmp[0].Hp,tmp[1].Hp);
+				chara_ui[1].hp_lbl.text += GetFluctuationString(chara_list[0].Hp,chara_list[1].Hp);
 				// The label is widened so the appended NGUI colour tag and difference still fit on
 				// one line.
 				chara_ui[1].hp_lbl.SetDimensions(230,20);
 			}
 			
-			if (tmp[0].Attack != tmp[1].Attack)
+			if (chara_list[0].Attack != chara_list[1].Attack)
 			{
-				chara_ui[1].atk_lbl.text += GetFluctuationString(tmp[0].Attack,tmp[1].Attack);
+				chara_ui[1].atk_lbl.text += GetFluctuationString(chara_list[0].Attack,chara_list[1].Attack);
 				chara_ui[1].atk_lbl.SetDimensions(230,20);
 			}
 			
-			if (tmp[0].Cost != tmp[1].Cost) {
-				chara_ui[1].cost_lbl.text += GetFluctuationString(tmp[0].Cost,tmp[1].Cost);
+			if (chara_list[0].Cost != chara_list[1].Cost) {
+				chara_ui[1].cost_lbl.text += GetFluctuationString(chara_list[0].Cost,chara_list[1].Cost);
 				chara_ui[1].cost_lbl.SetDimensions(230,20);
 			}
 		}
