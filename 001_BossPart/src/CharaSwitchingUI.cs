@@ -39,7 +39,7 @@ public class CharaSwitchingUI : MonoBehaviour {
 
 	public void SetCharaInfo(TUserChar chara1, TUserChar chara2, bool caution = false)
 	{
-		List<TUserChar> tmp = new TUserChar[] { chara1 , chara2 }.ToList();
+		List<TUserChar> chara_list = new TUserChar[] { chara1 , chara2 }.ToList();
 
 		// When caution is set, chara2 must not be null because its name is read.
 		if(caution)
@@ -70,7 +70,7 @@ public class CharaSwitchingUI : MonoBehaviour {
 		for(int i = 0; i < 2; i++) 
 		{
 			CharaUIProperty ui = chara_ui[i];
-			var chara_info = tmp[i];
+			var chara_info = chara_list[i];
 			ui.chara_info = chara_info;
 			if (chara_info != null)
 			{
@@ -108,26 +108,26 @@ public class CharaSwitchingUI : MonoBehaviour {
 
 		// With an empty outgoing slot, every stat of the incoming character is shown as a gain
 		// measured from 0.
-		if (tmp[0] != null && tmp[1] != null) {
-			if(tmp[0].Hp != tmp[1].Hp)
+		if (chara_list[0] != null && chara_list[1] != null) {
+			if(chara_list[0].Hp != chara_list[1].Hp)
 			{
-				chara_ui[1].hp_lbl.text += GetFluctuationString(tmp[0].Hp,tmp[1].Hp);
+				chara_ui[1].hp_lbl.text += GetFluctuationString(chara_list[0].Hp,chara_list[1].Hp);
 			}
 
-			if (tmp[0].Attack != tmp[1].Attack) {
-				chara_ui[1].atk_lbl.text += GetFluctuationString(tmp[0].Attack,tmp[1].Attack);
+			if (chara_list[0].Attack != chara_list[1].Attack) {
+				chara_ui[1].atk_lbl.text += GetFluctuationString(chara_list[0].Attack,chara_list[1].Attack);
 			}
 
-			if (tmp[0].Cost != tmp[1].Cost) {
-				chara_ui[1].cost_lbl.text += GetFluctuationString(tmp[0].Cost,tmp[1].Cost);
+			if (chara_list[0].Cost != chara_list[1].Cost) {
+				chara_ui[1].cost_lbl.text += GetFluctuationString(chara_list[0].Cost,chara_list[1].Cost);
 			}
 		}
-		else if (tmp[1] != null)
+		else if (chara_list[1] != null)
         {
 			// This branch runs only when the incoming character is present.
-			chara_ui[1].hp_lbl.text += GetFluctuationString(0,tmp[1].Hp);
-			chara_ui[1].atk_lbl.text += GetFluctuationString(0, tmp[1].Attack);
-			chara_ui[1].cost_lbl.text += GetFluctuationString(0, tmp[1].Cost);
+			chara_ui[1].hp_lbl.text += GetFluctuationString(0,chara_list[1].Hp);
+			chara_ui[1].atk_lbl.text += GetFluctuationString(0, chara_list[1].Attack);
+			chara_ui[1].cost_lbl.text += GetFluctuationString(0, chara_list[1].Cost);
         }
 		// The label is widened unconditionally, so it leaves room for the appended difference.
 		chara_ui[1].hp_lbl.SetDimensions(230,20);
