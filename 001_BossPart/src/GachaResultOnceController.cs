@@ -70,8 +70,8 @@ public class GachaResultOnceController : BaseViewController {
         detail_scroll_obj.SetActive(false);
         detail_scroll_obj.SetActive(true);
         SwitchScrollPageLamp();
-        Vector3 tmp = detail_scroll_obj.transform.localPosition;
-        detail_scroll_obj.transform.localPosition = new Vector3(-180f, tmp.y, tmp.z);
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        detail_scroll_obj.transform.localPosition = new Vector3(-180f, scroll_pos.y, scroll_pos.z);
         UIPanel panel = detail_scroll_obj.GetComponent<UIPanel>();
         Vector2 clipTmp = panel.clipOffset;
         panel.clipOffset = new Vector2(chara_page_width, clipTmp.y);
@@ -88,8 +88,8 @@ public class GachaResultOnceController : BaseViewController {
     }
 
     void OnDisable() {
-        Vector3 tmp = detail_scroll_obj.transform.localPosition;
-        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x, tmp.y, tmp.z);
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x, scroll_pos.y, scroll_pos.z);
     }
 
     void Update() {
@@ -206,8 +206,8 @@ public class GachaResultOnceController : BaseViewController {
     }
 
     public void ResetScrollPosition() {
-        Vector3 tmp = detail_scroll_obj.transform.localPosition;
-        detail_scroll_obj.transform.localPosition = new Vector3(-180f, tmp.y, tmp.z);
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        detail_scroll_obj.transform.localPosition = new Vector3(-180f, scroll_pos.y, scroll_pos.z);
         detail_scroll_obj.GetComponent<UIPanel>().clipOffset = new Vector2(chara_page_width, 0);
     }
 
@@ -278,8 +278,8 @@ public class GachaResultOnceController : BaseViewController {
         // OnMovingScrollPanelEnd clears it.
         if (currentPageNum >= maxPageNum || !check_current_page_flag) return;
         check_current_page_flag = false;
-        Vector3 tmp = detail_scroll_obj.transform.localPosition;
-        iTween.ValueTo(gameObject, iTween.Hash("from", (object)tmp.x, "to", (object)(tmp.x - chara_page_width), "time", 0.45f, "easetype", iTween.EaseType.easeInOutQuart, "onupdate", "OnMovingScrollPanelPos", "oncomplete", "OnMovingScrollPanelEnd"));
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        iTween.ValueTo(gameObject, iTween.Hash("from", (object)scroll_pos.x, "to", (object)(scroll_pos.x - chara_page_width), "time", 0.45f, "easetype", iTween.EaseType.easeInOutQuart, "onupdate", "OnMovingScrollPanelPos", "oncomplete", "OnMovingScrollPanelEnd"));
     }
 
     private void OnMovingScrollPanelEnd() {
@@ -300,8 +300,8 @@ public class GachaResultOnceController : BaseViewController {
     private void OnPrevPage() {
         if (currentPageNum <= 1 || !check_current_page_flag) return;
         check_current_page_flag = false;
-        Vector3 tmp = detail_scroll_obj.transform.localPosition;
-        iTween.ValueTo(gameObject, iTween.Hash("from", (object)tmp.x, "to", (object)(tmp.x + chara_page_width), "time", 0.45f, "easetype", iTween.EaseType.easeInOutQuart, "onupdate", "OnMovingScrollPanelPos", "oncomplete", "OnMovingScrollPanelEnd"));
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        iTween.ValueTo(gameObject, iTween.Hash("from", (object)scroll_pos.x, "to", (object)(scroll_pos.x + chara_page_width), "time", 0.45f, "easetype", iTween.EaseType.easeInOutQuart, "onupdate", "OnMovingScrollPanelPos", "oncomplete", "OnMovingScrollPanelEnd"));
     }
 
     private void onCompleteLimitBreakAnimation() {
