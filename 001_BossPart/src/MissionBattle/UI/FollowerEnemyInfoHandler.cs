@@ -120,23 +120,23 @@ namespace MissionBattle.UI
         /// <summary>
         /// 数字作成
         /// </summary>
-        /// <param name="num"></param>
-        public void CreateDigit(int num)
+        /// <param name="count"></param>
+        public void CreateDigit(int count)
         {
             // Only one or two digit counts update the sprites; three or more digits, and a
             // negative one, leave them as they were.
-            var digit = num.ToString().Length;
+            var digit = count.ToString().Length;
 
             switch (digit)
             {
                 case 1:
                     // A single digit gets a leading zero, e.g. 7 shows as 0 and 7.
                     this.spriteCountEnemy_10.spriteName = this.prefixSpriteName + "0";
-                    this.spriteCountEnemy_01.spriteName = this.prefixSpriteName + num % 10;
+                    this.spriteCountEnemy_01.spriteName = this.prefixSpriteName + count % 10;
                     break;
                 case 2:
-                    this.spriteCountEnemy_01.spriteName = this.prefixSpriteName + num % 10;
-                    this.spriteCountEnemy_10.spriteName = this.prefixSpriteName + (num / 10) % 10;
+                    this.spriteCountEnemy_01.spriteName = this.prefixSpriteName + count % 10;
+                    this.spriteCountEnemy_10.spriteName = this.prefixSpriteName + (count / 10) % 10;
                     break;
                 default: break;
             }
