@@ -74,13 +74,13 @@ namespace BossPart
 			}
 		}
 
-		public void SetDebugMenuInvincible( bool flag )
+		public void SetDebugMenuInvincible( bool is_invincible )
 		{
 			if ( debugViewCtl.objDebugMenuWindow == null ) return;
 
 			GameObject objLabel = debugViewCtl.objDebugMenuWindow.transform.Find( "PlayerInvincible/Label" ).gameObject;
 			UILabel label = objLabel.GetComponent<UILabel>();
-			if ( flag )
+			if ( is_invincible )
 			{
 				label.text = "player invincible(on)";
 			}
@@ -178,8 +178,8 @@ namespace BossPart
 				// プレイヤー船のHPを1にする
 				case "PlayerHp1":
 					DebugUtils.Log( btn.name );
-					BossShipControl control2 = BossQuestBattleManager.Get().player_ship.GetComponent<BossShipControl>();
-					control2.ApplyDamage( control2.NowHP - 1 );
+					BossShipControl playerControl = BossQuestBattleManager.Get().player_ship.GetComponent<BossShipControl>();
+					playerControl.ApplyDamage( playerControl.NowHP - 1 );
 					break;
 
 				// 攻撃タイミングを即時にする
