@@ -175,12 +175,12 @@ public class PerformanceBase : MonoBehaviour
 
 	protected void SetTgtCamera( GameObject tgt )
 	{
-		Vector3 vector;
-		Vector3 v;
-		this.GetCameraCandidateSettingOpt( tgt, out vector, out v );
-		this.main_camera.transform.position = vector;
-		this.main_camera.transform.LookAt( v );
-		SkyManager.Instance.SetSkyPosition( vector );
+		Vector3 cam_pos;
+		Vector3 look_at;
+		this.GetCameraCandidateSettingOpt( tgt, out cam_pos, out look_at );
+		this.main_camera.transform.position = cam_pos;
+		this.main_camera.transform.LookAt( look_at );
+		SkyManager.Instance.SetSkyPosition( cam_pos );
 	}
 
 	/// <summary>
@@ -213,13 +213,13 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	protected bool IncludeShips( Vector3 pos )
 	{
-		List<GameObject> list = new List<GameObject>();
-		list.AddRange( GuildShipManager.instance.my_guild_ship );
-		list.AddRange( GuildShipManager.instance.rival_guild_ship );
+		List<GameObject> ships = new List<GameObject>();
+		ships.AddRange( GuildShipManager.instance.my_guild_ship );
+		ships.AddRange( GuildShipManager.instance.rival_guild_ship );
 		bool result = false;
-		foreach ( GameObject current in list ) {
-			GuildShipControl component = current.GetComponent<GuildShipControl>();
-			if ( component.battle_ship_info.bounds.Contains( pos ) ) {
+		foreach ( GameObject ship in ships ) {
+			GuildShipControl ship_control = ship.GetComponent<GuildShipControl>();
+			if ( ship_control.battle_ship_info.bounds.Contains( pos ) ) {
 				result = true;
 				break;
 			}
@@ -233,40 +233,38 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	private void GetCameraCandidateSetting( GameObject ship_obj, out Vector3 cam_pos, out Vector3 look_at )
 	{
-		GuildShipControl component = ship_obj.GetComponent<GuildShipControl>();
-		float[] array = new float[3];
-		array[0] = component.battle_ship_info.bounds.size.x;
-		array[1] = component.battle_ship_info.bounds.size.y;
-		array[2] = component.battle_ship_info.bounds.size.z;
-		float num = Mathf.Max( array ) * 0.9f;
-		if ( num < 8f ) {
-			num = 8f;
+		GuildShipControl ship_control = ship_obj.GetComponent<GuildShipControl>();
+		float[] bounds_size = new float[3];
+		bounds_size[0] = ship_control.battle_ship_info.bounds.size.x;
+		bounds_size[1] = ship_control.battle_ship_info.bounds.size.y;
+		bounds_size[2] = ship_control.battle_ship_info.bounds.size.z;
+		float distance = Mathf.Max( bounds_size ) * 0.9f;
+		if ( distance < 8f ) {
+			distance = 8f;
 		}
-		cam_pos = component.GetCollisionCenter();
-		Vector3 vector = ship_obj.transform.forward;
+		cam_pos = ship_control.GetCollisionCenter();
+		Vector3 direction = ship_obj.transform.forward;
 		float angle = 45f;
 		// This axis is the forward vector with x and z swapped and y dropped, so the first turn
 		// pitches the view by 30 to 50 degrees either way; the second turns it 30 to 60 degrees
 		// around world up.
-		Vector3 axis = new Vector3( vector.z, 0f, vector.x );
+		Vector3 axis = new Vector3( direction.z, 0f, direction.x );
 		if ( UnityEngine.Random.Range( 0, 2 ) == 0 ) {
 			angle = UnityEngine.Random.Range( 30f, 50f );
 		}
 		else {
 			angle = UnityEngine.Random.Range( -50f, -30f );
 		}
-		Quaternion rotation = Quaternion.AngleAxis( angle, axis );
-		vector = rotation * vector;
+		direction = Quaternion.AngleAxis( angle, axis ) * direction;
 		if ( UnityEngine.Random.Range( 0, 2 ) == 0 ) {
 			angle = UnityEngine.Random.Range( 30f, 60f );
 		}
 		else {
 			angle = UnityEngine.Random.Range( -60f, -30f );
 		}
-		Quaternion rotation2 = Quaternion.AngleAxis( angle, Vector3.up );
-		vector = rotation2 * vector;
-		cam_pos += vector * num;
-		look_at = component.GetCollisionCenter();
+		direction = Quaternion.AngleAxis( angle, Vector3.up ) * direction;
+		cam_pos += direction * distance;
+		look_at = ship_control.GetCollisionCenter();
 	}
 
 	/// <summary>
@@ -280,34 +278,34 @@ public class PerformanceBase : MonoBehaviour
 		Quaternion rotation = this.main_camera.transform.rotation;
 		this.main_camera.transform.position = cam_pos;
 		this.main_camera.transform.LookAt( look_at );
-		Camera component = this.main_camera.GetComponent<Camera>();
-		Vector3 vector = GuildCameraManager.Instance.WorldToViewPoint( target.transform.position );
-		List<GameObject> list = new List<GameObject>();
-		list.AddRange( GuildShipManager.instance.my_guild_ship );
-		list.AddRange( GuildShipManager.instance.rival_guild_ship );
-		foreach ( GameObject current in list ) {
-			Vector3 vector2 = GuildCameraManager.Instance.WorldToViewPoint( current.transform.position );
+		Camera cam = this.main_camera.GetComponent<Camera>();
+		Vector3 target_view_pos = GuildCameraManager.Instance.WorldToViewPoint( target.transform.position );
+		List<GameObject> ships = new List<GameObject>();
+		ships.AddRange( GuildShipManager.instance.my_guild_ship );
+		ships.AddRange( GuildShipManager.instance.rival_guild_ship );
+		foreach ( GameObject ship in ships ) {
+			Vector3 ship_view_pos = GuildCameraManager.Instance.WorldToViewPoint( ship.transform.position );
 			// Ships at or behind the target's depth cannot block the view and are skipped.
-			if ( vector2.z >= vector.z ) {
+			if ( ship_view_pos.z >= target_view_pos.z ) {
 				continue;
 			}
-			GuildShipControl component2 = current.GetComponent<GuildShipControl>();
+			GuildShipControl ship_control = ship.GetComponent<GuildShipControl>();
 			// Half the bounds diagonal serves as the ship's radius when testing against the near
 			// plane and when widening the screen test.
-			float num = component2.battle_ship_info.bounds.size.magnitude * 0.5f;
-			Vector3 vector3 = GuildCameraManager.Instance.WorldToViewPoint( current.transform.position + this.main_camera.transform.forward * num );
-			if ( vector3.z < component.nearClipPlane ) {
+			float radius = ship_control.battle_ship_info.bounds.size.magnitude * 0.5f;
+			Vector3 offset_view_pos = GuildCameraManager.Instance.WorldToViewPoint( ship.transform.position + this.main_camera.transform.forward * radius );
+			if ( offset_view_pos.z < cam.nearClipPlane ) {
 				continue;
 			}
-			vector3 = GuildCameraManager.Instance.WorldToViewPoint( current.transform.position + this.main_camera.transform.right * num );
-			Vector3 vector4 = vector3 - vector2;
-			vector4.z = 0f;
-			float num2 = vector4.magnitude;
-			float num3 = 0.1f;
+			offset_view_pos = GuildCameraManager.Instance.WorldToViewPoint( ship.transform.position + this.main_camera.transform.right * radius );
+			Vector3 screen_offset = offset_view_pos - ship_view_pos;
+			screen_offset.z = 0f;
+			float screen_radius = screen_offset.magnitude;
+			float margin = 0.1f;
 			// A ship blocks the view when its centre lies inside the viewport grown by its
 			// on-screen radius, less a 0.1 margin per edge. With radius 0.2, x from -0.1 to 1.1
 			// counts.
-			if ( -num2 + num3 <= vector2.x && vector2.x <= 1f - num3 + num2 && -num2 + num3 <= vector2.y && vector2.y <= 1f - num3 + num2 ) {
+			if ( -screen_radius + margin <= ship_view_pos.x && ship_view_pos.x <= 1f - margin + screen_radius && -screen_radius + margin <= ship_view_pos.y && ship_view_pos.y <= 1f - margin + screen_radius ) {
 				result = true;
 				break;
 			}
@@ -322,32 +320,32 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	private void GetCameraCandidateSettingOpt( GameObject ship_obj, out Vector3 cam_pos, out Vector3 look_at )
 	{
-		int num = 0;
-		bool flag = false;
+		int tries = 0;
+		bool is_blocked = false;
 		do {
 			this.GetCameraCandidateSetting( ship_obj, out cam_pos, out look_at );
-			flag = this.EraceObstacleShip( ship_obj, cam_pos, look_at );
-			num++;
+			is_blocked = this.EraceObstacleShip( ship_obj, cam_pos, look_at );
+			tries++;
 		}
-		while ( flag && num <= 4 );
+		while ( is_blocked && tries <= 4 );
 	}
 
 	protected bool IsCapital( GameObject target )
 	{
-		GuildShipControl component = target.GetComponent<GuildShipControl>();
+		GuildShipControl ship_control = target.GetComponent<GuildShipControl>();
 		// Exact type test: a subclass of CapitalInfo does not count as a flagship here.
-		return component.battle_ship_info.GetType() == typeof( CapitalInfo );
+		return ship_control.battle_ship_info.GetType() == typeof( CapitalInfo );
 	}
 
 	protected void VanishCapitalParts( GameObject target )
 	{
-		GuildShipControl component = target.GetComponent<GuildShipControl>();
-		if ( component.battle_ship_info.GetType() != typeof( CapitalInfo ) ) {
+		GuildShipControl ship_control = target.GetComponent<GuildShipControl>();
+		if ( ship_control.battle_ship_info.GetType() != typeof( CapitalInfo ) ) {
 			return;
 		}
-		foreach ( GameObject current in component.break_parts_list ) {
-			if ( current != null ) {
-				UnityEngine.Object.Destroy( current );
+		foreach ( GameObject part in ship_control.break_parts_list ) {
+			if ( part != null ) {
+				UnityEngine.Object.Destroy( part );
 			}
 		}
 	}
@@ -402,11 +400,11 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	protected void ScalingEffect( GameObject inv_ship, GameObject effect_obj, float base_size = 15f )
 	{
-		ShipControlBase component = inv_ship.GetComponent<ShipControlBase>();
-		component.battle_ship_info.CalcBounds();
-		float num = Mathf.Max( component.battle_ship_info.bounds.size.x, component.battle_ship_info.bounds.size.z );
+		ShipControlBase ship_control = inv_ship.GetComponent<ShipControlBase>();
+		ship_control.battle_ship_info.CalcBounds();
+		float size = Mathf.Max( ship_control.battle_ship_info.bounds.size.x, ship_control.battle_ship_info.bounds.size.z );
 		ParticleScaling particleScaling = effect_obj.AddComponent<ParticleScaling>();
-		particleScaling.scale = num / base_size;
+		particleScaling.scale = size / base_size;
 	}
 
 	/// <summary>
@@ -423,9 +421,9 @@ public class PerformanceBase : MonoBehaviour
 		this.CutinAnimFinish();
 		SkyManager.Instance.SetSkyPosition( Vector3.zero );
 		for ( int i = 0; i < this.skill_effect_object_list.Count; i++ ) {
-			GameObject gameObject = this.skill_effect_object_list[i];
-			if ( gameObject ) {
-				UnityEngine.Object.Destroy( gameObject );
+			GameObject skill_effect = this.skill_effect_object_list[i];
+			if ( skill_effect ) {
+				UnityEngine.Object.Destroy( skill_effect );
 			}
 		}
 		this.skill_effect_object_list.Clear();
@@ -446,9 +444,8 @@ public class PerformanceBase : MonoBehaviour
 		if ( effId == null || effId.Length != 5 ) {
 			return result;
 		}
-		string text = effId.Substring( 0, 1 );
-		string text2 = text;
-		switch ( text2 ) {
+		string letter = effId.Substring( 0, 1 );
+		switch ( letter ) {
 		case "r":
 			result = "skill_c_startup_r01";
 			break;
@@ -489,14 +486,14 @@ public class PerformanceBase : MonoBehaviour
 	public virtual GameObject CreateChantEffect( GameObject ship, string prf_name )
 	{
 		GameObject prefab = EffectManager.Instance.LoadEffectPrefab( prf_name );
-		GameObject gameObject = UnityEngine.Object.Instantiate( prefab );
-		ShipControlBase component = ship.GetComponent<ShipControlBase>();
-		gameObject.transform.position = component.GetCollisionCenter();
-		float particleLifeTime = EffectManager.Instance.GetParticleLifeTime( gameObject );
-		UnityEngine.Object.Destroy( gameObject, particleLifeTime );
-		this.ScalingEffect( ship, gameObject, 15f );
+		GameObject effect = UnityEngine.Object.Instantiate( prefab );
+		ShipControlBase ship_control = ship.GetComponent<ShipControlBase>();
+		effect.transform.position = ship_control.GetCollisionCenter();
+		float particleLifeTime = EffectManager.Instance.GetParticleLifeTime( effect );
+		UnityEngine.Object.Destroy( effect, particleLifeTime );
+		this.ScalingEffect( ship, effect, 15f );
 		SoundManager.PlaySound( "se_1013", true );
-		return gameObject;
+		return effect;
 	}
 
 	/// <summary>
@@ -505,15 +502,15 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	public static void RelocationShip( GameObject ship, bool initPos = true )
 	{
-		GuildShipControl component = ship.GetComponent<GuildShipControl>();
+		GuildShipControl ship_control = ship.GetComponent<GuildShipControl>();
 		if ( initPos ) {
-			ship.transform.position = component.initial_position;
+			ship.transform.position = ship_control.initial_position;
 		}
-		ship.transform.rotation = component.initial_rotation;
-		Rigidbody component2 = ship.GetComponent<Rigidbody>();
-		component2.useGravity = false;
-		component2.isKinematic = true;
-		component.battle_ship_info.CalcBounds();
+		ship.transform.rotation = ship_control.initial_rotation;
+		Rigidbody rb = ship.GetComponent<Rigidbody>();
+		rb.useGravity = false;
+		rb.isKinematic = true;
+		ship_control.battle_ship_info.CalcBounds();
 	}
 
 	/// <summary>
@@ -555,20 +552,20 @@ public class PerformanceBase : MonoBehaviour
 	/// </summary>
 	public static GameObject ReloadShipObject( int index, int idx, GameObject ship, bool isInitPos = true )
 	{
-		GuildShipControl component = ship.GetComponent<GuildShipControl>();
-		BattleShipInfo battle_ship_info = component.battle_ship_info;
-		Vector3 position = component.transform.position;
-		Vector3 initial_position = component.initial_position;
-		Quaternion initial_rotation = component.initial_rotation;
-		Transform parent = component.transform.parent;
+		GuildShipControl old_control = ship.GetComponent<GuildShipControl>();
+		BattleShipInfo battle_ship_info = old_control.battle_ship_info;
+		Vector3 position = old_control.transform.position;
+		Vector3 initial_position = old_control.initial_position;
+		Quaternion initial_rotation = old_control.initial_rotation;
+		Transform parent = old_control.transform.parent;
 		// The old position is copied across first and overwritten by RelocationShip when isInitPos
 		// is set. The side's facing, -90 or 90 degrees around up, is then applied last.
-		component.battle_ship_info.ReloadPrefab( ship.layer, false );
+		old_control.battle_ship_info.ReloadPrefab( ship.layer, false );
 		ship = battle_ship_info.obj_ship;
 		GuildShipControl guildShipControl = ship.AddComponent<GuildShipControl>();
 		guildShipControl.Init( index, battle_ship_info, 0f );
-		guildShipControl.NowHP = component.NowHP;
-		guildShipControl.MaxHP = component.MaxHP;
+		guildShipControl.NowHP = old_control.NowHP;
+		guildShipControl.MaxHP = old_control.MaxHP;
 		guildShipControl.initial_position = initial_position;
 		guildShipControl.initial_rotation = initial_rotation;
 		guildShipControl.transform.parent = parent;
@@ -576,13 +573,11 @@ public class PerformanceBase : MonoBehaviour
 		PerformanceBase.RelocationShip( ship, isInitPos );
 		Vector3 axis = Vector3.up;
 		if ( index == 0 ) {
-			Quaternion rotation = Quaternion.AngleAxis( -90f, axis );
-			guildShipControl.battle_ship_info.obj_ship.transform.rotation = rotation;
+			guildShipControl.battle_ship_info.obj_ship.transform.rotation = Quaternion.AngleAxis( -90f, axis );
 			GuildShipManager.instance.my_guild_ship[idx] = guildShipControl.battle_ship_info.obj_ship;
 		}
 		else {
-			Quaternion rotation2 = Quaternion.AngleAxis( 90f, axis );
-			guildShipControl.battle_ship_info.obj_ship.transform.rotation = rotation2;
+			guildShipControl.battle_ship_info.obj_ship.transform.rotation = Quaternion.AngleAxis( 90f, axis );
 			GuildShipManager.instance.rival_guild_ship[idx] = guildShipControl.battle_ship_info.obj_ship;
 		}
 		return ship;
