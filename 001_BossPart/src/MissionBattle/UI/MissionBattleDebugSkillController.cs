@@ -170,13 +170,13 @@ namespace MissionBattle.UI {
         /// スキルリスト
         /// </summary>
         public void OnSkillChild() {
-            string text = UIButton.current.GetComponent<UILabel>().text;
+            string skillName = UIButton.current.GetComponent<UILabel>().text;
             BattlePartyData battlePartyData = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[currentIndex];
-            name.text = text;
-            description.text = skillDic[text].description;
+            name.text = skillName;
+            description.text = skillDic[skillName].description;
             // The chosen skill replaces the skill data of the selected member directly, so the
             // change takes effect in the running battle.
-            battlePartyData.quest_skill_data = skillDic[text];
+            battlePartyData.quest_skill_data = skillDic[skillName];
         }
 
         /// <summary>
