@@ -1082,7 +1082,7 @@ public class TutorialMissionResultViewController : BaseViewController
 				// After the first sweep the bar and its label restart from empty, so later sweeps
 				// and the final fill begin at 0.
 				start = 0f;
-				s_user_label = (int)0;
+				s_user_label = 0;
 				delay += 1f;
 			}
 		}
@@ -1125,7 +1125,7 @@ public class TutorialMissionResultViewController : BaseViewController
 				// runs for a full second, so the label finishes before the bar does.
 				CountUpOnExpBarLabel(this.ship_exp_bar_lbl, s_ship_label, status.after_ship_max_exp, status.after_ship_max_exp, countup_time, duration * delay, ()=>{ship_lv_lbl.text = "Lv " + target_lv;});
 				start = 0f;
-				s_ship_label = (int)0;
+				s_ship_label = 0;
 				delay += 1f;
 			}
 		}
