@@ -91,38 +91,38 @@ namespace BossPart
 			}
 			
 			Vector3 center = Vector3.zero;
-			int num = 0;
+			int point_num = 0;
 			
 			for( int i=0; i<shotPoint.Length; i++ )
 			{
 				if( shotPoint[i] != null )
 				{
 					center += shotPoint[i].transform.position;
-					num++;
+					point_num++;
 				}
 			}
-			// If every shot point is null, num is 0 and the center becomes NaN.
-			center /= num;
+			// If every shot point is null, point_num is 0 and the center becomes NaN.
+			center /= point_num;
 
 
 			shot_lag = new float[shotPoint.Length];
 			is_shot = new bool[shotPoint.Length];
-			float[] ary2 = new float[num];
+			float[] lags = new float[point_num];
 			for( int i=0; i<shotPoint.Length; i++ )
 			{
-				// ary2 has only num entries, so only the first num indices get a value. The copy
+				// lags has only point_num entries, so only the first point_num indices get a value. The copy
 				// then fills those leading slots of shot_lag, whatever the positions of the null
 				// shot points.
-				if( i<num )
+				if( i<point_num )
 				{
-					ary2[i] = SHOT_INTERVAL*i;
+					lags[i] = SHOT_INTERVAL*i;
 				}
 				is_shot[i] = false;
 			}
 			
 
-			ary2 = ArrayUtil.ShuffleArray(ary2);
-			ary2.CopyTo(shot_lag,0);
+			lags = ArrayUtil.ShuffleArray(lags);
+			lags.CopyTo(shot_lag,0);
 		}
 		
 		/// <summary>
@@ -138,13 +138,11 @@ namespace BossPart
 			float predict_time = 0.2f;
 			
 			// The target is led by the stage's velocity, not by the target's own movement.
-			Vector3 right_vec = (target_pos + BossQuestBattleManager.Instance.stage_velocity * predict_time) - shot_pos;
-			float right_angle = right_vec.magnitude;
-			float speed = right_angle / predict_time;
+			Vector3 aim_vec = (target_pos + BossQuestBattleManager.Instance.stage_velocity * predict_time) - shot_pos;
+			float distance = aim_vec.magnitude;
+			float speed = distance / predict_time;
 			
-			Vector3 velocity = right_vec.normalized * speed;
-			
-			return velocity;
+			return aim_vec.normalized * speed;
 		}
 
 		/// <summary>
@@ -169,8 +167,8 @@ namespace BossPart
 				
 				Vector3[] target_pos = new Vector3[bullet_num]; // 敵の位置を保存する
 				
-				BossShipControlBase s = target.GetComponent<BossShipControlBase>();
-				Vector3 target_center_pos = s.GetCollisionCenter();
+				BossShipControlBase target_control = target.GetComponent<BossShipControlBase>();
+				Vector3 target_center_pos = target_control.GetCollisionCenter();
 				// 放射弾用
 				for( int i=0; i<bullet_num; i++ )
 				{
@@ -187,8 +185,7 @@ namespace BossPart
 						
 						// Only this ship's hit object is ignored, so bullets do not collide with
 						// the ship that fires them.
-						GameObject obj = CreateBullet(index, center_pos, velocity, bullet_type, ignore_objects, ship_id, false, Element.ELEMENT.MAX, ado_id, effect_id );
-						bullet_list.Add(obj);
+						bullet_list.Add(CreateBullet(index, center_pos, velocity, bullet_type, ignore_objects, ship_id, false, Element.ELEMENT.MAX, ado_id, effect_id ));
 					}
 				}
 				
@@ -233,7 +230,7 @@ namespace BossPart
 		/// <param name="target_color">Target color.</param>
 		GameObject CreateBullet(int index, Vector3 pos, Vector3 vel, AttackObject.TYPE type, GameObject[] ignore_object, int ship_id, bool is_upper, Element.ELEMENT target_color, int ado_id, string effect_id)
 		{
-			GameObject obj = null;
+			GameObject bullet_obj = null;
 			
 			switch( type )
 			{
@@ -242,38 +239,38 @@ namespace BossPart
 			case AttackObject.TYPE.BULLET_NORMAL:
 				if ( index == 0 )
 				{
-					obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_bullet_player) as GameObject;
-					var bullet = obj.AddComponent<BossPlayerNormalBullet>();
+					bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_bullet_player) as GameObject;
+					var bullet = bullet_obj.AddComponent<BossPlayerNormalBullet>();
 					bullet.Init(index, ignore_object, ship_id, target_color, ado_id);
 				}
 				else
 				{
-					obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_bullet_enemy) as GameObject;
-					var bullet = obj.AddComponent<BossTargetNormalBullet>();
+					bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_bullet_enemy) as GameObject;
+					var bullet = bullet_obj.AddComponent<BossTargetNormalBullet>();
 					bullet.Init(index, ignore_object, ship_id, target_color, ado_id);
 				}
 				break;
 			
 			case AttackObject.TYPE.BULLET_RED:
-				obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
-				obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
-				var red_bullet = obj.AddComponent<BossRedBullet>();
+				bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
+				bullet_obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
+				var red_bullet = bullet_obj.AddComponent<BossRedBullet>();
 				red_bullet.Init(index, ignore_object, ship_id, target_color, ado_id, effect_id);
 				SoundManager.Play3DSound( GetSeLabel(effect_id), pos, true );
 				break;
 				
 			case AttackObject.TYPE.BULLET_BLUE:
-				obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
-				obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
-				var blue_bullet = obj.AddComponent<BossBlueBullet>();
+				bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
+				bullet_obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
+				var blue_bullet = bullet_obj.AddComponent<BossBlueBullet>();
 				blue_bullet.Init(index, ignore_object, ship_id, target_color, ado_id, effect_id);
 				SoundManager.Play3DSound( GetSeLabel(effect_id), pos, true );
 				break;
 				
 			case AttackObject.TYPE.BULLET_GREEN:
-				obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
-				obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
-				var green_bullet = obj.AddComponent<BossGreenBullet>();
+				bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_bullet_magic) as GameObject;
+				bullet_obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
+				var green_bullet = bullet_obj.AddComponent<BossGreenBullet>();
 				green_bullet.Init(index, ignore_object, ship_id, target_color, ado_id, effect_id);
 				SoundManager.Play3DSound( GetSeLabel(effect_id), pos, true );
 				break;
@@ -281,28 +278,28 @@ namespace BossPart
 			case AttackObject.TYPE.MISSILE_NORMAL:
 				if ( index == 0 )
 				{
-					obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_missile_player) as GameObject;
+					bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_missile_player) as GameObject;
 				}
 				else
 				{
-					obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_missile_enemy) as GameObject;
+					bullet_obj = GameObject.Instantiate(BossAttackObjectManager.Instance.prefab_normal_missile_enemy) as GameObject;
 				}
-				obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
-				var missile = obj.AddComponent<BossNormalMissile>();
+				bullet_obj.transform.parent = BossAttackObjectManager.Instance.attack_object.transform;
+				var missile = bullet_obj.AddComponent<BossNormalMissile>();
 				missile.Init(index,ignore_object,is_upper,ado_id);
 				break;
 			}
 			
-			// A type not in this switch leaves obj null, and this line then throws.
-			obj.transform.position = pos;
+			// A type not in this switch leaves bullet_obj null, and this line then throws.
+			bullet_obj.transform.position = pos;
 			
-			Rigidbody rigidbody = obj.GetComponent<Rigidbody>();
-			if( rigidbody != null )
+			Rigidbody rb = bullet_obj.GetComponent<Rigidbody>();
+			if( rb != null )
 			{
-				rigidbody.velocity = vel;
+				rb.velocity = vel;
 			}
 			
-			return obj;
+			return bullet_obj;
 		}
 
 		/// <summary>
