@@ -101,10 +101,10 @@ public class TouchManager : MonoBehaviour
         // GameObject LinkParts
         GameObject parent_parts_obj = m_pTargetMargMng.target_mark_panel;
 
-        GameObject link_group = new GameObject("LinkParts");
-        link_group.transform.parent = parent_parts_obj.transform;
-        link_group.transform.localPosition = Vector3.zero;
-        link_group.transform.localScale = Vector3.one;
+        GameObject link_parts = new GameObject("LinkParts");
+        link_parts.transform.parent = parent_parts_obj.transform;
+        link_parts.transform.localPosition = Vector3.zero;
+        link_parts.transform.localScale = Vector3.one;
 
         // リンクボール半径
         const int kLinkBallSize = 54;
@@ -115,7 +115,7 @@ public class TouchManager : MonoBehaviour
         {
             // リンクボール初期設定
             GameObject link_ball = (GameObject)GameObject.Instantiate(this.prf_link_ball);
-            link_ball.transform.parent = link_group.transform;
+            link_ball.transform.parent = link_parts.transform;
             link_ball.transform.localPosition = Vector3.zero;
             link_ball.transform.localScale = Vector3.one;
             UISprite rect = link_ball.GetComponent<UISprite>();
@@ -126,7 +126,7 @@ public class TouchManager : MonoBehaviour
 
             // リンクボールライン初期設定
             GameObject link_line = (GameObject)GameObject.Instantiate(this.prf_link_line);
-            link_line.transform.parent = link_group.transform;
+            link_line.transform.parent = link_parts.transform;
             link_line.transform.localScale = Vector3.one;
             rect = link_line.GetComponent<UISprite>();
             rect.width = kLinkBallSize;
@@ -275,7 +275,7 @@ public class TouchManager : MonoBehaviour
         // expected to carry a TargetMark.
         for (int i = 0, max = ship_markers_panel.transform.childCount; i < max; ++i)
         {
-            // #27814 .transform.FindChild("TargetMarkSmall")を通すと、真っ白になってズレる
+            // .transform.FindChild("TargetMarkSmall")を通すと、真っ白になってズレる
             Transform marker_trans = ship_markers_panel.transform.GetChild(i);
             GameObject mark_obj = marker_trans.gameObject;
 
@@ -338,7 +338,7 @@ public class TouchManager : MonoBehaviour
         // 黒以外が残っているグループを探し出す
         for (int i = 0, max = ship_markers_panel.transform.childCount; i < max; ++i)
         {
-            // #27814 .transform.FindChild("TargetMarkSmall")を通すと、真っ白になってズレる
+            // .transform.FindChild("TargetMarkSmall")を通すと、真っ白になってズレる
             Transform marker_trans = ship_markers_panel.transform.GetChild(i);
             GameObject mark_obj = marker_trans.gameObject;
             TargetMark mark = mark_obj.GetComponent<TargetMark>();
@@ -679,12 +679,12 @@ public class TouchManager : MonoBehaviour
      */
     public void Unlink(GameObject go)
     {
-        int num = this.obj_list.Count;
+        int link_num = this.obj_list.Count;
         // With a non-null go, nothing happens unless that object is part of the chain.
         if (go != null)
         {
             bool is_exist = false;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < link_num; i++)
             {
                 if (this.obj_list[i] == go)
                 {
@@ -704,7 +704,7 @@ public class TouchManager : MonoBehaviour
         SoundManager.PlaySound("se_chain_shot", true);
 
         int group = -1;
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < link_num; i++)
         {
             if (this.obj_list[i] == null)
             {
@@ -730,10 +730,10 @@ public class TouchManager : MonoBehaviour
         if (enemy != null)
         {
             // 一つの時はチェーン処理をすると殺す
-            if (num >= this.lowest_damage_link_num)
+            if (link_num >= this.lowest_damage_link_num)
             {
                 List<TargetMark.COLOR> colorList = new List<TargetMark.COLOR>();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < link_num; i++)
                 {
                     if (this.obj_list[i] == null)
                     {
@@ -783,7 +783,7 @@ public class TouchManager : MonoBehaviour
         }
         
 
-        if (num > 0)
+        if (link_num > 0)
         {
             // FeverGauge加算
             int add_point = (this.obj_list.Count - 1) * 2 + 1;
@@ -793,7 +793,7 @@ public class TouchManager : MonoBehaviour
             if (m_pBattleWork.tutorial_type == QuestBattleWork.TUTORIAL_TYPE.SCENE_2)
             {
                 m_pHudMng.AddSkillPoint(this.link_color, (add_point * 3));
-                if (num == 1)
+                if (link_num == 1)
                 {
                     this.m_pFeverGauge.AddFeverPoint(2);
                 }
@@ -813,7 +813,7 @@ public class TouchManager : MonoBehaviour
                 m_pHudMng.AddSkillPoint(TargetMark.COLOR.GREEN, add_point);
             }
 
-            if (num > 1 && enemy != null)
+            if (link_num > 1 && enemy != null)
             {
                 EnemyShipControl control = enemy.GetComponent<EnemyShipControl>();
                 if ((control != null) &&
@@ -822,7 +822,7 @@ public class TouchManager : MonoBehaviour
                 {
                     // Fever gain is quadratic in chain length plus ChainNum; e.g. 4 markers at
                     // chain 2 gives 18.
-                    m_pFeverGauge.AddFeverPoint((num * num) + m_pPlayerAtkStepMng.ChainNum);
+                    m_pFeverGauge.AddFeverPoint((link_num * link_num) + m_pPlayerAtkStepMng.ChainNum);
                 }
             }
 
@@ -833,7 +833,7 @@ public class TouchManager : MonoBehaviour
         // TargetMarkの破棄はDestroyTargetMarkで行わないと
         // クイックやスキルOFFしたときに無敵のりなくなっちゃうバグが起きる
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < link_num; i++)
         {
             // Markers are closed before obj_list is cleared, because closing works through the
             // list.
