@@ -203,7 +203,7 @@ namespace BossPart
         // 弾生成
         public GameObject CreateBullet(int index, Vector3 pos, Vector3 vel, AttackObject.TYPE type, GameObject[] ignore_object, bool is_upper, Element.ELEMENT target_color,int ado_id, string effect_id )
         {
-            GameObject obj = null;
+            GameObject bullet_obj = null;
             BossRedBullet red = null;
             BossBlueBullet blue = null;
             BossGreenBullet green = null;
@@ -216,61 +216,61 @@ namespace BossPart
                 // 弾生成
                 if( index == m_pBattleSceneMng.GetMyIndex())
                 {
-                   obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_player) as GameObject;
+                   bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_player) as GameObject;
                 }
                 else
                 {
-                    obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_enemy) as GameObject;
+                    bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_enemy) as GameObject;
                 }
-                obj.transform.parent = m_pAtkObjMng.attack_object.transform;
-                normal = obj.AddComponent<BossNormalBullet>();
+                bullet_obj.transform.parent = m_pAtkObjMng.attack_object.transform;
+                normal = bullet_obj.AddComponent<BossNormalBullet>();
                 normal.Init( index, ignore_object);
                 break;
 
             case AttackObject.TYPE.BULLET_RED:
-                obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = m_pAtkObjMng.attack_object.transform;
-                red = obj.AddComponent<BossRedBullet>();
+                bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
+                bullet_obj.transform.parent = m_pAtkObjMng.attack_object.transform;
+                red = bullet_obj.AddComponent<BossRedBullet>();
                 red.Init( index, ignore_object, this.ship_id, target_color, ado_id, effect_id );
                 break;
             case AttackObject.TYPE.BULLET_BLUE:
-                obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = m_pAtkObjMng.attack_object.transform;
-                blue = obj.AddComponent<BossBlueBullet>();
+                bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
+                bullet_obj.transform.parent = m_pAtkObjMng.attack_object.transform;
+                blue = bullet_obj.AddComponent<BossBlueBullet>();
                 blue.Init ( index, ignore_object, this.ship_id, target_color, ado_id, effect_id );
                 break;
             case AttackObject.TYPE.BULLET_GREEN:
-                obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = m_pAtkObjMng.attack_object.transform;
-                green = obj.AddComponent<BossGreenBullet>();
+                bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_bullet_magic) as GameObject;
+                bullet_obj.transform.parent = m_pAtkObjMng.attack_object.transform;
+                green = bullet_obj.AddComponent<BossGreenBullet>();
                 green.Init( index, ignore_object, this.ship_id, target_color, ado_id, effect_id );
                 break;
             case AttackObject.TYPE.MISSILE_NORMAL:
                 // 弾生成
-                obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_white) as GameObject;
+                bullet_obj = Object.Instantiate( m_pAtkObjMng.prefab_normal_bullet_white) as GameObject;
                 // The clone is renamed to the enemy bullet name for any code that finds
                 // projectiles by name.
-                obj.name = "BulletEnemy(Clone)";
+                bullet_obj.name = "BulletEnemy(Clone)";
                 
                 // The missile effect is parented at the missile origin so it travels with it.
                 GameObject missile_effect_obj = Object.Instantiate( m_pAtkObjMng.prf_attack_effect_e02) as GameObject; 
-                missile_effect_obj.transform.parent = obj.transform;
+                missile_effect_obj.transform.parent = bullet_obj.transform;
                 missile_effect_obj.transform.localPosition = Vector3.zero;
                 
-                normal_missile = obj.AddComponent<BossTargetNormalMissile>();
+                normal_missile = bullet_obj.AddComponent<BossTargetNormalMissile>();
                 normal_missile.Init( index, ignore_object, is_upper, this.ship_id, target_color, ado_id ); // 上からか
                 break;
             }
-            obj.transform.position = pos;
-            Rigidbody rigid = obj.GetComponent<Rigidbody>();
+            bullet_obj.transform.position = pos;
+            Rigidbody rigid = bullet_obj.GetComponent<Rigidbody>();
             // The velocity is applied only when the prefab has a Rigidbody.
             if( rigid != null)
             {
                 rigid.velocity = vel;
             }
 
-            m_pAtkObjMng.Add( obj);
-            return obj;
+            m_pAtkObjMng.Add( bullet_obj);
+            return bullet_obj;
         }
 
         // ターゲットバレット発射
