@@ -109,18 +109,18 @@ public class MapViewModel
 		List<object> missionList = data.GetObject<List<object>>("missionList");
 		for (int i = 0; i < missionList.Count; i++)
 		{
-			MissionData obj = new MissionData();
+			MissionData missionData = new MissionData();
 			Dictionary<string, object> dic = new Dictionary<string, object>();
 			dic = missionList[i] as Dictionary<string, object>;
-			obj.Id = dic.GetObject<int>("id");
-			obj.Is_Cleared = dic.GetObject<int>("is_cleared");
-			obj.Is_Complete = dic.GetObject<int>("is_complete");
-			obj.Total_Stage_Count = dic.GetObject<int>("total_stage_count");
-			obj.Campaign_Name = dic.GetObject<string>("campaign_name");
-			obj.Clear_Stage_Cnt = dic.GetObject<int>("clear_stage_cnt");
-			obj.story_id = dic.GetObject<string>("story_id");
+			missionData.Id = dic.GetObject<int>("id");
+			missionData.Is_Cleared = dic.GetObject<int>("is_cleared");
+			missionData.Is_Complete = dic.GetObject<int>("is_complete");
+			missionData.Total_Stage_Count = dic.GetObject<int>("total_stage_count");
+			missionData.Campaign_Name = dic.GetObject<string>("campaign_name");
+			missionData.Clear_Stage_Cnt = dic.GetObject<int>("clear_stage_cnt");
+			missionData.story_id = dic.GetObject<string>("story_id");
 
-			obj.camPaignMissionList = new List<CamPaignMissionData>();
+			missionData.camPaignMissionList = new List<CamPaignMissionData>();
 			CamPaignMissionData camPaignMissionData = new CamPaignMissionData();
 
 			object campaignMission = dic.GetObject<object>("campaignMission");
@@ -135,22 +135,22 @@ public class MapViewModel
 				camPaignMissionData.Cp = data_Dic.GetObject<int>("cp");
 				camPaignMissionData.Ship_Exp = data_Dic.GetObject<int>("ship_exp");
 				camPaignMissionData.Drop_Category = data_Dic.GetObject<int>("drop_category");
-				obj.camPaignMissionList.Add(camPaignMissionData);
+				missionData.camPaignMissionList.Add(camPaignMissionData);
 			}
 			MMission mMission = new MMission();
 			// Positions come from master data by mission id, not from the reply, so the master
 			// data must be loaded before this runs.
-			mMission = MasterDataManager.Instance.MMissionList.Get(obj.Id);
+			mMission = MasterDataManager.Instance.MMissionList.Get(missionData.Id);
 
 			// For example, FlagPosX 200 with adjustval_x 1.5 gives x_pos 300.
-			obj.x_pos = mMission.FlagPosX * adjustval_x;
-			obj.y_pos = mMission.FlagPosY * adjustval_y;
+			missionData.x_pos = mMission.FlagPosX * adjustval_x;
+			missionData.y_pos = mMission.FlagPosY * adjustval_y;
 			// Y is negated after scaling. FlagPosY 100 with adjustval_y 0.5 gives y_pos -50.
-			obj.y_pos = obj.y_pos * -1; 
+			missionData.y_pos = missionData.y_pos * -1; 
 
-			obj.CampaignAp = dic.GetObject<int>("campaignAp");
-			obj.EventMission = dic.GetObject<int>("eventMission");
-			MissionDataList.Add(obj);
+			missionData.CampaignAp = dic.GetObject<int>("campaignAp");
+			missionData.EventMission = dic.GetObject<int>("eventMission");
+			MissionDataList.Add(missionData);
 		}
 
 		// The flags follow the same rule as the fields above: an absent key keeps the old value.
