@@ -23,14 +23,14 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 	private string ToPartsID(string shipID, PartsTypes.PartsType partsType, int index)
 	{
 		// Two-digit suffix, for example 3 becomes "03" and gives "ship000_BOTP03".
-		string num = index.ToString("D2");
+		string suffix = index.ToString("D2");
 		switch (partsType)
 		{
-		case PartsTypes.PartsType.Bot:  return shipID + "_BOTP" + num;
-		case PartsTypes.PartsType.Head: return shipID + "_HEADP" + num;
-		case PartsTypes.PartsType.Side: return shipID + "_SIDEP" + num;
-		case PartsTypes.PartsType.Tail: return shipID + "_TAILP" + num;
-		case PartsTypes.PartsType.Top:  return shipID + "_TOPP" + num;
+		case PartsTypes.PartsType.Bot:  return shipID + "_BOTP" + suffix;
+		case PartsTypes.PartsType.Head: return shipID + "_HEADP" + suffix;
+		case PartsTypes.PartsType.Side: return shipID + "_SIDEP" + suffix;
+		case PartsTypes.PartsType.Tail: return shipID + "_TAILP" + suffix;
+		case PartsTypes.PartsType.Top:  return shipID + "_TOPP" + suffix;
 		}
 		// Returns null for Unknown or any type not listed here.
 		return null;
@@ -359,14 +359,14 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			if (data.BotIDs != null)
 			{
 				List<object> botIDsDict = new List<object>();
-				foreach (string str in data.BotIDs)
+				foreach (string partsID in data.BotIDs)
 				{
 					// The pattern matches IDs ending in 90 to 99, the empty-slot range that starts
 					// at NO_EQUIPMENT_PARTS_INDEX. These become null so the slot stays empty.
-					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
+					if (partsID == null || Regex.IsMatch(partsID, "9[0-9]$"))
 						botIDsDict.Add(null);
 					else
-						botIDsDict.Add(str);
+						botIDsDict.Add(partsID);
 				}
 				shipDict.Add("bot", botIDsDict);
 			}
@@ -374,12 +374,12 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			if (data.HeadIDs != null)
 			{
 				List<object> headIDsDict = new List<object>();
-				foreach (string str in data.HeadIDs)
+				foreach (string partsID in data.HeadIDs)
 				{
-					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
+					if (partsID == null || Regex.IsMatch(partsID, "9[0-9]$"))
 						headIDsDict.Add(null);
 					else
-						headIDsDict.Add(str);
+						headIDsDict.Add(partsID);
 				}
 				shipDict.Add("head", headIDsDict);
 			}
@@ -387,12 +387,12 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			if (data.SideIDs != null)
 			{
 				List<object> sideIDsDict = new List<object>();
-				foreach (string str in data.SideIDs)
+				foreach (string partsID in data.SideIDs)
 				{
-					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
+					if (partsID == null || Regex.IsMatch(partsID, "9[0-9]$"))
 						sideIDsDict.Add(null);
 					else
-						sideIDsDict.Add(str);
+						sideIDsDict.Add(partsID);
 				}
 				shipDict.Add("side", sideIDsDict);
 			}
@@ -400,12 +400,12 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			if (data.TailIDs != null)
 			{
 				List<object> tailIDsDict = new List<object>();
-				foreach (string str in data.TailIDs)
+				foreach (string partsID in data.TailIDs)
 				{
-					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
+					if (partsID == null || Regex.IsMatch(partsID, "9[0-9]$"))
 						tailIDsDict.Add(null);
 					else
-						tailIDsDict.Add(str);
+						tailIDsDict.Add(partsID);
 				}
 				shipDict.Add("tail", tailIDsDict);
 			}
@@ -413,12 +413,12 @@ public class CreateAllShipAndPartsInfo : MonoBehaviour
 			if (data.TopIDs != null)
 			{
 				List<object> topIDsDict = new List<object>();
-				foreach (string str in data.TopIDs)
+				foreach (string partsID in data.TopIDs)
 				{
-					if (str == null || Regex.IsMatch(str, "9[0-9]$"))
+					if (partsID == null || Regex.IsMatch(partsID, "9[0-9]$"))
 						topIDsDict.Add(null);
 					else
-						topIDsDict.Add(str);
+						topIDsDict.Add(partsID);
 				}
 				shipDict.Add("top", topIDsDict);
 			}
