@@ -132,16 +132,16 @@ namespace BossPart {
 		}
 
 		private void CreateMaker(Vector3 pos2d, Element.ELEMENT marker_color) {
-			GameObject obj = m_pTargetMarkMng.Spawn( );
-			if( obj == null ) {
+			GameObject mark_obj = m_pTargetMarkMng.Spawn( );
+			if( mark_obj == null ) {
 				return;
 			}
-			BossTargetMark mark = obj.GetComponent<BossTargetMark>();
+			BossTargetMark mark = mark_obj.GetComponent<BossTargetMark>();
 			mark.Init(this.ship_obj, pos2d, marker_group, marker_color);
 			// リストに登録
 			mark_list.Add(mark.target_mark);
 			m_pTargetMarkList.Add( mark );
-			m_pTargetMarkMng.Add( obj );
+			m_pTargetMarkMng.Add( mark_obj );
 		}
 
 		private int CreateMarkerPattern(int[][] pattern) {
@@ -225,25 +225,25 @@ namespace BossPart {
 					// become to_element. BLACK markers are never changed.
 					BossQuestSkillManager.ChangeTarget ct = m_pQuestSkillMng.change_target;
 					if(ct.time > 0.0f) {
-						bool f = false;
+						bool should_change = false;
 						switch(ct.from_element) {
 							case Element.ELEMENT.RED:
 								if(element == Element.ELEMENT.RED) {
-									f = true;
+									should_change = true;
 								}
 								break;
 							case Element.ELEMENT.GREEN:
 								if(element == Element.ELEMENT.GREEN) {
-									f = true;
+									should_change = true;
 								}
 								break;
 							case Element.ELEMENT.BLUE:
 								if(element == Element.ELEMENT.BLUE) {
-									f = true;
+									should_change = true;
 								}
 								break;
 						}
-						if(f) {
+						if(should_change) {
 							switch(ct.to_element) {
 								case Element.ELEMENT.RED:
 									element = Element.ELEMENT.RED;
@@ -261,9 +261,9 @@ namespace BossPart {
 					CreateMaker(pos, element);
 					// c_cnt flags which colours appear and c_cnt2 counts each one. Both assume the
 					// element value is below 7.
-					int num = (int)element;
-					c_cnt[(int)num] = 1;
-					c_cnt2[(int)num]++;
+					int element_index = (int)element;
+					c_cnt[element_index] = 1;
+					c_cnt2[element_index]++;
 				}
 			}
 
@@ -327,11 +327,11 @@ namespace BossPart {
 			for(int cnt = 0; cnt < height_num; cnt++) {
 				Vector3 pos = pos2d;
 				pos.y = pos2d.y + (-all * 0.5f + marker_height * cnt);
-				int num = 0;
+				int line_obst_num = 0;
 				if(use_obst_num < obst_num) {
-					num = Random.Range(0, (obst_num - use_obst_num) + 1);
+					line_obst_num = Random.Range(0, (obst_num - use_obst_num) + 1);
 				}
-				use_obst_num += CreateMarkerLine(pos, color, width_num, num);
+				use_obst_num += CreateMarkerLine(pos, color, width_num, line_obst_num);
 			}
 		}
 		//ロータス
