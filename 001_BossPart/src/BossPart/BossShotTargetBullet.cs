@@ -104,7 +104,7 @@ namespace BossPart
 
 			// Only the first bullet_num shot points are kept. With 6 points and bullet_num 4,
 			// indices 4 and 5 are dropped.
-			int max = (int)shotPoint.Length;
+			int max = shotPoint.Length;
 			//決められた弾数以上の場合は削る
 			if (max > bullet_num)
 			{
@@ -267,18 +267,18 @@ namespace BossPart
 					break;
 				case STEP.CHECK_FINISH:
 					{
-						bool f = false;
+						bool anyAlive = false;
 						// Destroyed shots compare equal to null under Unity's overloaded operator.
 						// The volley waits until every spawned shot is gone.
 						foreach(GameObject obj in bullet_list)
 						{
 							if(obj != null)
 							{
-								f = true;
+								anyAlive = true;
 								break;
 							}
 						}
-						if(!f)
+						if(!anyAlive)
 						{
 							// Only this component is destroyed, not the ship's GameObject.
 							Destroy(this);
