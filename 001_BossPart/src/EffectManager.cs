@@ -194,14 +194,14 @@ using System;
 			for (int i = 0; i < 30; i++) 
 			{
 				// プレハブ生成
-				GameObject obj = Instantiate(prefab_explode_07) as GameObject;
+				GameObject smoke = Instantiate(prefab_explode_07) as GameObject;
 
-				obj.transform.parent = pool.transform;
+				smoke.transform.parent = pool.transform;
 
-				obj.SetActive(false);
+				smoke.SetActive(false);
 
 				// リストに 格納
-				prf_list.Add( obj );
+				prf_list.Add( smoke );
 			}
 				
 			// プールにオブジェクト登録
@@ -309,13 +309,13 @@ using System;
 		{
 
 			// プールから取得
-			GameObject obj = m_pPoolMng.Spawn("explosive_smoke_07", false);
+			GameObject smoke = m_pPoolMng.Spawn("explosive_smoke_07", false);
 			// Pooled objects are stored inactive, so the object is activated before the particles
 			// are restarted.
-			obj.SetActive (true);
+			smoke.SetActive (true);
 
 			// 再生
-			ParticleSystem[] pss = obj.GetComponentsInChildren<ParticleSystem>();
+			ParticleSystem[] pss = smoke.GetComponentsInChildren<ParticleSystem>();
 			foreach(ParticleSystem ps in pss){
 				// Stop before Play restarts a reused object from the beginning instead of
 				// continuing its previous run.
@@ -323,17 +323,17 @@ using System;
 				ps.Play();
 			}
 				
-			float f_time = GetParticleLifeTime(obj);
+			float f_time = GetParticleLifeTime(smoke);
 
 			// [コルーチン] タイミング計って削除処理
 			this.WaitThenCallbackRoutine(f_time, () => {
-				obj.SetActive(false);
+				smoke.SetActive(false);
 
 				// プールマネージャに返却
-				m_pPoolMng.Despawn("explosive_smoke_07",obj);
+				m_pPoolMng.Despawn("explosive_smoke_07",smoke);
 			});
 
-			return obj;
+			return smoke;
 		}
 
 		/// <summary>
