@@ -305,13 +305,13 @@ public class CommunicationManager : MonoBehaviour
     {
         mw = gameObject.AddComponent<TipsWindow>();
         TipsWindow tipsWindow = (TipsWindow)mw;
-        List<string> list = new List<string>();
+        List<string> messages = new List<string>();
         for (int i = 0; i < message.Length; i ++)
         {
-            list.Add(message[i]);
+            messages.Add(message[i]);
         }
 
-        tipsWindow.Open( list.ToArray(), null, new MessageWindow.CallbackButton(CallbackClose),  panel, 860,200 );
+        tipsWindow.Open( messages.ToArray(), null, new MessageWindow.CallbackButton(CallbackClose),  panel, 860,200 );
     }
 
     private void CallbackClose()
@@ -414,8 +414,8 @@ public class CommunicationManager : MonoBehaviour
 
                         // The body is parsed a second time just to read "status". Any non-zero
                         // status is treated as a communication failure and shows the retry dialog.
-                        int objects = (int)DataSerializer.Deserialize(jsonStr, "status", typeof(int));
-                        if (objects != 0)
+                        int status = (int)DataSerializer.Deserialize(jsonStr, "status", typeof(int));
+                        if (status != 0)
                         {
                             StartRetry();
                             return;
