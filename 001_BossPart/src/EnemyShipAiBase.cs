@@ -310,10 +310,10 @@ public class EnemyShipAiBase : MonoBehaviour
 
 		my_pos += (now_velocity + max_accel * 0.5f * Time.deltaTime) * Time.deltaTime;
 
-		float f = arrival_point - my_pos;
+		float remaining = arrival_point - my_pos;
 
 		// 到着地点を通り過ぎた時、または微小値以内の時は目的を完了させる
-		if ((f * ez <= 0.0f) || (Mathf.Abs(f) <= epsilon)) {
+		if ((remaining * ez <= 0.0f) || (Mathf.Abs(remaining) <= epsilon)) {
 			my_pos = arrival_point;
 			now_velocity = 0.0f;
 		}
@@ -376,7 +376,7 @@ public class EnemyShipAiBase : MonoBehaviour
 	/// </summary>
 	protected List<MoveTarget> ListUpMoveTarget()
 	{
-		List<MoveTarget> list = new List<MoveTarget>();
+		List<MoveTarget> target_list = new List<MoveTarget>();
 		// 自分のID取得
 		int self_id = this.m_pEnemyShipCtrl.ship_id;
 		// 船リスト
@@ -458,15 +458,15 @@ public class EnemyShipAiBase : MonoBehaviour
 						continue;
 					}
 					mt.Set((TARGET_X)j, (TARGET_Y)i, (TARGET_Z)k);
-					list.Add(mt);
+					target_list.Add(mt);
 				}
 			}
 		}
 
 		// CheckMoveTarget serves as the RemoveAll predicate, dropping every slot equal to another
 		// ship's target or a blocked one.
-		list.RemoveAll(CheckMoveTarget);
-		return list;
+		target_list.RemoveAll(CheckMoveTarget);
+		return target_list;
 	}
 
 	/// <summary>
@@ -475,7 +475,7 @@ public class EnemyShipAiBase : MonoBehaviour
 	/// </summary>
 	protected List<MoveTarget> ListUpMoveLimitedTarget()
 	{
-		List<MoveTarget> list = new List<MoveTarget>();
+		List<MoveTarget> target_list = new List<MoveTarget>();
 		// 自分のID取得
 		int self_id = this.m_pEnemyShipCtrl.ship_id;
 		// 船リスト
@@ -564,13 +564,13 @@ public class EnemyShipAiBase : MonoBehaviour
 						}
 					}
 					mt.Set((TARGET_X)j, (TARGET_Y)i, (TARGET_Z)k);
-					list.Add(mt);
+					target_list.Add(mt);
 				}
 			}
 		}
 
-		list.RemoveAll(CheckMoveTarget);
-		return list;
+		target_list.RemoveAll(CheckMoveTarget);
+		return target_list;
 	}
 
 	/**
@@ -918,8 +918,7 @@ public class EnemyShipAiBase : MonoBehaviour
 
 		GameObject target = m_pBattleMng.player_ship;
 
-		AttackDamageObject obj = new AttackDamageObject(0L, base.gameObject, target);
-		int unique_id = AttackDamageManager.Instance.AddAttackDamageObject(obj);
+		int unique_id = AttackDamageManager.Instance.AddAttackDamageObject(new AttackDamageObject(0L, base.gameObject, target));
 		// Bosses fire three bullets per volley, other ships one.
 		int bullet_count = (m_pEnemyShipCtrl.IsBoss == true) ? 3 : 1;
 		shot_obstacle_bullet = m_pEnemyShipCtrl.ShotTargetBullet(
