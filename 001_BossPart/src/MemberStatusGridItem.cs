@@ -92,8 +92,8 @@ public class MemberStatusGridItem : MonoBehaviour
 	{
 		// A negative bonus carries its own minus sign; zero shows as "+0". Example: 500 with 30
 		// gives "500(+30)", with -20 gives "500(-20)".
-		string text = (bonusATK >= 0) ? "+" : string.Empty;
-		atkLabel.text = atk + "(" + text + bonusATK + ")";
+		string sign = (bonusATK >= 0) ? "+" : string.Empty;
+		atkLabel.text = atk + "(" + sign + bonusATK + ")";
 	}
 
 	private void SetGP(long gp)
@@ -124,8 +124,8 @@ public class MemberStatusGridItem : MonoBehaviour
 			isActive = true;
 			// Online gives icon_offline00, else entry 1 gives icon_offline01, any other entry
 			// gives icon_offline02.
-			int num = (online == 1) ? 0 : ((entry == 1) ? 1 : 2);
-			spriteName = "icon_offline0" + num;
+			int iconIndex = (online == 1) ? 0 : ((entry == 1) ? 1 : 2);
+			spriteName = "icon_offline0" + iconIndex;
 		}
 		onlineSprite.gameObject.SetActive(isActive);
 		onlineSprite.spriteName = spriteName;
