@@ -46,22 +46,22 @@ public class AssetBundleDef : MonoBehaviour
 	public static string GetDownloadURL(string file_name, string version = null)
 	{
 		string result = string.Empty;
-		string text = AssetBundleDef.GetRootURL();
-		BundleVersion.AddBundleVersionPath(ref text);
+		string root_url = AssetBundleDef.GetRootURL();
+		BundleVersion.AddBundleVersionPath(ref root_url);
 		if (DebugConfig.AssetBundleSetting.is_use_local_path)
 		{
-			text = "file://" + Application.dataPath + "/../BundlePackage" + AssetBundleDef.PLATFORM_PATH + AssetBundleDef.UNITY_VERSION_PATH + "/";
-			BundleVersion.AddBundleVersionPath(ref text);
+			root_url = "file://" + Application.dataPath + "/../BundlePackage" + AssetBundleDef.PLATFORM_PATH + AssetBundleDef.UNITY_VERSION_PATH + "/";
+			BundleVersion.AddBundleVersionPath(ref root_url);
 		}
 		// Only http, https or file roots produce an address. Any other prefix returns an empty
 		// string. The version argument is not used.
-		if (text.IndexOf("https://") == 0 || text.IndexOf("http://") == 0)
+		if (root_url.IndexOf("https://") == 0 || root_url.IndexOf("http://") == 0)
 		{
-			result = text + file_name;
+			result = root_url + file_name;
 		}
-		else if (text.IndexOf("file://") == 0)
+		else if (root_url.IndexOf("file://") == 0)
 		{
-			result = text + file_name;
+			result = root_url + file_name;
 		}
 		return result;
 	}
