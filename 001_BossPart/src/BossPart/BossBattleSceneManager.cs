@@ -247,20 +247,20 @@ namespace BossPart
 		/// </summary>
 		private void UpdateHp()
 		{
-			 string str = string.Empty;
+			 string hp_text = string.Empty;
 			 // GetMyIndex and GetRivalIndex always return 0 or 1, so these checks pass; only the
 			 // null label checks can skip an update.
 			 if (GetMyIndex () >= 0 && label [0] != null)
 			 {
-				str = ship_ctrl[0].UserName + "\n";
-				str += ship_ctrl[0].NowHP + "/" + ship_ctrl[0].MaxHP;
-				label [0].text = str;
+				hp_text = ship_ctrl[0].UserName + "\n";
+				hp_text += ship_ctrl[0].NowHP + "/" + ship_ctrl[0].MaxHP;
+				label [0].text = hp_text;
 			 }
 			 if (GetRivalIndex () >= 0 && label [1] != null) 
 			 {
-				str = ship_ctrl[1].UserName + "\n";
-				str += ship_ctrl[1].NowHP + "/" + ship_ctrl[1].MaxHP;
-				label [1].text = str;
+				hp_text = ship_ctrl[1].UserName + "\n";
+				hp_text += ship_ctrl[1].NowHP + "/" + ship_ctrl[1].MaxHP;
+				label [1].text = hp_text;
 			 }
 		}
 
