@@ -14,11 +14,11 @@ public class BlackoutAnimation : MonoBehaviour
 
 	public void Init(GameObject parent, float z)
 	{
-		GameObject obj = new GameObject("Blackout");
-		obj.transform.parent = parent.transform;
-		obj.transform.localPosition = new Vector3(0f, 0f, z);
-		obj.transform.localScale = Vector3.one;
-		UISprite sprite = obj.AddComponent<UISprite>();
+		GameObject blackout = new GameObject("Blackout");
+		blackout.transform.parent = parent.transform;
+		blackout.transform.localPosition = new Vector3(0f, 0f, z);
+		blackout.transform.localScale = Vector3.one;
+		UISprite sprite = blackout.AddComponent<UISprite>();
 		sprite.color = new Color(0f, 0f, 0f, 0f);
 		sprite.width = Screen.width * 2;
 		sprite.height = Screen.height * 2;
