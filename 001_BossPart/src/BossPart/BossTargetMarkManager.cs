@@ -148,13 +148,13 @@ public class BossTargetMarkManager : BaseSingleton<BossTargetMarkManager> {
 	
 	public int GetActiveMarkerCount()
 	{
-		int num = 0;
+		int count = 0;
 		
 		foreach (var marker in target_mark_list)
 		{
-			if(marker && marker.activeSelf) num++;
+			if(marker && marker.activeSelf) count++;
 		}
-		return num;
+		return count;
 	}
 	
 	/// <summary>
