@@ -117,9 +117,9 @@ public class CameraManager : MonoBehaviour
 	private void SetCameraAnimScale()
 	{
 		//カメラのアニメーションの調整
-		GameObject obj = GameObject.Find("CameraBase/Main Camera");
+		GameObject camera_obj = GameObject.Find("CameraBase/Main Camera");
 
-		Animation animation = obj.GetComponent<Animation>();
+		Animation animation = camera_obj.GetComponent<Animation>();
 		animation.enabled = true;
 
         float w, h;
