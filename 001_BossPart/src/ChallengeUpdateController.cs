@@ -61,14 +61,14 @@ public class ChallengeUpdateController : BaseViewController
 		for (int i = 0; i < 9; i++)
 		{
 			UnityEngine.Object original = Resources.Load("Prefabs/Challenge/ChallengePanelView");
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			gameObject.transform.parent = chara_panel_obj.transform;
-			float num = i % 3 * 140f;
-			float num2 = i / 3 * -140f;
-			gameObject.transform.localPosition = new Vector3(-140f + num, 140f + num2, 0f);
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			this.panel_view_instance_list.Add(gameObject);
+			GameObject panel = UnityEngine.Object.Instantiate(original) as GameObject;
+			panel.transform.parent = chara_panel_obj.transform;
+			float offsetX = i % 3 * 140f;
+			float offsetY = i / 3 * -140f;
+			panel.transform.localPosition = new Vector3(-140f + offsetX, 140f + offsetY, 0f);
+			panel.transform.localEulerAngles = Vector3.zero;
+			panel.transform.localScale = Vector3.one;
+			this.panel_view_instance_list.Add(panel);
 		}
 	}
 
@@ -88,8 +88,8 @@ public class ChallengeUpdateController : BaseViewController
 			// cleared.
 			int index = (achievementRank - 1) * 10;
 			MAchievement mAchievement = data[index + i];
-			ChallengePanelView component = this.panel_view_instance_list[i].GetComponent<ChallengePanelView>();
-			component.setView(mAchievement.AchievementName, i + 1, mAchievement.AchievementType, false);
+			ChallengePanelView panelView = this.panel_view_instance_list[i].GetComponent<ChallengePanelView>();
+			panelView.setView(mAchievement.AchievementName, i + 1, mAchievement.AchievementType, false);
 		}
 	}
 
