@@ -19,11 +19,11 @@ namespace CreateMasterData
 			// and unknown keys are skipped, so missing fields stay empty.
 			TSVParser parser = new TSVParser(pathPrefix + "/" + partsID + ".txt");
 
-			List<string> list = null;
-			while ((list = parser.ReadLine()) != null) {
-				if (list.Count != 2) continue;
-				string key = list[0];
-				string val = list[1];
+			List<string> columns = null;
+			while ((columns = parser.ReadLine()) != null) {
+				if (columns.Count != 2) continue;
+				string key = columns[0];
+				string val = columns[1];
 
 				if (key == "name") {
 					Name = val;
