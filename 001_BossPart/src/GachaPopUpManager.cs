@@ -94,16 +94,16 @@ public class GachaPopUpManager : MonoBehaviour
 	{
 		if (object_popup_dic.ContainsKey(key))
 		{
-			var obj = object_popup_dic[key];
-			obj.SetActive(true);
-			obj.GetComponent<GachaPopUpBase>().FixAction();
-			obj.GetComponent<AnimatedAlpha>().alpha = 0.01f;
+			var popup = object_popup_dic[key];
+			popup.SetActive(true);
+			popup.GetComponent<GachaPopUpBase>().FixAction();
+			popup.GetComponent<AnimatedAlpha>().alpha = 0.01f;
 			
 			this.WaitThenCallbackRoutine(wait,()=>{
-				obj.GetComponent<Animation>().Play(OPEN_ANIM);
+				popup.GetComponent<Animation>().Play(OPEN_ANIM);
 				// current_popup is set only after the wait, so Close called during the wait does
 				// not hide this pop-up.
-				current_popup = obj;
+				current_popup = popup;
 			});
 		}
 	}
