@@ -13,15 +13,15 @@ public class GoHomeConfirmWindow : MessageWindow
         GameObject UIFrame = GameObject.Find(UIManager.UIFRAME_PATH);
 
         GameObject res = ResourceLoader.Load<GameObject>("Prefabs/GuildBattle/UI/DialogConfirmPanel");
-        GameObject obj = GameObject.Instantiate(res) as GameObject;
+        GameObject dialog = GameObject.Instantiate(res) as GameObject;
         // Must stay above the help icon panel depth so the dialog draws on top.
-        obj.GetComponent<UIPanel>().depth = 10000; // ヘルプアイコンよりも大きい値に設定
-        obj.transform.parent = UIFrame.transform;
-        obj.transform.localPosition = res.transform.localPosition;
-        obj.transform.localScale = res.transform.localScale;
+        dialog.GetComponent<UIPanel>().depth = 10000; // ヘルプアイコンよりも大きい値に設定
+        dialog.transform.parent = UIFrame.transform;
+        dialog.transform.localPosition = res.transform.localPosition;
+        dialog.transform.localScale = res.transform.localScale;
         // Clears only this local reference; the loaded resource stays in use.
         res = null;
-        return obj.AddComponent<GoHomeConfirmWindow>();
+        return dialog.AddComponent<GoHomeConfirmWindow>();
     }
 
     public static GoHomeConfirmWindow CreateWindowYesNo(string message)
