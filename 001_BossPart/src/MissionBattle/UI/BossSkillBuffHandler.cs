@@ -188,8 +188,8 @@ namespace MissionBattle.UI
 				stop_icon_switch = false;
 
 				// Sorting by category keeps the cycle order stable regardless of arrival order.
-				IEnumerable<SkillData> list = this.skill_data_list.Where(data => data.bpd.CharaId == bpd.CharaId);
-				if (list.Count() > 0)
+				IEnumerable<SkillData> chara_skills = this.skill_data_list.Where(data => data.bpd.CharaId == bpd.CharaId);
+				if (chara_skills.Count() > 0)
 				{
 					icon_light_anim.SetTrigger("IconStart");
 					this.skill_data_list = this.skill_data_list.OrderBy(data => data.category_id).ToList<SkillData>();
