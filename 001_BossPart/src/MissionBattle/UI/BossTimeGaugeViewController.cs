@@ -90,8 +90,7 @@ namespace MissionBattle.UI
 		/// <param name="num">Number.</param>
 		public void CreateDigit( int num)
 		{		
-			string str = num.ToString();
-			int digit = str.Length;
+			int digit = num.ToString().Length;
 			
 			// Only 1- or 2-digit values are drawn; 100 or more and negative numbers with two
 			// characters or more fall to default and leave the previous digits showing.
