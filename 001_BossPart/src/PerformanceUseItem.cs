@@ -47,8 +47,8 @@ public class PerformanceUseItem : PerformanceBase {
 
 				GuildShipControl gsc = (GuildShipControl)target_ship.GetComponent<GuildShipControl>();
 				Vector3 point = gsc.GetCollisionCenter();
-				GameObject obj = EffectManager.Instance.LoadEffectPrefab("skill_g_nc00");
-				effect_obj = GameObject.Instantiate(obj) as GameObject;
+				GameObject prefab = EffectManager.Instance.LoadEffectPrefab("skill_g_nc00");
+				effect_obj = GameObject.Instantiate(prefab) as GameObject;
 				effect_obj.transform.position = point;
 				SoundManager.Play3DSound("se_1001", effect_obj.transform.position, true);
 
