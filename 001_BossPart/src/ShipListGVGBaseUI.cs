@@ -167,9 +167,7 @@ public class ShipListGvGBaseUI : MonoBehaviour
     private GameObject CreateButton(GameObject prf, string btnName)
     {
 
-        GameObject obj = (GameObject)GameObject.Instantiate(prf);
-
-        return obj;
+        return (GameObject)GameObject.Instantiate(prf);
     }
 
 
