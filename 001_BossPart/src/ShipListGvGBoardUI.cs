@@ -144,8 +144,6 @@ public class ShipListGvGBoardUI : MonoBehaviour
 	GameObject CreateButton( GameObject prf, string btnName )
 	{
 		// Prefabからオブジェクトを作成
-		GameObject obj = Instantiate( prf ) as GameObject;
-
-		return ( obj );
+		return ( Instantiate( prf ) as GameObject );
 	}
 }
