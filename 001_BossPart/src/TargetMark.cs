@@ -211,12 +211,12 @@ public class TargetMark : MonoBehaviour
 		}
 	}
 
-	public void SetLock(bool flag)
+	public void SetLock(bool locked)
 	{
 		UISprite bg_sprite		= m_pBGSprite;
 		BoxCollider box			= target_main.GetComponent<BoxCollider>();
 
-		if (flag)
+		if (locked)
 		{
 			//ターゲットの背景色を変える
 			target_ring.SetActive(false);
@@ -254,16 +254,16 @@ public class TargetMark : MonoBehaviour
 		return (COLOR)rand;
 	}
 
-	public void SetTapEnable( bool flag)
+	public void SetTapEnable( bool enable)
 	{
-		is_enable				= flag;
+		is_enable				= enable;
 
 		BoxCollider box			= target_main.GetComponent<BoxCollider>();
 
 		//あたり判定のON/OFF
-		box.enabled	= flag;
+		box.enabled	= enable;
 		// Disabling taps also shows the locked look, and enabling them restores the unlocked look.
-		SetLock( !flag);
+		SetLock( !enable);
 	}
 
 	public bool IsTapEnable()
