@@ -278,10 +278,10 @@ public class BossTargetMark : MonoBehaviour
 	/// Does nothing until Start has cached the gauge, or once isDead is set. Locking hides the
 	/// ring, shows the tinted background and turns the tap collider off.
 	/// </summary>
-	public void SetLock(bool flag)
+	public void SetLock(bool locked)
 	{
 		if(m_pFeverGauge == null || isDead) return;
-		if (flag) {
+		if (locked) {
 			target_ring.SetActive(false);
 			
 			back_spr.gameObject.SetActive(true);
@@ -316,21 +316,21 @@ public class BossTargetMark : MonoBehaviour
 	{
 		int idx;
 		do{
-			idx = Random.Range(0, 7);
+			idx = Random.Range(0, (int)Element.ELEMENT.MAX);
 		}
-		while( idx == 4);
+		while( idx == (int)Element.ELEMENT.BLACK);
 		return (Element.ELEMENT) idx;
 	}
 
 	/// <summary>
 	/// Keeps the collider and the lock state in step: disabling a tap locks the mark.
 	/// </summary>
-	public void SetTapEnable(bool flag)
+	public void SetTapEnable(bool enable)
 	{
-		is_enable = flag;
+		is_enable = enable;
 		var bc = target_main.GetComponent<BoxCollider>();
-		bc.enabled = flag;
-		SetLock(!flag);
+		bc.enabled = enable;
+		SetLock(!enable);
 	}
 
 	public bool IsTapEnable()
