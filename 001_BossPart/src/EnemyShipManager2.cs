@@ -339,8 +339,8 @@ public class EnemyShipManager2 : BaseSingleton<EnemyShipManager2>
 	/// <summary>
 	/// 敵艦達HPゲージ表示のON/OFF切り替え
 	/// </summary>
-	/// <param name="flag">true:ON false:OFF</param>
-	public void SwitchHpGaugeBarActivity( bool flag )
+	/// <param name="active">true:ON false:OFF</param>
+	public void SwitchHpGaugeBarActivity( bool active )
 	{
 		if( EnemyShipList.Count < 1 )
 		{
@@ -350,7 +350,7 @@ public class EnemyShipManager2 : BaseSingleton<EnemyShipManager2>
 		EnemyShipControlList
 		. ForEach( ( esc ) =>
 		{
-			if( flag )
+			if( active )
 			{
 				esc.HpGaugeEnable();
 			}
