@@ -493,11 +493,11 @@ namespace BossPart
             status = STATUS.NORMAL;
         }
 
-        public void SetDispHpGauge(bool flag)
+        public void SetDispHpGauge(bool is_disp)
         {
             if( this.boss_hp_gauge_bar != null)
             {
-                this.boss_hp_gauge_bar.activityFlag = flag;
+                this.boss_hp_gauge_bar.activityFlag = is_disp;
             }
             
             if( hp_gauge_bar != null)
@@ -505,7 +505,7 @@ namespace BossPart
                 // The small gauge is placed at the ship's arrival x and a fixed y of -154 in HUD
                 // space before it is shown.
                 hp_gauge_bar.transform.localPosition = new Vector3( arrival_point.x, -154, 0);
-                hp_gauge_bar.gameObject.SetActive( flag);
+                hp_gauge_bar.gameObject.SetActive( is_disp);
             }
         }
 
@@ -788,9 +788,9 @@ namespace BossPart
         }
 
         // インビンシブル設定
-        public void SetInvincible(bool flag)
+        public void SetInvincible(bool invincible)
         {
-            this.is_invincible = flag;
+            this.is_invincible = invincible;
         }
 
         /// <summary>
