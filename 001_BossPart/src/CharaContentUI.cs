@@ -214,10 +214,10 @@ public class CharaContentUI : MonoBehaviour
 	/// <summary>
 	/// 選択状態の切替(拘束などで外部からは呼ばずに変数をセットするだけに変更)
 	/// </summary>
-	public void SelectedChara(bool flag)
+	public void SelectedChara(bool selected)
 	{
-		selected_sp.enabled = flag;
-		chara_selected = flag;
+		selected_sp.enabled = selected;
+		chara_selected = selected;
 	}
 
 	//ドラッグイベント
