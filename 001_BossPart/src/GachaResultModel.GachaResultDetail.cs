@@ -80,15 +80,15 @@ public partial class GachaResultModel
 			if(data.ContainsKey("gvg_regular_skill")
 			   && data["gvg_regular_skill"] != null
 			   &&data["gvg_regular_skill"].GetType().Equals(typeof(Dictionary<string,object>))){
-				var g1 = data.GetObject<Dictionary<string, object>>("gvg_regular_skill");
-				gvg_regular_skill.SetData (g1);
+				var regular = data.GetObject<Dictionary<string, object>>("gvg_regular_skill");
+				gvg_regular_skill.SetData (regular);
 				IsExistGvGRegularSkill = true;
 			}
 			if(data.ContainsKey("gvg_support_skill")
 			   && data["gvg_support_skill"] != null
 			   && data["gvg_support_skill"].GetType().Equals(typeof(Dictionary<string,object>))){
-				var g2 = data.GetObject<Dictionary<string, object>>("gvg_support_skill");
-				gvg_support_skill.SetData (g2);
+				var support = data.GetObject<Dictionary<string, object>>("gvg_support_skill");
+				gvg_support_skill.SetData (support);
 				IsExistGvGSupportSkill = true;
 			}
 			
