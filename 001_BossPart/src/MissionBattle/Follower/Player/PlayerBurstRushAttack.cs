@@ -51,7 +51,7 @@ namespace MissionBattle.Follower.Player
 			pool.CreatePlayerGroupID();
 
 			// ここ、今やってない形だったら 決めうちで撃てる場所を撃つようにしよう
-			List<Vector3> vect3 = new List<Vector3>();
+			List<Vector3> shotPositions = new List<Vector3>();
             // Unlike PlayerAttack, iconNo is not range-checked before indexing.
             if (shipInfo.ShotPoint[fromNode].Length > 0)
             {
@@ -76,17 +76,17 @@ namespace MissionBattle.Follower.Player
 
             for (int i = 0; i < shipInfo.ShotPoint[fromNode].Length; ++i)
 			{
-				vect3.Add(shipInfo.ShotPoint[fromNode][i].transform.localPosition);
+				shotPositions.Add(shipInfo.ShotPoint[fromNode][i].transform.localPosition);
 			}
 
 			int cnt = 0;
-			foreach (Vector3 v in vect3)
+			foreach (Vector3 shotPos in shotPositions)
 			{
 				FollowerBurstBullet pBullet = attackManager.InitBurstBullet(shipObject);
 				pBullet.mPartyData = bpd;
 				pBullet.gameObject.name = "" + bpd.EnemyDamage;
 				// cnt is the bullet's place within the volley.
-				pBullet.BurstReady(v, cnt).Shot();
+				pBullet.BurstReady(shotPos, cnt).Shot();
 				SoundManager.PlaySound("se_1031", true);
 				pool.AddPlayerAtk(pBullet);
 				++cnt;
