@@ -122,7 +122,7 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 	{
 		Debug.Log("DataSetEnd");
 		// Starts the sequence from OFFSET_STATE.
-		get_state = 0;
+		get_state = OFFSET_STATE;
 		CheckPopUpAnimation();
 	}
 
@@ -133,17 +133,17 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			Debug.Log("Input.GetMouseButtonDown(0)");
 			// Taps act only in the odd states (1, 3, 5). These are set after an open animation
 			// finishes, so taps during the opening are ignored.
-			if (get_state == 1)
+			if (get_state == ChARA_GET_STATE)
 			{
 				Debug.Log("get_state == ChARA_GET_STATE");
 				StartCoroutine("CharaGetPopUpAnimationEnd");
 			}
-			else if (get_state == 3)
+			else if (get_state == SHIP_PLAN_GET_STATE)
 			{
 				Debug.Log("get_state == SHIP_PLAN_GET_STATE");
 				StartCoroutine(ShipPlanGetPopUpAnimationEnd(PopUpGameObject, "Popup_GainPlan_Close"));
 			}
-			else if (get_state == 5)
+			else if (get_state == SHIP_GET_STATE)
 			{
 				Debug.Log("get_state == SHIP_GET_STATE");
 				// The ship popup closes only when there is a ship reward to show.
@@ -163,13 +163,13 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 	private void CheckPopUpAnimation()
 	{
 		Debug.Log("CheckLvUpAnimation");
-		if (get_state == 0)
+		if (get_state == OFFSET_STATE)
 		{
 			Debug.Log("OFFSET_STATE");
 			// A null list is treated the same as an empty one.
 			if (dropCharList == null)
 			{
-				get_state = 2;
+				get_state = ChARA_GET_STATE_END;
 			}
 			else if (dropCharList.Count > 0)
 			{
@@ -178,15 +178,15 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			}
 			else
 			{
-				get_state = 2;
+				get_state = ChARA_GET_STATE_END;
 			}
 		}
-		if (get_state == 2)
+		if (get_state == ChARA_GET_STATE_END)
 		{
 			Debug.Log("ChARA_GET_STATE_END");
 			if (dropShipPlanPieceList == null)
 			{
-				get_state = 4;
+				get_state = SHIP_PLAN_GET_STATE_END;
 			}
 			else if (dropShipPlanPieceList.Count > 0)
 			{
@@ -195,10 +195,10 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			}
 			else
 			{
-				get_state = 4;
+				get_state = SHIP_PLAN_GET_STATE_END;
 			}
 		}
-		if (get_state == 4)
+		if (get_state == SHIP_PLAN_GET_STATE_END)
 		{
 			Debug.Log("SHIP_LVUP_STATE_END");
 			// The ship stage runs only when the result data carries a ship reward. Otherwise the
@@ -210,7 +210,7 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			}
 			else
 			{
-				get_state = 6;
+				get_state = SHIP_GET_STATE_END;
 			}
 		}
 	}
@@ -235,13 +235,13 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 		// The index is advanced once the popup has opened, so the close routine compares it with
 		// the list count to decide whether another character follows.
 		dropCharIndex++;
-		get_state = 1;
+		get_state = ChARA_GET_STATE;
 	}
 
 	private IEnumerator CharaGetPopUpAnimationEnd()
 	{
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainChara_Close"));
-		get_state = 2;
+		get_state = ChARA_GET_STATE_END;
 		chara_PopupObj.SetActive(false);
 		// All characters have been shown, so go on to the ship-plan stage. Otherwise the same
 		// popup is reopened for the next character.
@@ -278,14 +278,14 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 			}
 		}
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Open"));
-		get_state = 3;
+		get_state = SHIP_PLAN_GET_STATE;
 	}
 
 	private IEnumerator ShipPlanGetPopUpAnimationEnd(GameObject AnimeObj, string animeName)
 	{
 		AnimeObj.GetComponent<Animation>().Play(animeName);
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_GainPlan_Close"));
-		get_state = 4;
+		get_state = SHIP_PLAN_GET_STATE_END;
 		ship_Plan_PopupObj.SetActive(false);
 		CheckPopUpAnimation();
 	}
@@ -295,14 +295,14 @@ public class TutorialMissionResultItem1ViewController : BaseViewController
 		ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_image.mainTexture = ResourceLoader.Load<Texture2D>("Textures/ships/" + receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData.id, true, false);
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_PlanComp_Open"));
 		dropCharIndex++;
-		get_state = 5;
+		get_state = SHIP_GET_STATE;
 	}
 
 	private IEnumerator ShipGetPopUpAnimationEnd(GameObject AnimeObj, string animeName)
 	{
 		AnimeObj.GetComponent<Animation>().Play(animeName);
 		yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_PlanComp_Close"));
-		get_state = 6;
+		get_state = SHIP_GET_STATE_END;
 		ship_Plan_Complete_PopupObj.SetActive(false);
 	}
 
