@@ -69,16 +69,16 @@ public class ShipListGvGBoardUI : MonoBehaviour
 				}
 			}
 			// 表示するボタンの数
-			m_btnCount = (BaseSingleton<UserDataManager>.Instance.UserShips.Count - (idx * 9));
+			m_btnCount = (BaseSingleton<UserDataManager>.Instance.UserShips.Count - (idx * MAX_PANEL));
 
 			//表示アイテムが９つ以上なら９つ表示
-			if(m_btnCount > 9){
-				m_btnCount = 9;
+			if(m_btnCount > MAX_PANEL){
+				m_btnCount = MAX_PANEL;
 			}
 
 			if( m_objPrefab == null )
 			{
-				m_objPrefab = new GameObject[9];
+				m_objPrefab = new GameObject[MAX_PANEL];
 			}
 
 			if( prf_btn == null )
@@ -110,7 +110,7 @@ public class ShipListGvGBoardUI : MonoBehaviour
 				// 正規アイテムに情報付与
 				if (i < m_btnCount)
 				{	//	正規アイテムに情報付与
-					var pair = shipInfo[idx * 9 + i];
+					var pair = shipInfo[idx * MAX_PANEL + i];
 					ui.SetParam(pair.Value, beforeShip != null && beforeShip.ShipId == pair.Value.ShipId);
 				}
 
