@@ -21,8 +21,7 @@ public class AssetBundleDef : MonoBehaviour
 		DateTime dateTime = dt;
 		dateTime = dateTime.ToUniversalTime();
 		TimeSpan timeSpan = dateTime - d;
-		long result = (long)timeSpan.TotalSeconds;
-		return result;
+		return (long)timeSpan.TotalSeconds;
 	}
 
 	/// <summary>
