@@ -226,8 +226,7 @@ public class CommunicationManager : MonoBehaviour
 
     private WWW CreateWWW(string url)
     {
-        WWW www = HttpClient.CreateWWW(url, null);
-        return www;
+        return HttpClient.CreateWWW(url, null);
     }
 
     /// <summary>
