@@ -41,9 +41,7 @@ namespace MissionBattle.Follower
             // attack 4, dead 1, score 100 gives 100 * 2 = 200.
             float tmp_time_mult = targetDispToAttackTime / (targetDispToDeadTime + 1.0f);
             float tmp_score = (float)score * tmp_time_mult;
-            int result = Mathf.FloorToInt(tmp_score);
-
-            return result;
+            return Mathf.FloorToInt(tmp_score);
         }
 
         /// <summary>
@@ -54,9 +52,7 @@ namespace MissionBattle.Follower
             // Matchup coefficient of 1.2 in one case and 1.0 in the others, so 10 skill points
             // give 12 or 10.
             float gaugeCoef = Element.GetCoef(attackElement, targetElement, 1.0f, 1.2f, 1.0f);
-            int result = Mathf.FloorToInt(skillPoint * gaugeCoef);
-
-            return result;
+            return Mathf.FloorToInt(skillPoint * gaugeCoef);
         }
         /// <summary>
         /// スキルゲージの連鎖ボーナスを計算する
