@@ -104,8 +104,7 @@ public class TUserPartyGvgInfo : BaseModel
         string val = System.Convert.ToString(Members[position.ToString()]);
 
         // An empty value or "0" both count as an empty slot.
-        bool ret = !String.IsNullOrEmpty(val) && !val.Equals("0");
-        return ret;
+        return !String.IsNullOrEmpty(val) && !val.Equals("0");
     }
 
     public TUserChar GetUserChar(int position)
