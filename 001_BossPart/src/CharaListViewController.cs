@@ -211,12 +211,12 @@ public class CharaListViewController : BaseViewController
 		case "Compose":
 			// page_move_args[2] must be "base" or "material" here. Any other value leaves
 			// event_behavior as it was.
-			string a = this.page_move_args[2] as string;
-			if (a.Equals("base"))
+			string composeTarget = this.page_move_args[2] as string;
+			if (composeTarget.Equals("base"))
 			{
 				this.event_behavior = new ComposeBaseCharaListEventBehavior(this);
 			}
-			else if (a.Equals("material"))
+			else if (composeTarget.Equals("material"))
 			{
 				this.event_behavior = new ComposeMaterialCharaListEventBehavior(this);
 			}
@@ -247,8 +247,8 @@ public class CharaListViewController : BaseViewController
 		this.scroll_panel_uipanel.clipOffset = new Vector2(0f, 0f);
 		for (int i = 0; i < this.chara_page_objs.Length; i++)
 		{
-			Vector3 localPosition2 = this.chara_page_objs[i].transform.localPosition;
-			this.chara_page_objs[i].transform.localPosition = new Vector3((float)i * this.chara_page_width, localPosition2.y, localPosition2.z);
+			Vector3 pagePosition = this.chara_page_objs[i].transform.localPosition;
+			this.chara_page_objs[i].transform.localPosition = new Vector3((float)i * this.chara_page_width, pagePosition.y, pagePosition.z);
 		}
 		this.currentPageNum = 1;
 		this.SetCurrentPageNumOnLabel();
@@ -295,35 +295,35 @@ public class CharaListViewController : BaseViewController
 		{
 			UnityEngine.Object.Destroy(item.gameObject);
 		}
-		GameObject original = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Chara_page00");
-		GameObject original2 = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Button_CharaList00");
-		GameObject original3 = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Button_CharaClear");
+		GameObject pagePrefab = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Chara_page00");
+		GameObject buttonPrefab = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Button_CharaList00");
+		GameObject clearButtonPrefab = Resources.Load<GameObject>("Prefabs/Crew/Prepare/Button_CharaClear");
 		for (int i = 0; i < this.chara_page_objs.Length; i++)
 		{
-			this.chara_page_objs[i] = UnityEngine.Object.Instantiate<GameObject>(original);
+			this.chara_page_objs[i] = UnityEngine.Object.Instantiate<GameObject>(pagePrefab);
 			this.chara_page_objs[i].name += i.ToString();
 			this.ResetTransform(this.chara_page_objs[i], this.wrap_content);
 		}
 		yield return new WaitForEndOfFrame();
-		this.chara_unset_obj = UnityEngine.Object.Instantiate<GameObject>(original3);
+		this.chara_unset_obj = UnityEngine.Object.Instantiate<GameObject>(clearButtonPrefab);
 		GameObject parent = this.chara_page_objs[0].transform.FindChild("Grid").gameObject;
 		this.ResetTransform(this.chara_unset_obj, parent);
 		NGuiEventsToPlaymakerFsmEvents nGuiEventsToPlaymakerFsmEvents = this.chara_unset_obj.GetComponent<NGuiEventsToPlaymakerFsmEvents>();
 		nGuiEventsToPlaymakerFsmEvents.targetFSM = this.fsm;
 		for (int i = 0; i < this.chara_content_objs.Length; i++)
 		{
-			this.chara_content_objs[i] = UnityEngine.Object.Instantiate<GameObject>(original2);
+			this.chara_content_objs[i] = UnityEngine.Object.Instantiate<GameObject>(buttonPrefab);
 			this.chara_content_objs[i].name += i.ToString();
 			// Buttons 0-8 go on page 0, 9-17 on page 1 and 18-26 on page 2. Integer division
 			// already floors, so i / 9 is the page index.
-			int num = Mathf.FloorToInt((float)(i / 9));
-			parent = this.chara_page_objs[num].transform.FindChild("Grid").gameObject;
+			int pageIndex = Mathf.FloorToInt((float)(i / 9));
+			parent = this.chara_page_objs[pageIndex].transform.FindChild("Grid").gameObject;
 			this.ResetTransform(this.chara_content_objs[i], parent);
 			nGuiEventsToPlaymakerFsmEvents = this.chara_content_objs[i].GetComponent<NGuiEventsToPlaymakerFsmEvents>();
 			nGuiEventsToPlaymakerFsmEvents.targetFSM = this.fsm;
 			nGuiEventsToPlaymakerFsmEvents.enabled = true;
-			UIButton component = this.chara_content_objs[i].GetComponent<UIButton>();
-			component.onClick.Add(new EventDelegate(this, "StoreClickedObject"));
+			UIButton button = this.chara_content_objs[i].GetComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(this, "StoreClickedObject"));
 			// Slot 0 doubles as the switching slot. It is hidden when the unset button takes its
 			// place on page 1.
 			if (i == 0)
@@ -374,8 +374,8 @@ public class CharaListViewController : BaseViewController
 	/// </summary>
 	private void ApplyCharaDataOnPage(int page_num)
 	{
-		int num = (page_num - 1) * 9;
-		int num2 = page_num * 9 - 1;
+		int firstSlot = (page_num - 1) * 9;
+		int lastSlot = page_num * 9 - 1;
 		Dictionary<int, TUserChar> userChars = this.userDataManager.UserChars;
 		string pageMoveCategory = CharManager.instance.PageMoveCategory;
 		if (CharManager.instance.PageMoveCategory == null)
@@ -384,36 +384,36 @@ public class CharaListViewController : BaseViewController
 		}
 		bool isMaterial = pageMoveCategory.Equals("Compose") && (this.page_move_args[2] as string).Equals("material");
 		bool isBuildup = pageMoveCategory.Equals("BuildUp");
-		for (int i = num; i <= num2; i++)
+		for (int i = firstSlot; i <= lastSlot; i++)
 		{
 			// For example, with unset shown, slot 9 on page 2 shows list entry 8.
-			int num3 = this.no_unset ? i : (i - 1);
-			if ((i != 0 || this.no_unset) && num3 < this.chara_data_list.Count)
+			int listIndex = this.no_unset ? i : (i - 1);
+			if ((i != 0 || this.no_unset) && listIndex < this.chara_data_list.Count)
 			{
-				if (num3 < 0)
+				if (listIndex < 0)
 				{
 					break;
 				}
-				TUserChar tUserChar = userChars[this.chara_data_list[num3]];
-				GameObject gameObject = this.chara_content_objs[i % this.chara_content_objs.Length];
-				if (!gameObject.activeSelf)
+				TUserChar tUserChar = userChars[this.chara_data_list[listIndex]];
+				GameObject contentObj = this.chara_content_objs[i % this.chara_content_objs.Length];
+				if (!contentObj.activeSelf)
 				{
-					gameObject.SetActive(true);
+					contentObj.SetActive(true);
 				}
-				CharaContentUI component = gameObject.GetComponent<CharaContentUI>();
-				component.SetCharaInfo(tUserChar, isMaterial, this.CheckCharaSelect(tUserChar), isBuildup && tUserChar.IsMaxAllLv);
-				component.ChangeContentOnSorting(this.sort_category);
-				component.LoadCharaImage();
-				component.m_parentClass = this;
-				this.event_behavior.CharaInfoApplying(component);
+				CharaContentUI contentUI = contentObj.GetComponent<CharaContentUI>();
+				contentUI.SetCharaInfo(tUserChar, isMaterial, this.CheckCharaSelect(tUserChar), isBuildup && tUserChar.IsMaxAllLv);
+				contentUI.ChangeContentOnSorting(this.sort_category);
+				contentUI.LoadCharaImage();
+				contentUI.m_parentClass = this;
+				this.event_behavior.CharaInfoApplying(contentUI);
 			}
-			else if (num3 >= this.chara_data_list.Count)
+			else if (listIndex >= this.chara_data_list.Count)
 			{
-				GameObject gameObject2 = this.chara_content_objs[i % this.chara_content_objs.Length];
-				if (gameObject2.activeSelf)
+				GameObject contentObj = this.chara_content_objs[i % this.chara_content_objs.Length];
+				if (contentObj.activeSelf)
 				{
-					gameObject2.SetActive(false);
-					gameObject2.GetComponent<CharaContentUI>().HideContent();
+					contentObj.SetActive(false);
+					contentObj.GetComponent<CharaContentUI>().HideContent();
 				}
 			}
 		}
@@ -431,8 +431,8 @@ public class CharaListViewController : BaseViewController
 	private void CheckCurrentPage()
 	{
 		float x = this.scroll_panel_obj.transform.localPosition.x;
-		float num = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
-		if (x < num - this.checkMargin && this.currentPageNum < this.maxPageNum)
+		float pageOffsetX = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
+		if (x < pageOffsetX - this.checkMargin && this.currentPageNum < this.maxPageNum)
 		{
 			this.currentPageNum++;
 			this.SetCurrentPageNumOnLabel();
@@ -442,7 +442,7 @@ public class CharaListViewController : BaseViewController
 			}
 			this.CheckMovePageBtnsState();
 		}
-		else if (x > num + this.checkMargin && this.currentPageNum > 1)
+		else if (x > pageOffsetX + this.checkMargin && this.currentPageNum > 1)
 		{
 			this.currentPageNum--;
 			this.SetCurrentPageNumOnLabel();
@@ -581,12 +581,12 @@ public class CharaListViewController : BaseViewController
 	private IEnumerator MovePageObj(string move_vector)
 	{
 		yield return null;
-		string text = move_vector;
-		if (text != null)
+		string direction = move_vector;
+		if (direction != null)
 		{
-			if (!(text == "right"))
+			if (!(direction == "right"))
 			{
-				if (text == "left")
+				if (direction == "left")
 				{
 					this.ApplyCharaDataOnPage(this.currentPageNum - 1);
 				}
@@ -628,12 +628,12 @@ public class CharaListViewController : BaseViewController
 	/// </summary>
 	private void SortContents()
 	{
-		string[] array = this.clicked_obj.name.Split(new char[]
+		string[] nameParts = this.clicked_obj.name.Split(new char[]
 		{
 			'_'
 		});
-		this.sort_category = array[1];
-		this.sort_order = array[2];
+		this.sort_category = nameParts[1];
+		this.sort_order = nameParts[2];
 		this.TakeCharaDataWithConditions();
 		this.ResetScrollPanel();
 		this.status_sort_popup_ui.SetSortParam(this.sort_category, this.sort_order);
@@ -649,13 +649,13 @@ public class CharaListViewController : BaseViewController
 	/// </summary>
 	private void FilterContents()
 	{
-		string[] array = this.clicked_obj.name.Split(new char[]
+		string[] nameParts = this.clicked_obj.name.Split(new char[]
 		{
 			'_'
 		});
-		string text = array[1];
+		string filterValue = nameParts[1];
 		BaseCharaListEventBehavior.FilterType filterType;
-		switch (text)
+		switch (filterValue)
 		{
 		case "Red":
 		case "Green":
@@ -682,25 +682,25 @@ public class CharaListViewController : BaseViewController
 		}
 		if (this.filterList.ContainsKey(filterType))
 		{
-			if (this.filterList[filterType] == text)
+			if (this.filterList[filterType] == filterValue)
 			{
 				this.filterList.Remove(filterType);
 			}
 			else
 			{
 				this.filterList.Remove(filterType);
-				this.filterList.Add(filterType, text);
+				this.filterList.Add(filterType, filterValue);
 			}
 		}
 		else
 		{
-			this.filterList.Add(filterType, text);
+			this.filterList.Add(filterType, filterValue);
 		}
 		if (this.filterList.Count == 0)
 		{
 			this.filterList.Add(BaseCharaListEventBehavior.FilterType.All, "All");
 		}
-		else if (text == "All")
+		else if (filterValue == "All")
 		{
 			this.filterList.Clear();
 			this.filterList.Add(BaseCharaListEventBehavior.FilterType.All, "All");
@@ -758,8 +758,8 @@ public class CharaListViewController : BaseViewController
 			// here.
 			throw new UnityException("unknown sort category. clicked button is something wrong.");
 		}
-		Dictionary<int, TUserChar> dictionary = new Dictionary<int, TUserChar>();
-		dictionary.Clear();
+		Dictionary<int, TUserChar> filteredChars = new Dictionary<int, TUserChar>();
+		filteredChars.Clear();
 		foreach (KeyValuePair<int, TUserChar> current in BaseSingleton<UserDataManager>.Instance.UserChars)
 		{
 			if (CharManager.instance.PageMoveCategory == "Potential" && !current.Value.HasCharPotential)
@@ -826,25 +826,25 @@ public class CharaListViewController : BaseViewController
 			{
 				continue;
 			}
-			dictionary.Add(current.Key, current.Value);
+			filteredChars.Add(current.Key, current.Value);
 		}
 		// Only the lowercase "high" sorts descending. Any other value, including the default
 		// "Low", sorts ascending. In both orders, ties go to higher Rarity first and then higher
 		// CharId.
 		if (this.sort_order.Equals("high"))
 		{
-			this.chara_data_list = (from p in dictionary.OrderByComparison((KeyValuePair<int, TUserChar> p1, KeyValuePair<int, TUserChar> p2) =>
+			this.chara_data_list = (from p in filteredChars.OrderByComparison((KeyValuePair<int, TUserChar> p1, KeyValuePair<int, TUserChar> p2) =>
 			{
 				// Each key value is unboxed as an int, so a sort key must be an int field.
-				int num2 = ((int)orderByFunc(p2)).CompareTo((int)orderByFunc(p1));
-				if (num2 != 0)
+				int comparison = ((int)orderByFunc(p2)).CompareTo((int)orderByFunc(p1));
+				if (comparison != 0)
 				{
-					return num2;
+					return comparison;
 				}
-				num2 = p2.Value.Rarity.CompareTo(p1.Value.Rarity);
-				if (num2 != 0)
+				comparison = p2.Value.Rarity.CompareTo(p1.Value.Rarity);
+				if (comparison != 0)
 				{
-					return num2;
+					return comparison;
 				}
 				return p2.Value.CharId.CompareTo(p1.Value.CharId);
 			})
@@ -852,17 +852,17 @@ public class CharaListViewController : BaseViewController
 		}
 		else
 		{
-			this.chara_data_list = (from p in dictionary.OrderByComparison((KeyValuePair<int, TUserChar> p1, KeyValuePair<int, TUserChar> p2) =>
+			this.chara_data_list = (from p in filteredChars.OrderByComparison((KeyValuePair<int, TUserChar> p1, KeyValuePair<int, TUserChar> p2) =>
 			{
-				int num2 = ((int)orderByFunc(p1)).CompareTo((int)orderByFunc(p2));
-				if (num2 != 0)
+				int comparison = ((int)orderByFunc(p1)).CompareTo((int)orderByFunc(p2));
+				if (comparison != 0)
 				{
-					return num2;
+					return comparison;
 				}
-				num2 = p2.Value.Rarity.CompareTo(p1.Value.Rarity);
-				if (num2 != 0)
+				comparison = p2.Value.Rarity.CompareTo(p1.Value.Rarity);
+				if (comparison != 0)
 				{
-					return num2;
+					return comparison;
 				}
 				return p2.Value.CharId.CompareTo(p1.Value.CharId);
 			})
@@ -932,8 +932,8 @@ public class CharaListViewController : BaseViewController
 			return;
 		}
 		float x = this.scroll_panel_obj.transform.localPosition.x;
-		float x2 = this.chara_page_width * (float)this.currentPageNum * -1f;
-		LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, x2, 0.45f).setEase(LeanTweenType.easeInOutSine);
+		float targetX = this.chara_page_width * (float)this.currentPageNum * -1f;
+		LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, targetX, 0.45f).setEase(LeanTweenType.easeInOutSine);
 	}
 	private void OnPrevPage()
 	{
@@ -944,12 +944,12 @@ public class CharaListViewController : BaseViewController
 		float x = this.scroll_panel_obj.transform.localPosition.x;
 		// Targets the previous page's offset. If the panel is already there, it moves one more
 		// width to the right so the counter check still fires.
-		float num = this.chara_page_width * (float)(this.currentPageNum - 2) * -1f;
-		if (Mathf.Approximately(x, num))
+		float targetX = this.chara_page_width * (float)(this.currentPageNum - 2) * -1f;
+		if (Mathf.Approximately(x, targetX))
 		{
-			num = x + this.chara_page_width;
+			targetX = x + this.chara_page_width;
 		}
-		LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, num, 0.45f).setEase(LeanTweenType.easeInOutSine);
+		LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, targetX, 0.45f).setEase(LeanTweenType.easeInOutSine);
 	}
 	/// <summary>
 	/// A panel move always shifts clipOffset by the opposite amount, so the visible area stays over
@@ -960,16 +960,16 @@ public class CharaListViewController : BaseViewController
 		if (isTween)
 		{
 			float x = this.scroll_panel_obj.transform.localPosition.x;
-			float x2 = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
-			LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, x2, 0.45f).setEase(LeanTweenType.easeInOutSine);
+			float targetX = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
+			LeanTween.value(base.gameObject, new Action<float>(this.OnMovingScrollPanelPos), x, targetX, 0.45f).setEase(LeanTweenType.easeInOutSine);
 		}
 		else
 		{
-			float num = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
+			float targetX = this.chara_page_width * (float)(this.currentPageNum - 1) * -1f;
 			Vector3 localPosition = this.scroll_panel_obj.transform.localPosition;
-			this.scroll_panel_obj.transform.localPosition = new Vector3(num, localPosition.y, localPosition.z);
+			this.scroll_panel_obj.transform.localPosition = new Vector3(targetX, localPosition.y, localPosition.z);
 			Vector2 clipOffset = this.scroll_panel_uipanel.clipOffset;
-			this.scroll_panel_uipanel.clipOffset = new Vector2(-num, clipOffset.y);
+			this.scroll_panel_uipanel.clipOffset = new Vector2(-targetX, clipOffset.y);
 		}
 	}
 	private void OnMovingScrollPanelPos(float value)
