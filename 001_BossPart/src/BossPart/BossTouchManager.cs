@@ -166,10 +166,10 @@ namespace BossPart
             GameObject target_mark_panel = m_pTargetMargMng.target_mark_panel;
 
             //リンクボール準備
-            GameObject obj = new GameObject("LinkParts");
-            obj.transform.parent = target_mark_panel.transform;
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localScale = Vector3.one;
+            GameObject link_parts = new GameObject("LinkParts");
+            link_parts.transform.parent = target_mark_panel.transform;
+            link_parts.transform.localPosition = Vector3.zero;
+            link_parts.transform.localScale = Vector3.one;
 
             //ターゲットマークのサイズ
             int marker_size = 54;
@@ -177,7 +177,7 @@ namespace BossPart
             for (int i = 0; i < 20; i++)
             {
                 GameObject go = GameObject.Instantiate(prf_link_ball) as GameObject;
-                go.transform.parent        = obj.transform;
+                go.transform.parent        = link_parts.transform;
                 go.transform.localPosition = Vector3.zero;
                 go.transform.localScale    = Vector3.one;
                 UISprite sprite = go.GetComponent<UISprite>();
@@ -187,7 +187,7 @@ namespace BossPart
                 link_ball_list.Add(go);
 
                 go = GameObject.Instantiate(prf_link_line) as GameObject;
-                go.transform.parent = obj.transform;
+                go.transform.parent = link_parts.transform;
                 go.transform.localScale = Vector3.one;
                 sprite = go.GetComponent<UISprite>();
                 sprite.width  = marker_size;
@@ -212,11 +212,11 @@ namespace BossPart
         //--------------------------------------------------//
         // リンクボール取得
         //--------------------------------------------------//
-        GameObject GetLinkBall(bool flag)
+        GameObject GetLinkBall(bool active)
         {
             foreach (GameObject ball in link_ball_list)
             {
-                if (ball.activeSelf == flag)
+                if (ball.activeSelf == active)
                 {
                     return ball;
                 }
@@ -227,11 +227,11 @@ namespace BossPart
         //--------------------------------------------------//
         // リンクライン取得
         //--------------------------------------------------//
-        GameObject GetLinkLine(bool flag)
+        GameObject GetLinkLine(bool active)
         {
             foreach (GameObject line in link_line_list)
             {
-                if (line.activeSelf == flag)
+                if (line.activeSelf == active)
                 {
                     return line;
                 }
@@ -299,8 +299,8 @@ namespace BossPart
                     }
                     else
                     {
-                        int num = hit_list.Count;
-                        for (int i = 1; i < num; ++i)
+                        int hit_num = hit_list.Count;
+                        for (int i = 1; i < hit_num; ++i)
                         {
                             mark = hit_list[i].GetComponent<BossTargetMark>();
 
@@ -323,7 +323,7 @@ namespace BossPart
             }
 
             GameObject ship_markers = trans.gameObject;
-            int num = 0;
+            int marker_num = 0;
             GameObject mark;
             int count = ship_markers.transform.childCount;
             Transform ship_markers_transform = ship_markers.transform;
@@ -336,13 +336,13 @@ namespace BossPart
                 if (mark_tm.group != group || mark_tm.marker_color == color)
                     continue;
 
-                num++;
+                marker_num++;
             }
-            return num;
+            return marker_num;
         }
 
 
-        public void SetEnableTouchMarker(int group, bool flag)
+        public void SetEnableTouchMarker(int group, bool enable)
         {
             List<GameObject> markerlist = m_pTargetMargMng.GetTargetMarkerList();
             foreach (GameObject link in markerlist)
@@ -353,14 +353,14 @@ namespace BossPart
                 if (null != mark)
                 {
                     if (mark.group != group)
-                        mark.SetTapEnable(flag);                    
+                        mark.SetTapEnable(enable);                    
                 }
             }
         }
 
-        public void SetEnableTouchMarker(Element.ELEMENT color, bool flag)
+        public void SetEnableTouchMarker(Element.ELEMENT color, bool enable)
         {
-            isColorEnable = !flag;
+            isColorEnable = !enable;
 
             List<GameObject> markerlist = m_pTargetMargMng.GetTargetMarkerList();
             foreach (GameObject link in markerlist)
@@ -371,7 +371,7 @@ namespace BossPart
                 if (null != mark)
                 {
                         if (mark.marker_color == color)
-                            mark.SetTapEnable(flag);
+                            mark.SetTapEnable(enable);
                 }
             }
         }
@@ -491,9 +491,9 @@ namespace BossPart
                     num = pos2d_list.Count;
                     for (int i = 0; i < num; ++i)
                     {
-                        GameObject obj = link_ball_list[i];
-                        obj.SetActive(true);
-                        obj.transform.localPosition = pos2d_list[i];
+                        GameObject ball = link_ball_list[i];
+                        ball.SetActive(true);
+                        ball.transform.localPosition = pos2d_list[i];
                     }
                     num--;
                     int j = 0;
@@ -501,20 +501,20 @@ namespace BossPart
                     {
                         j = i + 1;
 
-                        GameObject obj = link_line_list[i];
-                        obj.SetActive(true);
-                        obj.transform.localPosition = (pos2d_list[j] + pos2d_list[i]) * 0.5f;
+                        GameObject line = link_line_list[i];
+                        line.SetActive(true);
+                        line.transform.localPosition = (pos2d_list[j] + pos2d_list[i]) * 0.5f;
 
                         Vector3 dif = pos2d_list[j] - pos2d_list[i];
                         float leng = dif.magnitude;
 
                         Vector3 line_scale = new Vector3((leng / 54f), 1f);
-                        obj.transform.localScale = line_scale;
+                        line.transform.localScale = line_scale;
 
                         Vector3 from = Vector3.right;
                         Vector3 to = new Vector3(pos2d_list[j].x - pos2d_list[i].x, pos2d_list[j].y - pos2d_list[i].y, 0f);
                         Quaternion q = Quaternion.FromToRotation(from, to);
-                        obj.transform.localRotation = q;
+                        line.transform.localRotation = q;
                     }
                 }
             }
@@ -706,11 +706,11 @@ namespace BossPart
                     continue;
 
                 // エフェクト作成
-                GameObject go_1 = m_pEffectMng.CreateTouchEffect();
-                if (go_1 != null)
+                GameObject effect = m_pEffectMng.CreateTouchEffect();
+                if (effect != null)
                 {
                     Vector3 pos = m_pQuestCameraMng.ScreenToWorldPoint(obj_list[i].transform.localPosition);
-                    go_1.transform.position = pos;
+                    effect.transform.position = pos;
                 }
 
                 BossTargetMark mark = obj_list[i].GetComponent<BossTargetMark>();
