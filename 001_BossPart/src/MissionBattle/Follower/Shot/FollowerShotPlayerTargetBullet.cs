@@ -142,7 +142,7 @@ public class FollowerShotPlayerTargetBullet : MonoBehaviour
 	GameObject CreateBullet(int index, Vector3 pos, Vector3 vel, FollowerAttackObject.TYPE type, GameObject[] ignore_object, int ship_id, bool is_upper, TargetBulletBase.TARGET_COLOR target_color, int ado_id)
     {
 		Debug.Log ("*****************************************CreateBullet:" + type);
-        GameObject obj = null;
+        GameObject attack_obj = null;
         FollowerAttackObjectManager aows = FollowerAttackObjectManager.Instance;
 
         switch (type)
@@ -156,23 +156,23 @@ public class FollowerShotPlayerTargetBullet : MonoBehaviour
                     // 1発目はプール領域から取得する
 
                     // プール中から非アクティブを探して取得
-                    obj = aows.AttackObjectList.Where(go => go != null && !go.activeSelf).FirstOrDefault();
-                    if(obj == null)
+                    attack_obj = aows.AttackObjectList.Where(go => go != null && !go.activeSelf).FirstOrDefault();
+                    if(attack_obj == null)
                     {
                         // nullだったら新規作成
-                        obj = Instantiate(aows.prefab_normal_bullet_white) as GameObject;
+                        attack_obj = Instantiate(aows.prefab_normal_bullet_white) as GameObject;
                     }
                     else    // nullじゃなかったらSetActiveしてコンポーネント再利用すればいいんじゃね
                     {
                         // A pooled bullet may have had its collider turned off and its
                         // ConstantForce turned on, so both are reset before reuse.
-                        obj.SetActive(true);
-                        obj.GetComponent<SphereCollider>().enabled = true;
-                        obj.GetComponent<ConstantForce>().enabled = false;
+                        attack_obj.SetActive(true);
+                        attack_obj.GetComponent<SphereCollider>().enabled = true;
+                        attack_obj.GetComponent<ConstantForce>().enabled = false;
                     }
 
                     // 属性色をセット
-                    FollowerAttackObjectManager.SetAttackObjectColor(obj, element);
+                    FollowerAttackObjectManager.SetAttackObjectColor(attack_obj, element);
                     
                     GameObject effect = null;
                     if(FeverGauge.Instance && FeverGauge.Instance.IsFever())
@@ -199,16 +199,16 @@ public class FollowerShotPlayerTargetBullet : MonoBehaviour
                         }
                     }
 
-                    effect.transform.parent = obj.transform;
+                    effect.transform.parent = attack_obj.transform;
                     effect.transform.localPosition = Vector3.zero;
-                    FollowerPlayerNormalBullet npnb = obj.AddComponent<FollowerPlayerNormalBullet>();
+                    FollowerPlayerNormalBullet npnb = attack_obj.AddComponent<FollowerPlayerNormalBullet>();
                     npnb.Init(index, ignore_object, ship_id, target_color, ado_id);
 
                     // The Contains check stops a reused pooled object from being added to the
                     // manager list a second time.
-                    if(!aows.AttackObjectList.Contains(obj))
+                    if(!aows.AttackObjectList.Contains(attack_obj))
                     {
-                        aows.Add(obj);
+                        aows.Add(attack_obj);
                     }
 
                     SoundManager.Play3DSound("se_1031", pos);
@@ -216,58 +216,58 @@ public class FollowerShotPlayerTargetBullet : MonoBehaviour
                 else
                 {
                     // 相手の弾生成
-                    obj = Instantiate(aows.prefab_normal_bullet_enemy) as GameObject;
-                    FollowerTargetNormalBullet cnb = obj.AddComponent<FollowerTargetNormalBullet>();
+                    attack_obj = Instantiate(aows.prefab_normal_bullet_enemy) as GameObject;
+                    FollowerTargetNormalBullet cnb = attack_obj.AddComponent<FollowerTargetNormalBullet>();
                     cnb.Init(index, ignore_object, ship_id, target_color, ado_id);
                 }
                 break;
 
             case FollowerAttackObject.TYPE.BULLET_RED:
-                obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = aows.attack_object.transform;
-                RedBullet rb = obj.AddComponent<RedBullet>();
+                attack_obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
+                attack_obj.transform.parent = aows.attack_object.transform;
+                RedBullet rb = attack_obj.AddComponent<RedBullet>();
                 rb.Init(index, ignore_object, ship_id, target_color, ado_id);
                 break;
 
             case FollowerAttackObject.TYPE.BULLET_BLUE:
-                obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = aows.attack_object.transform;
-                BlueBullet bb = obj.AddComponent<BlueBullet>();
+                attack_obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
+                attack_obj.transform.parent = aows.attack_object.transform;
+                BlueBullet bb = attack_obj.AddComponent<BlueBullet>();
                 bb.Init(index, ignore_object, ship_id, target_color, ado_id);
                 break;
 
             case FollowerAttackObject.TYPE.BULLET_GREEN:
-                obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
-                obj.transform.parent = aows.attack_object.transform;
-                GreenBullet gb = obj.AddComponent<GreenBullet>();
+                attack_obj = Instantiate(aows.prefab_bullet_magic) as GameObject;
+                attack_obj.transform.parent = aows.attack_object.transform;
+                GreenBullet gb = attack_obj.AddComponent<GreenBullet>();
                 gb.Init(index, ignore_object, ship_id, target_color, ado_id);
                 break;
 
             case FollowerAttackObject.TYPE.MISSILE_NORMAL:
                 if(index == 0)
                 {
-                    obj = Instantiate(aows.prefab_normal_missile_player) as GameObject;
+                    attack_obj = Instantiate(aows.prefab_normal_missile_player) as GameObject;
                 }
                 else
                 {
-                    obj = Instantiate(aows.prefab_normal_missile_enemy) as GameObject;
+                    attack_obj = Instantiate(aows.prefab_normal_missile_enemy) as GameObject;
                 }
-                obj.transform.parent = aows.attack_object.transform;
-                NormalMissile nm = obj.AddComponent<NormalMissile>();
+                attack_obj.transform.parent = aows.attack_object.transform;
+                NormalMissile nm = attack_obj.AddComponent<NormalMissile>();
                 nm.Init(index, ignore_object, is_upper, ado_id);
                 break;
             default:
                 break;
         }
-        // obj is only assigned in the listed cases, so a type that falls to default reaches this
-        // line with obj still null.
-        obj.transform.position = pos;
-        Rigidbody rigid = obj.GetComponent<Rigidbody>();
+        // attack_obj is only assigned in the listed cases, so a type that falls to default reaches this
+        // line with attack_obj still null.
+        attack_obj.transform.position = pos;
+        Rigidbody rigid = attack_obj.GetComponent<Rigidbody>();
         if (rigid != null)
         {
             rigid.velocity = vel;
         }
-        return obj;
+        return attack_obj;
     }
 }
 }
