@@ -427,18 +427,18 @@ public class GuildBattlePartySelectMemberUI : GuildBattlePartyPageBase
 		// 1-based. A squad with fewer members than before leaves its extra views untouched.
 		foreach (KeyValuePair<int, TUserChar> pair in partyInfo.MemberChar) {
 			if (!charList.ContainsKey(index)) {
-				GuildBattlePartySelectMemberChar obj = Instantiate(charPrefab);
-				obj.Init();
-				obj.CharDrag.OnCanChange = OnCanChangeChar;
-				obj.CharDrag.OnChangePosition = OnChangeCharPosition;
-				obj.CharDrag.OnDragStarted = OnCharDragStarted;
-				obj.transform.SetParent(charListTable.transform);
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localScale = Vector3.one;
-				obj.name = "_position" + index.ToString("000");
-				obj.gameObject.SetActive(true);
+				GuildBattlePartySelectMemberChar charView = Instantiate(charPrefab);
+				charView.Init();
+				charView.CharDrag.OnCanChange = OnCanChangeChar;
+				charView.CharDrag.OnChangePosition = OnChangeCharPosition;
+				charView.CharDrag.OnDragStarted = OnCharDragStarted;
+				charView.transform.SetParent(charListTable.transform);
+				charView.transform.localPosition = Vector3.zero;
+				charView.transform.localScale = Vector3.one;
+				charView.name = "_position" + index.ToString("000");
+				charView.gameObject.SetActive(true);
 
-				charList.Add(index, obj);
+				charList.Add(index, charView);
 			}
 
 			if (pair.Value != null && elementCount.ContainsKey(pair.Value.Element)) {
