@@ -125,7 +125,7 @@ public class MissionResultItem1ViewController : BaseViewController
             // Category 5 (characters) takes no slot. Every other drop fills the next slot in
             // drop_item_uis, which holds 10, so more than 10 non-character drops would index past
             // the array.
-            int count2 = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList.Count;
+            int dropCount = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList.Count;
 
             int dropItemCount = 0;  // アイテムのドロップ数
 
@@ -133,7 +133,7 @@ public class MissionResultItem1ViewController : BaseViewController
 
             dropShipPlanPieceList = new List<MShipPlanPiece>();
 
-            for (int i = 0; i < count2; i++)
+            for (int i = 0; i < dropCount; i++)
             {
                 int drop_category = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].drop_category;
                 int item_id = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].item_id;
@@ -203,20 +203,20 @@ public class MissionResultItem1ViewController : BaseViewController
 
                     if (drop_category == 13)
                     {
-                        int num = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.cp;
-                        drop_item_uis[dropItemCount].price_num_label.text = num.ToString();
+                        int amount = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.cp;
+                        drop_item_uis[dropItemCount].price_num_label.text = amount.ToString();
                         drop_item_uis[dropItemCount].price_num_label.gameObject.SetActive(true);
                     }
                     else if (drop_category == 11)
                     {
-                        int num = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.gold;
-                        drop_item_uis[dropItemCount].price_num_label.text = num.ToString();
+                        int amount = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.gold;
+                        drop_item_uis[dropItemCount].price_num_label.text = amount.ToString();
                         drop_item_uis[dropItemCount].price_num_label.gameObject.SetActive(true);
                     }
                     else if (drop_category == 12)
                     {
-                        int num = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.count;
-                        drop_item_uis[dropItemCount].price_num_label.text = num.ToString();
+                        int amount = receiveMissionResultData.MissionResultDataList.ResultDetailData.RegularDropDataList[i].DropInfoData.count;
+                        drop_item_uis[dropItemCount].price_num_label.text = amount.ToString();
                         drop_item_uis[dropItemCount].price_num_label.gameObject.SetActive(true);
                     }
 
