@@ -13,32 +13,32 @@ public class BoardPage_StampWindow : MonoBehaviour
 
 	public void Init()
 	{
-		List<int> list = new List<int>();
-		List<int> list2 = new List<int>(BoardManager.Instance.BoardModel.StampSummaryList);
+		List<int> stampIds = new List<int>();
+		List<int> recentStamps = new List<int>(BoardManager.Instance.BoardModel.StampSummaryList);
 		// One page holds ItemCountHorizon times ItemCountVertical slots, e.g. 4 by 3 gives 12.
-		int num = scrollExtention.ItemCountHorizon * scrollExtention.ItemCountVertical;
+		int pageSlotCount = scrollExtention.ItemCountHorizon * scrollExtention.ItemCountVertical;
 		// Recent stamps are trimmed or padded to exactly one page so owned stamps begin on the
 		// next page; with no recent stamps, owned stamps start on the first page.
-		if (list2.Count > 0)
+		if (recentStamps.Count > 0)
 		{
-			if (list2.Count > num)
+			if (recentStamps.Count > pageSlotCount)
 			{
-				int count = list2.Count - num;
-				list2.RemoveRange(num, count);
+				int count = recentStamps.Count - pageSlotCount;
+				recentStamps.RemoveRange(pageSlotCount, count);
 			}
-			else if (list2.Count < num)
+			else if (recentStamps.Count < pageSlotCount)
 			{
-				int num2 = num - list2.Count;
-				for (int i = 0; i < num2; i++)
+				int padCount = pageSlotCount - recentStamps.Count;
+				for (int i = 0; i < padCount; i++)
 				{
 					// -1 fills the leftover page slots.
-					list2.Add(-1);
+					recentStamps.Add(-1);
 				}
 			}
 		}
-		list.AddRange(list2);
-		list.AddRange(BoardManager.Instance.BoardModel.HaveStampList);
-		scrollExtention.Initialize(OnChangeViewItem, list);
+		stampIds.AddRange(recentStamps);
+		stampIds.AddRange(BoardManager.Instance.BoardModel.HaveStampList);
+		scrollExtention.Initialize(OnChangeViewItem, stampIds);
 		scrollExtention.UpdatePageWidget();
 		// Reset so the view reopens at the first page.
 		scrollExtention.gameObject.transform.localPosition = Vector3.zero;
@@ -64,8 +64,8 @@ public class BoardPage_StampWindow : MonoBehaviour
 	private void OnChangeViewItem(NguiScrollViewExtention.ItemInfo item)
 	{
 		int stampId = (int)item.ItemData;
-		BoardPage_Stamp component = item.ItemGameObject.GetComponent<BoardPage_Stamp>();
-		component.SetData(stampId, OnPostStamp);
+		BoardPage_Stamp stamp = item.ItemGameObject.GetComponent<BoardPage_Stamp>();
+		stamp.SetData(stampId, OnPostStamp);
 	}
 
 	private void Close()
