@@ -120,16 +120,16 @@ public class GuildDataModel
 
 	public int GetSupportCount( int index )
 	{
-		int num = 0;
+		int supportCount = 0;
 		for( int i= 0; i < memberList.Count; i++ )
 		{
 			// The index is a GuildSupportCheck value, and isSupport has MAX entries.
 			if( memberList[i].isSupport[index] )
 			{
-				num++;
+				supportCount++;
 			}
 		}
-		return num;
+		return supportCount;
 	}
 	public int GetRegularCount( int index )
 	{
