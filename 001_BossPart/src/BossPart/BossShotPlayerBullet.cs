@@ -188,14 +188,14 @@ namespace BossPart{
 				case AttackObject.TYPE.BULLET_NORMAL:{
 					if(index == 0){
 						bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_normal_bullet_player);
-						BossPlayerNormalBullet b = bullet.AddComponent<BossPlayerNormalBullet>();
+						BossPlayerNormalBullet normal_bullet = bullet.AddComponent<BossPlayerNormalBullet>();
 
-						b.Init(index,ignore_object, ship_id,target_color, damage);
+						normal_bullet.Init(index,ignore_object, ship_id,target_color, damage);
 					}else{
 						bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_normal_bullet_enemy);
-						BossTargetNormalBullet b = bullet.AddComponent<BossTargetNormalBullet>();
+						BossTargetNormalBullet target_bullet = bullet.AddComponent<BossTargetNormalBullet>();
 
-						b.Init(index,ignore_object, ship_id,target_color, damage);
+						target_bullet.Init(index,ignore_object, ship_id,target_color, damage);
 					}
 					break;
 				}
@@ -203,27 +203,27 @@ namespace BossPart{
 				case AttackObject.TYPE.BULLET_RED:{
 					bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_bullet_magic);
 					bullet.transform.parent = m_pAtkObjMng.attack_object.transform;
-					BossRedBullet b = bullet.AddComponent<BossRedBullet>();
+					BossRedBullet red_bullet = bullet.AddComponent<BossRedBullet>();
 
-					b.Init(index,ignore_object, ship_id,target_color,damage, string.Empty);
+					red_bullet.Init(index,ignore_object, ship_id,target_color,damage, string.Empty);
 					break;
 				}
 				
 				case AttackObject.TYPE.BULLET_BLUE:{
 					bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_bullet_magic);
 					bullet.transform.parent = m_pAtkObjMng.attack_object.transform;
-					BossBlueBullet b = bullet.AddComponent<BossBlueBullet>();
+					BossBlueBullet blue_bullet = bullet.AddComponent<BossBlueBullet>();
 					
-					b.Init(index,ignore_object, ship_id, target_color, damage, string.Empty);
+					blue_bullet.Init(index,ignore_object, ship_id, target_color, damage, string.Empty);
 					break;
 				}
 				
 				case AttackObject.TYPE.BULLET_GREEN:{
 					bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_bullet_magic);
 					bullet.transform.parent = m_pAtkObjMng.attack_object.transform;
-					BossGreenBullet b = bullet.AddComponent<BossGreenBullet>();
+					BossGreenBullet green_bullet = bullet.AddComponent<BossGreenBullet>();
 
-					b.Init(index, ignore_object, ship_id, target_color, damage, string.Empty);
+					green_bullet.Init(index, ignore_object, ship_id, target_color, damage, string.Empty);
 					break;
 				}
 
@@ -234,9 +234,9 @@ namespace BossPart{
 						bullet = (GameObject)Instantiate(m_pAtkObjMng.prefab_normal_missile_enemy);
 					}
 					bullet.transform.parent = m_pAtkObjMng.attack_object.transform;
-					BossNormalMissile b = bullet.AddComponent<BossNormalMissile>();
+					BossNormalMissile missile = bullet.AddComponent<BossNormalMissile>();
 					
-					b.Init(index, ignore_object, is_upper, damage);
+					missile.Init(index, ignore_object, is_upper, damage);
 					break;
 				}
 
