@@ -58,12 +58,12 @@ namespace BossPart
 			vel.y = 0;
 		}
 
-		public void SetColliderEnable(bool flag)
+		public void SetColliderEnable(bool enable)
 		{
 			var col = gameObject.GetComponent<SphereCollider>();
 			if (col != null)
 			{
-				col.enabled = flag;
+				col.enabled = enable;
 			}
 		}
 
@@ -86,10 +86,10 @@ namespace BossPart
 			}
 
 			// 追尾
-			var b = m_pEnemyShipMng2.SearchEnemeyShip(target_ship_id);
-			if (b != null)
+			var enemy_ship = m_pEnemyShipMng2.SearchEnemeyShip(target_ship_id);
+			if (enemy_ship != null)
 			{
-				var bc = b.ship.GetComponent<BossEnemyShipControl>();
+				var bc = enemy_ship.ship.GetComponent<BossEnemyShipControl>();
 				Vector3 vec = bc.GetCollisionCenter() + target_offset - gameObject.transform.position;
 				// Solves the vertical motion y(t) = vy*t + a*t*t/2 = vec.y for the time t the
 				// missile reaches the target height, with a = force.y / mass from the
@@ -227,13 +227,13 @@ namespace BossPart
 			{
 				var cp0 = collision.contacts[0];
 				var v = cp0.point;
-				BossEffectManager b = BossEffectManager.Instance;
-				GameObject obj = b.prefab_hit_light;
+				BossEffectManager effect_mng = BossEffectManager.Instance;
+				GameObject hit_light_prefab = effect_mng.prefab_hit_light;
 				// The flash is created only if none exists; otherwise the existing one is moved
 				// and reparented to this missile.
 				if (flash_light == null)
 				{
-					flash_light = GameObject.Instantiate(obj) as GameObject;
+					flash_light = GameObject.Instantiate(hit_light_prefab) as GameObject;
 				}
 				Vector3 vv = gameObject.transform.position;
 				vv.y += 20.0f;
@@ -241,14 +241,14 @@ namespace BossPart
 				flash_light.transform.parent = gameObject.transform;
 				flash_time = 0f;
 
-				b.TurnSkyDark(false);
+				effect_mng.TurnSkyDark(false);
 
 				if (is_upper)
 				{
 					// 更に爆発
 					if (!is_disp_exp[index])
 					{
-						b.PlayExplosion(v);
+						effect_mng.PlayExplosion(v);
 						is_disp_exp[index] = true;
 					}
 				}
