@@ -162,7 +162,7 @@ namespace BossPart
 			work.boss_my_ship_info.obj_ship.transform.parent = ship.transform;
 			
 			this.player_ship = work.boss_my_ship_info.obj_ship;
-			player_ship.layer = 27;
+			player_ship.layer = AttackObject.PLAYER_SHIP_LAYER;
 			Rigidbody rb = work.boss_my_ship_info.obj_ship.GetComponent<Rigidbody>();
 			// Gravity is turned off so the ship does not fall while on its Rigidbody.
 			rb.useGravity = false;
@@ -302,9 +302,9 @@ namespace BossPart
 		}
 
 		// フルスクリーンボタンが押せるようにする
-		public void TapFullScreenEnable( bool flag ) {
-			btn_full_screen.enabled = flag;
-			btn_full_screen.gameObject.GetComponent<BoxCollider>().enabled = flag;
+		public void TapFullScreenEnable( bool enable ) {
+			btn_full_screen.enabled = enable;
+			btn_full_screen.gameObject.GetComponent<BoxCollider>().enabled = enable;
 			// Enabling or disabling clears any earlier tap, so only taps made after this call
 			// count.
 			is_tap_full_screen = false;
