@@ -148,25 +148,25 @@ public class APWindow : BaseFSMEvents
 	/// </summary>
 	private void SetRecovery()
 	{
-		int num = 0;
+		int ownedCount = 0;
 		string spriteName;
 		if (this.type == APWindow.UseType.ITEM)
 		{
 			this.afterAp = Mathf.Min(this.ap + 50, this.maxAp);
 			spriteName = "1002";
-			num = this.item;
+			ownedCount = this.item;
 		}
 		else
 		{
 			this.afterAp = this.maxAp;
 			spriteName = "14";
-			num = this.crystal;
+			ownedCount = this.crystal;
 		}
 		this.recovery.iconSprite.spriteName = spriteName;
 		this.recovery.apLabel.text = string.Format("[ffea37]{0}[-]/{1}", this.afterAp, this.maxAp);
 		this.recovery.apBar.fillAmount = (float)this.afterAp / (float)this.maxAp;
 		// Shows the count before and after one use, e.g. "3 → 2".
-		this.recovery.numLabel.text = string.Format("{0} → [ff5858]{1}", num, num - 1);
+		this.recovery.numLabel.text = string.Format("{0} → [ff5858]{1}", ownedCount, ownedCount - 1);
 	}
 
 	private void Recovery()
@@ -176,8 +176,8 @@ public class APWindow : BaseFSMEvents
         {
             // Only status 1 applies the change locally; any other status still refreshes the time
             // and moves on.
-            long num = DictionaryExtension.GetObject<int>(DataSerializer.Deserialize(result), "status", false);
-            if (num == 1L)
+            long status = DictionaryExtension.GetObject<int>(DataSerializer.Deserialize(result), "status", false);
+            if (status == 1L)
             {
                 // The local state is set to the value worked out in SetRecovery rather than a
                 // value from the response.
