@@ -138,20 +138,20 @@ public class ApRecoveryInformation : MonoBehaviour {
 	}
 
 	public void MoveShopScene(string url) {
-		GameObject gameObject = GameObject.Find("Scenes_MissionList");
-		MissionListViewController viewCtrl = gameObject.GetComponent<MissionListViewController>();
-		string str = "?";
+		GameObject missionListObj = GameObject.Find("Scenes_MissionList");
+		MissionListViewController viewCtrl = missionListObj.GetComponent<MissionListViewController>();
+		string separator = "?";
 
 		// Appends with & when the URL already has a query string, otherwise with ?.
 		if(url.IndexOf("?") >= 0) {
-			str = "&";
+			separator = "&";
 		}
 		// The mission_flg value depends on the loaded scene; other scenes leave simple_webview_url
 		// as it was.
 		if(Application.loadedLevelName == "Mission") {
-			GameWork.Get().simple_webview_url = url + str + "mission_flg=1";
+			GameWork.Get().simple_webview_url = url + separator + "mission_flg=1";
 		}else if(Application.loadedLevelName == "LimitMission") {
-			GameWork.Get().simple_webview_url = url + str + "mission_flg=3";
+			GameWork.Get().simple_webview_url = url + separator + "mission_flg=3";
 		}
 		Debug.Log("■url=" + url );
 
