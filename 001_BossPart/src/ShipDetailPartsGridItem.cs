@@ -34,18 +34,18 @@ public class ShipDetailPartsGridItem : MonoBehaviour {
     {
         // All child lookups are relative to the first Animation found under this item, not to this
         // object's own transform, so the named children must sit under that animated node.
-        Transform transform = this.gameObject.GetComponentInChildren<Animation>().transform;
-        this.partsTypeSprite = transform.FindChild("PartsType").GetComponent<UISprite>();
-        this.partsTypeNumSprite = transform.FindChild("PartsNo").GetComponent<UISprite>();
-        this.partsNameLabel = transform.FindChild("PartsNameLabel").GetComponent<UILabel>();
-        this.starSprite = transform.FindChild("Rank").GetComponent<UISprite>();
-        this.missionSkillTitleSprite = transform.FindChild("MissionSkillTitleSprite").GetComponent<UISprite>();
-        this.missionSkillLabel = transform.FindChild("MissionSkillLabel").GetComponent<UILabel>();
-        this.gvgSkillTitleSprite = transform.FindChild("GvGSkillTitleSprite").GetComponent<UISprite>();
-        this.gvgSkillLabel = transform.FindChild("GvGSkillLabel").GetComponent<UILabel>();
-        this.skillConditionSprite = transform.FindChild("SkillConditionTitle").GetComponent<UISprite>();
-        this.skillConditionLabel = transform.FindChild("SkillConditionLabel").GetComponent<UILabel>();
-        this.skillConditionColon = transform.FindChild("colon2").GetComponent<UISprite>();
+        Transform animatedRoot = this.gameObject.GetComponentInChildren<Animation>().transform;
+        this.partsTypeSprite = animatedRoot.FindChild("PartsType").GetComponent<UISprite>();
+        this.partsTypeNumSprite = animatedRoot.FindChild("PartsNo").GetComponent<UISprite>();
+        this.partsNameLabel = animatedRoot.FindChild("PartsNameLabel").GetComponent<UILabel>();
+        this.starSprite = animatedRoot.FindChild("Rank").GetComponent<UISprite>();
+        this.missionSkillTitleSprite = animatedRoot.FindChild("MissionSkillTitleSprite").GetComponent<UISprite>();
+        this.missionSkillLabel = animatedRoot.FindChild("MissionSkillLabel").GetComponent<UILabel>();
+        this.gvgSkillTitleSprite = animatedRoot.FindChild("GvGSkillTitleSprite").GetComponent<UISprite>();
+        this.gvgSkillLabel = animatedRoot.FindChild("GvGSkillLabel").GetComponent<UILabel>();
+        this.skillConditionSprite = animatedRoot.FindChild("SkillConditionTitle").GetComponent<UISprite>();
+        this.skillConditionLabel = animatedRoot.FindChild("SkillConditionLabel").GetComponent<UILabel>();
+        this.skillConditionColon = animatedRoot.FindChild("colon2").GetComponent<UISprite>();
     }
 
     /// <summary>
