@@ -32,18 +32,18 @@ public class GachaPage_TopTab : MonoBehaviour
 			yield break;
 		}
 
-		GameObject obj = NGUITools.AddChild(tabParent.gameObject, ResourceLoader.Load<GameObject>(TAB_PREFAB_PATH, false, false));
-		obj.name = "Tab" + tabId;
-		GachaPage_TopTab tab = obj.GetComponent<GachaPage_TopTab>();
+		GameObject tabObj = NGUITools.AddChild(tabParent.gameObject, ResourceLoader.Load<GameObject>(TAB_PREFAB_PATH, false, false));
+		tabObj.name = "Tab" + tabId;
+		GachaPage_TopTab tab = tabObj.GetComponent<GachaPage_TopTab>();
 		if (tab == null)
 		{
-			tab = obj.AddComponent<GachaPage_TopTab>();
+			tab = tabObj.AddComponent<GachaPage_TopTab>();
 		}
 		tab.TabId = tabId;
 		tab.banner = banner;
 		// The tab's crew rate page (its button hidden when the tab has none).
 		banner.WebviewUrl = data.GetObject<string>(JSON_WEBVIEW_URL);
-		UILabel label = obj.GetComponentInChildren<UILabel>();
+		UILabel label = tabObj.GetComponentInChildren<UILabel>();
 		if (label != null)
 		{
 			label.text = data.GetObject<string>(JSON_TAB_NAME);
@@ -54,9 +54,9 @@ public class GachaPage_TopTab : MonoBehaviour
 		onFinish(tab);
 	}
 
-	public void SetRenderActive(bool flag)
+	public void SetRenderActive(bool active)
 	{
-		banner.SetRenderActive(flag);
+		banner.SetRenderActive(active);
 	}
 
 	/// <summary>
