@@ -427,8 +427,8 @@ public class ScrollGachaList : MonoBehaviour {
 	private void CreateBanner(BannerId bannerId){
 
 		string path = GachaManager.BANNER_PATH + BannerNames[(int)bannerId];
-		UnityEngine.Object obj = UnityEngine.Resources.Load(path);
-		GameObject ins = Instantiate(obj) as GameObject;
+		UnityEngine.Object bannerPrefab = UnityEngine.Resources.Load(path);
+		GameObject ins = Instantiate(bannerPrefab) as GameObject;
 		ins.transform.parent = this.transform;
 		// Each banner gets a distinct starting y from its enum value (BEGINNER -1, BANNER -2)
 		// until FixBannerPosition restacks them.
