@@ -86,11 +86,11 @@ namespace MissionBattle {
 			Initialize.Check();
 
 			//サウンドマネージャーのAudioListenerの有効のオンオフを行う
-			GameObject obj = GameObject.Find("SoundManager");
+			GameObject soundManagerObj = GameObject.Find("SoundManager");
 			// The scene brings its own listener, so the SoundManager one is switched off here and
 			// switched back on in OnDestroy.
-			if (obj != null) {
-				obj.GetComponent<AudioListener>().enabled = false;
+			if (soundManagerObj != null) {
+				soundManagerObj.GetComponent<AudioListener>().enabled = false;
 			}
 
 			if (Loading.Instance != null) {
@@ -223,10 +223,10 @@ namespace MissionBattle {
         void OnDestroy()
         {
             //////////////////サウンドマネージャーのAudioListenerの有効のオンオフを行う
-            GameObject obj = GameObject.Find("SoundManager");
-            if(obj != null)
+            GameObject soundManagerObj = GameObject.Find("SoundManager");
+            if(soundManagerObj != null)
             {
-                obj.GetComponent<AudioListener>().enabled = true;
+                soundManagerObj.GetComponent<AudioListener>().enabled = true;
             }
 
             sky_manager = null;
