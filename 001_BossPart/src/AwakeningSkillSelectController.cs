@@ -826,8 +826,8 @@ public class AwakeningSkillSelectController : BaseViewController
     /// </summary>
     private void CloseSortPanel()
     {
-        var obj = transform.Find("PopUpPanel/Window_Sort").gameObject;
-        StartCoroutine(CloseWindowAnim(obj, "window_close"));
+        var sortWindow = transform.Find("PopUpPanel/Window_Sort").gameObject;
+        StartCoroutine(CloseWindowAnim(sortWindow, "window_close"));
     }
 
     /// <summary>
@@ -883,8 +883,8 @@ public class AwakeningSkillSelectController : BaseViewController
     /// </summary>
     private void CloseFilterPanel()
     {
-        var obj = transform.Find("PopUpPanel/Window_Filter").gameObject;
-        StartCoroutine(CloseWindowAnim(obj, "window_close"));
+        var filterWindow = transform.Find("PopUpPanel/Window_Filter").gameObject;
+        StartCoroutine(CloseWindowAnim(filterWindow, "window_close"));
     }
 
     /// <summary>
