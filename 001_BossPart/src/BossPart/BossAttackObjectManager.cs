@@ -108,7 +108,7 @@ namespace BossPart
 			}
 		}
 		
-		public void SetColliderEnable(int index, AttackObject.TYPE type, bool flag)
+		public void SetColliderEnable(int index, AttackObject.TYPE type, bool enable)
 		{
 			foreach (GameObject ato in attack_object_list) {
 				// Destroyed objects compare equal to null in Unity, so entries that were never
@@ -123,12 +123,12 @@ namespace BossPart
 					switch (ao.Type) {
 						case AttackObject.TYPE.BULLET_NORMAL:
 						BossNormalBullet nb = ato.GetComponent<BossNormalBullet> ();
-						nb.SetColliderEnable(flag);
+						nb.SetColliderEnable(enable);
 							break;
 							
 						case AttackObject.TYPE.MISSILE_NORMAL:
 						BossNormalMissile nm = ato.GetComponent<BossNormalMissile>();
-						nm.SetColliderEnable(flag);
+						nm.SetColliderEnable(enable);
 							break;
 					}
 				}
