@@ -342,15 +342,15 @@ namespace BossPart
 		{
 			Vector3 pos2d = BossQuestCameraManager.Instance.WorldToScreenPoint( pos3d );
 			GameObject reso = ResourceLoader.Load< GameObject >( "Prefabs/SpriteAnimation/target01" , false , false );
-			GameObject obj = (GameObject)Object.Instantiate( reso );
+			GameObject marker = (GameObject)Object.Instantiate( reso );
 			GameObject panel = GameObject.Find( BossHudManager.panel_path );
-			obj.transform.parent = panel.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = pos2d;
+			marker.transform.parent = panel.transform;
+			marker.transform.localScale = Vector3.one;
+			marker.transform.localPosition = pos2d;
 
-			UISprite sprite1 = obj.transform.FindChild( "Button/target_main_Group/target_main_outline" ).GetComponent< UISprite >();
-			UISprite sprite2 = obj.transform.FindChild( "target_sub1_1_Group/target_sub1_1_outline" ).GetComponent< UISprite >();
-			UISprite sprite3 = ( (GameObject) obj.transform.FindChild( "target_sub1_2_Group/target_sub1_2_outline" ).gameObject ).GetComponent< UISprite >();
+			UISprite sprite1 = marker.transform.FindChild( "Button/target_main_Group/target_main_outline" ).GetComponent< UISprite >();
+			UISprite sprite2 = marker.transform.FindChild( "target_sub1_1_Group/target_sub1_1_outline" ).GetComponent< UISprite >();
+			UISprite sprite3 = marker.transform.FindChild( "target_sub1_2_Group/target_sub1_2_outline" ).gameObject.GetComponent< UISprite >();
 
 			Color about_color;
 			switch( element )
@@ -372,7 +372,7 @@ namespace BossPart
 			sprite2.color = about_color;
 			sprite3.color = about_color;
 
-			GameObject ring_object = obj.transform.FindChild( "Button" ).gameObject;
+			GameObject ring_object = marker.transform.FindChild( "Button" ).gameObject;
 
 			UIButton button;
 			button = ring_object.GetComponent< UIButton >();
@@ -390,13 +390,13 @@ namespace BossPart
 
 			button.onClick = event_list;
 			target_obj_list.Add( ring_object );
-			Animation anim = obj.GetComponent< Animation >();
+			Animation anim = marker.GetComponent< Animation >();
 			anim.wrapMode = WrapMode.Once;
 			anim.Play( "target01_open_Boss" );
-			( obj.AddComponent< AlwaysAnimation >() ).SetCountStart(delegate() {
+			( marker.AddComponent< AlwaysAnimation >() ).SetCountStart(delegate() {
 				anim.wrapMode = WrapMode.Loop;
 				anim.Play( "target01_Idle_Boss" );
-				( obj.AddComponent< AlwaysAnimation >() ).SetCountStart(null);
+				( marker.AddComponent< AlwaysAnimation >() ).SetCountStart(null);
 			});
 			reso = null;
 		}
