@@ -239,13 +239,13 @@ public class DownloadTextureSlide : MonoBehaviour
 		pagedotSprites[ 0 ] = this.pagedotObject.GetComponent< UISprite >( );
 		for( int ii = 1; ii < textures.Length; ii++ )
 		{
-			var obj = UnityEngine.Object.Instantiate< GameObject >( this.pagedotObject );
-			obj.transform.SetParent( this.pagedotRoot.transform );
+			var dot = UnityEngine.Object.Instantiate< GameObject >( this.pagedotObject );
+			dot.transform.SetParent( this.pagedotRoot.transform );
 			// Reset after SetParent because the copy keeps its world transform, which would
 			// otherwise distort its scale under the grid.
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.zero;
-			pagedotSprites[ ii ] = obj.GetComponent<UISprite>( );
+			dot.transform.localScale = Vector3.one;
+			dot.transform.localPosition = Vector3.zero;
+			pagedotSprites[ ii ] = dot.GetComponent<UISprite>( );
 		}
 		//画面を開いたときに一瞬表示してから位置合わせが行われるので、リポジションを行う。１フレームで済むため間隔はあく。
 		this.pagedotRoot.GetComponent< UIGrid >( ).repositionNow = true;
