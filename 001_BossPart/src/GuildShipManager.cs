@@ -558,10 +558,10 @@ public class GuildShipManager : MonoBehaviour {
 		// Starts fully transparent; Update then raises alpha by deltaTime, so a ship takes about
 		// one second to appear.
 		bsi.SetAlpha( 0 );
-		Bounds	b;
-		b = new Bounds();
-		b.SetMinMax( bsi.bounds.min, bsi.bounds.max );
-		bounds.Add( b );
+		Bounds	ship_bounds;
+		ship_bounds = new Bounds();
+		ship_bounds.SetMinMax( bsi.bounds.min, bsi.bounds.max );
+		bounds.Add( ship_bounds );
 	}
 	
 
@@ -767,12 +767,12 @@ public class GuildShipManager : MonoBehaviour {
 
 	private	bool	IsMyShipAlive()
 	{
-		var obj = GetMyGuildShipObjectByUserID( GvGManager.instance.ownStatus.userID );
-		if(obj==null)
+		var ship_obj = GetMyGuildShipObjectByUserID( GvGManager.instance.ownStatus.userID );
+		if(ship_obj==null)
 		{
-			obj = my_ship;
+			ship_obj = my_ship;
 		}
-		var ship = obj.GetComponent<GuildShipControl>();
+		var ship = ship_obj.GetComponent<GuildShipControl>();
 		return (!ship.IsDead());
 	}
 
