@@ -12,8 +12,7 @@ public class ItemUseResultEventArgs :EventArgs
 	/// </summary>
 	public ItemUseResultEventArgs(MessageEventArgs e)
 	{
-		Dictionary<string, object> dictionary = e.Message.Json.GetFirstArgAsDictionary();
-		result = new GvG.ItemUseResult(dictionary);
+		result = new GvG.ItemUseResult(e.Message.Json.GetFirstArgAsDictionary());
 	}
 }
 
@@ -27,7 +26,6 @@ public class SNSUseResultEventArgs : ItemUseResultEventArgs
 	/// </summary>
 	public SNSUseResultEventArgs(MessageEventArgs e) : base(e)
 	{
-		Dictionary<string, object> dictionary = e.Message.Json.GetFirstArgAsDictionary();
-		snsResult = new GvG.SNSUseResult(dictionary);
+		snsResult = new GvG.SNSUseResult(e.Message.Json.GetFirstArgAsDictionary());
 	}
 }
