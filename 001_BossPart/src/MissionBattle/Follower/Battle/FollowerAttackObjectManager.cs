@@ -92,7 +92,7 @@ namespace MissionBattle.Follower.Battle
 		}
 
 		// 攻撃の当たり判定の有無を上書きする
-		public void SetColliderEnable(int index, AttackObject.TYPE type, bool flag)
+		public void SetColliderEnable(int index, AttackObject.TYPE type, bool enable)
 		{
 			foreach (GameObject attack_object in attack_object_list) {
 				// Destroyed objects compare equal to null, so they stay in the list and are
@@ -107,11 +107,11 @@ namespace MissionBattle.Follower.Battle
 					// their collider state.
 					switch (ado.Type) {
 					case AttackObject.TYPE.BULLET_NORMAL:
-						attack_object.GetComponent<NormalBullet>().SetColliderEnable(flag);
+						attack_object.GetComponent<NormalBullet>().SetColliderEnable(enable);
 						break;
 
 					case AttackObject.TYPE.MISSILE_NORMAL:
-						attack_object.GetComponent<NormalMissile>().SetColliderEnable(flag);
+						attack_object.GetComponent<NormalMissile>().SetColliderEnable(enable);
 						break;
 
 					}
