@@ -133,13 +133,13 @@ namespace MissionBattle.Follower
 		
 		public void InitCloud(string bundlePath)
 		{
-			GameObject obj = BundleInstantiate(bundlePath);
-			obj.transform.parent = parentObj.transform;
+			GameObject cloud = BundleInstantiate(bundlePath);
+			cloud.transform.parent = parentObj.transform;
 		}
 		public void InitAmbient(string bundlePath)
 		{
-			GameObject obj = BundleInstantiate(bundlePath);
-			obj.transform.parent = parentObj.transform;
+			GameObject ambient = BundleInstantiate(bundlePath);
+			ambient.transform.parent = parentObj.transform;
 		}
 		
 		/// <summary>
