@@ -566,24 +566,24 @@ public class SkyManager : MonoBehaviour
     /// </summary>
     private void UpdateFever()
     {
-        bool flag = false;
+        bool isFever = false;
 
         if (BossFeverGauge.Instance != null)
         {
             if (BossFeverGauge.Instance.IsFever() || BossFeverGauge.Instance.IsBurst())
             {
-                flag = true;
+                isFever = true;
             }
         }
         else
         {
             if (FeverGauge.Instance.IsFever())
             {
-                flag = true;
+                isFever = true;
             }
         }
 
-        rush_obj.SetActive(flag);
+        rush_obj.SetActive(isFever);
 
         rush_obj.transform.localScale = NguiSetting.GetAdjustScreen();
     }
@@ -591,12 +591,12 @@ public class SkyManager : MonoBehaviour
     /// <summary>
     /// パーティクルの再生・停止
     /// </summary>
-    private void SetParticleEmission(GameObject go, bool flag)
+    private void SetParticleEmission(GameObject go, bool enable)
     {
         ParticleSystem[] _particles = go.GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem _particle in _particles)
         {
-            _particle.enableEmission = flag;
+            _particle.enableEmission = enable;
         }
     }
     
