@@ -107,8 +107,8 @@ public class TutorialGachaResultManager2 : BaseViewController {
     private float scroll_default_pos_x;
     
     public void ResetScrollPosition() {
-        Vector3 vector3 = detail_scroll_obj.transform.localPosition;
-        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x - chara_page_width, vector3.y, vector3.z);
+        Vector3 scroll_pos = detail_scroll_obj.transform.localPosition;
+        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x - chara_page_width, scroll_pos.y, scroll_pos.z);
         detail_scroll_obj.GetComponent<UIPanel>().clipOffset = new Vector2(chara_page_width, 0f);
     }
 
