@@ -3,7 +3,7 @@ using UnityEngine;
 /* 赤い帯UIエフェクトの表示 */
 public class BeltEffect : MonoBehaviour {
 	/// <summary>
-	/// MAX only marks the count; Init with MAX or any other value leaves obj null and fails.
+	/// MAX only marks the count; Init with MAX or any other value leaves banner null and fails.
 	/// </summary>
 	public enum TYPE {
 		MY_CAPITAL_CRUSH = 0,	/* 自軍轟沈 */
@@ -28,36 +28,36 @@ public class BeltEffect : MonoBehaviour {
 	public void Init(TYPE type, GameObject parent)
 	{
 		GameObject prefab = null;
-		GameObject obj = null;
+		GameObject banner = null;
 		switch(type) {
 		case TYPE.MY_CAPITAL_CRUSH:
 			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/gvg_effect_ne00");
-			obj = Instantiate (prefab) as GameObject;
+			banner = Instantiate (prefab) as GameObject;
 			break;
 		case TYPE.RIVAL_CAPITAL_CRUSH:
 			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/gvg_effect_ac00");
-			obj = Instantiate (prefab) as GameObject;
+			banner = Instantiate (prefab) as GameObject;
 			// Both kill banners share one prefab; only the sprite names of the two text nodes
 			// change.
-			ChangeSprite(obj, "text_flash_s/text_flash", "text_gekiha");
-			ChangeSprite(obj, "text_shootdown", "text_gekiha");
+			ChangeSprite(banner, "text_flash_s/text_flash", "text_gekiha");
+			ChangeSprite(banner, "text_shootdown", "text_gekiha");
 			break;
 		case TYPE.RIVAL_SHIP_CRUSH:
 			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/gvg_effect_ac00");
-			obj = Instantiate (prefab) as GameObject;
-			ChangeSprite(obj, "text_flash_s/text_flash", "text_gekitsui");
-			ChangeSprite(obj, "text_shootdown", "text_gekitsui");
+			banner = Instantiate (prefab) as GameObject;
+			ChangeSprite(banner, "text_flash_s/text_flash", "text_gekitsui");
+			ChangeSprite(banner, "text_shootdown", "text_gekitsui");
 			break;
 		case TYPE.TIMEUP:
 			prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/gvg_timeup_effect00");
-			obj = Instantiate (prefab) as GameObject;
+			banner = Instantiate (prefab) as GameObject;
 			break;
 		}
-		anim = obj.GetComponent<Animation>();
+		anim = banner.GetComponent<Animation>();
 		prefab = null;
-		obj.transform.parent = parent.transform;
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localScale = Vector3.one;
+		banner.transform.parent = parent.transform;
+		banner.transform.localPosition = Vector3.zero;
+		banner.transform.localScale = Vector3.one;
 		SoundManager.PlaySound("se_1033", true);
 	}
 
