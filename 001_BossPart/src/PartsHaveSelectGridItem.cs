@@ -95,15 +95,15 @@ public class PartsHaveSelectGridItem : PartsSelectGridItem
 	{
 		// Equipped count is owned minus spare, clamped to 0 through count: count 5 and rest 2
 		// shows 3, rest 7 shows 0, and a negative rest shows the full count.
-		int num = count - rest;
-		if (num < 0)
+		int equipCount = count - rest;
+		if (equipCount < 0)
 		{
-			num = 0;
+			equipCount = 0;
 		}
-		else if (count < num)
+		else if (count < equipCount)
 		{
-			num = count;
+			equipCount = count;
 		}
-		partsEquipmentCountLabel.text = num.ToString();
+		partsEquipmentCountLabel.text = equipCount.ToString();
 	}
 };
