@@ -94,7 +94,7 @@ public abstract class TargetBulletBase : AttackObject {
 		return is_hit;
 	}
 
-	public virtual void SetColliderEnable( bool flag)
+	public virtual void SetColliderEnable( bool enable)
 	{
 		if( m_pSphereCollider == null)
 		{
@@ -102,7 +102,7 @@ public abstract class TargetBulletBase : AttackObject {
 		}
 		if( m_pSphereCollider != null)
 		{
-			m_pSphereCollider.enabled = flag;
+			m_pSphereCollider.enabled = enable;
 		}
 	}
 
