@@ -46,10 +46,10 @@ namespace BossPart {
 		/// <summary>
 		/// 当たり判定をENABLE/DISABLEにする
 		/// </summary>
-		public void SetColliderEnable(bool flag) {
+		public void SetColliderEnable(bool enable) {
 			var col = gameObject.GetComponent<SphereCollider>();
 			if( col != null ) {
-				col.enabled = flag;
+				col.enabled = enable;
 			}
 		}
 
