@@ -41,10 +41,10 @@ namespace BossPart
 
 			gameObject.transform.parent = BossQuestBattleManager.Instance.stage.transform;
 
-			var r = gameObject.GetComponent<Rigidbody>();
+			var rigid = gameObject.GetComponent<Rigidbody>();
 			time = 10.0f;
-			r.mass = 0.001f;
-			r.velocity = init_vel;
+			rigid.mass = 0.001f;
+			rigid.velocity = init_vel;
 			is_upper = _is_upper;
 
 			is_disp_exp[_index] = false;
@@ -187,8 +187,8 @@ namespace BossPart
 			// 煙消していく
 			for (int i = 0; i < gameObject.transform.childCount; ++i)
 			{
-				var g = gameObject.transform.GetChild(i).gameObject;
-				var tr = g.GetComponent<TrailRenderer>();
+				var child = gameObject.transform.GetChild(i).gameObject;
+				var tr = child.GetComponent<TrailRenderer>();
 				if (tr)
 				{
 					// 親を解除
@@ -198,13 +198,13 @@ namespace BossPart
 			m_pMeshRenderer.enabled = false;
 
 			// 当たり判定解除
-			var r = gameObject.GetComponent<Rigidbody>();
+			var rigid = gameObject.GetComponent<Rigidbody>();
 			var col = gameObject.GetComponent<SphereCollider>();
 			if (col != null)
 			{
 				col.enabled = false;
 			}
-			r.velocity = Vector3.zero;
+			rigid.velocity = Vector3.zero;
 
 
 			// ミサイル消去
