@@ -52,11 +52,11 @@ namespace Challenge
 				// Every entry in "result" is expected to be a dictionary; an entry of another type
 				// becomes null after the cast, and ResultData.SetData then throws on its
 				// ContainsKey call.
-				var @object = data.GetObject<List<object>>("result");
-				foreach (object current in @object)
+				var results = data.GetObject<List<object>>("result");
+				foreach (object current in results)
 				{
-					var dictionary = current as Dictionary<string, object>;
-					resultList.Add(new ResultData(dictionary));
+					var entry = current as Dictionary<string, object>;
+					resultList.Add(new ResultData(entry));
 				}
 			}
 		}
@@ -302,8 +302,7 @@ namespace Challenge
 				// on that null check.
 				if (data.ContainsKey("after_limit_break"))
 				{
-					var @object = data.GetObject<Dictionary<string, object>>("after_limit_break");
-					this.afterLimitBreakData = new AfterLimitBreakData(@object);
+					this.afterLimitBreakData = new AfterLimitBreakData(data.GetObject<Dictionary<string, object>>("after_limit_break"));
 				}
 			}
 
