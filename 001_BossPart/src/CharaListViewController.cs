@@ -394,14 +394,14 @@ public class CharaListViewController : BaseViewController
 				{
 					break;
 				}
-				TUserChar tUserChar = userChars[this.chara_data_list[listIndex]];
+				TUserChar userChar = userChars[this.chara_data_list[listIndex]];
 				GameObject contentObj = this.chara_content_objs[i % this.chara_content_objs.Length];
 				if (!contentObj.activeSelf)
 				{
 					contentObj.SetActive(true);
 				}
 				CharaContentUI contentUI = contentObj.GetComponent<CharaContentUI>();
-				contentUI.SetCharaInfo(tUserChar, isMaterial, this.CheckCharaSelect(tUserChar), isBuildup && tUserChar.IsMaxAllLv);
+				contentUI.SetCharaInfo(userChar, isMaterial, this.CheckCharaSelect(userChar), isBuildup && userChar.IsMaxAllLv);
 				contentUI.ChangeContentOnSorting(this.sort_category);
 				contentUI.LoadCharaImage();
 				contentUI.m_parentClass = this;
