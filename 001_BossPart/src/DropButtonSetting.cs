@@ -11,7 +11,7 @@ public class DropButtonSetting : MonoBehaviour
 	public void OnClickDropButton()
 	{
 		SoundManager.PlaySelectSound();
-		StageDropListViewController component = GameObject.Find("Scenes_StageDropList").GetComponent<StageDropListViewController>();
-		component.DisplayDropChange(this.selectType);
+		StageDropListViewController dropListView = GameObject.Find("Scenes_StageDropList").GetComponent<StageDropListViewController>();
+		dropListView.DisplayDropChange(this.selectType);
 	}
 }
