@@ -784,9 +784,9 @@ public class MenuSceneViewController : BaseViewController
             UITexture texture = item.transform.GetComponentInChildren<UITexture>();
             texture.mainTexture = setTexture;
             texture.MakePixelPerfect();
-            float tes = setTexture.width;
-            float tes2 = setTexture.height;
-            Vector2 setSize = new Vector2(tes,tes2);
+            float texWidth = setTexture.width;
+            float texHeight = setTexture.height;
+            Vector2 setSize = new Vector2(texWidth,texHeight);
             texture.SetDimensions((int)setSize.x, (int)setSize.y);
 
             //サーバから読み込まれているのでずらしている
@@ -943,20 +943,20 @@ public class MenuSceneViewController : BaseViewController
         mMenuSceneMng.backAction = null;
 
         GameObject LoginBonusCard = ResourceLoader.Load<GameObject> ("Prefabs/MyPage/Bonus_StampCard");
-        var n = GameObject.Instantiate(LoginBonusCard) as GameObject;
-        n.transform.parent = mMenuSceneMng.header.transform;
-        n.transform.localScale = LoginBonusCard.transform.localScale;
-        n.transform.localPosition = LoginBonusCard.transform.localPosition;
+        var bonusCard = GameObject.Instantiate(LoginBonusCard) as GameObject;
+        bonusCard.transform.parent = mMenuSceneMng.header.transform;
+        bonusCard.transform.localScale = LoginBonusCard.transform.localScale;
+        bonusCard.transform.localPosition = LoginBonusCard.transform.localPosition;
 
         // ビギナーリスト
         if(menuData.isBeginnerSP != 0)
         {
-            Transform Card = n.transform.FindChild("LogInCard/Card");
+            Transform Card = bonusCard.transform.FindChild("LogInCard/Card");
             UITexture CardUITexture = Card.GetComponent<UITexture>();
             CardUITexture.mainTexture = ResourceLoader.Load<Texture>("Textures/Login/login_card_0", true);
         }
 
-        GameObject LogInCard = n.transform.FindChild("LogInCard").gameObject;
+        GameObject LogInCard = bonusCard.transform.FindChild("LogInCard").gameObject;
         // boxColliderはスライスに対して適応されない
         var loginCollider = LogInCard.transform.FindChild("Black_board").gameObject.AddComponent<BoxCollider>();
         LogInCard.transform.FindChild("Black_board").gameObject.GetComponent<UISprite>().autoResizeBoxCollider = true;
@@ -984,7 +984,7 @@ public class MenuSceneViewController : BaseViewController
 
         loginStampPrefab.SetActive(false);
 
-        n.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmGameObject("SceneObj").Value = this.gameObject;
+        bonusCard.GetComponent<PlayMakerFSM>().FsmVariables.GetFsmGameObject("SceneObj").Value = this.gameObject;
     }
 
 
@@ -1012,14 +1012,14 @@ public class MenuSceneViewController : BaseViewController
         // お知らせ実装
         if (menuData.c_message_id != 0 && !menuData.delete_flag)
         {
-            bool flg1 = DateTime.Compare(menuData.c_from_date, menuData.Now) <= 0;    // 開始日時が現在日時以下
-            bool flg2 = DateTime.Compare(menuData.c_to_date, menuData.Now) > 0;       // 終了日時が現在日時を超過
+            bool isStarted = DateTime.Compare(menuData.c_from_date, menuData.Now) <= 0;    // 開始日時が現在日時以下
+            bool isNotEnded = DateTime.Compare(menuData.c_to_date, menuData.Now) > 0;       // 終了日時が現在日時を超過
 
             bool showFlg;
             // A default (unset) start or end date counts as open on that side. For example, if
             // only the end date is set and it is later than Now, the alert is shown.
-            showFlg = (UserDataManager.IsDefaultDateTime(menuData.c_from_date) || flg1) &&
-                      (UserDataManager.IsDefaultDateTime(menuData.c_to_date) || flg2);
+            showFlg = (UserDataManager.IsDefaultDateTime(menuData.c_from_date) || isStarted) &&
+                      (UserDataManager.IsDefaultDateTime(menuData.c_to_date) || isNotEnded);
 
             button_Alert.SetActive(showFlg);
         }
@@ -1068,11 +1068,11 @@ public class MenuSceneViewController : BaseViewController
 
         SetMessageEvent( () => {
 
-            var w = button_ActiveBattle.transform.FindChild("Base").GetComponent<UISprite>();
+            var baseSprite = button_ActiveBattle.transform.FindChild("Base").GetComponent<UISprite>();
             Vector3 pos = button_ActiveBattle.gameObject.transform.localPosition;
             // The pointer is shifted left by a third of the button's base width. For example, a
             // width of 240 moves it by 80.
-            pos.x -= w.localSize.x / 3;
+            pos.x -= baseSprite.localSize.x / 3;
 
             mMenuSceneMng.SetButtonWindow(button_ActiveBattle.gameObject, pos, Vector3.zero, 5);
 
@@ -1124,9 +1124,9 @@ private void SetNormalLogin(){
         // first-visit style 5.
         if (isFirstGvG) {
 
-            var w = button_ActiveBattle.transform.FindChild("Base").GetComponent<UISprite>();
+            var baseSprite = button_ActiveBattle.transform.FindChild("Base").GetComponent<UISprite>();
             Vector3 pos = button_ActiveBattle.gameObject.transform.localPosition;
-            pos.x -= w.localSize.x / 3;
+            pos.x -= baseSprite.localSize.x / 3;
 
             mMenuSceneMng.SetButtonWindow(button_ActiveBattle.gameObject, pos, Vector3.zero, 11);
         }
