@@ -122,7 +122,7 @@ public class ApRecoveryInformation : MonoBehaviour {
 		}));
 	}
 
-	private IEnumerator AnimationEnd(string animename,bool flg = false) {
+	private IEnumerator AnimationEnd(string animename,bool stayActive = false) {
 		ItemrecoveryAction.GetComponent<Animation> ().Play (animename);
 		while (ItemrecoveryAction.GetComponent<Animation> ().isPlaying) {
 			Debug.Log("yield return");
@@ -132,7 +132,7 @@ public class ApRecoveryInformation : MonoBehaviour {
 		Debug.Log ("gameObject=false");
 		ItemrecoveryAction.SetActive(false);
 		// The flag decides whether the selection popup itself stays active.
-		gameObject.SetActive (flg);
+		gameObject.SetActive (stayActive);
 		
 		isLockedActionQueue = false;
 	}
