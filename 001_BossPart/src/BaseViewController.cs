@@ -23,16 +23,16 @@ public class BaseViewController : MonoBehaviour
 		this.page_move_args = args;
 	}
 
-	protected void ResetTransform(GameObject obj, GameObject parent = null)
+	protected void ResetTransform(GameObject target, GameObject parent = null)
 	{
 		if (parent != null)
 		{
-			obj.transform.parent = parent.transform;
+			target.transform.parent = parent.transform;
 		}
 
-		obj.transform.localPosition = Vector3.zero;
-		obj.transform.localRotation = Quaternion.identity;
-		obj.transform.localScale = Vector3.one;
+		target.transform.localPosition = Vector3.zero;
+		target.transform.localRotation = Quaternion.identity;
+		target.transform.localScale = Vector3.one;
 	}
 
 	/// <summary>
