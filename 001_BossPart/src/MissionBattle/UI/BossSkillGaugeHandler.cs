@@ -231,10 +231,10 @@ namespace MissionBattle.UI
 		/// 必殺技ゲージ100%時に必殺技を発動するかどうか
 		/// falseの場合、必殺技を行っている最中にゲージが溜まったとしても溜まったままになる
 		/// </summary>
-		/// <param name="flg"></param>
-		public void SetSkillEnable(bool flg)
+		/// <param name="enable"></param>
+		public void SetSkillEnable(bool enable)
 		{
-			this.isSkillEnabled = flg;
+			this.isSkillEnabled = enable;
 
 			// Raises a Complete that was held back while skills were disabled.
 			if (this.isComplete && this.Complete != null && this.isSkillEnabled) 
