@@ -476,8 +476,7 @@ namespace MissionBattle.Follower
                 if (index + start_index > path.Length) {
                     break;
                 }
-                string ret = path.Substring (index, start_index);
-                return ret;
+                return path.Substring (index, start_index);
             }
             // An empty result makes ChangeColorVariation skip recoloring.
             return string.Empty;
