@@ -40,8 +40,8 @@ public class ApRecoveryAction : MonoBehaviour {
 				urlPlusItemOrCrystal,
 				result => {
 					Debug.Log ("GetMissionRecover");
-					GameObject gameObject = GameObject.Find("Scenes_MissionList");
-					MissionListViewController viewCtrl = gameObject.GetComponent<MissionListViewController>();
+					GameObject missionListObj = GameObject.Find("Scenes_MissionList");
+					MissionListViewController viewCtrl = missionListObj.GetComponent<MissionListViewController>();
 
 					viewCtrl.apGaugeLabel.text = nowAp.ToString () + "/" + MissionWork.Instance.MaxApNowCnt.ToString ();
 					// Gauge is 260 px wide at full AP; e.g. 75 of 100 AP gives 195 px.
