@@ -11,10 +11,10 @@ public class NguiSetting
 
     public static void ResizeScreen()
     {
-        GameObject gameObject = GameObject.Find("UI Root (2D)");
-        if (gameObject)
+        GameObject uiRootObj = GameObject.Find("UI Root (2D)");
+        if (uiRootObj)
         {
-            UIRoot uiRoot = gameObject.GetComponent<UIRoot>();
+            UIRoot uiRoot = uiRootObj.GetComponent<UIRoot>();
             float universalScreenWidth = Screen.width;
             float universalScreenHeight = Screen.height;
             // Example: a 1136 by 640 screen gives an aspect near 1.78, wider than the 1.5
