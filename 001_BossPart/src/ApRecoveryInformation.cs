@@ -122,7 +122,7 @@ public class ApRecoveryInformation : MonoBehaviour {
 		}));
 	}
 
-	private IEnumerator AnimationEnd(string animename,bool flg = false) {
+	private IEnumerator AnimationEnd(string animename,bool stayActive = false) {
 		ItemrecoveryAction.GetComponent<Animation> ().Play (animename);
 		while (ItemrecoveryAction.GetComponent<Animation> ().isPlaying) {
 			Debug.Log("yield return");
@@ -132,26 +132,26 @@ public class ApRecoveryInformation : MonoBehaviour {
 		Debug.Log ("gameObject=false");
 		ItemrecoveryAction.SetActive(false);
 		// The flag decides whether the selection popup itself stays active.
-		gameObject.SetActive (flg);
+		gameObject.SetActive (stayActive);
 		
 		isLockedActionQueue = false;
 	}
 
 	public void MoveShopScene(string url) {
-		GameObject gameObject = GameObject.Find("Scenes_MissionList");
-		MissionListViewController viewCtrl = gameObject.GetComponent<MissionListViewController>();
-		string str = "?";
+		GameObject missionListObj = GameObject.Find("Scenes_MissionList");
+		MissionListViewController viewCtrl = missionListObj.GetComponent<MissionListViewController>();
+		string separator = "?";
 
 		// Appends with & when the URL already has a query string, otherwise with ?.
 		if(url.IndexOf("?") >= 0) {
-			str = "&";
+			separator = "&";
 		}
 		// The mission_flg value depends on the loaded scene; other scenes leave simple_webview_url
 		// as it was.
 		if(Application.loadedLevelName == "Mission") {
-			GameWork.Get().simple_webview_url = url + str + "mission_flg=1";
+			GameWork.Get().simple_webview_url = url + separator + "mission_flg=1";
 		}else if(Application.loadedLevelName == "LimitMission") {
-			GameWork.Get().simple_webview_url = url + str + "mission_flg=3";
+			GameWork.Get().simple_webview_url = url + separator + "mission_flg=3";
 		}
 		Debug.Log("■url=" + url );
 
