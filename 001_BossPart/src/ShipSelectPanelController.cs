@@ -49,13 +49,13 @@ public class ShipSelectPanelController : MonoBehaviour
 	private void Awake()
 	{
 		this.panelObject = GameObject.Find(UIManager.UIFRAME_PATH + "ShipSelectPanel");
-		GameObject gameObject = this.panelObject.transform.FindChild("Anchor Top Left").gameObject;
-		GameObject gameObject2 = this.panelObject.transform.FindChild("Anchor Bottom Right").gameObject;
-		this.InitScrollPanel(gameObject);
-		this.InitShipDetailView(gameObject2);
-		this.InitShipPlanDetailView(gameObject2);
-		this.InitShipTrophyDetailView(gameObject2);
-		this.InitShipMissionDetailView(gameObject2);
+		GameObject topLeftAnchor = this.panelObject.transform.FindChild("Anchor Top Left").gameObject;
+		GameObject bottomRightAnchor = this.panelObject.transform.FindChild("Anchor Bottom Right").gameObject;
+		this.InitScrollPanel(topLeftAnchor);
+		this.InitShipDetailView(bottomRightAnchor);
+		this.InitShipPlanDetailView(bottomRightAnchor);
+		this.InitShipTrophyDetailView(bottomRightAnchor);
+		this.InitShipMissionDetailView(bottomRightAnchor);
 		this.InitShipSelectGridItem();
 		NGUITools.SetActive(this.panelObject, false);
 		this.itemList = new List<GameObject>();
@@ -75,12 +75,12 @@ public class ShipSelectPanelController : MonoBehaviour
 		// the highlighted ship.
 		if (BaseSingleton<GameWork>.Instance.dock_work.tutorial_type == DockWork.TUTORIAL_TYPE.TUTORIAL)
 		{
-			UIScrollView component = this.scrollObject.GetComponent<UIScrollView>();
-			component.enabled = false;
+			UIScrollView scrollView = this.scrollObject.GetComponent<UIScrollView>();
+			scrollView.enabled = false;
 		}
-		UIPanel component2 = this.scrollObject.GetComponent<UIPanel>();
-		component2.SetAnchor(this.panelObject, 5, -5, 0x19F, -100);
-		component2.rightAnchor.relative = 0f;
+		UIPanel scrollPanel = this.scrollObject.GetComponent<UIPanel>();
+		scrollPanel.SetAnchor(this.panelObject, 5, -5, 0x19F, -100);
+		scrollPanel.rightAnchor.relative = 0f;
 	}
 
 	private void InitShipSelectGridItem()
@@ -90,14 +90,14 @@ public class ShipSelectPanelController : MonoBehaviour
 
 	private GameObject CreateGridItem(GameObject parentObject)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.gridItem) as GameObject;
-		gameObject.transform.parent = parentObject.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
+		GameObject itemObject = UnityEngine.Object.Instantiate(this.gridItem) as GameObject;
+		itemObject.transform.parent = parentObject.transform;
+		itemObject.transform.localPosition = Vector3.zero;
+		itemObject.transform.localScale = Vector3.one;
 		// The row's selection and click components go on the child that holds the Animation, not
 		// on the row root. Lookups elsewhere rely on this.
-		ShipSelectGridItem shipSelectGridItem = gameObject.GetComponentInChildren<Animation>().gameObject.AddComponent<ShipSelectGridItem>();
-		return gameObject;
+		ShipSelectGridItem shipSelectGridItem = itemObject.GetComponentInChildren<Animation>().gameObject.AddComponent<ShipSelectGridItem>();
+		return itemObject;
 	}
 
 	private void InitShipDetailView(GameObject parentObject)
@@ -201,28 +201,28 @@ public class ShipSelectPanelController : MonoBehaviour
 	/// </summary>
 	private void DestroyGridChildren()
 	{
-		UIGrid component = this.gridObject.GetComponent<UIGrid>();
-		int childCount = component.transform.childCount;
+		UIGrid grid = this.gridObject.GetComponent<UIGrid>();
+		int childCount = grid.transform.childCount;
 		for (int i = 0; i < childCount; i++)
 		{
-			Transform child = component.transform.GetChild(i);
+			Transform child = grid.transform.GetChild(i);
 			UnityEngine.Object.Destroy(child.gameObject);
 		}
-		component.transform.DetachChildren();
+		grid.transform.DetachChildren();
 	}
 
 	private void RepositionMenu()
 	{
-		UIScrollView component = this.scrollObject.GetComponent<UIScrollView>();
+		UIScrollView scrollView = this.scrollObject.GetComponent<UIScrollView>();
 		// Toggling enabled on and back off re-runs the scroll view's enable handling while keeping
 		// its current state. In the tutorial it stays disabled.
-		bool enabled = component.enabled;
-		component.enabled = true;
-		component.enabled = enabled;
-		UIGrid component2 = this.gridObject.GetComponent<UIGrid>();
+		bool wasEnabled = scrollView.enabled;
+		scrollView.enabled = true;
+		scrollView.enabled = wasEnabled;
+		UIGrid grid = this.gridObject.GetComponent<UIGrid>();
 		// Alphabetic sorting on the row names from GetItemObjectName sets the display order.
-		component2.sorting = UIGrid.Sorting.Alphabetic;
-		component2.Reposition();
+		grid.sorting = UIGrid.Sorting.Alphabetic;
+		grid.Reposition();
 	}
 
 	/// <summary>
@@ -236,14 +236,14 @@ public class ShipSelectPanelController : MonoBehaviour
 		this.animIndex = 0;
 		foreach (KeyValuePair<string, DockShipData> current in shipDataDict)
 		{
-			DockShipData value = current.Value;
+			DockShipData shipData = current.Value;
 			bool selected = false;
-			if (value.bodyID == currentShipData.bodyID)
+			if (shipData.bodyID == currentShipData.bodyID)
 			{
 				selected = true;
-				this.ShowShipDetail(value);
+				this.ShowShipDetail(shipData);
 			}
-			this.AddShipItemButton(value, selected);
+			this.AddShipItemButton(shipData, selected);
 		}
 		this.RepositionMenu();
 		// This is the same ordering the grid uses, so itemList indexes match the on-screen order
@@ -279,28 +279,28 @@ public class ShipSelectPanelController : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = this.CreateGridItem(this.gridObject);
-		gameObject.name = this.GetItemObjectName(shipData);
-		ShipSelectGridItem componentInChildren = gameObject.GetComponentInChildren<ShipSelectGridItem>();
+		GameObject itemObject = this.CreateGridItem(this.gridObject);
+		itemObject.name = this.GetItemObjectName(shipData);
+		ShipSelectGridItem selectGridItem = itemObject.GetComponentInChildren<ShipSelectGridItem>();
 		if (shipData.planDataList != null || !isGet)
 		{
-			componentInChildren.SetShipData(shipData, false);
+			selectGridItem.SetShipData(shipData, false);
 		}
 		else
 		{
-			componentInChildren.SetShipData(shipData, true);
+			selectGridItem.SetShipData(shipData, true);
 		}
-		componentInChildren.SetSelected(selected);
-		Animation componentInChildren2 = gameObject.GetComponentInChildren<Animation>();
+		selectGridItem.SetSelected(selected);
+		Animation itemAnimation = itemObject.GetComponentInChildren<Animation>();
 		// The open animation is held back until ItemAnimEvent reaches this row.
-		componentInChildren2.Stop();
-		componentInChildren2.enabled = false;
+		itemAnimation.Stop();
+		itemAnimation.enabled = false;
 		this.shipDetailObject.GetComponent<ShipDetailView>().SetOpenAnim();
-		DockShipSelectButtonMessage dockShipSelectButtonMessage = componentInChildren2.gameObject.AddComponent<DockShipSelectButtonMessage>();
+		DockShipSelectButtonMessage dockShipSelectButtonMessage = itemAnimation.gameObject.AddComponent<DockShipSelectButtonMessage>();
 		dockShipSelectButtonMessage.target = base.gameObject;
 		dockShipSelectButtonMessage.functionName = "OnClickShipSelectGridItem";
 		dockShipSelectButtonMessage.shipData = shipData;
-		this.itemList.Add(gameObject);
+		this.itemList.Add(itemObject);
 	}
 
 	/// <summary>
@@ -311,14 +311,14 @@ public class ShipSelectPanelController : MonoBehaviour
 	/// </summary>
 	private string GetItemObjectName(DockShipData shipData)
 	{
-		string text = "0" + (9 - shipData.rarity).ToString();
+		string sortPrefix = "0" + (9 - shipData.rarity).ToString();
 		if (shipData.planDataList != null || !shipData.isGet)
 		{
-			text = "1" + shipData.rarity.ToString();
+			sortPrefix = "1" + shipData.rarity.ToString();
 		}
 		return string.Concat(new object[]
 		{
-			text,
+			sortPrefix,
 			"_",
 			shipData.dbCode,
 			"_",
@@ -339,20 +339,20 @@ public class ShipSelectPanelController : MonoBehaviour
 		if (shipData.planDataList != null)
 		{
 			NGUITools.SetActive(this.shipPlanDetailObject, true);
-			ShipPlanDetailView component = this.shipPlanDetailObject.GetComponent<ShipPlanDetailView>();
-			component.SetShipPlanData(shipData);
+			ShipPlanDetailView planDetailView = this.shipPlanDetailObject.GetComponent<ShipPlanDetailView>();
+			planDetailView.SetShipPlanData(shipData);
 		}
 		else if (shipData.trophyData != null)
 		{
 			NGUITools.SetActive(this.shipTrophyDetailObject, true);
-			ShipTrophyDetailView component2 = this.shipTrophyDetailObject.GetComponent<ShipTrophyDetailView>();
-			component2.SetShipTrophyData(shipData);
+			ShipTrophyDetailView trophyDetailView = this.shipTrophyDetailObject.GetComponent<ShipTrophyDetailView>();
+			trophyDetailView.SetShipTrophyData(shipData);
 		}
 		else if (!shipData.isGet)
 		{
 			NGUITools.SetActive(this.shipMissionDetailObject, true);
-			ShipMissionDetailView component3 = this.shipMissionDetailObject.GetComponent<ShipMissionDetailView>();
-			component3.SetShipMissionData(shipData);
+			ShipMissionDetailView missionDetailView = this.shipMissionDetailObject.GetComponent<ShipMissionDetailView>();
+			missionDetailView.SetShipMissionData(shipData);
 		}
 		else
 		{
@@ -360,8 +360,8 @@ public class ShipSelectPanelController : MonoBehaviour
 			{
 				NGUITools.SetActive(this.shipDetailObject, true);
 			}
-			ShipDetailView component4 = this.shipDetailObject.GetComponent<ShipDetailView>();
-			component4.SetShipData(shipData);
+			ShipDetailView shipDetailView = this.shipDetailObject.GetComponent<ShipDetailView>();
+			shipDetailView.SetShipData(shipData);
 		}
 	}
 
@@ -376,8 +376,8 @@ public class ShipSelectPanelController : MonoBehaviour
 		{
 			return;
 		}
-		ShipSelectGridItem component = sender.GetComponent<ShipSelectGridItem>();
-		if (component.IsSelected())
+		ShipSelectGridItem clickedItem = sender.GetComponent<ShipSelectGridItem>();
+		if (clickedItem.IsSelected())
 		{
 			return;
 		}
@@ -389,13 +389,13 @@ public class ShipSelectPanelController : MonoBehaviour
 			ShipSelectGridItem shipSelectGridItem = componentsInChildren[i];
 			shipSelectGridItem.SetSelected(sender == shipSelectGridItem.gameObject);
 		}
-		DockShipSelectButtonMessage component2 = sender.GetComponent<DockShipSelectButtonMessage>();
-		bool isGet = component2.shipData.isGet;
+		DockShipSelectButtonMessage buttonMessage = sender.GetComponent<DockShipSelectButtonMessage>();
+		bool isGet = buttonMessage.shipData.isGet;
 		if (isGet)
 		{
 			this.isCurrentPartsActive = true;
 		}
-		this.ShowShipDetail(component2.shipData);
+		this.ShowShipDetail(buttonMessage.shipData);
 		// Ship controls are enabled only for owned ships. The 3D model changes only for those
 		// ships as well.
 		bool enable = true;
@@ -405,7 +405,7 @@ public class ShipSelectPanelController : MonoBehaviour
 		}
 		else
 		{
-			DockManager.instance.ChangeShipModel(component2.shipData, true);
+			DockManager.instance.ChangeShipModel(buttonMessage.shipData, true);
 		}
 		DockManager.instance.ChangeEnable(enable);
 	}
@@ -469,8 +469,8 @@ public class ShipSelectPanelController : MonoBehaviour
 		for (int i = 0; i < this.animIndex; i++)
 		{
 			this.itemList[i].SetActive(true);
-			Animation componentInChildren = this.itemList[i].GetComponentInChildren<Animation>();
-			componentInChildren.enabled = true;
+			Animation itemAnimation = this.itemList[i].GetComponentInChildren<Animation>();
+			itemAnimation.enabled = true;
 		}
 		this.LoopEvent(() => this.animIndex < this.itemList.Count, delegate
 		{
@@ -479,15 +479,15 @@ public class ShipSelectPanelController : MonoBehaviour
 				UnityEngine.Object.Destroy(this.scrollObject.GetComponent<SpringPanel>());
 			}
 			this.itemList[this.animIndex].SetActive(true);
-			Animation componentInChildren = this.itemList[this.animIndex].GetComponentInChildren<Animation>();
+			Animation itemAnimation = this.itemList[this.animIndex].GetComponentInChildren<Animation>();
 			// If a row has no Animation, animIndex does not advance. The same row is retried every
 			// frame, and the loop never ends.
-			if (componentInChildren == null)
+			if (itemAnimation == null)
 			{
 				return;
 			}
-			componentInChildren.enabled = true;
-			componentInChildren.Play();
+			itemAnimation.enabled = true;
+			itemAnimation.Play();
 			this.animIndex++;
 			// For the first 10 reveals, the scroll view is refreshed as well as the grid. After
 			// that, only the grid is laid out again.
@@ -497,8 +497,8 @@ public class ShipSelectPanelController : MonoBehaviour
 			}
 			else
 			{
-				UIGrid component = this.gridObject.GetComponent<UIGrid>();
-				component.Reposition();
+				UIGrid grid = this.gridObject.GetComponent<UIGrid>();
+				grid.Reposition();
 			}
 		});
 	}
@@ -512,8 +512,8 @@ public class ShipSelectPanelController : MonoBehaviour
 		this.animSkipCount = 0;
 		foreach (GameObject current in this.itemList)
 		{
-			UISprite component = current.transform.Find("GridShipList00/Base").GetComponent<UISprite>();
-			if (component.isVisible)
+			UISprite baseSprite = current.transform.Find("GridShipList00/Base").GetComponent<UISprite>();
+			if (baseSprite.isVisible)
 			{
 				break;
 			}
@@ -537,10 +537,10 @@ public class ShipSelectPanelController : MonoBehaviour
 			return this.GetReturnFlg();
 		}, delegate
 		{
-			DockShipSelectButtonMessage component = sender.GetComponent<DockShipSelectButtonMessage>();
-			DockManager.instance.SetCurrentShipData(component.shipData);
+			DockShipSelectButtonMessage buttonMessage = sender.GetComponent<DockShipSelectButtonMessage>();
+			DockManager.instance.SetCurrentShipData(buttonMessage.shipData);
 			DockUIManager.instance.HideShipSelectPanel();
-			DockUIManager.instance.ShowShipDetailPanel(component.shipData);
+			DockUIManager.instance.ShowShipDetailPanel(buttonMessage.shipData);
 		});
 	}
 
@@ -568,25 +568,25 @@ public class ShipSelectPanelController : MonoBehaviour
 	/// </summary>
 	public bool GetReturnFlg()
 	{
-		int num = 0;
+		int finishedCount = 0;
 		if (this.shipDetailObject.GetComponent<Animation>().clip.name != "ShipDetail_Close")
 		{
 			this.shipDetailObject.GetComponent<ShipDetailView>().SetCloseAnim();
 		}
 		foreach (GameObject current in this.itemList)
 		{
-			Animation componentInChildren = current.GetComponentInChildren<Animation>();
-			if (current.activeSelf && componentInChildren != null && componentInChildren.clip.name != "List_Close")
+			Animation itemAnimation = current.GetComponentInChildren<Animation>();
+			if (current.activeSelf && itemAnimation != null && itemAnimation.clip.name != "List_Close")
 			{
-				componentInChildren.clip = componentInChildren.GetClip("List_Close");
-				componentInChildren.Play();
+				itemAnimation.clip = itemAnimation.GetClip("List_Close");
+				itemAnimation.Play();
 			}
-			else if (!current.activeSelf || componentInChildren == null || !componentInChildren.isPlaying)
+			else if (!current.activeSelf || itemAnimation == null || !itemAnimation.isPlaying)
 			{
-				num++;
+				finishedCount++;
 			}
 		}
-		return num >= this.itemList.Count && !this.shipDetailObject.GetComponent<Animation>().isPlaying;
+		return finishedCount >= this.itemList.Count && !this.shipDetailObject.GetComponent<Animation>().isPlaying;
 	}
 
 	private void OnDestroy()
