@@ -55,8 +55,8 @@ public class ShotPerformance : MonoBehaviour
 
 	private void Start()
 	{
-		GuildShipControl component = base.gameObject.GetComponent<GuildShipControl>();
-		this.shotPoint = component.battle_ship_info.ShotPoint;
+		GuildShipControl shipControl = base.gameObject.GetComponent<GuildShipControl>();
+		this.shotPoint = shipControl.battle_ship_info.ShotPoint;
 		// Sized for five shot-point groups; shotPoint must have at least five rows, or indexing
 		// fails.
 		this.shot_lag = new float[5][];
@@ -68,82 +68,82 @@ public class ShotPerformance : MonoBehaviour
 			this.shot_vel[i] = new Vector3[this.shotPoint[i].Length];
 		}
 		for ( int j = 0; j < this.shotPoint.Length; j++ ) {
-			int num = 0;
+			int livePointCount = 0;
 			for ( int k = 0; k < this.shotPoint[j].Length; k++ ) {
 				this.is_shot[j][k] = false;
 				this.shot_lag[j][k] = 0f;
 				if ( !(this.shotPoint[j][k] == null) ) {
-					Vector3 vector = Vector3.zero;
+					Vector3 shotVelocity = Vector3.zero;
 					switch ( (ShipShotPoint)j ) {
 					case ShipShotPoint.ShotPointF:
-						vector = base.gameObject.transform.forward;
+						shotVelocity = base.gameObject.transform.forward;
 						break;
 					case ShipShotPoint.ShotPointU:
-						vector = base.gameObject.transform.up;
+						shotVelocity = base.gameObject.transform.up;
 						break;
 					case ShipShotPoint.ShotPointD:
-						vector = -base.gameObject.transform.up;
+						shotVelocity = -base.gameObject.transform.up;
 						break;
 					case ShipShotPoint.ShotPointL:
-						vector = -base.gameObject.transform.right;
+						shotVelocity = -base.gameObject.transform.right;
 						break;
 					case ShipShotPoint.ShotPointR:
-						vector = base.gameObject.transform.right;
+						shotVelocity = base.gameObject.transform.right;
 						break;
 					}
-					vector *= 25f;
-					this.shot_vel[j][k] = vector;
-					num++;
+					shotVelocity *= 25f;
+					this.shot_vel[j][k] = shotVelocity;
+					livePointCount++;
 				}
 			}
 			// Each group's live points are given fire times 0, 0.2, 0.4 and so on, shuffled, so
 			// shots leave in a random order. Null points sit after them and keep a lag of 0.
-			float[] array = new float[num];
-			for ( int l = 0; l < num; l++ ) {
-				array[l] = SHOT_INTERVAL * l;
+			float[] shotLags = new float[livePointCount];
+			for ( int l = 0; l < livePointCount; l++ ) {
+				shotLags[l] = SHOT_INTERVAL * l;
 			}
-			array = ArrayUtil.ShuffleArray<float>( array );
-			array.CopyTo( this.shot_lag[j], 0 );
+			shotLags = ArrayUtil.ShuffleArray<float>( shotLags );
+			shotLags.CopyTo( this.shot_lag[j], 0 );
 		}
 	}
 
 	private void Update()
 	{
-		ShipControlBase component = base.gameObject.GetComponent<ShipControlBase>();
+		ShipControlBase shipControl = base.gameObject.GetComponent<ShipControlBase>();
 		switch ( this.step ) {
 		case ShotPerformance.STEP.INIT:
 			break;
 		case ShotPerformance.STEP.UPDATE:
 			this.timer += Time.deltaTime;
-			bool flag = true;
+			bool allShot = true;
 			for ( int i = 0; i < this.shotPoint.Length; i++ ) {
 				for ( int j = 0; j < this.shotPoint[i].Length; j++ ) {
 					// A null point is still marked as shot, so the volley can finish.
 					if ( !this.is_shot[i][j] && this.timer >= this.shot_lag[i][j] ) {
 						if ( this.shotPoint[i][j] != null ) {
-							this.CreateBullet( this.index, base.gameObject, component.battle_ship_info.strength, this.shotPoint[i][j].transform.position, this.shot_vel[i][j] );
+							this.CreateBullet( this.index, base.gameObject, shipControl.battle_ship_info.strength, this.shotPoint[i][j].transform.position, this.shot_vel[i][j] );
 						}
 						this.is_shot[i][j] = true;
 					}
 					if ( !this.is_shot[i][j] ) {
-						flag = false;
+						allShot = false;
 					}
 				}
 			}
-			if ( flag ) {
+			if ( allShot ) {
 				this.step = ShotPerformance.STEP.CHECK_END;
 			}
 			break;
 		case ShotPerformance.STEP.CHECK_END:
 			{
-				bool flag2 = true;
+				bool allBulletsGone = true;
 				foreach ( GameObject current in this.attack_object_list ) {
 					if ( current ) {
-						flag2 = false;
+						allBulletsGone = false;
 						break;
 					}
 				}
-				if ( flag2 ) {
+				if ( allBulletsGone ) {
 					// Destroy takes effect at the end of the frame, so setting END afterwards is
 					// still safe. OnDestroy then clears any bullets that are left.
 					UnityEngine.Object.Destroy( this );
@@ -162,66 +162,66 @@ public class ShotPerformance : MonoBehaviour
 	/// </summary>
 	private GameObject CreateBullet( int index, GameObject ship, float strength, Vector3 pos, Vector3 vel )
 	{
-		GameObject gameObject = null;
+		GameObject bullet = null;
 		AttackObject.IgnoreCollisionLayer();
-		GameObject gameObject2 = null;
+		GameObject effectPrefab = null;
 		switch ( this.effect_id ) {
 		case "r1001":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ra01loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ra01loop" );
 			SoundManager.Play3DSound( "se_1009", pos, true );
 			break;
 		case "g1001":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ga01loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ga01loop" );
 			SoundManager.Play3DSound( "se_1009", pos, true );
 			break;
 		case "g1003":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ga02loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ga02loop" );
 			SoundManager.Play3DSound( "se_1009", pos, true );
 			break;
 		case "b1001":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ba01loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ba01loop" );
 			SoundManager.Play3DSound( "se_1009", pos, true );
-			gameObject.AddComponent<OrientedObject>().Init( "skill_c_ba01loop(Clone)/ice_block", null );
+			bullet.AddComponent<OrientedObject>().Init( "skill_c_ba01loop(Clone)/ice_block", null );
 			break;
 		case "b1003":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ba09loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ba09loop" );
 			SoundManager.Play3DSound( "se_1018", pos, true );
 			break;
 		case "b1005":
-			gameObject = EffectManager.Instance.CreateBullet( "skill_c_ba10loop" );
+			bullet = EffectManager.Instance.CreateBullet( "skill_c_ba10loop" );
 			SoundManager.Play3DSound( "se_1016", pos, true );
 			break;
 		default:
 			{
 				GameObject original = AttackObjectManager.Instance.prefab_normal_bullet_white;
-				gameObject = UnityEngine.Object.Instantiate( original );
+				bullet = UnityEngine.Object.Instantiate( original );
 				int idx = PerformanceNormalDemo.ChangeGrade( strength );
-				gameObject2 = EffectManager.Instance.LoadEffectPrefab( "gvg_attack" + idx.ToString( "d2" ) );
-				GameObject gameObject3 = UnityEngine.Object.Instantiate( gameObject2 );
-				gameObject3.transform.parent = gameObject.transform;
-				gameObject3.transform.localPosition = Vector3.zero;
+				effectPrefab = EffectManager.Instance.LoadEffectPrefab( "gvg_attack" + idx.ToString( "d2" ) );
+				GameObject effect = UnityEngine.Object.Instantiate( effectPrefab );
+				effect.transform.parent = bullet.transform;
+				effect.transform.localPosition = Vector3.zero;
 				SoundManager.Play3DSound( "se_1009", pos, true );
 				break;
 			}
 		}
-		gameObject.transform.position = pos;
+		bullet.transform.position = pos;
 		if ( index == 0 ) {
-			gameObject.layer = 25;
+			bullet.layer = 25;
 		}
 		else {
-			gameObject.layer = 26;
+			bullet.layer = 26;
 		}
-		Rigidbody component = gameObject.GetComponent<Rigidbody>();
-		if ( component != null ) {
-			component.velocity = vel;
+		Rigidbody bulletBody = bullet.GetComponent<Rigidbody>();
+		if ( bulletBody != null ) {
+			bulletBody.velocity = vel;
 		}
-		ConstantForce component2 = gameObject.GetComponent<ConstantForce>();
-		float d = 200f;
-		Vector3 force = component.mass * ship.transform.forward * d;
-		component2.force = force;
-		UnityEngine.Object.Destroy( gameObject, 2f );
-		this.attack_object_list.Add( gameObject );
-		return gameObject;
+		ConstantForce bulletForce = bullet.GetComponent<ConstantForce>();
+		float thrust = 200f;
+		Vector3 force = bulletBody.mass * ship.transform.forward * thrust;
+		bulletForce.force = force;
+		UnityEngine.Object.Destroy( bullet, 2f );
+		this.attack_object_list.Add( bullet );
+		return bullet;
 	}
 
 	private void OnDestroy()
