@@ -72,12 +72,12 @@ namespace BossPart
 				this.finger_anim.Play("FingerIcon");
 				this.finger_anim.transform.localEulerAngles = Vector3.zero;
 				this.fingerIcon.transform.position = rushGauge.transform.position;
-				Vector3 vector3 = this.fingerIcon.transform.localPosition;
+				Vector3 fingerPos = this.fingerIcon.transform.localPosition;
 				// Offsets the finger 50 right and 25 down from the gauge centre so the rush button
 				// under it can still be seen.
-				vector3.x = vector3.x + 50f;
-				vector3.y = vector3.y - 25f;
-				this.fingerIcon.transform.localPosition = vector3;
+				fingerPos.x = fingerPos.x + 50f;
+				fingerPos.y = fingerPos.y - 25f;
+				this.fingerIcon.transform.localPosition = fingerPos;
 				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_r_g_hl.SetRushButtonEnable(true);
 				BaseSingleton<BossBattleStepManager>.Instance.step = BossBattleStepManager.STEP.PHASE_PLAYER_ATTACK;
 				BaseSingleton<BossSkillStepManager>.Instance.step = BossSkillStepManager.STEP.CHECK_SKILL_ENABLE_PHASE;
@@ -88,17 +88,17 @@ namespace BossPart
 		private void StartSkillMaxEvent()
 		{
 			this.SetTalkEvent(new BossBattleStepManager.EventTerm(() => {
-				BossEnemyShipAiBase component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
-				BossEnemyShipAiBase component1 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
-				return !component.isWaitRifleEffect && !component1.isWaitRifleEffect;
+				BossEnemyShipAiBase enemyAi1 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
+				BossEnemyShipAiBase enemyAi2 = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
+				return !enemyAi1.isWaitRifleEffect && !enemyAi2.isWaitRifleEffect;
 			}), new Action(() => {
 				GameObject charaIcon = GameObject.Find("CharaIcon0");
 				this.fingerIcon.SetActive(true);
 				this.finger_anim.GetComponent<Animation>().enabled = true;
 				this.finger_anim.GetComponent<Animation>().Play("FingerIcon_Swipe");
 				this.fingerIcon.transform.position = charaIcon.transform.position;
-				Vector3 vector3 = this.fingerIcon.transform.localPosition;
-				this.fingerIcon.transform.localPosition = vector3;
+				Vector3 fingerPos = this.fingerIcon.transform.localPosition;
+				this.fingerIcon.transform.localPosition = fingerPos;
 				// Slot 0 was already filled in Start; this call tops it up again just before the
 				// swipe prompt.
 				BossHudManager.Instance.AddSkillPoint(0, 1000);
@@ -111,20 +111,20 @@ namespace BossPart
 		private void StartTalkEvent()
 		{
 			this.SetTalkEvent(new BossBattleStepManager.EventTerm(() => {
-				BossEnemyShipAiBase component = null;
+				BossEnemyShipAiBase firstEnemyAi = null;
 				if (BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList != null && BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count > 0)
 				{
-					component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
-					component.GetComponent<BossEnemyShipControl>().isNotDestroy = true;
+					firstEnemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
+					firstEnemyAi.GetComponent<BossEnemyShipControl>().isNotDestroy = true;
 					BossTouchManager.Instance.IsTouchEnable = false;
 				}
 				return BaseSingleton<BossBattlePhaseManager>.Instance.step == BossBattlePhaseManager.STEP.WAIT_FIRST_ENEMY_COMMING_IN && !BossTouchManager.Instance.IsTouchEnable;
 			}), () => {
-				BossEnemyShipAiBase component = null;
-				component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
-				component.TutorialShotRifleBullet();
-				component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
-				component.TutorialShotRifleBullet();
+				BossEnemyShipAiBase enemyAi = null;
+				enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[1].ship.GetComponent<BossEnemyShipAiBase>();
+				enemyAi.TutorialShotRifleBullet();
+				enemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[2].ship.GetComponent<BossEnemyShipAiBase>();
+				enemyAi.TutorialShotRifleBullet();
 				this.StartSkillMaxEvent();
 				// Setting the step managers after StartSkillMaxEvent is queued lets the battle
 				// keep running while the next dialogue waits for the rifle effects.
@@ -139,8 +139,8 @@ namespace BossPart
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
 				BattlePartyData battlePartyDatum = BaseSingleton<MissionBattleWork>.Instance.Model.battle_party_data[0];
 				BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_ci_vc.SetSkillEnable(battlePartyDatum, true);
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				return transforms != null;
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				return targetMarker != null;
 			}), new System.Action(() => {
 				this.updateEventTerm = null;
 				this.updateAction = null;
@@ -153,21 +153,21 @@ namespace BossPart
 		{
 			GameObject mainPanel = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel");
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				return transforms == null || !transforms.GetComponent<Animation>().IsPlaying("target01_open_Boss");
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				return targetMarker == null || !targetMarker.GetComponent<Animation>().IsPlaying("target01_open_Boss");
 			}), new System.Action(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				Transform transforms1 = fingerIcon.transform.FindChild("Sprite");
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				Transform fingerSprite = fingerIcon.transform.FindChild("Sprite");
 				fingerIcon.SetActive(true);
-				transforms1.GetComponent<Animation>().enabled = true;
-				if (transforms != null)
+				fingerSprite.GetComponent<Animation>().enabled = true;
+				if (targetMarker != null)
 				{
-					transforms1.GetComponent<Animation>().Play("FingerIcon");
+					fingerSprite.GetComponent<Animation>().Play("FingerIcon");
 					this.finger_anim.transform.localEulerAngles = Vector3.zero;
-					fingerIcon.transform.position = transforms.position;
-					Vector3 vector3 = fingerIcon.transform.localPosition;
-					vector3.y = vector3.y - 30f;
-					fingerIcon.transform.localPosition = vector3;
+					fingerIcon.transform.position = targetMarker.position;
+					Vector3 fingerPos = fingerIcon.transform.localPosition;
+					fingerPos.y = fingerPos.y - 30f;
+					fingerIcon.transform.localPosition = fingerPos;
 				}
 				this.updateEventTerm = null;
 				this.updateAction = null;
@@ -179,8 +179,8 @@ namespace BossPart
 		{
 			GameObject mainPanel = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel");
 			this.SetUpdateEvent(new TutorialManager.EventTerm(() => {
-				Transform transforms = mainPanel.transform.Find("target01(Clone)");
-				return transforms == null || BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count <= 2;
+				Transform targetMarker = mainPanel.transform.Find("target01(Clone)");
+				return targetMarker == null || BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList.Count <= 2;
 			}), new Action(() => {
 				this.fingerIcon.SetActive(false);
 				this.updateEventTerm = null;
@@ -216,10 +216,10 @@ namespace BossPart
 				}
 				return BossFeverGauge.Instance.IsBurst();
 			}), new Action(() => {
-				BossEnemyShipAiBase component = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
+				BossEnemyShipAiBase firstEnemyAi = BaseSingleton<BossEnemyShipManager2>.Instance.EnemyShipList[0].ship.GetComponent<BossEnemyShipAiBase>();
 				// Ship 0 becomes destroyable only now, so the burst attack is what finishes the
 				// battle.
-				component.GetComponent<BossEnemyShipControl>().isNotDestroy = false;
+				firstEnemyAi.GetComponent<BossEnemyShipControl>().isNotDestroy = false;
 				BossTouchManager.Instance.IsMarkerPause = false;
 				BaseSingleton<BossEnemyShipManager2>.Instance.isUpdatePermit = true;
 				// Fever time stops counting while the victory dialogue runs; EnemyDeadEvent
