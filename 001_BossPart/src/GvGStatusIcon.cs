@@ -140,16 +140,16 @@ public class GvGStatusIcon : MonoBehaviour {
 		if (this.iconList.ContainsKey(index) == true) {
 			return(this.iconList[index]);
 		}
-		GameObject obj = null;
+		GameObject iconObject = null;
 		switch (this.owner) {
-		case IconOwner.PRIVATE:		obj = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Bottom/OwnStatus/AssistIcon_Player/Icon" + index);break;
-		case IconOwner.GUILD_OWN:	obj = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/OwnGuildStatus/AssistIcon_All/Icon" + index);break;
-		case IconOwner.GUILD_RIVAL:	obj = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/RivalGuildStatus/AssistIcon_All/Icon" + index);break;
+		case IconOwner.PRIVATE:		iconObject = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Bottom/OwnStatus/AssistIcon_Player/Icon" + index);break;
+		case IconOwner.GUILD_OWN:	iconObject = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/OwnGuildStatus/AssistIcon_All/Icon" + index);break;
+		case IconOwner.GUILD_RIVAL:	iconObject = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/RivalGuildStatus/AssistIcon_All/Icon" + index);break;
 		}
-		if (obj != null) {
-			this.iconList.Add(index, obj);
+		if (iconObject != null) {
+			this.iconList.Add(index, iconObject);
 		}
-		return(obj);
+		return(iconObject);
 	}
 
 	private UIGrid GetIconGrid() {
@@ -174,13 +174,13 @@ public class GvGStatusIcon : MonoBehaviour {
 	/// Row i is filled from skillInfo.arSt[entry].
 	/// </summary>
 	private void SetIconTimer(SkillEffectInfo skillInfo, int i, int entry) {
-		GameObject obj = this.GetIconGameObject(i);
-		obj.SetActive(true);
+		GameObject iconObject = this.GetIconGameObject(i);
+		iconObject.SetActive(true);
 		switch ((IconType)skillInfo.arSt[entry].type) {
 		case IconType.PROTECT:		// no break;
 		case IconType.REDUCE:		// no break;
 		case IconType.BOOST:{
-			UISprite icon = obj.GetComponent<UISprite>();
+			UISprite icon = iconObject.GetComponent<UISprite>();
 			icon.spriteName = GetSpriteName((IconType)skillInfo.arSt[entry].type, skillInfo.arSt[entry].element);
 			// An unparsable expiry string logs the error and hides the row instead of leaving a
 			// running timer.
@@ -224,7 +224,7 @@ public class GvGStatusIcon : MonoBehaviour {
 			}break;
 		default:
 			Debug.LogError("type:"+skillInfo.arSt[entry].type);
-			obj.SetActive(false);
+			iconObject.SetActive(false);
 			return;
 		}
 		// Asks the NGUI grid to relayout next frame so shown icons close up.
@@ -239,9 +239,9 @@ public class GvGStatusIcon : MonoBehaviour {
 			this.arStackSkill[i].Fin();
 		}
 		this.arTimer[i].isTimer = false;
-		GameObject obj = this.GetIconGameObject(i);
-		if (obj != null) {
-			obj.SetActive(false);
+		GameObject iconObject = this.GetIconGameObject(i);
+		if (iconObject != null) {
+			iconObject.SetActive(false);
 		}
 		this.GetIconGrid().repositionNow = true;
 	}
