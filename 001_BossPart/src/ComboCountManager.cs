@@ -47,9 +47,9 @@ public class ComboCountManager : MonoBehaviour
     {
         currentDigit = 0;
         // The bonus number child is optional; with it missing, SetChainComboBonus does nothing.
-        var tmp = comboCounterObject.transform.Find("ComboBonus/Number");
-        if (tmp != null) {
-            chainBonus = tmp.GetComponent<NguiNumberSprite>();
+        var bonusNumber = comboCounterObject.transform.Find("ComboBonus/Number");
+        if (bonusNumber != null) {
+            chainBonus = bonusNumber.GetComponent<NguiNumberSprite>();
         }
     }
     
