@@ -160,7 +160,7 @@ public class TUserChar : BaseModel
 		{
 			return MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) );
 		}
-		return (int)( MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateHp / 100f ) );
+		return (int)( MChar.MinHp + (int)( ( MChar.MaxHp - MChar.MinHp ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * ( PotentialRateHp / 100f ) );
 	}
 
 	private int GetPlusAttack()
@@ -178,7 +178,7 @@ public class TUserChar : BaseModel
 		{
 			return MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) );
 		}
-		return (int)( MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * (float)( PotentialRateAttack / 100f ) );
+		return (int)( MChar.MinAttack + (int)( ( MChar.MaxAttack - MChar.MinAttack ) / ( (float)LimitMaxLv - 1 ) * ( lv - 1 ) ) * ( PotentialRateAttack / 100f ) );
 	}
 
 	public string Name { get { return MChar.Name; } }
@@ -295,42 +295,42 @@ public class TUserChar : BaseModel
 	public float ComposeValue { get { return MChar.BaseComposeValue + ( MChar.BaseComposeValue * Rank ) + ( (float)MChar.BaseComposeValue * (float)Plus / 4f ); } }
 	//合成成功確率
 	public float ComposeSuccessedPercent( params TUserChar[] crew ) {
-		float tmp = 0f;
+		float composeValueSum = 0f;
 		foreach( TUserChar userChar in crew ) {
-			tmp += userChar.ComposeValue;
+			composeValueSum += userChar.ComposeValue;
 		}
 		// Truncating to int before dividing by 10 keeps exactly one decimal place.
-		return (int)(tmp * 1000 / (float)MChar.BaseComposeValue) / 10f;
+		return (int)(composeValueSum * 1000 / (float)MChar.BaseComposeValue) / 10f;
 	}
 	//放出時CP
 	public int RetirenessCP {
 		get {
-			float tmp1 = 0f;
+			float rarityBaseCp = 0f;
 			switch ( Rarity ) {
 			case 1:
-				tmp1 = 50f;
+				rarityBaseCp = 50f;
 				break;
 			case 2:
-				tmp1 = 100f;
+				rarityBaseCp = 100f;
 				break;
 			case 3:
-				tmp1 = 1000f;
+				rarityBaseCp = 1000f;
 				break;
 			case 4:
-				tmp1 = 5000f;
+				rarityBaseCp = 5000f;
 				break;
 			case 5:
-				tmp1 = 10000f;
+				rarityBaseCp = 10000f;
 				break;
 			case 6:
-				tmp1 = 30000f;
+				rarityBaseCp = 30000f;
 				break;
 			default:
 				break;
 			}
 			// Example: rarity 3, Rank 2, Plus 25, Lv 40 gives 1000*2*1.5 + 4 = 3004.
-			float tmp = ( tmp1 * ( ( (float)Rank / 2f) + 1f ) * ( 1f + ((float)Plus / 50f) ) ) + ( (float)Lv / 10f );
-			return (int)tmp;
+			float cp = ( rarityBaseCp * ( ( (float)Rank / 2f) + 1f ) * ( 1f + ((float)Plus / 50f) ) ) + ( (float)Lv / 10f );
+			return (int)cp;
 		}
 	}
 	
