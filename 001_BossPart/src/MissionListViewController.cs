@@ -347,20 +347,20 @@ public class MissionListViewController : BaseViewController
 		LoadPrefab();
         for (int i = 0; i < stageCount; i++)
         {
-            GameObject obj = (GameObject)Instantiate(prefab);
+            GameObject buttonObject = (GameObject)Instantiate(prefab);
 
             //リストのオブジェクト名にそれっぽいIDを設置してA地点などでの検索を容易にします(◎∇◎)
-            obj.name = "Button_MissionList" + displayStageListData.StageDataList[i].Id;
+            buttonObject.name = "Button_MissionList" + displayStageListData.StageDataList[i].Id;
 
-            obj.transform.parent = grid.transform;
-            obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            buttonObject.transform.parent = grid.transform;
+            buttonObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
             // Each button gets an initial Y of cellHeight * i; grid.repositionNow later overrides
             // this layout.
             float ObjPosYNum = grid.cellHeight * i;
-            obj.transform.localPosition = new Vector3(0, ObjPosYNum, 0);
+            buttonObject.transform.localPosition = new Vector3(0, ObjPosYNum, 0);
 
-            StageListButton stageListButtonUI = obj.GetComponent<StageListButton>();
+            StageListButton stageListButtonUI = buttonObject.GetComponent<StageListButton>();
             
             int buff;
             MMissionStage master = new MMissionStage();
