@@ -168,12 +168,12 @@ public class FieldStatusWndow : WindowFrame {
         else {
             this.gridItemResourceObject = ResourceLoader.Load<GameObject>("Prefabs/GuildBattle/UI/MemberStatusGridItem");
         }
-		GameObject obj = GameObject.Instantiate (this.gridItemResourceObject) as GameObject;
-		obj.name = string.Format ("{0:D8}", memberStatus.userID);
-		obj.AddComponent<MemberStatusGridItem>();
-		obj.transform.parent = this.gridObject.transform;
-		obj.transform.localPosition = new Vector3 (0.0f, 0.0f, 0.0f);
-		obj.transform.localScale = Vector3.one;
+		GameObject itemObject = GameObject.Instantiate (this.gridItemResourceObject) as GameObject;
+		itemObject.name = string.Format ("{0:D8}", memberStatus.userID);
+		itemObject.AddComponent<MemberStatusGridItem>();
+		itemObject.transform.parent = this.gridObject.transform;
+		itemObject.transform.localPosition = new Vector3 (0.0f, 0.0f, 0.0f);
+		itemObject.transform.localScale = Vector3.one;
 	}
 
 	/// <summary>
@@ -182,9 +182,9 @@ public class FieldStatusWndow : WindowFrame {
 	/// </summary>
 	private void SetMemberStatus(GvG.MemberStatus memberStatus) {
 		Transform child = this.gridObject.transform.FindChild (string.Format ("{0:D8}", memberStatus.userID));
-		GameObject obj = child != null ? child.gameObject : null;
-		if (obj != null) {
-			MemberStatusGridItem memberStatusGridItem = obj.GetComponent<MemberStatusGridItem>();
+		GameObject itemObject = child != null ? child.gameObject : null;
+		if (itemObject != null) {
+			MemberStatusGridItem memberStatusGridItem = itemObject.GetComponent<MemberStatusGridItem>();
 			if (memberStatusGridItem != null) {
 				memberStatusGridItem.SetMemberStatus (this.guildType, memberStatus);
 			}
