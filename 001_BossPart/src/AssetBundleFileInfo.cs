@@ -54,9 +54,9 @@ public class AssetBundleFileInfo
 			return infoFile;
 		}
 		
-		string text = File.ReadAllText(filePath);
+		string fileText = File.ReadAllText(filePath);
 		
-		return Parse(text);
+		return Parse(fileText);
 	}
 
 	/// <summary>
@@ -223,10 +223,10 @@ public class AssetBundleFileInfo
 	
 	public string[] GetFilePaths()
 	{
-		string[] array = new string[this.infoDict.Keys.Count];
-		this.infoDict.Keys.CopyTo(array, 0);
+		string[] filePaths = new string[this.infoDict.Keys.Count];
+		this.infoDict.Keys.CopyTo(filePaths, 0);
 		
-		return array;
+		return filePaths;
 	}
 	
 	public bool ContainsFile(string filePath)
@@ -361,7 +361,7 @@ public class AssetBundleFileInfo
 			return string.Compare(kvp1.Value.filePath, kvp2.Value.filePath);
 		});
 		
-		string text = string.Empty;
+		string fileText = string.Empty;
 		
 		for (int i = 0; i < list.Count; ++i)
 		{
@@ -372,7 +372,7 @@ public class AssetBundleFileInfo
 				
 				// Each record ends with ":\n". Parse trims the newline and skips the empty piece
 				// after the last ':'.
-				text += info.version + "," + info.filePath + "," + info.fileSize + "," + info.updateTime + "," + info.hash + ":\n";
+				fileText += info.version + "," + info.filePath + "," + info.fileSize + "," + info.updateTime + "," + info.hash + ":\n";
 			}
 			catch
 			{
@@ -380,6 +380,6 @@ public class AssetBundleFileInfo
 			}
 		}
 		
-		File.WriteAllText(path, text);
+		File.WriteAllText(path, fileText);
 	}
 }
