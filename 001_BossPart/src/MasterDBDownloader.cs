@@ -59,10 +59,10 @@ public class MasterDBDownloader : MonoBehaviour
             }
 
             if(dic.TryGetValue("url", out temp)) {
-                string str = temp is string ? (string)temp : string.Empty;
+                string url = temp is string ? (string)temp : string.Empty;
                 progress = 0f;
                 if(onComplete != null) {
-                    onComplete.Invoke(execute_flg, str);
+                    onComplete.Invoke(execute_flg, url);
                 }
             }
         }, (error) => {
