@@ -246,12 +246,12 @@ public class TutorialEnemyShipManager : EnemyShipManager {
 				if(is_click){
 
 					is_click=false;
-					GameObject go=HudManager.Instance.timer_gauge;
+					GameObject timer_gauge=HudManager.Instance.timer_gauge;
 					finger_icon.SetActive(true);
 					// The finger position is the anchor's local position plus the gauge's local
 					// position, offset 40 units down. This assumes the gauge is a direct child of
 					// the anchor.
-					finger_icon.transform.localPosition=HudManager.Instance.anchor_top.transform.localPosition+go.transform.localPosition+new Vector3(0,-40,0);
+					finger_icon.transform.localPosition=HudManager.Instance.anchor_top.transform.localPosition+timer_gauge.transform.localPosition+new Vector3(0,-40,0);
 					step=STEP.TUTORIAL_06;
 				}
 
@@ -303,10 +303,10 @@ public class TutorialEnemyShipManager : EnemyShipManager {
 					// point at the HP gauge before play resumes.
 					if(step==STEP.PHASE_SKILL_ENABLE){
 
-					GameObject go=HudManager.Instance.anchor_top_left;
-					GameObject go2=HudManager.Instance.hp_gauge;
+					GameObject top_left_anchor=HudManager.Instance.anchor_top_left;
+					GameObject hp_gauge=HudManager.Instance.hp_gauge;
 					finger_icon.SetActive(true);
-					finger_icon.transform.localPosition=go.transform.localPosition+go2.transform.localPosition+new Vector3(160,-20,0);
+					finger_icon.transform.localPosition=top_left_anchor.transform.localPosition+hp_gauge.transform.localPosition+new Vector3(160,-20,0);
 
 					is_click=false;
 
@@ -776,10 +776,10 @@ public class TutorialEnemyShipManager : EnemyShipManager {
 			
 			if(step==STEP.PHASE_SKILL_ENABLE){
 				
-				GameObject go=HudManager.Instance.anchor_top_left;
-				GameObject go2=HudManager.Instance.hp_gauge;
+				GameObject top_left_anchor=HudManager.Instance.anchor_top_left;
+				GameObject hp_gauge=HudManager.Instance.hp_gauge;
 				finger_icon.SetActive(true);
-				finger_icon.transform.localPosition=go.transform.localPosition+go2.transform.localPosition+new Vector3(160,-20,0);
+				finger_icon.transform.localPosition=top_left_anchor.transform.localPosition+hp_gauge.transform.localPosition+new Vector3(160,-20,0);
 				
 				is_click=false;
 				step=STEP.TUTORIAL_08;
