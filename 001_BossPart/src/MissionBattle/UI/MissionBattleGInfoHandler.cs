@@ -37,8 +37,8 @@ namespace MissionBattle.UI
 		{
 			prefLabel = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/AddPtG");
 			for(int idx=0; idx < poolCount; idx ++) {
-				GameObject obj = CreateLabelInstance();
-				plusCountG.Enqueue(obj);
+				GameObject popup = CreateLabelInstance();
+				plusCountG.Enqueue(popup);
 			}
 		}
 
@@ -49,8 +49,8 @@ namespace MissionBattle.UI
 			// Popups appear 120 units to the left of the counter label and use the same scale.
 			instobj.transform.localPosition = labelCountG.transform.localPosition - new Vector3(120.0f, 0.0f, 0);
 			instobj.transform.localScale = labelCountG.transform.localScale;
-			GameObject obj = instobj.transform.FindChild( "Main/Label_AddPtG").gameObject;
-			UILabel label = obj.GetComponent<UILabel>();
+			GameObject labelObj = instobj.transform.FindChild( "Main/Label_AddPtG").gameObject;
+			UILabel label = labelObj.GetComponent<UILabel>();
 			label.depth = 12;
 			// Popups start invisible until their animation fades them in.
 			label.alpha = 0.0f;
@@ -64,17 +64,17 @@ namespace MissionBattle.UI
 
 		public void addCountGAnimation(long addG) {
 
-			GameObject obj = null;
+			GameObject popup = null;
 
 			if(plusCountG.Count > 0) {
-				obj = plusCountG.Dequeue();
+				popup = plusCountG.Dequeue();
 			}
 			// This creates a fresh instance on every call, even after taking one from the pool, so
 			// each popup adds a child object.
-			obj = CreateLabelInstance();
-			Animation anim = obj.GetComponent<Animation>();
+			popup = CreateLabelInstance();
+			Animation anim = popup.GetComponent<Animation>();
 
-			GameObject labelObj = obj.transform.FindChild( "Main/Label_AddPtG").gameObject;
+			GameObject labelObj = popup.transform.FindChild( "Main/Label_AddPtG").gameObject;
 			UILabel addCountGLabel = labelObj.GetComponent<UILabel>();
 			addCountGLabel.text = "+ " + addG;
 			anim.Play("AddPtG");
