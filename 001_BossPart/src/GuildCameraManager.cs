@@ -44,8 +44,8 @@ public class GuildCameraManager : MonoBehaviour {
     var cam = main_camera.GetComponent<Camera>();
     cam.fieldOfView = 34f;
 
-    var obj = GameObject.Find("UI Root (2D)");
-    ui_root = obj.GetComponent<UIRoot>();
+    var ui_root_object = GameObject.Find("UI Root (2D)");
+    ui_root = ui_root_object.GetComponent<UIRoot>();
   }
 
   // Use this for initialization
