@@ -91,13 +91,13 @@ public class TUserQuestStage : BaseModel
 		if( !data.ContainsKey(KEY_CAMPAIGN_MISSION ) )
 			return;
 
-		var temp = data.GetObject<Dictionary<string,object>>( KEY_CAMPAIGN_MISSION );
-		GoldRate = temp.GetObject<float>( KEY_GOLD_RATE );
-		ExpRate = temp.GetObject<float>( KEY_EXP_RATE );
-		CpRate = temp.GetObject<float>( KEY_CP_RATE );
-		ShipExpRate = temp.GetObject<float>( KEY_SHIP_EXP_RATE );
-		DropUpRate = temp.GetObject<float>(KEY_DROP_UP_RATE);
-		DropCategory = temp.GetObject<string>(KEY_DROP_CATEGORY);
+		var campaignMission = data.GetObject<Dictionary<string,object>>( KEY_CAMPAIGN_MISSION );
+		GoldRate = campaignMission.GetObject<float>( KEY_GOLD_RATE );
+		ExpRate = campaignMission.GetObject<float>( KEY_EXP_RATE );
+		CpRate = campaignMission.GetObject<float>( KEY_CP_RATE );
+		ShipExpRate = campaignMission.GetObject<float>( KEY_SHIP_EXP_RATE );
+		DropUpRate = campaignMission.GetObject<float>(KEY_DROP_UP_RATE);
+		DropCategory = campaignMission.GetObject<string>(KEY_DROP_CATEGORY);
 	}
 
 	/// <summary>
