@@ -72,10 +72,10 @@ namespace MissionBattle.Follower
             if (phaseArray != null && phaseArray.Count > 0)
             {
                 // フェーズ毎の敵データ
-                phaseArray.Each((obj, i) =>
+                phaseArray.Each((phase, i) =>
                 {
                     Dictionary<int, FollowerMissionEnemyData> phaseEnemyList = new Dictionary<int, FollowerMissionEnemyData>();
-                    Dictionary<string, object> phaseData = obj as Dictionary<string, object>;
+                    Dictionary<string, object> phaseData = phase as Dictionary<string, object>;
 
                     // A phase number is its position in the array, not a value sent by the server.
                     int phaseNo = i;
@@ -95,9 +95,9 @@ namespace MissionBattle.Follower
 
                     if (enemyDataArray != null && enemyDataArray.Count > 0)
                     {
-                        enemyDataArray.Each((obj2, j) =>
+                        enemyDataArray.Each((enemy, j) =>
                         {
-                            Dictionary<string, object> enemyData = obj2 as Dictionary<string, object>;
+                            Dictionary<string, object> enemyData = enemy as Dictionary<string, object>;
 
                             // Enemy keys are the array positions 0..n-1. GetEnemyObject depends on
                             // this when it indexes by a counter.
@@ -124,7 +124,7 @@ namespace MissionBattle.Follower
                             EnemyType enemyType = (EnemyType)((int)Enum.ToObject(typeof(EnemyType), enemyData.GetObject<int>("enemy_type")));
 
                             //敵データ構造の作成
-                            FollowerMissionEnemyData data2 = new FollowerMissionEnemyData(
+                            FollowerMissionEnemyData missionEnemyData = new FollowerMissionEnemyData(
                                 enemyNo,
                                 attack,
                                 attackTime,
@@ -147,7 +147,7 @@ namespace MissionBattle.Follower
 
                             // The constructor divides the time and percentage fields by 100. For
                             // example, attack_time 150 is stored as 1.5.
-                            phaseEnemyList[enemyNo] = data2;
+                            phaseEnemyList[enemyNo] = missionEnemyData;
                         });
 
                         // フェーズの敵の数をセット
@@ -219,7 +219,7 @@ namespace MissionBattle.Follower
                                     int skillPoint = enemy.skill_point;             // スキルポイント
                                     float targetDispTime = enemy.target_disp_time;       // ロックオン秒数
                                     //敵データ構造の作成
-                                    FollowerMissionEnemyData data2 = new FollowerMissionEnemyData(
+                                    FollowerMissionEnemyData missionEnemyData = new FollowerMissionEnemyData(
                                         enemyNo,
                                         attack,
                                         attackTime,
@@ -242,7 +242,7 @@ namespace MissionBattle.Follower
 
                                     // As in the dictionary path, keys are positions 0..n-1, and
                                     // the constructor scales the timing fields by 1/100.
-                                    phaseEnemyList[enemyNo] = data2;
+                                    phaseEnemyList[enemyNo] = missionEnemyData;
                                 });
                                 // フェーズの敵の数をセット
                                 phaseEnemyCounts[phaseNo] = phaseEnemyCount;
