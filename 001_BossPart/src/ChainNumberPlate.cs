@@ -109,8 +109,8 @@ public class ChainNumberPlate : MonoBehaviour
 
 
 		// 1桁目.
-		string str = chain_num.ToString();
-		int str_length = str.Length;
+		string chain_text = chain_num.ToString();
+		int str_length = chain_text.Length;
 		// Only one- and two-digit counts are drawn; for 100 and above, or a negative count,
 		// neither case matches and the sprites keep their previous digits.
 		switch(str_length)
@@ -120,7 +120,7 @@ public class ChainNumberPlate : MonoBehaviour
 				// whatever state it was left in.
 				this.m_pChainCnt02Sprite.enabled = false;	// デフォルトが表示だった場合例の為.
 				this.m_pChainCnt02Sprite.alpha = 0.0F;	// デフォルトが表示だった場合例の為.
-				this.m_pChainCnt01Sprite.spriteName = "chain_"+((int)(chain_num%10));
+				this.m_pChainCnt01Sprite.spriteName = "chain_"+(chain_num%10);
 				
 			break;
 
@@ -130,8 +130,8 @@ public class ChainNumberPlate : MonoBehaviour
 				this.m_pChainCnt02Sprite.alpha = 1.0F;	// デフォルトが表示だった場合例の為.
 				// Digits come from arithmetic, not from the string: 47 gives "chain_7" for the
 				// ones sprite and "chain_4" for the tens sprite.
-				this.m_pChainCnt01Sprite.spriteName = "chain_"+((int)(chain_num%10));
-				this.m_pChainCnt02Sprite.spriteName = "chain_"+((int)(chain_num/10));
+				this.m_pChainCnt01Sprite.spriteName = "chain_"+(chain_num%10);
+				this.m_pChainCnt02Sprite.spriteName = "chain_"+(chain_num/10);
 			break;
 		}
 
