@@ -192,7 +192,7 @@ public class CameraAppearPlayer : CameraEffectBase
 		m_pQuestCameraMng.SetLookAt(QuestCameraManager.DIRECTION.FIX, look_at, is_smooth);
 
 		// 船のアルファ値を変化させる
-		bool flag = false;
+		bool is_move_end = false;
 		float alpha = 1.0f;
 		if (t2 > 0.5f)
 		{
@@ -202,11 +202,11 @@ public class CameraAppearPlayer : CameraEffectBase
 			if(camera_move_time == move_end_time)
 			{
 				alpha = 0.0f;
-				flag = true;
+				is_move_end = true;
 			}
 			m_pShipCtrl.SetAlpha (alpha, 0.0f);
 		}
-		return flag;
+		return is_move_end;
 	}
 
 	//==============================
