@@ -87,11 +87,11 @@ public class ChallengeResultController : BaseViewController
 
 	private void ShowCharaInfo()
 	{
-		ChallengeCharTemplateUI component = this.Content.GetComponent<ChallengeCharTemplateUI>();
-		component.UpdateCharaInfo(this.challengeModel.resultList[0]);
+		ChallengeCharTemplateUI charTemplate = this.Content.GetComponent<ChallengeCharTemplateUI>();
+		charTemplate.UpdateCharaInfo(this.challengeModel.resultList[0]);
 		// The content, the tap collider and the stamp appear only after the image has loaded. This
 		// keeps the stamp from showing over an empty card.
-		base.StartCoroutine(component.LoadCharaImage(this.challengeModel.resultList[0].objectId, delegate()
+		base.StartCoroutine(charTemplate.LoadCharaImage(this.challengeModel.resultList[0].objectId, delegate()
 		{
 			BaseSingleton<Loading>.Instance.SetActive(false);
 			this.Content.SetActive(true);
