@@ -23,9 +23,9 @@ public class DebugConsole : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		is_debug = UnityEngine.Debug.isDebugBuild; 
-		GameObject obj = GameObject.Find("DebugConsole");
-		if (obj != null) {
-			gui_text = obj.GetComponent<GUIText>();
+		GameObject consoleObject = GameObject.Find("DebugConsole");
+		if (consoleObject != null) {
+			gui_text = consoleObject.GetComponent<GUIText>();
 			if (is_debug == false)
 				gui_text.text = string.Empty;
 		}
