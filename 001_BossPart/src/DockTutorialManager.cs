@@ -82,8 +82,8 @@ public class DockTutorialManager : MonoBehaviour
         
         // The finger prefab is instantiated once and moved between panels for each step, not
         // recreated.
-        GameObject commonHeader = (GameObject)ResourceLoader.Load<GameObject>("Prefabs/Quest/FingerIcon", false, false);
-        fingerObject = (GameObject)GameObject.Instantiate( commonHeader );
+        GameObject fingerPrefab = ResourceLoader.Load<GameObject>("Prefabs/Quest/FingerIcon", false, false);
+        fingerObject = (GameObject)GameObject.Instantiate( fingerPrefab );
         Animation ani = fingerObject.GetComponentInChildren<Animation>();
         ani.enabled = true;
        	NGUITools.SetActive( fingerObject , false );
