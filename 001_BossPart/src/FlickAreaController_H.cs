@@ -37,17 +37,17 @@ public class FlickAreaController_H : MonoBehaviour
 		{
 			// The start minus the end is positive for a move to the left, and that raises
 			// RightFlick.
-			float num = this.m_vTouchPos.x - lastTouchPosition.x;
-			if (Mathf.Abs(num) > this.FlickDistance)
+			float deltaX = this.m_vTouchPos.x - lastTouchPosition.x;
+			if (Mathf.Abs(deltaX) > this.FlickDistance)
 			{
-				if (num > 0f)
+				if (deltaX > 0f)
 				{
 					if (this.RightFlick != null)
 					{
 						this.RightFlick();
 					}
 				}
-				else if (num < 0f && this.LeftFlick != null)
+				else if (deltaX < 0f && this.LeftFlick != null)
 				{
 					this.LeftFlick();
 				}
