@@ -106,8 +106,8 @@ namespace MissionBattle.Follower.Battle
 
 					// Child colliders are included so that no part of the shooting ship can be
 					// hit. The ignore holds for each pair of colliders.
-					Collider[] array = ship_obj.GetComponentsInChildren<Collider>();
-					foreach (Collider margin_obj in array) {
+					Collider[] ship_colliders = ship_obj.GetComponentsInChildren<Collider>();
+					foreach (Collider margin_obj in ship_colliders) {
 						Physics.IgnoreCollision(gameObject.GetComponent<Collider>(), margin_obj);
 					}
 				}
