@@ -48,16 +48,16 @@ namespace MissionBattle.Follower {
 		public void MarkerEnqueue(GameObject enemyObj)
         {
 			// enemyObj must carry a FollowerEnemyShipControl with its marker set.
-			FollowerMarker obj = enemyObj.GetComponent<FollowerEnemyShipControl>().marker;
-			obj.gameObject.SetActive(false);
+			FollowerMarker marker = enemyObj.GetComponent<FollowerEnemyShipControl>().marker;
+			marker.gameObject.SetActive(false);
 
 			// Returned markers are destroyed once more than 7 are queued, so the pool holds at
 			// most 8.
 			if (markerMaxCount < markerQueue.Count) {
-				StartCoroutine(MarkerObjDestroy(obj.gameObject));
+				StartCoroutine(MarkerObjDestroy(marker.gameObject));
             }
 			else {
-				markerQueue.Enqueue(obj.gameObject);
+				markerQueue.Enqueue(marker.gameObject);
             }
 		}
 
