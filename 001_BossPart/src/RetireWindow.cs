@@ -9,9 +9,9 @@ public class RetireWindow : MessageWindow
 	{
 		base.Awake();
 
-		var obj = ResourceLoader.Load<GameObject>("Prefabs/Quest/UI/RetireWindow");
-		window_item = GameObject.Instantiate(obj);
-		obj = null;
+		var window_prefab = ResourceLoader.Load<GameObject>("Prefabs/Quest/UI/RetireWindow");
+		window_item = GameObject.Instantiate(window_prefab);
+		window_prefab = null;
 	}
 
 	public override void Start()
