@@ -7,10 +7,10 @@ using System.Collections;
 public class TimerObjectDestroyer : MonoBehaviour {
 
 	private float	time = 0.0f;
-	private bool	flag = false;
+	private bool	isCountingDown = false;
 
 	private void Update () {
-		if(flag){
+		if(isCountingDown){
 			time -= Time.deltaTime;
 			if((time <= 0.0f) && (this.gameObject != null)){
 				Destroy(this.gameObject);
@@ -24,7 +24,7 @@ public class TimerObjectDestroyer : MonoBehaviour {
 	/// </summary>
 	public void Set(float time){
 		this.time = time;
-		flag = true;
+		isCountingDown = true;
 		StartCoroutine(DestroyAfterWaitForSeconds(time));
 	}
 
@@ -35,7 +35,7 @@ public class TimerObjectDestroyer : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Does not set flag, so only the coroutine acts and the object is not destroyed.
+	/// Does not set isCountingDown, so only the coroutine acts and the object is not destroyed.
 	/// </summary>
 	public void SetActivate(float time,bool value = false){
 		StartCoroutine(SetActiveAfterWaitForSeconds(time,value));
