@@ -125,10 +125,10 @@ public class TutorialGachaResultManager : MonoBehaviour {
     }
 
     public void ResetScrollPosition() {
-        Vector3 vector3 = detail_scroll_obj.transform.localPosition;
+        Vector3 scrollPos = detail_scroll_obj.transform.localPosition;
         // Moving the content left by one page while moving the clip right by the same amount keeps
         // the visible area aligned.
-        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x - chara_page_width, vector3.y, vector3.z);
+        detail_scroll_obj.transform.localPosition = new Vector3(scroll_default_pos_x - chara_page_width, scrollPos.y, scrollPos.z);
         detail_scroll_obj.GetComponent<UIPanel>().clipOffset = new Vector2(chara_page_width, 0f);
     }
 
