@@ -734,13 +734,13 @@ public class BattlePhaseManager : BaseSingleton<BattlePhaseManager>
 	/// </summary>
 	GameObject CreateClearEffect()
 	{
-		var gameObject = ResourceLoader.Load<GameObject>( "Prefabs/SpriteAnimation/clear_effect00" ,false,false);
-		var clone = GameObject.Instantiate( gameObject ) as GameObject;
+		var effectPrefab = ResourceLoader.Load<GameObject>( "Prefabs/SpriteAnimation/clear_effect00" ,false,false);
+		var clone = GameObject.Instantiate( effectPrefab ) as GameObject;
 		SoundSetting.Instance.SetSeSound(clone);
 		clone.transform.parent = m_pHudMng.panel.transform;
 		clone.transform.localPosition = Vector3.zero;
 		clone.transform.localScale = Vector3.one;
-		gameObject = null;
+		effectPrefab = null;
 		m_pBattleMng.TapFullScreenEnable( true );
 
 		return clone;
@@ -751,13 +751,13 @@ public class BattlePhaseManager : BaseSingleton<BattlePhaseManager>
 	/// </summary>
 	GameObject CreateTurnOverEffect()
 	{
-		var gameObject = ResourceLoader.Load<GameObject>( "Prefabs/SpriteAnimation/GameOver_effect" ,false,false);
-		var clone = GameObject.Instantiate( gameObject ) as GameObject;
+		var effectPrefab = ResourceLoader.Load<GameObject>( "Prefabs/SpriteAnimation/GameOver_effect" ,false,false);
+		var clone = GameObject.Instantiate( effectPrefab ) as GameObject;
 		SoundSetting.Instance.SetSeSound(clone);
 		clone.transform.parent        = m_pHudMng.panel.transform;
 		clone.transform.localPosition = Vector3.zero;
 		clone.transform.localScale    = Vector3.one;
-		gameObject = null;
+		effectPrefab = null;
 		m_pBattleMng.TapFullScreenEnable( true );
 		SoundManager.PlaySound( "se_1033",true );
 
