@@ -617,12 +617,12 @@ public class PartsTypeSelectPanelController : MonoBehaviour
 	{
 		int endIndex = 0;
 		Animation anim;
-		foreach (var gameObject in itemList) {
-			anim = gameObject.GetComponentInChildren<Animation>();
-			if (gameObject.activeSelf && anim != null && anim.clip.name != "TypeList_Close") {
+		foreach (var itemObject in itemList) {
+			anim = itemObject.GetComponentInChildren<Animation>();
+			if (itemObject.activeSelf && anim != null && anim.clip.name != "TypeList_Close") {
 				anim.clip = anim.GetClip ("TypeList_Close");
 				anim.Play ();
-			} else if (! gameObject.activeSelf || anim == null || ! anim.isPlaying) {
+			} else if (! itemObject.activeSelf || anim == null || ! anim.isPlaying) {
 				endIndex++;
 			}
 		}
