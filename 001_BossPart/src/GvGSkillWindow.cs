@@ -163,37 +163,37 @@ public class GvGSkillWindow : WindowFrame
 
 	void AddNoSkillButton()
 	{
-		var o = Instantiate(gridItemResourceObject) as GameObject;
-		var t = o.AddComponent<SkillGridViewItem>();        // スクリプトを追加で付与。
-		t.SetNoSkillData();
+		var buttonObject = Instantiate(gridItemResourceObject) as GameObject;
+		var skillItem = buttonObject.AddComponent<SkillGridViewItem>();        // スクリプトを追加で付与。
+		skillItem.SetNoSkillData();
 
-		o.transform.parent        = gridObject.transform;
-		o.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-		o.transform.localScale    = Vector3.one;
+		buttonObject.transform.parent        = gridObject.transform;
+		buttonObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		buttonObject.transform.localScale    = Vector3.one;
 		// Named "0", matching the name the detail views give themselves when no data is set.
-		o.name                    = "0";
+		buttonObject.name                    = "0";
 
 		SetNoSkillDetail();
 	}
 
 	void AddDummySkillButton()
 	{
-		var o = Instantiate(gridDummyItemResourceObject) as GameObject;
+		var buttonObject = Instantiate(gridDummyItemResourceObject) as GameObject;
 
-		o.transform.parent        = gridObject.transform;
-		o.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-		o.transform.localScale    = Vector3.one;
-		o.name                    = "dummy_skill";
+		buttonObject.transform.parent        = gridObject.transform;
+		buttonObject.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+		buttonObject.transform.localScale    = Vector3.one;
+		buttonObject.name                    = "dummy_skill";
 	}
 	// index タップした技のSelectedSpriteをオンにする
 	void AddSkillButton(int index, SkillData skillData, long currentTP, bool isSelected)
 	{
 		if (index >= skillItemList.Count)
 		{
-			var o = Instantiate(gridItemResourceObject) as GameObject;
-			var t = o.AddComponent<SkillGridViewItem>();        // スクリプトを追加で付与。
+			var buttonObject = Instantiate(gridItemResourceObject) as GameObject;
+			var skillItem = buttonObject.AddComponent<SkillGridViewItem>();        // スクリプトを追加で付与。
 
-			skillItemList.Add(t);
+			skillItemList.Add(skillItem);
 
 			skillItemList[index].transform.parent        = gridObject.transform;
 			skillItemList[index].transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
