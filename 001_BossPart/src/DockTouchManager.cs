@@ -142,7 +142,7 @@ public class DockTouchManager : MonoBehaviour
 			return;
 		}
 		
-		Vector3 v = mainCamera.transform.position;
+		Vector3 prevCameraPos = mainCamera.transform.position;
 		
 		// Pan speed scales with frame time so the distance moved does not depend on frame rate.
 		float moveX = (Time.deltaTime * gesture.deltaPosition.x) / 1.0f;
@@ -154,7 +154,7 @@ public class DockTouchManager : MonoBehaviour
 		// 画面端にモデルが行ったらそれ以上は動かせない
 		if (!FixedInDisplay(bsi))
 		{
-			mainCamera.transform.position = v;
+			mainCamera.transform.position = prevCameraPos;
 		}
 	}
 	
@@ -165,7 +165,7 @@ public class DockTouchManager : MonoBehaviour
 			return;
 		}
 		
-		Vector3 v = mainCamera.transform.position;
+		Vector3 prevCameraPos = mainCamera.transform.position;
 		
 		// Pinch-in moves the camera back only while the ship surface is within 25 units; beyond
 		// that it stays put.
@@ -176,7 +176,7 @@ public class DockTouchManager : MonoBehaviour
 		}
 		else
 		{
-			mainCamera.transform.position = v;
+			mainCamera.transform.position = prevCameraPos;
 		}
 	}
 	
@@ -187,7 +187,7 @@ public class DockTouchManager : MonoBehaviour
 			return;
 		}
 		
-		Vector3 v = mainCamera.transform.position;
+		Vector3 prevCameraPos = mainCamera.transform.position;
 
 		// Pinch-out moves the camera forward only while the ship surface is at least 1 unit away.
 		if (TooNear(bsi))
@@ -197,7 +197,7 @@ public class DockTouchManager : MonoBehaviour
 		}
 		else
 		{
-			mainCamera.transform.position = v;
+			mainCamera.transform.position = prevCameraPos;
 		}
 	}
 	
