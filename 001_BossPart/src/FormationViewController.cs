@@ -117,8 +117,7 @@ public class FormationViewController : BaseViewController {
 		}
 
 		// 船情報の辞書を造る
-		var d = BaseSingleton<UserDataManager>.Instance.UserShips.OrderByNum (p => p.Value.ShipId).ToDictionary (p => p.Key, p => p.Value);
-		ship_info_dic = d;
+		ship_info_dic = BaseSingleton<UserDataManager>.Instance.UserShips.OrderByNum (p => p.Value.ShipId).ToDictionary (p => p.Key, p => p.Value);
 		
 		if(unit_pref == null){
 			unit_pref = Resources.Load<GameObject> ("Prefabs/Crew/Prepare/Button_Formation00");
