@@ -234,9 +234,9 @@ public class ShipSelectPanelController : MonoBehaviour
 		this.DestroyGridChildren();
 		this.itemList.Clear();
 		this.animIndex = 0;
-		foreach (KeyValuePair<string, DockShipData> current in shipDataDict)
+		foreach (KeyValuePair<string, DockShipData> entry in shipDataDict)
 		{
-			DockShipData shipData = current.Value;
+			DockShipData shipData = entry.Value;
 			bool selected = false;
 			if (shipData.bodyID == currentShipData.bodyID)
 			{
@@ -510,9 +510,9 @@ public class ShipSelectPanelController : MonoBehaviour
 	public void SetAnimSkipCount()
 	{
 		this.animSkipCount = 0;
-		foreach (GameObject current in this.itemList)
+		foreach (GameObject item in this.itemList)
 		{
-			UISprite baseSprite = current.transform.Find("GridShipList00/Base").GetComponent<UISprite>();
+			UISprite baseSprite = item.transform.Find("GridShipList00/Base").GetComponent<UISprite>();
 			if (baseSprite.isVisible)
 			{
 				break;
@@ -573,15 +573,15 @@ public class ShipSelectPanelController : MonoBehaviour
 		{
 			this.shipDetailObject.GetComponent<ShipDetailView>().SetCloseAnim();
 		}
-		foreach (GameObject current in this.itemList)
+		foreach (GameObject item in this.itemList)
 		{
-			Animation itemAnimation = current.GetComponentInChildren<Animation>();
-			if (current.activeSelf && itemAnimation != null && itemAnimation.clip.name != "List_Close")
+			Animation itemAnimation = item.GetComponentInChildren<Animation>();
+			if (item.activeSelf && itemAnimation != null && itemAnimation.clip.name != "List_Close")
 			{
 				itemAnimation.clip = itemAnimation.GetClip("List_Close");
 				itemAnimation.Play();
 			}
-			else if (!current.activeSelf || itemAnimation == null || !itemAnimation.isPlaying)
+			else if (!item.activeSelf || itemAnimation == null || !itemAnimation.isPlaying)
 			{
 				finishedCount++;
 			}
