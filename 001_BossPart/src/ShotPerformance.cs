@@ -137,8 +137,8 @@ public class ShotPerformance : MonoBehaviour
 		case ShotPerformance.STEP.CHECK_END:
 			{
 				bool allBulletsGone = true;
-				foreach ( GameObject current in this.attack_object_list ) {
-					if ( current ) {
+				foreach ( GameObject attackObject in this.attack_object_list ) {
+					if ( attackObject ) {
 						allBulletsGone = false;
 						break;
 					}
@@ -226,9 +226,9 @@ public class ShotPerformance : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		foreach ( GameObject current in this.attack_object_list ) {
-			if ( current ) {
-				UnityEngine.Object.Destroy( current );
+		foreach ( GameObject attackObject in this.attack_object_list ) {
+			if ( attackObject ) {
+				UnityEngine.Object.Destroy( attackObject );
 			}
 		}
 		this.attack_object_list.Clear();
