@@ -293,10 +293,10 @@ namespace BossPart
             // モバト残機分ミサイルのオブジェクト生成
             for (int i = 0; i < 20; i++)
             {
-                GameObject go = GameObject.Instantiate(m_pAtkObjMng.prefab_normal_missile_white) as GameObject;
-                go.transform.parent = m_pBattleMng.stage.transform;
-                go.SetActive(false);
-                m_pAtkObjMng.Add(go);
+                GameObject missile = GameObject.Instantiate(m_pAtkObjMng.prefab_normal_missile_white) as GameObject;
+                missile.transform.parent = m_pBattleMng.stage.transform;
+                missile.SetActive(false);
+                m_pAtkObjMng.Add(missile);
             }
 
             // ターンオーバーをfalse
