@@ -88,8 +88,8 @@ namespace BossPart
 			GameObject impact_effect = null;
 
 				// Every hit uses the fire impact effect, whatever the bullet.
-				GameObject go = BossEffectManager.Instance.prefab_impact_fire;
-				impact_effect = GameObject.Instantiate(go) as GameObject;
+				GameObject impact_prefab = BossEffectManager.Instance.prefab_impact_fire;
+				impact_effect = GameObject.Instantiate(impact_prefab) as GameObject;
 			
             impact_effect.transform.position = point;
 			impact_effect.transform.parent = BossEffectManager.Instance.effect_object.transform;
