@@ -109,8 +109,8 @@ namespace MissionBattle.Follower.Shot
             // 軌跡削除
             for (int i = 0; i < gameObject.transform.childCount; i++)
             {
-                GameObject go = gameObject.transform.GetChild(i).gameObject;
-                TrailRenderer tr = go.GetComponent<TrailRenderer>();
+                GameObject child = gameObject.transform.GetChild(i).gameObject;
+                TrailRenderer tr = child.GetComponent<TrailRenderer>();
                 // The trails are detached and left to autodestruct so they finish fading after the
                 // bullet is gone.
                 if (tr && tr.gameObject.activeSelf)
