@@ -9,7 +9,7 @@ using GvG;
 public class NowLoadingWindowPanel : MonoBehaviour
 {
 	public GameObject panelObject;
-	private GameObject go;
+	private GameObject go_sprite;
 	private GameObject go_label;
 	
 	private int count = 0;
@@ -23,7 +23,7 @@ public class NowLoadingWindowPanel : MonoBehaviour
 		GameObject loadResource = ResourceLoader.Load<GameObject>("Prefabs/GuildBattle/UI/NowLoadingWindowPanel02");
 		
 		panelObject = GameObject.Instantiate(loadResource) as GameObject;
-		go = panelObject.transform.FindChild("Sprite").gameObject;
+		go_sprite = panelObject.transform.FindChild("Sprite").gameObject;
 		go_label = panelObject.transform.FindChild("Sprite (loadingCenterLabel)").gameObject;
 		
 		GameObject parent = GameObject.Find(UIManager.UIFRAME_PATH);
@@ -31,7 +31,7 @@ public class NowLoadingWindowPanel : MonoBehaviour
 		panelObject.transform.localPosition = loadResource.transform.localPosition;
 		panelObject.transform.localScale = loadResource.transform.localScale;
 		
-		NGUITools.SetActive(go, false);
+		NGUITools.SetActive(go_sprite, false);
 		NGUITools.SetActive(go_label, false);
 		NGUITools.SetActive(panelObject, false);
 		
@@ -92,7 +92,7 @@ public class NowLoadingWindowPanel : MonoBehaviour
 			
 			step = STEP.ANIMATING;
 			
-			NGUITools.SetActive(go, true);
+			NGUITools.SetActive(go_sprite, true);
 			NGUITools.SetActive(go_label, true);
 			NGUITools.SetActive(panelObject, true);
 		}
@@ -100,7 +100,7 @@ public class NowLoadingWindowPanel : MonoBehaviour
 	
 	public void StopAnimating()
 	{
-		NGUITools.SetActive(go, false);
+		NGUITools.SetActive(go_sprite, false);
 		NGUITools.SetActive(go_label, false);
 		// Once in TIMEOUT, the panel stays active so the retry dialog attached to it remains
 		// visible.
@@ -151,7 +151,7 @@ public class NowLoadingWindowPanel : MonoBehaviour
 	
 	void OnDestroy() {
 		panelObject = null;
-		go = null;
+		go_sprite = null;
 	}
 
 
