@@ -206,10 +206,10 @@ public class ShotPerformance : MonoBehaviour
 		}
 		bullet.transform.position = pos;
 		if ( index == 0 ) {
-			bullet.layer = 25;
+			bullet.layer = AttackObject.PLAYER_ATTACK_OBJECT_LAYER;
 		}
 		else {
-			bullet.layer = 26;
+			bullet.layer = AttackObject.ENEMY_ATTACK_OBJECT_LAYER;
 		}
 		Rigidbody bulletBody = bullet.GetComponent<Rigidbody>();
 		if ( bulletBody != null ) {
