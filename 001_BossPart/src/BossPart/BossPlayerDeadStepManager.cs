@@ -149,14 +149,14 @@ namespace BossPart
 				BossBattleShipInfo player_info = player_cmp;
 				player_info.ShipName = m_pShipCtrl.battle_ship_info.ShipName;
 				BaseSingleton<MissionBattleWork>.Instance.Model.my_ship_parts.UpdateBattleShipInfo (player_info);
-				player_info.LoadPrefab(27);
+				player_info.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 				player_info.obj_ship.transform.parent = GameObject.Find("ShipBase").transform;
 				player_info.obj_ship.transform.position    = Vector3.zero;
 				player_info.obj_ship.transform.rotation    = Quaternion.identity;
 				player_info.obj_ship.transform.localScale = Vector3.one;
 				m_pBattleMng.player_ship = player_info.obj_ship;
 
-				player_info.obj_ship.layer = 27;
+				player_info.obj_ship.layer = AttackObject.PLAYER_SHIP_LAYER;
 				Rigidbody rb = player_info.obj_ship.GetComponent<Rigidbody>();
 				rb.useGravity  = false;
 				rb.isKinematic = true;
