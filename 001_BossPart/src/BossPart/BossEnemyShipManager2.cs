@@ -439,7 +439,7 @@ namespace BossPart
 		{
 			// Turns off collisions between layers 27 and 26 for the attack phase; this is
 			// project-wide and stays off until something turns it back on.
-			Physics.IgnoreLayerCollision(27, 26, true);
+			Physics.IgnoreLayerCollision(AttackObject.PLAYER_SHIP_LAYER, AttackObject.ENEMY_ATTACK_OBJECT_LAYER, true);
 		}
 
 
