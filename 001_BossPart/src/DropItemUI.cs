@@ -23,36 +23,36 @@ public class DropItemUI : MonoBehaviour
 		this.rank_sp.enabled = false;
 		switch (data.DropCategory)
 		{
-		case 1:
+		case (int)ItemCategory.CONSUME_ITEM:
 			this.item_name_lbl.text = data.Name;
 			this.item_desc_lbl.text = data.Description;
 			// Normal items use their item id as the sprite name, with no rank star.
 			this.LoadSpImages(data.ItemId.ToString(), 0);
 			return;
-		case 2:
+		case (int)ItemCategory.PARTS:
 			this.item_name_lbl.text = data.Parts.Name;
 			this.item_desc_lbl.text = data.Parts.PlaceName;
 			this.LaodTextureImage(AssetBundlePath.GetShipPartsTexturePath(data.ItemId), data.Parts.Rarity);
 			return;
-		case 4:
+		case (int)ItemCategory.SHIP_PLAN_PEACE:
 			this.item_name_lbl.text = data.ShipPlanPiece.Name;
 			// Blueprint pieces use sprite names of the form "4_" plus the piece number.
 			this.item_desc_lbl.text = "コンプリートすると飛行挺が入手できます。";
 			this.LoadSpImages("4_" + data.ShipPlanPiece.PieceNo, 0);
 			return;
-		case 5:
+		case (int)ItemCategory.CHARACTER:
 			throw new UnityException("item category is character.");
-		case 11:
+		case (int)ItemCategory.GOLD:
 			this.item_name_lbl.text = "G";
 			this.item_desc_lbl.text = "ショップで商品を購入することができます。";
 			this.LoadSpImages(data.DropCategory.ToString(), 0);
 			return;
-		case 12:
+		case (int)ItemCategory.INTRODUCE_POINT:
 			this.item_name_lbl.text = "紹介Pt";
 			this.item_desc_lbl.text = "紹介所で船員を紹介してもらえます。";
 			this.LoadSpImages(data.DropCategory.ToString(), 0);
 			return;
-		case 13:
+		case (int)ItemCategory.CP:
 			this.item_name_lbl.text = "CP";
 			this.item_desc_lbl.text = "船員を強化するのに必要なポイントです。";
 			this.LoadSpImages(data.DropCategory.ToString(), 0);
