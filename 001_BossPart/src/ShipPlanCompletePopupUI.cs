@@ -23,12 +23,12 @@ public class ShipPlanCompletePopupUI : MonoBehaviour {
 
         MissionResultModel.ShipCompRewardData data = result_model.ShipCompReward;
         //船の場合
-        if (data.Category == 3)
+        if (data.Category == (int)ItemCategory.SHIP)
         {
             ship_name_sentence_lbl.text = "設計図をもとに「"+ data.Ship.Name  +"」を造船しました";
             Texture2D image = ResourceLoader.Load<Texture2D>(AssetBundlePath.GetShipTexturePath(data.ItemId));
             ship_image.mainTexture = image;
-        }else if (data.Category == 2)
+        }else if (data.Category == (int)ItemCategory.PARTS)
         {
             ship_name_sentence_lbl.text = "設計図をもとに「"+ data.Parts.Name +"」を造船しました";
             Texture2D image = ResourceLoader.Load<Texture2D>(AssetBundlePath.GetShipPartsTexturePath(data.ItemId));
