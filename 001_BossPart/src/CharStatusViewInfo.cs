@@ -168,13 +168,13 @@ public class CharStatusViewInfo : MonoBehaviour
         if (this.ElementSprite != null)
         {
             switch (mChar.Element) {
-                case 1:
+                case TUserChar.Elements.Red:
                     this.ElementSprite.spriteName = "type_icon_r2";
                     break;
-                case 3:
+                case TUserChar.Elements.Blue:
                     this.ElementSprite.spriteName = "type_icon_b2";
                     break;
-                case 2:
+                case TUserChar.Elements.Green:
                     this.ElementSprite.spriteName = "type_icon_g2";
                     break;
             }
