@@ -250,30 +250,30 @@ public class StageListModel
 		
 		if ( data.ContainsKey( "mission" ) )
 		{
-			var array = data.GetObject<Dictionary<string, object>>( "mission" );
-			MissionDataVal.ship_plan_id = array.GetObject<int>("ship_plan_id");
-			MissionDataVal.Tap_Url           = array.GetObject<string>( "tap_url" );
+			var missionDic = data.GetObject<Dictionary<string, object>>( "mission" );
+			MissionDataVal.ship_plan_id = missionDic.GetObject<int>("ship_plan_id");
+			MissionDataVal.Tap_Url           = missionDic.GetObject<string>( "tap_url" );
 			
 			// 図面
 			MissionDataVal.ShipPlanData = new ShipPlanData();
-			var array2 = array.GetObject<Dictionary<string, object>>( "ship_plan" );
-			if ( array2.ContainsKey( "name" ) )
+			var shipPlanDic = missionDic.GetObject<Dictionary<string, object>>( "ship_plan" );
+			if ( shipPlanDic.ContainsKey( "name" ) )
 			{
-				MissionDataVal.ShipPlanData.Name = array2.GetObject<string>( "name" );
+				MissionDataVal.ShipPlanData.Name = shipPlanDic.GetObject<string>( "name" );
 			}
-			if ( array2.ContainsKey( "ship_id" ) )
+			if ( shipPlanDic.ContainsKey( "ship_id" ) )
 			{
-				MissionDataVal.ShipPlanData.Ship_Id = array2.GetObject<int>( "ship_id" );
+				MissionDataVal.ShipPlanData.Ship_Id = shipPlanDic.GetObject<int>( "ship_id" );
 			}
 			MissionDataVal.ShipPlanData.PieceDataList = new List<PieceData>();
-			if ( array2.ContainsKey( "piece" ) )
+			if ( shipPlanDic.ContainsKey( "piece" ) )
 			{
 				// Starts as an empty dictionary so that if "piece" is not an object, the empty
 				// catch leaves nothing to loop over and the piece list stays empty.
 				Dictionary<string, object> bbArray = new Dictionary<string, object>();
 				try
 				{
-					bbArray = array2.GetObject<Dictionary<string, object>>( "piece" );
+					bbArray = shipPlanDic.GetObject<Dictionary<string, object>>( "piece" );
 				}
 				catch
 				{
@@ -288,18 +288,18 @@ public class StageListModel
 					{
 						PieceData pieceData = new PieceData();
 	
-						var array3 = new Dictionary<string, object>();
-						array3 = bbArray.GetObject<Dictionary<string, object>>( (i+1).ToString() ); 
-						pieceData.Id         = array3.GetObject<int>( "id" );
-						pieceData.Piece_No   = array3.GetObject<int>( "piece_no" );
-						pieceData.Count      = array3.GetObject<int>( "count" );
+						var pieceDic = new Dictionary<string, object>();
+						pieceDic = bbArray.GetObject<Dictionary<string, object>>( (i+1).ToString() ); 
+						pieceData.Id         = pieceDic.GetObject<int>( "id" );
+						pieceData.Piece_No   = pieceDic.GetObject<int>( "piece_no" );
+						pieceData.Count      = pieceDic.GetObject<int>( "count" );
 						MissionDataVal.ShipPlanData.PieceDataList.Add( pieceData );
 					}
 				}
 			}
-			if ( array.ContainsKey( "explanation_image" ) )
+			if ( missionDic.ContainsKey( "explanation_image" ) )
 			{
-				MissionDataVal.Explanation_Image = array.GetObject<string>( "explanation_image" );
+				MissionDataVal.Explanation_Image = missionDic.GetObject<string>( "explanation_image" );
 			}
 		}
 		
@@ -319,86 +319,86 @@ public class StageListModel
 		tmpdata = data.GetObject<List<object>>( "stage" ) ;
 		for ( int i = 0; i < tmpdata.Count; i++ )
 		{
-			StageData tmp = new StageData();
-			Dictionary<string, object> array = new Dictionary<string, object>();
-			array = tmpdata[i] as Dictionary<string, object>;
-			tmp.Id           = array.GetObject<int> ("id");
-			tmp.Use_Ap       = array.GetObject<int> ("use_ap");
-			tmp.Story_id     = array.GetObject<string> ("story_id");
-			tmp.Cleared_Count = array.GetObject<int> ("cleared_count");
-			tmp.Clear_Flag   = array.GetObject<int> ("clear_flag");
+			StageData stageData = new StageData();
+			Dictionary<string, object> stageDic = new Dictionary<string, object>();
+			stageDic = tmpdata[i] as Dictionary<string, object>;
+			stageData.Id           = stageDic.GetObject<int> ("id");
+			stageData.Use_Ap       = stageDic.GetObject<int> ("use_ap");
+			stageData.Story_id     = stageDic.GetObject<string> ("story_id");
+			stageData.Cleared_Count = stageDic.GetObject<int> ("cleared_count");
+			stageData.Clear_Flag   = stageDic.GetObject<int> ("clear_flag");
 			// An absent "auto_flg" means auto play is off; only the integer value 1 turns it on.
-			if ( array.ContainsKey( "auto_flg" ) )
+			if ( stageDic.ContainsKey( "auto_flg" ) )
 			{
-				tmp.AutoFlag     = (array.GetObject<int>( "auto_flg" ) == 1 );
+				stageData.AutoFlag     = (stageDic.GetObject<int>( "auto_flg" ) == 1 );
 			}
 			else
 			{
-				tmp.AutoFlag = false;
+				stageData.AutoFlag = false;
 			}
 			// Any positive clear flag counts as cleared; with three stages whose flags are 1, 0
 			// and 2, clear_cnt ends at 2.
-			if( tmp.Clear_Flag > 0 )
+			if( stageData.Clear_Flag > 0 )
 			{
 				this.clear_cnt++;
 			}
-			tmp.Campaign_Name = array.GetObject<string>( "campaign_name" );
-			tmp.Is_Daily_Unplayable = array.GetObject<int>( "is_daily_unplayable" );
-			tmp.CanTakeOff = array.GetObject<int>( "can_take_off" );
+			stageData.Campaign_Name = stageDic.GetObject<string>( "campaign_name" );
+			stageData.Is_Daily_Unplayable = stageDic.GetObject<int>( "is_daily_unplayable" );
+			stageData.CanTakeOff = stageDic.GetObject<int>( "can_take_off" );
 			//ドロップアイテム
-			tmp.DropDataList = new List<DropData>();
-			List<object> tmpdataDrop  = array.GetObject<List<object>> ("drop");
+			stageData.DropDataList = new List<DropData>();
+			List<object> tmpdataDrop  = stageDic.GetObject<List<object>> ("drop");
 			for (int j = 0; j < tmpdataDrop.Count; j++) {
-				DropData tmp2 = new DropData();
-				Dictionary<string, object> array2 = new Dictionary<string, object> ();
-				array2 = tmpdataDrop [j] as Dictionary<string, object>;
-				tmp2.Name = array2.GetObject<string> ("name");
-				tmp2.Description = array2.GetObject<string> ("description");
-				tmp2.Rank = array2.GetObject<int> ("rank");
-				tmp2.Item_Type = array2.GetObject<int> ("item_type");
-				tmp2.Item_Id = array2.GetObject<int> ("item_id");
-				tmp.DropDataList.Add (tmp2);
+				DropData dropData = new DropData();
+				Dictionary<string, object> dropDic = new Dictionary<string, object> ();
+				dropDic = tmpdataDrop [j] as Dictionary<string, object>;
+				dropData.Name = dropDic.GetObject<string> ("name");
+				dropData.Description = dropDic.GetObject<string> ("description");
+				dropData.Rank = dropDic.GetObject<int> ("rank");
+				dropData.Item_Type = dropDic.GetObject<int> ("item_type");
+				dropData.Item_Id = dropDic.GetObject<int> ("item_id");
+				stageData.DropDataList.Add (dropData);
 			}
-			tmp.DropRequirementCnt=0;
+			stageData.DropRequirementCnt=0;
 			//条件ドロップアイテム
-			tmp.Requirement_DropList = new List<Requirement_Drop>();
-			List<object> tmpdataRequirementDrop = array.GetObject<List<object>> ("requirement_drop");
+			stageData.Requirement_DropList = new List<Requirement_Drop>();
+			List<object> tmpdataRequirementDrop = stageDic.GetObject<List<object>> ("requirement_drop");
 			for (int k = 0; k < tmpdataRequirementDrop.Count; k++) {
-				Requirement_Drop tmp3 = new Requirement_Drop();
-				Dictionary<string, object> array3 = new Dictionary<string, object> ();
-				array3 = tmpdataRequirementDrop [k] as Dictionary<string, object>;
-				tmp3.Name = array3.GetObject<string> ("name");
-				tmp3.Description = array3.GetObject<string> ("description");
-				tmp3.Rank = array3.GetObject<int> ("rank");
-				tmp3.Item_Type = array3.GetObject<int> ("item_type");
-				tmp3.Item_Id = array3.GetObject<int> ("item_id");
-				tmp3.Requirement = array3.GetObject<string>("requirement");
+				Requirement_Drop requirementDrop = new Requirement_Drop();
+				Dictionary<string, object> requirementDropDic = new Dictionary<string, object> ();
+				requirementDropDic = tmpdataRequirementDrop [k] as Dictionary<string, object>;
+				requirementDrop.Name = requirementDropDic.GetObject<string> ("name");
+				requirementDrop.Description = requirementDropDic.GetObject<string> ("description");
+				requirementDrop.Rank = requirementDropDic.GetObject<int> ("rank");
+				requirementDrop.Item_Type = requirementDropDic.GetObject<int> ("item_type");
+				requirementDrop.Item_Id = requirementDropDic.GetObject<int> ("item_id");
+				requirementDrop.Requirement = requirementDropDic.GetObject<string>("requirement");
 				// Only requirement drops whose clear flag is exactly 1 are counted in
 				// DropRequirementCnt; a missing flag leaves Clear_Flag at 0 and adds nothing.
-				if ( array3.ContainsKey( "clear_flag" ) ) {
-					tmp3.Clear_Flag = array3.GetObject<int> ("clear_flag");
-					if(tmp3.Clear_Flag ==1){
-						tmp.DropRequirementCnt++;
+				if ( requirementDropDic.ContainsKey( "clear_flag" ) ) {
+					requirementDrop.Clear_Flag = requirementDropDic.GetObject<int> ("clear_flag");
+					if(requirementDrop.Clear_Flag ==1){
+						stageData.DropRequirementCnt++;
 					}
 				}
-				tmp.Requirement_DropList.Add(tmp3);
+				stageData.Requirement_DropList.Add(requirementDrop);
 			}
 			
-			if ( array.ContainsKey( "condition" ) )
+			if ( stageDic.ContainsKey( "condition" ) )
 			{
-				tmp.Condition     =  array.GetObject<string>( "condition" );
+				stageData.Condition     =  stageDic.GetObject<string>( "condition" );
 
 				// The raw condition text is passed through the colour conversion before it is
 				// stored, so Condition never holds the server string unchanged.
-				tmp.Condition = NameColorConvertRGB.ChangeNameColorRGB(tmp.Condition);
+				stageData.Condition = NameColorConvertRGB.ChangeNameColorRGB(stageData.Condition);
 			}
-			if( array.ContainsKey( "check_condition" ) ){
-				tmp.Check_Condition = array.GetObject<int> ("check_condition");
+			if( stageDic.ContainsKey( "check_condition" ) ){
+				stageData.Check_Condition = stageDic.GetObject<int> ("check_condition");
 			}
-			if( array.ContainsKey( "boss_element" ) ){
-				tmp.Boss_Element = array.GetObject<int>("boss_element");
+			if( stageDic.ContainsKey( "boss_element" ) ){
+				stageData.Boss_Element = stageDic.GetObject<int>("boss_element");
 			}
-			StageDataList.Add (tmp);
+			StageDataList.Add (stageData);
 		}
 	
 		// スタミナ
@@ -426,12 +426,12 @@ public class StageListModel
 		ItemDataVal = new ItemData();
 		if ( data.ContainsKey( "item" ) )
 		{
-			var array = data.GetObject<Dictionary<string, object>>( "item" );
-			ItemDataVal.Name        = array.GetObject<string> ("name");
-			ItemDataVal.Description = array.GetObject<string> ("description");
-			ItemDataVal.User_Id     = array.GetObject<int> ("user_id");
-			ItemDataVal.Item_Id     = array.GetObject<int> ("item_id");
-			ItemDataVal.Count       = array.GetObject<int> ("count");
+			var itemDic = data.GetObject<Dictionary<string, object>>( "item" );
+			ItemDataVal.Name        = itemDic.GetObject<string> ("name");
+			ItemDataVal.Description = itemDic.GetObject<string> ("description");
+			ItemDataVal.User_Id     = itemDic.GetObject<int> ("user_id");
+			ItemDataVal.Item_Id     = itemDic.GetObject<int> ("item_id");
+			ItemDataVal.Count       = itemDic.GetObject<int> ("count");
 		}
 		
 		// キャンペーンボーナス情報配列
@@ -440,14 +440,14 @@ public class StageListModel
 		// shape, such as a list, leaves the list empty. There is at most one entry.
 		object data_mis = data.GetObject<object>("campaignMission");
 		if ( data_mis != null  && data_mis.GetType () == typeof(Dictionary<string, object>) ) {
-			CampaignMissionData tmp = new CampaignMissionData ();
-			Dictionary<string, object> array2 = data_mis as Dictionary<string, object>;
-			tmp.Gold = array2.GetObject<int> ("gold");
-			tmp.Exp = array2.GetObject<int> ("exp");
-			tmp.Cp = array2.GetObject<int> ("cp");
-			tmp.Ship_Exp = array2.GetObject<int>("ship_exp");
-			tmp.Drop_Category = array2.GetObject<int>("drop_category");
-			CampaignMissionDataList.Add (tmp); 
+			CampaignMissionData campaignData = new CampaignMissionData ();
+			Dictionary<string, object> campaignDic = data_mis as Dictionary<string, object>;
+			campaignData.Gold = campaignDic.GetObject<int> ("gold");
+			campaignData.Exp = campaignDic.GetObject<int> ("exp");
+			campaignData.Cp = campaignDic.GetObject<int> ("cp");
+			campaignData.Ship_Exp = campaignDic.GetObject<int>("ship_exp");
+			campaignData.Drop_Category = campaignDic.GetObject<int>("drop_category");
+			CampaignMissionDataList.Add (campaignData); 
 		}
 		if( data.ContainsKey( "campaignAp" ) )
 		{
@@ -471,15 +471,15 @@ public class StageListModel
 			// TipDataVal is only replaced when "tip" is present, so a reply without it keeps the
 			// earlier tip.
 			this.TipDataVal = new TipData ();
-			Dictionary<string, object> array = data.GetObject<Dictionary<string, object>>("tip");
-			if( array != null ){
-				if ( array.ContainsKey( "name" ) )
+			Dictionary<string, object> tipDic = data.GetObject<Dictionary<string, object>>("tip");
+			if( tipDic != null ){
+				if ( tipDic.ContainsKey( "name" ) )
 				{
-					this.TipDataVal.Name = array.GetObject<string> ("name");
+					this.TipDataVal.Name = tipDic.GetObject<string> ("name");
 				}
-				if ( array.ContainsKey( "description" ) )
+				if ( tipDic.ContainsKey( "description" ) )
 				{
-					this.TipDataVal.Description = array.GetObject<string> ("description");
+					this.TipDataVal.Description = tipDic.GetObject<string> ("description");
 				}
 			}
 		}
@@ -501,13 +501,13 @@ public class StageListModel
 			}
 			else if (data["pop"].GetType().Equals(typeof(Dictionary<string, object>) ) )
 			{
-				Dictionary<string, object> array = data.GetObject<Dictionary<string, object>>( "pop" );
+				Dictionary<string, object> popDic = data.GetObject<Dictionary<string, object>>( "pop" );
 				this.PopDataList = new PopData();
-				this.PopDataList.Title = array.GetObject<string> ("title");
+				this.PopDataList.Title = popDic.GetObject<string> ("title");
 				this.PopDataList.MessageList = new List<object>();
-				List<object> tmp = array.GetObject<List<object>> ("message");
-				for ( int i = 0; i < tmp.Count; i++ ) {
-					this.PopDataList.MessageList.Add(tmp[i]);
+				List<object> messages = popDic.GetObject<List<object>> ("message");
+				for ( int i = 0; i < messages.Count; i++ ) {
+					this.PopDataList.MessageList.Add(messages[i]);
 				}
 			}
 		} catch {
@@ -522,20 +522,20 @@ public class StageListModel
 		if ( data.ContainsKey("eventMission") && data["eventMission"] != null )
 		{
 			this.EventMissionDataList = new EventMissionData();
-			Dictionary<string, object> array = new Dictionary<string, object>();
-			array = data.GetObject<Dictionary<string, object>> ("eventMission");
-			this.EventMissionDataList.Id = array.GetObject<int>("id");
-			this.EventMissionDataList.Name = array.GetObject<string>("name");
-			this.EventMissionDataList.Point_Name = array.GetObject<string>("point_name");
-			this.EventMissionDataList.Point_Unit = array.GetObject<string>("point_unit");
-			this.EventMissionDataList.Start_At = array.GetObject<string>("start_at");
-			this.EventMissionDataList.End_At = array.GetObject<string>("end_at");
-			this.EventMissionDataList.Close_At = array.GetObject<string>("close_at");
-			this.EventMissionDataList.Now_Date = array.GetObject<string>("now_date");
-			this.EventMissionDataList.Icon_Img = array.GetObject<string>("icon_img");
+			Dictionary<string, object> eventMissionDic = new Dictionary<string, object>();
+			eventMissionDic = data.GetObject<Dictionary<string, object>> ("eventMission");
+			this.EventMissionDataList.Id = eventMissionDic.GetObject<int>("id");
+			this.EventMissionDataList.Name = eventMissionDic.GetObject<string>("name");
+			this.EventMissionDataList.Point_Name = eventMissionDic.GetObject<string>("point_name");
+			this.EventMissionDataList.Point_Unit = eventMissionDic.GetObject<string>("point_unit");
+			this.EventMissionDataList.Start_At = eventMissionDic.GetObject<string>("start_at");
+			this.EventMissionDataList.End_At = eventMissionDic.GetObject<string>("end_at");
+			this.EventMissionDataList.Close_At = eventMissionDic.GetObject<string>("close_at");
+			this.EventMissionDataList.Now_Date = eventMissionDic.GetObject<string>("now_date");
+			this.EventMissionDataList.Icon_Img = eventMissionDic.GetObject<string>("icon_img");
 
 			this.EventMissionDataList.UserInfoDataList = new UserInfoData();
-			Dictionary<string, object> userInfoArray = array.GetObject<Dictionary<string, object>>("userInfo");
+			Dictionary<string, object> userInfoArray = eventMissionDic.GetObject<Dictionary<string, object>>("userInfo");
 			this.EventMissionDataList.UserInfoDataList.Point = userInfoArray.GetObject<int>("point");
 			this.EventMissionDataList.UserInfoDataList.Total_Point = userInfoArray.GetObject<int>("total_point");
 			this.EventMissionDataList.UserInfoDataList.Bonus_Rate = userInfoArray.GetObject<int>("bonus_rate");
