@@ -42,15 +42,15 @@ public class ChallengeTopController : BaseViewController
 		for (int i = 0; i < 9; i++)
 		{
 			UnityEngine.Object original = Resources.Load("Prefabs/Challenge/ChallengeListView");
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			gameObject.transform.parent = scroll_panel_obj.transform;
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject listViewObj = UnityEngine.Object.Instantiate(original) as GameObject;
+			listViewObj.transform.parent = scroll_panel_obj.transform;
+			listViewObj.transform.localPosition = Vector3.zero;
+			listViewObj.transform.localEulerAngles = Vector3.zero;
+			listViewObj.transform.localScale = Vector3.one;
 			// The click is routed to OnListButton on the first MonoBehaviour of the row prefab, so
 			// that component must define the method.
-			gameObject.GetComponent<UIEventTrigger>().onClick = this.CreateEventDelegate(gameObject.GetComponent<MonoBehaviour>(), "OnListButton");
-			this.scroll_view_instance_list.Add(gameObject);
+			listViewObj.GetComponent<UIEventTrigger>().onClick = this.CreateEventDelegate(listViewObj.GetComponent<MonoBehaviour>(), "OnListButton");
+			this.scroll_view_instance_list.Add(listViewObj);
 		}
 		// All rows are created at the origin and laid out by GridReposition.
 		scroll_panel_obj.GetComponent<GridReposition>().repositionNow = true;
@@ -58,17 +58,17 @@ public class ChallengeTopController : BaseViewController
 		for (int i = 0; i < 9; i++)
 		{
 			UnityEngine.Object original = Resources.Load("Prefabs/Challenge/ChallengePanelView");
-			GameObject gameObject = UnityEngine.Object.Instantiate(original) as GameObject;
-			gameObject.transform.parent = chara_panel_obj.transform;
+			GameObject panelViewObj = UnityEngine.Object.Instantiate(original) as GameObject;
+			panelViewObj.transform.parent = chara_panel_obj.transform;
 			// Grid cells sit 140 units apart around the centre. For example, i = 5 gives column 2
 			// and row 1, which is (-140 + 280, 140 - 140) = (140, 0).
-			float num = i % 3 * 140f;
-			float num2 = i / 3 * -140f;
-			gameObject.transform.localPosition = new Vector3(-140f + num, 140f + num2, 0f);
-			gameObject.transform.localEulerAngles = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.GetComponent<UIEventTrigger>().onClick = this.CreateEventDelegate(gameObject.GetComponent<MonoBehaviour>(), "OnPanelButton");
-			this.panel_view_instance_list.Add(gameObject);
+			float offsetX = i % 3 * 140f;
+			float offsetY = i / 3 * -140f;
+			panelViewObj.transform.localPosition = new Vector3(-140f + offsetX, 140f + offsetY, 0f);
+			panelViewObj.transform.localEulerAngles = Vector3.zero;
+			panelViewObj.transform.localScale = Vector3.one;
+			panelViewObj.GetComponent<UIEventTrigger>().onClick = this.CreateEventDelegate(panelViewObj.GetComponent<MonoBehaviour>(), "OnPanelButton");
+			this.panel_view_instance_list.Add(panelViewObj);
 		}
 	}
 
@@ -95,16 +95,16 @@ public class ChallengeTopController : BaseViewController
 			// 1 entries.
 			int index = (achievementRank - 1) * 10;
 			MAchievement mAchievement = data[index + i];
-			ChallengeListView component = this.scroll_view_instance_list[i].GetComponent<ChallengeListView>(); 
-			component.setView( mAchievement.ItemType, mAchievement.AchievementName, string.Empty + mAchievement.ItemId, i + 1, string.Empty + mAchievement.ItemType, mAchievement.AchievementType, false);
+			ChallengeListView listView = this.scroll_view_instance_list[i].GetComponent<ChallengeListView>(); 
+			listView.setView( mAchievement.ItemType, mAchievement.AchievementName, string.Empty + mAchievement.ItemId, i + 1, string.Empty + mAchievement.ItemType, mAchievement.AchievementType, false);
 		}
 		for (int i = 0; i < 9; i++)
 		{
 			int index = (achievementRank - 1) * 10;
 			MAchievement mAchievement = data[index + i];
-			ChallengePanelView component = this.panel_view_instance_list[i].GetComponent<ChallengePanelView>();
+			ChallengePanelView panelView = this.panel_view_instance_list[i].GetComponent<ChallengePanelView>();
 			// Even-indexed panels are drawn as cleared, and so are not tappable.
-			component.setView(mAchievement.AchievementName, i + 1, mAchievement.AchievementType, i%2 == 0);
+			panelView.setView(mAchievement.AchievementName, i + 1, mAchievement.AchievementType, i%2 == 0);
 		}
 	}
 
@@ -116,11 +116,11 @@ public class ChallengeTopController : BaseViewController
 	/// <returns></returns>
 	private List<EventDelegate> CreateEventDelegate(MonoBehaviour target, string methodName)
 	{
-		var list = new List<EventDelegate>();
-		var item = new EventDelegate();
-		item.target = target;
-		item.methodName = methodName;
-		list.Add(item);
-		return list;
+		var delegates = new List<EventDelegate>();
+		var eventDelegate = new EventDelegate();
+		eventDelegate.target = target;
+		eventDelegate.methodName = methodName;
+		delegates.Add(eventDelegate);
+		return delegates;
 	}
 }
