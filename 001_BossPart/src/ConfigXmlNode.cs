@@ -20,7 +20,7 @@ class ConfigXmlNode
 	}
 	
 	// String
-	public static void AddStringNode(XmlDocument xmlDocument, XmlNode parent_node, string elem_name, string str, string comment)
+	public static void AddStringNode(XmlDocument xmlDocument, XmlNode parent_node, string elem_name, string value, string comment)
 	{
 		// A null comment is not equal to string.Empty, so it still adds a comment node.
 		if (comment != string.Empty)
@@ -33,7 +33,7 @@ class ConfigXmlNode
 		// The "_type" attribute is checked by the matching Get method, which returns its default
 		// when the tag differs.
 		child_node.SetAttribute("_type", "string");
-		child_node.InnerText = str;
+		child_node.InnerText = value;
 
 		parent_node.AppendChild(child_node);
 	}
@@ -71,7 +71,7 @@ class ConfigXmlNode
 	}
 	
 	// Bool
-	public static void AddBoolNode(XmlDocument xmlDocument, XmlNode parent_node, string elem_name, bool flag, string comment)
+	public static void AddBoolNode(XmlDocument xmlDocument, XmlNode parent_node, string elem_name, bool value, string comment)
 	{
 		if (comment != string.Empty)
 		{
@@ -81,7 +81,7 @@ class ConfigXmlNode
 		XmlElement child_node = xmlDocument.CreateElement(elem_name);
 
 		child_node.SetAttribute("_type", "bool");
-		child_node.InnerText = Convert.ToString(flag);
+		child_node.InnerText = Convert.ToString(value);
 
 		parent_node.AppendChild(child_node);
 	}
@@ -108,14 +108,14 @@ class ConfigXmlNode
 		// GetElementsByTagName searches all descendants and the first match wins, so a deeper
 		// element with the same name can hide the intended one.
 		XmlNodeList nodelist_char = ((XmlElement)parent_node).GetElementsByTagName(name);
-		XmlElement item = (XmlElement)nodelist_char.Item(0);
-		if (item != null)
+		XmlElement element = (XmlElement)nodelist_char.Item(0);
+		if (element != null)
 		{
 			string type;
-			type = item.GetAttribute("_type");
+			type = element.GetAttribute("_type");
 			if (type == "string")
 			{
-				return item.InnerText;
+				return element.InnerText;
 			}
 		}
 
@@ -126,16 +126,16 @@ class ConfigXmlNode
 	public static int GetIntNode(XmlNode parent_node, string name, int default_value)
 	{
 		XmlNodeList nodelist_char = ((XmlElement)parent_node).GetElementsByTagName(name);
-		XmlElement item = (XmlElement)nodelist_char.Item(0);
-		if (item != null)
+		XmlElement element = (XmlElement)nodelist_char.Item(0);
+		if (element != null)
 		{
 			string type;
-			type = item.GetAttribute("_type");
+			type = element.GetAttribute("_type");
 			if (type == "int")
 			{
 				// An element with an int tag but non-numeric text throws FormatException rather
 				// than returning the default.
-				return Convert.ToInt32(item.InnerText);
+				return Convert.ToInt32(element.InnerText);
 			}
 		}
 
@@ -146,14 +146,14 @@ class ConfigXmlNode
 	public static bool GetBoolNode(XmlNode parent_node, string name, bool default_value)
 	{
 		XmlNodeList nodelist_char = ((XmlElement)parent_node).GetElementsByTagName(name);
-		XmlElement item = (XmlElement)nodelist_char.Item(0);
-		if (item != null)
+		XmlElement element = (XmlElement)nodelist_char.Item(0);
+		if (element != null)
 		{
 			string type;
-			type = item.GetAttribute("_type");
+			type = element.GetAttribute("_type");
 			if (type == "bool")
 			{
-				return Convert.ToBoolean(item.InnerText);
+				return Convert.ToBoolean(element.InnerText);
 			}
 		}
 		
@@ -164,14 +164,14 @@ class ConfigXmlNode
 	public static float GetFloatNode(XmlNode parent_node, string name, float default_value)
 	{
 		XmlNodeList nodelist_char = ((XmlElement)parent_node).GetElementsByTagName(name);
-		XmlElement item = (XmlElement)nodelist_char.Item(0);
-		if (item != null)
+		XmlElement element = (XmlElement)nodelist_char.Item(0);
+		if (element != null)
 		{
 			string type;
-			type = item.GetAttribute("_type");
+			type = element.GetAttribute("_type");
 			if (type == "float")
 			{
-				return (float)Convert.ToDouble(item.InnerText);
+				return (float)Convert.ToDouble(element.InnerText);
 			}
 		}
 		
