@@ -173,11 +173,11 @@ public class BaseSceneManager : MonoBehaviour
 		if( stackScenesStack.Count > 0 )
 		{
 			currentScenes.scene_obj.SetActive(false);
-			Scenes obj = stackScenesStack.Pop();
+			Scenes prevScenes = stackScenesStack.Pop();
 			// The passed args replace any stored on the popped screen, even when the array is
 			// empty.
-			obj.args = args;
-			SetSceneOnCurrent( obj );
+			prevScenes.args = args;
+			SetSceneOnCurrent( prevScenes );
 		}
     }
 
@@ -250,9 +250,9 @@ public class BaseSceneManager : MonoBehaviour
 	/**
 	 * 	シーンを消す
 	 */
-	public void RemoveSceneStack( int num)
+	public void RemoveSceneStack( int count)
 	{
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
 			// Stops when one entry remains, so the bottom screen is never removed.
 			if( stackScenesStack.Count > 1 )
@@ -269,17 +269,17 @@ public class BaseSceneManager : MonoBehaviour
 	public void RemoveSceneStack(string sceneName)
 	{
 		// Counts entries above the first match, so the match and those under it stay. With no
-		// match, num is the full count, trimmed to leave one.
-		int num = 0;
+		// match, aboveCount is the full count, trimmed to leave one.
+		int aboveCount = 0;
 		foreach( Scenes scene in stackScenesStack)
 		{
 			if(scene.name.Equals(sceneName))
 			{
 				break;
 			}
-			++num;
+			++aboveCount;
 		}
-		RemoveSceneStack(num);
+		RemoveSceneStack(aboveCount);
 	}
 
 	/** シーン引数を削除. */
