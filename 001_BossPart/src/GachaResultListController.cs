@@ -64,20 +64,20 @@ public class GachaResultListController : BaseViewController {
         // positions.
         checkOneMoreGacha();
         foreach (var chara in GachaResult.Instance.CharaIter) {
-            GameObject tmp = (GameObject)Instantiate(prefab);
+            GameObject charaRowObj = (GameObject)Instantiate(prefab);
             GachaResultListView resultListView = null;
             // Limit-break characters use the limit-break view component from the same prefab.
             if (chara.Item2.IsBreak) {
-                resultListView = tmp.GetComponent<GachaResultLimitBreakListView>();
+                resultListView = charaRowObj.GetComponent<GachaResultLimitBreakListView>();
             } else {
-                resultListView = tmp.GetComponent<GachaResultListView>();
+                resultListView = charaRowObj.GetComponent<GachaResultListView>();
             }
             resultListView.UpdateInfo(chara);
             resultListView.index = viewNum;
-            ResetTransform(tmp, scroll_table_obj);
-            tmp.layer = tmp.transform.parent.gameObject.layer;
+            ResetTransform(charaRowObj, scroll_table_obj);
+            charaRowObj.layer = charaRowObj.transform.parent.gameObject.layer;
             viewNum++;
-            charaItemList.Add(tmp);
+            charaItemList.Add(charaRowObj);
         }
 
         var items = GachaResult.Instance.Data.gachaBonus;
@@ -144,11 +144,11 @@ public class GachaResultListController : BaseViewController {
                 omakePos.y -= (63 + cellHeight*0.5f);
                 bonusItemList[0].transform.localPosition = omakePos;
                 for (int i = 1; i < bonusItemList.Count; i++) {
-                    var tmpPrev = bonusItemList[i - 1];
-                    var tmp = bonusItemList[i];
-                    Vector3 pos = tmp.transform.localPosition;
-                    pos.y = tmpPrev.transform.localPosition.y - cellHeight;
-                    tmp.transform.localPosition = pos;
+                    var prevRow = bonusItemList[i - 1];
+                    var row = bonusItemList[i];
+                    Vector3 pos = row.transform.localPosition;
+                    pos.y = prevRow.transform.localPosition.y - cellHeight;
+                    row.transform.localPosition = pos;
                 }
                 Vector3 poker = bonusItemList[bonusItemList.Count - 1].transform.localPosition;
                 poker.y -= cellHeight;
@@ -197,9 +197,9 @@ public class GachaResultListController : BaseViewController {
     /// With draw-again available the two buttons are split to x = ±130; otherwise OK is centred.
     /// </summary>
     private void checkOneMoreGacha() {
-        bool flag = GachaManager.instance.CheckOneMoreGacha();
-        introduceBtn.SetActive(flag);
-        if (flag) {
+        bool canDrawAgain = GachaManager.instance.CheckOneMoreGacha();
+        introduceBtn.SetActive(canDrawAgain);
+        if (canDrawAgain) {
             Vector3 pos = okBtn.transform.localPosition;
             okBtn.transform.localPosition = new Vector3(130f, pos.y, pos.z);
             pos = introduceBtn.transform.localPosition;
