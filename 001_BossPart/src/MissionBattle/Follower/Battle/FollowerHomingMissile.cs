@@ -101,18 +101,18 @@ namespace MissionBattle.Follower.Battle
 			// This solves a·t² + 2v·t − 2·dy = 0 for the height. For example, with a = −10, v = 20
 			// and dy = 0 the roots are 0 and 4. The larger root is used, so the horizontal
 			// velocity becomes dx/4.
-			float num0 = m_pConstantForce.force.y / GetComponent<Rigidbody> ().mass;
-			float num1 = 2f * GetComponent<Rigidbody> ().velocity.y;
-			float num2 = -2f* dif.y;
+			float coefA = m_pConstantForce.force.y / GetComponent<Rigidbody> ().mass;
+			float coefB = 2f * GetComponent<Rigidbody> ().velocity.y;
+			float coefC = -2f* dif.y;
 
-			float desc = num1 * num1 - 4f * num0 * num2;
+			float desc = coefB * coefB - 4f * coefA * coefC;
 			// With no real root the target's height cannot be reached, and the velocity is left
 			// unchanged.
 			if (desc > 0) {
 				float temT;
 
-				float t0 = (-1*num1 + Mathf.Sqrt(desc))/( 2 * num0);
-				float t1 = (-1*num1 - Mathf.Sqrt(desc))/( 2 * num0);
+				float t0 = (-1*coefB + Mathf.Sqrt(desc))/( 2 * coefA);
+				float t1 = (-1*coefB - Mathf.Sqrt(desc))/( 2 * coefA);
 				if (t0 > t1)
 					temT = t0;
 				else
