@@ -112,13 +112,13 @@ namespace BossPart
 			// included, must have a CapsuleCollider.
 			if( battle_ship_info.GetType()==typeof(CapitalInfo) )
 			{
-				BoxCollider b = battle_ship_info.hit_obj.GetComponent<BoxCollider>();
+				BoxCollider boxCollider = battle_ship_info.hit_obj.GetComponent<BoxCollider>();
 				// The collider centre is local, so it is rotated by the ship's rotation before
 				// being added to the ship's position.
-				collisionCenter = shipObject.transform.position + shipObject.transform.rotation * b.center;
+				collisionCenter = shipObject.transform.position + shipObject.transform.rotation * boxCollider.center;
 			} else {
-				CapsuleCollider c = battle_ship_info.hit_obj.GetComponent<CapsuleCollider>();
-				collisionCenter = shipObject.transform.position + shipObject.transform.rotation * c.center;
+				CapsuleCollider capsuleCollider = battle_ship_info.hit_obj.GetComponent<CapsuleCollider>();
+				collisionCenter = shipObject.transform.position + shipObject.transform.rotation * capsuleCollider.center;
 			}
 			return collisionCenter;
 		}
@@ -150,10 +150,10 @@ namespace BossPart
 			this.shipObject = bsi.obj_ship;
 			this.battle_ship_info = bsi;
 			this.user_name = bsi.user_name;
-			Rigidbody component = bsi.obj_ship.GetComponent<Rigidbody>();
+			Rigidbody shipRigidbody = bsi.obj_ship.GetComponent<Rigidbody>();
 			
 			// Gravity stays off until BreakPin turns it back on.
-			component.useGravity = false;
+			shipRigidbody.useGravity = false;
 			this.status = BossShipControlBase.STATUS.NORMAL;
 		}
 
