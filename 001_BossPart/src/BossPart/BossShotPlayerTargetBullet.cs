@@ -222,8 +222,8 @@ namespace BossPart{
 						//親子登録
 						effect.transform.parent = bullet.transform;						
 						effect.transform.localPosition = Vector3.zero;
-						BossPlayerNormalBullet b = bullet.AddComponent<BossPlayerNormalBullet>();						
-						b.Init(index,ignore_object, ship_id,target_color, ado_id);
+						BossPlayerNormalBullet bulletScript = bullet.AddComponent<BossPlayerNormalBullet>();						
+						bulletScript.Init(index,ignore_object, ship_id,target_color, ado_id);
 						
 						// This registers the bullet in the pool only if it is not already there,
 						// so reused bullets are not added twice.
@@ -236,36 +236,36 @@ namespace BossPart{
 						SoundManager.Play3DSound("se_1031",pos,true);
 					}else{
 						bullet = (GameObject)Instantiate(am.prefab_normal_bullet_enemy);
-						BossTargetNormalBullet b = bullet.AddComponent<BossTargetNormalBullet>();
+						BossTargetNormalBullet bulletScript = bullet.AddComponent<BossTargetNormalBullet>();
 						
-						b.Init(index,ignore_object, ship_id,target_color, ado_id);
+						bulletScript.Init(index,ignore_object, ship_id,target_color, ado_id);
 					}
 					break;
 			}
 			case AttackObject.TYPE.BULLET_RED:{
 				bullet = (GameObject)Instantiate(am.prefab_bullet_magic);
 				bullet.transform.parent = am.attack_object.transform;
-				BossRedBullet b = bullet.AddComponent<BossRedBullet>();
+				BossRedBullet bulletScript = bullet.AddComponent<BossRedBullet>();
 				
-				b.Init(index,ignore_object, ship_id, target_color, ado_id, string.Empty);
+				bulletScript.Init(index,ignore_object, ship_id, target_color, ado_id, string.Empty);
 				break;
 			}
 				
 			case AttackObject.TYPE.BULLET_BLUE:{
 				bullet = (GameObject)Instantiate(am.prefab_bullet_magic);
 				bullet.transform.parent = am.attack_object.transform;
-				BossBlueBullet b = bullet.AddComponent<BossBlueBullet>();
+				BossBlueBullet bulletScript = bullet.AddComponent<BossBlueBullet>();
 				
-				b.Init(index,ignore_object,ship_id,target_color,ado_id,string.Empty);
+				bulletScript.Init(index,ignore_object,ship_id,target_color,ado_id,string.Empty);
 				break;
 			}
 				
 			case AttackObject.TYPE.BULLET_GREEN:{
 				bullet = (GameObject)Instantiate(am.prefab_bullet_magic);
 				bullet.transform.parent = am.attack_object.transform;
-				BossGreenBullet b = bullet.AddComponent<BossGreenBullet>();
+				BossGreenBullet bulletScript = bullet.AddComponent<BossGreenBullet>();
 				
-				b.Init(index,ignore_object,ship_id,target_color,ado_id,string.Empty);
+				bulletScript.Init(index,ignore_object,ship_id,target_color,ado_id,string.Empty);
 				break;
 			}
 				
@@ -279,9 +279,9 @@ namespace BossPart{
 						bullet = (GameObject)Instantiate(am.prefab_normal_missile_enemy);
 					}
 					bullet.transform.parent = am.attack_object.transform;
-					BossNormalMissile b = bullet.AddComponent<BossNormalMissile>();
+					BossNormalMissile bulletScript = bullet.AddComponent<BossNormalMissile>();
 
-					b.Init(index,ignore_object,is_upper,ado_id);
+					bulletScript.Init(index,ignore_object,is_upper,ado_id);
 					break;
 				}
 					
