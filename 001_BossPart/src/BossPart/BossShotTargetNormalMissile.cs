@@ -489,18 +489,18 @@ namespace BossPart
 					break;
 				case STEP.CHECK_FINISH:
 					{
-						bool f = false;
+						bool anyBulletLeft = false;
 
 						foreach (GameObject obj in bullet_list)
 						{
 							if (obj != null)
 							{
-								f = true;
+								anyBulletLeft = true;
 								break;
 							}
 						}
 
-						if (!f)
+						if (!anyBulletLeft)
 						{
 							Destroy(this);
 							step = STEP.END;
