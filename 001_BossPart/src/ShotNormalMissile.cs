@@ -197,7 +197,7 @@ public class ShotNormalMissile : MonoBehaviour {
 		case STEP.UPDATE:
 			timer += Time.deltaTime;
 
-			bool flag = true;
+			bool all_shot = true;
 			Vector3 missile_vel = new Vector3 (0f, 0f, 0f);
 			for (int i = 0; i < is_shot [0].Length; i++) {
 				if (!is_shot [0] [i] && timer >= shot_lag [0] [i]) {
@@ -219,7 +219,7 @@ public class ShotNormalMissile : MonoBehaviour {
 					is_shot [0] [i] = true;
 				}
 				if (!is_shot [0] [i])
-					flag = false;
+					all_shot = false;
 			}
 			for (int i = 0; i < is_shot [1].Length; i++) {
 				if (!is_shot [1] [i] && timer >= shot_lag [1] [i]) {
@@ -235,9 +235,9 @@ public class ShotNormalMissile : MonoBehaviour {
 					is_shot [1] [i] = true;
 				}
 				if (!is_shot [1] [i])
-					flag = false;
+					all_shot = false;
 			}
-			if (flag) {
+			if (all_shot) {
 				Destroy (this);
 				step = STEP.END;
 			}
