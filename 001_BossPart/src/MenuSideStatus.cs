@@ -251,11 +251,11 @@ public class MenuSideStatus : MonoBehaviour {
 		label = gvgShipProssess.transform.FindChild ("Label_ShipName").GetComponent<UILabel> ();
 		label.text = shipName;
 
-		UILabel l = gvgShipProssess.transform.FindChild("Text_Lv").GetComponent<UILabel>();
-		label = l;
+		UILabel textLv = gvgShipProssess.transform.FindChild("Text_Lv").GetComponent<UILabel>();
+		label = textLv;
 		UILabel labelL = gvgShipProssess.transform.FindChild("Label_Lv").GetComponent<UILabel>();
 				labelL.text = "" + shipLv;
-		UILabel text = gvgShipProssess.transform.FindChild ("Text_HP").GetComponent<UILabel> ();
+		UILabel textHp = gvgShipProssess.transform.FindChild ("Text_HP").GetComponent<UILabel> ();
 		UILabel labelHp = gvgShipProssess.transform.FindChild ("Label_HP").GetComponent<UILabel> ();
 		labelHp.text = "" + shipHp;
 		label = labelHp;
