@@ -49,10 +49,10 @@ namespace BossPart
 			
 			// Pin placement reads the CapsuleCollider on hit_obj, so this Init needs a
 			// capsule-hulled ship; a box-hulled one would throw here.
-			CapsuleCollider c = battle_ship_info.hit_obj.GetComponent<CapsuleCollider>();
+			CapsuleCollider capsuleCollider = battle_ship_info.hit_obj.GetComponent<CapsuleCollider>();
 			Vector3 pos = GetCollisionCenter();
-			float r = c.radius;
-			float h = c.height;
+			float r = capsuleCollider.radius;
+			float h = capsuleCollider.height;
 
 			// Pin位置初期化
 			Vector3 p = spring[0].transform.position;
@@ -140,7 +140,7 @@ namespace BossPart
 										int ado_id
 								  )
 		{
-			GameObject attackObj = (GameObject)null;
+			GameObject attackObj = null;
 			
 			switch( type )
 			{
@@ -223,7 +223,7 @@ namespace BossPart
 												Element.ELEMENT tmc
 										   )
 		{
-			GameObject attackObj = (GameObject)null;
+			GameObject attackObj = null;
 			if( index == 0 )
 			{
 				// A reused object was inactive, so its collider and constant force are turned back
@@ -238,7 +238,7 @@ namespace BossPart
 				}
 				BossAttackObjectManager.SetAttackObjectColor( attackObj, tmc );
 				
-				GameObject attackEffect = (GameObject)null;
+				GameObject attackEffect = null;
 				// Fever or burst overrides the element trail; with an element outside red, green
 				// and blue and no fever, attackEffect stays null and the parenting below would
 				// throw.
@@ -498,7 +498,7 @@ namespace BossPart
 			);
 			
 			// The returned number ties the pending damage to the shots spawned below.
-			int num = AttackDamageManager.Instance.AddAttackDamageObject( attackObject );
+			int ado_id = AttackDamageManager.Instance.AddAttackDamageObject( attackObject );
 			
 			// Tutorial対策( Flag
 			BossEnemyShipControl esc = target.GetComponent<BossEnemyShipControl>();
@@ -512,12 +512,12 @@ namespace BossPart
 			if( bullet_type != AttackObject.TYPE.MISSILE_NORMAL )
 			{
 				BossShotPlayerTargetBullet sptb = this.gameObject.AddComponent<BossShotPlayerTargetBullet>();
-				sptb.Init( index, target, bullet_type, -1, target_color[0], 3, num );
+				sptb.Init( index, target, bullet_type, -1, target_color[0], 3, ado_id );
 			} else {
 				BossShotHomingMissile shm = this.gameObject.AddComponent<BossShotHomingMissile>();
 				// The missile branch reads esc.ship_id, so the target must carry a
 				// BossEnemyShipControl; the bullet branch uses only the first colour.
-				shm.Init( esc.ship_id, target_color, num );
+				shm.Init( esc.ship_id, target_color, ado_id );
 			}
 			
 			
