@@ -225,7 +225,7 @@ namespace BossPart
 			shotPoint[SLOT_UPPER] = shooting;
 
 
-			int max = (int)shooting.Length;
+			int max = shooting.Length;
 			shot_lag[SLOT_UPPER] = new float[max];
 			is_shot[SLOT_UPPER] = new bool[max];
 			int shooting_count = 0;
@@ -301,7 +301,7 @@ namespace BossPart
 			}
 			shotPoint[SLOT_UNDER] = shooting;
 			
-			int max = (int)shooting.Length;
+			int max = shooting.Length;
 			shot_lag[SLOT_UNDER] = new float[max];
 			is_shot[SLOT_UNDER] = new bool[max];
 			int shooting_count = 0;
