@@ -56,12 +56,12 @@ public class ChatCutInAnimationManager : MonoBehaviour
 					for (int i = 0; i < cca.Length; ++i) {
 
 					// カットインクラスを見る
-					ChatCutinAnim c = cca [i];
+					ChatCutinAnim cutinAnim = cca [i];
 					// ダイナミックアニメーションが有効な場合
-					if (c != null && c.IsPlaying () == false) {
-                        c.Finish();
-						Destroy (c);
-						c = null;
+					if (cutinAnim != null && cutinAnim.IsPlaying () == false) {
+                        cutinAnim.Finish();
+						Destroy (cutinAnim);
+						cutinAnim = null;
 					}
                 }
                 break;
@@ -78,14 +78,14 @@ public class ChatCutInAnimationManager : MonoBehaviour
 	public void StartAnimation(string userName, string message, int charID)
 	{
 		// chat_counter is 0, so this always reads the single slot.
-		ChatCutinAnim c = cca [chat_counter];
-		if (c == null) {
-			c = gameObject.AddComponent<ChatCutinAnim> ();
-			cca [chat_counter] = c;
+		ChatCutinAnim cutinAnim = cca [chat_counter];
+		if (cutinAnim == null) {
+			cutinAnim = gameObject.AddComponent<ChatCutinAnim> ();
+			cca [chat_counter] = cutinAnim;
 			// Board cut-ins are always started with isPlayer set to false.
 			bool isPlayer = false;
 
-			c.Init (userName, message, isPlayer, charID);
+			cutinAnim.Init (userName, message, isPlayer, charID);
 		}
 		// Entering DEMO lets Update check for the cut-in's end each frame.
 		step = STEP.DEMO;
