@@ -469,13 +469,13 @@ public class EnemyShipControl : ShipControlBase
     /// <param name="attack_turn"></param>
     public void SetAttackTurn(int attack_turn)
     {
-		string str = attack_turn.ToString();
+		string turnText = attack_turn.ToString();
 		if(this.hp_gauge_bar == null)
         {
             Debug.Log("oh noooooooooooooooooooo!! hp_gauge_bar is null!!");
             return;
         }
-		this.hp_gauge_bar.SetAttackTurn(str);
+		this.hp_gauge_bar.SetAttackTurn(turnText);
     }
 
     private void OnClick()
