@@ -115,9 +115,9 @@ public partial class GachaResultModel {
         // above.
         if(data.GetObject<List<object>>("gachaBonus")!=null){
             var bonus = (List<object>) data.GetObject<List<object>>("gachaBonus");
-            foreach (var b in bonus) {
-                var r = b as Dictionary<string,object>;
-                gachaBonus.Add (new GachaBonus (r));
+            foreach (var bonusEntry in bonus) {
+                var bonusDic = bonusEntry as Dictionary<string,object>;
+                gachaBonus.Add (new GachaBonus (bonusDic));
             }
         }
     }
@@ -129,9 +129,8 @@ public partial class GachaResultModel {
     public int GetMaxRank()
     {
         
-        int maxRank = gachaResultDetail
+        return gachaResultDetail
             .Select (c => c.rarity).Aggregate ((max, rank) => rank <= max ? max : rank);
-        return maxRank;
     }
     
 }
