@@ -362,15 +362,15 @@ public class GuildBattlePartySelectPartyUI : GuildBattlePartyPageBase
 		// from PartyInfo keeps its old entry.
 		foreach (KeyValuePair<int, GuildBattlePartyPartyInfo> pair in GuildBattlePartyUI.Instance.UserInfo.PartyInfo) {
 			if (!partyObjectList.ContainsKey(pair.Key)) {
-				GuildBattlePartySelectPartyObject obj = Instantiate(partyObjectPrefab);
-				obj.transform.SetParent(listTable.transform);
-				obj.transform.localScale = Vector3.one;
-				obj.transform.localPosition = Vector3.zero;
-				obj.name = "_" + pair.Key.ToString("00");
-				obj.SetCopyMessageActive(false);
-				obj.gameObject.SetActive(true);
+				GuildBattlePartySelectPartyObject partyObject = Instantiate(partyObjectPrefab);
+				partyObject.transform.SetParent(listTable.transform);
+				partyObject.transform.localScale = Vector3.one;
+				partyObject.transform.localPosition = Vector3.zero;
+				partyObject.name = "_" + pair.Key.ToString("00");
+				partyObject.SetCopyMessageActive(false);
+				partyObject.gameObject.SetActive(true);
 
-				partyObjectList.Add(pair.Key, obj);
+				partyObjectList.Add(pair.Key, partyObject);
 			}
 
 			partyObjectList[pair.Key].SetStatus(pair.Value);
