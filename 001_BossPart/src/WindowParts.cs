@@ -16,21 +16,21 @@ public class WindowParts
 
 	public void Init(GameObject window)
 	{
-		GameObject item;
+		GameObject labelObj;
 
 		// 報酬パーツ付き宝箱アイコン数
-		item = window.transform.Find("Item/LabelWoodBox").gameObject;
+		labelObj = window.transform.Find("Item/LabelWoodBox").gameObject;
 		int rewardWood = 0;
 		int rewardGold = 0;
 		if(TreasureBox.Instance != null) {
 			rewardWood = TreasureBox.Instance.reward_point[0];
 			rewardGold = TreasureBox.Instance.reward_point[2];
 		}
-		label_wood_box = item.GetComponent<UILabel>();
+		label_wood_box = labelObj.GetComponent<UILabel>();
 		label_wood_box.text = rewardWood.ToString();
 
-		item = window.transform.Find("Item/LabelGoldBox").gameObject;
-		label_gold_box = item.GetComponent<UILabel>();
+		labelObj = window.transform.Find("Item/LabelGoldBox").gameObject;
+		label_gold_box = labelObj.GetComponent<UILabel>();
 		label_gold_box.text = rewardGold.ToString();
 
 		long empPointG = 0;
@@ -39,11 +39,11 @@ public class WindowParts
 		empPointG = scoreboard.PointG;
 		empPointCP = scoreboard.PointCP;
 
-		item = window.transform.Find("Item/LabelGp").gameObject;
-		label_g = item.GetComponent<UILabel>();
+		labelObj = window.transform.Find("Item/LabelGp").gameObject;
+		label_g = labelObj.GetComponent<UILabel>();
 		label_g.text = empPointG.ToString();
-		item  = window.transform.Find("Item/LabelCp").gameObject;
-		label_cp = item.GetComponent<UILabel>();
+		labelObj  = window.transform.Find("Item/LabelCp").gameObject;
+		label_cp = labelObj.GetComponent<UILabel>();
 		label_cp.text = empPointCP.ToString();
 	}
 }
