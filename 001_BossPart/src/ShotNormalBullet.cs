@@ -135,7 +135,7 @@ public class ShotNormalBullet : MonoBehaviour {
 		case STEP.UPDATE:
             timer += Time.deltaTime;
 
-            bool flag = true;
+            bool all_shot = true;
 			for(int i = 0; i < is_shot.Length; i++){
 				if (!is_shot [i] && timer >= shot_lag [i]) {
 				
@@ -152,9 +152,9 @@ public class ShotNormalBullet : MonoBehaviour {
 		            is_shot [i] = true;
 				}
 				if (!is_shot [i])
-					flag = false;
+					all_shot = false;
 			}
-			if (flag) {
+			if (all_shot) {
 				Destroy (this);
 				step = STEP.END;
 			}
