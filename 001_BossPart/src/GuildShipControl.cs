@@ -80,19 +80,19 @@ public class GuildShipControl : ShipControlBase {
 
   // ホーミングミサイル生成
   public GameObject CreateHomingMissile(int index, Vector3 pos, Vector3 vel, Vector3 target_offset, int target_ship_id, bool is_upper, int damage) {
-    GameObject obj = null;
+    GameObject missileObj = null;
     if (index == 0) {
-      obj = GameObject.Instantiate(AttackObjectManager.Instance.prefab_normal_missile_player) as GameObject;
+      missileObj = GameObject.Instantiate(AttackObjectManager.Instance.prefab_normal_missile_player) as GameObject;
     } else {
-      obj = GameObject.Instantiate(AttackObjectManager.Instance.prefab_normal_missile_enemy) as GameObject;
+      missileObj = GameObject.Instantiate(AttackObjectManager.Instance.prefab_normal_missile_enemy) as GameObject;
     }
-    obj.transform.parent = AttackObjectManager.Instance.attack_object.transform;
-    var homingMissile = obj.AddComponent<HomingMissile>();
+    missileObj.transform.parent = AttackObjectManager.Instance.attack_object.transform;
+    var homingMissile = missileObj.AddComponent<HomingMissile>();
     homingMissile.Init(index, new GameObject[]{battle_ship_info.hit_obj}, target_ship_id, vel, target_offset, is_upper, damage);
-    obj.transform.position = pos;
-    AttackObjectManager.Instance.Add(obj);
+    missileObj.transform.position = pos;
+    AttackObjectManager.Instance.Add(missileObj);
 
-    return obj;
+    return missileObj;
   }
 
   public void ShotBullet(int index, GameObject target, AttackObject.TYPE bullet_type, int bullet_num = 3) {
