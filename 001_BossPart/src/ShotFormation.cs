@@ -407,17 +407,17 @@ public class ShotFormation : MonoBehaviour
 		for ( int v = 0; v < height_num; ++v )
 		{
 			Vector3 point_a = center - up * ( -size_v * 0.5f + distance * v );
-			var array = CreateShotPointLine( point_a, width_num );
-			for ( int i = 0; i < array.Length; ++i )
+			var line_points = CreateShotPointLine( point_a, width_num );
+			for ( int i = 0; i < line_points.Length; ++i )
 			{
 				// Rows are stacked 2 apart along camera up, each row built as a line; the
 				// temporary line objects are destroyed after their positions are copied.
-				result[width_num * v + i].transform.position = array[i].transform.position;
+				result[width_num * v + i].transform.position = line_points[i].transform.position;
 			}
 			
-			for ( int i = 0; i < array.Length; ++i )
+			for ( int i = 0; i < line_points.Length; ++i )
 			{
-				UnityEngine.Object.Destroy( array[i] );
+				UnityEngine.Object.Destroy( line_points[i] );
 			}
 		}
 
