@@ -393,17 +393,17 @@ public class LoginSceneViewController : BaseViewController
     // ラベルを作る
     private string GetLabelName(LoginBonusModel.CardData cardData)
     {
-        string str = string.Empty;
+        string labelName = string.Empty;
 
         if (cardData.ItemCategory == 1)
         {
-            str = cardData.ItemName + "\n" + cardData.Num + "GET";
+            labelName = cardData.ItemName + "\n" + cardData.Num + "GET";
         }
         else
         {
-            str = cardData.ItemName + "\n" + cardData.ItemId + "GET";
+            labelName = cardData.ItemName + "\n" + cardData.ItemId + "GET";
         }
-        return str;
+        return labelName;
     }
 
     /// <summary>
