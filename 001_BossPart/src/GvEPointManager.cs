@@ -55,11 +55,11 @@ public class GvEPointManager : MonoBehaviour
         float posY = 8;
         float posZ = pointSpriteObject.transform.localPosition.z;
 
-        foreach (GameObject obj in digitSprites) {
-            UISprite sprite = obj.GetComponent<UISprite>();
+        foreach (GameObject digitObj in digitSprites) {
+            UISprite sprite = digitObj.GetComponent<UISprite>();
             sprite.SetRect(posX, 0f, 57, 40);
             sprite.pivot = UIWidget.Pivot.Center;
-            obj.transform.localPosition = new Vector3(posX + 26, posY, posZ);
+            digitObj.transform.localPosition = new Vector3(posX + 26, posY, posZ);
             posX += 50;
         }
         pointSpriteObject.transform.localPosition = new Vector3(posX, posY-3, posZ);
@@ -100,15 +100,15 @@ public class GvEPointManager : MonoBehaviour
         currentCount = comboCount;
         int length = currentCount.ToString().Length;
         if (length != currentDigit) {
-            foreach (GameObject obj in digitSprites) {
-                Destroy(obj);
+            foreach (GameObject digitObj in digitSprites) {
+                Destroy(digitObj);
             }
             digitSprites = new List<GameObject>();
             for (int i = 0; i < length; i++) {
-                GameObject obj = Instantiate(digitObject) as GameObject;
-                obj.transform.parent = gvePointObject.transform;
-                obj.transform.localScale = new Vector3(1, 1, 1);
-                digitSprites.Add(obj);
+                GameObject digitObj = Instantiate(digitObject) as GameObject;
+                digitObj.transform.parent = gvePointObject.transform;
+                digitObj.transform.localScale = new Vector3(1, 1, 1);
+                digitSprites.Add(digitObj);
             }
             currentDigit = length;
             RePositionDigits();
