@@ -32,11 +32,11 @@ public class CapitalIconEffect : MonoBehaviour
 
 		// Both icons must exist under the UI frame at Awake, because GetComponent is called on the
 		// lookup result directly.
-		GameObject item = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/OwnGuildStatus/Capital Own");
-		capital_info[0].capital_anim = item.GetComponent<Animation>();
+		GameObject capitalObj = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/OwnGuildStatus/Capital Own");
+		capital_info[0].capital_anim = capitalObj.GetComponent<Animation>();
 
-		item = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/RivalGuildStatus/Capital Rival");
-		capital_info[1].capital_anim = item.GetComponent<Animation>();
+		capitalObj = GameObject.Find(UIManager.UIFRAME_PATH + "MainPanel/Anchor Top/RivalGuildStatus/Capital Rival");
+		capital_info[1].capital_anim = capitalObj.GetComponent<Animation>();
 	}
 
 	private string GetClipName( int index, TYPE type )
