@@ -39,8 +39,8 @@ public class ChatCutinAnim : SpriteAnimBase {
 		panel = GameObject.Find(UIManager.UIFRAME_PATH + "FrontPanel/Anchor Left");
 		// Loads a fresh copy of the chat prefab each time, so several chat pop-ups can be on
 		// screen at once without sharing an object.
-		GameObject temp = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/chat_left", false, false);
-		GameObject chat_cutin_anim = (GameObject)GameObject.Instantiate (temp);
+		GameObject chat_prefab = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/chat_left", false, false);
+		GameObject chat_cutin_anim = (GameObject)GameObject.Instantiate (chat_prefab);
 		this.chat_cutin_anim = base.SetAnimObj (chat_cutin_anim, panel);
 		chat_cutin_anim.transform.localPosition = new Vector3 (0.0f, 0.0f, 0.0f);
 		chat_cutin_anim.transform.localScale = Vector3.one;
