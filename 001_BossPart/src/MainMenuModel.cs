@@ -478,15 +478,15 @@ public class MainMenuModel{
 			// The list is rebuilt only when the key is present. Otherwise the previous call's list
 			// is kept, or it stays null.
 			PromoDataList = new List<GiftData>();
-			List<object> temp = data.GetObject<List<object>>("promotion");
+			List<object> promotions = data.GetObject<List<object>>("promotion");
 			
-			for( int i = 0; i < temp.Count; i ++ ){
-				if( temp[i] == null ) {
+			for( int i = 0; i < promotions.Count; i ++ ){
+				if( promotions[i] == null ) {
 					continue;
 				}
 
 				GiftData promoData = new GiftData();
-				Dictionary<string, object> promoDic = (Dictionary<string, object>)temp[i];
+				Dictionary<string, object> promoDic = (Dictionary<string, object>)promotions[i];
 				promoData.type = promoDic.GetObject<int>("type");
 				promoData.gift_message = promoDic.GetObject<string>("gift_message");
 				promoData.object_category = promoDic.GetObject<int>("object_category");
