@@ -1073,8 +1073,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             }
             foreach (object item in list)
             {
-                TUserChar c = new TUserChar((Dictionary<string, object>)item);
-                UserChars[c.CharId] = c;
+                TUserChar userChar = new TUserChar((Dictionary<string, object>)item);
+                UserChars[userChar.CharId] = userChar;
             }
         }
 
@@ -1086,8 +1086,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             // one.
             foreach (object item in list)
             {
-                TUserSelect c = new TUserSelect((Dictionary<string, object>)item);
-                UserSelects[c.Type] = c;
+                TUserSelect userSelect = new TUserSelect((Dictionary<string, object>)item);
+                UserSelects[userSelect.Type] = userSelect;
             }
         }
 
@@ -1099,8 +1099,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             this.UserParties.Clear();
             foreach (object item in list)
             {
-                TUserParty up = new TUserParty((Dictionary<string, object>)item);
-                this.UserParties.Add(up);
+                TUserParty userParty = new TUserParty((Dictionary<string, object>)item);
+                this.UserParties.Add(userParty);
             }
         }
 
@@ -1116,8 +1116,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             }
             foreach (object item in list)
             {
-                TUserPartyInfo up = new TUserPartyInfo((Dictionary<string, object>)item);
-                this.UserPartyInfos[up.ShipId] = up;
+                TUserPartyInfo partyInfo = new TUserPartyInfo((Dictionary<string, object>)item);
+                this.UserPartyInfos[partyInfo.ShipId] = partyInfo;
             }
         }
 
@@ -1146,8 +1146,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
 			// Ships are only upserted by ShipId; a ship missing from the reply stays in the map.
 			list = data.GetObject<List<object>> (KEY_T_USER_SHIP, false);
 			foreach (object item in list) {
-				TUserShip s = new TUserShip ((Dictionary<string, object>)item);
-				this.UserShips [s.ShipId] = s;
+				TUserShip userShip = new TUserShip ((Dictionary<string, object>)item);
+				this.UserShips [userShip.ShipId] = userShip;
 			}
 		}
 
@@ -1159,8 +1159,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             this.UserPartsSets.Clear();
             foreach (object item in list)
             {
-                TUserPartsSet up = new TUserPartsSet((Dictionary<string, object>)item);
-                this.UserPartsSets.Add(up);
+                TUserPartsSet partsSet = new TUserPartsSet((Dictionary<string, object>)item);
+                this.UserPartsSets.Add(partsSet);
             }
         }
 
@@ -1173,9 +1173,9 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             this.UserQuestStages.Clear();
             foreach (object item in list)
             {
-                TUserQuestStage up = new TUserQuestStage((Dictionary<string, object>)item);
-                this.UserQuestStages[up.StageId] = up;
-                this.UserQuestStages[up.StageId].SetCampaignMission((Dictionary<string, object>)item);
+                TUserQuestStage questStage = new TUserQuestStage((Dictionary<string, object>)item);
+                this.UserQuestStages[questStage.StageId] = questStage;
+                this.UserQuestStages[questStage.StageId].SetCampaignMission((Dictionary<string, object>)item);
             }
         }
 
@@ -1186,8 +1186,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             this.UserQuestAreas.Clear();
             foreach (object item in list)
             {
-                TUserQuestArea up = new TUserQuestArea((Dictionary<string, object>)item);
-                this.UserQuestAreas[up.AreaId] = up;
+                TUserQuestArea questArea = new TUserQuestArea((Dictionary<string, object>)item);
+                this.UserQuestAreas[questArea.AreaId] = questArea;
             }
         }
 
@@ -1199,8 +1199,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             this.UserShipPlans.Clear();
             foreach (object item in list)
             {
-                TUserShipPlan up = new TUserShipPlan((Dictionary<string, object>)item);
-                this.UserShipPlans.Add(up);
+                TUserShipPlan shipPlan = new TUserShipPlan((Dictionary<string, object>)item);
+                this.UserShipPlans.Add(shipPlan);
             }
         }
 
@@ -1212,8 +1212,8 @@ public class UserDataManager : BaseSingleton<UserDataManager>
             list = this.data.GetObject<List<object>>(KEY_T_USER_ITEM, false);
             foreach (object item in list)
             {
-                TUserItem up = new TUserItem((Dictionary<string, object>)item);
-                this.UserItems[up.ItemId] = up;
+                TUserItem userItem = new TUserItem((Dictionary<string, object>)item);
+                this.UserItems[userItem.ItemId] = userItem;
             }
         }
 
