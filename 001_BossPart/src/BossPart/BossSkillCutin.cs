@@ -27,18 +27,18 @@ namespace BossPart{
 		}
 		
 		public void Init(int charaId, string skill_name){
-			GameObject o = null;
+			GameObject childObj = null;
 
 			// The character texture comes from the GvgSkill texture path for this charaId.
 			Texture tex = ResourceLoader.Load<Texture>(
 				AssetBundlePath.GetCharacterTexturePath(AssetBundlePath.CharacterTextureType.GvgSkill, charaId),
 				true, false);
-			o = cutin_obj.transform.Find("chara").gameObject;
-			UITexture utex = o.GetComponent<UITexture>();
+			childObj = cutin_obj.transform.Find("chara").gameObject;
+			UITexture utex = childObj.GetComponent<UITexture>();
 			utex.mainTexture = tex;
 
-			o = cutin_obj.transform.Find("skill_base/La_skill_name").gameObject;
-			UILabel ulbl = o.GetComponent<UILabel>();
+			childObj = cutin_obj.transform.Find("skill_base/La_skill_name").gameObject;
+			UILabel ulbl = childObj.GetComponent<UILabel>();
 			ulbl.text = skill_name;
 
 			_charaId = charaId.ToString ();
