@@ -301,9 +301,9 @@ public class EnemyShipControl : ShipControlBase
 				prefab_bullet = GameObject.Instantiate(m_pAtkObjMng.prefab_normal_bullet_white) as GameObject;
 				prefab_bullet.name = "BulletEnemy(Clone)";
 
-				GameObject o = GameObject.Instantiate(m_pAtkObjMng.prf_attack_effect_e02) as GameObject;
-				o.transform.parent = prefab_bullet.transform;
-				o.transform.localPosition = Vector3.zero;
+				GameObject attack_effect = GameObject.Instantiate(m_pAtkObjMng.prf_attack_effect_e02) as GameObject;
+				attack_effect.transform.parent = prefab_bullet.transform;
+				attack_effect.transform.localPosition = Vector3.zero;
 
 				TargetNormalMissile ttm = prefab_bullet.AddComponent<TargetNormalMissile>();
 				ttm.Init(index, ignore_object, is_upper, ship_id, target_color, ado_id);
