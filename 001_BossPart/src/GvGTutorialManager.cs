@@ -226,10 +226,10 @@ public class GvGTutorialManager : MonoBehaviour {
 		NGUITools.SetActive(rivalGuildStatusButton, false);
 
 		//ゲストログイン時はエラーとなるので、無効化しておく.
-		GameObject test = GameObject.Find("EasyTouch");
-		GameObject test2 = GameObject.Find("Reciver");
-		GameObject.Destroy(test);
-		GameObject.Destroy(test2);
+		GameObject easyTouchObj = GameObject.Find("EasyTouch");
+		GameObject receiverObj = GameObject.Find("Reciver");
+		GameObject.Destroy(easyTouchObj);
+		GameObject.Destroy(receiverObj);
 
 		this.gameObject.AddComponent<PoolManager>();
 		this.gameObject.AddComponent<AnimationManager>();
