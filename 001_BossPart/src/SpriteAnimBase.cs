@@ -99,9 +99,9 @@ public class SpriteAnimBase : MonoBehaviour {
             }
         }
 		// Includes the root again, so a root Animation is played twice.
-		Animation[] a = anim_obj.GetComponentsInChildren<Animation> (true);
-		for (int n = 0; n < a.Length; n++) {
-			a [n].Play ();
+		Animation[] child_anims = anim_obj.GetComponentsInChildren<Animation> (true);
+		for (int n = 0; n < child_anims.Length; n++) {
+			child_anims [n].Play ();
 		}
 
 			
@@ -126,10 +126,10 @@ public class SpriteAnimBase : MonoBehaviour {
 		}
 
 		// 　子供のアニメーションも含み
-		Animation[] a = anim_obj.GetComponentsInChildren<Animation> (true);
+		Animation[] child_anims = anim_obj.GetComponentsInChildren<Animation> (true);
 
-		for (int n = 0; n < a.Length; n++) {
-			animations.Add (a [n]);
+		for (int n = 0; n < child_anims.Length; n++) {
+			animations.Add (child_anims [n]);
 		}
 
 		// Divides out timeScale to get the real frame time. At a timeScale of 0 this is infinite,
