@@ -59,16 +59,16 @@ public class StageListButton : MonoBehaviour
 				BaseSingleton<MissionWork>.Instance.CrystalCnt,
 				(currentAp, maxAp, itemOrCrystal) => 
 				{ // ok function
-					var g = GameObject.Find("Scenes_MissionList"); 
-					var c = g.GetComponent<MissionListViewController>();
-					c.apGaugeLabel.text = ColorDefine.SetApCol(currentAp) + "/" + maxAp;
+					var missionListObj = GameObject.Find("Scenes_MissionList"); 
+					var missionList = missionListObj.GetComponent<MissionListViewController>();
+					missionList.apGaugeLabel.text = ColorDefine.SetApCol(currentAp) + "/" + maxAp;
 					
 					// Gauge fill is clamped at full; for example 300 of 250 AP fills 270 pixels,
 					// and 125 of 250 fills 135.
 					float per = (float)currentAp / maxAp;
 				
 					if(per > 1f){ per = 1f; }
-					c.apGauge.SetDimensions((int)(270f * per),16);
+					missionList.apGauge.SetDimensions((int)(270f * per),16);
 
 					// A value of 1 spends a recovery item; any other value spends a crystal.
 					if(itemOrCrystal == 1)
@@ -114,15 +114,15 @@ public class StageListButton : MonoBehaviour
 	{
 		SoundManager.PlaySelectSound();
 
-		var g = GameObject.Find("Scenes_MissionList");
-		var c = g.GetComponent<MissionListViewController>();
-        var w = c.popUpWindow.gameObject.GetComponent<StageInformation>();
-		w.basescenemanager = this.basescenemanager;
+		var missionListObj = GameObject.Find("Scenes_MissionList");
+		var missionList = missionListObj.GetComponent<MissionListViewController>();
+        var stageInfo = missionList.popUpWindow.gameObject.GetComponent<StageInformation>();
+		stageInfo.basescenemanager = this.basescenemanager;
 
-		w.Label_InfoExplain.text = informationExplain;
-		w.Label_StageCondition.text = informationCondition;
+		stageInfo.Label_InfoExplain.text = informationExplain;
+		stageInfo.Label_StageCondition.text = informationCondition;
 		
-		w.autoModeSprite.spriteName = autoFlag ? "auto_on" : "auto_off";
+		stageInfo.autoModeSprite.spriteName = autoFlag ? "auto_on" : "auto_off";
 		string strTemp = string.Empty;
 
 		// Boss element 1, 2 and 3 give red, green and blue text; other values leave the label
@@ -130,26 +130,26 @@ public class StageListButton : MonoBehaviour
 		if (informationBossEleMent == 1) 
 		{
 			strTemp = "赤属性";
-			w.Label_BossInfoExplain.text =  strTemp;
-			w.Label_BossInfoExplain.color = new Color(1.0f,0.0f,0.0f);
+			stageInfo.Label_BossInfoExplain.text =  strTemp;
+			stageInfo.Label_BossInfoExplain.color = new Color(1.0f,0.0f,0.0f);
 		} 
 		else if (informationBossEleMent == 2) 
 		{
 			strTemp = "緑属性";
-			w.Label_BossInfoExplain.text =  strTemp;
-			w.Label_BossInfoExplain.color = new Color(0.0f,1.0f,0.0f);
+			stageInfo.Label_BossInfoExplain.text =  strTemp;
+			stageInfo.Label_BossInfoExplain.color = new Color(0.0f,1.0f,0.0f);
 		} 
 		else if (informationBossEleMent == 3) 
 		{
 			strTemp = "青属性";
-			w.Label_BossInfoExplain.text =  strTemp;
-			w.Label_BossInfoExplain.color = new Color(0.0f,0.0f,1.0f);
+			stageInfo.Label_BossInfoExplain.text =  strTemp;
+			stageInfo.Label_BossInfoExplain.color = new Color(0.0f,0.0f,1.0f);
 		}
 
-		var name = obj.name.Replace("Button_MissionList", string.Empty);
-		w.spaceId = this.SpaceID;
-		w.stageId = name;
-		w.missionId = this.MissionID;
+		var stageId = obj.name.Replace("Button_MissionList", string.Empty);
+		stageInfo.spaceId = this.SpaceID;
+		stageInfo.stageId = stageId;
+		stageInfo.missionId = this.MissionID;
 
 	
 		// Ranking is hidden for icon types 0, 3 and 5, the same types SetIconView sets up.
@@ -157,32 +157,32 @@ public class StageListButton : MonoBehaviour
 			iconViewTypeValue == 5|| //limitBCMission対応
 			iconViewTypeValue == 0) 
 		{
-			w.Button_Ranking.SetActive(false);
+			stageInfo.Button_Ranking.SetActive(false);
 		}
 		else
 		{
-			w.Button_Ranking.SetActive(true);
+			stageInfo.Button_Ranking.SetActive(true);
 		}
 
 		basescenemanager.IsBackEnabled = false;
-		g.GetComponent<MissionListViewController>().BackGround.SetActive(true);
-		g.GetComponent<MissionListViewController>().popUpWindow.SetActive(true);
-		g.GetComponent<MissionListViewController>().popUpWindow.GetComponent<Animation>().Play("MissionSelect_PopUpWindow_Open");
+		missionListObj.GetComponent<MissionListViewController>().BackGround.SetActive(true);
+		missionListObj.GetComponent<MissionListViewController>().popUpWindow.SetActive(true);
+		missionListObj.GetComponent<MissionListViewController>().popUpWindow.GetComponent<Animation>().Play("MissionSelect_PopUpWindow_Open");
 	}
 	
 	public void OnClickDropButton(GameObject obj){
 		SoundManager.PlaySelectSound();
 
-		string name = obj.name.Replace("Button_MissionList", string.Empty);
+		string stageId = obj.name.Replace("Button_MissionList", string.Empty);
 
 		StageListModel.StageData targetStageData = new StageListModel.StageData();
-		GameObject g 						   = GameObject.Find("Scenes_MissionList");
-		List<StageListModel.StageData> dislist = g.GetComponent<MissionListViewController>().displayStageListData.StageDataList;
+		GameObject missionListObj 						   = GameObject.Find("Scenes_MissionList");
+		List<StageListModel.StageData> dislist = missionListObj.GetComponent<MissionListViewController>().displayStageListData.StageDataList;
 
 		// If no stage ID matches, an empty StageData is passed to the drop page.
 		for(int i = 0; i < dislist.Count; i++)
 		{
-			if(dislist[i].Id.ToString() == name)
+			if(dislist[i].Id.ToString() == stageId)
 			{
 				targetStageData = dislist[i];
 
