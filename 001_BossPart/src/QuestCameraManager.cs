@@ -153,11 +153,11 @@ public class QuestCameraManager : MonoBehaviour
     /// Turning off the iTween component freezes the shake tween. camera_shake is only assigned
     /// inside ShakeCamera, so nothing happens before the first shake.
     /// </summary>
-    public void PauseShakeCamera(bool flag)
+    public void PauseShakeCamera(bool pause)
     {
         if( camera_shake != null )
         {
-            camera_shake.enabled = !flag;
+            camera_shake.enabled = !pause;
         }
     }
 
@@ -203,10 +203,10 @@ public class QuestCameraManager : MonoBehaviour
         // Roll shake of up to 10 degrees about z. Update reads only the z euler angle from
         // shake_obj.
         Vector3 ang = new Vector3(0f, 0f, 10f);
-        Hashtable hash1 = new Hashtable();
-        hash1.Add("amount", ang);//どこまで移動するか
-        hash1.Add("time", 0.5f);//ブレる時間
-        iTween.ShakeRotation(shake_obj, hash1);
+        Hashtable rotation_hash = new Hashtable();
+        rotation_hash.Add("amount", ang);//どこまで移動するか
+        rotation_hash.Add("time", 0.5f);//ブレる時間
+        iTween.ShakeRotation(shake_obj, rotation_hash);
 
 
     }
@@ -277,16 +277,16 @@ public class QuestCameraManager : MonoBehaviour
         }
     }
 
-    public void SetSmoothLookAtEnable(bool flag)
+    public void SetSmoothLookAtEnable(bool enable)
     {
-        is_update_smooth_lookat = flag;
+        is_update_smooth_lookat = enable;
     }
 
     //! カメラの注視点変更可/不可の設定
     private bool is_enable_look_at = true;
-    public void SetEnableLookAt(bool flag)
+    public void SetEnableLookAt(bool enable)
     {
-        is_enable_look_at = flag;
+        is_enable_look_at = enable;
     }
 
     /// <summary>
@@ -428,8 +428,7 @@ public class QuestCameraManager : MonoBehaviour
         pos2d.x = (pos2d.x * screen_width / manual_width) + (screen_width / 2);
         pos2d.y = (pos2d.y * screen_height / manual_height) + (screen_height / 2);
 
-        Vector3 screen_pos = cam_main.ScreenToWorldPoint(pos2d);
-        return screen_pos;
+        return cam_main.ScreenToWorldPoint(pos2d);
 	}
 
 	/// <summary>
@@ -511,9 +510,9 @@ public class QuestCameraManager : MonoBehaviour
         return is_shake;
     }
 
-    public void SetTraceMode(bool flag)
+    public void SetTraceMode(bool enable)
     {
-        is_trace = flag;
+        is_trace = enable;
     }
     public bool IsTraceMode()
     {
@@ -523,9 +522,9 @@ public class QuestCameraManager : MonoBehaviour
     /// <summary>
     /// Always leaves exactly one camera enabled, which is the state WorldToScreenPoint needs.
     /// </summary>
-    public void ChangeSubCamera(bool flag)
+    public void ChangeSubCamera(bool useSubCamera)
     {
-        if (flag)
+        if (useSubCamera)
         {
             cam_main.enabled = false;
             cam_sub.enabled = true;
