@@ -169,10 +169,10 @@ public class MissionRaidBossViewController : BaseViewController
 		bossTexture.mainTexture = texture;
 	}
 
-	private void SetTopBtnActivity(bool flag)
+	private void SetTopBtnActivity(bool active)
 	{
-		MissionManager.instance.SetBackBtnActivity(flag);
-		MissionManager.instance.SetMenuBtnActivity(flag);
+		MissionManager.instance.SetBackBtnActivity(active);
+		MissionManager.instance.SetMenuBtnActivity(active);
 	}
 
 	private void ToMissionSally()
