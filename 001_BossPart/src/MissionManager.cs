@@ -83,8 +83,8 @@ public class MissionManager : BaseSceneManager
 		if (scene.pageName.Equals("SallySelect") && scene.pageArgs != null) {
 			int index = 0;
 			args = new object[scene.pageArgs.Count];
-			foreach(object obj in scene.pageArgs) {
-				args[index] = obj;
+			foreach(object pageArg in scene.pageArgs) {
+				args[index] = pageArg;
 				index++;
 			}
 		}
@@ -148,13 +148,13 @@ public class MissionManager : BaseSceneManager
 		}
 	}
 	
-	public void SetBackBtnActivity(bool flag)
+	public void SetBackBtnActivity(bool active)
 	{
 	}
 
-	public void SetMenuBtnActivity(bool flag)
+	public void SetMenuBtnActivity(bool active)
 	{
-		menu_button.SetActive(flag);
+		menu_button.SetActive(active);
 	}
 
 	public void ModifySceneHistoryForResultMissionList()
