@@ -363,12 +363,12 @@ public class MapViewController : BaseViewController
         return stageArray;
     }
 
-    private void ChangeMapContentActivity(bool flag)
+    private void ChangeMapContentActivity(bool active)
     {
-        this.anchor_top.SetActive(flag);
-        this.anchor_center.SetActive(flag);
-        this.anchor_bottom_left.SetActive(flag);
-        this.anchor_buttom_right.SetActive(flag);
+        this.anchor_top.SetActive(active);
+        this.anchor_center.SetActive(active);
+        this.anchor_bottom_left.SetActive(active);
+        this.anchor_buttom_right.SetActive(active);
     }
 
     private void SetMissionNameOnLabel(int flagNo)
