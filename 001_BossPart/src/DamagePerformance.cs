@@ -227,16 +227,16 @@ public class DamagePerformance : MonoBehaviour {
 		{
 			// This waits until every spawned bullet has been destroyed, whether by a hit or by its
 			// 3 second lifetime. Unity's null check on a destroyed object makes this test work.
-			bool flag = true;
+			bool all_destroyed = true;
 			// 蜈ｨ蠑ｾ襍ｰ邱壿◆繧企壼ｽ｢縺ｧ陦晉ｮ℃侭謇譎ら嶌谿九ｊ蠑ｾ蟇ｾ遲匁署
 			foreach (GameObject attack_object in attack_object_list) {
 				if (attack_object) {
-					flag = false;
+					all_destroyed = false;
 					break;
 				}
 			}
 			
-			if (flag) {
+			if (all_destroyed) {
 				// Destroying the component triggers OnDestroy, which also removes any leftover
 				// bullets.
 				Destroy(this);
