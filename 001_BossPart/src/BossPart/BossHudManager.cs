@@ -119,14 +119,14 @@ namespace BossPart
 			}
 		}
 
-		public void AddSkillPoint(int num, int point)
+		public void AddSkillPoint(int slot, int point)
 		{
 			if (!IsAddSkillPoint)
 			{
 				return;
 			}
 
-			var bpd = m_pBattleWork.Model.battle_party_data[num];
+			var bpd = m_pBattleWork.Model.battle_party_data[slot];
 			frameViewController.AddSkillPoint(bpd, point);
 		}
 
