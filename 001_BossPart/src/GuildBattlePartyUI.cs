@@ -313,31 +313,31 @@ public class GuildBattlePartyUI : BaseViewController
 	/// <summary>
 	/// 戦力からランクに変換
 	/// </summary>
-	public static int NumToRank(int num)
+	public static int NumToRank(int power)
 	{
 		// Upper bounds are exclusive: 2999 gives 1, 3000 gives 2, 80000 and above give 7. Negative
 		// values give 1.
-		if(num < 3000)
+		if(power < 3000)
 		{
 			return 1;
 		}
-		else if(num < 8000)
+		else if(power < 8000)
 		{
 			return 2;
 		}
-		else if(num < 13000)
+		else if(power < 13000)
 		{
 			return 3;
 		}
-		else if(num < 25000)
+		else if(power < 25000)
 		{
 			return 4;
 		}
-		else if(num < 40000)
+		else if(power < 40000)
 		{
 			return 5;
 		}
-		else if(num < 80000)
+		else if(power < 80000)
 		{
 			return 6;
 		}
@@ -348,11 +348,9 @@ public class GuildBattlePartyUI : BaseViewController
 	/// <summary>
 	/// 戦力画像名取得
 	/// </summary>
-	public static string NumToSpriteName(int num)
+	public static string NumToSpriteName(int power)
 	{
-		var rank = NumToRank(num);
-		
-		return RankToSpriteName(rank);
+		return RankToSpriteName(NumToRank(power));
 	}
 	
 	/// <summary>
