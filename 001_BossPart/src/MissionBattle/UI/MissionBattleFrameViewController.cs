@@ -100,14 +100,14 @@ namespace MissionBattle.UI
 			b_mb_g_hl.SetG(point);
 		}
 
-		public void SetWood(int num) {
+		public void SetWood(int point) {
 			// Only the handler's reward value is set here; nothing is shown or animated by this
 			// call.
-			b_mb_wt_hl.rewardPoint = num;
+			b_mb_wt_hl.rewardPoint = point;
 		}
 
-		public void SetGold(int num) {
-			b_mb_gt_hl.rewardPoint = num;
+		public void SetGold(int point) {
+			b_mb_gt_hl.rewardPoint = point;
 		}
 
 		public void SetCountEnemy(int count) {
