@@ -74,11 +74,11 @@ public class AddShipEffect : MonoBehaviour {
 		}
 
 		int i=0;
-		foreach(GameObject obj in ship_obj) {
+		foreach(GameObject ship in ship_obj) {
 			if (passage_timer[i].IsTime()) {
 				GameObject ef = Object.Instantiate(add_effect_prf) as GameObject;
 
-				ShipControlBase ssc = (ShipControlBase)obj.GetComponent<ShipControlBase>();
+				ShipControlBase ssc = (ShipControlBase)ship.GetComponent<ShipControlBase>();
 				// Bounds are recalculated on every spawn so that moving or relocated ships get
 				// hits on their current shape.
 				ssc.battle_ship_info.CalcBounds();
