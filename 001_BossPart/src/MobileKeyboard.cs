@@ -141,10 +141,10 @@ public class MobileKeyboard : MonoBehaviour
 		}
 	}
 
-	private void OnPress(bool flag)
+	private void OnPress(bool isPressed)
 	{
-		// Opens on release, when flag is false, not on press; each opening starts from empty text.
-		if (!flag) {
+		// Opens on release, when isPressed is false, not on press; each opening starts from empty text.
+		if (!isPressed) {
 			Debug.Log ( "OpenKeyboard");
 			keyboard = TouchScreenKeyboard.Open(
 				String.Empty, keyboardType, AutoCorrenction, MultiLine, Secure, Alert);
