@@ -164,9 +164,9 @@ public class GachaPage_TopBonusSheet : MonoBehaviour
 		SetEnableBonusSheetButton(true);
 	}
 
-	public void SetActiveBonusSheet(bool flag)
+	public void SetActiveBonusSheet(bool active)
 	{
-		bonusSheetObject.SetActive(flag);
+		bonusSheetObject.SetActive(active);
 	}
 
 	public void OnBonusSheetInfoButton()
