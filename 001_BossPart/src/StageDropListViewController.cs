@@ -52,13 +52,13 @@ public class StageDropListViewController : BaseViewController {
 		if (conditionGrid.gameObject.transform.IsChildOf (conditionGrid.gameObject.transform) ||
 		    luckGrid.gameObject.transform.IsChildOf (luckGrid.gameObject.transform)) 
 		{
-			foreach (Transform n in this.conditionGrid.gameObject.transform)
+			foreach (Transform child in this.conditionGrid.gameObject.transform)
 			{
-				GameObject.Destroy(n.gameObject);
+				GameObject.Destroy(child.gameObject);
 			}
-			foreach (Transform n in this.luckGrid.gameObject.transform)
+			foreach (Transform child in this.luckGrid.gameObject.transform)
 			{
-				GameObject.Destroy(n.gameObject);
+				GameObject.Destroy(child.gameObject);
 			}
 			EndDestroy = this.SetDropList;
 			this.StartCoroutine("ChildDestroyEnd");
@@ -425,16 +425,16 @@ public class StageDropListViewController : BaseViewController {
 	{
 		if (conditionGrid.gameObject.transform.IsChildOf (conditionGrid.gameObject.transform)) 
 		{
-			foreach (Transform n in this.conditionGrid.gameObject.transform)
+			foreach (Transform child in this.conditionGrid.gameObject.transform)
 			{
-				GameObject.Destroy(n.gameObject);
+				GameObject.Destroy(child.gameObject);
 			}
 		}
 		if (luckGrid.gameObject.transform.IsChildOf (luckGrid.gameObject.transform)) 
 		{
-			foreach (Transform n in this.luckGrid.gameObject.transform)
+			foreach (Transform child in this.luckGrid.gameObject.transform)
 			{
-				GameObject.Destroy(n.gameObject);
+				GameObject.Destroy(child.gameObject);
 			}
 		}
 	}
