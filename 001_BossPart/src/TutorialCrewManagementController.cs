@@ -358,11 +358,11 @@ public class TutorialCrewManagementController : MonoBehaviour
 	private void SetAnimFinishedRedraw()
 	{
 		int cnt = 0;
-		foreach(var obj in this.targetAnimObj)
+		foreach(var animObj in this.targetAnimObj)
 		{
-			if(obj)
+			if(animObj)
 			{
-				AnimFinishedRedraw animFinishedRedraw = obj.AddComponent<AnimFinishedRedraw>();
+				AnimFinishedRedraw animFinishedRedraw = animObj.AddComponent<AnimFinishedRedraw>();
 				animFinishedRedraw.AddRedrawTarget(targetRedrawObj[cnt]);
 				cnt++;
 			}
