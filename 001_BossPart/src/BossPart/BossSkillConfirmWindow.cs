@@ -52,12 +52,12 @@ public class BossSkillConfirmWindow : MessageWindow {
 		// Touch input stays off until No or Close turns it back on.
 		BossTouchManager.Instance.IsTouchEnable = false;
 
-		string str = skill_name + "\n" + desc;
+		string message = skill_name + "\n" + desc;
 
 		 // 便利なのでInit使わなくてもOKにした
 		 // 2列目に文字を渡すと2行あることになり、ウィンドウが大きくなる
 		base.Open(
-			str,	string.Empty,
+			message,	string.Empty,
 			string.Empty,	string.Empty,
 			string.Empty,		null,
 			null,	null,
@@ -72,12 +72,12 @@ public class BossSkillConfirmWindow : MessageWindow {
 	public void Open(string skill_name, string desc) {
 		BossTouchManager.Instance.IsTouchEnable = false;
 
-		string str = skill_name + "\n" + desc + "\n\n" + "発動しますか？";
+		string message = skill_name + "\n" + desc + "\n\n" + "発動しますか？";
 
 		 // 便利なのでInit使わなくてもOKにした
 		 // 2列目に文字を渡すと2行あることになり、ウィンドウが大きくなる
 		base.Open(
-			str,	SystemStrings.No,
+			message,	SystemStrings.No,
 			string.Empty,	SystemStrings.Yes,
 			string.Empty,		CallbackNo,
 			null,	CallbackYes,
