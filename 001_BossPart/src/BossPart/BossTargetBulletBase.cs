@@ -224,8 +224,8 @@ namespace BossPart
                             // mark before all links are cleared.
                             if( m_pTouchMng.GetLinkNum() > 1 ) {
                                 List<GameObject> obj_list = m_pTouchMng.ObjList;
-                                GameObject obj = obj_list[obj_list.Count - 1];
-                                BossTargetMark mark = obj.GetComponent<BossTargetMark>();
+                                GameObject last_mark_obj = obj_list[obj_list.Count - 1];
+                                BossTargetMark mark = last_mark_obj.GetComponent<BossTargetMark>();
 
                                 Vector3 kill_lockon_pos = mark.target_mark.transform.localPosition;
                                 GameObject kill_lockon_effect = MonoBehaviour.Instantiate(m_pEffectMng.prf_target_break)as GameObject;
