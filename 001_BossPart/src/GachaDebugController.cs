@@ -56,19 +56,19 @@ public class GachaDebugController : MonoBehaviour
 
 	public void OnSubmitSlotRarity()
 	{
-		string str = UIInput.current.value;
+		string input_text = UIInput.current.value;
 		// Applies the value only when it comes from this field, since UIInput.current may belong
 		// to another input; int.Parse throws on non-numeric text.
 		if (this.SlotRarityUIInput.selected) {
-			slot_rarity = int.Parse(str);
+			slot_rarity = int.Parse(input_text);
 		}
 	}
 
 	public void OnSubmitSlotResultId()
 	{
-		string str = UIInput.current.value;
+		string input_text = UIInput.current.value;
 		if (this.SlotResultIDUIInput.selected) {
-			slot_result_id = int.Parse(str);
+			slot_result_id = int.Parse(input_text);
 		}
 	}
 
