@@ -103,7 +103,7 @@ namespace MissionBattle.Follower.Shot
         // 戻り値	なし
         // 引数		bool flag		ON→true OFF→false
         //=========================================================================
-        public void SetColliderEnable(bool flag)
+        public void SetColliderEnable(bool enable)
         {
             if (m_pSphereCollider == null)
             {
@@ -111,7 +111,7 @@ namespace MissionBattle.Follower.Shot
             }
             if (m_pSphereCollider != null)
             {
-                m_pSphereCollider.enabled = flag;
+                m_pSphereCollider.enabled = enable;
             }
         }
 
