@@ -169,9 +169,9 @@ namespace MissionBattle.UI
 					effect.alpha = 1f;
 					
 					// Sprite i holds the 10^i digit, e.g. 47 gives 7 for i=0 and 4 for i=1.
-					int num = Mathf.FloorToInt(chain_num/Mathf.Pow(10f,(float)i))% 10;
-					main.spriteName = "num_chain_" + num.ToString();
-					effect.spriteName = "num_chain_" + num.ToString() + "_effect";
+					int digit_value = Mathf.FloorToInt(chain_num/Mathf.Pow(10f,(float)i))% 10;
+					main.spriteName = "num_chain_" + digit_value.ToString();
+					effect.spriteName = "num_chain_" + digit_value.ToString() + "_effect";
 					//色を変える処理
 					SetChainColor(effect,chain_num);
 					
