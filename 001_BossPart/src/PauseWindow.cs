@@ -16,10 +16,10 @@ public class PauseWindow : MessageWindow
 		BaseSingleton<MissionBattleManager>.Instance.IsPause = true;
 		BaseSingleton<MissionBattleManager>.Instance.mission_battle_frame_view_controller.mb_m_vc.SetBtnPauseEnable(false);
 
-        UILabel item_name;
-        var item = window_item.transform.FindChild("LabelStage");
-        item_name = item.GetComponent<UILabel>();
-        item_name.text = stageName;
+        UILabel stage_label;
+        var stage_label_tr = window_item.transform.FindChild("LabelStage");
+        stage_label = stage_label_tr.GetComponent<UILabel>();
+        stage_label.text = stageName;
 
         mCallback = callBack;
         window_component.Open();
@@ -29,9 +29,9 @@ public class PauseWindow : MessageWindow
     {
         base.Awake();
 		
-		var obj = ResourceLoader.Load<GameObject>("Prefabs/Quest/UI/PauseWindow");
-		window_item = GameObject.Instantiate(obj);
-		obj = null;
+		var prefab = ResourceLoader.Load<GameObject>("Prefabs/Quest/UI/PauseWindow");
+		window_item = GameObject.Instantiate(prefab);
+		prefab = null;
         WindowParts parts = new WindowParts();
 		parts.Init(window_item);
 
