@@ -195,8 +195,8 @@ namespace BossPart
 
 			//攻撃力は本来は敵キャラ攻撃力	* ローテ攻撃力
 			//シーケンスはNVDBに保存されていないのでこの段階で算出
-			float num = 1.0f;
-			long attack_damage = (long)(m_pEnemyShipCtrl.enemy_ship_info.attack * num);
+			float power = 1.0f;
+			long attack_damage = (long)(m_pEnemyShipCtrl.enemy_ship_info.attack * power);
 			//ダメージ管理オブジェクトを作成
 			AttackDamageObject ado = new AttackDamageObject(attack_damage, this.gameObject, BossQuestBattleManager.Instance.player_ship);
 			int ado_id = AttackDamageManager.Instance.AddAttackDamageObject(ado);
