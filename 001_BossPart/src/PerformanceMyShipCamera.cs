@@ -157,8 +157,8 @@ public class PerformanceMyShipCamera : PerformanceBase
 			return;
 		}
 
-		Vector3 aaa = main_camera.transform.position;
-		Debug.Log(aaa);
+		Vector3 main_camera_pos = main_camera.transform.position;
+		Debug.Log(main_camera_pos);
 		// Pan speed scales with frame time. The negative sign moves the camera against the finger
 		// so the scene follows the drag.
 		float wide = Time.deltaTime * delta_position.x;
