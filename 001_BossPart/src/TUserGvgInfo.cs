@@ -21,23 +21,23 @@ public class TUserGvgInfo
 		endTime = new List<DateTime>();
 		for ( int cnt = 0 ; cnt < data.Count ; ++cnt )
 		{
-			Dictionary<string, object> temp = (Dictionary<string, object>)data[ cnt ];
-			if ( temp.ContainsKey( "from_time" ) )
+			Dictionary<string, object> period = (Dictionary<string, object>)data[ cnt ];
+			if ( period.ContainsKey( "from_time" ) )
 			{
-				string tempE = DictionaryExtension.GetObject<string>( temp, "from_time" );
-				string tempF = DictionaryExtension.GetObject<string>( temp, "to_time" );
-				DateTime tE;
-				if ( !DateTime.TryParse( tempE, out tE ) )
+				string fromText = DictionaryExtension.GetObject<string>( period, "from_time" );
+				string toText = DictionaryExtension.GetObject<string>( period, "to_time" );
+				DateTime fromTime;
+				if ( !DateTime.TryParse( fromText, out fromTime ) )
 				{
 					continue;
 				}
-				DateTime tF;
-				if ( !DateTime.TryParse( tempF, out tF ) )
+				DateTime toTime;
+				if ( !DateTime.TryParse( toText, out toTime ) )
 				{
 					continue;
 				}
-				entryTime.Add( tE );
-				endTime.Add( tF );
+				entryTime.Add( fromTime );
+				endTime.Add( toTime );
 			}
 		}
 	}
