@@ -46,11 +46,11 @@ public class AwakeSkillCutin
 		animCharaCutin = goCharaCutinMain.GetComponent<Animator>();
 
 		{
-			AudioSource audioS = goCharaCutinMain.transform.Find("Animation/Sound/SE_Cutin01").GetComponent<AudioSource>();
-			audioS.clip = SoundManager.GetSoundClip("se_2135");
+			AudioSource seCutin01 = goCharaCutinMain.transform.Find("Animation/Sound/SE_Cutin01").GetComponent<AudioSource>();
+			seCutin01.clip = SoundManager.GetSoundClip("se_2135");
 			
-			AudioSource audioS2 = goCharaCutinMain.transform.Find("Animation/Sound/SE_Cutin02").GetComponent<AudioSource>();
-			audioS2.clip = SoundManager.GetSoundClip("se_1013");
+			AudioSource seCutin02 = goCharaCutinMain.transform.Find("Animation/Sound/SE_Cutin02").GetComponent<AudioSource>();
+			seCutin02.clip = SoundManager.GetSoundClip("se_1013");
 		}
 		
 		
