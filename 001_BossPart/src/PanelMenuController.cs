@@ -185,21 +185,21 @@ public class PanelMenuController : MonoBehaviour
                     MissionDataEscape();
 
                     string uri = selectedScene as string;
-                    string com = "?";
+                    string separator = "?";
                     // The mission flag is added with "&" when the URL already has a query string,
                     // and with "?" otherwise.
                     if (uri.IndexOf("?") >= 0)
                     {
-                        com = "&";
+                        separator = "&";
                     }
 
                     if (TFSceneManager.loadedLevelName == "Mission")
                     {
-                        uri += com + "mission_flg=1";
+                        uri += separator + "mission_flg=1";
                     }
                     else if (TFSceneManager.loadedLevelName == "LimitMission")
                     {
-                        uri += com + "mission_flg=3";
+                        uri += separator + "mission_flg=3";
                     }
                     else if (this.baseSceneManager != null && IgnorePageSceneManager.PushSceneCheck(TFSceneManager.loadedLevelName, this.baseSceneManager.PageMoveCategory, string.Empty))
                     {
