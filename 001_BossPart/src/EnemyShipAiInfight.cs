@@ -44,27 +44,27 @@ public class EnemyShipAiInfight : EnemyShipAiBase
 
 		Camera camera = m_pQuestCameraMng.cam_main;
 
-		MoveTarget mt = new MoveTarget ();
+		MoveTarget next_target = new MoveTarget ();
 		switch (step) {
 		case STEP.INIT:
 		{
 			// The cross product's y sign tells which side of the camera the player's heading
 			// points to, so the first target is placed on that side.
-			Vector3 cr = Vector3.Cross( m_pBattleMng.player_ship.transform.forward , camera.transform.forward );
-			if( cr.y >= 0.0f )
+			Vector3 cross = Vector3.Cross( m_pBattleMng.player_ship.transform.forward , camera.transform.forward );
+			if( cross.y >= 0.0f )
 			{
-				mt.tx = EnemyShipAiBase.TARGET_X.RIGHT;
+				next_target.tx = EnemyShipAiBase.TARGET_X.RIGHT;
 			}
 			else
 			{
-				mt.tx = EnemyShipAiBase.TARGET_X.LEFT;
+				next_target.tx = EnemyShipAiBase.TARGET_X.LEFT;
 			}
 			
 			// Random.Range with int bounds excludes the max, so this picks 0..2 and the next line
 			// 0..1.
-			mt.ty = ( EnemyShipAiBase.TARGET_Y )UnityEngine.Random.Range( 0, 3 );
-			mt.tz = ( EnemyShipAiBase.TARGET_Z )UnityEngine.Random.Range( 0, 2 );
-			move_target = mt;
+			next_target.ty = ( EnemyShipAiBase.TARGET_Y )UnityEngine.Random.Range( 0, 3 );
+			next_target.tz = ( EnemyShipAiBase.TARGET_Z )UnityEngine.Random.Range( 0, 2 );
+			move_target = next_target;
 
 			// Overwritten with 0 in MOVE_PHASE on the next frame, so this value never drives a
 			// shot.
@@ -79,8 +79,8 @@ public class EnemyShipAiInfight : EnemyShipAiBase
 			// Int Range excludes the upper bound, so select always indexes inside the list; an
 			// empty list would throw here.
 			int select = UnityEngine.Random.Range( 0, list.Count );
-			mt = list[ select ];
-			move_target = mt;
+			next_target = list[ select ];
+			move_target = next_target;
 			DebugUtils.Log( move_target );
 
 			move_timer = 0.0f;
