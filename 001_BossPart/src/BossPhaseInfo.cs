@@ -74,8 +74,8 @@ public class BossPhaseInfo
             if (lesserJson.ContainsKey("1") && !lesserJson["1"].GetType().Equals(typeof(List<object>)))
             {
                 // Only the entry under key "1" is read.
-                Dictionary<string, object> tmp = lesserJson.GetObject<Dictionary<string, object>>("1", true);
-                this.lesser_enemy_info.SetInfo(tmp);
+                Dictionary<string, object> lesserEnemyJson = lesserJson.GetObject<Dictionary<string, object>>("1", true);
+                this.lesser_enemy_info.SetInfo(lesserEnemyJson);
                 this.HasLesserEnemy = true;
             }
         }
