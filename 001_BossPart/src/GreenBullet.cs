@@ -24,11 +24,11 @@ public class GreenBullet : TargetBulletBase
 		// GreenBullet特有情報の設定
 		//---------------------
 		// 弾のRigityBodyを取得
-		Rigidbody ro = gameObject.GetComponent<Rigidbody>();
-		if (ro != null)
+		Rigidbody rigid = gameObject.GetComponent<Rigidbody>();
+		if (rigid != null)
 		{
 			// The low mass keeps collision pushes small.
-			ro.mass = 0.1f;
+			rigid.mass = 0.1f;
 		}
 	}
 
