@@ -17,8 +17,8 @@ public class ItemAlertUI : MonoBehaviour
 
     public void UpdateInfo(int chara_id, GachaResultModel.GachaResultDetail result)
     {
-        string name = result.name;
-        string label = this.textTemplate.Replace ("{{name}}", name);
+        string charaName = result.name;
+        string label = this.textTemplate.Replace ("{{name}}", charaName);
         this.AlertLabel.text = label;
 		string item_name = result.item_container.name;
         this.ItemLabel.text = item_name;
