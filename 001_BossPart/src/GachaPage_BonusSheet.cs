@@ -191,17 +191,17 @@ public class GachaPage_BonusSheet : MonoBehaviour {
                     }
 
 	                var item = sheetObject.ItemInfo[index];
-	                var sp = item.transform.Find("RouletteFlash").gameObject;
+	                var flashObj = item.transform.Find("RouletteFlash").gameObject;
 
-	                if(!sp.activeSelf)
+	                if(!flashObj.activeSelf)
 	                {
-	                    sp.SetActive(true);
+	                    flashObj.SetActive(true);
 	                }
 	                else
 	                {
 	                    // Restarts the flash on a slot that is already lit so repeated passes show
 	                    // again.
-	                    var anim = sp.GetComponent<Animator>();
+	                    var anim = flashObj.GetComponent<Animator>();
 	                    anim.SetTime(0);
 	                }
                 break;
