@@ -53,9 +53,9 @@ public class PartsResetConfirmWindow : MessageWindow
 	{
 		base.Awake();
 
-		var t = ResourceLoader.Load<GameObject>("Prefabs/Dock/UI/PartsResetConfirmView", false, false);
-		partsChangeConfirmView = Object.Instantiate(t);
-		t = null;
+		var prefab = ResourceLoader.Load<GameObject>("Prefabs/Dock/UI/PartsResetConfirmView", false, false);
+		partsChangeConfirmView = Object.Instantiate(prefab);
+		prefab = null;
 	}
 
 	public override void Start()
