@@ -35,7 +35,7 @@ namespace MissionBattle.Follower.Player
 
 			// Defence applies when its type is NORMAL or its name contains the name of the current
 			// mode's type, 2 in rush or burst and 1 otherwise.
-			BaseBattleShipInfo.DEFENSE_TYPE playerState = (BaseBattleShipInfo.DEFENSE_TYPE)(rmm.IsBurst || rmm.IsRush ? 2 : 1);
+			BaseBattleShipInfo.DEFENSE_TYPE playerState = rmm.IsBurst || rmm.IsRush ? BaseBattleShipInfo.DEFENSE_TYPE.RUSH : BaseBattleShipInfo.DEFENSE_TYPE.NORMAL;
 			long calcDef = 0;
 			if(targetControl.shipInfo.defense_type == BaseBattleShipInfo.DEFENSE_TYPE.NORMAL)
 			{
