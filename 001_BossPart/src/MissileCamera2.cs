@@ -110,13 +110,13 @@ public class MissileCamera2 : EffectCameraBase{
 					continue;
 				}
 
-				NormalMissile miss = (NormalMissile)missiles[i];
-				if(miss.IsUpper == true)
+				NormalMissile missile = (NormalMissile)missiles[i];
+				if(missile.IsUpper == true)
 				{
-					look_ctr += miss.transform.position;
+					look_ctr += missile.transform.position;
 					count++;
-					on_missile_camera = miss.gameObject;
-					Rigidbody rigid = miss.GetComponent<Rigidbody>();
+					on_missile_camera = missile.gameObject;
+					Rigidbody rigid = missile.GetComponent<Rigidbody>();
 					if(rigid.velocity.y >= 0)
 					{
 						// Any upper missile still rising keeps the camera in this step.
