@@ -119,7 +119,7 @@ public class MenuGiftData : MonoBehaviour
 				continue;
 			}
 
-			var old = activeWindow;
+			var prevWindow = activeWindow;
 
 			// Type 1 is a text-only message shown in the message window; every other type uses the
 			// gift window with an item image.
@@ -134,7 +134,7 @@ public class MenuGiftData : MonoBehaviour
 
 
 			// 同じウィンドウだったら、リセットイベントを起こす
-			if(old.name == activeWindow.name) {
+			if(prevWindow.name == activeWindow.name) {
 				// The same window is already open, so only its content is reset rather than
 				// closing and reopening it.
 				activeWindow.GetComponent< PlayMakerFSM >().SendEvent("GoResetWindow");
