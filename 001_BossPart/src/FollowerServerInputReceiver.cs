@@ -12,13 +12,13 @@ public class FollowerServerInputReceiver : MonoBehaviour {
 	/// the field is cleared after a non-empty submit.
 	/// </summary>
 	public void OnSubmit() {
-		string v = UIInput.current.value;
-		if (v == string.Empty) {
+		string serverIp = UIInput.current.value;
+		if (serverIp == string.Empty) {
 			Debug.Log("text is null.");
 			return ;
 		}
 		if( uiInput.isSelected ) {
-			PlayerPrefs.SetString("SERVER_IP", v );
+			PlayerPrefs.SetString("SERVER_IP", serverIp );
 		}
 		uiInput.value = string.Empty;
 	}
