@@ -409,15 +409,15 @@ public class GvGManager : MonoBehaviour {
 	private void OnBattleJoinFeedReceived(object sender, BattleJoinFeedEventArgs e) {
 		// Keys are user IDs. A key of -1 ends the whole handler, which skips any later entries and
 		// the window update for this feed.
-		foreach (KeyValuePair<int, UserStatusJson> m in e.result.userStatus) {
-			UserStatusJson userStatus = m.Value;
-			if (m.Key == -1) {
+		foreach (KeyValuePair<int, UserStatusJson> entry in e.result.userStatus) {
+			UserStatusJson userStatus = entry.Value;
+			if (entry.Key == -1) {
 				// 利用していないソースと判断.
 				return;
 			}
 			// The lookup is used without a null check, so every key other than -1 must be a member
 			// of the current fieldStatus.
-			MemberStatus member = fieldStatus.GetMemberStatusByUserID(m.Key);
+			MemberStatus member = fieldStatus.GetMemberStatusByUserID(entry.Key);
 			member.online = userStatus.online;
 		}
 		uiManager.fieldStatusWindow.UpdateMemberStatus(fieldStatus);
