@@ -261,12 +261,12 @@ public class MenuTutorialViewController : BaseViewController
 				// Shows a fixed countdown: 30 and 0 formatted with D2 give "30:00".
 				button_FleetBattle.transform.FindChild ("Label_Time").GetComponent <UILabel> ().text 	= string.Format ("{0:D2}", 30) + ":" + string.Format ("{0:D2}", 0);
 
-				UISprite cover1								= button_FleetBattle.transform.FindChild ("Button_Cover").GetComponent <UISprite> ();
+				UISprite cover								= button_FleetBattle.transform.FindChild ("Button_Cover").GetComponent <UISprite> ();
 				// 0xFB, 0xFF, 0x00 divided by 255 gives roughly (0.98, 1, 0), a yellow tint for
 				// hover and press.
 				button_FleetBattle.GetComponent <UIButton> ().hover								= new Color (0xFB / 255.0f, 0xFF / 255.0f, 0x00 / 255.0f);
 				button_FleetBattle.GetComponent <UIButton> ().pressed							= new Color (0xFB / 255.0f, 0xFF / 255.0f, 0x00 / 255.0f);
-				cover1.spriteName = "but_fleet_battle_on";
+				cover.spriteName = "but_fleet_battle_on";
 
 				button_FleetBattle.transform.FindChild ("Effect").gameObject.SetActive (true);
 			}
@@ -367,11 +367,11 @@ public class MenuTutorialViewController : BaseViewController
 	public void InitFleetBattle()
 	{
 		SetButtonGuildDisable(true);
-			UISprite cover1											= button_FleetBattle.transform.FindChild ("Button_Cover").GetComponent <UISprite> ();
+			UISprite cover											= button_FleetBattle.transform.FindChild ("Button_Cover").GetComponent <UISprite> ();
 			button_FleetBattle.GetComponent <UIButton> ().hover		= new Color (0xFB/255.0f,0xFF/255.0f,0x00/255.0f);
 			button_FleetBattle.GetComponent <UIButton> ().pressed	= new Color (0xFB/255.0f,0xFF/255.0f,0x00/255.0f);
 
-			cover1.spriteName ="but_fleet_battle_on";
+			cover.spriteName ="but_fleet_battle_on";
 			button_FleetBattle.transform.FindChild ("Effect").gameObject.SetActive (true);
 			// The leading colon is part of the label text: formatting 1 and 0 with D2 produces
 			// ":01:00".
