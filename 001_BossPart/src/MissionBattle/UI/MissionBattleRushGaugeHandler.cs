@@ -431,13 +431,13 @@ namespace MissionBattle.UI
 		
 		public void SetTutorialRushEvent()
 		{
-			System.Collections.Generic.List<EventDelegate> ed = new System.Collections.Generic.List<EventDelegate>();
-			EventDelegate e = new EventDelegate();
-			e.target = this;
-			e.methodName = "RunRushTutorial";
-			ed.Add(e);
+			System.Collections.Generic.List<EventDelegate> delegates = new System.Collections.Generic.List<EventDelegate>();
+			EventDelegate eventDelegate = new EventDelegate();
+			eventDelegate.target = this;
+			eventDelegate.methodName = "RunRushTutorial";
+			delegates.Add(eventDelegate);
 			// Replaces every click handler with the tutorial handler, found by method name.
-			btnRush.onClick = ed;
+			btnRush.onClick = delegates;
 		}
 		
 		/// <summary>
