@@ -39,8 +39,8 @@ public class MShipPlanReword : BaseMasterModel
         // Every column must be present in data; a missing key throws from the dictionary indexer.
         foreach (string name in column_names)
         {
-            System.Reflection.FieldInfo f = this.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            this.SetValueForMember(name, data[name], f);
+            System.Reflection.FieldInfo field = this.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            this.SetValueForMember(name, data[name], field);
         }
 
     }
