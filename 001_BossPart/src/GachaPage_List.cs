@@ -274,9 +274,9 @@ public class GachaPage_List : MonoBehaviour {
 
     void SetButtonPosX(UIButton btn, int posX)
     {
-        Vector3 vec = btn.transform.localPosition;
-        vec.x = posX;
-        btn.transform.localPosition = vec;
+        Vector3 pos = btn.transform.localPosition;
+        pos.x = posX;
+        btn.transform.localPosition = pos;
     }
     #endregion
 
