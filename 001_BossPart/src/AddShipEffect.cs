@@ -78,7 +78,7 @@ public class AddShipEffect : MonoBehaviour {
 			if (passage_timer[i].IsTime()) {
 				GameObject ef = Object.Instantiate(add_effect_prf) as GameObject;
 
-				ShipControlBase ssc = (ShipControlBase)ship.GetComponent<ShipControlBase>();
+				ShipControlBase ssc = ship.GetComponent<ShipControlBase>();
 				// Bounds are recalculated on every spawn so that moving or relocated ships get
 				// hits on their current shape.
 				ssc.battle_ship_info.CalcBounds();
