@@ -113,7 +113,7 @@ public class BattleSceneManager : MonoBehaviour
 		// GetMyIndex is 0 while GetMyNetId returns -1, so the player always takes ShipBase000 and
 		// the rival ShipBase001.
 		pos_obj = GameObject.Find("ShipBase00" + GetMyIndex());
-		gamework.my_ship_info.LoadPrefab(27);//my_shipはdummyはつけない
+		gamework.my_ship_info.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);//my_shipはdummyはつけない
 		gamework.my_ship_info.obj_ship.transform.position = pos_obj.transform.position;
 		gamework.my_ship_info.obj_ship.transform.rotation = pos_obj.transform.rotation;
 		gamework.my_ship_info.obj_ship.transform.parent = pos_obj.transform;
@@ -123,7 +123,7 @@ public class BattleSceneManager : MonoBehaviour
 		// Random.Range with ints excludes the upper bound, so the rival name is one of ship000 to
 		// ship014.
 		gamework.rival_ship_info.SetDummyPartsName("ship" + UnityEngine.Random.Range(0, 15).ToString("d3"));
-		gamework.rival_ship_info.LoadPrefab(28);
+		gamework.rival_ship_info.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 		gamework.rival_ship_info.obj_ship.transform.position = pos_obj.transform.position;
 		gamework.rival_ship_info.obj_ship.transform.rotation = pos_obj.transform.rotation;
 		gamework.rival_ship_info.obj_ship.transform.parent = pos_obj.transform;
