@@ -30,7 +30,7 @@ namespace BossPart
 		/// </summary>
 		public void Init ()
 		{
-			GameObject obj = (GameObject)ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/effect_chain",false,false);
+			GameObject obj = ResourceLoader.Load<GameObject>("Prefabs/SpriteAnimation/effect_chain",false,false);
 			this.chain = (GameObject)GameObject.Instantiate(obj);
 			this.chain.SetActive(false);
 			// The plate is put under the HUD's top-left anchor; BossHudManager must exist before
