@@ -42,7 +42,7 @@ namespace BossPart {
 			ship.transform.parent = ship_base.transform;
 			// Layer 28 is set directly; it must match the layer used by collision and camera
 			// settings.
-			ship.layer = 28;
+			ship.layer = AttackObject.ENEMY_SHIP_LAYER;
 			var rigidbody = ship.GetComponent<Rigidbody> ();
 			rigidbody.useGravity = false;
 
