@@ -244,7 +244,7 @@ namespace BossPart
 
 				// The ships wait 1000 units above the origin, inactive, until the battle uses
 				// them.
-				pInfo.LoadPrefab(28);
+				pInfo.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 
 				if (pInfo.obj_ship != null)
 				{
