@@ -107,10 +107,10 @@ namespace BossPart
 			AttackObject.IgnoreCollisionLayer();
 
 			// レイヤ設定によって障害物による味方の弾の退避を行わない。
-			Physics.IgnoreLayerCollision( 28, 28 );
+			Physics.IgnoreLayerCollision( AttackObject.ENEMY_SHIP_LAYER, AttackObject.ENEMY_SHIP_LAYER );
 			// Objects on layer 28 ignore each other and layer 27, which is the layer the player
 			// ship is given below.
-			Physics.IgnoreLayerCollision( 27, 28 );
+			Physics.IgnoreLayerCollision( AttackObject.PLAYER_SHIP_LAYER, AttackObject.ENEMY_SHIP_LAYER );
 
 			this.stage = MissionBattle.MissionBattleManager.Instance.stage;
 			this.stage_velocity = MissionBattle.MissionBattleManager.Instance.stage_velocity;
@@ -148,7 +148,7 @@ namespace BossPart
 				work.boss_my_ship_info.ShipName = parts_list[0];
 				MissionBattleWork.Instance.Model.my_ship_parts.UpdateBattleShipInfo( work.boss_my_ship_info );
 				// The prefab is loaded on layer 27, the same layer player_ship is set to below.
-				work.boss_my_ship_info.LoadPrefab( 27 );
+				work.boss_my_ship_info.LoadPrefab( AttackObject.PLAYER_SHIP_LAYER );
 				work.boss_my_ship_info.attack = MissionBattleWork.Instance.Model.atatck;
 				work.boss_my_ship_info.max_hp = MissionBattleWork.Instance.Model.hp;
 				work.boss_my_ship_info.now_hp = MissionBattleWork.Instance.Model.hp;
