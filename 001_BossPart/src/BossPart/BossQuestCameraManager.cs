@@ -82,7 +82,7 @@ public class BossQuestCameraManager : MonoBehaviour
         }
 
 		// The collider is put on layer 20, which other code may use to filter it.
-		camera_collider.layer	= 20;
+		camera_collider.layer	= AttackObject.CAMERA_LAYER;
 
 		cam_main = main_camera.GetComponent<UnityEngine.Camera>();
 		cam_main.fieldOfView	= CAMERA_FOV;
