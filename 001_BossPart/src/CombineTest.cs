@@ -48,7 +48,7 @@ public class CombineTest : MonoBehaviour
         work.my_ship_info.max_hp = 1000;
         work.my_ship_info.SetStandardPartsName(shipName);
 
-        GameObject obj_ship = work.my_ship_info.LoadPrefab(27);
+        GameObject obj_ship = work.my_ship_info.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
         obj_ship.transform.position = new Vector3(10, 0, 0);
         var rb = obj_ship.GetComponent<Rigidbody>();
         rb.useGravity = false;
@@ -63,7 +63,7 @@ public class CombineTest : MonoBehaviour
 		// 拠点情報を生成
 		var capital_info = gameObject.AddComponent<CapitalInfo>();
 		capital_info.SetStandardPartsName("capital000");
-		capital_info.LoadPrefab(27);
+		capital_info.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 		capitalObject = capital_info.obj_ship;
 		rb = capital_info.obj_ship.GetComponent<Rigidbody>();
 		rb.useGravity = false;
