@@ -81,7 +81,7 @@ using System;
 			effect_object.name = "EffectObject";
 
 			//--- 被弾時のエフェクト ---//
-			prefab_impact_fire = (GameObject)ResourceLoader.Load<GameObject>(effect_base_path + "/Impact_Fire", false, false);
+			prefab_impact_fire = ResourceLoader.Load<GameObject>(effect_base_path + "/Impact_Fire", false, false);
 
 			//----------------------------------------------
 			//--- EN --- プレハブ 
