@@ -47,7 +47,7 @@ public class EnemyShip : MonoBehaviour
 
 		this.ship = bsi.obj_ship;
 		this.ship.transform.parent = this.ship_base.transform;
-		this.ship.layer = 28;	// 船とは当たり判定したくない為.
+		this.ship.layer = AttackObject.ENEMY_SHIP_LAYER;	// 船とは当たり判定したくない為.
 
 		Rigidbody rb = this.ship.GetComponent<Rigidbody>();
 		rb.useGravity = false;
