@@ -307,7 +307,7 @@ public class EnemyShipManager : MonoBehaviour
 			BattleShipInfo battleShipInfo = m_pBattleWork.enemy_ship_list[i];
 			GameObject shipBase = new GameObject("Enemy" + i.ToString("d3"));
 			enemy_ship_base_list.Add(shipBase);
-			battleShipInfo.LoadPrefab(28);
+			battleShipInfo.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 			battleShipInfo.obj_ship.transform.position = init_pos;
 			battleShipInfo.obj_ship.transform.rotation = Quaternion.identity;
 			battleShipInfo.obj_ship.transform.parent = shipBase.transform;
@@ -1122,7 +1122,7 @@ public class EnemyShipManager : MonoBehaviour
 
 	protected void InitEnemyAttackPhase()
 	{
-		Physics.IgnoreLayerCollision(27, 26, true);
+		Physics.IgnoreLayerCollision(AttackObject.PLAYER_SHIP_LAYER, AttackObject.ENEMY_ATTACK_OBJECT_LAYER, true);
 	}
 
 	protected void UpdateEnemyAttackPhase()
