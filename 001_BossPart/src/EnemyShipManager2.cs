@@ -257,7 +257,7 @@ public class EnemyShipManager2 : BaseSingleton<EnemyShipManager2>
 			// 基礎リストに追加
 			EnemyShipBaseList.Add( new_enemyShipBase );
 
-			si.LoadPrefab( 28 );                             // ここはプレハブのインスタンスを作ってるだけ
+			si.LoadPrefab( AttackObject.ENEMY_SHIP_LAYER );                             // ここはプレハブのインスタンスを作ってるだけ
 
 			// 船の座標を適当に変更しておく
 			si.obj_ship.transform.position			= new_pos;
@@ -367,7 +367,7 @@ public class EnemyShipManager2 : BaseSingleton<EnemyShipManager2>
 	public void InitEnemyAttackPhase()
 	{
 		// ミサイル　と　戦艦部の演出用オブジェクトの衝突を無視させる
-		Physics.IgnoreLayerCollision( 27, 26, true );
+		Physics.IgnoreLayerCollision( AttackObject.PLAYER_SHIP_LAYER, AttackObject.ENEMY_ATTACK_OBJECT_LAYER, true );
 	}
 
 	/// <summary>
