@@ -97,7 +97,7 @@ public partial class GachaResultModel {
         gachaResultDetail.Clear ();
 
         // gachaResultDetail is read without a null check, so the reply must carry this list.
-        var detail = (List<object>) data.GetObject<List<object>>("gachaResultDetail");
+        var detail = data.GetObject<List<object>>("gachaResultDetail");
         foreach (var d in detail) {
             var r = d as Dictionary<string,object>;
             gachaResultDetail.Add (new GachaResultDetail (r));
@@ -114,7 +114,7 @@ public partial class GachaResultModel {
         // The bonus list is optional; when it is absent the list stays empty after the Clear
         // above.
         if(data.GetObject<List<object>>("gachaBonus")!=null){
-            var bonus = (List<object>) data.GetObject<List<object>>("gachaBonus");
+            var bonus = data.GetObject<List<object>>("gachaBonus");
             foreach (var bonusEntry in bonus) {
                 var bonusDic = bonusEntry as Dictionary<string,object>;
                 gachaBonus.Add (new GachaBonus (bonusDic));
