@@ -403,7 +403,7 @@ public class GuildShipManager : MonoBehaviour {
 			BattleShipInfo	bsi = GameWork.Instance.my_ship_info;
 			// 27 is used for own-side loads and 28 for rival loads; the same pair is passed for
 			// the capitals.
-			bsi.LoadPrefab(27);
+			bsi.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 			if(bsi.obj_ship!=null)
 			{
 				bsi.obj_ship.transform.position = init_pos;
@@ -425,7 +425,7 @@ public class GuildShipManager : MonoBehaviour {
 		quat = Quaternion.AngleAxis( -90f, axis );
 		foreach( var shipInfo in my_guild_ship_info ){
 			BattleShipInfo	bsi = shipInfo.bsi;
-			bsi.LoadPrefab(27);
+			bsi.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 			if(bsi.obj_ship!=null){
 				bsi.obj_ship.transform.position = init_pos;
 				// Waits a frame after each successful load to spread the loading across frames.
@@ -442,7 +442,7 @@ public class GuildShipManager : MonoBehaviour {
 		quat = Quaternion.AngleAxis( 90f, axis );
 		foreach( var shipInfo in rival_guild_ship_info ){
 			BattleShipInfo	bsi = shipInfo.bsi;
-			bsi.LoadPrefab(28);
+			bsi.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 			if(bsi.obj_ship!=null){
 				bsi.obj_ship.transform.position = init_pos;
 				yield return null;
@@ -455,7 +455,7 @@ public class GuildShipManager : MonoBehaviour {
 		quat = Quaternion.AngleAxis( -90f, axis );
 		{
 			CapitalInfo	ci = my_capital_info;
-			ci.LoadPrefab(27);
+			ci.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 			if(ci.obj_ship!=null)
 			{
 				ci.obj_ship.transform.position = init_pos;
@@ -476,7 +476,7 @@ public class GuildShipManager : MonoBehaviour {
 		quat = Quaternion.AngleAxis( 90f, axis );
 		{
 			CapitalInfo	ci = rival_capital_info;
-			ci.LoadPrefab(28);
+			ci.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 			if(ci.obj_ship!=null){
 				ci.obj_ship.transform.position = init_pos;
 				GameObject go = ci.obj_ship;
