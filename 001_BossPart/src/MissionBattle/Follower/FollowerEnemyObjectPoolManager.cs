@@ -67,7 +67,7 @@ namespace MissionBattle.Follower
 		private void InitEnemyData(FollowerStageData.FollowerMissionEnemyData enemyData)
 		{
 			loadShip.SetStandardPartsName(enemyData.modelCode);
-			var enemy = loadShip.LoadPrefab(28);
+			var enemy = loadShip.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 
 			if (enemy == null)
 			{
@@ -157,7 +157,7 @@ namespace MissionBattle.Follower
 			}
 
 			loadShip.SetStandardPartsName(modelCode);
-			return loadShip.LoadPrefab(28);
+			return loadShip.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 		}
 
 		/// <summary>
@@ -252,7 +252,7 @@ namespace MissionBattle.Follower
 		private void InitEnemyDataTest(int index)
         {
             loadShip.SetStandardPartsName("ship5001");
-            GameObject enemy = loadShip.LoadPrefab(28);
+            GameObject enemy = loadShip.LoadPrefab(AttackObject.ENEMY_SHIP_LAYER);
 
 			FollowerBattleShipInfo info = enemy.GetComponent<FollowerBattleShipInfo>();
 			info.InitShipStatus(
