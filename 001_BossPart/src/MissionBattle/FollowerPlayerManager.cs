@@ -56,7 +56,7 @@ namespace MissionBattle
 
 			// The returned prefab is parented under loadShip; on null, fbsi is left unset and Init
 			// reports the error.
-			GameObject prefab = loadShip.LoadPrefab(27);
+			GameObject prefab = loadShip.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 			if(prefab == null){
 				return;
 			}
