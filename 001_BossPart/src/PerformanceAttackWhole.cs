@@ -182,13 +182,13 @@ public class PerformanceAttackWhole : PerformanceBase {
 		damage_sprite = new DamageSprite[target_ship.Length];
 		if (index == 0) {
 			if (is_capital) {
-				GuildShipControl gsc = (GuildShipControl)target_ship[0].GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship[0].GetComponent<GuildShipControl>();
 				Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 				damage_sprite[cnt] = gameObject.AddComponent<DamageSprite>();
 				damage_sprite[cnt].Init(point, damage[cnt]);
 			} else {
 				foreach(GameObject ship_obj in target_ship) {
-					GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+					GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 					Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 					damage_sprite[cnt] = gameObject.AddComponent<DamageSprite>();
 					damage_sprite[cnt].Init(point, damage[cnt]);
@@ -197,13 +197,13 @@ public class PerformanceAttackWhole : PerformanceBase {
 			}
 		} else {
 			if (is_capital) {
-				GuildShipControl gsc = (GuildShipControl)target_ship[0].GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship[0].GetComponent<GuildShipControl>();
 				Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 				damage_sprite[cnt] = gameObject.AddComponent<DamageSprite>();
 				damage_sprite[cnt].Init(point, damage[cnt]);
 			} else {
 				foreach(GameObject ship_obj in target_ship) {
-					GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+					GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 					Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 					damage_sprite[cnt] = gameObject.AddComponent<DamageSprite>();
 					damage_sprite[cnt].Init(point, damage[cnt]);
@@ -221,11 +221,11 @@ public class PerformanceAttackWhole : PerformanceBase {
 		damage_sprite = new DamageSprite[target_ship.Length];
 		if (index == 0) {
 			if (is_capital) {
-				GuildShipControl gsc = (GuildShipControl)target_ship[0].GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship[0].GetComponent<GuildShipControl>();
 				SetRandomExplosionEffect(gsc);
 			} else {
 				foreach(GameObject ship_obj in target_ship) {
-					GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+					GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 					SetRandomExplosionEffect(gsc);
 
 					break;
@@ -233,11 +233,11 @@ public class PerformanceAttackWhole : PerformanceBase {
 			}
 		} else {
 			if (is_capital) {
-				GuildShipControl gsc = (GuildShipControl)target_ship[0].GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship[0].GetComponent<GuildShipControl>();
 				SetRandomExplosionEffect(gsc);
 			} else {
 				foreach(GameObject ship_obj in target_ship) {
-					GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+					GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 					SetRandomExplosionEffect(gsc);
 
 					break;
