@@ -614,7 +614,7 @@ public class PerformanceBase : MonoBehaviour
 			center = GuildShipManager.instance.rival_capital_center;
 			UnityEngine.Object.Destroy( GuildShipManager.instance.rival_capital.gameObject );
 		}
-		ci.LoadPrefab( 27 );
+		ci.LoadPrefab( AttackObject.PLAYER_SHIP_LAYER );
 		GameObject go = ci.obj_ship;
 		GuildShipControl gsc = go.AddComponent<GuildShipControl>();
 		gsc.Init( 0, ci, 0, 0f );
