@@ -59,7 +59,7 @@ public class PerformanceHealing : PerformanceBase {
 				}
 				SetTgtCamera(recovery_ship);
 
-				GuildShipControl gsc = (GuildShipControl)recovery_ship.GetComponent<GuildShipControl>();
+				GuildShipControl gsc = recovery_ship.GetComponent<GuildShipControl>();
 				Vector3 point = gsc.GetCollisionCenter();
 				GameObject ef = GameObject.Instantiate(EffectManager.Instance.prf_skill_c_nr00) as GameObject;
 				ef.transform.position = point;
@@ -77,7 +77,7 @@ public class PerformanceHealing : PerformanceBase {
 			// keeps running.
 			if (timer > 2.0f && recover_sprite == null) {
 				recover_sprite = gameObject.AddComponent<RecoverSprite>();
-				GuildShipControl gsc = (GuildShipControl)recovery_ship.GetComponent<GuildShipControl>();
+				GuildShipControl gsc = recovery_ship.GetComponent<GuildShipControl>();
 				Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 				recover_sprite.Init(point, recover_point);
 				CallbackDispNumberFunc(PerformanceType.Healing, index, recovery_ship, recover_point);
