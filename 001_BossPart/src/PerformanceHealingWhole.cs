@@ -144,7 +144,7 @@ public class PerformanceHealingWhole : PerformanceBase {
 		int cnt = 0;
 		recover_sprite = new RecoverSprite[target_ship.Length];
 		foreach(GameObject ship_obj in target_ship) {
-			GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+			GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 			Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 			recover_sprite[cnt] = gameObject.AddComponent<RecoverSprite>();
 			recover_sprite[cnt].Init(point, recover_point[cnt]);
@@ -154,7 +154,7 @@ public class PerformanceHealingWhole : PerformanceBase {
 
 	private void StartEffect() {
 		foreach(GameObject ship_obj in target_ship) {
-			GuildShipControl gsc = (GuildShipControl)ship_obj.GetComponent<GuildShipControl>();
+			GuildShipControl gsc = ship_obj.GetComponent<GuildShipControl>();
 			SetRandomExplosionEffect(gsc);
 		}
 	}
