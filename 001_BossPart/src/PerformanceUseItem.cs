@@ -45,7 +45,7 @@ public class PerformanceUseItem : PerformanceBase {
 
 				SetTgtCamera(target_ship);
 
-				GuildShipControl gsc = (GuildShipControl)target_ship.GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship.GetComponent<GuildShipControl>();
 				Vector3 point = gsc.GetCollisionCenter();
 				GameObject prefab = EffectManager.Instance.LoadEffectPrefab("skill_g_nc00");
 				effect_obj = GameObject.Instantiate(prefab) as GameObject;
@@ -65,7 +65,7 @@ public class PerformanceUseItem : PerformanceBase {
 			if (timer > 1.5f && support_sprite == null) {
 
 				support_sprite = gameObject.AddComponent<SupportSprite>();
-				GuildShipControl gsc = (GuildShipControl)target_ship.GetComponent<GuildShipControl>();
+				GuildShipControl gsc = target_ship.GetComponent<GuildShipControl>();
 				Vector3 point = GuildCameraManager.Instance.WorldToScreenPoint(gsc.GetCollisionCenter());
 				support_sprite.Init(point, recover_point);
 
