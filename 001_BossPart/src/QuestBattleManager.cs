@@ -110,8 +110,8 @@ public class QuestBattleManager : MonoBehaviour
 		AttackObject.IgnoreCollisionLayer();
 		// Layer 27 is given to the player ship below; these calls stop collisions inside layer 28
 		// and between 27 and 28.
-		Physics.IgnoreLayerCollision( 28, 28 );
-		Physics.IgnoreLayerCollision( 27, 28 );
+		Physics.IgnoreLayerCollision( AttackObject.ENEMY_SHIP_LAYER, AttackObject.ENEMY_SHIP_LAYER );
+		Physics.IgnoreLayerCollision( AttackObject.PLAYER_SHIP_LAYER, AttackObject.ENEMY_SHIP_LAYER );
 
 		// ステージ情報設定
 		stage	= GameObject.Find( "Stage" );	// stage_parent -> stage objectへ
@@ -135,12 +135,12 @@ public class QuestBattleManager : MonoBehaviour
 		GameWork work	= BaseSingleton<GameWork>.Instance;
 		// The ship object must exist before it is placed on the ShipBase000 marker and made its
 		// child.
-		work.my_ship_info.LoadPrefab(27);
+		work.my_ship_info.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 		work.my_ship_info.obj_ship.transform.position = pos_adjust.transform.position;
 		work.my_ship_info.obj_ship.transform.rotation = pos_adjust.transform.rotation;
 		work.my_ship_info.obj_ship.transform.parent = pos_adjust.transform;
 		player_ship = work.my_ship_info.obj_ship;
-		player_ship.layer = 27;
+		player_ship.layer = AttackObject.PLAYER_SHIP_LAYER;
 		
 		Rigidbody rbd = work.my_ship_info.obj_ship.GetComponent<Rigidbody>();
 		rbd.useGravity = false;
