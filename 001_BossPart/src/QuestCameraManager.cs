@@ -103,7 +103,7 @@ public class QuestCameraManager : MonoBehaviour
 
         // Puts the collider on layer 20, so any camera or raycast mask that should see it must
         // include that layer.
-        camera_collider.layer = 20;
+        camera_collider.layer = AttackObject.CAMERA_LAYER;
 
         cam_main = main_camera.GetComponent<Camera>();
         cam_main.fieldOfView = CAMERA_FOV;
