@@ -90,7 +90,7 @@ public class ShipListGvGBaseUI : MonoBehaviour
                 // Old boards are torn down using the previous m_pageMax, before it is recomputed.
                 for (int i = 0; i < m_pageMax; ++i)
                 {
-                    ShipListGvGBoardUI obj_pageBoard = (ShipListGvGBoardUI)m_objPrefab[i].GetComponent<ShipListGvGBoardUI>();
+                    ShipListGvGBoardUI obj_pageBoard = m_objPrefab[i].GetComponent<ShipListGvGBoardUI>();
 
                     obj_pageBoard.prefabDestroy();
                     GameObject.Destroy(m_objPrefab[i]);
@@ -129,7 +129,7 @@ public class ShipListGvGBaseUI : MonoBehaviour
                 obj_btn.AddComponent<UIDragScrollView>();
 
                 // UIページの初期化&リスト追加
-                ShipListGvGBoardUI obj_pageBoard = (ShipListGvGBoardUI)obj_btn.GetComponent<ShipListGvGBoardUI>();
+                ShipListGvGBoardUI obj_pageBoard = obj_btn.GetComponent<ShipListGvGBoardUI>();
 
                 obj_pageBoard.m_objParent = m_objParent;
 
