@@ -24,7 +24,7 @@ public class TestScript01 : MonoBehaviour
 		Debug.Log("InitLoadShipManager");
 		this.loadShip.SetStandardPartsName( this.shipName );
 		// Layer 27 is used for this test ship's colliders and its self-collision rule.
-		GameObject obj_ship = this.loadShip.LoadPrefab(27);
+		GameObject obj_ship = this.loadShip.LoadPrefab(AttackObject.PLAYER_SHIP_LAYER);
 		obj_ship.transform.parent = this.loadShip.gameObject.transform;
 		obj_ship.transform.localPosition = Vector3.zero;
 		// Gravity is turned off so the test ship stays at the origin of the manager.
