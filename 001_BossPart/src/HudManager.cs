@@ -382,17 +382,17 @@ public class HudManager : UIManager
             else
             {
                 // 属性ごとにスプライトを入れ替える
-                switch (party_member.Element - 0)
+                switch (party_member.Element)
                 {
-                    case 0 + 1:
+                    case TUserChar.Elements.Red:
                         icon_type_sp.spriteName = "icon_hi";
                         gauge_back_sp.spriteName = "bar_hi";
                         break;
-                    case 1 + 1:
+                    case TUserChar.Elements.Green:
                         icon_type_sp.spriteName = "icon_kaze";
                         gauge_back_sp.spriteName = "bar_kaze";
                         break;
-                    case 2 + 1:
+                    case TUserChar.Elements.Blue:
                         icon_type_sp.spriteName = "icon_mizu";
                         gauge_back_sp.spriteName = "bar_mizu";
                         break;
