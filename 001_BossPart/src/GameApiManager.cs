@@ -822,7 +822,7 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 	}
 
 	/// <summary>
-	/// 【TFEC-5394】イラストコレクションで取得できるCP情報を取得
+	/// イラストコレクションで取得できるCP情報を取得
 	/// </summary>
 	/// <param name="success"></param>
 	/// <param name="error"></param>
@@ -833,7 +833,7 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 	}
 
 	/// <summary>
-	/// 【TFEC-5394】イラストコレクションで取得できるCPを取得できるかを確認
+	/// イラストコレクションで取得できるCPを取得できるかを確認
 	/// </summary>
 	/// <param name="success"></param>
 	/// <param name="error"></param>
@@ -844,7 +844,7 @@ public class GameApiManager : BaseSingleton<GameApiManager>
 	}
 
 	/// <summary>
-	/// 【TFEC-5394】イラストコレクションでCPを取得
+	/// イラストコレクションでCPを取得
 	/// </summary>
 	/// <param name="success"></param>
 	/// <param name="error"></param>
