@@ -403,7 +403,7 @@ public class GuildBattlePartySelectPartyUI : GuildBattlePartyPageBase
 		IsCopyMode = false;
 		UpdateView();
 
-		//一度読み終わった後戻ってきたときにも、リストの上部から表示されるようにする　#7377対応
+		//一度読み終わった後戻ってきたときにも、リストの上部から表示されるようにする
 		if (isScrollViewUpdate) {
 			isScrollViewUpdate = false;
 			listTable.repositionNow = true;
