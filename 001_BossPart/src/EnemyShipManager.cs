@@ -482,13 +482,14 @@ public class EnemyShipManager : MonoBehaviour
 				timer_reset_flag = true;
 			}
 			enemyShip = enemy_list[0];
+			EnemyShipAiBase enemyAi = enemyShip.ship.GetComponent<EnemyShipAiBase>();
 			enemyShipControl = enemyShip.ship.GetComponent<EnemyShipControl>();
 			if (enemyShipControl != null && enemyShipControl.IsDead())
 			{
 				step = STEP.PHASE_PLAYER_ATTACK;
 				timer_reset_flag = false;
 			}
-			if (enemyShipAi != null && !enemyShipAi.IsComingInStage())
+			if (enemyAi != null && !enemyAi.IsComingInStage())
 			{
 				if (next_step == STEP.PHASE_SKILL_ENABLE)
 				{
