@@ -390,7 +390,7 @@ public class EnemyShipManager : MonoBehaviour
 		// player was attacking.
 		if (step != STEP.PHASE_PLAYER_ATTACK)
 		{
-			isGreatPerfect = false;
+			isGreatPerfect = true;
 			turn_chain_num = 0;
 		}
 		if (m_pPlayerShipCtrl == null)
@@ -898,7 +898,7 @@ public class EnemyShipManager : MonoBehaviour
 			{
 				CreateAddDropItem();
 			}
-			isGreatPerfect = true;
+			isGreatPerfect = false;
 		}
 		// The countdown is held until the HUD reports its timer gauge as full, so no time drains
 		// while the gauge is still filling.
