@@ -174,6 +174,7 @@ namespace BossPart
 						if (attack_turn_info.Now_attack_time <= 0.0f)
 						{
 							ShotRifleBullet ();
+							shot_cnt++;
 							attack_turn_info.Now_attack_time = attack_turn_info.Def_attack_time;
 						}
 						else if (shot_obst_timer <= shot_obst_time && shot_obst_time < shot_obst_timer + Time.deltaTime)

@@ -157,6 +157,7 @@ namespace BossPart
 					// 攻撃時間が経ったらロックオン弾を放つ
 					if (0f >= attack_turn_info.Now_attack_time) {
 							ShotRifleBullet();
+							shot_cnt++;
 						// The timer is refilled immediately after firing. The step change below
 						// therefore only sees zero when the firing branch was not reached.
 						attack_turn_info.Now_attack_time = attack_turn_info.Def_attack_time;
