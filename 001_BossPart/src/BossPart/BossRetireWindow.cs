@@ -68,6 +68,8 @@ public class BossRetireWindow : MessageWindow {
 		SoundManager.PlayCancelSound();
 		DebugUtils.Log("right");
 		Close();
+		WorldTimeManager.Instance.SetDefaultTime();
+		BossQuestCameraManager.Instance.PauseShakeCamera(true);
 	}
 
 	private void CallbackClose() {
