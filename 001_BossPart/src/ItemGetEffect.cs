@@ -212,13 +212,12 @@ public class ItemGetEffect : MonoBehaviour
 				effect_obj = null;
 
 				TreasureBox tb = m_pTreasureBox;
-				// Only wood and gold add to reward_point, so a silver box flies and flashes but
-				// adds nothing here.
+				// Silver counts with gold, on whose counter its ball lands.
 				if( box_type == BoxType.WOOD )
 				{
 					tb.reward_point[0] += box_num;
 				}
-                if (box_type == BoxType.GOLD)
+                else
 				{
                     tb.reward_point[2] += box_num;
 				}
