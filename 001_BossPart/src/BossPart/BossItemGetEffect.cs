@@ -245,11 +245,11 @@ namespace BossPart
 					var t = m_pTreasureBox;
 					if (box_type == BoxType.WOOD)
 					{
-						// Only WOOD and GOLD add to reward_point (slots 0 and 2); SILVER adds
-						// nothing here.
+						// WOOD adds to slot 0; SILVER counts with GOLD in slot 2, on whose counter
+						// its ball lands.
 						t.reward_point[0] += box_num;
 					}
-					if (box_type == BoxType.GOLD)
+					else
 					{
 						t.reward_point[2] += box_num;
 					}
