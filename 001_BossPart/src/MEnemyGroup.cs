@@ -58,10 +58,10 @@ public class MEnemyGroup : BaseMasterModel
 	}
 
 	/// <summary>
-	/// Matches on drop_id, not group_id, so lookups by id here find groups by their drop table.
+	/// Matches on group_id, the primary key.
 	/// </summary>
 	public override bool CheckId(int id)
 	{
-		return DropId == id;
+		return GroupId == id;
 	}
 }
