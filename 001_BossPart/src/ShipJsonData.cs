@@ -153,9 +153,9 @@ public class CharPartsData : System.ICloneable
     /// <summary>
     /// MemberwiseClone shares the skill objects but gives the copy its own skillCondition list.
     /// </summary>
-    public DockPartsData Clone()
+    public CharPartsData Clone()
     {
-        DockPartsData dockPartsData = (DockPartsData)this.MemberwiseClone();
+        CharPartsData dockPartsData = (CharPartsData)this.MemberwiseClone();
         if (this.skillCondition != null)
         {
             dockPartsData.skillCondition = new List<string>();
