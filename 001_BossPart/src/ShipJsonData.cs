@@ -381,9 +381,9 @@ public class CharShipData : System.ICloneable
     /// Each part in the five slot lists is cloned so the copy can be edited without changing the
     /// original; skill, plan and trophy objects stay shared.
     /// </summary>
-    public DockShipData Clone()
+    public CharShipData Clone()
     {
-        DockShipData dockShipData = (DockShipData)this.MemberwiseClone();
+        CharShipData dockShipData = (CharShipData)this.MemberwiseClone();
         if (this.heads != null)
         {
             dockShipData.heads = new List<DockPartsData>();
