@@ -579,17 +579,19 @@ public class MissionResultItem1ViewController : BaseViewController
             ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().plan_completed_label.text = "[abdfff]飛行艇を入手しました!!";
         }
 
+        // The plan's first completion builds the plan's ship: its id is the plan_id, as for
+        // rewardShip, and ShipRewardData is null here.
         else if (receiveMissionResultData.MissionResultDataList.ResultDetailData.shipPlanRewardDataList.is_first != 0)
         {
             ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_image.gameObject.SetActive(true);
-            DebugUtils.Log("receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData.id" + receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData.id.ToString());
+            DebugUtils.Log("receiveMissionResultData.MissionResultDataList.ResultDetailData.shipPlanRewardDataList.plan_id" + receiveMissionResultData.MissionResultDataList.ResultDetailData.shipPlanRewardDataList.plan_id.ToString());
             
-            ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_image.mainTexture = ResourceLoader.Load<Texture2D>("Textures/ships/" + receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData.id,true,false);
+            ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_image.mainTexture = ResourceLoader.Load<Texture2D>("Textures/ships/" + receiveMissionResultData.MissionResultDataList.ResultDetailData.shipPlanRewardDataList.plan_id,true,false);
             DebugUtils.Log("Ship Texture Load");
 
             yield return StartCoroutine(AnimationPlayeEnd(PopUpGameObject, "Popup_PlanComp_Open"));
 
-            ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_name_sentence_lbl.text = "「" + receiveMissionResultData.MissionResultDataList.ResultDetailData.ShipRewardData.name + "」を造船しました";
+            ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().ship_name_sentence_lbl.text = "「" + MasterDataManager.Instance.MShipList.Get(receiveMissionResultData.MissionResultDataList.ResultDetailData.shipPlanRewardDataList.plan_id).Name + "」を造船しました";
             ship_Plan_Complete_PopupObj.GetComponent<ShipPlanCompletePopupUI>().plan_completed_label.text = "[abdfff]飛行艇を入手しました!!";
         }
 
