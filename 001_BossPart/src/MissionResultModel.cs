@@ -186,13 +186,16 @@ public class MissionResultModel
             });
         }
 
-        List<object> charaDrops = data.GetObject<List<object>>("first_reward");
+        // Characters come in the drop list as drops of category 5.
+        List<object> charaDrops = data.GetObject<List<object>>("dropList");
         if (charaDrops != null && charaDrops.Count > 0) {
             charaDrops.Each(delegate(object obj, int i) {
                 Dictionary<string, object> addition = obj as Dictionary<string, object>;
                 int dropId = addition.GetObject<int>("drop_id");
                 int dropNo = addition.GetObject<int>("drop_no");
-                CharaDrops.Add(new DropData(dropId, dropNo));
+                if (addition.GetObject<int>("drop_category") == (int)MQuestDrop.ItemCategory.CHARACTER) {
+                    CharaDrops.Add(new DropData(dropId, dropNo));
+                }
             });
         }
 
