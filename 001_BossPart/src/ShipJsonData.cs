@@ -153,9 +153,9 @@ public class CharPartsData : System.ICloneable
     /// <summary>
     /// MemberwiseClone shares the skill objects but gives the copy its own skillCondition list.
     /// </summary>
-    public DockPartsData Clone()
+    public CharPartsData Clone()
     {
-        DockPartsData dockPartsData = (DockPartsData)this.MemberwiseClone();
+        CharPartsData dockPartsData = (CharPartsData)this.MemberwiseClone();
         if (this.skillCondition != null)
         {
             dockPartsData.skillCondition = new List<string>();
@@ -381,9 +381,9 @@ public class CharShipData : System.ICloneable
     /// Each part in the five slot lists is cloned so the copy can be edited without changing the
     /// original; skill, plan and trophy objects stay shared.
     /// </summary>
-    public DockShipData Clone()
+    public CharShipData Clone()
     {
-        DockShipData dockShipData = (DockShipData)this.MemberwiseClone();
+        CharShipData dockShipData = (CharShipData)this.MemberwiseClone();
         if (this.heads != null)
         {
             dockShipData.heads = new List<DockPartsData>();
