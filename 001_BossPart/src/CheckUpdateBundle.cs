@@ -17,10 +17,11 @@ public class CheckUpdateBundle : BaseSingleton<CheckUpdateBundle> {
     public AsyncOperation ChangeSceneAsync(string sceneName, string pageName, string beforeUrl, List<object> args)
     {
         {
+            ret = null;
             StartCoroutine(CheckAssetBundle(sceneName, pageName, beforeUrl, args));
         }
-        // ret is set one frame later by the coroutine, so this returns null on the first call and
-        // the previous operation on later calls.
+        // The load starts a frame later, after the check, so there is no operation of this request
+        // yet: null, never the previous load's operation.
         return ret;
     }
 
