@@ -231,9 +231,8 @@ public class MultiplatformManage : MonoBehaviour
 	{
 		Debug.Log("=====GameServiceIdCallback");
 		isGameServiceLoging = false;
-		// Both sign-in outcomes set the error flag, so a missing registration ID then shows the
-		// error window.
-		m_swError = true;
+		// Neither sign-in outcome is a registration error: Update goes on waiting for the
+		// registration ID, or for its own error.
 		PlayerPrefs.SetInt ("GamecenterEnable", 1);
 		PlayerPrefs.SetString ("GameCenterPlayerID", gameserviceid);
 	}
@@ -243,7 +242,6 @@ public class MultiplatformManage : MonoBehaviour
 	{
 		Debug.Log("=====GameServiceLoginFailedCallback");
 		isGameServiceLoging = false;
-		m_swError = true;
 		PlayerPrefs.SetInt ("GamecenterEnable", 0);
 		PlayerPrefs.SetString ("GameCenterPlayerID", null);
 	}
