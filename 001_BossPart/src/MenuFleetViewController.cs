@@ -318,10 +318,6 @@ public class MenuFleetViewController : BaseViewController
 		// タイトル
 		bool isTitle = guildData.TitleId != 0;
 
-		// タイトル
-		labelTitle.text        = guildData.GuildName;
-		labelTitleMessage.text = MenuSceneManager.instance.messageLabel.text;
-
 		// 艦隊ステータスがセットされていない場合、セットする
 		if (fleetStatus == null)
 		{
@@ -415,8 +411,6 @@ public class MenuFleetViewController : BaseViewController
 		// 現在の所属人数
 		UILabel numLabell = page.transform.FindChild("Anchor Top Left").transform.Find("MemberList").transform.Find("Label_MemberNum").GetComponent<UILabel>();
 
-		// These lookups run after labelTitle and labelTitleMessage have already been written
-		// above, so they only matter for later calls.
 		if (title == null)
 		{
 			title = page.transform.FindChild("Anchor Top Left").FindChild("Title").gameObject;
@@ -431,6 +425,10 @@ public class MenuFleetViewController : BaseViewController
 		{
 			labelTitleMessage = title.transform.FindChild("Title_base").FindChild("Label_Title").GetComponent<UILabel>();
 		}
+
+		// タイトル
+		labelTitle.text        = guildData.GuildName;
+		labelTitleMessage.text = MenuSceneManager.instance.messageLabel.text;
 
 		lvLabel.text  = guildData.GuildLv.ToString();
 		winLabel.text = guildData.WinCount.ToString() + "勝";
