@@ -458,12 +458,16 @@ internal class MissionDebugConfig : ConfigXmlNode
 
         // quest_battle
         XmlNode party_data = setting.SelectSingleNode("party_data");
-        // Always reads slots 0 to 4, so battle_party_data must hold at least five entries. If
-        // party_data or a member node is missing, the defaults below are used, as far as
-        // GetIntNode and GetStringNode fall back on a missing node.
-        for (int i = 0; i < 5; ++i)
+        // Always reads slots 0 to 4, so battle_party_data must hold at least five entries. A
+        // missing party_data or member node leaves those slots as they were; within a member, the
+        // defaults below stand in for missing fields.
+        for (int i = 0; party_data != null && i < 5; ++i)
         {
             XmlNode member = party_data.SelectSingleNode("member_data_" + i.ToString("d2"));
+            if (member == null)
+            {
+                continue;
+            }
             BattlePartyData member_data = game_work.quest_battle_work.battle_party_data[i];
             if (member_data == null)
             {
@@ -513,13 +517,16 @@ internal class MissionDebugConfig : ConfigXmlNode
 
         // スキル
         XmlNode parts_skill = setting.SelectSingleNode("parts_skill");
-        // A missing parts_skill node passes null into ReadPartsSkillInfo, which calls
-        // SelectSingleNode on it.
+        // A missing parts_skill node leaves the parts skills as they were.
         ReadPartsSkillInfo(parts_skill);
     }
 
     private void ReadPartsSkillInfo(XmlNode parent_node)
     {
+        if (parent_node == null)
+        {
+            return;
+        }
         GameWork game_work = BaseSingleton<GameWork>.Instance;
         // Reads up to five parts skills, but Write saves as many as the list holds, or three when
         // it is empty. Any entries past index 4 are dropped on reload, and gaps in numbering are
