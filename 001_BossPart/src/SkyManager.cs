@@ -397,8 +397,7 @@ public class SkyManager : MonoBehaviour
             return sky_color;
         }
 
-        // The result is always white whether or not a sky exists, so every tween starts from
-        // white.
+        sky_color = m_pSkyMt.GetColor("_TintColor");
         return sky_color;
     }
     
