@@ -158,8 +158,25 @@ public class JobTestsBattle
 
         // The lesson: Hal's lines, a touch each; the escorts by the crew's icons (the copy the
         // lesson shows first); the flagship by the skill the finger shows (a swipe up on the first
-        // icon, then its target), the target marks and the rush button.
+        // icon, then its target), the target marks and the rush button. A missile's hit (its flash)
+        // darkens the sky, which then brightens back to its resting grey.
         var lines = new List<string>();
+        bool hit = false, darkened = false;
+        string sky = null;
+        // The frames the user waits; the boss part's sky is looked at after each.
+        void Frames(int n)
+        {
+            for (int f = 0; f < n; f++)
+            {
+                Jobs.Run("frames 1");
+                GameObject skyBox = GameObject.Find("Stage/SKY_BLUE000(Clone)");
+                if (skyBox == null || Object.FindObjectOfType<MissionBattle.MissionBattleManager>()?.IsBoss != true) continue;
+                Color tint = skyBox.GetComponent<MeshRenderer>().material.GetColor("_TintColor");
+                hit |= GameObject.Find("HitLight(Clone)") != null;
+                darkened |= tint.r < 0.5f;
+                sky = tint.ToString();
+            }
+        }
         for (int i = 0; i < 2400 && Engine.LoadedScene == "TutorialMissionBattle"; i++)
         {
             var caption = GameObject.Find(Caption + "/CaptionMessage(Clone)");
@@ -168,7 +185,7 @@ public class JobTestsBattle
                 string line = caption.GetComponent<UILabel>().text;
                 if (lines.Count == 0 || lines[lines.Count - 1] != line) lines.Add(line);
                 Jobs.Run("tap " + Caption + "/ButtonNext");
-                Jobs.Run("frames 10");
+                Frames(10);
                 continue;
             }
             var manager = Object.FindObjectOfType<MissionBattle.MissionBattleManager>();
@@ -187,8 +204,10 @@ public class JobTestsBattle
                 Jobs.Run("tap " + Hud + "FollowerTutorialPanel/chara_icon_copy/Main/Button_Chara");
                 for (int c = 0; c < 5; c++) Jobs.Run("tap " + Hud + "CharaIconPanel/AnchorBottom/CharaIcon" + c + "/Main/Button_Chara");
             }
-            Jobs.Run("frames 5");
+            Frames(5);
         }
+        Assert.True(darkened || !hit, "the sky: " + sky);
+        if (darkened) Assert.Equal("RGBA(0.500, 0.500, 0.500, 1.000)", sky);
         Assert.True(JobSteps.Scene("TutorialMissionResult", 600), "scene: " + Engine.LoadedScene + "\n" + string.Join("\n", lines));
         Assert.Contains("Welcome to the special lesson, Captain!", lines);
         Assert.Contains("The escorts are down!", lines);

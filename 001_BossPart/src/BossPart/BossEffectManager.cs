@@ -204,8 +204,8 @@ namespace BossPart {
                 color.g = 0.25f;
                 color.b = 0.25f;
             }
-                // The colour built here is never passed to the sky manager in this method.
                 color.a = 1.0f;            
+            m_pSkyMng.SetSkyColor(color);
         }
 
         float tame;
@@ -243,11 +243,11 @@ namespace BossPart {
             {
                 color.r = 0.5f;
             }
-            // The colour stays grey by copying red into green and blue; this copy is not written
-            // back to the sky manager here.
+            // The colour stays grey by copying red into green and blue.
             color.g = color.r;
             color.b = color.r;
             color.a = 1.0f;            
+            m_pSkyMng.SetSkyColor(color);
         }
 
         public void PlayExplosion(Vector3 pos) {
