@@ -236,6 +236,7 @@ using System;
 				dark_color.b = 0.25f;
 			}
 			dark_color.a = 1.0f;
+			m_pSkyMng.SetSkyColor(dark_color);
 		}
 
 		//--- 空の色変える ---//
@@ -264,14 +265,13 @@ using System;
 					sky_color.r += 0.5f /hyouka * deltaTime;
 				}
 					
+				// Clamps red to 0.5 and copies it to green and blue, so the colour stays grey.
+				if (sky_color.r > 0.5f) sky_color.r = 0.5f;
+				sky_color.g = sky_color.r;
+				sky_color.b = sky_color.r;
+				sky_color.a = 1.0f;
+				m_pSkyMng.SetSkyColor(sky_color);
 			}
-
-			// Clamps red to 0.5 and copies it to green and blue, so the colour stays grey.
-			if (sky_color.r > 0.5f) sky_color.r = 0.5f;
-			sky_color.g = sky_color.r;
-			sky_color.b = sky_color.r;
-			sky_color.a = 1.0f;
-
 		}
 		/// <summary>
 		/// 爆発エフェクトを再生する
