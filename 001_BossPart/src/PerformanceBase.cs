@@ -585,7 +585,7 @@ public class PerformanceBase : MonoBehaviour
 
 	/// <summary>
 	/// Waits for the ship manager to finish and for the flagship to exist, then swaps in a freshly
-	/// loaded flagship that starts hidden. The rival side is also turned by -90 degrees here.
+	/// loaded flagship that starts hidden. The own side is turned by -90 degrees, the rival by 90.
 	/// </summary>
 	private static IEnumerator ReloadCapitalCor( int index )
 	{
@@ -606,7 +606,7 @@ public class PerformanceBase : MonoBehaviour
 			UnityEngine.Object.Destroy( GuildShipManager.instance.my_capital.gameObject );
 		}
 		else {
-			quat = Quaternion.AngleAxis( -90f, axis );
+			quat = Quaternion.AngleAxis( 90f, axis );
 			while ( GuildShipManager.instance.rival_capital == null || GuildShipManager.instance.rival_capital.gameObject == null ) {
 				yield return null;
 			}
@@ -614,7 +614,7 @@ public class PerformanceBase : MonoBehaviour
 			center = GuildShipManager.instance.rival_capital_center;
 			UnityEngine.Object.Destroy( GuildShipManager.instance.rival_capital.gameObject );
 		}
-		ci.LoadPrefab( AttackObject.PLAYER_SHIP_LAYER );
+		ci.LoadPrefab( index == 0 ? AttackObject.PLAYER_SHIP_LAYER : AttackObject.ENEMY_SHIP_LAYER );
 		GameObject go = ci.obj_ship;
 		GuildShipControl gsc = go.AddComponent<GuildShipControl>();
 		gsc.Init( 0, ci, 0, 0f );

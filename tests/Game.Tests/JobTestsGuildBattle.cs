@@ -40,10 +40,15 @@ public class JobTestsGuildBattle
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "LogsPanel").Contains("MessageLabel \"Hold the line\""), 150), Jobs.Dump(Hud + "LogsPanel"));
 
         // The round ends in a truce, shown with its countdown, and the next round repairs both flagships.
+        // The truce loads the rival flagship anew, facing the way it did.
+        GameObject rival = GuildShipManager.instance.rival_capital;
+        string facing = rival.transform.rotation.eulerAngles.ToString();
         Assert.True(TestHost.RunUntil(() => Jobs.Dump(Hud + "BackPanel").Contains("TruceTimeWindow"), 600), Standing(host));
         Assert.Contains("Round 1: Iron Lancers won.", Standing(host));
         Assert.True(TestHost.RunUntil(() => Standing(host).Contains("Round 2 of 3."), 300), Standing(host));
         Assert.Contains("Storm Raiders: flagship 6000 / 6000", Standing(host));
+        Assert.True(TestHost.RunUntil(() => GuildShipManager.instance.rival_capital != rival, 300));
+        Assert.Equal(facing, GuildShipManager.instance.rival_capital.transform.rotation.eulerAngles.ToString());
         // Each guild's status button shows its members in the field status window, which its close
         // button shuts. The menu's close button shuts the menu; its home button asks whether to go
         // back to My Page, and "No" stays in the battle.
