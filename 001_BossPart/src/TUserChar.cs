@@ -229,13 +229,13 @@ public class TUserChar : BaseModel
 	public int TotalExp( int lv ) { return MChar.MGrow.GetTotalExp( lv ); }
 	
 	//クエストスキルL経験値
-	public int QuestSkillNextExp { get { return HasQuestSkill ? QuestSkill.MGrow.GetNextExp(Lv) : 0; } }
+	public int QuestSkillNextExp { get { return HasQuestSkill ? QuestSkill.MGrow.GetNextExp(QuestSkillLv) : 0; } }
 	public int QuestSkillNeedExp( int lv ) { return HasQuestSkill ? QuestSkill.MGrow.GetNeedExp( QuestSkillLv, lv ) : 0; }
 	public int QuestSkillNeedExp( int now, int target ) { return HasQuestSkill ? QuestSkill.MGrow.GetNeedExp( now, target ) : 0; }
 	public int QuestSkillTotalExp( int lv ) { return HasQuestSkill ? QuestSkill.MGrow.GetTotalExp( lv ) : 0; }
 	
 	//ギルド戦通常スキルL経験値
-	public int GvGRegularSkillNextExp { get { return HasGvGRegularSkill ? GvGRegularSkill.MGrow.GetNextExp(Lv) : 0; } }
+	public int GvGRegularSkillNextExp { get { return HasGvGRegularSkill ? GvGRegularSkill.MGrow.GetNextExp(GvGRegularSkillLv) : 0; } }
 	public int GvGRegularSkillNeedExp( int lv ) { return HasGvGRegularSkill ? GvGRegularSkill.MGrow.GetNeedExp( GvGRegularSkillLv, lv ) : 0; }
 	public int GvGRegularSkillNeedExp( int now, int target ) { return HasGvGRegularSkill ? GvGRegularSkill.MGrow.GetNeedExp( now, target ) : 0; }
 	public int GvGRegularSkillTotalExp( int lv ) { return HasGvGRegularSkill ? GvGRegularSkill.MGrow.GetTotalExp( lv ) : 0; }
@@ -264,7 +264,7 @@ public class TUserChar : BaseModel
 
 	//ギルド戦補助スキルL経験値
 	public int GvGSupportSkillNeedExp( int lv ) { return HasGvGSupportSkill ? GvGSupportSkill.MGrow.GetNeedExp( GvGSupportSkillLv, lv ) : 0; }
-	public int GvGSupportSkillNextExp { get { return HasGvGSupportSkill ? GvGSupportSkill.MGrow.GetNextExp(Lv) : 0; }}
+	public int GvGSupportSkillNextExp { get { return HasGvGSupportSkill ? GvGSupportSkill.MGrow.GetNextExp(GvGSupportSkillLv) : 0; }}
 	public int GvGSupportSkillNeedExp( int now, int target ) { return HasGvGSupportSkill ? GvGSupportSkill.MGrow.GetNeedExp( now, target ) : 0; }
 	public int GvGSupportSkillTotalExp( int lv ) { return HasGvGSupportSkill ? GvGSupportSkill.MGrow.GetTotalExp( lv ) : 0; }
 	public string GvGSupportSkillLevelUpText( int lv = 0 ) {
