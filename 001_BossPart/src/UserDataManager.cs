@@ -185,6 +185,10 @@ public class UserDataManager : BaseSingleton<UserDataManager>
     private Dictionary<string, string> table_updated_set;
 	private List<string> reserved_list;//ユーザーデーターの予約リスト
     /// <summary>
+    /// Tables the last request asked for from the minimum date: only their replies list every row.
+    /// </summary>
+    private List<string> full_tables = new List<string>();
+    /// <summary>
     /// クライアント側でユーザーdata編集用変数.
     /// </summary>
     Dictionary<string, object> data;
@@ -460,11 +464,13 @@ public class UserDataManager : BaseSingleton<UserDataManager>
 	private string MakeApiParameter(List<string> list, bool isUpdate = false)
     {
         Dictionary<string, string> dic = new Dictionary<string, string>();
+        this.full_tables.Clear();
 
 		list.Each (delegate(string table_name, int i) {
             // With isUpdate every table is asked for from the minimum date, forcing a full resend
             // instead of a diff.
             dic.Add(table_name, isUpdate ? DATE_MINVALUE : this.table_updated_set[table_name]);
+            if (dic[table_name] == DATE_MINVALUE) { this.full_tables.Add(table_name); }
         });
 
         return DataSerializer.Serialize(dic).ToString();
@@ -1065,10 +1071,10 @@ public class UserDataManager : BaseSingleton<UserDataManager>
         if (data.ContainsKey(KEY_T_USER_CHAR))
         {
             list = data.GetObject<List<object>>(KEY_T_USER_CHAR, false);
-            // A reply with fewer characters than are held means some were removed, so the map is
-            // rebuilt; otherwise entries are upserted by CharId and characters missing from a
-            // same-size or larger reply are kept.
-            if ( list.Count < this.UserChars.Count ) { 
+            // A full resend with fewer characters than are held means some were removed, so the map
+            // is rebuilt; otherwise entries are upserted by CharId, and characters missing from a
+            // diff reply (only the changed rows) or from a same-size or larger one are kept.
+            if ( this.full_tables.Contains(KEY_T_USER_CHAR) && list.Count < this.UserChars.Count ) { 
                 UserChars = new Dictionary<int, TUserChar> ();
             }
             foreach (object item in list)
@@ -1108,9 +1114,9 @@ public class UserDataManager : BaseSingleton<UserDataManager>
         if (this.data.ContainsKey(KEY_T_USER_PARTY_INFO))
         {
             list = this.data.GetObject<List<object>>(KEY_T_USER_PARTY_INFO, false);
-            // Same shrink rule as characters: rebuild only when the reply is smaller, else upsert
-            // by ShipId.
-            if (list.Count < this.UserPartyInfos.Count)
+            // Same shrink rule as characters: rebuild only when a full resend is smaller, else
+            // upsert by ShipId.
+            if (this.full_tables.Contains(KEY_T_USER_PARTY_INFO) && list.Count < this.UserPartyInfos.Count)
             {
                 this.UserPartyInfos = new Dictionary<int, TUserPartyInfo>();
             }
